@@ -1,0 +1,836 @@
+using Android.Content.Res;
+using Android.Graphics;
+using Android.Views;
+using DroidLib;
+using Shared.Common;
+using Shared.SimpleControl.Phone.Ding;
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using static Android.Views.ViewGroup;
+
+namespace Shared.SimpleControl.Phone
+{
+    public partial class UserRoom : FrameLayout
+    {
+        /// <summary>
+        /// Starts with an empty visible-device list and takes the full design height, scaled to the
+        /// real screen by Application.GetRealHeight.
+        /// </summary>
+        public UserRoom()
+        {
+            this.showList = new List<string>();
+            this.Height = Application.GetRealHeight(Application.DesignHeight);
+        }
+
+        #region Update All Status
+
+        /// <summary>
+        /// Writes the rounded indoor temperature and humidity onto the thermostat tile. Runs on the
+        /// main thread because it touches views, and any exception inside is swallowed so a bad
+        /// packet cannot crash the screen.
+        /// </summary>
+        public static void UpdateThermostatExtensionTempAndHumidityValues(Thermostat cac)
+        {
+            Application.RunOnMainThread(() =>
+            {
+                try
+                {
+                    // curView is null once the screen has been removed, so late status packets are
+                    // dropped here.
+                    if (curView == null)
+                    {
+                        return;
+                    }
+                    //滑行不刷新
+                    if (curView.RoomView.Decelerating)
+                    {
+                        // Skipping the refresh while the list is still flinging avoids rewriting
+                        // children mid-scroll; the value is simply picked up by the next packet.
+                        return;
+                    }
+                    //不是当前房间设备刷新过滤
+                    var dev = room.DeviceList.Find(obj => obj.SubnetID == cac.SubnetID && obj.DeviceID == cac.DeviceID && obj.LoopID == cac.LoopID && obj.Type == DeviceType.Thermostat);
+                    if (dev == null)
+                    {
+                        return;
+                    }
+                    // Only direct FrameLayout children are device tiles. The exact type check
+                    // means subclasses of FrameLayout are skipped.
+                    for (var i = 0; i < curView.RoomView.ChildrenCount; i++)
+                    {
+                        if (curView.RoomView.GetChildren(i).GetType() == typeof(FrameLayout))
+                        {
+                            var viewItem = (FrameLayout)curView.RoomView.GetChildren(i);
+                            if (viewItem.Tag != null)
+                            {
+                                // Tiles are matched by the device type name alone, so every
+                                // thermostat tile in the room receives these values.
+                                if (viewItem.Tag != null && viewItem.Tag.ToString() == cac.Type.ToString())
+                                {
+                                    for (var j = 0; j < viewItem.ChildrenCount; j++)
+                                    {
+                                        if (viewItem.GetChildren(j).GetType() == typeof(Button))
+                                        {
+                                            var btn = (Button)viewItem.GetChildren(j);
+                                            if (btn.Tag != null)
+                                            {
+                                                if (btn.Tag.ToString() == "CapillaryACThermometerValues")
+                                                {
+                                                    // Math.Round uses banker's rounding by default, so
+                                                    // 22.5 shows as 22°C and 23.5 as 24°C.
+                                                    btn.Text = Math.Round(cac.Indoor_Temperature_Values) + "°C";
+                                                }
+                                                else if (btn.Tag.ToString() == "CapillaryACHumidityValues")
+                                                {
+                                                    btn.Text = Math.Round(cac.Indoor_Humidity_Values) + "%";
+                                                }
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+                catch { }
+            });
+        }
+
+        /// <summary>
+        /// Swaps the mode icon on the thermostat tile to match the current mode. Unlike the
+        /// temperature update, this has no try/catch around its work.
+        /// </summary>
+        public static void UpdateThermostatModeStatus(Thermostat cac)
+        {
+            Application.RunOnMainThread(() =>
+            {
+                if (curView == null)
+                {
+                    return;
+                }
+                //滑行不刷新
+                if (curView.RoomView.Decelerating)
+                {
+                    return;
+                }
+                //不是当前房间设备刷新过滤
+                var dev = room.DeviceList.Find(obj => obj.SubnetID == cac.SubnetID && obj.DeviceID == cac.DeviceID && obj.Type == DeviceType.Thermostat);
+                if (dev == null)
+                {
+                    return;
+                }
+                for (var i = 0; i < curView.RoomView.ChildrenCount; i++)
+                {
+                    if (curView.RoomView.GetChildren(i).GetType() == typeof(FrameLayout))
+                    {
+                        var viewItem = (FrameLayout)curView.RoomView.GetChildren(i);
+                        if (viewItem.Tag != null)
+                        {
+                            if (viewItem.Tag != null && viewItem.Tag.ToString() == cac.Type.ToString())
+                            {
+                                for (var j = 0; j < viewItem.ChildrenCount; j++)
+                                {
+                                    if (viewItem.GetChildren(j).GetType() == typeof(Button))
+                                    {
+                                        var btn = (Button)viewItem.GetChildren(j);
+                                        if (btn.Tag != null)
+                                        {
+                                            if (btn.Tag != null && btn.Tag.ToString() == "CapillaryACCurMode")
+                                            {
+                                                // Modes 1 to 5 each map to one icon, and both
+                                                // selected and unselected paths are set so the icon
+                                                // stays the same whichever state the button is in.
+                                                // Any other mode value leaves the current icon in
+                                                // place.
+                                                switch (cac.CurrentMode)
+                                                {
+                                                    case 5:
+                                                        {
+                                                            btn.UnSelectedImagePath = "CapillaryAC/HeatingAndDehumidification.png";
+                                                            btn.SelectedImagePath = "CapillaryAC/HeatingAndDehumidification.png";
+                                                            break;
+                                                        }
+                                                    case 1:
+                                                        {
+                                                            btn.UnSelectedImagePath = "CapillaryAC/Cooling.png";
+                                                            btn.SelectedImagePath = "CapillaryAC/Cooling.png";
+                                                            break;
+                                                        }
+                                                    case 2:
+                                                        {
+                                                            btn.UnSelectedImagePath = "CapillaryAC/Heating.png";
+                                                            btn.SelectedImagePath = "CapillaryAC/Heating.png";
+                                                            break;
+                                                        }
+                                                    case 4:
+                                                        {
+                                                            btn.UnSelectedImagePath = "CapillaryAC/Dehumidification.png";
+                                                            btn.SelectedImagePath = "CapillaryAC/Dehumidification.png";
+                                                            break;
+                                                        }
+                                                    case 3:
+                                                        {
+                                                            btn.UnSelectedImagePath = "CapillaryAC/Aeration.png";
+                                                            btn.SelectedImagePath = "CapillaryAC/Aeration.png";
+                                                            break;
+                                                        }
+                                                    default:
+                                                        break;
+                                                }
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            });
+        }
+
+        /// <summary>
+        /// Shows an energy reading in watts on the tile whose tag equals updataFlag. Only the
+        /// button tagged with the LightEnergySwitch type name is changed.
+        /// </summary>
+        public static void UpdataEnergy(string updataFlag, int energy)
+        {
+            Application.RunOnMainThread(() =>
+            {
+                if (curView == null)
+                {
+                    return;
+                }
+                //滑行不刷新
+                if (curView.RoomView.Decelerating)
+                {
+                    return;
+                }
+                // There is no room-device filter here; the caller's flag alone decides which tile
+                // is updated.
+                for (var i = 0; i < curView.RoomView.ChildrenCount; i++)
+                {
+                    if (curView.RoomView.GetChildren(i).GetType() == typeof(FrameLayout))
+                    {
+                        var viewItem = (FrameLayout)curView.RoomView.GetChildren(i);
+                        if (viewItem.Tag != null)
+                        {
+                            if (viewItem.Tag != null && viewItem.Tag.ToString() == updataFlag)
+                            {
+                                for (var j = 0; j < viewItem.ChildrenCount; j++)
+                                {
+                                    if (viewItem.GetChildren(j).GetType() == typeof(Button))
+                                    {
+                                        var btn = (Button)viewItem.GetChildren(j);
+                                        if (btn.Tag != null)
+                                        {
+                                            if (btn.Tag.ToString() == DeviceType.LightEnergySwitch.ToString())
+                                            {
+                                                btn.Text = energy + " W";
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            });
+        }
+
+        /// <summary>
+        /// Sets the floor-heating tile's temperature label. This path does not check Decelerating,
+        /// so it also refreshes while scrolling.
+        /// </summary>
+        public static void Update_FoolHeatPanel_WorkingTemp(string updataFalg, byte workingTemp)
+        {
+            Application.RunOnMainThread(() =>
+            {
+                if (curView == null)
+                {
+                    return;
+                }
+                // Assumes RoomView is not null. The power update below checks it, but this one
+                // does not.
+                for (var i = 0; i < curView.RoomView.ChildrenCount; i++)
+                {
+                    if (curView.RoomView.GetChildren(i).GetType() == typeof(FrameLayout))
+                    {
+                        var viewItem = (FrameLayout)curView.RoomView.GetChildren(i);
+                        if (viewItem.Tag != null && viewItem.Tag.ToString() == updataFalg)
+                        {
+                            for (var j = 0; j < viewItem.ChildrenCount; j++)
+                            {
+                                if (viewItem.GetChildren(j).GetType() == typeof(Button))
+                                {
+                                    var btn = (Button)viewItem.GetChildren(j);
+                                    if (btn.Tag != null && btn.Tag.ToString() == "Temperature")
+                                    {
+                                        btn.Text = workingTemp + "°";
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            });
+        }
+
+        /// <summary>
+        /// Selects the floor-heating switch button when power is non-zero and clears it when power
+        /// is 0.
+        /// </summary>
+        public static void Update_FoolHeatPanel_Power(string updataFalg, byte power)
+        {
+            Application.RunOnMainThread(() =>
+            {
+                if ((curView == null) || (curView.RoomView == null))
+                {
+                    return;
+                }
+                for (var i = 0; i < curView.RoomView.ChildrenCount; i++)
+                {
+                    if (curView.RoomView.GetChildren(i).GetType() == typeof(FrameLayout))
+                    {
+                        var viewItem = (FrameLayout)curView.RoomView.GetChildren(i);
+                        if (viewItem.Tag != null && viewItem.Tag.ToString() == updataFalg)
+                        {
+                            for (var j = 0; j < viewItem.ChildrenCount; j++)
+                            {
+                                if (viewItem.GetChildren(j).GetType() == typeof(Button))
+                                {
+                                    var btn = (Button)viewItem.GetChildren(j);
+                                    if (btn.Tag != null && btn.Tag.ToString() == "Switch")
+                                    {
+                                        if (power == 0)
+                                        {
+                                            btn.IsSelected = false;
+                                        }
+                                        else
+                                        {
+                                            btn.IsSelected = true;
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            });
+        }
+
+        /// <summary>
+        /// Sets the air-conditioning tile's temperature label to workingTemp. The temperatureMode
+        /// argument is not used in the shown code.
+        /// </summary>
+        public static void Update_ACPanel_WorkingTemp(string updataFalg, byte workingTemp, byte temperatureMode)
+        {
+            Application.RunOnMainThread(() =>
+            {
+                if (curView == null)
+                {
+                    return;
+                }
+                for (var i = 0; i < curView.RoomView.ChildrenCount; i++)
+                {
+                    if (curView.RoomView.GetChildren(i).GetType() == typeof(FrameLayout))
+                    {
+                        var viewItem = (FrameLayout)curView.RoomView.GetChildren(i);
+                        if (viewItem.Tag != null && viewItem.Tag.ToString() == updataFalg)
+                        {
+                            for (var j = 0; j < viewItem.ChildrenCount; j++)
+                            {
+                                if (viewItem.GetChildren(j).GetType() == typeof(Button))
+                                {
+                                    var btn = (Button)viewItem.GetChildren(j);
+                                    if (btn.Tag != null)
+                                    {
+                                        ACMethod acMethod = new ACMethod();
+                                        if (btn.Tag.ToString() == "Temperature")
+                                        {
+                                            btn.Text = workingTemp + "°";
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            });
+        }
+
+        /// <summary>
+        /// Hands the mode byte to ACMethod, which picks the mode icon for the button tagged "Mode".
+        /// </summary>
+        public static void Update_ACPanel_ModeIcon(string updataFalg, byte mode)
+        {
+            Application.RunOnMainThread(() =>
+            {
+                if (curView == null)
+                {
+                    return;
+                }
+                for (var i = 0; i < curView.RoomView.ChildrenCount; i++)
+                {
+                    if (curView.RoomView.GetChildren(i).GetType() == typeof(FrameLayout))
+                    {
+                        var viewItem = (FrameLayout)curView.RoomView.GetChildren(i);
+                        if (viewItem.Tag != null && viewItem.Tag.ToString() == updataFalg)
+                        {
+                            for (var j = 0; j < viewItem.ChildrenCount; j++)
+                            {
+                                if (viewItem.GetChildren(j).GetType() == typeof(Button))
+                                {
+                                    var btn = (Button)viewItem.GetChildren(j);
+                                    if (btn.Tag != null)
+                                    {
+                                        ACMethod acMethod = new ACMethod();
+                                        if (btn.Tag.ToString() == "Mode")
+                                        {
+                                            acMethod.UpdataACHostModeIcon(mode, btn);
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            });
+        }
+
+        /// <summary>
+        /// Hands the fan speed byte to ACMethod, which picks the fan icon for the button tagged
+        /// "Wind".
+        /// </summary>
+        public static void Update_ACPanel_FanIcon(string updataFalg, byte fanMode)
+        {
+            Application.RunOnMainThread(() =>
+            {
+                if (curView == null)
+                {
+                    return;
+                }
+                for (var i = 0; i < curView.RoomView.ChildrenCount; i++)
+                {
+                    if (curView.RoomView.GetChildren(i).GetType() == typeof(FrameLayout))
+                    {
+                        var viewItem = (FrameLayout)curView.RoomView.GetChildren(i);
+                        if (viewItem.Tag != null && viewItem.Tag.ToString() == updataFalg)
+                        {
+                            for (var j = 0; j < viewItem.ChildrenCount; j++)
+                            {
+                                if (viewItem.GetChildren(j).GetType() == typeof(Button))
+                                {
+                                    var btn = (Button)viewItem.GetChildren(j);
+                                    if (btn.Tag != null)
+                                    {
+                                        ACMethod acMethod = new ACMethod();
+                                        if (btn.Tag.ToString() == "Wind")
+                                        {
+                                            acMethod.UpdataACHostWindIcon(fanMode, btn);
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            });
+        }
+
+        /// <summary>
+        /// Selects the air-conditioning switch button when power is non-zero and clears it
+        /// otherwise. Returns early if the screen or its scroll view is gone.
+        /// </summary>
+        public static void Update_ACPanel_Power(string updataFalg, byte power)
+        {
+            Application.RunOnMainThread(() =>
+            {
+                if ((curView == null) || (curView.RoomView == null))
+                {
+                    return;
+                }
+                for (var i = 0; i < curView.RoomView.ChildrenCount; i++)
+                {
+                    if (curView.RoomView.GetChildren(i).GetType() == typeof(FrameLayout))
+                    {
+                        var viewItem = (FrameLayout)curView.RoomView.GetChildren(i);
+                        if (viewItem.Tag != null && viewItem.Tag.ToString() == updataFalg)
+                        {
+                            for (var j = 0; j < viewItem.ChildrenCount; j++)
+                            {
+                                if (viewItem.GetChildren(j).GetType() == typeof(Button))
+                                {
+                                    var btn = (Button)viewItem.GetChildren(j);
+                                    if (btn.Tag != null)
+                                    {
+                                        ACMethod acMethod = new ACMethod();
+                                        if (btn.Tag.ToString() == "Switch")
+                                        {
+                                            if (power == 0)
+                                            {
+                                                btn.IsSelected = false;
+                                            }
+                                            else
+                                            {
+                                                btn.IsSelected = true;
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            });
+        }
+
+        /// <summary>
+        /// 远程网络等状态更新
+        /// </summary>
+        /// <param name="common"></param>
+        public static void UpdataDeviceStatus(Common common)
+        {
+            // The work is queued to a pool thread, which then posts back to the main thread. The
+            // catch below only covers the posting itself; exceptions raised inside the main-thread
+            // lambda are not caught by it.
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                try
+                {
+                    Application.RunOnMainThread(() =>
+                    {
+                        if ((curView == null) || (curView.RoomView == null))
+                        {
+                            return;
+                        }
+                        for (var i = 0; i < curView.RoomView.ChildrenCount; i++)
+                        {
+                            if (curView.RoomView.GetChildren(i).GetType() == typeof(FrameLayout))
+                            {
+                                var viewItem = (FrameLayout)curView.RoomView.GetChildren(i);
+                                // Tiles here are keyed as the type name plus "_" plus the loop ID,
+                                // for example "LightSwitch_3", so this tag must match the one used
+                                // when the tile was built.
+                                if (viewItem.Tag != null && viewItem.Tag.ToString() == (common.Type.ToString() + "_" + common.CommonLoopID))
+                                {
+                                    for (var j = 0; j < viewItem.ChildrenCount; j++)
+                                    {
+                                        // All light kinds and the fan module share one rule: the
+                                        // button shows on when brightness or switch state is
+                                        // non-zero.
+                                        if (common.Type == DeviceType.LightCCT || common.Type == DeviceType.LightRGB || common.Type == DeviceType.LightDALI || common.Type == DeviceType.LightRGBW || common.Type == DeviceType.LightLogic || common.Type == DeviceType.LightSwitch || common.Type == DeviceType.LightDimming || common.Type == DeviceType.LightMixSwitch || common.Type == DeviceType.LightMixDimming || common.Type == DeviceType.LightEnergySwitch || common.Type == DeviceType.LightSwitchSocket || common.Type == DeviceType.FanModule)
+                                        {
+                                            if (viewItem.GetChildren(j).GetType() == typeof(Button))
+                                            {
+                                                var btn = (Button)viewItem.GetChildren(j);
+                                                try
+                                                {
+                                                    if (common.Type == DeviceType.LightRGB || common.Type == DeviceType.LightLogic)
+                                                    {
+                                                        // LightRGB is cast to LightLogic here. If the object
+                                                        // is not that class, the cast throws and the
+                                                        // surrounding empty catch leaves the button
+                                                        // unchanged.
+                                                        if (((LightLogic)common).CurrentBrightness == 0)
+                                                        {
+                                                            btn.IsSelected = false;
+                                                        }
+                                                        else
+                                                        {
+                                                            btn.IsSelected = true;
+                                                        }
+                                                    }
+                                                    else if (common.Type == DeviceType.LightSwitch || common.Type == DeviceType.LightMixSwitch || common.Type == DeviceType.LightSwitchSocket || common.Type == DeviceType.LightEnergySwitch)
+                                                    {
+                                                        if (((LightSwitch)common).CurrentBrightness == 0)
+                                                        {
+                                                            btn.IsSelected = false;
+                                                        }
+                                                        else
+                                                        {
+                                                            btn.IsSelected = true;
+                                                        }
+                                                    }
+                                                    else if (common.Type == DeviceType.LightDimming || common.Type == DeviceType.LightMixDimming || common.Type == DeviceType.LightDALI)
+                                                    {
+                                                        if (((LightDimming)common).CurrentBrightness == 0)
+                                                        {
+                                                            btn.IsSelected = false;
+                                                        }
+                                                        else
+                                                        {
+                                                            btn.IsSelected = true;
+                                                        }
+                                                    }
+                                                    else if (common.Type == DeviceType.FanModule)
+                                                    {
+                                                        if (((FanModule)common).Switch == 0)
+                                                        {
+                                                            btn.IsSelected = false;
+                                                        }
+                                                        else
+                                                        {
+                                                            btn.IsSelected = true;
+                                                        }
+                                                    }
+                                                }
+                                                catch
+                                                {
+                                                }
+                                            }
+                                            else if (viewItem.GetChildren(j).GetType() == typeof(HorizontalSeekBar))
+                                            {
+                                                // The seek bar's Tag is expected to hold a DateTime.
+                                                // A null or non-DateTime tag throws here, and
+                                                // nothing catches it inside this lambda.
+                                                if (3 < (DateTime.Now - (DateTime)(viewItem.GetChildren(j).Tag)).TotalSeconds)
+                                                {
+                                                }
+                                            }
+                                        }
+                                        else if (common.Type == DeviceType.FoolHeat)
+                                        {
+                                            if (viewItem.GetChildren(j).GetType() == typeof(Button))
+                                            {
+                                                var btn = (Button)viewItem.GetChildren(j);
+                                                if (btn.Tag != null)
+                                                {
+                                                    if (btn.Tag.ToString() == "Switch")
+                                                    {
+                                                        if (((FoolHeat)common).Status == 0)
+                                                        {
+                                                            btn.IsSelected = false;
+                                                        }
+                                                        else
+                                                        {
+                                                            btn.IsSelected = true;
+                                                        }
+                                                    }
+                                                    else if (btn.Tag.ToString() == "Temperature")
+                                                    {
+                                                        // Floor heating shows the raw working temperature
+                                                        // with a degree sign and no unit conversion.
+                                                        btn.Text = ((FoolHeat)common).WorkingTemperature + "°";
+                                                    }
+                                                }
+                                            }
+                                        }
+                                        else if (common.Type == DeviceType.JMFoolHeat)
+                                        {
+                                            if (viewItem.GetChildren(j).GetType() == typeof(Button))
+                                            {
+                                                var btn = (Button)viewItem.GetChildren(j);
+                                                if (btn.Tag != null && btn.Tag.ToString() == "Switch")
+                                                {
+                                                    if (((JMFoolHeat)common).Status == 0)
+                                                    {
+                                                        btn.IsSelected = false;
+                                                    }
+                                                    else
+                                                    {
+                                                        btn.IsSelected = true;
+                                                    }
+                                                }
+                                            }
+                                        }
+                                        else if (common.Type == DeviceType.HVAC || common.Type == DeviceType.ACInfrared)
+                                        {
+                                            // The cast is done before the child type check, so it
+                                            // runs once per child; a non-AC object with an HVAC or
+                                            // infrared type would throw on every tile child.
+                                            var closeType = (AC)common;
+                                            if (viewItem.GetChildren(j).GetType() == typeof(Button))
+                                            {
+                                                var btn = (Button)viewItem.GetChildren(j);
+                                                if (btn.Tag != null)
+                                                {
+                                                    ACMethod acMethod = new ACMethod();
+                                                    if (btn.Tag.ToString() == "Switch")
+                                                    {
+                                                        if (closeType.Power == 0)
+                                                        {
+                                                            btn.IsSelected = false;
+                                                        }
+                                                        else
+                                                        {
+                                                            btn.IsSelected = true;
+                                                        }
+                                                    }
+                                                    else if (btn.Tag.ToString() == "Temperature")
+                                                    {
+                                                        // Temperature text depends on the set mode, so
+                                                        // ACMethod is given both the device and its mode.
+                                                        acMethod.UpdataACModeTemperature(closeType, closeType.SetMode, btn, true);
+                                                    }
+                                                    else if (btn.Tag.ToString() == "Mode")
+                                                    {
+                                                        acMethod.UpdataACHostModeIcon(closeType.SetMode, btn);
+                                                    }
+                                                    else if (btn.Tag.ToString() == "Wind")
+                                                    {
+                                                        acMethod.UpdataACHostWindIcon(closeType.SetFanSpeed, btn);
+                                                    }
+                                                }
+                                            }
+                                        }
+                                        else if (common.Type == DeviceType.FreshAir)
+                                        {
+                                            var freshAir = (FreshAir)common;
+                                            if (viewItem.GetChildren(j).GetType() == typeof(Button))
+                                            {
+                                                var btn = (Button)viewItem.GetChildren(j);
+                                                if (btn.Tag != null)
+                                                {
+                                                    FreshAirBLL bLL = new FreshAirBLL();
+                                                    if (btn.Tag.ToString() == "Switch")
+                                                    {
+                                                        if (freshAir.SwitchStatus == 0)
+                                                        {
+                                                            btn.IsSelected = false;
+                                                        }
+                                                        else
+                                                        {
+                                                            btn.IsSelected = true;
+                                                        }
+                                                    }
+                                                    else if (btn.Tag.ToString() == "Temperature")
+                                                    {
+                                                        btn.Text = freshAir.InTemp + "°";
+                                                    }
+                                                    else if (btn.Tag.ToString() == "Mode")
+                                                    {
+                                                        // Only the unselected image is changed, so a button
+                                                        // drawn in its selected state keeps its old icon.
+                                                        btn.UnSelectedImagePath = bLL.GetModeIcon(freshAir.SetPattern);
+                                                    }
+                                                    else if (btn.Tag.ToString() == "Wind")
+                                                    {
+                                                        btn.UnSelectedImagePath = bLL.GetWindIcon(freshAir.WindSpeed);
+                                                    }
+                                                }
+                                            }
+                                        }
+                                        else if (common.Type == DeviceType.FreshAirThirdParty)
+                                        {
+                                            var freshAir = (FreshAirThirdParty)common;
+                                            if (viewItem.GetChildren(j).GetType() == typeof(Button))
+                                            {
+                                                var btn = (Button)viewItem.GetChildren(j);
+                                                if (btn.Tag != null)
+                                                {
+                                                    if (btn.Tag.ToString() == "Switch")
+                                                    {
+                                                        if (freshAir.SwitchStatus == 0)
+                                                        {
+                                                            btn.IsSelected = false;
+                                                        }
+                                                        else
+                                                        {
+                                                            btn.IsSelected = true;
+                                                        }
+                                                    }
+                                                    else if (btn.Tag.ToString() == "Temperature")
+                                                    {
+                                                        btn.Text = freshAir.InTemp + "°";
+                                                    }
+                                                    else if (btn.Tag.ToString() == "Mode")
+                                                    {
+                                                        // The third-party fresh-air unit uses the shared
+                                                        // JMFreshAirBLL instance instead of a new helper for
+                                                        // each button.
+                                                        btn.UnSelectedImagePath = JMFreshAirBLL.Current.GetModeIcon(freshAir.SetMode);
+                                                    }
+                                                    else if (btn.Tag.ToString() == "Wind")
+                                                    {
+                                                        btn.UnSelectedImagePath = JMFreshAirBLL.Current.GetWindIcon(freshAir.SetWindSpeed);
+                                                    }
+                                                }
+                                            }
+                                        }
+                                        else if (common.Type == DeviceType.CurtainModel)
+                                        {
+                                        }
+                                        else if (common.Type == DeviceType.SensorMobileDetection)
+                                        {
+                                            if (viewItem.GetChildren(j).GetType() == typeof(Button))
+                                            {
+                                                var btn = (Button)viewItem.GetChildren(j);
+                                                if (btn.Tag != null)
+                                                {
+                                                    SenMobileDetection senMobileDetection = (SenMobileDetection)common;
+                                                    if (btn.Tag.ToString() == "Sen")
+                                                    {
+                                                        // The sensor's status code is turned into display
+                                                        // text by Utlis rather than shown as a number.
+                                                        btn.Text = Utlis.GetSensorCurrentStatusString(senMobileDetection.Status);
+                                                    }
+                                                }
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    });
+                }
+                catch (Exception e)
+                {
+                    // Only exceptions raised while posting to the main thread reach this log line.
+                    Utlis.WriteLine(e.Message);
+                }
+            });
+        }
+
+        #endregion Update All Status
+
+        /// <summary>
+        /// Static, so the update methods can filter by the room that is currently shown; it holds
+        /// its value after the screen closes.
+        /// </summary>
+        private static Room room;//当前房间
+        private string roomFilePath;
+        private System.Collections.Generic.List<string> showList;//显示设备
+        private VerticalScrolViewLayout RoomView;//上下滑竖直方向滚动条
+
+        private System.Threading.Thread readEnergyThead;//读取所有能耗
+        /// <summary>
+        /// Static, so it outlives this screen and is shared by every instance.
+        /// </summary>
+        public static System.Action ReadAirAction;//读取净化器
+
+        private System.Collections.Generic.List<Common> EnergtLightList = new List<Common>();
+
+        Button btnformaldehydeValues;
+        Button btnTvocValues;
+        Button btnco2Values;
+        Button btnhumidityValues;
+        Button btnPM25Values;
+        Button btnTempSensorValues;
+
+        /// <summary>
+        /// Detaches the view first, then stops the background reader threads so none keep polling
+        /// for a screen that is gone.
+        /// </summary>
+        public override void RemoveFromParent()
+        {
+            base.RemoveFromParent();
+            // The list is shared through UserMiddle. It is cleared after the aborts so the same
+            // threads are not aborted again next time.
+            foreach (var thread in UserMiddle.updateSensorhreadList)
+            {
+                // Thread.Abort raises ThreadAbortException inside the target thread; on runtimes
+                // that do not support it, this call throws instead.
+                thread.Abort();
+                Utlis.WriteLine("abortThread");
+            }
+            UserMiddle.updateSensorhreadList.Clear();
+            if (readEnergyThead != null)
+            {
+                readEnergyThead.Abort();
+            }
+            // Clearing curView last makes every pending or later status callback return early.
+            curView = null;
+        }
+    }
+}
