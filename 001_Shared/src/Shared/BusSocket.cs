@@ -22,6 +22,7 @@ namespace Shared
 
 			busSocket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
 			busSocket.EnableBroadcast = true;
+			busSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
 			try
 			{
 				busSocket.Bind(new IPEndPoint(IPAddress.Any, port));

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
-using Shared.Common;
 using Shared.SimpleControl;
 
 namespace Shared {

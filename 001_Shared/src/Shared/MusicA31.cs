@@ -85,11 +85,11 @@ namespace Shared
         /// <summary>
         /// This is the default address, used until discovery fills in the real one.
         /// </summary>
-        public string IPAddress = "192.168.1.100";
+        public string IPAddress = Shared.AppSettings.Get("MusicPlayerAddress", "192.168.1.100");
         /// <summary>
         /// This is the port of the UPnP control endpoint used by the SOAP commands.
         /// </summary>
-        public int Port = 49153;
+        public int Port = int.Parse(Shared.AppSettings.Get("MusicPlayerPort", "49153"));
 
         public string UniqueDeviceName = string.Empty;
 

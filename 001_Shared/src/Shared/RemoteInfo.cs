@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Threading;
+using R = Shared.SimpleControl.R;
 
 namespace Shared
 {

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using R = Shared.SimpleControl.R;
 
 namespace Shared
 {
@@ -20,6 +21,10 @@ namespace Shared
         /// </summary>
         [JsonIgnore]
         public List<Common> DeviceList = new List<Common>();
+        // Views of DeviceList for UserRoom's logic rows: the interfaces (all devices), the sensors, and the modules and scenes of the logic list.
+        [JsonIgnore] public List<Common> HardwareInterFaces => DeviceList;
+        [JsonIgnore] public List<Sensor> Sensors => DeviceList.OfType<Sensor>().ToList();
+        [JsonIgnore] public List<ILogicModule> LogicModules => DeviceList.OfType<ILogicModule>().ToList();
 
         public string Name { get; set; }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Shared.SimpleControl;
+using R = Shared.SimpleControl.R;
 namespace Shared
 {
 	/// <summary>

@@ -1,5 +1,6 @@
 using System;
 using Shared.SimpleControl;
+using R = Shared.SimpleControl.R;
 namespace Shared
 {
     [Serializable]
@@ -9,6 +10,8 @@ namespace Shared
         /// Generic label ID. Each subclass constructor replaces it with its own.
         /// </summary>
         public int SensorTypeTestID = R.MyInternationalizationString.Sensor;
+        /// <summary>Model of an air sensor (UserRoom's sensor row): TVOC, TS01 (temperature) or PM25; null for the others.</summary>
+        [Newtonsoft.Json.JsonIgnore] public ModelType? Model => this is SensorTVOC ? ModelType.TVOC : this is SensorTemperature ? ModelType.TS01 : this is SensorPM25 ? ModelType.PM25 : (ModelType?)null;
 
         /// <summary>
         /// Subclass constructors run after this one, so their Type, DeviceTextID and

@@ -8,16 +8,12 @@ using System.Linq;
 
 using Newtonsoft.Json.Linq;
 using Shared;
-using Shared.Messaging;
 using Shared.Securitys;
 using Shared.SimpleControl.Phone;
-using Shared.CloudAccount;
-using Shared.Kits;
 using Shared.IO;
 using Xamarin.Essentials;
 using Shared.SimpleControl;
 using Shared.SimpleControl.R;
-using Shared.SimpleControl.CommonPage;
 using ZXing.Client.Result;
 using Java.Interop;
 
@@ -179,7 +175,10 @@ namespace Shared
             }
         }
         public bool IsSetHomePageSensor = false;
-        public HomePageSensor temp, pm25, humidity, co2, tvoc, formaldehyde;
+        /// <summary>Per-module settings of the plan and other setting pages (UserRoom), keyed by FileFolderPath\FileName.</summary>
+        public Dictionary<string, DeviceSettingInfo> DeviceSetting = new Dictionary<string, DeviceSettingInfo>();
+        public class DeviceSettingInfo { public bool Visible; }
+        public HomePageSensor temp = new HomePageSensor(), pm25 = new HomePageSensor(), humidity = new HomePageSensor(), co2 = new HomePageSensor(), tvoc = new HomePageSensor(), formaldehyde = new HomePageSensor();
         RegionInfoRes currentRegion = new RegionInfoRes();
         public List<RegionInfoRes> HomeLists = new List<RegionInfoRes>();
         public List<string> RometoUserInfoKeys = new List<string>();

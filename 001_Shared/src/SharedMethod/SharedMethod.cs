@@ -3,7 +3,6 @@ using Android.Net;
 using Android.OS;
 using Android.Support.V4.Content;
 using Shared;
-using Application = Android.App.Application;
 
 namespace SharedMethod
 {

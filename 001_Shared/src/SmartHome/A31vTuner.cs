@@ -8,6 +8,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Text;
 using SimpleControl = Shared.SimpleControl;
+using R = Shared.SimpleControl.R;
 
 namespace SmartHome
 {

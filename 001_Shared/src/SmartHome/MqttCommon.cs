@@ -1,20 +1,19 @@
 using System;
+using System.Buffers;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using Android.Media;
 using MQTTnet;
-using MQTTnet.Client;
-using MQTTnet.Client.Connecting;
-using MQTTnet.Client.Options;
-using MQTTnet.Client.Subscribing;
 using MQTTnet.Formatter;
+using MQTTnet.Packets;
 using Newtonsoft.Json;
+using ON;
 using Shared;
 using Shared.Securitys;
 using Shared.SimpleControl;
 using Shared.SimpleControl.Phone;
-using Shared.Socket;
+using R = Shared.SimpleControl.R;
 
 namespace SmartHome
 {
@@ -28,7 +27,7 @@ namespace SmartHome
 
         private static string RandomKey = "";
 
-        public static IMqttClient RemoteMqttClient = new MqttFactory().CreateMqttClient();
+        public static IMqttClient RemoteMqttClient = new MqttClientFactory().CreateMqttClient();
         /// <summary>
         /// The tick count taken when the class loads marks this app instance. It is published on
         /// the squeeze topic after each connect. A squeeze message that carries this same value is
@@ -179,23 +178,23 @@ namespace SmartHome
             {
                 try
                 {
-                    TopicFilter topicFilter = new TopicFilter
+                    MqttTopicFilter topicFilter = new MqttTopicFilter
                     {
                         Topic = "/BusGateWayToClient/" + MqttInfoConfig.Instance.CurRemoteMACInfo.macMark + "/#",
                         QualityOfServiceLevel = MQTTnet.Protocol.MqttQualityOfServiceLevel.AtMostOnce,
                     };
-                    TopicFilter topicFilterSqueeze = new TopicFilter()
+                    MqttTopicFilter topicFilterSqueeze = new MqttTopicFilter()
                     {
                         Topic = "/BusGateWayToClient/" + MainPage.LoginUser.ID + PushNotifySqueeze,
                         QualityOfServiceLevel = MQTTnet.Protocol.MqttQualityOfServiceLevel.AtMostOnce,
                     };
 
                     Utlis.WriteLine("开始订阅！");
-                    var mqttSubscribeResult = await RemoteMqttClient.SubscribeAsync(topicFilter, topicFilterSqueeze);
+                    var mqttSubscribeResult = await RemoteMqttClient.SubscribeAsync(new MqttClientSubscribeOptionsBuilder().WithTopicFilter(topicFilter).WithTopicFilter(topicFilterSqueeze).Build());
 
                     // Success is judged only by the first filter, the gateway topic, being granted
                     // QoS 0. Until then isSubscribeSuccess stays false and the loop resubscribes.
-                    if (mqttSubscribeResult.Items[0].ResultCode == MqttClientSubscribeResultCode.GrantedQoS0)
+                    if (mqttSubscribeResult.Items.First().ResultCode == MqttClientSubscribeResultCode.GrantedQoS0)
                     {
                         isSubscribeSuccess = true;
                         Utlis.WriteLine("订阅成功！");
@@ -240,10 +239,9 @@ namespace SmartHome
                 {
                     // A fresh client is created for each attempt. The handler checks below are
                     // therefore always true, and each new client gets its handlers attached once.
-                    RemoteMqttClient = new MqttFactory().CreateMqttClient();
-                    if (RemoteMqttClient.ApplicationMessageReceivedHandler == null)
+                    RemoteMqttClient = new MqttClientFactory().CreateMqttClient();
                     {
-                        RemoteMqttClient.UseApplicationMessageReceivedHandler(e =>
+                        RemoteMqttClient.ApplicationMessageReceivedAsync += async e =>
                         {
                             try
                             {
@@ -273,12 +271,12 @@ namespace SmartHome
                                     Packet pk = new Packet();
                                     if (!string.IsNullOrEmpty(mqttEncryptKey))
                                     {
-                                        pk.Bytes = EncryptionService.AesDecryptPayload(e.ApplicationMessage.Payload, mqttEncryptKey);
+                                        pk.Bytes = EncryptionService.AesDecryptPayload(e.ApplicationMessage.Payload.ToArray(), mqttEncryptKey);
 
                                     }
                                     else
                                     {
-                                        pk.Bytes = e.ApplicationMessage.Payload;
+                                        pk.Bytes = e.ApplicationMessage.Payload.ToArray();
                                     }
 
                                     pk.IsLocal = false;
@@ -288,22 +286,20 @@ namespace SmartHome
                             catch (Exception)
                             {
                             }
-                        });
+                        };
                     }
 
-                    if (RemoteMqttClient.DisconnectedHandler == null)
                     {
-                        RemoteMqttClient.UseDisconnectedHandler(async e =>
+                        RemoteMqttClient.DisconnectedAsync += async e =>
                         {
                             Utlis.WriteLine("远程连接断开");
                             isSubscribeSuccess = false;
                             await DisConnectRemoteMqttClient("UseDisconnectedHandler");
-                        });
+                        };
                     }
 
-                    if (RemoteMqttClient.ConnectedHandler == null)
                     {
-                        RemoteMqttClient.UseConnectedHandler(async e =>
+                        RemoteMqttClient.ConnectedAsync += async e =>
                         {
                             // Each new connection sets up a fresh full status read and new tips,
                             // then announces this instance so other sessions of the account are
@@ -318,7 +314,7 @@ namespace SmartHome
                                 Utlis.ShowAppLinkStatus(AppLinkStatus.CloudLink);
                                 MainPage.AddTip(Language.StringByID(R.MyInternationalizationString.LinkSuccess), 3000);
                             }
-                        });
+                        };
                     }
 
                     if (MqttInfoConfig.Instance.IfGetMqttInfoSuccess)
@@ -534,7 +530,7 @@ namespace SmartHome
                        .WithCredentials(userName, password)
                        .WithCleanSession(true)
                        .WithProtocolVersion(MqttProtocolVersion.V311)
-                       .WithCommunicationTimeout(new TimeSpan(0, 0, 5))
+                       .WithTimeout(new TimeSpan(0, 0, 5))
                        .Build();
 
                     // Any earlier session is dropped first, so a connect never runs over a live
@@ -743,7 +739,7 @@ namespace SmartHome
                         await RemoteMqttClient.PublishAsync(new MqttApplicationMessage()
                         {
                             Topic = topic,
-                            Payload = message,
+                            PayloadSegment = message,
                             Retain = false,
                             QualityOfServiceLevel = MQTTnet.Protocol.MqttQualityOfServiceLevel.AtMostOnce
                         });
@@ -760,7 +756,7 @@ namespace SmartHome
                         await RemoteMqttClient.PublishAsync(new MqttApplicationMessage()
                         {
                             Topic = topic,
-                            Payload = message,
+                            PayloadSegment = message,
                             Retain = false,
                             QualityOfServiceLevel = MQTTnet.Protocol.MqttQualityOfServiceLevel.AtMostOnce
                         });

@@ -8,6 +8,7 @@ using Shared;
 using Shared.SimpleControl;
 using SmartHome.UI.SimpleControl.Phone.Music;
 using Shared.SimpleControl.Phone.Music;
+using R = Shared.SimpleControl.R;
 
 
 namespace SmartHome
@@ -713,7 +714,7 @@ var ipRowLayout= new RowLayout()
             // not finished yet.
             if (thread != null)
             {
-                thread.Abort();
+                try { thread.Abort(); } catch (System.PlatformNotSupportedException) { }
             }
 
             thread = new Thread(() =>

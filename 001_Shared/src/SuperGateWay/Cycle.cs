@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using Shared;
 using Shared.SimpleControl;
+using R = Shared.SimpleControl.R;
 
 namespace SuperGateWay
 {

@@ -3,6 +3,7 @@ using Shared;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using SimpleControl = Shared.SimpleControl;
 
 namespace SuperGateWay
 {

@@ -133,7 +133,7 @@ namespace SuperGateWay
                 X = Application.GetRealWidth(40)
             };
             flSelectCompleteType.AddChidren(ructure);
-            var VerticalScrolViewLayout = new VerticalScrolViewLayout()
+            var VerticalScrolViewLayout = new Shared.VerticalScrolViewLayout()
             {
                 Y = flSelectCompleteType.Bottom,
                 Height = Application.GetRealHeight(Application.DesignHeight - 130 - 100- 80),

@@ -7,6 +7,7 @@ using Shared;
 using Shared.IO;
 using Shared.SimpleControl;
 using static Shared.SimpleControl.MainPage;
+using R = Shared.SimpleControl.R;
 
 namespace SuperGateWay
 {
@@ -265,14 +266,14 @@ namespace SuperGateWay
             {
                 try
                 {
-                    var uidlist = Shared.SimpleControl.Control.GetDevicesUidList();
+                    var uidlist = Control.GetDevicesUidList();
                     if (uidlist != null)
                     {
                         foreach (var uid in uidlist)
                         {
                             // The ".json" suffix is stripped from each entry before it is looked
                             // up by UID.
-                            var strDevice = Shared.SimpleControl.Control.GetDeviceByUID(uid.Replace(".json", ""));
+                            var strDevice = Control.GetDeviceByUID(uid.Replace(".json", ""));
                             if (strDevice != null)
                             {
                                 var classDevice = JsonConvert.DeserializeObject<SuperCommon>(strDevice);

@@ -2,6 +2,7 @@ using Shared;
 using Shared.SimpleControl;
 using System;
 using System.Collections.Generic;
+using R = Shared.SimpleControl.R;
 
 namespace SuperGateWay
 {

@@ -1,6 +1,7 @@
 using System;
 using Shared;
 using Shared.SimpleControl;
+using R = Shared.SimpleControl.R;
 
 namespace SuperGateWay
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SuperGateWay.Logic;
+using static SuperGateWay.Logic;
 using Shared.SimpleControl.R;
 using Shared;
 using Shared.SimpleControl;

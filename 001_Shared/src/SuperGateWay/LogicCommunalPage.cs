@@ -5,6 +5,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Shared;
 using Shared.SimpleControl;
+using R = Shared.SimpleControl.R;
 
 namespace SuperGateWay
 {

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Shared;
-using static Shared.SimpleControl;
-using static ON.EZonControl;
+using Shared.SimpleControl;
+using R = Shared.SimpleControl.R;
 
 namespace SuperGateWay
 {

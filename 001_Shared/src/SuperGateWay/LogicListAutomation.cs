@@ -1,7 +1,7 @@
 using System;
 using Shared;
-using static Shared.SimpleControl;
-using static ON.EZonControl;
+using Shared.SimpleControl;
+using R = Shared.SimpleControl.R;
 
 namespace SuperGateWay
 {

@@ -6,6 +6,8 @@ using System.Collections.Generic;
 using Shared;
 using Shared.IO;
 using Shared.SimpleControl;
+using SimpleControl = Shared.SimpleControl;
+using R = Shared.SimpleControl.R;
 namespace SuperGateWay
 {
     /// <summary>

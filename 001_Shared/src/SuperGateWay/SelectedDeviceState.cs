@@ -4,7 +4,6 @@ using Newtonsoft.Json;
 using Shared;
 using Shared.SimpleControl;
 using Shared.SimpleControl.R;
-using static Shared.Color;
 
 namespace SuperGateWay
 {

@@ -2,6 +2,8 @@ using Shared;
 using Shared.SimpleControl;
 using System;
 using System.Collections.Generic;
+using SimpleControl = Shared.SimpleControl;
+using R = Shared.SimpleControl.R;
 
 namespace SuperGateWay
 {

@@ -1,6 +1,8 @@
 using Shared;
 using Shared.SimpleControl;
 using System;
+using SimpleControl = Shared.SimpleControl;
+using R = Shared.SimpleControl.R;
 
 namespace SuperGateWay
 {

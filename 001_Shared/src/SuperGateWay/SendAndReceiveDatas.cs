@@ -80,7 +80,7 @@ namespace SuperGateWay
                                 Array.Copy(CurrentPacketInfo.FileBytes, Order, bytes_1, 7, DataLen);
                                 Utlis.WriteLine("发送数据长度"+DataLen);
 
-                                Control.ControlBytesSend(Command.SuperGatewayAgent, subnetId, deviceId, bytes_1);
+                                Shared.Control.ControlBytesSend(Command.SuperGatewayAgent, subnetId, deviceId, bytes_1);
                                 break;
                             case 3:
                                 CurrentPacketInfo.ResponeBytes = bytes;

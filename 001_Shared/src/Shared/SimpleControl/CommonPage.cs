@@ -920,7 +920,7 @@ namespace Shared.SimpleControl {
                                                 musicModel.musicPalyTime = strArray[2].Replace("POS", "");
                                                 musicModel.musicCurPalyStatus = strArray[3][6].ToString();
                                                 musicModel.PlayStatus = (musicModel.musicCurPalyStatus == "2")
-                                                    ? MusicModel.Status.Pausse
+                                                    ? MusicModel.Status.Pause
                                                     : MusicModel.Status.Play;
                                                 musicModel.LastDateTime = DateTime.Now;
                                             }

@@ -1,8 +1,4 @@
-using Com.Renveto.ON;
-using Com.Renveto.ON.Phone;
-using DroidLib;
 using EZMonitor;
-using ServiceLib;
 using SharedMethod;
 using Shared.SimpleControl.Phone;
 using Shared.SimpleControl.R;

@@ -1,14 +1,9 @@
-using Android.Bluetooth.LE;
-using Android.Hardware.Display;
-using Android.Renderscripts;
-using Microsoft.AppCenter.Crashes;
 using Newtonsoft.Json;
-using Org.Json;
 using Shared;
 using Shared.IO;
-using Shared.OpenGL;
 using Shared.SimpleControl.R;
 using Shared.SimpleControl;
+using ON;
 using System;
 using System.Text;
 

@@ -1,4 +1,3 @@
-using Shared.Lua;
 using System;
 using R = Shared.SimpleControl.R;
 

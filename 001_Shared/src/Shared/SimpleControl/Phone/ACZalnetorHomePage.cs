@@ -2,24 +2,11 @@ using MQTTnet.Protocol;
 using System;
 using System.Threading;
 using Shared;
-using Android.Alert;
 using Android.App;
 using Android.Content;
-using Android.Content.PM;
 using Android.Graphics;
-using Android.Media;
 using Android.OS;
-using Android.Provider;
-using Android.Text;
-using Android.Util;
 using Android.Views;
-using Android.Views.InputMethods;
-using Android.Webkit;
-using Android.Widget;
-using Shared.Model.ACZalnetor;
-using Shared.Model.Track;
-using Shared.Model;
-using Shared.SimpleControl.Phone.ACControlLight;
 
 namespace Shared.SimpleControl.Phone
 {
@@ -679,7 +666,7 @@ namespace Shared.SimpleControl.Phone
         {
             // Only one status-read thread runs at a time. Opening the page again aborts the
             // previous sequence before starting a new one.
-            if (thread != null) thread.Abort();
+            if (thread != null) try { thread.Abort(); } catch (System.PlatformNotSupportedException) { }
             thread = new Thread(() =>
             {
                 try

@@ -1,4 +1,3 @@
-using Shared.Lua;
 using System;
 
 namespace Shared.SimpleControl.Phone

@@ -516,7 +516,7 @@ namespace Shared.SimpleControl.Phone
                     UserConfig.Instance.CurrentRegion = locationRegion;
                     UserConfig.Instance.SaveUserConfig();
                     MainPage.LoginUser.SaveUserInfo();
-                    Shared.SimpleControl.Room.InitAllRoom();
+                    Room.InitAllRoom();
 
                     Application.RunOnMainThread(() =>
                     {
@@ -552,7 +552,7 @@ namespace Shared.SimpleControl.Phone
                     UserConfig.Instance.SaveUserConfig();
                     MainPage.LoginUser.SaveUserInfo();
 
-                    Shared.SimpleControl.Room.InitAllRoom();
+                    Room.InitAllRoom();
 
                     Application.RunOnMainThread(() =>
                     {

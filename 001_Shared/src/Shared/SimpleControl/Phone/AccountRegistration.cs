@@ -1,11 +1,8 @@
 using System;
 using Android.OS;
-using Android.Text;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json;
-using Shared.Common;
 using Shared.SimpleControl;
-using Shared.SimpleControl.Component;
 
 namespace Shared.SimpleControl.Phone
 {

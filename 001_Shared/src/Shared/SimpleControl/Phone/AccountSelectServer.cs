@@ -41,7 +41,7 @@ namespace Shared.SimpleControl.Phone
             IsReadSpeed = false;
             if (readSpeedThead != null)
             {
-                readSpeedThead.Abort();
+                try { readSpeedThead.Abort(); } catch (System.PlatformNotSupportedException) { }
             }
             MainPage.Loading.Hide();
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
-using Android.Provider;
 using System.Threading;
 using Shared.SimpleControl.R;
 using static SmartHome.MqttCommon;

@@ -4,11 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using Shared.Common;
-using Shared.Common.Linkage;
-using Shared.Common.Model;
 using Shared.IO;
-using Shared.Renderer;
 using Shared.SimpleControl.R;
 
 namespace Shared.SimpleControl.Phone
@@ -458,7 +454,7 @@ namespace Shared.SimpleControl.Phone
 				var serverInfoNameView = new Button () { X = statusView.Right + Application.GetRealWidth (20),Width = Application.GetRealWidth (350), TextColor = SkinStyle.Current.TextColor, TextAlignment = TextAlignment.Left, Text = serverInfo.EmqDomainOrIp };
 				rowView.AddChidren (serverInfoNameView);
 
-				EventHandler<Shared.Renderer.MouseEventArgs> ClickAction = (sender2, e2) => {
+				EventHandler<MouseEventArgs> ClickAction = (sender2, e2) => {
 				};
 				rowView.MouseUpEventHandler += ClickAction;
 				serverInfoNameView.MouseUpEventHandler += ClickAction;

@@ -4,16 +4,12 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 
-using Internationalization;
 
 using Newtonsoft.Json;
 using Shared.IO;
 using Shared.SimpleControl.R;
-using Shared.Tool;
-using Shared.Util;
 
 using Color = Android.Graphics.Color;
-using Orientation = Android.Widget.Orientation;
 
 namespace Shared.SimpleControl.Phone
 {
@@ -323,12 +319,12 @@ namespace Shared.SimpleControl.Phone
                         // 如果是空文件的话就直接跳过
                         if (loadData.Length == 0)
                         {
-                            Shared.Util.Utlis.WriteLine("length loss");
+                            Utlis.WriteLine("length loss");
                             continue;
                         }
                         else if (loadData.Length == 1)
                         {
-                            Shared.Util.Utlis.WriteLine("length loss 1");
+                            Utlis.WriteLine("length loss 1");
                             continue;
                         }
 
@@ -463,7 +459,7 @@ namespace Shared.SimpleControl.Phone
                     }
                     catch (Exception ex)
                     {
-                        Shared.Util.Utlis.WriteLine(ex.Message);
+                        Utlis.WriteLine(ex.Message);
                     }
                 }
             });
@@ -479,12 +475,12 @@ namespace Shared.SimpleControl.Phone
             this.bodyView.AddChidren(this.typeLayout);
             List<string> list = new List<string>();
 
-            list.Add(Internationalization.Language.StringByID(MyInternationalizationString.All));
-            list.Add(Internationalization.Language.StringByID(MyInternationalizationString.Lights));
-            list.Add(Internationalization.Language.StringByID(MyInternationalizationString.AC));
-            list.Add(Internationalization.Language.StringByID(MyInternationalizationString.Curtains));
-            list.Add(Internationalization.Language.StringByID(MyInternationalizationString.Fan));
-            list.Add(Internationalization.Language.StringByID(MyInternationalizationString.UniversalDevice));
+            list.Add(Language.StringByID(MyInternationalizationString.All));
+            list.Add(Language.StringByID(MyInternationalizationString.Lights));
+            list.Add(Language.StringByID(MyInternationalizationString.AC));
+            list.Add(Language.StringByID(MyInternationalizationString.Curtains));
+            list.Add(Language.StringByID(MyInternationalizationString.Fan));
+            list.Add(Language.StringByID(MyInternationalizationString.UniversalDevice));
             // One row is built for each label in list. The label text itself is what the handler
             // below compares against.
             foreach (string typeName in list)

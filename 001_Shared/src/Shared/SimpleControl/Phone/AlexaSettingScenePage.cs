@@ -1,4 +1,3 @@
-using Android.Media;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,6 @@ using Shared;
 using Shared.IO;
 using Newtonsoft.Json;
 using Shared.SimpleControl;
-using Shared.SimpleControl.Droid;
 using Shared.SimpleControl.R;
 using System;
 using System.Collections.Generic;

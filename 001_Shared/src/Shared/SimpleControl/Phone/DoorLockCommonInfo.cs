@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Shared.IO;
 using Shared.SimpleControl.R;
-using Shared.SimpleControl.SQLite;
 
 namespace Shared.SimpleControl.Phone
 {

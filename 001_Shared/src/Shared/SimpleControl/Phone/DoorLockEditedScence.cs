@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Newtonsoft.Json;
-using Shared.Droid.Phone;
 using Shared.IO;
 
 namespace Shared.SimpleControl.Phone

@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Shared.IO;
-using Shared.TCP;
 
 namespace Shared.SimpleControl.Phone
 {

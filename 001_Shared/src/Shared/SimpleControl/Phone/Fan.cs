@@ -1,8 +1,7 @@
 using System;
 using System.Text;
-using static Shared.SimpleControl.Control;
-using static Shared.SimpleControl.Phone.Application;
-using Android.Provider;
+using static Shared.Control;
+using static Shared.Application;
 using System.Threading.Tasks;
 
 

@@ -3,15 +3,12 @@ using Shared.IO;
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using Microsoft.AppCenter.Crashes;
 using Shared.SimpleControl.R;
 using System.Text;
-using MQTTnet.Client;
 using System.Collections.Concurrent;
 using System.Net;
 using System.Threading.Tasks;
 using Shared.SimpleControl.Phone;
-using Microsoft.AppCenter.Analytics;
 
 namespace Shared.SimpleControl.Phone
 {

@@ -1,6 +1,5 @@
 using Shared.IO;
 using Shared.SimpleControl.R;
-using Shared.Util;
 
 /**
  * 和手机相关。

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using Android.Graphics.Drawables;
-using Android.Renderscripts;
 using Newtonsoft.Json;
 using Shared.SimpleControl.R;
 using Xamarin.Essentials;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Shared.IO;
 using Shared.SimpleControl.R;
-using Shared.SimpleControl.TreeViews;
 using static Shared.Utlis;
 namespace Shared.SimpleControl.Phone
 {

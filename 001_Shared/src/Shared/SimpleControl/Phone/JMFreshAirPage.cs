@@ -119,7 +119,7 @@ namespace Shared.SimpleControl.Phone
                 X = Application.GetRealWidth(Application.DesignWidth - 120),
                 UnSelectedImagePath = "FH/FH_Switch.png",
                 SelectedImagePath = "FH/FH_Switch_on.png",
-                Gravity = TDF.Controls.Gravity.CenterVertical,
+                Gravity = Gravity.CenterVertical,
             };
             btnSwitch.IsSelected = (mFreshAir.SwitchStatus == 1);
             btnSwitch.MouseUpEventHandler += (sender, e) =>
@@ -150,7 +150,7 @@ namespace Shared.SimpleControl.Phone
                 Width = Application.GetRealWidth(110),
                 Height = Application.GetRealHeight(54),
                 TextColor = SkinStyle.Current.TextColor1,
-                TextAlignment = TDF.Controls.TextAlignment.CenterLeft,
+                TextAlignment = TextAlignment.CenterLeft,
                 TextID = R.MyInternationalizationString.ACInterior
             };
             switchFrameLayout.AddChidren(btnInTMText);
@@ -169,7 +169,7 @@ namespace Shared.SimpleControl.Phone
                 Width = Application.GetRealWidth(80),
                 Height = Application.GetRealHeight(54),
                 TextColor = SkinStyle.Current.TextColor1,
-                TextAlignment = TDF.Controls.TextAlignment.CenterLeft,
+                TextAlignment = TextAlignment.CenterLeft,
             };
             switchFrameLayout.AddChidren(btnInTemp);
 
@@ -189,7 +189,7 @@ namespace Shared.SimpleControl.Phone
                 Width = Application.GetRealWidth(110),
                 Height = Application.GetRealHeight(54),
                 TextColor = SkinStyle.Current.TextColor1,
-                TextAlignment = TDF.Controls.TextAlignment.CenterLeft,
+                TextAlignment = TextAlignment.CenterLeft,
                 TextID = R.MyInternationalizationString.IndoorHumidity
             };
             switchFrameLayout.AddChidren(btnInHumidityText);
@@ -205,7 +205,7 @@ namespace Shared.SimpleControl.Phone
                 Width = Application.GetRealWidth(80),
                 Height = Application.GetRealHeight(54),
                 TextColor = SkinStyle.Current.TextColor1,
-                TextAlignment = TDF.Controls.TextAlignment.CenterLeft,
+                TextAlignment = TextAlignment.CenterLeft,
             };
             switchFrameLayout.AddChidren(btnInHumidity);
 
@@ -216,7 +216,7 @@ namespace Shared.SimpleControl.Phone
                 Width = Application.GetRealWidth(110),
                 Height = Application.GetRealHeight(54),
                 TextColor = SkinStyle.Current.TextColor1,
-                TextAlignment = TDF.Controls.TextAlignment.CenterLeft,
+                TextAlignment = TextAlignment.CenterLeft,
                 TextID = R.MyInternationalizationString.FilterEmaining
             };
             switchFrameLayout.AddChidren(btnInFilterRemainingText);
@@ -233,7 +233,7 @@ namespace Shared.SimpleControl.Phone
                 Width = Application.GetRealWidth(80),
                 Height = Application.GetRealHeight(54),
                 TextColor = SkinStyle.Current.TextColor1,
-                TextAlignment = TDF.Controls.TextAlignment.CenterLeft,
+                TextAlignment = TextAlignment.CenterLeft,
             };
             switchFrameLayout.AddChidren(btnFilterRemaining);
 
@@ -264,7 +264,7 @@ namespace Shared.SimpleControl.Phone
                 Width = Application.GetMinRealAverage(129),
                 Height = Application.GetMinRealAverage(129),
                 X = Application.GetRealWidth(30),
-                Gravity = TDF.Controls.Gravity.CenterVertical,
+                Gravity = Gravity.CenterVertical,
                 UnSelectedImagePath = "AC/ac_left.png",
                 SelectedImagePath = "AC/ACLeftSelected.png",
                 Enable = (mFreshAir.SwitchStatus == 1),
@@ -275,7 +275,7 @@ namespace Shared.SimpleControl.Phone
             {
                 Width = Application.GetRealWidth(200),
                 Height = Application.GetRealHeight(30),
-                Gravity = TDF.Controls.Gravity.CenterHorizontal,
+                Gravity = Gravity.CenterHorizontal,
                 Y = Application.GetRealHeight(25),
                 TextID = R.MyInternationalizationString.Setting,
                 TextColor = SkinStyle.Current.ButtonColor
@@ -286,7 +286,7 @@ namespace Shared.SimpleControl.Phone
             {
                 Width = Application.GetMinRealAverage(110),
                 Height = Application.GetMinRealAverage(112),
-                Gravity = TDF.Controls.Gravity.Center,
+                Gravity = Gravity.Center,
             };
             cosyModeFrameLayout.AddChidren(btnCozyModeImg);
 
@@ -294,7 +294,7 @@ namespace Shared.SimpleControl.Phone
             {
                 Width = Application.GetRealWidth(200),
                 Height = Application.GetRealHeight(50),
-                Gravity = TDF.Controls.Gravity.CenterHorizontal,
+                Gravity = Gravity.CenterHorizontal,
                 TextColor = SkinStyle.Current.TextColor1,
                 Y = cosyModeFrameLayout.Height - Application.GetRealHeight(65)
             };
@@ -305,7 +305,7 @@ namespace Shared.SimpleControl.Phone
                 Width = Application.GetMinRealAverage(129),
                 Height = Application.GetMinRealAverage(129),
                 X = Application.GetRealWidth(Application.DesignWidth - 129 - 30),
-                Gravity = TDF.Controls.Gravity.CenterVertical,
+                Gravity = Gravity.CenterVertical,
                 UnSelectedImagePath = "AC/ac_right.png",
                 SelectedImagePath = "AC/ACRightSelected.png",
                 Enable = (mFreshAir.SwitchStatus == 1),
@@ -383,7 +383,7 @@ namespace Shared.SimpleControl.Phone
                 Width = Application.GetMinRealAverage(129),
                 Height = Application.GetMinRealAverage(129),
                 X = Application.GetRealWidth(30),
-                Gravity = TDF.Controls.Gravity.CenterVertical,
+                Gravity = Gravity.CenterVertical,
                 UnSelectedImagePath = "AC/ac_left.png",
                 SelectedImagePath = "AC/ACLeftSelected.png",
                 Enable = (mFreshAir.SwitchStatus == 1),
@@ -394,7 +394,7 @@ namespace Shared.SimpleControl.Phone
             {
                 Width = Application.GetRealWidth(200),
                 Height = Application.GetRealHeight(30),
-                Gravity = TDF.Controls.Gravity.CenterHorizontal,
+                Gravity = Gravity.CenterHorizontal,
                 Y = Application.GetRealHeight(25),
                 TextID = R.MyInternationalizationString.UserACMode,
                 TextColor = SkinStyle.Current.ButtonColor
@@ -405,7 +405,7 @@ namespace Shared.SimpleControl.Phone
             {
                 Width = Application.GetMinRealAverage(110),
                 Height = Application.GetMinRealAverage(112),
-                Gravity = TDF.Controls.Gravity.Center,
+                Gravity = Gravity.Center,
             };
             modeFrameLayout.AddChidren(btnModeImg);
 
@@ -413,7 +413,7 @@ namespace Shared.SimpleControl.Phone
             {
                 Width = Application.GetRealWidth(200),
                 Height = Application.GetRealHeight(50),
-                Gravity = TDF.Controls.Gravity.CenterHorizontal,
+                Gravity = Gravity.CenterHorizontal,
                 TextColor = SkinStyle.Current.TextColor1,
                 Y = cosyModeFrameLayout.Height - Application.GetRealHeight(65)
             };
@@ -424,7 +424,7 @@ namespace Shared.SimpleControl.Phone
                 Width = Application.GetMinRealAverage(129),
                 Height = Application.GetMinRealAverage(129),
                 X = Application.GetRealWidth(Application.DesignWidth - 129 - 30),
-                Gravity = TDF.Controls.Gravity.CenterVertical,
+                Gravity = Gravity.CenterVertical,
                 UnSelectedImagePath = "AC/ac_right.png",
                 SelectedImagePath = "AC/ACRightSelected.png",
                 Enable = (mFreshAir.SwitchStatus == 1),
@@ -499,7 +499,7 @@ namespace Shared.SimpleControl.Phone
                 Width = Application.GetMinRealAverage(129),
                 Height = Application.GetMinRealAverage(129),
                 X = Application.GetRealWidth(30),
-                Gravity = TDF.Controls.Gravity.CenterVertical,
+                Gravity = Gravity.CenterVertical,
                 UnSelectedImagePath = "AC/ac_left.png",
                 SelectedImagePath = "AC/ACLeftSelected.png",
                 Enable = (mFreshAir.SwitchStatus == 1),
@@ -510,7 +510,7 @@ namespace Shared.SimpleControl.Phone
             {
                 Width = Application.GetRealWidth(200),
                 Height = Application.GetRealHeight(30),
-                Gravity = TDF.Controls.Gravity.CenterHorizontal,
+                Gravity = Gravity.CenterHorizontal,
                 Y = Application.GetRealHeight(25),
                 TextID = R.MyInternationalizationString.Speed,
                 TextColor = SkinStyle.Current.ButtonColor
@@ -521,7 +521,7 @@ namespace Shared.SimpleControl.Phone
             {
                 Width = Application.GetMinRealAverage(110),
                 Height = Application.GetMinRealAverage(112),
-                Gravity = TDF.Controls.Gravity.Center,
+                Gravity = Gravity.Center,
             };
             speedFrameLayout.AddChidren(btnSpeedImg);
 
@@ -529,7 +529,7 @@ namespace Shared.SimpleControl.Phone
             {
                 Width = Application.GetRealWidth(200),
                 Height = Application.GetRealHeight(50),
-                Gravity = TDF.Controls.Gravity.CenterHorizontal,
+                Gravity = Gravity.CenterHorizontal,
                 TextColor = SkinStyle.Current.TextColor1,
                 Y = cosyModeFrameLayout.Height - Application.GetRealHeight(65)
             };
@@ -540,7 +540,7 @@ namespace Shared.SimpleControl.Phone
                 Width = Application.GetMinRealAverage(129),
                 Height = Application.GetMinRealAverage(129),
                 X = Application.GetRealWidth(Application.DesignWidth - 129 - 30),
-                Gravity = TDF.Controls.Gravity.CenterVertical,
+                Gravity = Gravity.CenterVertical,
                 UnSelectedImagePath = "AC/ac_right.png",
                 SelectedImagePath = "AC/ACRightSelected.png",
                 Enable = (mFreshAir.SwitchStatus == 1),
@@ -610,7 +610,7 @@ namespace Shared.SimpleControl.Phone
                 Width = Application.GetMinRealAverage(129),
                 Height = Application.GetMinRealAverage(129),
                 X = Application.GetRealWidth(30),
-                Gravity = TDF.Controls.Gravity.CenterVertical,
+                Gravity = Gravity.CenterVertical,
                 UnSelectedImagePath = "AC/ac_left.png",
                 SelectedImagePath = "AC/ACLeftSelected.png",
                 Enable = (mFreshAir.SwitchStatus == 1),
@@ -621,7 +621,7 @@ namespace Shared.SimpleControl.Phone
             {
                 Width = Application.GetRealWidth(200),
                 Height = Application.GetRealHeight(30),
-                Gravity = TDF.Controls.Gravity.CenterHorizontal,
+                Gravity = Gravity.CenterHorizontal,
                 Y = Application.GetRealHeight(25),
                 TextID = R.MyInternationalizationString.Humidity,
                 TextColor = SkinStyle.Current.ButtonColor
@@ -632,7 +632,7 @@ namespace Shared.SimpleControl.Phone
             {
                 Width = Application.GetRealWidth(250),
                 Height = Application.GetRealHeight(100),
-                Gravity = TDF.Controls.Gravity.Center,
+                Gravity = Gravity.Center,
                 TextColor = SkinStyle.Current.ButtonColor,
                 TextSize = 28,
                 SelectedTextColor = SkinStyle.Current.TextColor1,
@@ -652,7 +652,7 @@ namespace Shared.SimpleControl.Phone
                 Width = Application.GetMinRealAverage(129),
                 Height = Application.GetMinRealAverage(129),
                 X = Application.GetRealWidth(Application.DesignWidth - 129 - 30),
-                Gravity = TDF.Controls.Gravity.CenterVertical,
+                Gravity = Gravity.CenterVertical,
                 UnSelectedImagePath = "AC/ac_right.png",
                 SelectedImagePath = "AC/ACRightSelected.png",
                 Enable = (mFreshAir.SwitchStatus == 1),

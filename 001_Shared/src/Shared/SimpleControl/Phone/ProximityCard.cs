@@ -161,7 +161,7 @@ namespace Shared.SimpleControl.Phone
                 Button btnHeadshot = new Button
                 {
                     X = btnSeverity.Right + Application.GetRealWidth(5),
-                    Gravity = Enum.Gravity.CenterVertical | Enum.Gravity.Left,
+                    Gravity = Gravity.CenterVertical | Gravity.Left,
                     Width = Application.GetRealWidth(0),
                     Height = Application.GetRealHeight(0),
                     UnSelectedImagePath = cardInfo.proximityCardImage
@@ -182,7 +182,7 @@ namespace Shared.SimpleControl.Phone
                 Button btnEditor = new Button
                 {
                     X = Application.GetRealWidth(460),
-                    Gravity = Enum.Gravity.CenterVertical | Enum.Gravity.Left,
+                    Gravity = Gravity.CenterVertical | Gravity.Left,
                     Width = Application.GetRealWidth(80),
                     Height = Application.GetRealHeight(80),
                     UnSelectedImagePath = "Item/Editor.png",
@@ -198,7 +198,7 @@ namespace Shared.SimpleControl.Phone
                 Button btnScence = new Button
                 {
                     X = btnEditor.Right,
-                    Gravity = Enum.Gravity.CenterVertical | Enum.Gravity.Left,
+                    Gravity = Gravity.CenterVertical | Gravity.Left,
                     Width = Application.GetRealWidth(120),
                     Height = Application.GetRealHeight(100),
                     UnSelectedImagePath = "DoorLockPic/door_lock_unedit_scene.png",
@@ -280,7 +280,7 @@ namespace Shared.SimpleControl.Phone
                 Height = Application.GetRealHeight(90),
                 X = Application.GetRealWidth(486),
                 UnSelectedImagePath = MainPage.LogoString,
-                Gravity = Enum.Gravity.CenterVertical | Enum.Gravity.Left
+                Gravity = Gravity.CenterVertical | Gravity.Left
             };
             frameTitle.AddChidren(btnLogo);
             Button btnBack = new Button
@@ -289,7 +289,7 @@ namespace Shared.SimpleControl.Phone
                 Width = Application.GetRealWidth(85),
                 UnSelectedImagePath = "Item/Back.png",
                 SelectedImagePath = "Item/BackSelected.png",
-                Gravity = Enum.Gravity.CenterVertical | Enum.Gravity.Left
+                Gravity = Gravity.CenterVertical | Gravity.Left
             };
             frameTitle.AddChidren(btnBack);
             btnBack.MouseUpEventHandler += (s, e) => {
@@ -395,7 +395,7 @@ namespace Shared.SimpleControl.Phone
                 Radius = 5,
                 BorderColor = SkinStyle.Current.Transparent,
                 BorderWidth = 0,
-                Gravity = Enum.Gravity.CenterVertical | Enum.Gravity.Centre
+                Gravity = Gravity.CenterVertical | Gravity.Center
             };
             dialog.AddChidren(frameEditor);
 
@@ -406,14 +406,14 @@ namespace Shared.SimpleControl.Phone
                 BackgroundColor = SkinStyle.Current.DialogTitle,
                 TextID = R.MyInternationalizationString.ChangeInformation,
                 TextAlignment = TextAlignment.Center,
-                Gravity = Enum.Gravity.CenterVertical | Enum.Gravity.Bottom,
+                Gravity = Gravity.CenterVertical | Gravity.Bottom,
                 TextColor = SkinStyle.Current.TextColor1
             };
             frameEditor.AddChidren(btnTitle);
 
             Button btnRemarkTitle = new Button
             {
-                Gravity = Enum.Gravity.CenterVertical | Enum.Gravity.Bottom,
+                Gravity = Gravity.CenterVertical | Gravity.Bottom,
                 Y = Application.GetRealHeight(80),
                 Width = Application.GetRealWidth(450),
                 Height = Application.GetRealHeight(60),
@@ -425,7 +425,7 @@ namespace Shared.SimpleControl.Phone
 
             EditText etRemarkBox = new EditText
             {
-                Gravity = Enum.Gravity.CenterVertical | Enum.Gravity.Bottom,
+                Gravity = Gravity.CenterVertical | Gravity.Bottom,
                 Y = btnRemarkTitle.Bottom + Application.GetRealHeight(10),
                 Width = Application.GetRealWidth(450),
                 Height = Application.GetRealHeight(60),
@@ -440,7 +440,7 @@ namespace Shared.SimpleControl.Phone
 
             Button btnHeadshotTitle = new Button
             {
-                Gravity = Enum.Gravity.CenterVertical | Enum.Gravity.Bottom,
+                Gravity = Gravity.CenterVertical | Gravity.Bottom,
                 Y = etRemarkBox.Bottom + Application.GetRealHeight(10),
                 Width = Application.GetRealWidth(450),
                 Height = btnTitle.Height,
@@ -451,7 +451,7 @@ namespace Shared.SimpleControl.Phone
 
             VerticalScrolViewLayout TakePictureScroll = new VerticalScrolViewLayout
             {
-                Gravity = Enum.Gravity.CenterVertical | Enum.Gravity.Bottom,
+                Gravity = Gravity.CenterVertical | Gravity.Bottom,
                 Y = btnHeadshotTitle.Bottom + Application.GetRealHeight(5),
                 Width = Application.GetRealWidth(450),
                 Height = Application.GetRealHeight(200),
@@ -547,7 +547,7 @@ namespace Shared.SimpleControl.Phone
                 Width = Application.GetRealWidth(450),
                 Height = Application.GetRealHeight(180),
                 BackgroundColor = SkinStyle.Current.ViewColor,
-                Gravity = Enum.Gravity.CenterVertical | Enum.Gravity.Bottom
+                Gravity = Gravity.CenterVertical | Gravity.Bottom
             };
             frameBottomTitle.AddChidren(hSrolView);
             // Offers seven preset pictures, numbered h0 to h6, each followed by a one-pixel

@@ -1,6 +1,5 @@
 using System;
 using Shared.SimpleControl.R;
-using Shared.Util;
 using Shared.IO;
 
 /**

@@ -1,6 +1,5 @@
 using System;
 using Shared.IO;
-using Shared.IO.Parse;
 namespace Shared.SimpleControl.Phone {
     /// <summary>
     /// Chooser page for the door lock's remote-unlock password: it offers reset when a password is

@@ -1,7 +1,6 @@
 using System;
 using Shared.IO;
 using Shared.SimpleControl.R;
-using Shared.Util;
 
 namespace Shared.SimpleControl.Phone
 {

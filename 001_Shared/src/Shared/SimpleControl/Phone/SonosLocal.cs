@@ -1,4 +1,3 @@
-using DroidLib.UI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Shared;

@@ -57,7 +57,7 @@ namespace Shared.SimpleControl.Phone
                     threadLists.Remove(t);
                     if (t.IsAlive)
                     {
-                        t.Abort();
+                        try { t.Abort(); } catch (System.PlatformNotSupportedException) { }
                     }
                 }
                 catch (Exception ee)

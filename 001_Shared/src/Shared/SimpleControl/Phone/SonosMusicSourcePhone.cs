@@ -414,8 +414,8 @@ namespace Shared.SimpleControl.Phone
         {
             base.RemoveFromParent();
             // Aborts the image download mid-loop; buttons not reached yet keep the default icon.
-            if (readImageThread != null && readImageThread.IsAlive) readImageThread.Abort();
-            if (updateSelectedMusicThread != null && updateSelectedMusicThread.IsAlive) updateSelectedMusicThread.Abort();
+            if (readImageThread != null && readImageThread.IsAlive) try { readImageThread.Abort(); } catch (System.PlatformNotSupportedException) { }
+            if (updateSelectedMusicThread != null && updateSelectedMusicThread.IsAlive) try { updateSelectedMusicThread.Abort(); } catch (System.PlatformNotSupportedException) { }
         }
         /// <summary>
         /// songlist must be non-null, with non-null songitems, artist and album, or building the

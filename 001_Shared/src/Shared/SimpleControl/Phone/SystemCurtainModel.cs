@@ -1,13 +1,9 @@
 using System;
 using Shared;
 using Shared.IO;
-using Shared.Enough;
 using Shared.SimpleControl.R;
-using Shared.Classes.Model;
-using Shared.Classes.MyEnum;
 using Shared.SimpleControl;
 using System.Threading.Tasks;
-using Shared.DataModel.EquipmentModel.OfficelightModel;
 
 namespace Shared.SimpleControl.Phone
 {

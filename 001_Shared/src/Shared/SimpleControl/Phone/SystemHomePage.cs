@@ -1,8 +1,6 @@
 using ZXing.Mobile;
 using Newtonsoft.Json;
 
-using Shared.SimpleFunction;
-using Shared.SimpleFunction.Extensions;
 
 namespace Shared.SimpleControl.Phone
 {

@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
-using Shared.Card;
 using Shared.IO;
-using Shared.Models.MyEnum;
-using Shared.Network;
 using Shared.SimpleControl.R;
 
 namespace Shared.SimpleControl.Phone {

@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using Shared;
 using Shared.SimpleControl.R;
-using Microsoft.AppCenter.Analytics;
 using Newtonsoft.Json;
 using Shared.IO;
 using str = Shared.SimpleControl.R.MyInternationalizationString;

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using Shared.Core;
 using Shared.IO;
 using Shared.SimpleControl.R;
-using Shared.SimpleControl.VM;
 
 namespace Shared.SimpleControl.Phone
 {

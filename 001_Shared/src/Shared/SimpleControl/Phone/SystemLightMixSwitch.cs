@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using Shared.SimpleControl.VM;
-using Shared.Core;
 using Shared.SimpleControl.R;
 using Shared.IO;
 

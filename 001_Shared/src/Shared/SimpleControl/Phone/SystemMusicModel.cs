@@ -204,7 +204,7 @@ namespace Shared.SimpleControl.Phone
             btn_SetGateWayID.Gravity = Gravity.Start;
             // The MAC is read once, synchronously, while the page is being built. A null reply
             // makes the subnet button show only a failure alert.
-            byte[] macAddress = Control.ControlBytesSendHasReturn(Command.ReadDeviceMac,musicModel.SubnetID,musicModel.DeviceID);
+            byte[] macAddress = Control.ControlBytesSendHasReturn(Command.ReadDeviceMac,musicModel.SubnetID,musicModel.DeviceID,new byte[0]);
             btn_SetGateWayID.MouseUpEventHandler += delegate
             {
                 if (macAddress == null)
@@ -436,7 +436,7 @@ namespace Shared.SimpleControl.Phone
                     // Next(255) yields 0-254. The two bytes go with the read request.
                     CommonPage.RandomHigh = (byte)new Random().Next(255);
                     CommonPage.RandomLow = (byte)new Random().Next(255);
-                    Control.ControlBytesSendHasReturn(Command.ReadGateway,musicModel.SubnetID,musicModel.DeviceID,CommonPage.RandomHigh,CommonPage.RandomLow);
+                    Control.ControlBytesSendHasReturn(Command.ReadGateway,musicModel.SubnetID,musicModel.DeviceID,new byte[] { CommonPage.RandomHigh,CommonPage.RandomLow });
                     MusicModel means = JsonConvert.DeserializeObject<MusicModel>(FileUtils.ReadEquipmentMessage(musicModel));
                     if (means != null)
                     {

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Shared.IO;
-using Shared.Utility;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -30,7 +29,7 @@ namespace Shared.SimpleControl.Phone
 		{
 			// Keeps only files named Equipment_<Type>_a_b_c, exactly five parts split on '_',
 			// whose type can be a target here: lights, curtains and logic modules.
-			supportDeviceFileList = FileUtils.ReadFiles(isDevice: true).FindAll((string obj) => obj.Split('_') is var array && obj.StartsWith("Equipment_") && array.Length == 5 && (array[1] == DeviceType.LightSwitch.ToString() || array[1] == DeviceType.LightDimming.ToString() || array[1] == DeviceType.CurtainModel.ToString() || array[1] == DeviceType.CurtainRoller.ToString() || array[1] == DeviceType.CurtainTrietex.ToString() || array[1] == DeviceType.LogicModule.ToString()));
+			supportDeviceFileList = FileUtils.ReadFiles(true).FindAll((string obj) => obj.Split('_') is var array && obj.StartsWith("Equipment_") && array.Length == 5 && (array[1] == DeviceType.LightSwitch.ToString() || array[1] == DeviceType.LightDimming.ToString() || array[1] == DeviceType.CurtainModel.ToString() || array[1] == DeviceType.CurtainRoller.ToString() || array[1] == DeviceType.CurtainTrietex.ToString() || array[1] == DeviceType.LogicModule.ToString()));
 		}
 
 		private void showEquipments(bool onlyShowSelected = false)

@@ -126,7 +126,7 @@ namespace Shared.SimpleControl.Phone
 
 
             this.RemoveAll();
-            MainPage.Loading.Start(Shared.SimpleControl.Language.StringByID(R.MyInternationalizationString.load));
+            MainPage.Loading.Start(Language.StringByID(R.MyInternationalizationString.load));
             // Set before the read so code that looks up this gateway's child devices uses this
             // address.
             CommonPage.FindGatewayChilrenIPAddress = gatewayDevice.IPAddress;
@@ -1134,7 +1134,7 @@ namespace Shared.SimpleControl.Phone
                                             // Registration goes straight to MainPage.SeviceIP on
                                             // port 9999 with subnet and device ID 251, not through
                                             // the gateway.
-                                            control.Send(new Target { IPEndPoint = new System.Net.IPEndPoint(System.Net.IPAddress.Parse(MainPage.SeviceIP), 9999), Command = Command.SendRemoteInfoToServer, SubnetID = 251, DeviceID = 251, AddData = deviceNameBytes });//发送群组信息到服务器
+                                            control.Send(new Target { IPEndPoint = new System.Net.IPEndPoint(System.Net.IPAddress.Parse(MainPage.SeviceIP), 9999), Command = Command.SendRemoteInfoToServer, SubnetID = 251, DeviceID = 251, AddData = deviceNameBytes }, SendCount.Three, true);//发送群组信息到服务器
 
 
                                             byte[] back = control.UsefulBytes;
@@ -1357,7 +1357,7 @@ namespace Shared.SimpleControl.Phone
 
 
                                     Control control = new Control();
-                                    control.Send(new Target { IPEndPoint = new System.Net.IPEndPoint(System.Net.IPAddress.Parse(MainPage.SeviceIP), 9999), Command = Command.SendRemoteInfoToServer, SubnetID = 251, DeviceID = 251, AddData = deviceNameBytes });//发送群组信息到服务器
+                                    control.Send(new Target { IPEndPoint = new System.Net.IPEndPoint(System.Net.IPAddress.Parse(MainPage.SeviceIP), 9999), Command = Command.SendRemoteInfoToServer, SubnetID = 251, DeviceID = 251, AddData = deviceNameBytes }, SendCount.Three, true);//发送群组信息到服务器
 
 
                                     byte[] back = control.UsefulBytes;

@@ -2764,7 +2764,7 @@ namespace Shared.SimpleControl.Phone
       var oldFilesList = FileUtils.ReadFiles(true).FindAll(item => item.Split('_')[0] == "Equipment" && item.Split('_').Length == 4 && item.Split('_')[3] != "0");
       if (th != null)
       {
-        th.Abort();
+        try { th.Abort(); } catch (System.PlatformNotSupportedException) { }
         th = null;
       }
       ReadDevices(new Action(() =>

@@ -1,5 +1,4 @@
 using System;
-using Shared.ValueConversion;
 using System.Threading;
 namespace Shared.SimpleControl.Phone
 {
@@ -128,7 +127,7 @@ namespace Shared.SimpleControl.Phone
 		{
 			curView = null;
 			if(updateThread!= null)
-				updateThread.Abort();
+				try { updateThread.Abort(); } catch (System.PlatformNotSupportedException) { }
 			
 			base.RemoveFromParent();
 		}

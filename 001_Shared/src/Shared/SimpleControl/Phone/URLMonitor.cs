@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Shared;
 using Shared.IO;
-using Shared.Mqtt;
 using Shared.SimpleControl.R;
 using Application = Shared.Application;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using SharedMethod;
-using SharedMethod.Update;
 
 namespace Shared.SimpleControl.Phone
 {
@@ -50,7 +49,7 @@ namespace Shared.SimpleControl.Phone
 
             // The back button assumes this page sits directly inside a PageLayout and is not its
             // first page. Any other parent makes the cast fail.
-            back.MouseUpEventHandler += (object sender, Button.MouseEventArgs e) =>
+            back.MouseUpEventHandler += (object sender, MouseEventArgs e) =>
             {
                 var pageLayout = (PageLayout)Parent;
                 pageLayout.PageIndex = pageLayout.PageIndex - 1;

@@ -2,20 +2,15 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Shared.IO;
-using Shared.PhoneCopy.PagesCopy;
 using Shared.SimpleControl.R;
 using Shared.SimpleControl;
 using Shared.SimpleControl.Phone;
-using Utlis = Shared.Model.Utlis;
 using Newtonsoft.Json;
 using ZXing.Mobile;
 using ZXing;
-using Shared.Model;
 using ZXing.Common;
 
-using ON.Droid.Page;
 
-using Shared.Page.Base;
 
 namespace Shared.SimpleControl.Phone
 {

@@ -736,7 +736,7 @@ namespace Shared.SimpleControl.Phone
             if(thread != null)
             {
                 // Any earlier poll is stopped so that two polls never send at the same time.
-                thread.Abort();
+                try { thread.Abort(); } catch (System.PlatformNotSupportedException) { }
             }
 			thread = new Thread(() =>
 			{

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Shared.SimpleControl.R;
-using Application = Shared.SimpleControl.Application;
 
 namespace Shared.SimpleControl.Phone
 {
@@ -100,7 +99,7 @@ namespace Shared.SimpleControl.Phone
             // one is built, so two passes never interleave their sends.
             if (thread != null)
             {
-                thread.Abort();
+                try { thread.Abort(); } catch (System.PlatformNotSupportedException) { }
             }
 
             // Send status queries from a background thread because each query is followed by a 500

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using EZMonitor;
 
 namespace Shared.SimpleControl.Phone
 {
@@ -151,13 +150,13 @@ namespace Shared.SimpleControl.Phone
 			try
 			{
 				int count = 0;
-				foreach (var item in EZMonitor.Room.Lists)
+				foreach (var item in Room.Lists)
 				{
 					if (string.IsNullOrEmpty(item.Name)) continue;
 					foreach (var item2 in item.DeviceList)
 					{
 						if (item2.Type == DeviceType.FoolHeat || item2.Type == DeviceType.FoolHeatPanel || item2.Type == DeviceType.JMFoolHeat)
-							if ((item2 as EZMonitor.FoolHeat).Status == 1) count++;
+							if ((item2 as FoolHeat).Status == 1) count++;
 					}
 				}
 				UserDeviceView.UpdataDeviceCountNumber(count, Shared.SimpleControl.R.MyInternationalizationString.FoolHeat);
@@ -282,16 +281,16 @@ namespace Shared.SimpleControl.Phone
 			bodyScrolView.BackgroundColor = SkinStyle.Current.ViewColor;
 			this.AddChidren(bodyScrolView);
 
-			foreach (EZMonitor.Room room in EZMonitor.Room.Lists)
+			foreach (Room room in Room.Lists)
 			{
 				if (string.IsNullOrEmpty(room.Name)) continue;
-				List<EZMonitor.Common> FoolHeatArray = room.DeviceList.FindAll((EZMonitor.Common obj) => { return obj.Type == DeviceType.FoolHeat || obj.Type == DeviceType.FoolHeatPanel || obj.Type == DeviceType.JMFoolHeat; });
-				foreach (EZMonitor.Common FH in FoolHeatArray)
+				List<Common> FoolHeatArray = room.DeviceList.FindAll((Common obj) => { return obj.Type == DeviceType.FoolHeat || obj.Type == DeviceType.FoolHeatPanel || obj.Type == DeviceType.JMFoolHeat; });
+				foreach (Common FH in FoolHeatArray)
 				{
 					// JM heaters have no detail page and no temperature display. Only the name and
 					// switch are used for them.
 					Boolean isJMFoolHeat = FH.Type == DeviceType.JMFoolHeat;
-					EZMonitor.FoolHeat roomFH = FH as EZMonitor.FoolHeat;
+					FoolHeat roomFH = FH as FoolHeat;
 					FrameLayout FHView = new FrameLayout();
 					FHView.Height = Application.GetRealHeight(130);
 					FHView.Tag = roomFH.CommonLoopID;
@@ -395,15 +394,15 @@ namespace Shared.SimpleControl.Phone
 		{
 			Task.Run(() =>
 			{
-				foreach (EZMonitor.Room room in EZMonitor.Room.Lists)
+				foreach (Room room in Room.Lists)
 				{
 					if (room == null)
 						continue;
 					if (string.IsNullOrEmpty(room.Name)) continue;
-					List<EZMonitor.Common> FoolHeatArray = room.DeviceList.FindAll((EZMonitor.Common obj) => { return obj.Type == DeviceType.FoolHeat || obj.Type == DeviceType.FoolHeatPanel || obj.Type == DeviceType.JMFoolHeat; });
-					foreach (EZMonitor.Common device in FoolHeatArray)
+					List<Common> FoolHeatArray = room.DeviceList.FindAll((Common obj) => { return obj.Type == DeviceType.FoolHeat || obj.Type == DeviceType.FoolHeatPanel || obj.Type == DeviceType.JMFoolHeat; });
+					foreach (Common device in FoolHeatArray)
 					{
-						EZMonitor.FoolHeat FH = device as EZMonitor.FoolHeat;
+						FoolHeat FH = device as FoolHeat;
 						FH.Status = b;
 						if (FH.Type == DeviceType.FoolHeatPanel)
 							Control.ControlBytesSend(Command.InstructionPanelKey, FH.SubnetID, FH.DeviceID, new byte[] { 20, FH.Status, FH.LoopID }, SendCount.Three, null);
@@ -430,11 +429,11 @@ namespace Shared.SimpleControl.Phone
 			// not just those older than Common.Time minutes.
 			if (isRead)
 			{
-				foreach (EZMonitor.Room room in EZMonitor.Room.Lists)
+				foreach (Room room in Room.Lists)
 				{
 					if (room == null)
 						continue;
-					List<EZMonitor.Common> FoolHeatArray = room.DeviceList.FindAll((EZMonitor.Common obj) => { return obj.Type == DeviceType.FoolHeat || obj.Type == DeviceType.FoolHeatPanel || obj.Type == DeviceType.JMFoolHeat; });
+					List<Common> FoolHeatArray = room.DeviceList.FindAll((Common obj) => { return obj.Type == DeviceType.FoolHeat || obj.Type == DeviceType.FoolHeatPanel || obj.Type == DeviceType.JMFoolHeat; });
 					foreach (Common f in FoolHeatArray)
 					{
 						f.LastUpdateTime = DateTime.MinValue;
@@ -442,7 +441,7 @@ namespace Shared.SimpleControl.Phone
 				}
 			}
 			if (thread != null)
-				thread.Abort();
+				try { thread.Abort(); } catch (System.PlatformNotSupportedException) { }
 			// Only one poll thread is kept: a previous run is aborted before a new one starts. The
 			// thread clears the field itself when it finishes, so a null field means no poll is
 			// running.
@@ -455,13 +454,13 @@ namespace Shared.SimpleControl.Phone
 					try
 					{
 						List<String> types = new List<string>();
-						foreach (EZMonitor.Room room in EZMonitor.Room.Lists)
+						foreach (Room room in Room.Lists)
 						{
 							// A heater is polled only when its last update is at least Common.Time
 							// minutes old. With Common.Time = 5 and a last update at 10:00, it is
 							// read again from 10:05 on.
-							List<EZMonitor.Common> FoolHeatArray = room.DeviceList.FindAll((obj) => { return obj.LastUpdateTime.AddMinutes(Common.Time) <= DateTime.Now && (obj.Type == DeviceType.FoolHeat || obj.Type == DeviceType.FoolHeatPanel || obj.Type == DeviceType.JMFoolHeat); });
-							foreach (EZMonitor.Common device in FoolHeatArray)
+							List<Common> FoolHeatArray = room.DeviceList.FindAll((obj) => { return obj.LastUpdateTime.AddMinutes(Common.Time) <= DateTime.Now && (obj.Type == DeviceType.FoolHeat || obj.Type == DeviceType.FoolHeatPanel || obj.Type == DeviceType.JMFoolHeat); });
+							foreach (Common device in FoolHeatArray)
 							{
 								// Several loops can map to the same key built from type, subnet,
 								// device and loop. The types list makes sure each key is queried
@@ -470,7 +469,7 @@ namespace Shared.SimpleControl.Phone
 								if (!types.Contains(deviceinfo))
 								{
 									types.Add(deviceinfo);
-									EZMonitor.FoolHeat FH = device as EZMonitor.FoolHeat;
+									FoolHeat FH = device as FoolHeat;
 									// Each distinct heater waits 500 ms before its queries, so a
 									// pass over 20 heaters takes at least 10 seconds.
 									Thread.Sleep(500);

@@ -952,7 +952,7 @@ namespace Shared.SimpleControl.Phone
                                                                 Control.ControlBytesSend(Command.SetSingleLight, light.SubnetID, light.DeviceID, new byte[4]
                                                                 {
                                                                     light.LoopID, (byte)ep, 0, 0
-                                                                }, Control.SendCount.Zero);
+                                                                }, SendCount.Zero);
                                                                 tempLightSeekBar.Tag = DateTime.Now;
                                                                 return;
                                                             }
@@ -964,7 +964,7 @@ namespace Shared.SimpleControl.Phone
                                                             Control.ControlBytesSend(Command.SetSingleLight, light.SubnetID, light.DeviceID, new byte[4]
                                                                 {
                                                                     light.LoopID, (byte)ep, 0, 0
-                                                                }, Control.SendCount.Zero);
+                                                                }, SendCount.Zero);
                                                             light.CurrentBrightness = (byte)ep;
                                                         });
                                                         // Releasing the slider sends the final value in
@@ -1062,7 +1062,7 @@ namespace Shared.SimpleControl.Phone
                                                                 Control.ControlBytesSend(Command.SetSingleLight, light.SubnetID, light.DeviceID, new byte[4]
                                                                 {
                                                                     light.PhysicsLoopID, (byte)ep, 0, 0
-                                                                }, Control.SendCount.Zero);
+                                                                }, SendCount.Zero);
                                                                 tempLightSeekBar.Tag = DateTime.Now;
                                                                 return;
                                                             }
@@ -1077,7 +1077,7 @@ namespace Shared.SimpleControl.Phone
                                                             Control.ControlBytesSend(Command.SetSingleLight, light.SubnetID, light.DeviceID, new byte[4]
                                                                 {
                                                                     light.PhysicsLoopID, (byte)ep, 0, 0
-                                                                }, Control.SendCount.Zero);
+                                                                }, SendCount.Zero);
                                                             if (tempLightSeekBar.Progress > 0)
                                                             {
                                                                 tempSwitch.IsSelected = true;
@@ -1231,7 +1231,7 @@ namespace Shared.SimpleControl.Phone
                                                                     Control.ControlBytesSend(Command.control_lamp_color_Temperature, light.SubnetID, light.DeviceID, new byte[]
                                                                     {
                                                                         light.LoopID,light.CurTones_High , light.CurTones_Low
-                                                                    }, Control.SendCount.Zero);
+                                                                    }, SendCount.Zero);
                                                                     return;
                                                                 });
                                                             });
@@ -1247,7 +1247,7 @@ namespace Shared.SimpleControl.Phone
                                                                 Control.ControlBytesSend(Command.control_lamp_color_Temperature, light.SubnetID, light.DeviceID, new byte[]
                                                                 {
                                                                     light.LoopID,light.CurTones_High , light.CurTones_Low
-                                                                }, Control.SendCount.Zero);
+                                                                }, SendCount.Zero);
                                                                 FileUtils.SaveEquipmentMessage(light, (light.LoopID).ToString());
                                                             });
                                                         }
@@ -1282,7 +1282,7 @@ namespace Shared.SimpleControl.Phone
                                                                 Control.ControlBytesSend(Command.SetSingleLight, light.SubnetID, light.DeviceID, new byte[4]
                                                                 {
                                                                     light.LoopID, (byte)ep, 0, 0
-                                                                }, Control.SendCount.Zero);
+                                                                }, SendCount.Zero);
                                                             }
                                                             else
                                                             {
@@ -1290,7 +1290,7 @@ namespace Shared.SimpleControl.Phone
                                                                     Control.ControlBytesSend(Command.SetSingleLight, light.SubnetID, light.DeviceID, new byte[4]
                                                                     {
                                                                     light.LoopID, (byte)ep, 0, 0
-                                                                    }, Control.SendCount.Zero);
+                                                                    }, SendCount.Zero);
                                                             }
                                                         });
                                                         tempLightSeekBar.MouseUpEventHandler += ((sender1, e1) =>
@@ -1389,7 +1389,7 @@ namespace Shared.SimpleControl.Phone
                                                             {
                                                                 light.LoopID, light.CurrentBrightness, 0xFE,0x00,0x00,
                                                                 0x03,light.RStatus, light.GStatus, light.BStatus, 0, 0
-                                                            }, Control.SendCount.Zero);
+                                                            }, SendCount.Zero);
                                                             if (light.CurrentBrightness > 0)
                                                             {
                                                                 tempSwitch.IsSelected = true;
@@ -1409,7 +1409,7 @@ namespace Shared.SimpleControl.Phone
                                                                 light.LoopID, light.CurrentBrightness,
                                                                 0xFE,0x00,0x00,
                                                                 0x03,light.RStatus, light.GStatus, light.BStatus, 0, 0
-                                                            }, Control.SendCount.Zero);
+                                                            }, SendCount.Zero);
                                                             if (light.CurrentBrightness > 0)
                                                             {
                                                                 tempSwitch.IsSelected = true;
@@ -1444,7 +1444,7 @@ namespace Shared.SimpleControl.Phone
                                                             {
                                                                 light.LoopID, light.CurrentBrightness, 254,light.CustomDelayTimeOpen,light.CustomDelayTimeClose,
                                                                 3, light.RStatus, light.GStatus, light.BStatus, 0, 0
-                                                            }, Control.SendCount.Zero);
+                                                            }, SendCount.Zero);
                                                         });
                                                         if (light.CurrentBrightness > 0)
                                                         {
@@ -1521,7 +1521,7 @@ namespace Shared.SimpleControl.Phone
             // Only one poll runs at a time. A new call aborts the running one.
             if (thread != null)
             {
-                thread.Abort();
+                try { thread.Abort(); } catch (System.PlatformNotSupportedException) { }
             }
             thread = new Thread(() =>
             {

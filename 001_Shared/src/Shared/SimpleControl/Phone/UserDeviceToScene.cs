@@ -2,13 +2,9 @@ using System.Collections.Generic;
 using System.Text;
 using Android.Content;
 using Android.Graphics;
-using Android.Graphics.Drawables;
-using Android.Media.TV;
 using Android.OS;
-using Android.Provider;
 using Android.Runtime;
 using Android.Views;
-using Android.Widget;
 using Shared.IO;
 using Shared.SimpleControl.R;
 

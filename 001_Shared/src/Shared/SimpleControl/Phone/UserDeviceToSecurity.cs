@@ -122,11 +122,11 @@ namespace Shared.SimpleControl.Phone
                         SelectedTextColor = SkinStyle.Current.TextColor1,
                     };
                     up.AddChidren(btnDevice);
-                    // Every tap creates and adds a new UserSecurityPage, then jumps to index 2, so
+                    // Every tap creates and adds a new UserSecurityAreaPage, then jumps to index 2, so
                     // the page view's children must already fill indices 0 and 1.
                     btnDevice.MouseUpEventHandler += (sender, e) =>
                     {
-                        var userSecurityPage = new UserSecurityPage(securityDevice);
+                        var userSecurityPage = new UserSecurityAreaPage(securityDevice);
                         UserMiddle.DevicePageView.AddChidren(userSecurityPage);
                         userSecurityPage.ShowSecurityArea();
                         UserMiddle.DevicePageView.PageIndex = 2;

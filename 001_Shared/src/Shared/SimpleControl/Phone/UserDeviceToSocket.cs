@@ -1,10 +1,8 @@
 using Android.Content;
 using Android.Graphics;
-using Android.Graphics.Drawables;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
-using Android.Widget;
 using Shared;
 using Shared.SimpleControl;
 using System;
@@ -436,7 +434,7 @@ namespace Shared.SimpleControl.Phone
                 page.PageIndex--;
                 if (readEnergyThead != null)
                 {
-                    readEnergyThead.Abort();
+                    try { readEnergyThead.Abort(); } catch (System.PlatformNotSupportedException) { }
                 }
                 curView = null;
             };
@@ -593,12 +591,12 @@ namespace Shared.SimpleControl.Phone
                             }
 
 
-                            Button line = new Button();
-                            line.Y = Application.GetRealHeight(127);
-                            line.Height = Application.GetRealHeight(3);
-                            line.BackgroundColor = SkinStyle.Current.MainColor;
-                            line.SelectedBackgroundColor = SkinStyle.Current.MainColor;
-                            fl.AddChidren(line);
+                            Button rowLine = new Button();
+                            rowLine.Y = Application.GetRealHeight(127);
+                            rowLine.Height = Application.GetRealHeight(3);
+                            rowLine.BackgroundColor = SkinStyle.Current.MainColor;
+                            rowLine.SelectedBackgroundColor = SkinStyle.Current.MainColor;
+                            fl.AddChidren(rowLine);
 
 
                         }
@@ -653,7 +651,7 @@ namespace Shared.SimpleControl.Phone
             }
             if (thread != null)
             {
-                thread.Abort();
+                try { thread.Abort(); } catch (System.PlatformNotSupportedException) { }
             }
             thread = new System.Threading.Thread(new System.Threading.ThreadStart(() =>
             {
@@ -681,7 +679,7 @@ namespace Shared.SimpleControl.Phone
                                     // modules take at least 3 s before the last request is sent.
                                     System.Threading.Thread.Sleep(500);
                                     list.Add(ss);
-                                    Control.ControlBytesSendHasReturn(Command.ReadLightEquipmentAllLoopBrightness, item.SubnetID, item.DeviceID);
+                                    Control.ControlBytesSendHasReturn(Command.ReadLightEquipmentAllLoopBrightness, item.SubnetID, item.DeviceID, new byte[0]);
                                 }
                             }
                         }

@@ -1,5 +1,4 @@
 using Android.Content;
-using Shared.Logic;
 using Newtonsoft.Json;
 using Shared.IO;
 using System;

@@ -6,7 +6,6 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Threading;
 using Shared.IO;
-using DroidLib;
 using Shared.SimpleControl.Phone.Music;
 
 namespace Shared.SimpleControl.Phone

@@ -1,6 +1,5 @@
 using Android.Graphics;
 using Android.Views;
-using Android.Widget;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -83,7 +82,7 @@ namespace Shared.SimpleControl.Phone
 
 
 
-        public void ShowUserDryContact(Shared.SimpleControl.Phone.Room roomUI = null)
+        public void ShowUserDryContact(Room roomUI = null)
         {
 
         }
@@ -93,13 +92,13 @@ namespace Shared.SimpleControl.Phone
         /// A null room gathers the dry contacts of every room in Room.Lists; otherwise only the
         /// given room's. The result is empty, not null, when there are none.
         /// </summary>
-        List<DryContact> FindAllScenesRoom(Shared.SimpleControl.Phone.Room roomUI)
+        List<DryContact> FindAllScenesRoom(Room roomUI)
         {
             List<DryContact> SceneList = new List<DryContact>();
             if (roomUI == null)
             {
 
-                foreach (Shared.SimpleControl.Phone.Room r in Room.Lists)
+                foreach (Room r in Room.Lists)
                 {
                     for (int i = 0; i < r.DeviceList.Count; i++)
                     {

@@ -415,7 +415,7 @@ namespace Shared.SimpleControl.Phone
             // new one starts, so two threads never send reads at the same time.
             if (thread != null)
             {
-                thread.Abort();
+                try { thread.Abort(); } catch (System.PlatformNotSupportedException) { }
             }
             thread = new Thread(() =>
             {

@@ -1,9 +1,7 @@
 using System;
 
 using Android.Graphics;
-using Android.Graphics.Drawables;
 using Android.Views;
-using Android.Widget;
 using Shared.SimpleControl;
 
 namespace Shared.SimpleControl.Phone
@@ -188,7 +186,7 @@ namespace Shared.SimpleControl.Phone
 
             // Goes back one page and detaches from status updates. This assumes the page's parent
             // is a PageLayout; otherwise tmpPage is null and the handler throws.
-            btnBack.MouseUpEventHandler += new EventHandler<Shared.SimpleControl.MouseEventArgs>((sender, e) =>
+            btnBack.MouseUpEventHandler += new EventHandler<MouseEventArgs>((sender, e) =>
             {
                 var tmpPage = this.Parent as PageLayout;
                 tmpPage.PageIndex = tmpPage.PageIndex - 1;
@@ -294,7 +292,7 @@ namespace Shared.SimpleControl.Phone
             headItem1.AddChidren(btnSwitch);
             // The local selection is flipped and sent before the device confirms. A later status
             // push overwrites both the flag and the icon.
-            btnSwitch.MouseUpEventHandler += new EventHandler<Shared.SimpleControl.MouseEventArgs>((sender, e) =>
+            btnSwitch.MouseUpEventHandler += new EventHandler<MouseEventArgs>((sender, e) =>
              {
 
                  // The other controls are not enabled or disabled here. They follow only when
@@ -562,11 +560,11 @@ namespace Shared.SimpleControl.Phone
                 Enable = freshAir.SwitchStatus == 1 ? true : false
             };
             item3.AddChidren(btnACModeRight);
-            btnACModeRight.MouseDownEventHandler += new EventHandler<Shared.SimpleControl.MouseEventArgs>((sender, e) =>
+            btnACModeRight.MouseDownEventHandler += new EventHandler<MouseEventArgs>((sender, e) =>
             {
                 btnACModeRight.IsSelected = true;
             });
-            btnACModeRight.MouseUpEventHandler += new EventHandler<Shared.SimpleControl.MouseEventArgs>((sender, e) =>
+            btnACModeRight.MouseUpEventHandler += new EventHandler<MouseEventArgs>((sender, e) =>
             {
                 btnACModeRight.IsSelected = false;
                 // Forward step with wrap, for example 3 becomes 4, which is reset to 0. This
@@ -579,11 +577,11 @@ namespace Shared.SimpleControl.Phone
                 btnModeIcon.UnSelectedImagePath = bLL.GetModeIcon(freshAir.SetPattern);
                 btnModeText.TextID = bLL.GetModeTextID(freshAir.SetPattern);
             });
-            btnACModeLeft.MouseDownEventHandler += new EventHandler<Shared.SimpleControl.MouseEventArgs>((sender, e) =>
+            btnACModeLeft.MouseDownEventHandler += new EventHandler<MouseEventArgs>((sender, e) =>
             {
                 btnACModeLeft.IsSelected = true;
             });
-            btnACModeLeft.MouseUpEventHandler += new EventHandler<Shared.SimpleControl.MouseEventArgs>((sender, e) =>
+            btnACModeLeft.MouseUpEventHandler += new EventHandler<MouseEventArgs>((sender, e) =>
             {
                 btnACModeLeft.IsSelected = false;
                 
@@ -679,11 +677,11 @@ namespace Shared.SimpleControl.Phone
                 Enable = freshAir.SwitchStatus == 1 ? true : false
             };
 
-            btnACWindLeft.MouseDownEventHandler += new EventHandler<Shared.SimpleControl.MouseEventArgs>((sender, e) =>
+            btnACWindLeft.MouseDownEventHandler += new EventHandler<MouseEventArgs>((sender, e) =>
             {
                 btnACWindLeft.IsSelected = true;
             });
-            btnACWindLeft.MouseUpEventHandler += new EventHandler<Shared.SimpleControl.MouseEventArgs>((sender, e) =>
+            btnACWindLeft.MouseUpEventHandler += new EventHandler<MouseEventArgs>((sender, e) =>
             {
                 btnACWindLeft.IsSelected = false;
 
@@ -700,11 +698,11 @@ namespace Shared.SimpleControl.Phone
             });
 
             item4.AddChidren(btnACWindRight);
-            btnACWindRight.MouseDownEventHandler += new EventHandler<Shared.SimpleControl.MouseEventArgs>((sender, e) =>
+            btnACWindRight.MouseDownEventHandler += new EventHandler<MouseEventArgs>((sender, e) =>
             {
                 btnACWindRight.IsSelected = true;
             });
-            btnACWindRight.MouseUpEventHandler += new EventHandler<Shared.SimpleControl.MouseEventArgs>((sender, e) =>
+            btnACWindRight.MouseUpEventHandler += new EventHandler<MouseEventArgs>((sender, e) =>
             {
                 btnACWindRight.IsSelected = false;
 

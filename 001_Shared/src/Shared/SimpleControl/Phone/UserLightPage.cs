@@ -590,7 +590,7 @@ namespace Shared.SimpleControl.Phone
                     // A device is pre-selected when a stored path contains its class name
                     // (LightLogic counted as LightRGB), subnet, device and two-digit loop. The
                     // matching path is then found by Type name, so the two name forms must agree.
-                    if (path.Contains(tempCurtain.GetType().Name.Replace(nameof(LightLogic), nameof(LightRGB)) + "_" + tempCurtain.SubnetID.ToString() + "_" + tempCurtain.DeviceID.ToString() + "_" + (tempCurtain.LoopID < 10 ? "0" + tempCurtain.LoopID.ToString() : tempCurtain.LoopID.ToString())))
+                    if (path.Contains(tempCurtain.GetType().Name.Replace(nameof(LightLogic), nameof(DeviceType.LightRGB)) + "_" + tempCurtain.SubnetID.ToString() + "_" + tempCurtain.DeviceID.ToString() + "_" + (tempCurtain.LoopID < 10 ? "0" + tempCurtain.LoopID.ToString() : tempCurtain.LoopID.ToString())))
                     {
                         btnEquipment.IsSelected = true;
                         Common common = (Common)btnEquipment.Tag;

@@ -2,9 +2,6 @@ using System;
 using System.Threading.Tasks;
 using Shared.SimpleControl.R;
 
-using Microsoft.AppCenter;
-using Microsoft.AppCenter.Analytics;
-using Microsoft.AppCenter.Crashes;
 
 
 namespace Shared.SimpleControl.Phone

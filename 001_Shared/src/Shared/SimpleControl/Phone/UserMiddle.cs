@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Android.Widget;
 using Android.Views;
 using Newtonsoft.Json;
-using Android.Content.Res;
 using Android.Content;
-using Android.Util;
 using System.Threading;
 
 namespace Shared.SimpleControl.Phone
@@ -237,6 +234,8 @@ namespace Shared.SimpleControl.Phone
         /// page switch.
         /// </summary>
         public static List<Thread> updateSensorhreadList = new List<Thread>();
+        /// <summary>Which page the room rows serve: "User" (control), "PlanEdit"/"PlanClone" (plan pages) or another setting page.</summary>
+        public static string pageType = "User";
 
         /// <summary>
         /// Exactly one of the four bottom buttons is left selected.
@@ -292,7 +291,7 @@ namespace Shared.SimpleControl.Phone
             // Aborting the sensor threads here stops them touching views that were just removed.
             foreach (var thread in updateSensorhreadList)
             {
-                thread.Abort();
+                try { thread.Abort(); } catch (System.PlatformNotSupportedException) { }
             }
             updateSensorhreadList.Clear();
 
@@ -347,8 +346,8 @@ namespace Shared.SimpleControl.Phone
                     {
                         if (response.StateCode == "SUCCESS")
                         {
-                            var UserLoginRes = JsonConvert.DeserializeObject<UserLoginRes>(response.ResponseData.ToString());
-                            MainPage.LoginUser.AllVisionRegisterDevUserNameGuid = UserLoginRes.AllVisionRegisterDevUserNameGuid;
+                            var userLoginRes = JsonConvert.DeserializeObject<UserLoginRes>(response.ResponseData.ToString());
+                            MainPage.LoginUser.AllVisionRegisterDevUserNameGuid = userLoginRes.AllVisionRegisterDevUserNameGuid;
                             MainPage.LoginUser.LastTime = DateTime.Now;
                             MainPage.LoginUser.SaveUserInfo();
                             // After a successful sign-in, this device's push token and name are
@@ -396,7 +395,6 @@ namespace Shared.SimpleControl.Phone
                         }
                     }
 
-                    if(UserConfig.Instance.UpdateVersionType == Type.Auto)
                     {
                         UserSettingView.CheckVersionInfo();
                     }

@@ -8,23 +8,12 @@ using Android.Content;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
-using Android.Widget;
-using static Android.Provider.Telephony;
 using static MainActivity;
-using static Shared.SimpleControl.SkinData;
-using static Shared.SimpleControl.TextControl;
 using ON;
 using Shared.IO;
 using Shared.SimpleControl.R;
-using Shared.SimpleControl.R.Res.Drawable;
-using Shared.SimpleControl.R.Res.Layout;
 
 using Color = Android.Graphics.Color;
-using View = Android.Views.View;
-using Button = Android.Widget.Button;
-using TextView = Android.Widget.TextView;
-using Orientation = Android.Widget.Orientation;
-using static Shared.CommonData;
 
 namespace Shared.SimpleControl.Phone
 {

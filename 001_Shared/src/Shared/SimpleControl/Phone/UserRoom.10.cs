@@ -1,36 +1,14 @@
 using Android.Content;
-using Android.Widget;
 using Newtonsoft.Json;
-using Shared.Droid;
-using Shared.SimpleControl.Pad;
-using SelleRoSmartPad;
 using System;
 using System.IO;
 using System.Threading;
-using static Shared.Droid.Global;
 using static Shared.Global;
 
 namespace Shared.SimpleControl.Phone
 {
     public partial class UserRoom : FrameLayout
     {//  Declare Variables
-        /// <summary>
-        /// Shared by every instance and read by the static GetDeviceByID; it must be assigned
-        /// before a UserRoom is constructed, or SetRoomDetail fails on null and the catch leaves
-        /// the page empty.
-        /// </summary>
-        public static Room room;
-
-        //  Declare Control
-        public UserRoom()
-        {
-            {
-                // Init must run before SetRoomDetail, which adds rows through GetDeviceRow and
-                // AddDevice.
-                Init();
-                SetRoomDetail();
-            }
-        }
         //  Change Language
         public void ChangeLanguage()
         {
@@ -492,6 +470,65 @@ namespace Shared.SimpleControl.Phone
             DeviceRowView.BottomAddChidren(btnIcon, btnName, btnValues);
             AddDevice(DeviceRowView);
             return;
+        }
+        //  Add Row: a device of the room's hardware interfaces gets the same card as in InitRoomView
+        private void AddRow(Common common)
+        {
+            AddDeviceCard(common);
+        }
+        //  Row of the device list
+        private FrameLayout GetDeviceRow()
+        {
+            return new FrameLayout { Height = Application.GetRealHeight(130), BackgroundColor = SkinStyle.Current.ViewColor };
+        }
+        //  Keeps the file the row's device or scene is stored in on the row
+        private void Path1(ref FrameLayout deviceRowView, object device)
+        {
+            var logicModule = device as ILogicModule;
+            var common = device as Common;
+            deviceRowView.AddTag("Path", logicModule != null ? logicModule.FileFolderPath + "\\" + logicModule.FileName : common == null ? null : "Equipment_" + common.Type + "_" + common.SubnetID + "_" + common.DeviceID + "_" + common.LoopID.ToString("D2"));
+        }
+        private void AddDevice(FrameLayout deviceRowView)
+        {
+            RoomView.AddChidren(deviceRowView);
+        }
+        //  Closes the list with a margin under the last row
+        private void AddEndDevice()
+        {
+            RoomView.AddChidren(new FrameLayout { Height = Application.GetRealHeight(20) });
+        }
+        //  One icon config a device type: the image-list keys are the type name, pressed: + "Selected"
+        private static System.Collections.Generic.IEnumerable<DeviceIconConfig> GetDeviceIconConfigs()
+        {
+            foreach (var name in Enum.GetNames(typeof(DeviceType)))
+                yield return new DeviceIconConfig { ImageKey = name, UnSelectedImageKey = name, SelectedImageKey = name + "Selected" };
+        }
+        //  Image path of an image-list key
+        private string GetImageFormImageList(string key)
+        {
+            return key == null ? null : "Item/" + key + ".png";
+        }
+        //  A badge tapped on the User page: reads its loop state and shows it on the card
+        private void ControlInGrid(ILogicModule logicModule)
+        {
+            new Thread(() =>
+            {
+                var state = Control.ControlBytesSendHasReturn(Command.ReadDeviceLoopInfo, logicModule.SubnetID, logicModule.DeviceID, new byte[] { logicModule.BigClass, logicModule.MinClass, logicModule.LoopID });
+                Application.RunOnMainThread(() => MainPage.AddTip(logicModule.Name + (state == null ? " -" : " " + BitConverter.ToString(state))));
+            }) { IsBackground = true }.Start();
+        }
+        //  Outside the User page a tap shows or hides the module: its Visible setting in UserConfig.DeviceSetting, keyed by its path
+        private void PlanControlSetting(Room configRoom, ILogicModule logicModule)
+        {
+            OtherControlSetting(configRoom, logicModule);
+        }
+        private void OtherControlSetting(Room configRoom, ILogicModule logicModule)
+        {
+            var key = logicModule.FileFolderPath + "\\" + logicModule.FileName;
+            if (!UserConfig.Instance.DeviceSetting.TryGetValue(key, out var setting))
+                UserConfig.Instance.DeviceSetting[key] = setting = new UserConfig.DeviceSettingInfo();
+            setting.Visible = !setting.Visible;
+            UserConfig.Instance.SaveUserConfig();
         }
     }
 }

@@ -1,9 +1,5 @@
 using Newtonsoft.Json;
 using Shared.IO;
-using Shared.Model.Phone;
-using Shared.SimpleControl.BasePage.Phone;
-using Shared.SimpleControl.DialogContent;
-using Shared.SimpleControl.DialogContent.SenenControl;
 using Shared.SimpleControl.Phone;
 
 namespace Shared.SimpleControl.Phone

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using Android.Content.Res;
-using Android.Graphics.Drawables;
-using Android.Text;
 using Newtonsoft.Json;
 using Shared;
 using Shared.IO;
@@ -37,7 +34,7 @@ namespace Shared.SimpleControl.Phone
             // This callback redraws the room view from its file once the editor reports a change.
             Action UpdateView = () =>
             {
-                UserRoom.InitRoomView(roomFilePath);
+                InitRoomView(roomFilePath);
             };
             // This callback replaces both path lists rather than merging them. It then saves the
             // room file, refreshes the in-memory copy from that file, and rebuilds all rooms, in
@@ -217,7 +214,7 @@ namespace Shared.SimpleControl.Phone
                                     {
                                         Alert alert = new Alert(Language.StringByID(Shared.SimpleControl.R.MyInternationalizationString.Tip), Language.StringByID(Shared.SimpleControl.R.MyInternationalizationString.SwitchRegionSuccessfully), Language.StringByID(Shared.SimpleControl.R.MyInternationalizationString.Close));
                                         alert.Show();
-                                        UserRoom.InitRoomView(roomFilePath);
+                                        InitRoomView(roomFilePath);
                                         EquipmentPublicClass.CheckLinkRemote(UserConfig.Instance.internetStatus, true);
                                     });
                                 }

@@ -1,9 +1,7 @@
 using Android.Content;
-using Android.Widget;
 using ON;
 using Shared;
 using static Shared.Global;
-using static ON.Global;
 
 namespace Shared.SimpleControl.Phone
 {
@@ -17,7 +15,7 @@ namespace Shared.SimpleControl.Phone
 		{
 			// The buttons are views, so they are only touched on the UI thread; the caller may run
 			// on any thread.
-			RunOnUiThread(
+			Application.RunOnMainThread(
 				delegate
 				{
 					AirQuality a=MainPage.AirQuality;

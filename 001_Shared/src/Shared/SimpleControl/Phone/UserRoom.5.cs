@@ -1,27 +1,18 @@
 using System;
-using Android.Widget;
-using Shared.Droid.Control;
-using MQTT;
 using Shared.IO;
 using Android.Content;
-using Shared.Phone;
-using Android.Graphics.Drawables;
 using Android.Views;
 using Android.Graphics;
-using Android.Webkit;
 using EZMonitor;
 using System.Runtime.CompilerServices;
-using Shared.SimpleControl.Device;
 using Shared.SimpleControl.Phone;
-using Shared.SimpleControl.Reading;
-using DroidLib.Control;
-using video.Control.Source;
 namespace Shared.SimpleControl.Phone
 {
     public partial class UserRoom : FrameLayout
     {
         partial class AirQualityPanel
         {
+            internal Button btnCity, btnTemp, btnPM25, btnPM25Icon, btnHumidity, btnHumidityIcon, btnAirIcon, btnAirLineNull;
             internal void RefreshAirQuality()
             {
                 // MainPage.AirQuality may still be null before the first weather result arrives;

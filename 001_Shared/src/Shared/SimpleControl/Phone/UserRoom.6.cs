@@ -1,12 +1,10 @@
 using System;
 using Shared.IO;
-using Shared.SimpleControl.Web;
 using Shared.SimpleControl.R;
 using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Shared;
-using Microsoft.AppCenter.Crashes;
 
 namespace Shared.SimpleControl.Phone
 {

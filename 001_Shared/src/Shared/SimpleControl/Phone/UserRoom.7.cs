@@ -1,15 +1,7 @@
-using DroidLib;
-using Microsoft.AppCenter.Analytics;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Shared.SimpleControl;
 using Shared.SimpleControl.R;
-using Shared.SimpleControl.R.Drawable;
-using Shared.SimpleControl.Window;
-using Shared.Udp;
-using Shared.Udp.Kernel;
-using Shared.Udp.Rooms;
-using Shared.Udp.SettingsDevice;
 using System;
 using System.Linq;
 using System.Threading;

@@ -4,7 +4,6 @@ using Shared.IO;
 using Shared.SimpleControl;
 using Shared.SimpleControl.Phone;
 using Shared.SimpleControl.R;
-using Shared.布防设置;
 using System;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
@@ -13,8 +12,12 @@ namespace Shared.SimpleControl.Phone
 {
 	public partial class UserRoom : FrameLayout
 	{
+		private sealed class aua { public Button tempSwitch; }
+
 		private sealed partial class auj
 		{
+			public LightDimming dimming;
+
 			internal void jur(object sender, MouseEventArgs e)
 			{
 

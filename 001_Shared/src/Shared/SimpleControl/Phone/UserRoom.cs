@@ -1,13 +1,8 @@
-using Android.Content.Res;
 using Android.Graphics;
 using Android.Views;
-using DroidLib;
-using Shared.Common;
-using Shared.SimpleControl.Phone.Ding;
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using static Android.Views.ViewGroup;
 
 namespace Shared.SimpleControl.Phone
 {
@@ -21,6 +16,169 @@ namespace Shared.SimpleControl.Phone
         {
             this.showList = new List<string>();
             this.Height = Application.GetRealHeight(Application.DesignHeight);
+        }
+
+        /// <summary>
+        /// The list the device cards go into (UserRoom.7 adds cards with Parent = DevicesContentView).
+        /// </summary>
+        VerticalScrolViewLayout DevicesContentView => RoomView;
+
+        /// <summary>
+        /// Builds the screen of the room saved at roomFilePath (Room.FavoriteRoom for the Favorite tab):
+        /// a top bar, then one card per device of the room. Cards are tagged "Type_CommonLoopID"
+        /// (a thermostat: its type name) and their buttons "Switch", "Temperature", "Mode", "Wind",
+        /// "Sen", so the static Update* methods above find them when a status packet arrives.
+        /// </summary>
+        public void InitRoomView(string roomFilePath)
+        {
+            this.roomFilePath = roomFilePath;
+            curView = this;
+            room = Room.GetRoomByFilePath(roomFilePath) ?? new Room { Name = roomFilePath };
+            RemoveAll();
+            var topView = new FrameLayout { Height = Application.GetRealHeight(126), BackgroundColor = SkinStyle.Current.MainColor };
+            AddChidren(topView);
+            var btnTitle = new Button { Y = Application.GetRealHeight(36), Height = Application.GetRealHeight(90), TextAlignment = TextAlignment.Center, TextSize = 19, TextColor = SkinStyle.Current.TextColor1 };
+            if (roomFilePath == Room.FavoriteRoom)
+                btnTitle.TextID = R.MyInternationalizationString.Favorite;
+            else
+                btnTitle.Text = room.Name;
+            topView.AddChidren(btnTitle);
+            var btnLeft = new Button { Y = Application.GetRealHeight(36), Width = Application.GetRealWidth(85), Height = Application.GetRealHeight(90), UnSelectedImagePath = "Item/Back.png", SelectedImagePath = "Item/BackSelected.png" };
+            topView.AddChidren(btnLeft);
+            var btnRight = new Button { X = Application.GetRealWidth(550), Y = Application.GetRealHeight(36), Width = Application.GetRealWidth(90), Height = Application.GetRealHeight(90), UnSelectedImagePath = "Item/Editor.png", SelectedImagePath = "Item/EditorSelected.png" };
+            topView.AddChidren(btnRight);
+            if (roomFilePath == Room.FavoriteRoom)
+            {
+                // On the Favorite tab the left button switches the home and the right one picks the home-page sensors.
+                btnLeft.UnSelectedImagePath = "Item/Menu.png"; btnLeft.SelectedImagePath = "Item/MenuSelected.png";
+                btnLeft.MouseUpEventHandler += ClickChange;
+                btnRight.MouseUpEventHandler += (sender, e) => ShowSettingHomePageSensor();
+            }
+            else
+            {
+                btnLeft.MouseUpEventHandler += ClickBack;
+                btnRight.MouseUpEventHandler += ClickEdit;
+            }
+            RoomView = new VerticalScrolViewLayout { Y = topView.Bottom, Height = Height - topView.Height };
+            AddChidren(RoomView);
+            showList.Clear();
+            EnergtLightList.Clear();
+            foreach (var common in room.DeviceList)
+            {
+                showList.Add(common.Type + "_" + common.CommonLoopID);
+                AddDeviceCard(common);
+            }
+            if (EnergtLightList.Count > 0 && (readEnergyThead == null || !readEnergyThead.IsAlive))
+            {
+                readEnergyThead = new Thread(ble) { IsBackground = true };
+                readEnergyThead.Start();
+            }
+        }
+
+        /// <summary>
+        /// One card: a name button, and a switch button wired by the device kind through the Add*,
+        /// Switch*, Show* methods and handler classes of this class.
+        /// </summary>
+        void AddDeviceCard(Common common)
+        {
+            var card = new FrameLayout { Height = Application.GetRealHeight(130), Tag = common.Type == DeviceType.Thermostat ? common.Type.ToString() : common.Type + "_" + common.CommonLoopID, BackgroundColor = SkinStyle.Current.ViewColor };
+            RoomView.AddChidren(card);
+            var btnName = new Button { X = Application.GetRealWidth(30), Width = Application.GetRealWidth(380), Text = common.Name, TextAlignment = TextAlignment.CenterLeft, TextColor = SkinStyle.Current.TextColor1 };
+            card.AddChidren(btnName);
+            var tempSwitch = new Button { X = Application.GetRealWidth(520), Width = Application.GetRealWidth(90), Height = Application.GetRealHeight(90), Gravity = Gravity.CenterVertical, Tag = "Switch", UnSelectedImagePath = "Item/SwitchClose.png", SelectedImagePath = "Item/SwitchOpen.png" };
+            card.AddChidren(tempSwitch);
+            card.AddChidren(new Button { Y = card.Height - 1, Height = 1, BackgroundColor = SkinStyle.Current.LineColor });
+            if (common is LightSwitch lightSwitch)
+            {
+                tempSwitch.IsSelected = lightSwitch.CurrentBrightness > 0;
+                AddLight(lightSwitch, tempSwitch);
+                if (common.Type == DeviceType.LightEnergySwitch)
+                {
+                    card.AddChidren(new Button { X = Application.GetRealWidth(400), Width = Application.GetRealWidth(110), Tag = DeviceType.LightEnergySwitch.ToString(), TextColor = SkinStyle.Current.TextColor1 });
+                    EnergtLightList.Add(common);
+                }
+            }
+            else if (common is LightDimming dimming)
+            {
+                tempSwitch.IsSelected = dimming.CurrentBrightness > 0;
+                tempSwitch.MouseUpEventHandler += (sender, e) => SwitchDimming(dimming, tempSwitch);
+                btnName.MouseUpEventHandler += (sender, e) => ShowDimmingDialog(dimming);
+            }
+            else if (common is LightLogic rgbLight)
+            {
+                tempSwitch.IsSelected = rgbLight.CurrentBrightness > 0;
+                AddLightLogicSwitch(rgbLight, tempSwitch);
+                btnName.MouseUpEventHandler += (sender, e) => AddLight(rgbLight);
+            }
+            else if (common is CurtainModel curtainModel)
+                AddCurtain(curtainModel, tempSwitch);
+            else if (common is CurtainTrietex curtainTrietex)
+                AddCurtain(curtainTrietex, tempSwitch);
+            else if (common is CurtainRoller curtainRoller)
+                AddCurtain(curtainRoller, tempSwitch);
+            else if (common is FanModule fanModule)
+            {
+                tempSwitch.IsSelected = fanModule.Switch > 0;
+                tempSwitch.MouseUpEventHandler += (sender, e) => SwitchFan(fanModule, tempSwitch);
+                btnName.MouseUpEventHandler += (sender, e) => ShowFanPage(fanModule);
+            }
+            else if (common is FoolHeat fh)
+            {
+                tempSwitch.IsSelected = fh.Status == 1;
+                tempSwitch.MouseUpEventHandler += (sender, e) => SwitchFoolHeat(fh, tempSwitch);
+                btnName.MouseUpEventHandler += (sender, e) => ShowFoolHeatPage(fh, common.Type == DeviceType.JMFoolHeat);
+            }
+            else if (common is AC ac)
+            {
+                tempSwitch.IsSelected = ac.Power == 1;
+                var btnSetTemperature = new Button { X = Application.GetRealWidth(400), Width = Application.GetRealWidth(110), Tag = "Temperature", Text = ac.SetTemperature + (ac.TemperatureMode == 0 ? "°C" : "°F"), TextColor = SkinStyle.Current.TextColor1 };
+                card.AddChidren(btnSetTemperature);
+                var acHandler = new ACHandler { ac = ac, tempSiwtch = tempSwitch, btnSetTemperature = btnSetTemperature, userRoom = this };
+                tempSwitch.MouseUpEventHandler += acHandler.OnSwitchClick;
+                btnName.MouseUpEventHandler += acHandler.OnACClick;
+                System.Threading.Tasks.Task.Run(() => ReadACStatus(ac));
+            }
+            else if (common is Thermostat thermostat)
+            {
+                tempSwitch.Tag = "CapillaryACCurMode";
+                card.AddChidren(new Button { X = Application.GetRealWidth(300), Width = Application.GetRealWidth(100), Tag = "CapillaryACThermometerValues", TextColor = SkinStyle.Current.TextColor1 });
+                card.AddChidren(new Button { X = Application.GetRealWidth(400), Width = Application.GetRealWidth(100), Tag = "CapillaryACHumidityValues", TextColor = SkinStyle.Current.TextColor1 });
+                btnName.MouseUpEventHandler += new ThermostatClickHandler { capillaryAC = thermostat, userRoom = this }.OnThermostatClick;
+            }
+            else if (common is FreshAir freshAir)
+            {
+                tempSwitch.IsSelected = freshAir.SwitchStatus == 1;
+                var freshAirHandler = new FreshAirHandler { freshAirCommon = freshAir, tempSiwtch = tempSwitch, context = new FreshAirContext { bLL = new FreshAirBLL(), userRoom = this } };
+                tempSwitch.MouseUpEventHandler += freshAirHandler.OnSwitchClick;
+                btnName.MouseUpEventHandler += freshAirHandler.OnFreshAirClick;
+            }
+            else if (common is FreshAirThirdParty thirdParty)
+            {
+                tempSwitch.IsSelected = thirdParty.SwitchStatus == 1;
+                var thirdPartyHandler = new ThirdPartyFreshAirHandler { freshAirCommon = thirdParty, tempSiwtch = tempSwitch, userRoom = this };
+                tempSwitch.MouseUpEventHandler += thirdPartyHandler.OnSwitchClick;
+                btnName.MouseUpEventHandler += thirdPartyHandler.OnFreshAirClick;
+            }
+            else if (common is InfraredMode infrared)
+                AddInfraredTV(infrared, tempSwitch);
+            else if (common is UniversalDevice universalDevice)
+                AddIO(universalDevice, card, tempSwitch);
+            else if (common is LightDoorLock lightDoorLock)
+                AddmLightDoorLock(lightDoorLock, tempSwitch);
+            else if (common is SensorCO2 || common is SensorHumidity || common is SensorTVOC)
+            {
+                tempSwitch.Visible = false;
+                if (common is SensorCO2 co2) AddSensorCO2(co2, card);
+                else if (common is SensorHumidity humidity) AddSensorHumidity(humidity, card);
+                else AddSensorTVOC((SensorTVOC)common, card);
+            }
+            else if (common is SenMobileDetection)
+            {
+                tempSwitch.Tag = "Sen";
+                btnName.MouseUpEventHandler += (sender, e) => ShowSensorPage(common, btnName);
+            }
+            else
+                tempSwitch.Visible = false;
         }
 
         #region Update All Status
@@ -819,15 +977,15 @@ namespace Shared.SimpleControl.Phone
             // threads are not aborted again next time.
             foreach (var thread in UserMiddle.updateSensorhreadList)
             {
-                // Thread.Abort raises ThreadAbortException inside the target thread; on runtimes
-                // that do not support it, this call throws instead.
-                thread.Abort();
+                // Thread.Abort raises ThreadAbortException inside the target thread; where the
+                // runtime does not support it (.NET 5+), it throws, and the thread runs on.
+                try { thread.Abort(); } catch (System.PlatformNotSupportedException) { }
                 Utlis.WriteLine("abortThread");
             }
             UserMiddle.updateSensorhreadList.Clear();
             if (readEnergyThead != null)
             {
-                readEnergyThead.Abort();
+                try { readEnergyThead.Abort(); } catch (System.PlatformNotSupportedException) { }
             }
             // Clearing curView last makes every pending or later status callback return early.
             curView = null;

@@ -1,7 +1,5 @@
 using Android.Graphics;
-using Android.Graphics.Drawables;
 using Android.Views;
-using Android.Widget;
 using Shared.SimpleControl;
 
 

@@ -34,7 +34,7 @@ namespace Shared.SimpleControl.Phone
                 UnSelectedImagePath = MainPage.LogoString
             };
             userCenter.AddChidren(userLogo);
-            userLogo.MouseUpEventHandler += (object sender, Button.MouseEventArgs s) =>
+            userLogo.MouseUpEventHandler += (object sender, MouseEventArgs s) =>
             {
                 // The second argument is passed as true on every logo tap.
                 EquipmentPublicClass.CheckLinkRemote(UserConfig.Instance.internetStatus, true);
@@ -68,7 +68,7 @@ namespace Shared.SimpleControl.Phone
             {
                 UserMiddle.ShowRoomsView();
             };
-            btnAdd.MouseUpEventHandler += (object sender, Button.MouseEventArgs e) =>
+            btnAdd.MouseUpEventHandler += (object sender, MouseEventArgs e) =>
             {
                 AddOrUpdateRoom(action);
             };
@@ -137,7 +137,7 @@ namespace Shared.SimpleControl.Phone
                 };
                 frameSection.AddChidren(btnScheduleSetup);
 
-                btnScheduleSetup.MouseUpEventHandler += (object sender, Button.MouseEventArgs e) =>
+                btnScheduleSetup.MouseUpEventHandler += (object sender, MouseEventArgs e) =>
                 {
                     // Passing the path opens the dialog in edit mode. That mode adds the Delete
                     // button and renames the file on save.
@@ -147,7 +147,7 @@ namespace Shared.SimpleControl.Phone
 
                 // A tap anywhere on the card opens the room's detail page. A new UserRoom is added
                 // each time, and page index 1 is selected.
-                frameBody.MouseUpEventHandler += (object sender, Button.MouseEventArgs e) =>//scenes setting
+                frameBody.MouseUpEventHandler += (object sender, MouseEventArgs e) =>//scenes setting
                 {
                     var userRooms = new UserRoom();
                     UserMiddle.RoomPageView.AddChidren(userRooms);
@@ -285,7 +285,7 @@ namespace Shared.SimpleControl.Phone
             // Each camera or gallery tap makes a fresh id. The id names the picture file, so an
             // earlier pick is never overwritten.
             var pictureId = Guid.NewGuid();
-            btnTakePhoto.MouseUpEventHandler += (object sender, Button.MouseEventArgs e) =>
+            btnTakePhoto.MouseUpEventHandler += (object sender, MouseEventArgs e) =>
             {
                 pictureId = Guid.NewGuid();
                 Camera.TakePicture((obj) =>
@@ -319,7 +319,7 @@ namespace Shared.SimpleControl.Phone
                 Y = splitLine.Bottom
             };
             frameLayoutBase.AddChidren(btnChoosePhoto);
-            btnChoosePhoto.MouseUpEventHandler += (object sender, Button.MouseEventArgs e) =>//文件夹选择
+            btnChoosePhoto.MouseUpEventHandler += (object sender, MouseEventArgs e) =>//文件夹选择
             {
                 pictureId = Guid.NewGuid();
                 Camera.SelectPicture(delegate (string obj)
@@ -360,7 +360,7 @@ namespace Shared.SimpleControl.Phone
                 };
                 // The handler reads butscene.UnSelectedImagePath at tap time, so the path set just
                 // after this line is the one copied.
-                butscene.MouseUpEventHandler += (object sender, Button.MouseEventArgs e) =>
+                butscene.MouseUpEventHandler += (object sender, MouseEventArgs e) =>
                 {
                     btnBG.UnSelectedImagePath = butscene.UnSelectedImagePath;
                 };
@@ -393,7 +393,7 @@ namespace Shared.SimpleControl.Phone
                 BackgroundColor = SkinStyle.Current.DialogTitle,
             };
             btnSelectBackGround.AddChidren(btnSelectBackGroundCancel);
-            btnSelectBackGroundCancel.MouseUpEventHandler += (object sender1, Button.MouseEventArgs e1) =>//cancel
+            btnSelectBackGroundCancel.MouseUpEventHandler += (object sender1, MouseEventArgs e1) =>//cancel
             {
                 dialog.Close();
             };
@@ -458,7 +458,7 @@ namespace Shared.SimpleControl.Phone
                 };
                 btnSelectBackGround.AddChidren(btnDelete);
 
-                btnDelete.MouseUpEventHandler += (object sender, Button.MouseEventArgs e) =>
+                btnDelete.MouseUpEventHandler += (object sender, MouseEventArgs e) =>
                 {
                     var alert = new Alert(Language.StringByID(R.MyInternationalizationString.Tip), Language.StringByID(R.MyInternationalizationString.TipDeleteRoomMessage), Language.StringByID(R.MyInternationalizationString.Cancel), Language.StringByID(R.MyInternationalizationString.Confrim));
                     alert.ResultEventHandler += (Alert sender2, bool e2) =>
@@ -478,7 +478,7 @@ namespace Shared.SimpleControl.Phone
 
             }
 
-            btnConfirm.MouseUpEventHandler += (object sender, Button.MouseEventArgs e) =>//confirm
+            btnConfirm.MouseUpEventHandler += (object sender, MouseEventArgs e) =>//confirm
             {
 
                 // A name made only of spaces is refused. The trimmed name is what gets stored.
@@ -630,7 +630,7 @@ namespace Shared.SimpleControl.Phone
             };
             frameLayoutBase.AddChidren(btnTakePhoto);
             var pictureId = Guid.NewGuid();
-            btnTakePhoto.MouseUpEventHandler += (object sender, Button.MouseEventArgs e) =>
+            btnTakePhoto.MouseUpEventHandler += (object sender, MouseEventArgs e) =>
             {
                 pictureId = Guid.NewGuid();
                 Camera.TakePicture((obj) =>
@@ -662,7 +662,7 @@ namespace Shared.SimpleControl.Phone
                 Y = splitLine.Bottom
             };
             frameLayoutBase.AddChidren(btnChoosePhoto);
-            btnChoosePhoto.MouseUpEventHandler += (object sender, Button.MouseEventArgs e) =>//相册选择
+            btnChoosePhoto.MouseUpEventHandler += (object sender, MouseEventArgs e) =>//相册选择
             {
                 pictureId = Guid.NewGuid();
                 Camera.SelectPicture(delegate (string obj)
@@ -696,7 +696,7 @@ namespace Shared.SimpleControl.Phone
                     Width = Application.GetRealWidth(200),
                     Height = FrameLayout.LayoutParams.MatchParent
                 };
-                butscene.MouseUpEventHandler += (object sender, Button.MouseEventArgs e) =>
+                butscene.MouseUpEventHandler += (object sender, MouseEventArgs e) =>
                 {
                     btnBG.UnSelectedImagePath = butscene.UnSelectedImagePath;
                 };
@@ -735,7 +735,7 @@ namespace Shared.SimpleControl.Phone
                 BackgroundColor = SkinStyle.Current.DialogTitle,
             };
             btnSelectBackGround.AddChidren(btnSelectBackGroundCancel);
-            btnSelectBackGroundCancel.MouseUpEventHandler += (object sender1, Button.MouseEventArgs e1) =>//cancel
+            btnSelectBackGroundCancel.MouseUpEventHandler += (object sender1, MouseEventArgs e1) =>//cancel
             {
                 dialog.Close();
             };
@@ -761,7 +761,7 @@ namespace Shared.SimpleControl.Phone
             };
             btnSelectBackGround.AddChidren(btnConfirm);
 
-            btnConfirm.MouseUpEventHandler += (object sender, Button.MouseEventArgs e) =>//confirm
+            btnConfirm.MouseUpEventHandler += (object sender, MouseEventArgs e) =>//confirm
             {
                 // The favourite room always uses one fixed file name for a picture that was stored
                 // as "RoomPicture".

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Com.Renveto.ON;
 using EZMonitor;
 using Newtonsoft.Json;
 using Shared.IO;

@@ -4,10 +4,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using Android.Content;
 using Android.Graphics;
-using Android.Locations;
 using Android.Runtime;
 using Android.Views;
-using Android.Widget;
 using Newtonsoft.Json;
 using Shared.SimpleControl.R;
 namespace Shared.SimpleControl.Phone

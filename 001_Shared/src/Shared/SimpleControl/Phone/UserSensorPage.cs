@@ -24,7 +24,7 @@ namespace Shared.SimpleControl.Phone
 			{
 				// Each refresh loop never ends on its own, so every loop started for this page is
 				// stopped here before the page leaves its parent.
-				thread.Abort();
+				try { thread.Abort(); } catch (System.PlatformNotSupportedException) { }
 			}
 			// Emptying the list means a second call to RemoveFromParent does not try to stop the
 			// same threads again.

@@ -1,4 +1,3 @@
-using Shared.SharedMethod;
 using System;
 using System.Net;
 using System.Text;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using Shared.IO;
 using Shared.SimpleControl;
-using Shared.TCP;
 
 namespace Shared.SimpleControl.Phone
 {
@@ -68,7 +67,7 @@ namespace Shared.SimpleControl.Phone
             // Stops the read loop so it does not keep querying devices after the page is gone.
             if (ReadThread != null)
             {
-                ReadThread.Abort();
+                try { ReadThread.Abort(); } catch (System.PlatformNotSupportedException) { }
             }
             base.RemoveFromParent();
             // Cleared last so UpdateStatus calls that are already queued find no page and return.
@@ -200,7 +199,7 @@ namespace Shared.SimpleControl.Phone
             }
             if (this.ReadThread != null)
             {
-                this.ReadThread.Abort();
+                try { this.ReadThread.Abort(); } catch (System.PlatformNotSupportedException) { }
             }
             MainPage.Loading.Start(Language.StringByID(R.MyInternationalizationString.load));
             this.ReadThread = new Thread(() =>
@@ -296,7 +295,7 @@ namespace Shared.SimpleControl.Phone
             }
             if (this.ReadThread != null)
             {
-                this.ReadThread.Abort();
+                try { this.ReadThread.Abort(); } catch (System.PlatformNotSupportedException) { }
             }
             this.ReadThread = new Thread(() =>
             {
@@ -487,7 +486,7 @@ namespace Shared.SimpleControl.Phone
             if (ValsanixSensorListPage.thread != null)
             {
                 // Only one refresh runs at a time; a new call abandons the previous pass.
-                ValsanixSensorListPage.thread.Abort();
+                try { ValsanixSensorListPage.thread.Abort(); } catch (System.PlatformNotSupportedException) { }
             }
             thread = new Thread(() =>
             {

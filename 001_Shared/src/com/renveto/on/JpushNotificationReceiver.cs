@@ -42,7 +42,7 @@ namespace com.renveto.on
                 else if ("cn.jpush.android.intent.NOTIFICATION_OPENED" == intent.Action)
                 {
                     Shared.Utlis.WriteLine("用户点击打开了通知");
-                    Application.IsShowTip = false;
+                    Shared.Application.IsShowTip = false;
                     // With no live activity the app is launched; otherwise the running activity is
                     // brought forward and the message list is reread with false.
                     if (Shared.Application.Activity == null)

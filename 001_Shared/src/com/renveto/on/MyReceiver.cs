@@ -34,7 +34,7 @@ namespace com.renveto.on
             {
                 // Cleared before the main screen opens so that screen can tell a notification tap
                 // from a normal launch.
-                Application.IsShowTip = false;
+                Shared.Application.IsShowTip = false;
                 Intent intent2 = new Intent(context, typeof(Shared.BaseActivity));
                 intent2.PutExtras(bundle);
                 // A receiver has no activity task, so starting an activity from it needs NewTask.

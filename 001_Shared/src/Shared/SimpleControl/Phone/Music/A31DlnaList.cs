@@ -1,5 +1,4 @@
 using System;
-using Android.Widget;
 using Android.Views;
 using Android.Content;
 using System.Runtime.InteropServices;
@@ -54,8 +53,8 @@ namespace Shared.SimpleControl.Phone.Music
 				Button next = new Button() { Width=Application.GetRealWidth(87),Height = Application.GetRealHeight(100), UnSelectedImagePath = "MusicIcon/Next.png", X = Application.GetRealWidth(550) };
 				row.AddChidren(next);
 
-				Button tit = new Button() { TextAlignment = TextAlignment.VCenterLeft, X = Application.GetRealWidth(80), Text = music.dlnalistName, TextColor = SkinStyle.Current.MusicTextColor };
-				row.AddChidren(tit);
+				Button rowTit = new Button() { TextAlignment = TextAlignment.VCenterLeft, X = Application.GetRealWidth(80), Text = music.dlnalistName, TextColor = SkinStyle.Current.MusicTextColor };
+				row.AddChidren(rowTit);
 
 				// Declared inside the loop, so each row's handler captures its own music entry and
 				// browses that folder's ID.
@@ -165,7 +164,7 @@ namespace Shared.SimpleControl.Phone.Music
 				}
 
 				next.MouseUpEventHandler += gotoclick;
-				tit.MouseUpEventHandler += gotoclick;
+				rowTit.MouseUpEventHandler += gotoclick;
 			}
 
 		}

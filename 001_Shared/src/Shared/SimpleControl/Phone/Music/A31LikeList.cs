@@ -4,7 +4,6 @@ using Shared.IO;
 using System.Collections.Generic;
 using com.renveto.on;
 using System.Text;
-using System.Web.Services;
 using Android.Views;
 using Shared.SimpleControl;
 using Shared.Net;

@@ -1,16 +1,10 @@
 using System.Collections.Generic;
 using Android.App;
-using Android.Bluetooth;
 using Android.Content;
-using Android.Graphics.Drawables;
-using Android.Media;
 using Android.OS;
 using Android.Runtime;
-using Android.Util;
 using Android.Views;
-using Android.Widget;
 using Shared;
-using Shared.Droid;
 using Color = Android.Graphics.Color;
 using Path = System.IO.Path;
 

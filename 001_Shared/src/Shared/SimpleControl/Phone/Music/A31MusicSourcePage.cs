@@ -7,15 +7,10 @@ using System.Text;
 using System.Security;
 using Shared.SimpleControl.R;
 using System.Collections.Generic;
-using Shared.SimpleControl.Phone.Common;
 using SmartHome.UI.SimpleControl.Phone.Music;
-using Shared.SimpleControl.Phone.Pandora;
 using System.Xml;
 using System.Net;
 using SmartHome;
-using Shared.iHeart;
-using Shared.Media;
-using Shared.Tidal;
 using Newtonsoft.Json;
 using ZXing.Client.Result;
 namespace Shared.SimpleControl.Phone.Music
@@ -578,7 +573,7 @@ namespace Shared.SimpleControl.Phone.Music
                                 {
                                     break;
                                 }
-                                socket.SendTo(messageBytes, new IPEndPoint(System.Net.IPAddress.Parse("239.255.255.250"), 1900));
+                                socket.SendTo(messageBytes, new IPEndPoint(System.Net.IPAddress.Parse(Shared.AppSettings.Get("MusicSsdpAddress", "239.255.255.250")), int.Parse(Shared.AppSettings.Get("MusicSsdpPort", "1900"))));
                                 System.Threading.Thread.Sleep(500);
                             }
 
@@ -702,7 +697,7 @@ namespace Shared.SimpleControl.Phone.Music
                 MainPage.Loading.Start(Language.StringByID(MyInternationalizationString.load));
                 Task.Run(() =>
                 {
-                    string radioList = readRadioList("http://opml.radiotime.com/Browse.ashx?partnerId=YOUR_PARTNER_ID");
+                    string radioList = readRadioList(Shared.AppSettings.Get("TuneInUrl", "http://opml.radiotime.com") + "/Browse.ashx?partnerId=YOUR_PARTNER_ID");
                     Application.RunOnMainThread(() =>
                     {
                         MainPage.Loading.Hide();
@@ -735,13 +730,13 @@ namespace Shared.SimpleControl.Phone.Music
                 {
                     try
                     {
-                        string getvTunerList = readRadioList("http://iriver.vtuner.com/setupapp/iriver/asp/browsexml/loginXML.asp?mac=YOUR_VTUNER_MAC&dlang=eng");
+                        string getvTunerList = readRadioList(Shared.AppSettings.Get("VTunerUrl", "http://iriver.vtuner.com") + "/setupapp/iriver/asp/browsexml/loginXML.asp?mac=YOUR_VTUNER_MAC&dlang=eng");
                         if (getvTunerList == null)
                         {
                             // The same request is tried once more when the first attempt returns
                             // null. If both fail, FromString receives null, the catch handles it,
                             // and the page opens empty.
-                            getvTunerList = readRadioList("http://iriver.vtuner.com/setupapp/iriver/asp/browsexml/loginXML.asp?mac=YOUR_VTUNER_MAC&dlang=eng");
+                            getvTunerList = readRadioList(Shared.AppSettings.Get("VTunerUrl", "http://iriver.vtuner.com") + "/setupapp/iriver/asp/browsexml/loginXML.asp?mac=YOUR_VTUNER_MAC&dlang=eng");
                         }
                         var vtunerChilden = SecurityElement.FromString(getvTunerList);
                         foreach (var item in vtunerChilden.Children)
@@ -908,7 +903,7 @@ namespace Shared.SimpleControl.Phone.Music
             {
                 SmartHome.UI.SimpleControl.Phone.Music.A31CommonLogin a31CommonLogin = new SmartHome.UI.SimpleControl.Phone.Music.A31CommonLogin();
                 MainPage.MainFrameLayout.AddChidren(a31CommonLogin);
-                a31CommonLogin.show(a31, "http://meta.airable.io/view/airable/feeds", podcastLabel.Text);
+                a31CommonLogin.show(a31, Shared.AppSettings.Get("AirableUrl", "http://meta.airable.io") + "/view/airable/feeds", podcastLabel.Text);
             };
             podcastNextButton.MouseUpEventHandler += podcastListener;
             podcastLabel.MouseUpEventHandler += podcastListener;
@@ -927,7 +922,7 @@ namespace Shared.SimpleControl.Phone.Music
             {
                 SmartHome.UI.SimpleControl.Phone.Music.A31CommonLogin a31CommonLogin = new SmartHome.UI.SimpleControl.Phone.Music.A31CommonLogin();
                 MainPage.MainFrameLayout.AddChidren(a31CommonLogin);
-                a31CommonLogin.show(a31, "http://meta.airable.io/view/palco", palcoLabel.Text);
+                a31CommonLogin.show(a31, Shared.AppSettings.Get("AirableUrl", "http://meta.airable.io") + "/view/palco", palcoLabel.Text);
             };
             palcoNextButton.MouseUpEventHandler += palcoListener;
             palcoLabel.MouseUpEventHandler += palcoListener;

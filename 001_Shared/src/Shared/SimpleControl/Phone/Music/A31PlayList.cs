@@ -7,11 +7,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.OS;
-using Android.Util;
 using Android.Views;
-using Android.Widget;
-using Com.Wiimu.Upnp;
-using Javax.Xml.Transform.Sax;
 using Newtonsoft.Json;
 using Shared;
 using Shared.IO;
@@ -89,16 +85,16 @@ namespace Shared.SimpleControl.Phone.Music
             base.RemoveFromParent();
             if (readPlayListThread != null && readPlayListThread.IsAlive)
             {
-                readPlayListThread.Abort();
+                try { readPlayListThread.Abort(); } catch (System.PlatformNotSupportedException) { }
             }
 
             if (readImageThread != null && readImageThread.IsAlive)
             {
-                readImageThread.Abort();
+                try { readImageThread.Abort(); } catch (System.PlatformNotSupportedException) { }
             }
             if (updateSelectedMusicThread != null && updateSelectedMusicThread.IsAlive)
             {
-                updateSelectedMusicThread.Abort();
+                try { updateSelectedMusicThread.Abort(); } catch (System.PlatformNotSupportedException) { }
             }
         }
 

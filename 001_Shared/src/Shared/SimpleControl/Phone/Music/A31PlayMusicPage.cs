@@ -194,7 +194,7 @@ namespace Shared.SimpleControl.Phone.Music
             base.RemoveFromParent();
             currentPlayMusic = null;
             isExit = true;
-            timerThread?.Abort();
+            try { timerThread?.Abort(); } catch (System.PlatformNotSupportedException) { }
 
             Volume.VolumeChange = null;
         }
@@ -494,7 +494,7 @@ namespace Shared.SimpleControl.Phone.Music
                         PlayListName = SecurityElement.FromString(securityElement.Text).SearchForChildByTag("ListName").Text;
                         String sourceName = SecurityElement.FromString(securityElement.Text).SearchForChildByTag("ListInfo").SearchForTextOfTag("SourceName");
 
-                        foreach (var item in SecurityElement.FromString(securityElement.Text).SearchForChildByTag("Tracks").Children)
+                        foreach (SecurityElement item in SecurityElement.FromString(securityElement.Text).SearchForChildByTag("Tracks").Children)
                         {
                             MusicInfo m = new MusicInfo();
                             m.URL = item.SearchForTextOfTag("URL").Replace("&", "&amp;amp;");

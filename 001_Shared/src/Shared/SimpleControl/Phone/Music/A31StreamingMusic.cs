@@ -421,7 +421,7 @@ namespace Shared.SimpleControl.Phone.Music
 			{
 				// The song name is appended to the query as typed, and the response body is
 				// decoded as UTF-8 JSON text.
-				Byte[] pageData = weeClient.DownloadData(new Uri("http://tingapi.ting.baidu.com/v1/restserver/ting?format=json&calback=&from=webapp_music&method=baidu.ting.search.catalogSug&query=" + songName));
+				Byte[] pageData = weeClient.DownloadData(new Uri(Shared.AppSettings.Get("BaiduMusicUrl", "http://tingapi.ting.baidu.com") + "/v1/restserver/ting?format=json&calback=&from=webapp_music&method=baidu.ting.search.catalogSug&query=" + songName));
                 return Encoding.UTF8.GetString(pageData, 0, pageData.Length);
 			}
 			catch

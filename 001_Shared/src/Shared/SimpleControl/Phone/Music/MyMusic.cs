@@ -827,8 +827,8 @@ namespace Shared.SimpleControl.Phone.Music
 
                                 var data = Encoding.ASCII.GetBytes(msg.ToString());
 
-                                udpClient.Send(data, data.Length, new IPEndPoint(IPAddress.Parse("239.255.255.250"), 1900));
-                                udpClient.Send(data, data.Length, new IPEndPoint(IPAddress.Parse("239.255.255.250"), 1900));
+                                udpClient.Send(data, data.Length, new IPEndPoint(IPAddress.Parse(Shared.AppSettings.Get("MusicSsdpAddress", "239.255.255.250")), int.Parse(Shared.AppSettings.Get("MusicSsdpPort", "1900"))));
+                                udpClient.Send(data, data.Length, new IPEndPoint(IPAddress.Parse(Shared.AppSettings.Get("MusicSsdpAddress", "239.255.255.250")), int.Parse(Shared.AppSettings.Get("MusicSsdpPort", "1900"))));
                             }
 
                             Thread.Sleep(500);

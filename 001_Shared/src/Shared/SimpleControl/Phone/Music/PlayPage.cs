@@ -1,8 +1,6 @@
-using EU.Share;
 using Newtonsoft.Json;
 using Shared;
 using Shared.IO;
-using Shared.MQTT;
 using System;
 using System.Collections.Generic;
 using System.Text;

@@ -5,8 +5,6 @@ using System.Text;
 using System.Threading.Tasks;
 using Shared;
 using Shared.Net;
-using Microsoft.AppCenter.Crashes;
-using Microsoft.AppCenter.Analytics;
 using Newtonsoft.Json;
 using Shared.IO;
 
@@ -79,7 +77,7 @@ namespace Shared.SimpleControl.Phone.Music
                 string fu = $"{device}{locale}{salt}{secret}";
                 byte[] data = Encoding.ASCII.GetBytes(fu);
                 string MD5Token = BitConverter.ToString(new MD5CryptoServiceProvider().ComputeHash(data)).Replace("-", "").ToLower();
-                string url = $"https://meta.airable.io/authentication?device={device}&name={name}&version={version}&locale={locale}&salt={salt}&signature={MD5Token}";
+                string url = $"{Shared.AppSettings.Get("AirableUrl", "https://meta.airable.io")}/authentication?device={device}&name={name}&version={version}&locale={locale}&salt={salt}&signature={MD5Token}";
                 DateTime date1 = DateTime.Now;
                 CurrentTidal = JsonConvert.DeserializeObject<Tidal>(GetResult(url));
                 Utlis.WriteLine("获取Token时间时长：" + (DateTime.Now-date1).TotalMilliseconds);
@@ -124,7 +122,7 @@ namespace Shared.SimpleControl.Phone.Music
         {
             try
             {
-                if (musicInfo.URL.StartsWith("https://meta.airable.io"))
+                if (musicInfo.URL.StartsWith(Shared.AppSettings.Get("AirableUrl", "https://meta.airable.io")))
                 {
                     string StringData = GetResult(musicInfo.URL);
                     if (!string.IsNullOrEmpty(StringData))
@@ -160,7 +158,7 @@ namespace Shared.SimpleControl.Phone.Music
 
                     string userName = Uri.EscapeDataString(tidalConfig.UserName ?? string.Empty);
                     string password = Uri.EscapeDataString(tidalConfig.Passwrod ?? string.Empty);
-                    Airable airable = JsonConvert.DeserializeObject<Airable>(GetResult($"https://meta.airable.io/tidal/login?username={userName}&password={password}"));
+                    Airable airable = JsonConvert.DeserializeObject<Airable>(GetResult($"{Shared.AppSettings.Get("AirableUrl", "https://meta.airable.io")}/tidal/login?username={userName}&password={password}"));
                     if (airable.title != "TIDAL")
                     {
                         return false;
@@ -188,10 +186,10 @@ namespace Shared.SimpleControl.Phone.Music
                     {
                         return;
                     }
-                    string StringData = GetResult("https://meta.airable.io/" + path);
+                    string StringData = GetResult(Shared.AppSettings.Get("AirableUrl", "https://meta.airable.io") + "/" + path);
                     if (StringData == null)
                     {
-                        StringData = GetResult("https://meta.airable.io/" + path);
+                        StringData = GetResult(Shared.AppSettings.Get("AirableUrl", "https://meta.airable.io") + "/" + path);
                         if (StringData == null)
                         {
                             return;
@@ -220,7 +218,7 @@ namespace Shared.SimpleControl.Phone.Music
                             }
                             if (entrie.url != null)
                             {
-                                songInfo.ID = (entrie.url).Replace("https://meta.airable.io/", "");
+                                songInfo.ID = (entrie.url).Replace(Shared.AppSettings.Get("AirableUrl", "https://meta.airable.io") + "/", "");
                             }
                             if (entrie.id != null)
                             {

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 
-using Android.Content.PM;
 using Android.OS;
 using Android.Views;
-using Android.Widget;
 using Shared.IO;
 using Shared.Net;
 
@@ -627,7 +625,7 @@ namespace Shared.SimpleControl.Phone.Music
                             this.RemoveFromParent();
                             // The command text is "*Z01", the source ID, "SONG", the entry number
                             // and "2"; for source 1 and number 5 it reads "*Z011SONG52".
-                            Control.ControlBytesSend(Shared.SimpleControl.Models.Command.ControlMusicModel2,
+                            Control.ControlBytesSend(Command.ControlMusicModel2,
                             musicModel.SubnetID, musicModel.DeviceID,
                             MusicModel.MusiceBytes("*Z01" + (sourceID).ToString() + "SONG" + song.Tag + "2"),
                             SendCount.Zero, null);

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Shared;
 using static Shared.SimpleControl.MainPage;
 using Shared.SimpleControl;
+using R = Shared.SimpleControl.R;
 
 namespace SmartHome.UI.SimpleControl.Phone
 {
@@ -122,11 +123,11 @@ namespace SmartHome.UI.SimpleControl.Phone
             // share this one handler.
             EventHandler<MouseEventArgs> MusicButtonClick = (sender, e) =>
             {
-                Loading.Start(Language.StringByID(R.MyInternationalizationString.load));
+                MainPage.Loading.Start(Language.StringByID(R.MyInternationalizationString.load));
                 Task.Run(() =>
                     {
                         Application.RunOnMainThread(() => {
-                            Loading.Hide();
+                            MainPage.Loading.Hide();
                             var dvt = new PanelDeviceType();
                             ((ViewGroup)MainFrameLayout).AddChidren(dvt);
                             dvt.Show(yipanel);
@@ -169,13 +170,13 @@ namespace SmartHome.UI.SimpleControl.Phone
 
             EventHandler<MouseEventArgs> btnClickEvent = (sender, e) =>
             {
-                Loading.Start(Language.StringByID(R.MyInternationalizationString.load));
+                MainPage.Loading.Start(Language.StringByID(R.MyInternationalizationString.load));
 
                 Task.Run(() =>
                     {
                         Application.RunOnMainThread(() =>
                         {
-                            Loading.Hide();
+                            MainPage.Loading.Hide();
                             // The scene selection is emptied before the scene page opens, so every
                             // visit starts with no scenes chosen and no channels kept from earlier
                             // visits.

@@ -3,6 +3,7 @@ using Shared.SimpleControl;
 using System;
 using System.Text;
 using System.Threading.Tasks;
+using R = Shared.SimpleControl.R;
 namespace SmartHome.UI.SimpleControl.Phone
 {
     /// <summary>

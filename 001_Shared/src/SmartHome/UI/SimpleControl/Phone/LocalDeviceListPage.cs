@@ -62,7 +62,7 @@ namespace SmartHome.UI.SimpleControl.Phone
                 AddDevice.Isbool = true;
                 action();
             };
-            var VerticalScrolViewLayout = new VerticalScrolViewLayout
+            var VerticalScrolViewLayout = new Shared.VerticalScrolViewLayout
             {
                 Y = topFrameLayout.Bottom,
                 Height = Application.GetRealHeight(1000),

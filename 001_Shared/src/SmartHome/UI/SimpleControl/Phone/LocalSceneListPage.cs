@@ -59,7 +59,7 @@ namespace SmartHome.UI.SimpleControl.Phone
                scenechannelnumber(yipanel);
                 action();
             };
-            var VerticalScrolViewLayout = new VerticalScrolViewLayout
+            var VerticalScrolViewLayout = new Shared.VerticalScrolViewLayout
             {
                 Y = topFrameLayout.Bottom,
                 Height = Application.GetRealHeight(1000),

@@ -4,6 +4,7 @@ using Shared;
 using Shared.SimpleControl;
 using System.Threading.Tasks;
 using static Shared.SimpleControl.MainPage;
+using R = Shared.SimpleControl.R;
 
 namespace SmartHome.UI.SimpleControl.Phone
 {
@@ -51,7 +52,7 @@ namespace SmartHome.UI.SimpleControl.Phone
                 RemoveFromParent();
 
             };
-            var VerticalScrolViewLayout = new VerticalScrolViewLayout
+            var VerticalScrolViewLayout = new Shared.VerticalScrolViewLayout
             {
                 Y = topFrameLayout.Bottom,
 
@@ -138,12 +139,12 @@ namespace SmartHome.UI.SimpleControl.Phone
                         bytevalue = 19;
                         typeList.Add(DeviceType.FreshAir.ToString());
                     }
-                    Loading.Start(Language.StringByID(R.MyInternationalizationString.load));
+                    MainPage.Loading.Start(Language.StringByID(R.MyInternationalizationString.load));
                     Task.Run(() =>
                            {
                                Application.RunOnMainThread(() =>
                            {
-                               Loading.Hide();
+                               MainPage.Loading.Hide();
                                var adev = new AddDevice();
                                ((ViewGroup)MainFrameLayout).AddChidren(adev);
                                // Isbool is reset to false before the page opens;

@@ -2,11 +2,8 @@ using System;
 using System.Text;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
-using Android.Hardware.Camera2.Params;
 using System.Threading.Tasks;
 using Shared;
-using Shared.Hik;
-using Shared.Midea;
 using Shared.SimpleControl;
 using Shared.SimpleControl.R;
 namespace SmartHome.UI.SimpleControl.Phone

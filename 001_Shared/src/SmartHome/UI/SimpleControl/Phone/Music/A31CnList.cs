@@ -7,6 +7,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
     using System.Collections.Generic;
     using System.Text;
     using System.Xml;
+    using R = Shared.SimpleControl.R;
 
     class A31CnList : FrameLayout
     {

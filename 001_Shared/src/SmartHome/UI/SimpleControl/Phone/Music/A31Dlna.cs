@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Threading.Tasks;
 using System.Xml;
+using R = Shared.SimpleControl.R;
 
 namespace SmartHome.UI.SimpleControl.Phone.Music
 {

@@ -7,6 +7,7 @@ using Newtonsoft.Json;
 using Shared;
 using Shared.Net;
 using Shared.SimpleControl;
+using Shared.SimpleControl.Phone.Music;
 
 namespace SmartHome.UI.SimpleControl.Phone.Music
 {
@@ -145,7 +146,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                 // the row opens the same level.
                 EventHandler<MouseEventArgs> outloadgenresfun = (sender, e) =>
                 {
-                    SimpleControl.MainPage.Loading.Start(Language.StringByID(SimpleControl.R.MyInternationalizationString.load));
+                    Shared.SimpleControl.MainPage.Loading.Start(Language.StringByID(Shared.SimpleControl.R.MyInternationalizationString.load));
                     // The playlist ID in the button Tag plus "/tracks" is the path requested. The
                     // first callback closes this page and shows the login page; the second opens a
                     // new page of this type keyed by the returned path.
@@ -156,7 +157,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                         {
                             RemoveFromParent();
                             A31TidalLogin tidalLogin = new A31TidalLogin();
-                            SimpleControl.MainPage.MainFrameLayout.AddChidren(tidalLogin);
+                            Shared.SimpleControl.MainPage.MainFrameLayout.AddChidren(tidalLogin);
                             tidalLogin.Show(A31MusicModel.Current);
                         });
                     }, path =>
@@ -165,10 +166,10 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                         {
                             // Loading is hidden only in the second callback; the first removes
                             // this page without hiding it.
-                            SimpleControl.MainPage.Loading.Hide();
+                            Shared.SimpleControl.MainPage.Loading.Hide();
                             A31GenresListPage ed = new A31GenresListPage();
                           
-                            SimpleControl.MainPage.MainFrameLayout.AddChidren(ed);
+                            Shared.SimpleControl.MainPage.MainFrameLayout.AddChidren(ed);
                             ed.Show(path, btnPlaylist.Text);
                         });
                     });
@@ -239,9 +240,9 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                             // Pops every stacked page of this type from the top, so drilling
                             // several levels deep still returns to the same base. The loop stops
                             // at the first child of another type.
-                            for (int i = SimpleControl.MainPage.MainFrameLayout.ChildrenCount - 1; 0 <= i; i--)
+                            for (int i = Shared.SimpleControl.MainPage.MainFrameLayout.ChildrenCount - 1; 0 <= i; i--)
                             {
-                                View item = SimpleControl.MainPage.MainFrameLayout.GetChildren(i);
+                                View item = Shared.SimpleControl.MainPage.MainFrameLayout.GetChildren(i);
                                 if (item.GetType() != typeof(A31GenresListPage))
                                 {
                                     break;
@@ -252,11 +253,11 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                             // Removes three more children below the drilled pages before pushing
                             // the player. This count depends on how many screens were opened on
                             // the way here.
-                            SimpleControl.MainPage.MainFrameLayout.RemoveAt(SimpleControl.MainPage.MainFrameLayout.ChildrenCount - 1);
-                            SimpleControl.MainPage.MainFrameLayout.RemoveAt(SimpleControl.MainPage.MainFrameLayout.ChildrenCount - 1);
-                            SimpleControl.MainPage.MainFrameLayout.RemoveAt(SimpleControl.MainPage.MainFrameLayout.ChildrenCount - 1);
-                            var playPage = new Phone.Music.A31PlayMusicPage();
-                            SimpleControl.MainPage.MainFrameLayout.AddChidren(playPage);
+                            Shared.SimpleControl.MainPage.MainFrameLayout.RemoveAt(Shared.SimpleControl.MainPage.MainFrameLayout.ChildrenCount - 1);
+                            Shared.SimpleControl.MainPage.MainFrameLayout.RemoveAt(Shared.SimpleControl.MainPage.MainFrameLayout.ChildrenCount - 1);
+                            Shared.SimpleControl.MainPage.MainFrameLayout.RemoveAt(Shared.SimpleControl.MainPage.MainFrameLayout.ChildrenCount - 1);
+                            var playPage = new Shared.SimpleControl.Phone.Music.A31PlayMusicPage();
+                            Shared.SimpleControl.MainPage.MainFrameLayout.AddChidren(playPage);
                             playPage.Show(new List<MusicInfo>());
 
                             // Sets the title right away so the player shows the picked track
@@ -287,7 +288,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                     {
                         break;
                     }
-                    SimpleControl.Phone.Music.Tidal.ReadRealUrl(trackList[i]);
+                    Shared.SimpleControl.Phone.Music.Tidal.ReadRealUrl(trackList[i]);
                 }
             });
         }

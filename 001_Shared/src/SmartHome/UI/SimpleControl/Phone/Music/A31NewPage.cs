@@ -9,6 +9,7 @@ using Newtonsoft.Json;
 using Shared;
 using Shared.Net;
 using Shared.SimpleControl;
+using Shared.SimpleControl.Phone.Music;
 
 namespace SmartHome.UI.SimpleControl.Phone.Music
 {
@@ -29,7 +30,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
             base.RemoveFromParent();
             if (readThread != null && readThread.IsAlive)
             {
-                readThread.Abort();
+                try { readThread.Abort(); } catch (System.PlatformNotSupportedException) { }
             }
         }
 
@@ -203,9 +204,9 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                         {
                             // Pops stacked pages of this type from the top, then three more
                             // children, before pushing the player.
-                            for (int k = SimpleControl.MainPage.MainFrameLayout.ChildrenCount - 1; 0 <= k; k--)
+                            for (int k = Shared.SimpleControl.MainPage.MainFrameLayout.ChildrenCount - 1; 0 <= k; k--)
                             {
-                                View item = SimpleControl.MainPage.MainFrameLayout.GetChildren(k);
+                                View item = Shared.SimpleControl.MainPage.MainFrameLayout.GetChildren(k);
                                 if (item.GetType() != typeof(A31NewPage))
                                 {
                                     break;
@@ -213,11 +214,11 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                                 item.RemoveFromParent();
                             }
 
-                            SimpleControl.MainPage.MainFrameLayout.RemoveAt(SimpleControl.MainPage.MainFrameLayout.ChildrenCount - 1);
-                            SimpleControl.MainPage.MainFrameLayout.RemoveAt(SimpleControl.MainPage.MainFrameLayout.ChildrenCount - 1);
-                            SimpleControl.MainPage.MainFrameLayout.RemoveAt(SimpleControl.MainPage.MainFrameLayout.ChildrenCount - 1);
-                            var playPage = new Phone.Music.A31PlayMusicPage();
-                            SimpleControl.MainPage.MainFrameLayout.AddChidren(playPage);
+                            Shared.SimpleControl.MainPage.MainFrameLayout.RemoveAt(Shared.SimpleControl.MainPage.MainFrameLayout.ChildrenCount - 1);
+                            Shared.SimpleControl.MainPage.MainFrameLayout.RemoveAt(Shared.SimpleControl.MainPage.MainFrameLayout.ChildrenCount - 1);
+                            Shared.SimpleControl.MainPage.MainFrameLayout.RemoveAt(Shared.SimpleControl.MainPage.MainFrameLayout.ChildrenCount - 1);
+                            var playPage = new Shared.SimpleControl.Phone.Music.A31PlayMusicPage();
+                            Shared.SimpleControl.MainPage.MainFrameLayout.AddChidren(playPage);
                             playPage.Show(new List<MusicInfo>());
 
                             A31MusicModel.Current.A31PlayStatus.Title = listmusic.Text;
@@ -240,7 +241,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
             {
                 for (int i = 0; i < list.Count; i++)
                 {
-                    SimpleControl.Phone.Music.Tidal.ReadRealUrl(list[i]);
+                    Shared.SimpleControl.Phone.Music.Tidal.ReadRealUrl(list[i]);
                 }
             });
             readThread.Start();
@@ -319,26 +320,26 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
         {
             if (readThread != null && readThread.IsAlive)
             {
-                readThread.Abort();
+                try { readThread.Abort(); } catch (System.PlatformNotSupportedException) { }
                 readThread = null;
             }
             if (thread != null && thread.IsAlive)
             {
-                thread.Abort();
+                try { thread.Abort(); } catch (System.PlatformNotSupportedException) { }
                 thread = null;
             }
             // The tapped track is resolved first, so it is normally in the first queue the speaker
             // gets.
-            SimpleControl.Phone.Music.Tidal.ReadRealUrl(musicInfo);
+            Shared.SimpleControl.Phone.Music.Tidal.ReadRealUrl(musicInfo);
             // A URL still on the meta.airable.io host is not yet a playable link, so resolving is
             // tried once more.
-            if (musicInfo.URL.StartsWith("https://meta.airable.io"))
+            if (musicInfo.URL.StartsWith(Shared.AppSettings.Get("AirableUrl", "https://meta.airable.io")))
             {
-                SimpleControl.Phone.Music.Tidal.ReadRealUrl(musicInfo);
+                Shared.SimpleControl.Phone.Music.Tidal.ReadRealUrl(musicInfo);
             }
             // Tracks still on meta.airable.io are kept out of the first queue. The speaker gets
             // only links it can play now.
-            List<MusicInfo> musicList = tidallist.FindAll(obj => !obj.URL.StartsWith("https://meta.airable.io"));
+            List<MusicInfo> musicList = tidallist.FindAll(obj => !obj.URL.StartsWith(Shared.AppSettings.Get("AirableUrl", "https://meta.airable.io")));
             pushMusicList(musicList);
             // The speaker index is 1-based. If the tapped track is third in musicList (0-based 2),
             // Index is 3. If it is missing from musicList, FindIndex gives -1 and Index 0 is sent.
@@ -347,12 +348,12 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
             // queue is sent again, so the queue grows over time.
             thread = new System.Threading.Thread(obj =>
             {
-                List<MusicInfo> infos = tidallist.FindAll(m => m.URL.StartsWith("https://meta.airable.io"));
+                List<MusicInfo> infos = tidallist.FindAll(m => m.URL.StartsWith(Shared.AppSettings.Get("AirableUrl", "https://meta.airable.io")));
                 for (int i = 0; i < infos.Count; i++)
                 {
                     var j = infos[i];
-                    SimpleControl.Phone.Music.Tidal.ReadRealUrl(j);
-                    if (!j.URL.StartsWith("https://meta.airable.io"))
+                    Shared.SimpleControl.Phone.Music.Tidal.ReadRealUrl(j);
+                    if (!j.URL.StartsWith(Shared.AppSettings.Get("AirableUrl", "https://meta.airable.io")))
                     {
                         // Tracks resolved late go to the end, so the queue order can differ from
                         // the screen order.

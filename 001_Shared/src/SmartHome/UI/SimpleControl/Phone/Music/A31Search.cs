@@ -124,7 +124,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
 				myWebClient.Headers.Add("Authorization", "Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes(userName + ":" + password)));
 				// A null keyword is sent as an empty query, and the keyword is escaped so spaces
 				// and symbols survive in the URL.
-				byte[] bytes = myWebClient.DownloadData(new global::System.Uri("https://meta.airable.io/view/airable/radios/search?q=" + global::System.Uri.EscapeDataString(songName ?? string.Empty)));
+				byte[] bytes = myWebClient.DownloadData(new global::System.Uri(Shared.AppSettings.Get("AirableUrl", "https://meta.airable.io") + "/view/airable/radios/search?q=" + global::System.Uri.EscapeDataString(songName ?? string.Empty)));
 				stringReader = new StringReader(Encoding.UTF8.GetString(bytes, 0, bytes.Length));
 				string text = null;
 				StringBuilder stringBuilder = null;

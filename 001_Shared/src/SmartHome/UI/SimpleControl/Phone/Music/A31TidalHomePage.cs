@@ -7,6 +7,7 @@ using Shared;
 using Shared.IO;
 using Shared.SimpleControl;
 using Shared.SimpleControl.Phone.Music;
+using R = Shared.SimpleControl.R;
 
 namespace SmartHome.UI.SimpleControl.Phone.Music
 {

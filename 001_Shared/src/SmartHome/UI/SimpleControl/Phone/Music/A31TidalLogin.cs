@@ -7,6 +7,7 @@ using Shared;
 using Shared.IO;
 using Shared.SimpleControl;
 using Shared.SimpleControl.Phone.Music;
+using R = Shared.SimpleControl.R;
 
 namespace SmartHome.UI.SimpleControl.Phone.Music
 {
@@ -145,7 +146,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                     {
                         return;
                     }
-                    string Result = Tidal.GetResult("https://meta.airable.io/tidal/login?username=" + Uri.EscapeDataString(userName) + "&password=" + Uri.EscapeDataString(passWord));
+                    string Result = Tidal.GetResult(Shared.AppSettings.Get("AirableUrl", "https://meta.airable.io") + "/tidal/login?username=" + Uri.EscapeDataString(userName) + "&password=" + Uri.EscapeDataString(passWord));
                     Airable airable = JsonConvert.DeserializeObject<Airable>(Result);
                     if (airable.title != "TIDAL")
                     {

@@ -103,7 +103,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
             login.MouseUpEventHandler += delegate (object sender, MouseEventArgs e)
             {
                 login.BackgroundColor = 0xff009999;
-                ReadRadiohome("<airable-user>", "<airable-password>", "http://meta.airable.io/view/tidal");
+                ReadRadiohome("<airable-user>", "<airable-password>", Shared.AppSettings.Get("AirableUrl", "http://meta.airable.io") + "/view/tidal");
             };
             login.MouseDownEventHandler += delegate (object sender, MouseEventArgs e)
             {
@@ -194,7 +194,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                 BackgroundColor = SkinStyle.Current.MusicVerticalScrolViewLayout
             };
             this.AddChidren(midFrameLayout);
-            Button Button = new Button()
+            Button button = new Button()
             {
                 Height = Application.GetRealHeight(100),
                 TextID = Shared.SimpleControl.R.MyInternationalizationString.Tologin,
@@ -204,7 +204,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                 TextColor = SkinStyle.Current.MusicTextColor
 
             };
-            midFrameLayout.AddChidren(Button);
+            midFrameLayout.AddChidren(button);
 
             username = new EditText()
             {

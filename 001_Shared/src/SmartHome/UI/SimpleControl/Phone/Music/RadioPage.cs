@@ -3,6 +3,7 @@ using Shared.SimpleControl;
 using Shared.SimpleControl.Phone.Music;
 using System;
 using System.Threading.Tasks;
+using R = Shared.SimpleControl.R;
 namespace SmartHome.UI.SimpleControl.Phone.Music
 {
     /// <summary>

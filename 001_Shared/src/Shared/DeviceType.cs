@@ -1,0 +1,108 @@
+namespace Shared
+{
+	/// <summary>
+	/// Device kind. The value is BigClass * 256 + MinClass (Common.BigClass / MinClass), the two
+	/// type bytes a device reports on the bus (ReadGatewayACK, ReadDeviceLoopInfoACK). Saved device
+	/// files store the number, so the values must not change.
+	/// </summary>
+	public enum DeviceType
+	{
+		UnKown = 0,
+		// 1: lights
+		LightDimming = 0x0101,
+		LightSwitch = 0x0102,
+		LightDALI = 0x0103,
+		LightEnergySwitch = 0x0104,
+		LightLogic = 0x0105,
+		LightMixDimming = 0x0106,
+		LightMixSwitch = 0x0107,
+		LightRGB = 0x0108,
+		LightRGBW = 0x0109,
+		LightCCT = 0x010A,
+		LightRGBandCCT = 0x010B,
+		LightSwitchSocket = 0x010C,
+		DMX48 = 0x010D,
+		// 2: curtains
+		CurtainModel = 0x0201,
+		CurtainRoller = 0x0202,
+		CurtainTrietex = 0x0203,
+		// 3: panels, switches, dry contacts
+		ButtonPanel = 0x0301,
+		MechanicalSwitch = 0x0302,
+		AutomaticSwitch = 0x0303,
+		DryContact = 0x0304,
+		UniversalDevice = 0x0305,
+		FanModule = 0x0306,
+		Badge = 0x0307,
+		// 4: air conditioning, heating, fresh air
+		HVAC = 0x0401,
+		ACInfrared = 0x0402,
+		ACPanel = 0x0403,
+		ACDevice = 0x0404,
+		ACCoolmaster = 0x0405,
+		ACZalnetor = 0x0406,
+		CustomAC = 0x0407,
+		LongXiAC = 0x0408,
+		Thermostat = 0x0409,
+		FoolHeat = 0x040A,
+		FoolHeatPanel = 0x040B,
+		JMFoolHeat = 0x040C,
+		FreshAir = 0x040D,
+		FreshAirThirdParty = 0x040E,
+		// 5: sensors
+		Sensor = 0x0501,
+		SensorTemperature = 0x0502,
+		SensorHumidity = 0x0503,
+		SensorPM25 = 0x0504,
+		SensorCO2 = 0x0505,
+		SensorTVOC = 0x0506,
+		SensorIllumination = 0x0507,
+		SensorCH4 = 0x0508,
+		SensorCOH2 = 0x0509,
+		SensorLPG = 0x050A,
+		SensorSmoke = 0x050B,
+		SensorWater = 0x050C,
+		SensorMenciAndwindowMagnetic = 0x050D,
+		SensorMobileDetection = 0x050E,
+		SensorVibration = 0x050F,
+		SensorCurrent = 0x0510,
+		SensorVoltage = 0x0511,
+		SensorPower = 0x0512,
+		SensorHeightLength = 0x0513,
+		SensorLiquidDepth = 0x0514,
+		SensorLiquidFlow = 0x0515,
+		SensorLiquidPressure = 0x0516,
+		SensorRainfall = 0x0517,
+		SensorVelocity = 0x0518,
+		SensorWeight = 0x0519,
+		SensorWindPressure = 0x051A,
+		SensorWindSpeed = 0x051B,
+		// 6: security and door locks
+		SecurityModule = 0x0601,
+		SecurityPanel = 0x0602,
+		DoorLock = 0x0603,
+		DoorLockConverter = 0x0604,
+		DoorLockID = 0x0605,
+		DoorLockRelay = 0x0606,
+		DoorLockYale = 0x0607,
+		// 7: music
+		MusicModel = 0x0701,
+		MusicA31 = 0x0702,
+		A31MusicModel = 0x0703,
+		MusicPanel = 0x0704,
+		SonosMusic = 0x0705,
+		// 8: infrared
+		InfraredMode = 0x0801,
+		InfraredTV = 0x0802,
+		// 9: gateways, logic, scenes
+		RCU = 0x0901,
+		OnePortBus = 0x0902,
+		OnePortBusMqtt = 0x0903,
+		OnePortMqttFR = 0x0904,
+		OnePortWirelessFR = 0x0905,
+		SuperWireless = 0x0906,
+		ZBConverter = 0x0907,
+		LogicModule = 0x0908,
+		Scene = 0x0909,
+	}
+}

@@ -1,0 +1,150 @@
+using System;
+using System.Threading.Tasks;
+namespace Shared.SimpleControl.Phone
+{
+    /// <summary>
+    /// 面板地暖 信息页面: the floor heating loop of a button panel. Shows the panel it sits on, lets the loop name
+    /// be edited (written to the panel as SystemFoolHeat does) and tests the heating with its switch.
+    /// </summary>
+    public class SystemFloorHeatingPanel : FrameLayout
+    {
+        public void ShowSystemFloorHeatingPanel(FoolHeatPanel fhPanel, ButtonPanel buttonKey)
+        {
+            RowLayout header = new RowLayout
+            {
+                Height = Application.GetRealHeight(100),
+                Width = LayoutParams.MatchParent,
+                BackgroundColor = SkinStyle.Current.MainColor
+            };
+            AddChidren(header);
+            Button backBtn = new Button
+            {
+                Height = Application.GetRealHeight(90),
+                Width = Application.GetRealWidth(85),
+                UnSelectedImagePath = "Item/Back.png",
+                SelectedImagePath = "Item/BackSelected.png",
+                Gravity = Gravity.CenterVertical
+            };
+            backBtn.MouseUpEventHandler += (sender, e) =>
+            {
+                var pl = Parent as PageLayout;
+                pl.PageIndex = pl.PageIndex - 1;
+            };
+            header.AddChidren(backBtn);
+            EditText textButton = new EditText
+            {
+                X = Application.GetRealWidth(30) + backBtn.Right,
+                Height = Application.GetRealHeight(50),
+                Width = Application.GetRealWidth(400),
+                Text = fhPanel.Name,
+                Gravity = Gravity.CenterVertical,
+                TextAlignment = TextAlignment.CenterLeft,
+                BackgroundColor = SkinStyle.Current.Transparent,
+                SelectedBackgroundColor = SkinStyle.Current.SysEditBox,
+                Enable = false,
+                TextSize = 15,
+                TextColor = SkinStyle.Current.TextColor1
+            };
+            header.AddChidren(textButton);
+            Button editor = new Button
+            {
+                X = Application.GetRealWidth(520),
+                Height = Application.GetRealHeight(90),
+                Width = Application.GetRealWidth(70),
+                UnSelectedImagePath = "Item/Editor.png",
+                SelectedImagePath = "Item/EditorSelected.png",
+                Gravity = Gravity.CenterVertical
+            };
+            header.AddChidren(editor);
+            editor.MouseUpEventHandler += (sender, e) =>
+            {
+                if (!editor.IsSelected)
+                {
+                    textButton.IsSelected = editor.IsSelected = textButton.Enable = true;
+                    return;
+                }
+                editor.IsSelected = textButton.IsSelected = textButton.Enable = false;
+                MainPage.Loading.Start();
+                string name = textButton.Text.Trim();
+                byte[] nameBytes = CommonPage.MyEncodingGB2312.GetBytes(name);
+                Task.Run(() =>
+                {
+                    // The loop record is read back and only its 20 name bytes (from offset 3) are replaced.
+                    byte[] loopInfo = Control.ControlBytesSendHasReturn(Command.ReadDeviceLoopInfo, fhPanel.SubnetID, fhPanel.DeviceID, new byte[] { fhPanel.BigClass, fhPanel.MinClass, fhPanel.LoopID });
+                    bool saved = false;
+                    if (loopInfo != null && loopInfo.Length >= 23)
+                    {
+                        byte[] nameField = new byte[20];
+                        Array.Copy(nameBytes, 0, nameField, 0, Math.Min(20, nameBytes.Length));
+                        Array.Copy(nameField, 0, loopInfo, 3, 20);
+                        saved = Control.ControlBytesSendHasReturn(Command.SetDeviceLoopInfo, fhPanel.SubnetID, fhPanel.DeviceID, loopInfo) != null;
+                    }
+                    Application.RunOnMainThread(() =>
+                    {
+                        if (saved)
+                        {
+                            fhPanel.Name = name;
+                            Shared.IO.FileUtils.SaveEquipmentMessage(fhPanel, fhPanel.LoopID.ToString());
+                        }
+                        else
+                        {
+                            textButton.Text = fhPanel.Name;
+                            new Alert(Language.StringByID(R.MyInternationalizationString.Tip), Language.StringByID(R.MyInternationalizationString.TipEquipmentNotOnline), Language.StringByID(R.MyInternationalizationString.Close)).Show();
+                        }
+                        MainPage.Loading.Hide();
+                    });
+                });
+            };
+
+            FrameLayout body = new FrameLayout
+            {
+                Y = header.Bottom,
+                Height = Application.GetRealHeight(Application.DesignHeight - 226),
+                Width = LayoutParams.MatchParent,
+                BackgroundColor = SkinStyle.Current.ViewColor
+            };
+            AddChidren(body);
+            // The panel this floor heating loop belongs to.
+            Button btnPanel = new Button
+            {
+                X = Application.GetRealWidth(60),
+                Y = Application.GetRealHeight(40),
+                Width = Application.GetRealWidth(520),
+                Height = Application.GetRealHeight(53),
+                Text = Language.StringByID(R.MyInternationalizationString.PanelDevice) + ": " + (buttonKey == null ? "" : buttonKey.Name) + " (" + fhPanel.SubnetID + "-" + fhPanel.DeviceID + ")",
+                TextAlignment = TextAlignment.CenterLeft,
+                TextColor = SkinStyle.Current.TextColor1
+            };
+            body.AddChidren(btnPanel);
+            Button btnTest = new Button
+            {
+                X = Application.GetRealWidth(60),
+                Y = btnPanel.Bottom + Application.GetRealHeight(30),
+                Width = Application.GetRealWidth(203),
+                Height = Application.GetRealHeight(53),
+                TextID = R.MyInternationalizationString.Test,
+                TextAlignment = TextAlignment.CenterLeft,
+                TextColor = SkinStyle.Current.TextColor1
+            };
+            body.AddChidren(btnTest);
+            Button btnSwitch = new Button
+            {
+                X = Application.GetRealWidth(60),
+                Y = btnTest.Bottom + Application.GetRealHeight(30),
+                Width = Application.GetRealWidth(215),
+                Height = Application.GetRealHeight(95),
+                UnSelectedImagePath = "Fan/FanSwitch.png",
+                SelectedImagePath = "Fan/FanSwitchOn.png",
+                IsSelected = fhPanel.Status != 0
+            };
+            body.AddChidren(btnSwitch);
+            // Status 0 is off, anything else on; the switch command goes out on a worker thread.
+            btnSwitch.MouseUpEventHandler += (sender, e) =>
+            {
+                btnSwitch.IsSelected = !btnSwitch.IsSelected;
+                fhPanel.Status = (byte)(btnSwitch.IsSelected ? 1 : 0);
+                Task.Run(() => fhPanel.Serverx_FH_CMD(FoolHeat.CommandType.Switch, null));
+            };
+        }
+    }
+}

@@ -1,0 +1,117 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Threading.Tasks;
+using Shared;
+using Xunit;
+
+// Bus protocol rules (issue 5): a frame built by Target.SendBytes reads back through Packet.Manager
+// to the same command, addresses and payload, in the short and the long form; Control releases a
+// waiting request only for its own reply (command + 1, same device, same key bytes).
+[Collection("Bus")]
+public class ProtocolTests
+{
+	static readonly IPEndPoint Loopback = new IPEndPoint(IPAddress.Loopback, 9);
+
+	static (byte src, byte srcDev, int type, Command cmd, byte dst, byte dstDev, byte[] payload) ReadBack(byte[] frame)
+	{
+		(byte, byte, int, Command, byte, byte, byte[]) got = default;
+		int calls = 0;
+		var old = Packet.ReceviceAllDadaAction;
+		Packet.ReceviceAllDadaAction = (s, d, t, c, ts, td, p, ep) => { got = (s, d, t, c, ts, td, p); calls++; };
+		try
+		{
+			new Packet(frame, Loopback).Manager();
+		}
+		finally
+		{
+			Packet.ReceviceAllDadaAction = old;
+		}
+		Assert.Equal(1, calls);
+		return got;
+	}
+
+	[Theory]
+	[InlineData(4, Command.SetSingleLight, false)]        // short form, CRC at the end
+	[InlineData(100, Command.SetSingleLight, true)]       // payload too long for one short frame
+	[InlineData(3, Command.SuperGatewayAgent, true)]      // the gateway agent always uses the long form
+	public void FrameReadsBackToSameCommandAddressesAndPayload(int length, Command command, bool longForm)
+	{
+		var payload = Enumerable.Range(0, length).Select(i => (byte)(i * 7 + 1)).ToArray();
+		var target = new Target(Loopback) { Command = command, SubnetID = Global.LocalSubnetID, DeviceID = Global.LocalDeviceID, AddData = payload };
+
+		var frame = target.SendBytes;
+		Assert.Equal(longForm ? 27 + length : 25 + length + 2, frame.Length);
+		Assert.Equal(longForm ? 0xFF : 11 + length, frame[16]);
+
+		var r = ReadBack(frame);
+		Assert.Equal(command, r.cmd);
+		Assert.Equal(Global.LocalSubnetID, r.src);
+		Assert.Equal(Global.LocalDeviceID, r.srcDev);
+		Assert.Equal(Global.DeviceType, r.type);
+		Assert.Equal(target.SubnetID, r.dst);
+		Assert.Equal(target.DeviceID, r.dstDev);
+		Assert.Equal(payload, r.payload);
+	}
+
+	[Fact]
+	public void BroadcastFrameIsAcceptedAndOtherTargetsAreNot()
+	{
+		var broadcast = new Target(Loopback) { Command = Command.ReadRemark, SubnetID = 0xFF, DeviceID = 0xFF, AddData = new byte[] { 9, 8 } };
+		Assert.Equal(new byte[] { 9, 8 }, ReadBack(broadcast.SendBytes).payload);
+
+		var other = new Target(Loopback) { Command = Command.ReadRemark, SubnetID = 1, DeviceID = 2, AddData = new byte[] { 9, 8 } };
+		int calls = 0;
+		var old = Packet.ReceviceAllDadaAction;
+		Packet.ReceviceAllDadaAction = (s, d, t, c, ts, td, p, ep) => calls++;
+		try { new Packet(other.SendBytes, Loopback).Manager(); }
+		finally { Packet.ReceviceAllDadaAction = old; }
+		Assert.Equal(0, calls);
+	}
+
+	[Fact]
+	public void EveryAckIsItsRequestPlusOne()
+	{
+		foreach (var name in Enum.GetNames(typeof(Command)).Where(n => n.EndsWith("ACK") || n.EndsWith("_ack")))
+		{
+			var request = name.EndsWith("_ACK") || name.EndsWith("_ack") ? name.Substring(0, name.Length - 4) : name.Substring(0, name.Length - 3);
+			if (Enum.TryParse(request, out Command req))
+				Assert.Equal((int)req + 1, (int)Enum.Parse<Command>(name));
+		}
+		Assert.Equal((int)Command.ControlMusicModel + 1, (int)Command.ControlMusicModel1ACK);
+		Assert.Equal((int)Command.ReadCurtainStatus + 1, (int)Command.ReadCurtainStutasACK);
+		Assert.Equal((int)Command.SetCommonSwitch + 1, (int)Command.SetCommonACK);
+	}
+
+	[Fact]
+	public async Task ReplyReleasesOnlyItsOwnRequest()
+	{
+		bool background = BusSocket.IsEnterBackground;
+		BusSocket.Start(0); // an ephemeral port: the request is resent until answered, as on the bus
+		try
+		{
+			var control = new Control();
+			var request = new Target(Loopback) { Command = Command.ReadLightSingleLoopBrightness, SubnetID = 1, DeviceID = 5, AddData = new byte[] { 3 } };
+			var sending = Task.Run(() => control.Send(request, SendCount.Three, true, true, true, true));
+			await Task.Delay(300);
+
+			// Not the reply: the request's own command, another device, another loop.
+			Control.ManagerReceive(1, 5, Command.ReadLightSingleLoopBrightness, 0xFC, 0xFC, new byte[] { 3, 10 }, Loopback);
+			Control.ManagerReceive(1, 6, Command.ReadLightSingleLoopBrightnessACK, 0xFC, 0xFC, new byte[] { 3, 20 }, Loopback);
+			Control.ManagerReceive(1, 5, Command.ReadLightSingleLoopBrightnessACK, 0xFC, 0xFC, new byte[] { 4, 30 }, Loopback);
+			await Task.Delay(100);
+			Assert.False(sending.IsCompleted);
+			Assert.Null(control.UsefulBytes);
+
+			var reply = new byte[] { 3, 77 };
+			Control.ManagerReceive(1, 5, Command.ReadLightSingleLoopBrightnessACK, 0xFC, 0xFC, reply, Loopback);
+			Assert.Same(sending, await Task.WhenAny(sending, Task.Delay(2000)));
+			Assert.Equal(reply, control.UsefulBytes);
+		}
+		finally
+		{
+			BusSocket.Stop();
+			BusSocket.IsEnterBackground = background;
+		}
+	}
+}
