@@ -100,7 +100,7 @@ namespace Tests
 				// As SystemWirelessGateway: ReadDeviceModul to everyone, then each channel of a found module.
 				Assert.NotNull(Send(Command.ReadDeviceModul, 0xFF, 0xFF, 7, 9));
 				CommonPage.LocalPhoneFindDevice = true;
-				WaitFor(() => CommonPage.DeviceList.Exists(d => d.SubnetID == 1 && d.DeviceID == 90));
+				WaitFor(() => new[] { 10, 20, 90 }.All(id => CommonPage.DeviceList.Exists(d => d.SubnetID == 1 && d.DeviceID == id)));
 				var dimmer = CommonPage.DeviceList.Find(d => d.SubnetID == 1 && d.DeviceID == 10);
 				Assert.Equal(DeviceType.LightDimming, dimmer.Type);
 				Assert.Equal(4, dimmer.LoopCount);

@@ -4,6 +4,7 @@
 //   tap N | long N | type N TEXT | seek N VALUE | back | wait SECONDS | quit
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Threading;
 using Shared;
 
@@ -13,6 +14,8 @@ public static class Program
 
 	public static void Main(string[] args)
 	{
+		// Android's personal folder (Environment.SpecialFolder.Personal, the app's files) is $HOME/Documents here.
+		Directory.CreateDirectory(Path.Combine(Environment.GetEnvironmentVariable("HOME") ?? ".", "Documents"));
 		BaseActivity.PermissionRequested = name =>
 		{
 			Console.WriteLine("permission granted: " + name);
@@ -86,6 +89,19 @@ public static class Program
 		return false;
 	}
 
+	/// <summary>The Loading overlay is printed with the overlays, not in the main page.</summary>
+	static bool InLoading(View v)
+	{
+		for (; v != null; v = v.Parent)
+		{
+			if (v is Loading)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
 	/// <summary>Waits until the UI thread is idle, then prints the main page and the overlays on top of it.</summary>
 	static void Print()
 	{
@@ -98,7 +114,7 @@ public static class Program
 			{
 				foreach (var v in Application.MainPage.VisibleViews())
 				{
-					if (!(v is Loading))
+					if (!InLoading(v))
 					{
 						shown.Add(v);
 					}

@@ -560,7 +560,7 @@ namespace MusicPlayer
 		}
 
 		/// <summary>Reads the PlayList the app builds (ListName, ListInfo, Tracks/TrackN with URL, Metadata, Id, Source, Key).</summary>
-		static PlayQueue ParseQueue (string playList)
+		PlayQueue ParseQueue (string playList)
 		{
 			var queue = new PlayQueue { Name = WebUtility.HtmlDecode (Tag (playList, "ListName") ?? "").Trim (), ListInfo = (Tag (playList, "ListInfo") ?? "").Trim () };
 			foreach (Match m in Regex.Matches (Tag (playList, "Tracks") ?? "", "<Track(\\d+)>(.*?)</Track\\1>", RegexOptions.Singleline)) {
@@ -575,8 +575,17 @@ namespace MusicPlayer
 				t.Title = WebUtility.HtmlDecode (Tag (t.Metadata, "dc:title") ?? "");
 				t.Artist = WebUtility.HtmlDecode (Tag (t.Metadata, "upnp:artist") ?? "");
 				t.Album = WebUtility.HtmlDecode (Tag (t.Metadata, "upnp:album") ?? "");
+				// duration "h:mm:ss(.f)" or milliseconds; a stream of the catalogue's media with none takes the catalogue's
 				var duration = Regex.Match (t.Metadata, "duration=\"([^\"]*)\"").Groups [1].Value;
-				t.Duration = TimeSpan.TryParse (duration, out var span) && duration.Contains (':') ? Clock ((long)span.TotalMilliseconds) : "00:00:00";
+				long ms = 0;
+				if (duration.Contains (':') && TimeSpan.TryParse (duration, out var span))
+					ms = (long)span.TotalMilliseconds;
+				else if (long.TryParse (duration, out var number))
+					ms = number;
+				var media = Regex.Match (t.Url, "/media/([^/.]+)\\.wav$");
+				if (ms == 0 && media.Success && catalogue.Track (media.Groups [1].Value) != null)
+					ms = Catalogue.Seconds (catalogue.Track (media.Groups [1].Value).duration) * 1000L;
+				t.Duration = Clock (ms);
 				queue.Tracks.Add (t);
 			}
 			return queue;
@@ -606,7 +615,7 @@ namespace MusicPlayer
 			if (!ok)
 				return;
 			foreach (var station in catalogue.pandora) {
-				var q = new PlayQueue { Name = station.title, ListInfo = "<SourceName>Pandora</SourceName><SearchUrl>pandora:station:" + station.id + "</SearchUrl><StationID>" + station.id + "</StationID><PicUrl></PicUrl><TrackNumber>" + station.tracks.Count + "</TrackNumber>" };
+				var q = new PlayQueue { Name = station.title, ListInfo = "<SourceName>Pandora</SourceName><SearchUrl>pandora:station:" + station.id + "</SearchUrl><StationID>" + station.id + "</StationID><TrackNumber>" + station.tracks.Count + "</TrackNumber>" };
 				foreach (var t in catalogue.Tracks (station.tracks)) {
 					var url = Services.MediaUrl (t.id);
 					q.Tracks.Add (new QueueTrack { Url = url, Key = url, Id = t.id, Source = "STATION-NETWORK", Title = t.title, Artist = t.artist, Album = t.album, Duration = t.duration, Metadata = Didl (t.id, t.title, t.artist, t.album, url, t.duration) });
@@ -640,7 +649,7 @@ namespace MusicPlayer
 					else
 						State.Bass = int.Parse (m.Groups [2].Value);
 				} else if (message.StartsWith ("MCU+PAS+EQGet&"))
-					reply = "MCU+PAS+EQ:treble:" + State.Treble + "&MCU+PAS+EQ:bass:" + State.Bass + "&";
+					reply = "MCU+PAS+EQ:treble:" + State.Treble + "&MCU+PAS+EQ:bass:" + State.Bass;
 				else if (message.StartsWith ("MCU+PAS+BT") && message.EndsWith ("*&"))
 					State.BluetoothName = message.Substring (10, message.Length - 12);
 				Save ();

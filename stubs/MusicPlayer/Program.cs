@@ -3,7 +3,7 @@
 //   UDP 1900  SSDP: answers M-SEARCH for ssdp:wiimudevice (the player) and MediaServer:1 (the DLNA library)
 //   TCP 80    http://<address>/httpapi.asp?command=...           (Player.HttpApi)
 //   TCP 49153 /description.xml, /upnp/control/{rendertransport1,rendercontrol1,PlayQueue1}   (Player)
-//   TCP 8200  the DLNA media server: /description.xml, /upnp/control/ContentDirectory          (Services)
+//   TCP 8200  the DLNA media server: /description.xml, /ContentDirectory/Control (Browse)     (Services)
 //   TCP 8080  the services: /airable/..., /tunein/..., /vtuner/..., /baidu/..., /media/..., /img/...
 //   TCP 8899  the player's framed MCU+PAS command port (treble/bass, Bluetooth name)
 // dotnet run --project stubs/MusicPlayer -- [address] [data folder]
@@ -43,8 +43,12 @@ namespace MusicPlayer
 				throw new ArgumentException ("the music player stand-in only runs on a loopback address: " + address);
 			Directory.CreateDirectory (dataDir);
 			var cataloguePath = Path.Combine (dataDir, "catalogue.json");
-			if (!File.Exists (cataloguePath))
-				File.Copy (Path.Combine (AppContext.BaseDirectory, "catalogue.json"), cataloguePath);
+			try {
+				if (!File.Exists (cataloguePath))
+					File.Copy (Path.Combine (AppContext.BaseDirectory, "catalogue.json"), cataloguePath);
+			} catch (IOException) when (File.Exists (cataloguePath)) {
+				// another player started on the same folder copied it first
+			}
 			var catalogue = Catalogue.Load (cataloguePath);
 			var host = new MusicHost (address);
 			Services.Base = "http://" + address + ":" + ServicesPort;
@@ -100,8 +104,13 @@ namespace MusicPlayer
 						if (l.StartsWith ("ST:", StringComparison.OrdinalIgnoreCase))
 							st = l.Substring (3).Trim ();
 					}
-					if (st == "ssdp:wiimudevice" || st == "ssdp:all" || st == "upnp:rootdevice" || st == "urn:schemas-upnp-org:device:MediaRenderer:1")
+					if (st == "ssdp:wiimudevice" || st == "ssdp:all" || st == "upnp:rootdevice" || st == "urn:schemas-upnp-org:device:MediaRenderer:1") {
 						Answer (remote, st, "http://" + Address + ":" + UpnpPort + "/description.xml", Player.State.Uuid);
+						// The search reaches only this address (no multicast off this machine), so the
+						// players started on other loopback addresses with the same data folder answer through it.
+						foreach (var peer in Peers ())
+							Answer (remote, st, "http://" + peer.Key + ":" + UpnpPort + "/description.xml", peer.Value);
+					}
 					if (st == "urn:schemas-upnp-org:device:MediaServer:1" || st == "ssdp:all" || st == "upnp:rootdevice")
 						Answer (remote, st, "http://" + Address + ":" + MediaServerPort + "/description.xml", Services.DmsUuid);
 				} catch (Exception ex) {
@@ -109,6 +118,26 @@ namespace MusicPlayer
 						Console.Error.WriteLine ("ssdp: " + ex.Message);
 				}
 			}
+		}
+
+		/// <summary>The other running players of the data folder (player-&lt;address&gt;.json): address -> uuid.</summary>
+		System.Collections.Generic.Dictionary<string, string> Peers ()
+		{
+			var peers = new System.Collections.Generic.Dictionary<string, string> ();
+			foreach (var file in Directory.GetFiles (Player.DataDir, "player-*.json")) {
+				var peer = Path.GetFileNameWithoutExtension (file).Substring ("player-".Length);
+				if (peer == Address || !IPAddress.TryParse (peer, out var ip) || !IPAddress.IsLoopback (ip))
+					continue;
+				try {
+					using (var probe = new TcpClient ()) {
+						if (!probe.ConnectAsync (ip, UpnpPort).Wait (200))
+							continue;
+					}
+					peers [peer] = Newtonsoft.Json.JsonConvert.DeserializeObject<PlayerState> (File.ReadAllText (file)).Uuid;
+				} catch {
+				}
+			}
+			return peers;
 		}
 
 		void Answer (IPEndPoint remote, string st, string location, string uuid)
@@ -184,7 +213,7 @@ namespace MusicPlayer
 			case MediaServerPort:
 				if (path == "/description.xml")
 					return Reply.Text (Services.DmsDescription (), xml);
-				if (method == "POST" && path == "/upnp/control/ContentDirectory") {
+				if (method == "POST" && path == "/ContentDirectory/Control") {
 					var answer = Services.Browse (body, out status);
 					return Reply.Text (answer, xml, status);
 				}

@@ -322,7 +322,7 @@ namespace MusicPlayer
 			return "<root xmlns=\"urn:schemas-upnp-org:device-1-0\"><specVersion><major>1</major><minor>0</minor></specVersion><device>"
 				+ "<deviceType>urn:schemas-upnp-org:device:MediaServer:1</deviceType><friendlyName>Music Library " + address + "</friendlyName>"
 				+ "<manufacturer>Home</manufacturer><modelName>Media Server</modelName><UDN>uuid:" + DmsUuid + "</UDN><serviceList>"
-				+ Player.Service ("urn:schemas-upnp-org:service:ContentDirectory:1", "urn:upnp-org:serviceId:ContentDirectory", "/upnp/control/ContentDirectory").Replace ("\n", "")
+				+ Player.Service ("urn:schemas-upnp-org:service:ContentDirectory:1", "urn:upnp-org:serviceId:ContentDirectory", "/ContentDirectory/Control").Replace ("\n", "")
 				+ "</serviceList></device></root>";
 		}
 

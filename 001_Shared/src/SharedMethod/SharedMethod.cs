@@ -19,7 +19,7 @@ namespace SharedMethod
             float aa = 0;
             try
             {
-                System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)System.Net.WebRequest.Create("http://downloads.example/AppDownload/apk/app.apk").GetResponse();
+                System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)System.Net.WebRequest.Create(Shared.AppSettings.Get("SharedMethod.DownloadUrl", "http://downloads.example/AppDownload/apk/app.apk")).GetResponse();
                 long len = response.ContentLength;
                 System.IO.Stream stream = response.GetResponseStream();
                 System.IO.Stream stream1 = new System.IO.FileStream(new Java.IO.File(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads), "on.apk").Path, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite);

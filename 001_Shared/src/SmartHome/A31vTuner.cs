@@ -166,7 +166,7 @@ namespace SmartHome
 										{
 										// A null result from loginvTunerList makes FromString
 										// throw, which lands in the catch below.
-										var _xml = SecurityElement.FromString(loginvTunerList(cntext.Tag.ToString() + "&mac=YOUR_VTUNER_MAC"));
+										var _xml = Shared.SecurityElementParser.FromString(loginvTunerList(cntext.Tag.ToString() + "&mac=YOUR_VTUNER_MAC"));
 										foreach(SecurityElement securityElement in _xml.Children)
 										{
 											if(securityElement.Tag=="Item")

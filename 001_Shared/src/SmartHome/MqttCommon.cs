@@ -373,7 +373,7 @@ namespace SmartHome
                 // before a new one starts.
                 if (CheckGatewaysThead != null)
                 {
-                    CheckGatewaysThead.Abort();
+                    try { CheckGatewaysThead.Abort(); } catch (System.PlatformNotSupportedException) { }
                 }
 
                 CheckGatewaysThead = new Thread(() =>

@@ -28,7 +28,7 @@ namespace Shared.SimpleControl {
                         try {
                             return new System.Net.IPEndPoint(System.Net.IPAddress.Parse(FindGatewayChilrenIPAddress), 6000);
                         } catch {
-                            return new System.Net.IPEndPoint(System.Net.IPAddress.Parse("224.0.168.188"), 6000);
+                            return new System.Net.IPEndPoint(System.Net.IPAddress.Parse(AppSettings.Get("CommonPage.MulticastIpAddress", "224.0.168.188")), 6000);
                         }
                     }
                     return new System.Net.IPEndPoint(System.Net.IPAddress.Parse(new NetWiFi().BroadcastIpAddress.ToString()), 6000);

@@ -852,18 +852,18 @@ namespace Shared.SimpleControl
 		/// <summary>
 		/// 获取或设置程序接口服务器IP
 		/// </summary>
-		public static string SeviceIP = "203.0.113.24";//WCF 服务器地址
+		public static string SeviceIP = AppSettings.Get("MainPage.SeviceIP", "203.0.113.24");//WCF 服务器地址
     
 
 		/// <summary>
 		/// 获取或设置程序Https接口地址+开发接口
 		/// </summary>
-		public static string RequestHttpsHost = "https://developer.cloud.example/api/";
+		public static string RequestHttpsHost = AppSettings.Get("MainPage.RequestHttpsHost", "https://developer.cloud.example/api/");
 
 		/// <summary>
 		/// 获取或设置程序HttpsZigbee接口地址
 		/// </summary>
-		public static string RequestHttpsHostZigbee = "https://global.cloud.example/ProposedProductionApi";
+		public static string RequestHttpsHostZigbee = AppSettings.Get("MainPage.RequestHttpsHostZigbee", "https://global.cloud.example/ProposedProductionApi");
 
 	}
 }

@@ -335,7 +335,7 @@ namespace Shared.SimpleControl.Phone
             WebClient webClient = new WebClient();
             webClient.Headers.Remove("ContentType");
             webClient.Headers.Add("ContentType", "application/json");
-            byte[] test = webClient.UploadData("https://developer.push-service.example/api/AddPushMessage", "POST", Encoding.UTF8.GetBytes(data));
+            byte[] test = webClient.UploadData(AppSettings.Get("DoorLockAlarmScene.PushApi", "https://developer.push-service.example/api/") + "AddPushMessage", "POST", Encoding.UTF8.GetBytes(data));
             if (test == null)
             {
                 return null;

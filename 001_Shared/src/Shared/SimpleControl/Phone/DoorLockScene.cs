@@ -1053,7 +1053,7 @@ namespace Shared.SimpleControl.Phone
                 string pushMessageJson = messageJson(pushMessage);
                 try
                 {
-                    PushMessageResult result = JsonConvert.DeserializeObject<PushMessageResult>(requestWeb(pushMessageJson, "https://push.example/api/AddPushMessage"));
+                    PushMessageResult result = JsonConvert.DeserializeObject<PushMessageResult>(requestWeb(pushMessageJson, AppSettings.Get("DoorLockScene.PushApi", "https://push.example/api/") + "AddPushMessage"));
                     if (result.StateCode == "SUCCESS")
                     {
                         Application.RunOnMainThread(new Action(() =>

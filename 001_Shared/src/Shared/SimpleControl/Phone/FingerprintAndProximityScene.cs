@@ -715,7 +715,7 @@ namespace Shared.SimpleControl.Phone
                 {
                     // A null or unparsable reply throws into the catch below and is reported as a
                     // failed send.
-                    PushMessageResult pushMessageResult = JsonConvert.DeserializeObject<PushMessageResult>(requestWeb(messageJsonStr, "https://developer.example/api/AddPushMessage"));
+                    PushMessageResult pushMessageResult = JsonConvert.DeserializeObject<PushMessageResult>(requestWeb(messageJsonStr, AppSettings.Get("FingerprintAndProximityScene.PushApi", "https://developer.example/api/") + "AddPushMessage"));
                     if (pushMessageResult.StateCode == "SUCCESS")
                     {
                         Application.RunOnMainThread(delegate
@@ -826,7 +826,7 @@ namespace Shared.SimpleControl.Phone
                 string messageJsonStr = JsonConvert.SerializeObject(pushMessageEntity);
                 try
                 {
-                    string resutlJsonStr = requestWeb(messageJsonStr, "https://developer.example/api/GetOnePushMsg");
+                    string resutlJsonStr = requestWeb(messageJsonStr, AppSettings.Get("FingerprintAndProximityScene.PushApi", "https://developer.example/api/") + "GetOnePushMsg");
                     PushMessageResult pushMessageResult = JsonConvert.DeserializeObject<PushMessageResult>(resutlJsonStr);
                     if (pushMessageResult.StateCode == "SUCCESS")
                     {

@@ -210,7 +210,7 @@ namespace Shared.SimpleControl.Phone
 
                 // Device search goes to the limited broadcast address, so every gateway on the
                 // local network is asked, not one chosen IP.
-                CommonPage.FindGatewayChilrenIPAddress = "255.255.255.255";
+                CommonPage.FindGatewayChilrenIPAddress = AppSettings.Get("SystemHomePage.FindGatewayChilrenIPAddress", "255.255.255.255");
                 sysMiddleGatewayPageView.PageIndex = 0;
                 sysMiddleDevicePageView.PageIndex = 0;
                 sysMiddlePageView.PageIndex = 1;

@@ -1142,7 +1142,7 @@ namespace Shared.SimpleControl.Phone
 
                                                 //get cloud udpport 
                                                 Control control = new Control();
-                                                control.Send(new Target() { IPEndPoint = new IPEndPoint(IPAddress.Parse("203.0.113.1"), 9999), Command = Command.SendRemoteInfoToServer, SubnetID = 251, DeviceID = 251, AddData = sendBytes }, SendCount.Three, true);
+                                                control.Send(new Target() { IPEndPoint = new IPEndPoint(IPAddress.Parse(AppSettings.Get("SystemOnePortBus.RemoteServerIP", "203.0.113.1")), 9999), Command = Command.SendRemoteInfoToServer, SubnetID = 251, DeviceID = 251, AddData = sendBytes }, SendCount.Three, true);
                                                 //通过getcloududp 获得远控的udpport
                                                 byte[] resultBytes = control.UsefulBytes;
                                                 // A missing reply, or a zero first byte, counts as
@@ -1393,7 +1393,7 @@ namespace Shared.SimpleControl.Phone
 
                                         //get cloud udpport 
                                         Control control = new Control();
-                                        control.Send(new Target() { IPEndPoint = new IPEndPoint(IPAddress.Parse("203.0.113.1"), 9999), Command = Command.SendRemoteInfoToServer, SubnetID = 251, DeviceID = 251, AddData = sendBytes }, SendCount.Three, true);
+                                        control.Send(new Target() { IPEndPoint = new IPEndPoint(IPAddress.Parse(AppSettings.Get("SystemOnePortBus.RemoteServerIP", "203.0.113.1")), 9999), Command = Command.SendRemoteInfoToServer, SubnetID = 251, DeviceID = 251, AddData = sendBytes }, SendCount.Three, true);
                                         //通过getcloududp 获得远控的udpport
                                         byte[] resultBytes = control.UsefulBytes;
                                         if (resultBytes == null || resultBytes[0] == 0)

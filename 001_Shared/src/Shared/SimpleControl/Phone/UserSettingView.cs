@@ -636,7 +636,7 @@ namespace Shared.SimpleControl.Phone
             {
                 try
                 {
-                    string url = "http://updates.example/AppDownload/apk/app.json";
+                    string url = AppSettings.Get("UserSettingView.UpdateInfoUrl", "http://updates.example/AppDownload/apk/app.json");
                     WebClient MyWebClient = new WebClient();
                     var data = MyWebClient.DownloadData(url);
                     if (data != null)

@@ -88,7 +88,7 @@ namespace Shared.SimpleControl.Phone.Music
             MyWebClient mc = new MyWebClient();
             try
             {
-                SecurityElement se = SecurityElement.FromString(mc.DownloadString(url));
+                SecurityElement se = Shared.SecurityElementParser.FromString(mc.DownloadString(url));
                 SecurityElement els = se.SearchForChildByTag("device").SearchForChildByTag("serviceList");
                 foreach (SecurityElement el in els.Children)
                 {
@@ -415,12 +415,12 @@ namespace Shared.SimpleControl.Phone.Music
                         // The BrowseQueue reply nests the queue XML as escaped text. The loop
                         // walks down the first child at each level until it reaches a leaf, and
                         // that leaf's text is then parsed as a second document.
-                        SecurityElement usbPlayListSe = SecurityElement.FromString(usbPlayListStr);
+                        SecurityElement usbPlayListSe = Shared.SecurityElementParser.FromString(usbPlayListStr);
                         while (usbPlayListSe.Children != null)
                         {
                             usbPlayListSe = usbPlayListSe.Children[0] as SecurityElement;
                         }
-                        SecurityElement musicListSE = SecurityElement.FromString(usbPlayListSe.Text);
+                        SecurityElement musicListSE = Shared.SecurityElementParser.FromString(usbPlayListSe.Text);
                         SecurityElement musiclistList = musicListSE.SearchForChildByTag("Tracks");
                         foreach (SecurityElement track in musiclistList.Children)
                         {
@@ -430,7 +430,7 @@ namespace Shared.SimpleControl.Phone.Music
                             // first. Any & that is already escaped becomes "&amp;amp;", and its
                             // text then keeps the extra entity.
                             string metadataStr = track.SearchForTextOfTag("Metadata").Replace("&", "&amp;");
-                            SecurityElement metadataSe = SecurityElement.FromString(metadataStr);
+                            SecurityElement metadataSe = Shared.SecurityElementParser.FromString(metadataStr);
                             SecurityElement info = metadataSe.SearchForChildByTag("item");
                             mi.Title = info.SearchForTextOfTag("dc:title");
                             mi.Artist = info.SearchForTextOfTag("upnp:artist");
@@ -738,7 +738,7 @@ namespace Shared.SimpleControl.Phone.Music
                             // and the page opens empty.
                             getvTunerList = readRadioList(Shared.AppSettings.Get("VTunerUrl", "http://iriver.vtuner.com") + "/setupapp/iriver/asp/browsexml/loginXML.asp?mac=YOUR_VTUNER_MAC&dlang=eng");
                         }
-                        var vtunerChilden = SecurityElement.FromString(getvTunerList);
+                        var vtunerChilden = Shared.SecurityElementParser.FromString(getvTunerList);
                         foreach (var item in vtunerChilden.Children)
                         {
                             if (((SecurityElement)item).Tag == "Item")

@@ -258,7 +258,7 @@ namespace Shared.SimpleControl.Phone.Music
             try
             {
                 var xxxxxx = CurrentPlayList();
-                var _resultplaylist = SecurityElement.FromString(xxxxxx);
+                var _resultplaylist = Shared.SecurityElementParser.FromString(xxxxxx);
                 // The reply is descended through the first child at each level until a leaf is
                 // reached. That leaf's text is itself an XML document holding the queue, so it is
                 // parsed a second time on the next line.
@@ -266,7 +266,7 @@ namespace Shared.SimpleControl.Phone.Music
                 {
                     _resultplaylist = (_resultplaylist.Children[0] as SecurityElement);
                 }
-                var _Trlist = SecurityElement.FromString(_resultplaylist.Text);
+                var _Trlist = Shared.SecurityElementParser.FromString(_resultplaylist.Text);
                 var _TrlistSongs = _Trlist.SearchForChildByTag("Tracks").Children;
                 foreach (SecurityElement item in _TrlistSongs)
                 {
@@ -296,7 +296,7 @@ namespace Shared.SimpleControl.Phone.Music
                             // The XML declaration is stripped before parsing, and ampersands are
                             // re-escaped the same way as the URL.
                             xml = xml.Replace("<?xml version=\"1.0\" encoding=\"UTF-8\"?>", "").Replace("&", "&amp;amp;"); ;
-                            var Meatadata = SecurityElement.FromString(xml).SearchForChildByTag("item");
+                            var Meatadata = Shared.SecurityElementParser.FromString(xml).SearchForChildByTag("item");
                             info.Title = Meatadata.SearchForTextOfTag("dc:title");
                             info.Artist = Meatadata.SearchForTextOfTag("upnp:artist");
                             info.Album = Meatadata.SearchForTextOfTag("upnp:album");

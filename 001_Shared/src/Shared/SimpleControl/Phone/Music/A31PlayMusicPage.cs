@@ -482,7 +482,7 @@ namespace Shared.SimpleControl.Phone.Music
                         // in the empty catch, which leaves the list empty.
                         string nowPlaymusicList = getCurrentPlayList();
                         A31MusicModel.Current.CurrentPlayMusicInfoList = new List<MusicInfo>();
-                        SecurityElement securityElement = SecurityElement.FromString(nowPlaymusicList);
+                        SecurityElement securityElement = Shared.SecurityElementParser.FromString(nowPlaymusicList);
                         // Walks down the first child at each level to the deepest element. Its
                         // text carries the queue document as a string, so that text is parsed
                         // again below.
@@ -491,10 +491,10 @@ namespace Shared.SimpleControl.Phone.Music
                             securityElement = securityElement.Children[0] as SecurityElement;
                         }
 
-                        PlayListName = SecurityElement.FromString(securityElement.Text).SearchForChildByTag("ListName").Text;
-                        String sourceName = SecurityElement.FromString(securityElement.Text).SearchForChildByTag("ListInfo").SearchForTextOfTag("SourceName");
+                        PlayListName = Shared.SecurityElementParser.FromString(securityElement.Text).SearchForChildByTag("ListName").Text;
+                        String sourceName = Shared.SecurityElementParser.FromString(securityElement.Text).SearchForChildByTag("ListInfo").SearchForTextOfTag("SourceName");
 
-                        foreach (SecurityElement item in SecurityElement.FromString(securityElement.Text).SearchForChildByTag("Tracks").Children)
+                        foreach (SecurityElement item in Shared.SecurityElementParser.FromString(securityElement.Text).SearchForChildByTag("Tracks").Children)
                         {
                             MusicInfo m = new MusicInfo();
                             m.URL = item.SearchForTextOfTag("URL").Replace("&", "&amp;amp;");
@@ -517,7 +517,7 @@ namespace Shared.SimpleControl.Phone.Music
                                     // as an element. Ampersands are escaped in the same way as the
                                     // URL above.
                                     Metadata = Metadata.Replace("<?xml version=\"1.0\" encoding=\"UTF-8\"?>", "").Replace("&", "&amp;amp;");
-                                    SecurityElement itemTracks = SecurityElement.FromString(Metadata).SearchForChildByTag("item");
+                                    SecurityElement itemTracks = Shared.SecurityElementParser.FromString(Metadata).SearchForChildByTag("item");
                                     m.Title = itemTracks.SearchForTextOfTag("dc:title");
                                     m.Artist = itemTracks.SearchForTextOfTag("upnp:artist");
                                     m.Album = itemTracks.SearchForTextOfTag("upnp:album");

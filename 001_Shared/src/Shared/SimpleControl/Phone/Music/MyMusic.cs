@@ -1689,7 +1689,7 @@ namespace Shared.SimpleControl.Phone.Music
                 // it was.
                 var b = publicWebClient.UploadData(new Uri($@"http://{a31MusicModel.IPAddress}:{a31MusicModel.Port}/upnp/control/rendertransport1"), @"POST", Encoding.UTF8.GetBytes(@"<?xml version=""1.0"" encoding=""utf-8"" standalone=""yes""?><s:Envelope s:encodingStyle=""http://schemas.xmlsoap.org/soap/encoding/"" xmlns:s=""http://schemas.xmlsoap.org/soap/envelope/""><s:Body><u:GetInfoEx xmlns:u=""urn:schemas-upnp-org:service:AVTransport:1""><InstanceID>0</InstanceID></u:GetInfoEx></s:Body></s:Envelope>"));
                 a31MusicModel.LastDateTime = DateTime.Now;
-                var securityElement = SecurityElement.FromString(Encoding.UTF8.GetString(b)).SearchForChildByTag("s:Body").SearchForChildByTag("u:GetInfoExResponse");
+                var securityElement = Shared.SecurityElementParser.FromString(Encoding.UTF8.GetString(b)).SearchForChildByTag("s:Body").SearchForChildByTag("u:GetInfoExResponse");
 
                 if ("PLAYING" == securityElement.SearchForTextOfTag("CurrentTransportState"))
                 {
@@ -1722,7 +1722,7 @@ namespace Shared.SimpleControl.Phone.Music
                 }
                 else
                 {
-                    var trackDataSecurityElement = SecurityElement.FromString(trackMetaData.Replace(@"<?xml version=""1.0"" encoding=""UTF-8""?>",
+                    var trackDataSecurityElement = Shared.SecurityElementParser.FromString(trackMetaData.Replace(@"<?xml version=""1.0"" encoding=""UTF-8""?>",
                         "").Replace("&", "&amp;amp;")).SearchForChildByTag("item");
                     a31MusicModel.A31PlayStatus.Title = trackDataSecurityElement.SearchForTextOfTag("dc:title");
                     a31MusicModel.A31PlayStatus.Artist = trackDataSecurityElement.SearchForTextOfTag("upnp:artist");

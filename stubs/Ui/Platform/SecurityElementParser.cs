@@ -1,8 +1,6 @@
-// Proposal (not compiled here; see the MUSIC report): stand-in for the Mono runtime's XML parsing behind
-// System.Security.SecurityElement.FromString. On .NET, SecurityElement.FromString always returns null, so the
-// music pages (17 calls in A31MusicSourcePage, A31PlayList, A31PlayMusicPage, MyMusic, A31vTuner) read nothing.
-// This builds a real System.Security.SecurityElement tree: tags and attributes as written, text kept escaped
-// (the Text getter and SearchForTextOfTag unescape it once, as on Mono), whitespace-only text ignored.
+// Stand-in for the XML parsing behind System.Security.SecurityElement.FromString that the app ran on: on .NET it
+// always returns null, so the music pages read nothing. This builds a real SecurityElement tree: tags and attributes
+// as written, text kept escaped (Text and SearchForTextOfTag unescape it once), whitespace-only text ignored.
 using System.Collections.Generic;
 using System.Security;
 using System.Text;
