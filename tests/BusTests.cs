@@ -110,7 +110,15 @@ namespace Tests
 				WaitFor(() => CommonPage.DeviceLoopList.Count > 0);
 				var loop = CommonPage.DeviceLoopList.Single(d => d.SubnetID == 1 && d.DeviceID == 10 && d.LoopID == 3);
 				Assert.Equal("Bedroom", loop.Name);
+				// A floor heat module names its channel in UTF-16, as CommonPage reads it.
+				Assert.NotNull(Send(Command.ReadDeviceLoopInfo, 1, 33, (byte)((int)DeviceType.FoolHeat / 256), (byte)((int)DeviceType.FoolHeat % 256), 1));
+				WaitFor(() => CommonPage.DeviceLoopList.Exists(d => d.SubnetID == 1 && d.DeviceID == 33));
+				Assert.StartsWith("Kitchen f", CommonPage.DeviceLoopList.Find(d => d.SubnetID == 1 && d.DeviceID == 33).Name);
 				Assert.Equal(8, Send(Command.ReadDeviceMac, 1, 1).Length);
+				// The gateway page reads the remote server addresses: main and alternative, IP and port each.
+				var server = Send(Command.ReadGatewayServerIP, 1, 1);
+				Assert.Equal(12, server.Length);
+				Assert.Equal(9999, server[4] * 256 + server[5]);
 			}
 			finally
 			{
@@ -146,6 +154,60 @@ namespace Tests
 			Assert.Equal(2, Send(Command.ReadACMode, 1, 30, 1)[10]);
 			// An AC panel takes single keys: 3 = power.
 			Assert.Equal(new byte[] { 3, 1, 1 }, Send(Command.InstructionPanelKey, 1, 31, 3, 1, 1));
+			// The AC page asks the panel's unit: 0 = Celsius.
+			Assert.Equal(new byte[] { 0 }, Send(Command.ReadPanelTempType, 1, 30));
+		}
+
+		[Fact] // job 33: the gateway's MQTT setting, as SystemMqttGatewaySetting writes it
+		public void MqttGateway_ModelInfoWritten()
+		{
+			byte[] before = Send(Command.ReadGateWayModelInfo, 1, 1);
+			byte[] data = new byte[60];
+			data[0] = 3;
+			Encoding.ASCII.GetBytes("bus@example.com", 0, 15, data, 1);
+			try
+			{
+				Assert.Equal(new byte[] { 0xF8 }, Send(Command.SetGateWayModelInfo, 1, 1, data));
+				Assert.Equal(data, Send(Command.ReadGateWayModelInfo, 1, 1));
+			}
+			finally
+			{
+				Send(Command.SetGateWayModelInfo, 1, 1, before);
+			}
+		}
+
+		[Fact] // job 34: local connection encryption
+		public void LocalEncryption_LockedGatewayStillControlled()
+		{
+			byte[] on = new byte[17];
+			on[0] = 1;
+			Encoding.ASCII.GetBytes("2222222222222222", 0, 16, on, 1);
+			string oldKey = UserConfig.Instance.LocalEncryptKey;
+			Assert.Equal(new byte[] { 0xF8 }, Send(Command.SetGateWayLocalEncryption, 1, 1, on));
+			try
+			{
+				// The phone has the key (LocalConnectionSettingsPage) but sends in clear: the gateway answers "Locked",
+				// the app turns encryption on and its next try is answered.
+				UserConfig.Instance.LocalEncryptKey = "2222222222222222";
+				Assert.Equal(45, Send(Command.SetSingleLight, 1, 10, 3, 45, 0, 0)[2]);
+				Assert.True(BusSocket.IsLocalEncrypt);
+				Assert.Equal(45, Level(1, 10, 3));
+			}
+			finally
+			{
+				Send(Command.SetGateWayLocalEncryption, 1, 1, 0);
+				BusSocket.IsLocalEncrypt = false;
+				UserConfig.Instance.LocalEncryptKey = oldKey;
+			}
+		}
+
+		[Fact] // job 18
+		public void Thermostat_HostRead()
+		{
+			// The host page asks host 0: the module file the installer's search saved carries no host number.
+			var r = Send(Command.ReadThermostatHost, 1, 35, 0);
+			Assert.Equal(0, r[0]);
+			Assert.Equal(53, r.Length);
 		}
 
 		[Fact] // job 17

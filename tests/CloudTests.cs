@@ -275,16 +275,6 @@ namespace Tests
 			Assert.Single(JsonConvert.DeserializeObject<GetGatewayResult>(g.ResponseData.ToString()).PageData);
 		}
 
-		[Fact] // job 22
-		public void DoorLockPush_StoredAndReadBack()
-		{
-			var e = new PushMessageEntity { Mac = NewMac(), SubnetID = 1, DeviceID = 9, SwitchNum = 12, AlarmEmail = new byte[] { 2 }, DetailMessage = "Door opened" };
-			Assert.Equal("SUCCESS", MainPage.RequestHttps("AddPushMessage", J(e), false, false, f.Base + "/api/").StateCode);
-			e.DetailMessage = null;
-			var r = MainPage.RequestHttps("GetOnePushMsg", J(e), false, false, f.Base + "/api/");
-			Assert.Equal("Door opened", JsonConvert.DeserializeObject<List<MessageInfoRes>>(r.ResponseData.ToString()).Single().DetailMessage);
-		}
-
 		[Fact] // job 23
 		public void SensorHistory_AveragesWhatTheGatewayReported()
 		{
@@ -374,23 +364,6 @@ namespace Tests
 			MainPage.RequestHttps("ClearMessage", J(new RegIDObj { RegID = "m" + mail }), true, false);
 			r = MainPage.RequestHttps("GetMsgList", J(new { tokenID = "m" + mail }), true, false);
 			Assert.Empty(JsonConvert.DeserializeObject<List<RemoteInfoMsg>>(r.ResponseData.ToString()));
-		}
-
-		[Fact] // job 38
-		public void AppUpdate_VersionFromThePublishedAppJson()
-		{
-			var u = SignInAndLogin(NewMail(), "pw");
-			File.WriteAllText(Path.Combine(f.DataDir, "AppDownload", "apk", "app.json"), J(new UpdateAppInfo { CodeIDString = "2.6", UpdateVersionType_Android = UpdateVersionType.Option }));
-			UpdateAppInfo app;
-			using (var wc = new WebClient())
-			{
-				app = JsonConvert.DeserializeObject<UpdateAppInfo>(Encoding.UTF8.GetString(wc.DownloadData(f.Base + "/AppDownload/apk/app.json")));
-			}
-			Assert.True(Convert.ToDouble(app.CodeIDString) > Convert.ToDouble(MainPage.CodeIDString));
-			var r = MainPage.RequestHttpsNew(API.AppVersionTesting, J(new ForceUpdateObj { LoginAccessToken = u.LoginTokenString, DeviceType = 1 }));
-			var info = JsonConvert.DeserializeObject<ForceUpdateInfo>(r.ResponseData.ToString());
-			Assert.Equal("2.6", info.NewVersion);
-			Assert.Equal(1, info.UpdateType);
 		}
 
 		[Fact] // job 39

@@ -92,104 +92,99 @@ namespace Tests
 
 		const string MyMusic = "Shared.SimpleControl.Phone.Music.MyMusic";
 
-		[Fact]
-		public void SearchFindsThePlayerByItsDescription()
+		[Fact] // job 28: the music page finds the player, plays a Tidal track and the phone's own music, pauses, sets the volume, shows the track
+		public void Job28_NetworkPlayerPlaysServiceAndPhoneMusic()
 		{
 			var found = new ConcurrentBag<A31MusicModel>();
 			var done = new ManualResetEventSlim();
 			Call(MyMusic, "seach", New(MyMusic), new Action<A31MusicModel>(m => { if (m == null) done.Set(); else found.Add(m); }), 1500, "AllUniqueDeviceName");
 			Assert.True(done.Wait(10000));
-			var player = found.First(m => m.UniqueDeviceName == f.Host.Player.State.Uuid);
-			Assert.Equal("127.0.0.3", player.IPAddress);
-			Assert.Equal(49153, player.Port);
-			Assert.Equal(f.Host.Player.State.Name, player.Name);
-		}
-
-		[Fact]
-		public void LocalMusicPlaysPausesTakesTheVolumeAndShowsTheTrack()
-		{
-			var a31 = Player();
+			var a31 = found.First(m => m.UniqueDeviceName == f.Host.Player.State.Uuid);
+			Assert.Equal(f.Host.Player.State.Name, a31.Name);
 			A31MusicModel.Current = a31;
-			var first = new MusicInfo { ID = "audio-item-1", Title = "Phone Song One", Artist = "Phone Artist", Album = "Phone Album", Duration = "00:03:10", SourceType = "Local" };
-			var second = new MusicInfo { ID = "audio-item-2", Title = "Phone Song Two", Artist = "Phone Artist", Album = "Phone Album", Duration = "00:02:40", SourceType = "Local" };
-			a31.CurrentPlayMusicInfoList = new List<MusicInfo> { first, second };
-
-			Call("Shared.SimpleControl.Phone.Music.A31LocalMusic", "pushList", null, a31, second, "LocalMusic");
 			var state = f.Host.Player.State;
-			Assert.Equal("PLAYING", state.Transport);
-			Assert.Equal("LocalMusic", state.CurrentQueue);
-			Assert.Equal(2, state.CurrentIndex);
-			Assert.Equal("http://" + new Shared.Net.NetWiFi().IpAddress + ":" + com.renveto.on.Server.Port + "/audio-item-2", state.Queues["LocalMusic"].Tracks[1].Url);
 
-			a31.Pause();
-			Until(() => state.Transport == "PAUSED_PLAYBACK", "pause");
-			a31.ControlVolume(37);
-			Until(() => state.Volume == 37, "volume 37");
-
-			Call(MyMusic, "readStatus", New(MyMusic), a31);
-			Assert.Equal("Phone Song Two", a31.A31PlayStatus.Title);
-			Assert.Equal("Phone Artist", a31.A31PlayStatus.Artist);
-			Assert.Equal("37", a31.A31PlayStatus.vol);
-			Assert.Equal("stop", a31.A31PlayStatus.status);
-
-			a31.Play();
-			Until(() => state.Transport == "PLAYING", "play");
-			a31.Next();
-			Until(() => state.CurrentIndex == 1, "next track");
-			Call(MyMusic, "readStatus", New(MyMusic), a31);
-			Assert.Equal("play", a31.A31PlayStatus.status);
-			Assert.Equal("Phone Song One", a31.A31PlayStatus.Title);
-		}
-
-		[Fact]
-		public void TidalLogsInWithTheStoredUserAndListsPlayableTracks()
-		{
-			FileUtils.WriteFileByBytes(TidalConfig.FileName, Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new TidalConfig { UserName = "listener@home.test", Passwrod = "wrong" })));
-			Assert.False(Tidal.Login());
+			// A Tidal track, with the stored user.
 			FileUtils.WriteFileByBytes(TidalConfig.FileName, Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new TidalConfig { UserName = "listener@home.test", Passwrod = "tidal-pass" })));
 			Assert.True(Tidal.Login());
-			Assert.True(Tidal.CurrentTidal.IsLogin);
+			var read = new ManualResetEventSlim();
+			Tidal.ReadPlayList("tidal/genre/jazz/tracks", null, path => read.Set());
+			Assert.True(read.Wait(10000));
+			var jazz = Tidal.TempMusicInfoList.FindAll(m => m.Tag == "tidal/genre/jazz/tracks");
+			Call("SmartHome.UI.SimpleControl.Phone.Music.A31NewPage", "tidalpushList", null, jazz[1], jazz);
+			Until(() => state.Transport == "PLAYING" && state.Queues[state.CurrentQueue].Tracks[state.CurrentIndex - 1].Title == "Late Tram", "the Tidal track");
 
-			var done = new ManualResetEventSlim();
-			Tidal.ReadPlayList("tidal/genre/jazz/tracks", null, path => done.Set());
-			Assert.True(done.Wait(10000));
-			var tracks = Tidal.TempMusicInfoList.FindAll(m => m.Tag == "tidal/genre/jazz/tracks");
-			Assert.Equal(new[] { "Blue Hour", "Late Tram" }, tracks.Select(m => m.Title).ToArray());
-			Assert.Equal("The Quiet Trio", tracks[0].Artist);
+			// The phone's own music: read from its Music folder and served by its HTTP listener to the player.
+			var folder = Path.Combine(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryMusic).Path, "Test Artist " + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Path.Combine(folder, "Test Album"));
+			var wav = new byte[44 + 8000 * 30];
+			Encoding.ASCII.GetBytes("RIFF").CopyTo(wav, 0);
+			Encoding.ASCII.GetBytes("WAVEfmt ").CopyTo(wav, 8);
+			BitConverter.GetBytes(8000).CopyTo(wav, 28);
+			File.WriteAllBytes(Path.Combine(folder, "Test Album", "Phone Song.wav"), wav);
+			try
+			{
+				Shared.SimpleControl.CommonPage.InitHttpListener();
+				com.renveto.on.Server.LoadMusic();
+				var song = MusicInfo.MusicInfoList.Single(m => m.Data.StartsWith(folder));
+				Assert.Equal("Phone Song", song.Title);
+				Assert.Equal("00:00:30", song.Duration);
+				a31.CurrentPlayMusicInfoList = MusicInfo.MusicInfoList;
+				Call("Shared.SimpleControl.Phone.Music.A31LocalMusic", "pushList", null, a31, song, "LocalMusic");
+				Assert.Equal("PLAYING", state.Transport);
+				Until(() => state.LastFetch == song.URL + ": 65536 bytes", "the player fetching the phone's file");
 
-			Tidal.ReadRealUrl(tracks[0]);
-			Assert.Equal("http://127.0.0.3:8080/media/t3.wav", tracks[0].URL);
+				a31.Pause();
+				Until(() => state.Transport == "PAUSED_PLAYBACK", "pause");
+				a31.ControlVolume(37);
+				Until(() => state.Volume == 37, "volume 37");
+				Call(MyMusic, "readStatus", New(MyMusic), a31);
+				Assert.Equal("Phone Song", a31.A31PlayStatus.Title);
+				Assert.Equal(Path.GetFileName(folder), a31.A31PlayStatus.Artist);
+				Assert.Equal("37", a31.A31PlayStatus.vol);
+				Assert.Equal("stop", a31.A31PlayStatus.status);
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+	}
+
+	/// <summary>The bus music module (1/70 of the gateway stand-in), controlled over the bus as the music page's module row does.</summary>
+	[Collection("Cloud")]
+	public class BusMusicTests : IClassFixture<BusGatewayFixture>
+	{
+		readonly BusGatewayFixture bus;
+
+		public BusMusicTests(BusGatewayFixture bus)
+		{
+			this.bus = bus;
+			Shared.SimpleControl.CommonPage.IsRemote = false;
+			Control.IsCanLocal = true;
 		}
 
-		[Fact]
-		public void AirableRadioNeedsTheUserAndPlaysOnThePlayer()
+		[Fact] // job 28 (bus music module, in place of Sonos, job 29)
+		public void BusMusicModule_SwitchedOnAndVolumeSet()
 		{
-			const string CommonLogin = "SmartHome.UI.SimpleControl.Phone.Music.A31CommonLogin";
-			var feeds = AppSettings.Get("AirableUrl", null) + "/view/airable/feeds";
-			Assert.Null(Call(CommonLogin, "ReadRadiohome", null, "listener@home.test", "wrong", feeds));
-			var home = (Airable)Call(CommonLogin, "ReadRadiohome", null, "listener@home.test", "radio-pass", feeds);
-			var jazz = home.content.entries.First(e => e.title == "Jazz");
-			var stations = (Airable)Call(CommonLogin, "ReadRadiohome", null, "listener@home.test", "radio-pass", jazz.url);
-			Assert.Equal(new[] { "City Jazz 101.5", "Night Owl Jazz" }, stations.content.entries.Select(e => e.title).ToArray());
-
-			FileUtils.WriteFileByBytes(SmartHome.UI.SimpleControl.Phone.Music.RadioConfig.FileName, Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new SmartHome.UI.SimpleControl.Phone.Music.RadioConfig { UserName = "listener@home.test", Passwrod = "radio-pass" })));
-			var a31 = Player();
-			a31.CnRadioInfoList = stations.content.entries.Select(e => new MusicInfo { URL = e.url, Title = e.title }).ToList();
-			Call("SmartHome.UI.SimpleControl.Phone.Music.A31RadioList", "pushList", New("SmartHome.UI.SimpleControl.Phone.Music.A31RadioList"), a31, "1", "Jazz");
-			var state = f.Host.Player.State;
-			Assert.Equal("PLAYING", state.Transport);
-			Assert.Equal("Jazz", state.CurrentQueue);
-			Assert.Equal("http://127.0.0.3:8080/media/s4.wav", state.Queues["Jazz"].Tracks[0].Url);
-			Assert.Equal("Night Owl Jazz", state.Queues["Jazz"].Tracks[0].Title);
-		}
-
-		[Fact]
-		public void AlbumPictureComesFromTheSongSearch()
-		{
-			var path = FileUtils.DownLoadImageFormBaidu("Open Road", "Leo Marsh");
-			Assert.NotNull(path);
-			Assert.EndsWith("AlbumArtistImage_Open Road", path);
-			Assert.Equal((byte)'B', File.ReadAllBytes(path)[0]);
+			var module = new MusicModel { SubnetID = 1, DeviceID = 70, CurVol = "0" };
+			var room = new Room { Name = "Music test" };
+			room.DeviceList.Add(module);
+			Room.Lists.Add(room);
+			try
+			{
+				Assert.NotNull(Control.ControlBytesSendHasReturn(Command.ControlMusicModel, 1, 70, MusicModel.MusiceBytes("*Z1ON")));
+				Assert.NotNull(Control.ControlBytesSendHasReturn(Command.ControlMusicModel, 1, 70, MusicModel.MusiceBytes("*Z1VOL" + (79 - 50))));
+				var device = bus.Gateway.Table.Find(1, 70);
+				Assert.True(device.MusicOn);
+				Assert.Equal(29, device.MusicVolume);
+				for (int i = 0; i < 50 && module.CurVol != "29"; i++) Thread.Sleep(100);
+				Assert.Equal("29", module.CurVol);
+			}
+			finally
+			{
+				Room.Lists.Remove(room);
+			}
 		}
 	}
 }

@@ -83,7 +83,7 @@ namespace BusGateway
 				{
 					if (!AppEndPoints.Any(e => e.Equals(from))) AppEndPoints.Add(from);
 				}
-				try { Handle(data, reply => SendUdp(sock, reply, from)); }
+				try { HandleUdp(data, reply => SendUdp(sock, reply, from)); }
 				catch (Exception e) { Console.WriteLine("error: " + e.Message); }
 			}
 		}
@@ -99,8 +99,53 @@ namespace BusGateway
 		{
 			IPEndPoint[] list;
 			lock (AppEndPoints) list = AppEndPoints.ToArray();
-			foreach (var e in list) SendUdp(socket, frame, e);
+			string key = LocalKey();
+			foreach (var e in list) SendUdp(socket, key == null ? frame : Aes(frame, key, true), e);
 			RemotePublish?.Invoke(frame);
+		}
+
+		/// <summary>The local encryption key while the gateway has it on (SetGateWayLocalEncryption: enable byte, then 16 key
+		/// characters), else null.</summary>
+		string LocalKey()
+		{
+			string v = null;
+			var g = Table.Devices.FirstOrDefault(d => d.Settings.TryGetValue("GateWayLocalEncryption", out v));
+			byte[] b = g == null ? null : Hex(v);
+			return b != null && b.Length >= 17 && b[0] == 1 ? Encoding.ASCII.GetString(b, 1, 16) : null;
+		}
+
+		static byte[] Aes(byte[] data, string key, bool encrypt)
+		{
+			using (var aes = System.Security.Cryptography.Aes.Create())
+			{
+				aes.Key = aes.IV = Encoding.UTF8.GetBytes(key);
+				using (var t = encrypt ? aes.CreateEncryptor() : aes.CreateDecryptor())
+					return t.TransformFinalBlock(data, 0, data.Length);
+			}
+		}
+
+		/// <summary>A UDP datagram: with local encryption on, a clear frame gets "Locked", one the key does not open gets
+		/// "Password error" (as Packet reads them), and the answers go encrypted.</summary>
+		void HandleUdp(byte[] datagram, Action<byte[]> reply)
+		{
+			string key = LocalKey();
+			if (key == null)
+			{
+				Handle(datagram, reply);
+				return;
+			}
+			byte[] clear = null;
+			bool isClear = datagram.Length >= 14 && Encoding.ASCII.GetString(datagram, 4, 10) == "HDLMIRACLE";
+			if (!isClear)
+				try { clear = Aes(datagram, key, false); } catch { }
+			if (clear == null || clear.Length < 14 || Encoding.ASCII.GetString(clear, 4, 10) != "HDLMIRACLE")
+			{
+				var notice = new List<byte>(Address.GetAddressBytes());
+				notice.AddRange(Encoding.ASCII.GetBytes("HDLMIRACLE" + (isClear ? "Locked" : "Password error")));
+				reply(notice.ToArray());
+				return;
+			}
+			Handle(clear, r => reply(Aes(r, key, true)));
 		}
 
 		/// <summary>Handles one datagram (UDP or MQTT); reply gets each answer frame.</summary>
@@ -327,7 +372,9 @@ namespace BusGateway
 			b[0] = (byte)((int)l.RealType / 256);
 			b[1] = (byte)((int)l.RealType % 256);
 			b[2] = l.LoopID;
-			Array.Copy(Name20(l.Name), 0, b, 3, 20);
+			// Floor heat modules carry the name in UTF-16 (as CommonPage reads it), the others in single bytes.
+			byte[] name = l.RealType == DeviceType.FoolHeat ? Encoding.Unicode.GetBytes(l.Name ?? "") : Name20(l.Name);
+			Array.Copy(name, 0, b, 3, Math.Min(20, name.Length));
 			extra.CopyTo(b, 23);
 			return b;
 		}
@@ -525,6 +572,10 @@ namespace BusGateway
 						Answer(d, f, ack, p.Length >= 3 ? new byte[] { p[0], (byte)value, loopID } : new byte[] { p[0], (byte)value }, reply);
 						break;
 					}
+				case Command.ReadPanelTempType:
+					// 0 = Celsius (the panel's unit, setting PanelTempType), else Fahrenheit.
+					Answer(d, f, ack, new byte[] { d.Settings.TryGetValue("PanelTempType", out var unit) ? Hex(unit)[0] : (byte)0 }, reply);
+					break;
 				case Command.ReadPanleTemp:
 					if (p.Length < 1 || (l = d.FindLoop(p[0])) == null) return;
 					Answer(d, f, ack, new byte[] { p[0], (byte)l.Level }, reply);

@@ -2,7 +2,8 @@
 // ResponsePack {StateCode "SUCCESS"|code, ErrorInfo, ResponseData}), the home/gateway API (CLOUD-Z,
 // <host>/ProposedProductionApi/App|ZigbeeUsers/<Method>, reply ResponsePackNew {StateCode "Success"|code,
 // ResponseData}), the door-lock push API (<host>/api/AddPushMessage, GetOnePushMsg) and the app-update
-// files (<host>/AppDownload/apk/app.json, app.apk). Served with System.Net.HttpListener on 127.0.0.1.
+// files (<host>/AppDownload/apk/app.json, app.apk), and the push service the phones' push SDK asks for the
+// notifications sent to them (GET <host>/push/<registration id>, a JSON list of texts). Served with System.Net.HttpListener on 127.0.0.1.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -114,6 +115,16 @@ namespace CloudServer
 						outBytes = Json(new { StateCode = r.State ?? "SUCCESS", ErrorInfo = r.Error, ResponseData = r.Data });
 					}
 				}
+				else if (segs.Length == 2 && segs[0] == "push" && req.HttpMethod == "GET")
+				{
+					// The push service: a phone's push SDK fetches (and so receives) the notifications sent to its registration id.
+					lock (store.Lock)
+					{
+						store.D.PushQueue.Remove(segs[1], out var queue);
+						store.Save();
+						outBytes = Json(queue ?? new List<string>());
+					}
+				}
 				else if (segs.Length == 3 && segs[0] == "AppDownload" && req.HttpMethod == "GET")
 				{
 					var f = Path.Combine(store.Dir, "AppDownload", Path.GetFileName(segs[1]), Path.GetFileName(segs[2]));
@@ -140,7 +151,7 @@ namespace CloudServer
 				status = 500;
 				outBytes = new byte[0];
 			}
-			Console.WriteLine("[http] " + req.HttpMethod + " " + path + " -> " + status + " " + (outBytes.Length < 300 && contentType.StartsWith("application/json") ? Encoding.UTF8.GetString(outBytes) : outBytes.Length + " bytes"));
+			if (!path.StartsWith("/push/") || outBytes.Length > 2) Console.WriteLine("[http] " + req.HttpMethod + " " + path + " -> " + status + " " + (outBytes.Length < 300 && contentType.StartsWith("application/json") ? Encoding.UTF8.GetString(outBytes) : outBytes.Length + " bytes"));
 			try
 			{
 				ctx.Response.StatusCode = status;
@@ -289,7 +300,7 @@ namespace CloudServer
 					var a = store.AccountByName(S(o, "Account"));
 					if (a == null) return Fail("NoExist", "The account does not exist.");
 					if (!string.Equals(a.PasswordMd5, S(o, "Password"), StringComparison.OrdinalIgnoreCase)) return Fail("PasswordError", "The password is incorrect.");
-					return Ok(new { UserId = a.Id, MainUserId = a.Id, UserType = 1, AllVisionRegisterDevUserNameGuid = "", EmqServerId = a.EmqServerId });
+					return Ok(new { UserId = a.Id, MainUserId = a.Id, UserType = 1, AllVisionRegisterDevUserNameGuid = a.AllVisionRegisterDevUserNameGuid ?? "", EmqServerId = a.EmqServerId });
 				}
 
 				case "AddPushMessage":
@@ -462,6 +473,8 @@ namespace CloudServer
 					foreach (var r in a.RegIds)
 					{
 						store.D.Messages.Add(new MessageRec { MsgID = store.D.NextMsgId++, RegID = r.RegID, Msg = text, MsgType = type, MsgTime = now });
+						if (!store.D.PushQueue.TryGetValue(r.RegID, out var queue)) store.D.PushQueue[r.RegID] = queue = new List<string>();
+						queue.Add(text);
 						n++;
 					}
 				}

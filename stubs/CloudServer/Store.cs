@@ -19,6 +19,8 @@ namespace CloudServer
 		public int Company;
 		public string EmqServerId;
 		public string MqttPwd;
+		/// <summary>The account's user at the video-intercom service (given at Login; empty = none, set it in cloud.json).</summary>
+		public string AllVisionRegisterDevUserNameGuid;
 		public DateTime CreatedUtc;
 		public List<RegIdRec> RegIds = new List<RegIdRec>();
 	}
@@ -121,6 +123,8 @@ namespace CloudServer
 		public List<SharedTokenRec> SharedTokens = new List<SharedTokenRec>();
 		public List<BackupRec> Backups = new List<BackupRec>();
 		public List<MessageRec> Messages = new List<MessageRec>();
+		/// <summary>Notifications the push service has not yet delivered, per phone (push registration id).</summary>
+		public Dictionary<string, List<string>> PushQueue = new Dictionary<string, List<string>>();
 		public List<SensorRec> Sensors = new List<SensorRec>();
 		public List<JObject> Timers = new List<JObject>();
 		public List<PushRuleRec> PushRules = new List<PushRuleRec>();
@@ -143,8 +147,10 @@ namespace CloudServer
 			D = File.Exists(file) ? JsonConvert.DeserializeObject<StoreData>(File.ReadAllText(file)) : new StoreData();
 			if (D.EmqServers.Count == 0)
 			{
-				// The one region this machine has: the broker of this process.
+				// The regions this machine has: both are the broker of this process (by address and by name),
+				// so an account can move between them (ConfirmSelectEmqRegion).
 				D.EmqServers.Add(new EmqServerRec { Id = "1", Name = "Local", EmqDomainOrIp = "127.0.0.1" });
+				D.EmqServers.Add(new EmqServerRec { Id = "2", Name = "Localhost", EmqDomainOrIp = "localhost" });
 			}
 			Save();
 		}

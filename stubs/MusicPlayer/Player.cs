@@ -575,7 +575,8 @@ namespace MusicPlayer
 				t.Title = WebUtility.HtmlDecode (Tag (t.Metadata, "dc:title") ?? "");
 				t.Artist = WebUtility.HtmlDecode (Tag (t.Metadata, "upnp:artist") ?? "");
 				t.Album = WebUtility.HtmlDecode (Tag (t.Metadata, "upnp:album") ?? "");
-				// duration "h:mm:ss(.f)" or milliseconds; a stream of the catalogue's media with none takes the catalogue's
+				// duration "h:mm:ss(.f)" or milliseconds; a stream of the catalogue's media has its own length (the catalogue's),
+				// as a player takes it from the stream (the pages send a placeholder duration="1000")
 				var duration = Regex.Match (t.Metadata, "duration=\"([^\"]*)\"").Groups [1].Value;
 				long ms = 0;
 				if (duration.Contains (':') && TimeSpan.TryParse (duration, out var span))
@@ -583,7 +584,7 @@ namespace MusicPlayer
 				else if (long.TryParse (duration, out var number))
 					ms = number;
 				var media = Regex.Match (t.Url, "/media/([^/.]+)\\.wav$");
-				if (ms == 0 && media.Success && catalogue.Track (media.Groups [1].Value) != null)
+				if (media.Success && catalogue.Track (media.Groups [1].Value) != null)
 					ms = Catalogue.Seconds (catalogue.Track (media.Groups [1].Value).duration) * 1000L;
 				t.Duration = Clock (ms);
 				queue.Tracks.Add (t);

@@ -78,6 +78,8 @@ namespace MusicPlayer
 			if (path.StartsWith ("view/"))
 				return View (path, query, authorization);
 			var user = TokenOf (authorization);
+			if (user == null && path.StartsWith ("tidal/") && path != "tidal/login")
+				user = ""; // an unknown or expired token: the Tidal views ask for a login (below), as for a token without one
 			if (user == null)
 				return Reply.Json (new { message = "authorization required" }, 401);
 			if (path == "tidal/login") {
@@ -86,7 +88,7 @@ namespace MusicPlayer
 				tokens [user] = query ["username"];
 				return Reply.Json (new { id = new [] { "tidal", "login", query ["username"] }, title = "TIDAL" });
 			}
-			if (path.StartsWith ("tidal/") && tokens [user] == "")
+			if (path.StartsWith ("tidal/") && (user == "" || tokens [user] == ""))
 				return Reply.Json (new { id = new [] { "tidal", "redirect", "authorization" }, title = "TIDAL login", content = new { entries = new object [0] } });
 			var parts = path.Split ('/');
 			if (path == "tidal/new/tracks")

@@ -132,5 +132,6 @@ namespace Shared
 		None,
 		Option,
 		Force,
+		Auto,
 	}
 }

@@ -237,8 +237,8 @@ namespace SmartHome
             {
                 try
                 {
-                    // A fresh client is created for each attempt. The handler checks below are
-                    // therefore always true, and each new client gets its handlers attached once.
+                    // A fresh client is created for each attempt, and each new client gets its
+                    // handlers attached once.
                     RemoteMqttClient = new MqttClientFactory().CreateMqttClient();
                     {
                         RemoteMqttClient.ApplicationMessageReceivedAsync += async e =>

@@ -130,9 +130,16 @@ namespace StandIn
 			activity.PerformCreate (savedInstanceState);
 		}
 
+		/// <summary>Every intent handed over, in order; an install request is a VIEW of type application/vnd.android.package-archive.</summary>
+		public static readonly System.Collections.Generic.List<Android.Content.Intent> Started = new System.Collections.Generic.List<Android.Content.Intent> ();
+
 		public static void Start (string what, Android.Content.Context from, Android.Content.Intent intent)
 		{
 			Console.WriteLine ("[android] " + what + " from " + from.GetType ().Name + ": " + intent);
+			lock (Started)
+				Started.Add (intent);
+			if (intent.Type == "application/vnd.android.package-archive")
+				Console.WriteLine ("[android] package installer: install request for " + intent.Data);
 		}
 	}
 }

@@ -23,8 +23,6 @@ namespace Android.OS
 
 	public enum BuildVersionCodes
 	{
-		M = 23,
-		N = 24,
 		P = 28,
 	}
 
@@ -43,6 +41,7 @@ namespace Android.OS
 	public static class Environment
 	{
 		public static string DirectoryDownloads => "Download";
+		public static string DirectoryMusic => "Music";
 
 		/// <summary>The stand-in device's shared storage: a folder under this machine's temp folder.</summary>
 		public static Java.IO.File GetExternalStoragePublicDirectory (string type)
@@ -114,9 +113,6 @@ namespace Android.Graphics
 		public static Color Argb (int alpha, int red, int green, int blue)
 			=> new Color ((alpha & 0xFF) << 24 | (red & 0xFF) << 16 | (green & 0xFF) << 8 | (blue & 0xFF));
 
-		public int ToArgb () => argb;
-
-		public static implicit operator int (Color color) => color.argb;
 		public static implicit operator uint (Color color) => (uint) color.argb;
 	}
 }
@@ -126,7 +122,6 @@ namespace Android.Views
 	public enum ViewStates
 	{
 		Visible = 0,
-		Invisible = 4,
 		Gone = 8,
 	}
 }

@@ -139,8 +139,6 @@ namespace StandIn
 				refs.Remove (handle);
 		}
 
-		public static int LiveReferences { get { lock (gate) return refs.Count; } }
-
 		// ---- classes ----
 		public static void DefineClass (string name, Func<string, object[], JavaObject> ctor, Func<string, string, object[], object> statics = null)
 		{

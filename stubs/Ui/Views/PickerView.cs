@@ -13,8 +13,6 @@ namespace Shared
 		readonly List<Button> rows = new List<Button>();
 		int current;
 
-		/// <summary>The row chosen now.</summary>
-		public int CurrentRow { get { return current; } }
 
 		/// <summary>Shows the picker: the rows, with selectedIndex chosen first; confirm calls selected(row), cancel only closes.</summary>
 		public static void Show(List<string> items, Action<int> selected, int selectedIndex, string title, string confirmText, string cancelText)

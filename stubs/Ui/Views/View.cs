@@ -232,17 +232,6 @@ namespace Shared
 
 		// ---------------------------------------------------------------- host-facing surface
 
-		/// <summary>True when the view and all its ancestors are visible.</summary>
-		public bool IsShown
-		{
-			get
-			{
-				for (View v = this; v != null; v = v.parent)
-					if (!v.Visible)
-						return false;
-				return true;
-			}
-		}
 
 		/// <summary>True when the app listens to a touch of this view.</summary>
 		public virtual bool IsTouchable

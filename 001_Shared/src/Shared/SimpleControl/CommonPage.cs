@@ -74,6 +74,9 @@ namespace Shared.SimpleControl {
                 if (HttpListener.Start(new NetWiFi().IpAddress, 6001)) {
                     HttpListener.EventHandler -= httpListener_EventHandler;
                     HttpListener.EventHandler += httpListener_EventHandler;
+                    HttpListener.RawUrlEventHandler -= httpListener_EventHandler;
+                    HttpListener.RawUrlEventHandler += httpListener_EventHandler;
+                    com.renveto.on.Server.LoadMusic();
                     isHttpListenerStart = true;
                 }
             }
@@ -2379,7 +2382,7 @@ namespace Shared.SimpleControl {
         }
         static void httpListener_EventHandler(string rawUrl, System.IO.Stream outputStream, System.IO.Stream inputStream) {
             foreach (var m in MusicInfo.MusicInfoList) {
-                if ("audio-item-" + m.ID == rawUrl.TrimStart('/')) {
+                if (m.ID == rawUrl.TrimStart('/')) {
                     var fs = new System.IO.FileStream(m.Data, System.IO.FileMode.Open, System.IO.FileAccess.Read);
                     var buff = new byte[1024];
                     try {

@@ -1,6 +1,7 @@
 // Stand-in for the UI framework's local HTTP server (CommonPage.InitHttpListener): a real
 // System.Net.HttpListener on the given address and port. Each request's query string, response
-// body stream and request body stream go to EventHandler; the response is sent when it returns.
+// body stream and request body stream go to EventHandler (a request for a path without query goes with its
+// raw URL to RawUrlEventHandler when one is set); the response is sent when it returns.
 using System;
 using System.Collections.Specialized;
 using System.IO;
@@ -11,6 +12,8 @@ namespace Shared.Net
 	public static class HttpListener
 	{
 		public static Action<NameValueCollection, Stream, Stream> EventHandler;
+		/// <summary>Gets the requests for a path (http://ip:port/&lt;path&gt; without query, e.g. the phone's music files) with the raw URL; the others go to EventHandler.</summary>
+		public static Action<string, Stream, Stream> RawUrlEventHandler;
 
 		static System.Net.HttpListener listener;
 		static readonly object sync = new object ();
@@ -60,7 +63,10 @@ namespace Shared.Net
 		static void Serve (System.Net.HttpListenerContext context)
 		{
 			try {
-				EventHandler?.Invoke (context.Request.QueryString, context.Response.OutputStream, context.Request.InputStream);
+				if (RawUrlEventHandler != null && context.Request.QueryString.Count == 0 && context.Request.Url.AbsolutePath != "/")
+					RawUrlEventHandler (context.Request.RawUrl, context.Response.OutputStream, context.Request.InputStream);
+				else
+					EventHandler?.Invoke (context.Request.QueryString, context.Response.OutputStream, context.Request.InputStream);
 			} catch (Exception ex) {
 				Console.Error.WriteLine ("HttpListener: " + ex.Message);
 			} finally {

@@ -425,6 +425,11 @@ namespace Shared.SimpleControl.Phone
                     UserMiddle.SettingPageView.AddChidren(systemHomePage);
                     systemHomePage.Init();
                     UserMiddle.SettingPageView.PageIndex = UserMiddle.SettingPageView.ChildrenCount - 1;
+                    // goSearchView: the search page (SysHomePage) goes on the gateway tab's pager, where it opens the gateways it finds.
+                    SysHomePage sysHomePage = new SysHomePage();
+                    SystemHomePage.sysMiddleGatewayPageView.AddChidren(sysHomePage);
+                    sysHomePage.Init();
+                    SystemHomePage.sysMiddleGatewayPageView.PageIndex = SystemHomePage.sysMiddleGatewayPageView.ChildrenCount - 1;
             }
 
         /// <summary>

@@ -395,6 +395,7 @@ namespace Shared.SimpleControl.Phone
                         }
                     }
 
+                    if(UserConfig.Instance.UpdateVersionType == UpdateVersionType.Auto)
                     {
                         UserSettingView.CheckVersionInfo();
                     }

@@ -911,8 +911,9 @@ namespace Shared.SimpleControl.Phone.Music
         }
 
         /// <summary>
-        /// Polling loop that runs once a second on a background thread. All UI work is posted to
-        /// the main thread, and any exception in a tick is swallowed so the loop keeps going.
+        /// Polling loop that runs once a second on a background thread until the page is left
+        /// (isExit). All UI work is posted to the main thread, and any exception in a tick is
+        /// swallowed so the loop keeps going.
         /// </summary>
         void timerUpdateStatus()
         {
@@ -920,7 +921,7 @@ namespace Shared.SimpleControl.Phone.Music
             {
                 string album = null;
                 string artist = null;
-                while (true)
+                while (!isExit)
                 {
                     // While the app is in the background, the UI update is skipped and the loop
                     // waits another second.

@@ -721,9 +721,9 @@ namespace Shared.SimpleControl.Phone.Music
                             // while the UI is refreshed every 500 ms.
                             var d = DateTime.Now.AddSeconds(-5);
 
-                            // This loop never ends by itself; it stops only when clearOldThreads
-                            // aborts the thread.
-                            while (true)
+                            // The loop stops when clearOldThreads takes the thread off threadLists
+                            // (Thread.Abort does nothing on this runtime).
+                            while (threadLists.Contains(Thread.CurrentThread))
                             {
                                 if ((DateTime.Now - d).TotalSeconds >= 5)
                                 {
@@ -1208,7 +1208,7 @@ namespace Shared.SimpleControl.Phone.Music
             refreshUI(a31image, a31player, a31horizontalSeekBarvol, a31btnPlayMusic, a31palyername, a31currentMusic, a31currentartist, serverOrClientBtn, a31frameLayout, colorBtn);
 
             // There is one poller per row. It checks once a second but only queries the device
-            // while IsOnLine is true, and it runs until clearA31Threads aborts it.
+            // while IsOnLine is true, and it runs until clearA31Threads removes it.
             Task.Run(() =>
             {
                 Thread.CurrentThread.Name = "A31";
@@ -1217,7 +1217,8 @@ namespace Shared.SimpleControl.Phone.Music
                 string album = null;
                 string artist = null;
 
-                while (true)
+                // Runs until clearA31Threads takes the thread off threadLists.
+                while (threadLists.Contains(Thread.CurrentThread))
                 {
                     Thread.Sleep(1000);
 

@@ -202,6 +202,7 @@ namespace Shared.SimpleControl.Phone.Music
                         {
                             return;
                         }
+                        airable = JsonConvert.DeserializeObject<Airable>(GetResult(Shared.AppSettings.Get("AirableUrl", "https://meta.airable.io") + "/" + path));
                     }
 
                     if (airable.content.entries != null)
