@@ -25,10 +25,15 @@ namespace Tests
 		public string Base;
 		public string DataDir;
 
-		public CloudFixture()
+		public CloudFixture() : this(FreePort())
+		{
+		}
+
+		/// <summary>The cloud on the given HTTP port (the broker on a free one).</summary>
+		protected CloudFixture(int port)
 		{
 			DataDir = Path.Combine(Path.GetTempPath(), "cloudtests_" + Guid.NewGuid().ToString("N"));
-			int port = FreePort(), mqttPort = FreePort();
+			int mqttPort = FreePort();
 			Host = CloudServer.CloudHost.StartAsync(port, mqttPort, DataDir).GetAwaiter().GetResult();
 			Base = "http://127.0.0.1:" + port;
 			MainPage.RequestHttpsHost = Base + "/api/";
@@ -44,7 +49,7 @@ namespace Tests
 			return p;
 		}
 
-		public void Dispose()
+		public virtual void Dispose()
 		{
 			Host.StopAsync().GetAwaiter().GetResult();
 			try { Directory.Delete(DataDir, true); } catch { }

@@ -17,30 +17,20 @@ namespace Tests
 {
 	/// <summary>The cloud stand-in on the address the app's settings give for app updates and door-lock pushes
 	/// (Resources/Settings.json), and a UI thread as the host runs it.</summary>
-	public class OtherFixture : IDisposable
+	public class OtherFixture : CloudFixture
 	{
-		public CloudServer.CloudHost Host;
-		public string DataDir;
 		readonly Thread ui;
 
-		public OtherFixture()
+		public OtherFixture() : base(new Uri(AppSettings.Get("UserSettingView.UpdateInfoUrl", "")).Port)
 		{
-			DataDir = Path.Combine(Path.GetTempPath(), "othertests_" + Guid.NewGuid().ToString("N"));
-			var l = new TcpListener(IPAddress.Loopback, 0);
-			l.Start();
-			int mqttPort = ((IPEndPoint)l.LocalEndpoint).Port;
-			l.Stop();
-			int port = new Uri(AppSettings.Get("UserSettingView.UpdateInfoUrl", "")).Port;
-			Host = CloudServer.CloudHost.StartAsync(port, mqttPort, DataDir).GetAwaiter().GetResult();
 			ui = new Thread(Application.RunMainLoop) { IsBackground = true };
 			ui.Start();
 		}
 
-		public void Dispose()
+		public override void Dispose()
 		{
 			Application.StopMainLoop();
-			Host.StopAsync().GetAwaiter().GetResult();
-			try { Directory.Delete(DataDir, true); } catch { }
+			base.Dispose();
 		}
 	}
 

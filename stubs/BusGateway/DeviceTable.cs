@@ -33,6 +33,13 @@ namespace BusGateway
 		public byte ExtensionID;
 		public byte AreaID;
 		public byte AreaSceneID;
+		/// <summary>Door lock: user remarks by "kind,number" (1 fingerprint, 2 password, 3 card) as 20 bytes hex; scene slots
+		/// (SetDoorLockSceneObj) by their 5-byte address in hex; event records (type, user, year, month, day, hour, minute,
+		/// second); temporary password (enable, uses, valid time low, high, six digits).</summary>
+		public Dictionary<string, string> Remarks = new Dictionary<string, string>();
+		public Dictionary<string, string> Slots = new Dictionary<string, string>();
+		public List<int[]> Records = new List<int[]>();
+		public int[] TempPassword;
 
 		[JsonIgnore]
 		public DeviceType RealType;

@@ -17,10 +17,13 @@ namespace BusGateway
 		public byte TargetDevice;
 		public byte[] Payload;
 
+		/// <summary>The 10 ASCII bytes at offset 4 of every frame (Target.SendBytes writes them, Packet.Manager checks them).</summary>
+		public const string Header = "HDLMIRACLE";
+
 		/// <summary>Parses a datagram; null when it is no bus frame (same checks as Packet.Manager, CRC not checked).</summary>
 		public static Frame Parse(byte[] bytes)
 		{
-			if (bytes == null || bytes.Length < 25 || Encoding.ASCII.GetString(bytes, 4, 10) != "HDLMIRACLE")
+			if (bytes == null || bytes.Length < 25 || Encoding.ASCII.GetString(bytes, 4, 10) != Header)
 				return null;
 			var f = new Frame
 			{
@@ -56,7 +59,7 @@ namespace BusGateway
 			bool shortForm = 11 + data.Length + 2 <= 81 && command != Command.SuperGatewayAgent;
 			byte[] frame = shortForm ? new byte[25 + data.Length + 2] : new byte[27 + data.Length];
 			Array.Copy(sourceIp.GetAddressBytes(), 0, frame, 0, 4);
-			Encoding.ASCII.GetBytes("HDLMIRACLE", 0, 10, frame, 4);
+			Encoding.ASCII.GetBytes(Header, 0, 10, frame, 4);
 			frame[14] = 0xAA;
 			frame[15] = 0xAA;
 			frame[16] = shortForm ? (byte)(11 + data.Length) : (byte)0xFF;

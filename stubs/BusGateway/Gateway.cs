@@ -135,13 +135,13 @@ namespace BusGateway
 				return;
 			}
 			byte[] clear = null;
-			bool isClear = datagram.Length >= 14 && Encoding.ASCII.GetString(datagram, 4, 10) == "HDLMIRACLE";
+			bool isClear = datagram.Length >= 14 && Encoding.ASCII.GetString(datagram, 4, 10) == Frame.Header;
 			if (!isClear)
 				try { clear = Aes(datagram, key, false); } catch { }
-			if (clear == null || clear.Length < 14 || Encoding.ASCII.GetString(clear, 4, 10) != "HDLMIRACLE")
+			if (clear == null || clear.Length < 14 || Encoding.ASCII.GetString(clear, 4, 10) != Frame.Header)
 			{
 				var notice = new List<byte>(Address.GetAddressBytes());
-				notice.AddRange(Encoding.ASCII.GetBytes("HDLMIRACLE" + (isClear ? "Locked" : "Password error")));
+				notice.AddRange(Encoding.ASCII.GetBytes(Frame.Header + (isClear ? "Locked" : "Password error")));
 				reply(notice.ToArray());
 				return;
 			}

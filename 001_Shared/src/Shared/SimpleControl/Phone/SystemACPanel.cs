@@ -12,13 +12,41 @@ namespace Shared.SimpleControl.Phone
 
         public void ShowSystemACPanel(ACPanel acPanel, ButtonPanel buttonKey)
         {
+            int switchY;
+            FrameLayout body = ShowPanelLoop(this, acPanel, buttonKey, out switchY);
+            Button btnSwitch = new Button
+            {
+                X = Application.GetRealWidth(60),
+                Y = switchY,
+                Width = Application.GetMinRealAverage(94),
+                Height = Application.GetMinRealAverage(94),
+                UnSelectedImagePath = "AC/ACClose.png",
+                SelectedImagePath = "AC/ACCloseSelected.png",
+                IsSelected = acPanel.Power == 1
+            };
+            body.AddChidren(btnSwitch);
+            // Only the power key goes to the panel; mode, fan and temperature stay as they are.
+            btnSwitch.MouseUpEventHandler += (sender, e) =>
+            {
+                btnSwitch.IsSelected = !btnSwitch.IsSelected;
+                acPanel.Power = (byte)(btnSwitch.IsSelected ? 1 : 0);
+                Task.Run(() => acM.ControlAC(acPanel, true));
+            };
+        }
+
+        /// <summary>
+        /// The part every panel loop page shares: a header with back and the loop name, which the edit button
+        /// writes to the panel, and a body naming the panel. Returns the body; switchY is where the test switch goes.
+        /// </summary>
+        internal static FrameLayout ShowPanelLoop(FrameLayout page, Common loop, ButtonPanel buttonKey, out int switchY)
+        {
             RowLayout header = new RowLayout
             {
                 Height = Application.GetRealHeight(100),
                 Width = LayoutParams.MatchParent,
                 BackgroundColor = SkinStyle.Current.MainColor
             };
-            AddChidren(header);
+            page.AddChidren(header);
             Button backBtn = new Button
             {
                 Height = Application.GetRealHeight(90),
@@ -29,7 +57,7 @@ namespace Shared.SimpleControl.Phone
             };
             backBtn.MouseUpEventHandler += (sender, e) =>
             {
-                var pl = Parent as PageLayout;
+                var pl = page.Parent as PageLayout;
                 pl.PageIndex = pl.PageIndex - 1;
             };
             header.AddChidren(backBtn);
@@ -38,7 +66,7 @@ namespace Shared.SimpleControl.Phone
                 X = Application.GetRealWidth(30) + backBtn.Right,
                 Height = Application.GetRealHeight(50),
                 Width = Application.GetRealWidth(400),
-                Text = acPanel.Name,
+                Text = loop.Name,
                 Gravity = Gravity.CenterVertical,
                 TextAlignment = TextAlignment.CenterLeft,
                 BackgroundColor = SkinStyle.Current.Transparent,
@@ -72,25 +100,25 @@ namespace Shared.SimpleControl.Phone
                 Task.Run(() =>
                 {
                     // The loop record is read back and only its 20 name bytes (from offset 3) are replaced.
-                    byte[] loopInfo = Control.ControlBytesSendHasReturn(Command.ReadDeviceLoopInfo, acPanel.SubnetID, acPanel.DeviceID, new byte[] { acPanel.BigClass, acPanel.MinClass, acPanel.LoopID });
+                    byte[] loopInfo = Control.ControlBytesSendHasReturn(Command.ReadDeviceLoopInfo, loop.SubnetID, loop.DeviceID, new byte[] { loop.BigClass, loop.MinClass, loop.LoopID });
                     bool saved = false;
                     if (loopInfo != null && loopInfo.Length >= 23)
                     {
                         byte[] nameField = new byte[20];
                         Array.Copy(nameBytes, 0, nameField, 0, Math.Min(20, nameBytes.Length));
                         Array.Copy(nameField, 0, loopInfo, 3, 20);
-                        saved = Control.ControlBytesSendHasReturn(Command.SetDeviceLoopInfo, acPanel.SubnetID, acPanel.DeviceID, loopInfo) != null;
+                        saved = Control.ControlBytesSendHasReturn(Command.SetDeviceLoopInfo, loop.SubnetID, loop.DeviceID, loopInfo) != null;
                     }
                     Application.RunOnMainThread(() =>
                     {
                         if (saved)
                         {
-                            acPanel.Name = name;
-                            Shared.IO.FileUtils.SaveEquipmentMessage(acPanel, acPanel.LoopID.ToString());
+                            loop.Name = name;
+                            Shared.IO.FileUtils.SaveEquipmentMessage(loop, loop.LoopID.ToString());
                         }
                         else
                         {
-                            textButton.Text = acPanel.Name;
+                            textButton.Text = loop.Name;
                             new Alert(Language.StringByID(R.MyInternationalizationString.Tip), Language.StringByID(R.MyInternationalizationString.TipEquipmentNotOnline), Language.StringByID(R.MyInternationalizationString.Close)).Show();
                         }
                         MainPage.Loading.Hide();
@@ -105,15 +133,15 @@ namespace Shared.SimpleControl.Phone
                 Width = LayoutParams.MatchParent,
                 BackgroundColor = SkinStyle.Current.ViewColor
             };
-            AddChidren(body);
-            // The panel this AC loop belongs to.
+            page.AddChidren(body);
+            // The panel this loop belongs to.
             Button btnPanel = new Button
             {
                 X = Application.GetRealWidth(60),
                 Y = Application.GetRealHeight(40),
                 Width = Application.GetRealWidth(520),
                 Height = Application.GetRealHeight(53),
-                Text = Language.StringByID(R.MyInternationalizationString.PanelDevice) + ": " + (buttonKey == null ? "" : buttonKey.Name) + " (" + acPanel.SubnetID + "-" + acPanel.DeviceID + ")",
+                Text = Language.StringByID(R.MyInternationalizationString.PanelDevice) + ": " + (buttonKey == null ? "" : buttonKey.Name) + " (" + loop.SubnetID + "-" + loop.DeviceID + ")",
                 TextAlignment = TextAlignment.CenterLeft,
                 TextColor = SkinStyle.Current.TextColor1
             };
@@ -129,24 +157,8 @@ namespace Shared.SimpleControl.Phone
                 TextColor = SkinStyle.Current.TextColor1
             };
             body.AddChidren(btnTest);
-            Button btnSwitch = new Button
-            {
-                X = Application.GetRealWidth(60),
-                Y = btnTest.Bottom + Application.GetRealHeight(30),
-                Width = Application.GetMinRealAverage(94),
-                Height = Application.GetMinRealAverage(94),
-                UnSelectedImagePath = "AC/ACClose.png",
-                SelectedImagePath = "AC/ACCloseSelected.png",
-                IsSelected = acPanel.Power == 1
-            };
-            body.AddChidren(btnSwitch);
-            // Only the power key goes to the panel; mode, fan and temperature stay as they are.
-            btnSwitch.MouseUpEventHandler += (sender, e) =>
-            {
-                btnSwitch.IsSelected = !btnSwitch.IsSelected;
-                acPanel.Power = (byte)(btnSwitch.IsSelected ? 1 : 0);
-                Task.Run(() => acM.ControlAC(acPanel, true));
-            };
+            switchY = btnTest.Bottom + Application.GetRealHeight(30);
+            return body;
         }
     }
 }
