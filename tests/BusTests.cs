@@ -255,6 +255,28 @@ namespace Tests
 			Assert.Equal(new byte[] { 1, 0, 1 }, seen);
 		}
 
+		[Fact] // job 22: remote unlock as RemotelyUnlock sends it (request XORed with the session key), then the lock's record
+		public void DoorLock_RemotelyUnlockedAndRecorded()
+		{
+			byte[] key = Send(Command.CreatConnection, 1, 51, 1).Skip(1).Take(8).ToArray();
+			byte[] tx = new byte[32];
+			Array.Copy(new byte[] { 0x1F, 0x56, 1, 1, 1, 3, 5, 7, 9, 0 }, tx, 10);
+			byte[] r = Security.Encryption(key, Send(Command.SendEncryptionAfterConnected, 1, 51, Security.Encryption(key, tx)));
+			Assert.Equal(0xF8, r[2]);
+			Assert.Equal(1, Level(1, 51, 1));
+			Assert.Equal(5, Send(Command.ReadDoorLockStateAndAlarm, 1, 51, 1, 0)[2]);
+			Assert.Equal("Mom", CommonPage.MyEncodingGB2312.GetString(Send(Command.ReadDoorLockUseRemark, 1, 51, 1, 1, 0), 3, 20).TrimEnd('\0'));
+		}
+
+		[Fact] // job 14: a socket (switch channel) switched and its power read, a fan's speed set
+		public void SocketAndFan_Controlled()
+		{
+			Assert.Equal(100, Send(Command.SetSingleLight, 1, 12, 1, 100, 0, 0)[2]);
+			Assert.Equal(new byte[] { 10, 1, 0, 120 }, Send(Command.ReadAnalogValue, 1, 12, 10, 1));
+			Assert.Equal(3, Send(Command.SetSingleLight, 1, 13, 1, 3)[2]);
+			Assert.Equal(3, Level(1, 13, 1));
+		}
+
 		[Fact] // job 23
 		public void Sensors_Read()
 		{

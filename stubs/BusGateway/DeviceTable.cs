@@ -78,6 +78,8 @@ namespace BusGateway
 		public Dictionary<int, int> Switches = new Dictionary<int, int>();
 		/// <summary>Gateway settings kept as the bytes the Set command wrote (hex), by setting name (e.g. GateWayModelInfo).</summary>
 		public Dictionary<string, string> Settings = new Dictionary<string, string>();
+		/// <summary>Super gateway logic rules switched by SetSeries: sid (bytes 1-2) -> 1 on / 0 off.</summary>
+		public Dictionary<int, int> LogicStates = new Dictionary<int, int>();
 		/// <summary>Super gateway file system: path -> text.</summary>
 		public Dictionary<string, string> Files = new Dictionary<string, string>();
 		/// <summary>Music module zone.</summary>

@@ -32,6 +32,7 @@ namespace BusGateway
 		Socket serverSocket;
 		readonly object stateLock = new object();
 		readonly Dictionary<Device, FileAgent> fileAgents = new Dictionary<Device, FileAgent>();
+		readonly Dictionary<Device, byte[]> sessionKeys = new Dictionary<Device, byte[]>();
 
 		public Gateway(DeviceTable table, IPAddress address, int port, IPEndPoint app)
 		{
@@ -361,6 +362,8 @@ namespace BusGateway
 						break;
 					}
 				case DeviceType.DoorLock:
+					// A lock answers the name only (CommonPage takes a longer answer for a converter).
+					break;
 				case DeviceType.DoorLockConverter:
 					extra.AddRange(new byte[] { 0, 0, l.LoopID });
 					break;
@@ -620,6 +623,13 @@ namespace BusGateway
 					}
 				case Command.ReadAnalogValue:
 					if (p.Length < 2 || (l = d.FindLoop(p[1])) == null) return;
+					if (p[0] == 10)
+					{
+						// Power (W) of a switched channel (socket): Values[0] while on.
+						int w = l.Level > 0 && l.Values != null && l.Values.Length > 0 ? (int)l.Values[0] : 0;
+						Answer(d, f, ack, new byte[] { 10, l.LoopID, (byte)(w / 256), (byte)(w % 256) }, reply);
+						break;
+					}
 					Answer(d, f, ack, AnalogValue(p[0], l), reply);
 					break;
 				case Command.ReadDryContactStatus:
@@ -630,6 +640,75 @@ namespace BusGateway
 					if (p.Length < 1 || (l = d.FindLoop(p[0])) == null) return;
 					Answer(d, f, ack, new byte[] { p[0], (byte)Math.Max(1, l.Mode) }, reply);
 					break;
+				case Command.CreatConnection:
+					{
+						// The lock opens a session: the echoed byte, then an 8-byte key for the next encrypted request.
+						byte[] key = new byte[8];
+						Random.Shared.NextBytes(key);
+						sessionKeys[d] = key;
+						byte[] b = new byte[9];
+						b[0] = p.Length > 0 ? p[0] : (byte)1;
+						key.CopyTo(b, 1);
+						Answer(d, f, ack, b, reply);
+						break;
+					}
+				case Command.SendEncryptionAfterConnected:
+					{
+						byte[] key;
+						if (!sessionKeys.TryGetValue(d, out key) || p.Length < 3) return;
+						sessionKeys.Remove(d);
+						byte[] m = Security.Encryption(key, p);
+						if ((l = d.FindLoop(m[2])) == null) return;
+						byte[] r = DoorLockRequest(d, l, m);
+						if (r != null) Answer(d, f, ack, Security.Encryption(key, r), reply);
+						break;
+					}
+				case Command.ReadDoorLockStateAndAlarm:
+					{
+						// Record by index: loop, index, type, user, year, month, day, hour, minute, second; none past the end.
+						if (p.Length < 2 || (l = d.FindLoop(p[0])) == null || p[1] >= l.Records.Count) return;
+						var b = new List<byte> { p[0], p[1] };
+						b.AddRange(Bytes(l.Records[l.Records.Count - 1 - p[1]]));
+						Answer(d, f, ack, b.ToArray(), reply);
+						break;
+					}
+				case Command.ReadDoorLockUseRemark:
+					{
+						if (p.Length < 3 || (l = d.FindLoop(p[0])) == null) return;
+						string v;
+						byte[] b = new byte[23];
+						Array.Copy(p, b, 3);
+						if (l.Remarks.TryGetValue(p[1] + "," + p[2], out v)) Array.Copy(Hex(v), 0, b, 3, 20);
+						Answer(d, f, ack, b, reply);
+						break;
+					}
+				case Command.SetDoorLockUseRemark:
+					if (p.Length < 23 || (l = d.FindLoop(p[0])) == null) return;
+					l.Remarks[p[1] + "," + p[2]] = BitConverter.ToString(p, 3, 20).Replace("-", "");
+					Answer(d, f, ack, new byte[] { 0xF8 }, reply);
+					break;
+				case Command.ReadDoorLockSceneObj:
+					{
+						// Slot by address (loop, kind, method, user, index): the 12 bytes written, or the address and an empty slot.
+						if (p.Length < 5 || (l = d.FindLoop(p[0])) == null) return;
+						string v;
+						byte[] b = new byte[12];
+						Array.Copy(p, b, 5);
+						if (l.Slots.TryGetValue(BitConverter.ToString(p, 0, 5), out v)) b = Hex(v);
+						Answer(d, f, ack, b, reply);
+						break;
+					}
+				case Command.SetDoorLockSceneObj:
+					{
+						if (p.Length < 12 || (l = d.FindLoop(p[0])) == null) return;
+						string addr = BitConverter.ToString(p, 0, 4);
+						if (p[4] == 0xFF)
+							foreach (var k in l.Slots.Keys.Where(k => k.StartsWith(addr)).ToList()) l.Slots.Remove(k);
+						else
+							l.Slots[BitConverter.ToString(p, 0, 5)] = BitConverter.ToString(p, 0, 12).Replace("-", "");
+						Answer(d, f, ack, new byte[] { 0xF8 }, reply);
+						break;
+					}
 				case Command.SetArm:
 					if (p.Length < 2 || (l = d.FindLoop(p[0])) == null) return;
 					l.Level = p[1];
@@ -674,9 +753,14 @@ namespace BusGateway
 					break;
 				case Command.SetSeries:
 				case Command.LogicstateControl:
-					if (p.Length < 2) return;
-					Answer(d, f, ack, new byte[] { p[0], p[1] }, reply);
-					break;
+					{
+						// A logic rule (sid bytes 1-2) is switched on/off (SetSeries) or its state read: sid, state.
+						if (p.Length < 2) return;
+						int sid = p[0] * 256 + p[1];
+						if (f.Command == Command.SetSeries && p.Length >= 3) d.LogicStates[sid] = p[2];
+						Answer(d, f, ack, new byte[] { p[0], p[1], (byte)d.LogicStates.GetValueOrDefault(sid) }, reply);
+						break;
+					}
 				case Command.ControlMusicModel:
 					Answer(d, f, Command.ControlMusicModel1ACK, Music(d, Encoding.ASCII.GetString(p).TrimEnd('\r', '\n', '\0')), reply);
 					break;
@@ -717,6 +801,39 @@ namespace BusGateway
 					if (Log) Console.WriteLine("   (no handler for {0})", f.Command);
 					break;
 			}
+		}
+
+		/// <summary>A decrypted door-lock request (0x1F, function, loop, ...): 0x52 reads the temporary password, 0x54 sets it,
+		/// 0x56 opens (1) or closes (2) the lock; the answer has the result 0xF8 at byte 2 (the read: loop there).</summary>
+		byte[] DoorLockRequest(Device d, Loop l, byte[] m)
+		{
+			if (m[0] != 0x1F) return null;
+			switch (m[1])
+			{
+				case 0x52:
+					{
+						var b = new List<byte> { 0x1F, 0x52, l.LoopID };
+						b.AddRange(Bytes(l.TempPassword ?? new int[10]));
+						return b.ToArray();
+					}
+				case 0x54:
+					if (m.Length < 13) return null;
+					l.TempPassword = m.Skip(3).Take(10).Select(x => (int)x).ToArray();
+					l.Records.Add(Record(6));
+					return new byte[] { 0x1F, 0x54, 0xF8, l.LoopID };
+				case 0x56:
+					if (m.Length < 4) return null;
+					l.Records.Add(Record(5));
+					SetLevel(d, l.LoopID, m[3] == 1 ? 1 : 0);
+					return new byte[] { 0x1F, 0x56, 0xF8, l.LoopID };
+			}
+			return null;
+		}
+
+		static int[] Record(int type)
+		{
+			var t = DateTime.Now;
+			return new[] { type, 0, t.Year % 100, t.Month, t.Day, t.Hour, t.Minute, t.Second };
 		}
 
 		/// <summary>Music module zone commands (*Z1ON, *Z1OFF, *Z1SRCn, *Z1VOLn, *Z1STATUS?); replies with the zone status line.</summary>

@@ -172,6 +172,22 @@ namespace Shared.SimpleControl.Phone
                 else if (common is SensorHumidity humidity) AddSensorHumidity(humidity, card);
                 else AddSensorTVOC((SensorTVOC)common, card);
             }
+            else if (common is SensorTemperature temperature)
+            {
+                // The temperature is shown beside the name and read again once a minute, as the other sensors.
+                tempSwitch.Visible = false;
+                var btnValues = new Button { X = Application.GetRealWidth(400), Width = Application.GetRealWidth(110), TextColor = SkinStyle.Current.TextColor1, Text = temperature.CurrentTemperature + "°C" };
+                card.AddChidren(btnValues);
+                new Thread(() =>
+                {
+                    while (true)
+                    {
+                        Control.ControlBytesSendHasReturn(Command.ReadDeviceLoopInfo, temperature.SubnetID, temperature.DeviceID, new byte[] { temperature.BigClass, temperature.MinClass, temperature.LoopID });
+                        Application.RunOnMainThread(() => btnValues.Text = temperature.CurrentTemperature + "°C");
+                        Thread.Sleep(60000);
+                    }
+                }) { IsBackground = true }.Start();
+            }
             else if (common is SenMobileDetection)
             {
                 tempSwitch.Tag = "Sen";
