@@ -324,6 +324,35 @@ namespace Tests
 			Assert.StartsWith("#Z1,ON,SRC1", Encoding.ASCII.GetString(r));
 		}
 
+		[Fact] // job 29
+		public void Sonos_PlayListPlayedAndVolumeSet()
+		{
+			SuperGateWay.ScenePage.SubnetID = 1;
+			SuperGateWay.ScenePage.DeviceID = 80;
+			// As SonosMusicPage: the player's sids come from its device file on the super gateway.
+			var sonos = new SonosMusic { SubnetID = 1, DeviceID = 81, LoopID = 1 };
+			var file = Newtonsoft.Json.Linq.JObject.Parse(SuperGateWay.Control.GetDeviceByUID("10080151"));
+			foreach (var fun in file["objects"][0]["function"])
+				sonos.sidlist.Add(fun["sid"].ToString());
+			sonos.sid = sonos.sidlist[0];
+			SonosMusic.SonosMusicList.Add(sonos);
+			try
+			{
+				sonos.eventsend(sonos, 34, 1);
+				sonos.eventsend(sonos, 28, 55);
+				WaitFor(() => bus.Gateway.Table.Find(1, 81).MusicVolume == 55);
+				sonos.eventsend(sonos, 35, 999);
+				WaitFor(() => sonos.sonosPlayStatus.songName == "Dance All Night");
+				Assert.Equal("Dance All Night", sonos.sonosPlayStatus.songName);
+				Assert.Equal(1, sonos.sonosPlayStatus.playbackState);
+				Assert.Equal("55", sonos.sonosPlayStatus.vol);
+			}
+			finally
+			{
+				SonosMusic.SonosMusicList.Remove(sonos);
+			}
+		}
+
 		[Fact] // job 12: a change on the gateway side reaches the app
 		public void GatewaySideChange_ReachesTheApp()
 		{

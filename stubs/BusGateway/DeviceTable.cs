@@ -86,6 +86,19 @@ namespace BusGateway
 		public bool MusicOn;
 		public int MusicSource = 1;
 		public int MusicVolume = 40;
+		/// <summary>Sonos player (volume in MusicVolume): its uid (first 8 hex digits of its sids), the uid of the player
+		/// whose group it joined (null: its own), play state (1 playing, 2 paused), play mode, mute, queue, track and position
+		/// (at PlayingSince).</summary>
+		public string SonosUid;
+		public string Coordinator;
+		public int PlaybackState = 2;
+		public int PlayModes = 3;
+		public bool Muted;
+		public List<SonosTrack> Queue = new List<SonosTrack>();
+		public int Track;
+		public int PositionMillis;
+		[JsonIgnore]
+		public DateTime PlayingSince = DateTime.Now;
 
 		public bool IsGateway
 		{

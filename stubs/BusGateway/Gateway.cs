@@ -207,7 +207,7 @@ namespace BusGateway
 			if (f.Command == Command.ReadDeviceModul && p.Length >= 2)
 			{
 				foreach (var d in Table.Devices)
-					if (toAll ? (!d.IsGateway && !Listed(p, d)) : (d.SubnetID == f.TargetSubnet && d.DeviceID == f.TargetDevice))
+					if (toAll ? (!d.IsGateway && d.Type != DeviceType.SonosMusic && !Listed(p, d)) : (d.SubnetID == f.TargetSubnet && d.DeviceID == f.TargetDevice))
 						Answer(d, f, Command.ReadDeviceModulACK, ModuleInfo(d, p[0], p[1]), reply);
 				return;
 			}
@@ -764,6 +764,13 @@ namespace BusGateway
 				case Command.ControlMusicModel:
 					Answer(d, f, Command.ControlMusicModel1ACK, Music(d, Encoding.ASCII.GetString(p).TrimEnd('\r', '\n', '\0')), reply);
 					break;
+				case Command.SonosControl:
+					{
+						var answer = d.Type == DeviceType.SuperWireless ? Sonos.Handle(Table, d, Encoding.UTF8.GetString(p)) : null;
+						if (answer != null)
+							Answer(d, f, Command.SonosControlACK, Encoding.UTF8.GetBytes(answer.ToString(Newtonsoft.Json.Formatting.None)), reply);
+						break;
+					}
 				case Command.SuperGatewayAgent:
 					{
 						FileAgent agent;
