@@ -84,7 +84,7 @@ namespace Shared.SimpleControl.Phone
             VerticalScrolViewLayout VerticalScrolViewMiddle = new()
             {
                 Y = Application.GetRealHeight(126) + 1,
-                Height = Application.GetRealHeight(Application.DesignHeight - 126 - 90),
+                Height = this.Height - Application.GetRealHeight(126 + 90) - 1,
                 BackgroundColor = SkinStyle.Current.ViewColor
             };
             this.AddChidren(VerticalScrolViewMiddle);
@@ -173,7 +173,7 @@ namespace Shared.SimpleControl.Phone
                                 SubnetID = 0xff,
                                 DeviceID = 0xff,
                                 AddData = memoryStream.ToArray()
-                            }, SendCount.Zero, false, false, false, false);
+                            }, SendCount.Zero, false, true, true, false);
 
                             control.Send(new Target
                             {
@@ -182,7 +182,7 @@ namespace Shared.SimpleControl.Phone
                                 SubnetID = 0xff,
                                 DeviceID = 0xff,
                                 AddData = memoryStream.ToArray()
-                            }, SendCount.Zero, false, false, false, false);
+                            }, SendCount.Zero, false, true, true, false);
 
                             // The 800 ms wait is the answer window for each round. Replies land in
                             // CommonPage.GateWayList from elsewhere while FindGateway is true, and
