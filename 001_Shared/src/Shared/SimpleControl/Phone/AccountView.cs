@@ -964,7 +964,7 @@ namespace Shared.SimpleControl.Phone
                         {
                             LoginObj loginObj = new LoginObj();
                             loginObj.Account = account;
-                            loginObj.Password = Utlis.MD5Encrypt(password);
+                            loginObj.Password = password;
                             loginObj.Company = MainPage.SoftSmsType;
                             string json = Newtonsoft.Json.JsonConvert.SerializeObject(loginObj);
                             rp = MainPage.RequestHttps("Login", json);
@@ -1076,7 +1076,7 @@ namespace Shared.SimpleControl.Phone
 
                                 if (rp2.StateCode.ToUpper() == "SUCCESS")
                                 {
-                                    UserConfig.Instance.HomeLists = Newtonsoft.Json.JsonConvert.DeserializeObject<ResidenceRes>(rp2.ResponseData.ToString()).PageData;
+                                    UserConfig.Instance.HomeLists = Newtonsoft.Json.JsonConvert.DeserializeObject<List<RegionInfoRes>>(rp2.ResponseData.ToString());
                                     if (UserConfig.Instance.HomeLists.Count > 0)
                                     {
                                         UserConfig.Instance.CurrentRegion = UserConfig.Instance.HomeLists[0];
