@@ -186,6 +186,7 @@ namespace Shared.SimpleControl.Phone
                                     {
                                         SwitchRegionSuccess();
                                     });
+                                    MainPage.LoginUser.SaveUserInfo();
 
                                 }
                                 catch (Exception ee2)
