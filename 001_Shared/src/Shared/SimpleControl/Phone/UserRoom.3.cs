@@ -178,6 +178,11 @@ namespace Shared.SimpleControl.Phone
 
                                     foreach (string file in backuplist)
                                     {
+                                        // The account-wide files stay in the root for every home.
+                                        if (file == "linphonerc" || file == "AccountListDB")
+                                        {
+                                            continue;
+                                        }
                                         System.IO.FileInfo fi = new System.IO.FileInfo(FileUtils.RootPath + file);
                                         if (fi.Exists)
                                         {
