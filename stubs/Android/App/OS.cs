@@ -43,10 +43,10 @@ namespace Android.OS
 		public static string DirectoryDownloads => "Download";
 		public static string DirectoryMusic => "Music";
 
-		/// <summary>The stand-in device's shared storage: a folder under this machine's temp folder.</summary>
+		/// <summary>The stand-in device's shared storage: $HOME/sdcard, beside its personal folder ($HOME/Documents).</summary>
 		public static Java.IO.File GetExternalStoragePublicDirectory (string type)
 		{
-			var path = System.IO.Path.Combine (System.IO.Path.GetTempPath (), "android-sdcard", type);
+			var path = System.IO.Path.Combine (System.Environment.GetFolderPath (System.Environment.SpecialFolder.UserProfile), "sdcard", type);
 			System.IO.Directory.CreateDirectory (path);
 			return new Java.IO.File (path);
 		}
@@ -92,7 +92,7 @@ namespace Android.Support.V4.Content
 		/// <summary>A content: URI under the provider's authority for a file in shared storage.</summary>
 		public static Android.Net.Uri GetUriForFile (Android.Content.Context context, string authority, Java.IO.File file)
 		{
-			var root = System.IO.Path.Combine (System.IO.Path.GetTempPath (), "android-sdcard");
+			var root = System.IO.Path.Combine (System.Environment.GetFolderPath (System.Environment.SpecialFolder.UserProfile), "sdcard");
 			var relative = System.IO.Path.GetRelativePath (root, file.Path).Replace ('\\', '/');
 			return Android.Net.Uri.Parse ("content://" + authority + "/external/" + relative);
 		}
