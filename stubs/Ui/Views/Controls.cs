@@ -17,7 +17,7 @@ namespace Shared
 		string text = string.Empty;
 
 		/// <summary>The text shown (never null: null sets an empty text).</summary>
-		public string Text
+		public virtual string Text
 		{
 			get { return text; }
 			set { text = value ?? string.Empty; }
@@ -110,7 +110,7 @@ namespace Shared
 		}
 	}
 
-	/// <summary>A text field. The host types into it (Type), which sets Text and raises TextChangeEventHandler.</summary>
+	/// <summary>A text field. Setting its Text (the host's Type, or the app's code) raises TextChangeEventHandler, as Android does.</summary>
 	public class EditText : TextView
 	{
 		static EditText focused;
@@ -120,8 +120,20 @@ namespace Shared
 		public bool SecureTextEntry { get; set; }
 		public bool IsNumberKeyboardType { get; set; }
 
-		/// <summary>Raised with the new text when the user changes it.</summary>
+		/// <summary>Raised with the new text when the text is set (typed or set by code).</summary>
 		public Action<View, string> TextChangeEventHandler;
+
+		/// <summary>The text shown; setting it raises TextChangeEventHandler.</summary>
+		public override string Text
+		{
+			get { return base.Text; }
+			set
+			{
+				base.Text = value;
+				TextChangeEventHandler?.Invoke(this, base.Text);
+			}
+		}
+
 		/// <summary>Raised when the user presses the keyboard's enter key.</summary>
 		public Action<View> EditorEnterAction;
 		/// <summary>Raised when the field gets or loses the input focus.</summary>
@@ -173,7 +185,6 @@ namespace Shared
 				text = text.TrimEnd('\n', '\r');
 			Foucs = true;
 			Text = text;
-			TextChangeEventHandler?.Invoke(this, text);
 			if (enter)
 				PressEnter();
 			return true;
