@@ -2,7 +2,7 @@
 // links (MonitorScenePathList) are kept in two files in the app's folder. The SDK's own screen is a
 // plain page over the root page: a row per camera (tap: edit its scene links through EditorAction),
 // an "Alarm" button per camera (the camera's alarm: runs each linked scene through
-// ControlMonitorSceneAction), "Add camera" and "Back".
+// ControlMonitorSceneAction), a "Delete" button per camera (drops it and its scene links), "Add camera" and "Back".
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -66,7 +66,7 @@ namespace EZMonitor
 			int y = back.Bottom;
 			foreach (var camera in cameras) {
 				var links = MonitorScenePathList.FindAll (obj => obj.Id == camera.Id);
-				var row = new Button () { Text = camera.Name + " (" + camera.Id + "), scenes: " + links.Count, Y = y, Width = Shared.Application.GetRealWidth (490), Height = back.Height };
+				var row = new Button () { Text = camera.Name + " (" + camera.Id + "), scenes: " + links.Count, Y = y, Width = Shared.Application.GetRealWidth (340), Height = back.Height };
 				row.MouseUpEventHandler += (sender, e) => {
 					Close ();
 					EditorAction?.Invoke (new MonitorData () { Id = camera.Id, Type = CameraType, Remark = camera.Name });
@@ -79,6 +79,15 @@ namespace EZMonitor
 						ControlMonitorSceneAction?.Invoke (link);
 				};
 				page.AddChidren (alarm);
+				var delete = new Button () { Text = "Delete", X = alarm.Right, Y = y, Width = Shared.Application.GetRealWidth (150), Height = back.Height };
+				delete.MouseUpEventHandler += (sender, e) => {
+					cameras.Remove (camera);
+					MonitorScenePathList.RemoveAll (obj => obj.Id == camera.Id);
+					File.WriteAllText (CamerasFile, JsonSerializer.Serialize (cameras));
+					Save ();
+					CameraList ();
+				};
+				page.AddChidren (delete);
 				y = row.Bottom;
 			}
 		}
