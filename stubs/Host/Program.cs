@@ -1,7 +1,8 @@
 // Stand-in for Android's part in running the app: it runs the one UI thread, creates MainActivity and runs its
 // create step, grants the permission requests, and is the touch screen. After each command it prints the
-// visible views, numbered; it reads commands from standard input:
-//   tap N | long N | type N TEXT | seek N VALUE | back | wait SECONDS | quit
+// views a finger can reach, numbered: inside the screen (and inside the scroll views holding them), and while a
+// Dialog or Alert is open only those on the topmost one; it reads commands from standard input:
+//   tap N | long N | type N TEXT | seek N VALUE | scroll N D | back | wait SECONDS | quit
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -70,7 +71,7 @@ public static class Program
 		{
 			view = shown[n - 1];
 		}
-		if (view == null)
+		if (view == null || !Reachable().Contains(view))
 		{
 			return false;
 		}
@@ -85,6 +86,9 @@ public static class Program
 			case "seek":
 				int value;
 				return parts.Length > 2 && int.TryParse(parts[2], out value) && view.Seek(value);
+			case "scroll":
+				int delta;
+				return parts.Length > 2 && int.TryParse(parts[2], out delta) && view.Scroll(delta);
 		}
 		return false;
 	}
@@ -102,28 +106,55 @@ public static class Program
 		return false;
 	}
 
-	/// <summary>Waits until the UI thread is idle, then prints the main page and the overlays on top of it.</summary>
+	/// <summary>True when a part of the view lies inside the screen and inside every scroll view holding it.</summary>
+	static bool OnScreen(View v)
+	{
+		int left = 0, top = 0, right = View.ScreenWidth, bottom = View.ScreenHeight;
+		for (View a = v; a != null; a = a.Parent)
+		{
+			if (a == v || a is VerticalScrolViewLayout || a is HorizontalScrolViewLayout)
+			{
+				left = Math.Max(left, a.ScreenX);
+				top = Math.Max(top, a.ScreenY);
+				right = Math.Min(right, a.ScreenX + a.Width);
+				bottom = Math.Min(bottom, a.ScreenY + a.Height);
+			}
+		}
+		return left < right && top < bottom;
+	}
+
+	/// <summary>The visible views a finger can reach, on the UI thread: those on the screen, of the main page and the
+	/// overlays on top of it; while a Dialog or an Alert is open, only those of the topmost one and what is above it.</summary>
+	static List<View> Reachable()
+	{
+		var list = new List<View>();
+		var overlays = Application.Overlays;
+		int top = overlays.FindLastIndex(o => o is Dialog || o.GetType().DeclaringType == typeof(Alert));
+		if (top < 0 && Application.MainPage != null)
+		{
+			foreach (var v in Application.MainPage.VisibleViews())
+			{
+				if (!InLoading(v))
+				{
+					list.Add(v);
+				}
+			}
+		}
+		for (int i = Math.Max(top, 0); i < overlays.Count; i++)
+		{
+			list.AddRange(overlays[i].VisibleViews());
+		}
+		return list.FindAll(OnScreen);
+	}
+
+	/// <summary>Waits until the UI thread is idle, then prints what a finger can reach (Reachable).</summary>
 	static void Print()
 	{
 		Application.WaitIdle();
 		var done = new ManualResetEventSlim();
 		Application.RunOnMainThread(() =>
 		{
-			shown = new List<View>();
-			if (Application.MainPage != null)
-			{
-				foreach (var v in Application.MainPage.VisibleViews())
-				{
-					if (!InLoading(v))
-					{
-						shown.Add(v);
-					}
-				}
-			}
-			foreach (var overlay in Application.Overlays)
-			{
-				shown.AddRange(overlay.VisibleViews());
-			}
+			shown = Reachable();
 			Console.WriteLine("---- screen");
 			for (int i = 0; i < shown.Count; i++)
 			{

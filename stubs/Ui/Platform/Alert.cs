@@ -76,7 +76,7 @@ namespace Shared
 		}
 
 		/// <summary>The alert's full-screen view; closing it (the back key) is the first button.</summary>
-		class AlertView : FrameLayout
+		internal class AlertView : FrameLayout
 		{
 			public Alert Alert;
 

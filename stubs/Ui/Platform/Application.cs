@@ -171,7 +171,8 @@ namespace Shared
 		static readonly List<View> overlays = new List<View> ();
 
 		/// <summary>Host: the views shown on top of MainPage, bottom first (the last one is on top):
-		/// a Dialog itself, an Alert's or a Tip's view, the Loading view while it runs.</summary>
+		/// a Dialog itself, an Alert's or a Tip's view, the Loading view while it runs. An alert is the
+		/// system's window: what is shown while one is open goes under it.</summary>
 		public static List<View> Overlays {
 			get {
 				lock (overlays)
@@ -199,7 +200,8 @@ namespace Shared
 		{
 			lock (overlays) {
 				overlays.Remove (view);
-				overlays.Add (view);
+				int alert = view is Alert.AlertView ? -1 : overlays.FindIndex (o => o is Alert.AlertView);
+				overlays.Insert (alert < 0 ? overlays.Count : alert, view);
 			}
 		}
 

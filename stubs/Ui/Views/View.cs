@@ -1,6 +1,6 @@
 // Stand-in for the maker's UI framework: View, the base of every view of the tree.
 // Headless: it keeps the real state (place, size, text, tags, parent, events) and draws nothing.
-// The host-facing part (VisibleViews, Describe, Tap, LongPress, Type, Seek) lets stubs/Host print the
+// The host-facing part (VisibleViews, Describe, Tap, LongPress, Type, Seek, Scroll) lets stubs/Host print the
 // screen and touch it; /work/notes/ui-host-api.md lists it.
 using System;
 using System.Collections.Generic;
@@ -362,6 +362,13 @@ namespace Shared
 		public virtual bool Seek(int value)
 		{
 			return false;
+		}
+
+		/// <summary>A swipe on the view: the scroll view holding it moves its content by delta pixels (up, or left
+		/// in a horizontal one; back when negative). False when none moves.</summary>
+		public virtual bool Scroll(int delta)
+		{
+			return parent != null && parent.Scroll(delta);
 		}
 	}
 }

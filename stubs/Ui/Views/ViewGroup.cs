@@ -1,5 +1,5 @@
 // Stand-in for the maker's UI framework: the views that hold views (ViewGroup, FrameLayout, RowLayout,
-// the two scroll views, PageLayout). Headless: real children, parents, page index; nothing is drawn.
+// the two scroll views, PageLayout). Headless: real children, parents, page index, scroll offset; nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -89,7 +89,30 @@ namespace Shared
 			return null;
 		}
 
-		/// <summary>Sum of the widths (or heights) of the visible children before this one.</summary>
+		int scrolled;
+
+		/// <summary>How far a scroll view's content is moved (up, or left), kept inside its content.</summary>
+		internal int Scrolled(bool vertical)
+		{
+			return Math.Max(0, Math.Min(scrolled, ScrollRange(vertical)));
+		}
+
+		/// <summary>How far a scroll view's content reaches past the view.</summary>
+		internal int ScrollRange(bool vertical)
+		{
+			return Offset(null, vertical) - (vertical ? Height : Width);
+		}
+
+		/// <summary>Moves a scroll view's content by delta pixels; false when it is at its end already.</summary>
+		internal bool ScrollContent(int delta, bool vertical)
+		{
+			int before = Scrolled(vertical);
+			scrolled = before + delta;
+			scrolled = Scrolled(vertical);
+			return scrolled != before;
+		}
+
+		/// <summary>Sum of the widths (or heights) of the visible children before this one (null: of all).</summary>
 		internal int Offset(View child, bool vertical)
 		{
 			int offset = 0;
@@ -225,29 +248,55 @@ namespace Shared
 		}
 	}
 
-	/// <summary>A vertical scroll view: its children stand one under the other in the order added (their own Y does not count).</summary>
+	/// <summary>A vertical scroll view: its children stand one under the other in the order added (their own Y does not count),
+	/// moved up as far as the host's swipes (Scroll) moved the content.</summary>
 	public class VerticalScrolViewLayout : ViewGroup
 	{
 		internal override int? StackedY(View child)
 		{
-			return Offset(child, true);
+			return Offset(child, true) - Scrolled(true);
 		}
 
 		public bool ScrollEnabled { get; set; } = true;
+
+		/// <summary>Host: a swipe moving the content up by delta pixels; a swipe on a scroll view that can't scroll passes on.</summary>
+		public override bool Scroll(int delta)
+		{
+			return ScrollEnabled ? ScrollContent(delta, true) : base.Scroll(delta);
+		}
+
+		protected override void DescribeState(StringBuilder sb)
+		{
+			if (ScrollRange(true) > 0)
+				sb.Append(" scroll ").Append(Scrolled(true)).Append('/').Append(ScrollRange(true));
+		}
 
 		/// <summary>True while a fling still moves the content; nothing flings here.</summary>
 		public bool Decelerating { get { return false; } }
 	}
 
-	/// <summary>A horizontal scroll view: its children stand side by side in the order added (their own X does not count).</summary>
+	/// <summary>A horizontal scroll view: its children stand side by side in the order added (their own X does not count),
+	/// moved left as far as the host's swipes (Scroll) moved the content.</summary>
 	public class HorizontalScrolViewLayout : ViewGroup
 	{
 		internal override int? StackedX(View child)
 		{
-			return Offset(child, false);
+			return Offset(child, false) - Scrolled(false);
 		}
 
 		public bool ScrollEnabled { get; set; } = true;
+
+		/// <summary>Host: a swipe moving the content left by delta pixels; a swipe on a scroll view that can't scroll passes on.</summary>
+		public override bool Scroll(int delta)
+		{
+			return ScrollEnabled ? ScrollContent(delta, false) : base.Scroll(delta);
+		}
+
+		protected override void DescribeState(StringBuilder sb)
+		{
+			if (ScrollRange(false) > 0)
+				sb.Append(" scroll ").Append(Scrolled(false)).Append('/').Append(ScrollRange(false));
+		}
 	}
 
 	/// <summary>Pages side by side, one shown at a time (PageIndex). Changing the page raises PageChange.</summary>
