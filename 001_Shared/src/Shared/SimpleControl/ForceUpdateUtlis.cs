@@ -361,7 +361,7 @@ namespace Shared.SimpleControl
                                     SubnetID = (byte)mBindGateWay.SubnetID,
                                     DeviceID = (byte)mBindGateWay.DeviceID,
                                     MAC = mMacStr,
-                                    Remote_IP1 = "203.0.113.24",
+                                    Remote_IP1 = MainPage.SeviceIP,
                                     Remote_IP1_Prot = "9999",
                                     Name = "OnePortBus",
                                     obj1 = 1

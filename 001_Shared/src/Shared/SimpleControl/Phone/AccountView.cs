@@ -715,6 +715,43 @@ namespace Shared.SimpleControl.Phone
                 ScrollLayout.AddChidren(btnLine9);
             }
 
+            var frameLocalConnection = new FrameLayout();
+            frameLocalConnection.Height = Application.GetRealHeight(100);
+            ScrollLayout.AddChidren(frameLocalConnection);
+
+            Button btnLocalConnection = new Button();
+            btnLocalConnection.X = Application.GetRealWidth(40);
+            btnLocalConnection.TextID = MyInternationalizationString.LocalConnectionSettings;
+            btnLocalConnection.TextAlignment = TextAlignment.Left;
+            btnLocalConnection.TextColor = SkinStyle.Current.TextColor1;
+            frameLocalConnection.AddChidren(btnLocalConnection);
+
+            Button btnLocalConnectionNext = new Button();
+            btnLocalConnectionNext.X = Application.GetRealWidth(580);
+            btnLocalConnectionNext.Width = Application.GetRealWidth(28);
+            btnLocalConnectionNext.Height = Application.GetRealHeight(40);
+            btnLocalConnectionNext.Gravity = Gravity.CenterVertical;
+            btnLocalConnectionNext.UnSelectedImagePath = "Item/Right.png";
+            btnLocalConnectionNext.SelectedImagePath = "Item/RightSelected.png";
+            frameLocalConnection.AddChidren(btnLocalConnectionNext);
+
+            // Opens the local connection settings (encryption of the bus traffic and its key).
+            EventHandler<MouseEventArgs> LocalConnectionReset = delegate (object sender, MouseEventArgs e)
+            {
+                LocalConnectionSettingsPage localConnectionSettingsPage = new LocalConnectionSettingsPage();
+                ((ViewGroup)UserMiddle.SettingPageView).AddChidren(localConnectionSettingsPage);
+                localConnectionSettingsPage.ShowPage();
+                UserMiddle.SettingPageView.PageIndex = ((ViewGroup)UserMiddle.SettingPageView).ChildrenCount - 1;
+            };
+            frameLocalConnection.MouseUpEventHandler += LocalConnectionReset;
+            btnLocalConnection.MouseUpEventHandler += LocalConnectionReset;
+            btnLocalConnectionNext.MouseUpEventHandler += LocalConnectionReset;
+
+            Button btnLine10 = new Button();
+            btnLine10.Height = Application.GetRealHeight(5);
+            btnLine10.BackgroundColor = SkinStyle.Current.MainColor;
+            ScrollLayout.AddChidren(btnLine10);
+
             FrameLayout btnLogoutFrame = new FrameLayout();
             btnLogoutFrame.Y = ScrollLayout.Bottom;
             btnLogoutFrame.Height = Application.GetRealHeight(UserMiddle.userMenuItemHeight + 3);

@@ -117,13 +117,13 @@ namespace Shared.SimpleControl.Phone
                                 continue;
                             }
                             // Entries with obj1 == 1 are the ones saved by the add dialog. For the
-                            // three listed types they are drawn with no header and no tap handler,
-                            // so they never open a detail page.
+                            // three listed types they are drawn with no header, and a tap opens the
+                            // gateway's one-key MQTT setup.
                             if (common.obj1 == 1 && (strEquipments[1].ToString() == DeviceType.OnePortWirelessFR.ToString() || strEquipments[1].ToString() == DeviceType.SuperWireless.ToString() || strEquipments[1].ToString() == DeviceType.OnePortBus.ToString()))
                             {
                                 RowLayout rowLayout = new RowLayout { Height = Application.GetRealHeight(93), BackgroundColor = SkinStyle.Current.ViewColor };
                                 VerticalScrolViewMiddle.AddChidren(rowLayout);
-                                AddWirelessGateway(common, null, rowLayout);
+                                AddWirelessGateway(common, (sender, e) => GotoSystemMqttGatewaySetting(common), rowLayout);
                             }
                             else if (strEquipments[1].ToString() == DeviceType.OnePortWirelessFR.ToString() || strEquipments[1].ToString() == DeviceType.SuperWireless.ToString())
                             {
@@ -349,8 +349,7 @@ namespace Shared.SimpleControl.Phone
 
         /// <summary>
         /// Builds one gateway row with a delete button, an icon, a "MAC:" label and an arrow, and
-        /// wires one tap handler to the row, label and arrow. eHandler may be null; the obj1 rows
-        /// pass null, so they get no tap action.
+        /// wires one tap handler to the row, label and arrow. eHandler may be null.
         /// </summary>
         private void AddWirelessGateway(Common common, EventHandler<MouseEventArgs> eHandler, RowLayout wirelessView)
         {
@@ -648,7 +647,7 @@ namespace Shared.SimpleControl.Phone
                     // value stored is whatever that call returns.
                     string newMAC = Utlis.DelMacString(strZoneMAC);
                     // Saved with obj1 = 1, which marks the entry as user-added and makes the list
-                    // draw it without a header and without a detail page.
+                    // draw it without a header, opening the one-key MQTT setup.
                     FileUtils.SaveEquipmentMessage(new OnePortBus
                     {
                         SubnetID = (byte)subnetId,

@@ -1356,9 +1356,9 @@ namespace Shared.SimpleControl.Phone
                                 gatewayDevice.Remote_Password = etGatewayPassWrod.Text = etRemoteAutoPW.Text.Trim();
 
                                 // In automatic mode the main and alternative server are the same
-                                // fixed address, each with port 9999.
-                                string[] strServerIP = "203.0.113.1".Split('.');
-                                string[] strServerIP1 = "203.0.113.1".Split('.');
+                                // address, the remote server's setting, each with port 9999.
+                                string[] strServerIP = AppSettings.Get("SystemOnePortBus.RemoteServerIP", "203.0.113.1").Split('.');
+                                string[] strServerIP1 = AppSettings.Get("SystemOnePortBus.RemoteServerIP", "203.0.113.1").Split('.');
 
                                 Task.Run(() =>
                                 {
