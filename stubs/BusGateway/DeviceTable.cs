@@ -78,6 +78,12 @@ namespace BusGateway
 		public Dictionary<int, int> Switches = new Dictionary<int, int>();
 		/// <summary>Gateway settings kept as the bytes the Set command wrote (hex), by setting name (e.g. GateWayModelInfo).</summary>
 		public Dictionary<string, string> Settings = new Dictionary<string, string>();
+		/// <summary>Gateway network settings (SetGateway, UpdateGatewayIp) as dotted quads; null: the stand-in's own address,
+		/// router 127.0.0.1, mask 255.0.0.0.</summary>
+		public string IPAddress;
+		public string RouteIPAddress;
+		public string SubnetMask;
+		public bool DHCP;
 		/// <summary>Super gateway logic rules switched by SetSeries: sid (bytes 1-2) -> 1 on / 0 off.</summary>
 		public Dictionary<int, int> LogicStates = new Dictionary<int, int>();
 		/// <summary>Super gateway file system: path -> text.</summary>

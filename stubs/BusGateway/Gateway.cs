@@ -143,9 +143,11 @@ namespace BusGateway
 			{
 				var notice = new List<byte>(Address.GetAddressBytes());
 				notice.AddRange(Encoding.ASCII.GetBytes(Frame.Header + (isClear ? "Locked" : "Password error")));
+				if (Log) Console.WriteLine("-> {0} (a {1} datagram of {2} bytes)", isClear ? "Locked" : "Password error", isClear ? "clear" : "foreign-key", datagram.Length);
 				reply(notice.ToArray());
 				return;
 			}
+			if (Log) Console.WriteLine("   (decrypted {0} bytes with the local key; the answers go encrypted)", datagram.Length);
 			Handle(clear, r => reply(Aes(r, key, true)));
 		}
 
@@ -240,11 +242,26 @@ namespace BusGateway
 			b[4] = (byte)Math.Max(1, g.Loops.Count);
 			Array.Copy(g.MacBytes, 0, b, 5, 8);
 			Array.Copy(Name20(g.Name), 0, b, 13, 20);
-			Array.Copy(Address.GetAddressBytes(), 0, b, 33, 4);
-			Array.Copy(new byte[] { 127, 0, 0, 1 }, 0, b, 37, 4);
+			Array.Copy(IPAddress.Parse(g.IPAddress ?? Address.ToString()).GetAddressBytes(), 0, b, 33, 4);
+			Array.Copy(IPAddress.Parse(g.RouteIPAddress ?? "127.0.0.1").GetAddressBytes(), 0, b, 37, 4);
 			Array.Copy(g.MacBytes, 2, b, 41, 6);
-			Array.Copy(new byte[] { 255, 0, 0, 0 }, 0, b, 47, 4);
+			Array.Copy(IPAddress.Parse(g.SubnetMask ?? "255.0.0.0").GetAddressBytes(), 0, b, 47, 4);
+			b[51] = (byte)(g.DHCP ? 1 : 0);
+			// What SetGateway wrote past the DHCP flag (wireless gateways: encryption, password, band, channel, Wi-Fi password).
+			string v;
+			if (g.Settings.TryGetValue("Gateway", out v)) { byte[] set = Hex(v); Array.Copy(set, 50, b, 52, Math.Min(set.Length - 50, len - 52)); }
 			return b;
+		}
+
+		/// <summary>Keeps a gateway's network settings from 4-byte fields of a set command (IP, router, mask at the given
+		/// offsets, DHCP flag) and logs the table row.</summary>
+		void SetNetwork(Device g, byte[] p, int ip, int router, int mask, int dhcp)
+		{
+			g.IPAddress = new IPAddress(p.Skip(ip).Take(4).ToArray()).ToString();
+			g.RouteIPAddress = new IPAddress(p.Skip(router).Take(4).ToArray()).ToString();
+			g.SubnetMask = new IPAddress(p.Skip(mask).Take(4).ToArray()).ToString();
+			g.DHCP = p[dhcp] != 0;
+			if (Log) Console.WriteLine("   table: {0}/{1} \"{2}\" ip {3} router {4} mask {5} dhcp {6}", g.SubnetID, g.DeviceID, g.Name, g.IPAddress, g.RouteIPAddress, g.SubnetMask, g.DHCP);
 		}
 
 		/// <summary>ReadDeviceModulACK: random(2), name(20) at 2, then (type hi, type lo, channel count) per channel type.</summary>
@@ -803,6 +820,34 @@ namespace BusGateway
 				case Command.SetGateWayLocalEncryption:
 					d.Settings[SettingName(f.Command)] = BitConverter.ToString(p).Replace("-", "");
 					Answer(d, f, ack, new byte[] { 0xF8 }, reply);
+					break;
+				case Command.SetGateWayModelInternetInfo:
+					// Main server IP, port, alternative IP, port (12 bytes, as ReadGatewayServerIP answers them); 0xF5 refuses.
+					if (p.Length >= 12) d.Settings["GatewayServerIP"] = BitConverter.ToString(p, 0, 12).Replace("-", "");
+					Answer(d, f, ack, new byte[] { (byte)(p.Length >= 12 ? 0xF8 : 0xF5) }, reply);
+					break;
+				case Command.SetGateway:
+					// The block ReadGateway answered, less its 2 random bytes, with name (11), IP (31), router (35), mask (45) and
+					// DHCP (49) as the installer set them.
+					if (!d.IsGateway || p.Length < 50) return;
+					d.Name = Encoding.UTF8.GetString(p, 11, 20).TrimEnd('\0');
+					SetNetwork(d, p, 31, 35, 45, 49);
+					d.Settings["Gateway"] = BitConverter.ToString(p).Replace("-", "");
+					Answer(d, f, ack, new byte[] { 0xF8 }, reply);
+					break;
+				case Command.UpdateGatewayIp:
+					// IP (0), router (4), IP MAC (8), port (14), mask (16), DHCP (20).
+					if (!d.IsGateway || p.Length < 21) return;
+					SetNetwork(d, p, 0, 4, 16, 20);
+					Answer(d, f, ack, new byte[] { 0xF8 }, reply);
+					break;
+				case Command.SetDeviceSubnetID:
+					// The device's MAC (8 bytes) and its new subnet ID: it answers from its old address, then moves.
+					if (p.Length < 9 || !p.Take(8).SequenceEqual(d.MacBytes)) return;
+					Answer(d, f, ack, new byte[] { 0xF8 }, reply);
+					if (string.IsNullOrEmpty(d.MAC)) d.MAC = BitConverter.ToString(d.MacBytes).Replace("-", ".");
+					d.SubnetID = p[8];
+					if (Log) Console.WriteLine("   table: {0} \"{1}\" now {2}/{3}", d.MAC, d.Name, d.SubnetID, d.DeviceID);
 					break;
 				default:
 					if (Log) Console.WriteLine("   (no handler for {0})", f.Command);
