@@ -109,6 +109,8 @@ namespace Shared
                             instance.HideDeviceTypes.Add(MyInternationalizationString.ACZalnetor);
                             instance.HideDeviceTypes.Add(MyInternationalizationString.Sensor);
                             instance.HideDeviceTypes.Add(MyInternationalizationString.granite);
+                            instance.HideDeviceTypes.Add(MyInternationalizationString.SuperWireless);
+                            instance.HideDeviceTypes.Add(MyInternationalizationString.Sonos);
                         }
                         else
                         {
@@ -121,7 +123,7 @@ namespace Shared
                         // JSON was saved earlier. The types left out of the default hidden list
                         // above (AC, Lights, Curtain, Scenes) are the ones shown by default.
                         instance.DeviceTypes = new List<int>() {  MyInternationalizationString.AC,MyInternationalizationString.Lights,
-                    MyInternationalizationString.Curtain,MyInternationalizationString.Scenes, MyInternationalizationString.FoolHeat,MyInternationalizationString.Monitor,MyInternationalizationString.Security,
+                    MyInternationalizationString.Curtain,MyInternationalizationString.Scenes,MyInternationalizationString.SuperWireless,MyInternationalizationString.Sonos, MyInternationalizationString.FoolHeat,MyInternationalizationString.Monitor,MyInternationalizationString.Security,
                     MyInternationalizationString.TV,MyInternationalizationString.Music,MyInternationalizationString.ElectricalControl,MyInternationalizationString.Fan,MyInternationalizationString.DoorLock
                     ,MyInternationalizationString.UniversalDevice,MyInternationalizationString.Environmental,MyInternationalizationString.FreshAir,MyInternationalizationString.VideoIntercom
                     ,MyInternationalizationString.Thermostat,MyInternationalizationString.ACZalnetor,MyInternationalizationString.Sensor,MyInternationalizationString.granite};

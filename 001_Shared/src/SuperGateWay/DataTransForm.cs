@@ -491,7 +491,7 @@ namespace SuperGateWay
         }
 
         /// <summary>
-        /// The category is the low nibble of the top byte. In category 1 a trigger replaces, in
+        /// The category is the high nibble of the top byte. In category 1 a trigger replaces, in
         /// place, an existing one with the same subnet, device, loop, kind and property; in
         /// category 3 it replaces one with an identical sid. Anything else is appended, and other
         /// categories are ignored.
@@ -507,7 +507,7 @@ namespace SuperGateWay
             var sidUInt64Value = Convert.ToUInt64(sid, 16);
             //分类
 
-            var targetcategory = (byte)((sidUInt64Value >> 8 * 7) & 0x0f);
+            var targetcategory = (byte)((sidUInt64Value >> 60) & 0x0f);
             switch (targetcategory)
             {
                 case 0x01:
@@ -584,7 +584,7 @@ namespace SuperGateWay
             Convert.ToUInt64(sid, 16);
             var sidUInt64Value = Convert.ToUInt64(sid, 16);
             //分类
-            var targetcategory = (byte)((sidUInt64Value >> 8 * 7) & 0x0f);
+            var targetcategory = (byte)((sidUInt64Value >> 60) & 0x0f);
             switch (targetcategory)
             {
                 case 0x01:

@@ -14,9 +14,9 @@ namespace Shared
 	{
 		int textId;
 
-		string text = string.Empty;
+		protected string text = string.Empty;
 
-		/// <summary>The text shown (never null: null sets an empty text).</summary>
+		/// <summary>The text shown (null sets an empty text; a Button's starts null, as the framework's).</summary>
 		public string Text
 		{
 			get { return text; }
@@ -61,6 +61,11 @@ namespace Shared
 
 	public class Button : TextView
 	{
+		public Button()
+		{
+			text = null;
+		}
+
 		string disabledImagePath;
 
 		/// <summary>Text table the button's text comes from (the app's own table object).</summary>
