@@ -310,8 +310,8 @@ namespace Tests
 		{
 			SuperGateWay.ScenePage.SubnetID = 1;
 			SuperGateWay.ScenePage.DeviceID = 80;
-			Assert.Contains("1A", SuperGateWay.Control.getLogiclist());
-			Assert.Contains("Night mode", SuperGateWay.Control.getLogicByUID("1A"));
+			Assert.Contains("3001001A", SuperGateWay.Control.getLogiclist());
+			Assert.Contains("Night mode", SuperGateWay.Control.getLogicByUID("3001001A"));
 			SuperGateWay.Control.modifylogic(new SuperGateWay.Logic { module = "logic", name = "Morning", sid = "0000001B00000000" });
 			WaitFor(() => bus.Gateway.Table.Find(1, 80).Files.ContainsKey("/logic/1B.json"));
 			Assert.Contains("Morning", SuperGateWay.Control.getLogicByUID("1B"));

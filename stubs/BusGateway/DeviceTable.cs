@@ -62,6 +62,19 @@ namespace BusGateway
 		public List<SceneAction> Actions = new List<SceneAction>();
 	}
 
+	/// <summary>A list of songs on a music module's source (SD card, NAS).</summary>
+	public class MusicList
+	{
+		public string Name;
+		public List<MusicSong> Songs = new List<MusicSong>();
+	}
+
+	public class MusicSong
+	{
+		public string Name;
+		public int Seconds = 180;
+	}
+
 	/// <summary>One bus device (module or gateway).</summary>
 	public class Device
 	{
@@ -86,6 +99,10 @@ namespace BusGateway
 		public bool MusicOn;
 		public int MusicSource = 1;
 		public int MusicVolume = 40;
+		/// <summary>Music module: the song lists of each source (1 SD card, 2 NAS) and the list playing (index); the song
+		/// (index), play state, play mode and position are kept in Track, PlaybackState, PlayModes and PositionMillis below.</summary>
+		public Dictionary<int, List<MusicList>> Library = new Dictionary<int, List<MusicList>>();
+		public int MusicListIndex;
 		/// <summary>Sonos player (volume in MusicVolume): its uid (first 8 hex digits of its sids), the uid of the player
 		/// whose group it joined (null: its own), play state (1 playing, 2 paused), play mode, mute, queue, track and position
 		/// (at PlayingSince).</summary>

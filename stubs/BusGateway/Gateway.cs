@@ -762,8 +762,20 @@ namespace BusGateway
 						break;
 					}
 				case Command.ControlMusicModel:
-					Answer(d, f, Command.ControlMusicModel1ACK, Music(d, Encoding.ASCII.GetString(p).TrimEnd('\r', '\n', '\0')), reply);
+					foreach (var line in Music(d, Encoding.ASCII.GetString(p).TrimEnd('\r', '\n', '\0')))
+						Answer(d, f, Command.ControlMusicModel1ACK, line, reply);
 					break;
+				case Command.ControlMusicModel2:
+					{
+						bool play;
+						var answer = MusicRead(d, Encoding.ASCII.GetString(p).TrimEnd('\r', '\n', '\0'), out play);
+						if (answer != null)
+							Answer(d, f, Command.ControlMusicModel2ACK, answer, reply);
+						if (play)
+							foreach (var line in Music(d, ""))
+								Answer(d, f, Command.ControlMusicModel1ACK, line, reply);
+						break;
+					}
 				case Command.SonosControl:
 					{
 						var answer = d.Type == DeviceType.SuperWireless ? Sonos.Handle(Table, d, Encoding.UTF8.GetString(p)) : null;
@@ -843,20 +855,123 @@ namespace BusGateway
 			return new[] { type, 0, t.Year % 100, t.Month, t.Day, t.Hour, t.Minute, t.Second };
 		}
 
-		/// <summary>Music module zone commands (*Z1ON, *Z1OFF, *Z1SRCn, *Z1VOLn, *Z1STATUS?); replies with the zone status line.</summary>
-		byte[] Music(Device d, string cmd)
+		/// <summary>Music module commands: zone (*Z1ON, *Z1OFF, *Z1SRCn, *Z1VOLn with 0 loudest .. 79 silent, *Z1STATUS?) and the
+		/// source's player (*S&lt;n&gt;PLAY, STOP, PLAYSTOP, NEXT, PREV, MODE+, UPDATELIST). Answers with the zone status line, then,
+		/// for a source with song lists, the lines the app shows: DISPINFO (duration, position in tenths of a second, STATUS1
+		/// playing / STATUS2 not: the app reads 2 as not playing), DISPLINE1-4 (list number, list name, song number, song name)
+		/// and DISPMODE (play mode 1 single, 2 single repeat, 3 in order, 4 list repeat).</summary>
+		List<byte[]> Music(Device d, string cmd)
 		{
+			MusicAdvance(d);
+			int n;
 			if (cmd.StartsWith("*Z1"))
 			{
 				string c = cmd.Substring(3);
-				int n;
 				if (c == "ON") d.MusicOn = true;
-				else if (c == "OFF") d.MusicOn = false;
+				else if (c == "OFF") { d.MusicOn = false; d.PlaybackState = 2; }
 				else if (c.StartsWith("SRC") && int.TryParse(c.Substring(3), out n)) d.MusicSource = n;
-				else if (c.StartsWith("VOL") && int.TryParse(c.Substring(3), out n)) d.MusicVolume = n;
+				else if (c.StartsWith("VOL") && int.TryParse(c.Substring(3), out n)) d.MusicVolume = Math.Max(0, Math.Min(79, n));
 			}
-			string line = string.Format("#Z1,{0},SRC{1},VOL{2}\r\n", d.MusicOn ? "ON" : "OFF", d.MusicSource, d.MusicVolume);
-			return Encoding.ASCII.GetBytes(line);
+			else if (cmd.StartsWith("*S") && cmd.Length > 3 && int.TryParse(cmd.Substring(2, 1), out n))
+			{
+				string c = cmd.Substring(3);
+				if (c != "UPDATELIST") d.MusicSource = n;
+				var songs = MusicSongs(d);
+				if (c == "PLAYSTOP") c = d.PlaybackState == 1 ? "PAUSE" : "PLAY";
+				if (c == "PLAY" && songs.Count > 0) { d.MusicOn = true; d.PlaybackState = 1; }
+				else if (c == "PAUSE") d.PlaybackState = 2;
+				else if (c == "STOP") { d.PlaybackState = 2; d.PositionMillis = 0; }
+				else if ((c == "NEXT" || c == "PREV") && songs.Count > 0)
+				{
+					d.Track = (d.Track + (c == "NEXT" ? 1 : songs.Count - 1)) % songs.Count;
+					d.PositionMillis = 0;
+				}
+				else if (c == "MODE+") d.PlayModes = d.PlayModes % 4 + 1;
+			}
+			var lines = new List<byte[]> { Encoding.ASCII.GetBytes(string.Format("#Z1,{0},SRC{1},VOL{2}\r\n", d.MusicOn ? "ON" : "OFF", d.MusicSource, d.MusicVolume)) };
+			List<MusicList> lists;
+			if (!d.Library.TryGetValue(d.MusicSource, out lists) || lists.Count == 0)
+				return lines;
+			var list = lists[d.MusicListIndex % lists.Count];
+			var song = list.Songs.Count > 0 ? list.Songs[d.Track % list.Songs.Count] : null;
+			string s = "#S" + d.MusicSource;
+			lines.Add(Encoding.ASCII.GetBytes(string.Format("{0}DISPINFO,DUR{1},POS{2},STATUS{3}\r\n", s, (song?.Seconds ?? 0) * 10, d.PositionMillis / 100, d.PlaybackState == 1 ? 1 : 2)));
+			lines.Add(MusicText(s + "DISPLINE1,", "L:" + (d.MusicListIndex % lists.Count + 1) + "/" + lists.Count));
+			lines.Add(MusicText(s + "DISPLINE2,", list.Name));
+			lines.Add(MusicText(s + "DISPLINE3,", "S:" + (song == null ? 0 : d.Track % list.Songs.Count + 1) + "/" + list.Songs.Count));
+			lines.Add(MusicText(s + "DISPLINE4,", song?.Name ?? ""));
+			lines.Add(Encoding.ASCII.GetBytes(string.Format("{0}DISPMODE,PLMODE{1}\r\n", s, d.PlayModes)));
+			return lines;
+		}
+
+		/// <summary>Music module list reads (ControlMusicModel2): *Z01&lt;source&gt;LIST&lt;type 3&gt;&lt;list 3&gt;&lt;op&gt; answers the list's name,
+		/// *Z01&lt;source&gt;SONG&lt;type 3&gt;&lt;list 3&gt;&lt;song 3&gt;&lt;op&gt; the song's name, and op 2 also plays that song. The answer repeats the
+		/// request without its op, then '1' for the last list or song ('0' before it), ',', the text; none past the last.</summary>
+		byte[] MusicRead(Device d, string cmd, out bool play)
+		{
+			play = false;
+			List<MusicList> lists;
+			int source, list, song = 0;
+			if (cmd.Length < 16 || !cmd.StartsWith("*Z01") || !int.TryParse(cmd.Substring(4, 1), out source) || !d.Library.TryGetValue(source, out lists))
+				return null;
+			string kind = cmd.Substring(5, 4);
+			string number = cmd.Substring(9, cmd.Length - 10);
+			if (!int.TryParse(number.Substring(3, 3), out list) || list < 1 || list > lists.Count)
+				return null;
+			if (kind == "LIST")
+				return MusicText("#" + cmd.Substring(1, cmd.Length - 2) + (list == lists.Count ? "1," : "0,"), lists[list - 1].Name);
+			var songs = lists[list - 1].Songs;
+			if (kind != "SONG" || number.Length < 9 || !int.TryParse(number.Substring(6, 3), out song) || song < 1 || song > songs.Count)
+				return null;
+			if (cmd.EndsWith("2"))
+			{
+				play = true;
+				d.MusicOn = true;
+				d.MusicSource = source;
+				d.MusicListIndex = list - 1;
+				d.Track = song - 1;
+				d.PositionMillis = 0;
+				d.PlaybackState = 1;
+				d.PlayingSince = DateTime.Now;
+			}
+			return MusicText("#" + cmd.Substring(1, cmd.Length - 2) + (song == songs.Count ? "1," : "0,"), songs[song - 1].Name);
+		}
+
+		/// <summary>A music module text line: the head, 0x02, the text in UTF-16 big-endian, 00 03, CR LF.</summary>
+		static byte[] MusicText(string head, string text)
+		{
+			var b = new List<byte>(Encoding.ASCII.GetBytes(head)) { 0x02 };
+			b.AddRange(Encoding.BigEndianUnicode.GetBytes(text ?? ""));
+			b.AddRange(new byte[] { 0x00, 0x03, 0x0D, 0x0A });
+			return b.ToArray();
+		}
+
+		/// <summary>The songs of the list the music module plays on its source (none: an empty list).</summary>
+		static List<MusicSong> MusicSongs(Device d)
+		{
+			List<MusicList> lists;
+			return d.Library.TryGetValue(d.MusicSource, out lists) && lists.Count > 0 ? lists[d.MusicListIndex % lists.Count].Songs : new List<MusicSong>();
+		}
+
+		/// <summary>Moves the music module's position on by the time played since the last look; at a song's end it goes on by
+		/// the play mode (single: stops; single repeat: again; in order: next, stops after the last; list repeat: next).</summary>
+		static void MusicAdvance(Device d)
+		{
+			var now = DateTime.Now;
+			var songs = MusicSongs(d);
+			if (d.PlaybackState == 1 && songs.Count > 0)
+			{
+				d.PositionMillis += (int)(now - d.PlayingSince).TotalMilliseconds;
+				while (d.PlaybackState == 1 && songs[d.Track % songs.Count].Seconds > 0 && d.PositionMillis >= songs[d.Track % songs.Count].Seconds * 1000)
+				{
+					d.PositionMillis -= songs[d.Track % songs.Count].Seconds * 1000;
+					if (d.PlayModes == 2) continue;
+					bool last = d.Track % songs.Count == songs.Count - 1;
+					if (d.PlayModes == 1 || (d.PlayModes == 3 && last)) { d.PlaybackState = 2; d.PositionMillis = 0; }
+					if (d.PlayModes != 1) d.Track = (d.Track + 1) % songs.Count;
+				}
+			}
+			d.PlayingSince = now;
 		}
 
 		/// <summary>Runs a scene stored on a device: sets each target channel and lets each changed device report.</summary>
