@@ -604,13 +604,14 @@ namespace MusicPlayer
 			return sb.ToString ();
 		}
 
-		/// <summary>The Pandora queue carries the login: a known user gets MarkSearch 1 and one queue a station.</summary>
+		/// <summary>The Pandora queue carries the login: a known user gets MarkSearch 1 and one queue a station, a wrong
+		/// account or password MarkSearch 3.</summary>
 		void PandoraLogin (PlayQueue queue)
 		{
 			var user = WebUtility.HtmlDecode (Tag (queue.ListInfo, "Login_username") ?? "");
 			var password = WebUtility.HtmlDecode (Tag (queue.ListInfo, "Login_password") ?? "");
 			var ok = catalogue.CheckUser ("pandora", user, password);
-			queue.ListInfo = Regex.Replace (queue.ListInfo, "<MarkSearch>.*?</MarkSearch>", "", RegexOptions.Singleline) + "<MarkSearch>" + (ok ? 1 : 0) + "</MarkSearch>";
+			queue.ListInfo = Regex.Replace (queue.ListInfo, "<MarkSearch>.*?</MarkSearch>", "", RegexOptions.Singleline) + "<MarkSearch>" + (ok ? 1 : 3) + "</MarkSearch>";
 			foreach (var name in State.Queues.Where (p => Tag (p.Value.ListInfo, "StationID") != null).Select (p => p.Key).ToList ())
 				State.Queues.Remove (name);
 			if (!ok)

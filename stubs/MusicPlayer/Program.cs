@@ -104,6 +104,7 @@ namespace MusicPlayer
 						if (l.StartsWith ("ST:", StringComparison.OrdinalIgnoreCase))
 							st = l.Substring (3).Trim ();
 					}
+					Console.WriteLine ("[ssdp " + Address + "] M-SEARCH " + st + " from " + remote);
 					if (st == "ssdp:wiimudevice" || st == "ssdp:all" || st == "upnp:rootdevice" || st == "urn:schemas-upnp-org:device:MediaRenderer:1") {
 						Answer (remote, st, "http://" + Address + ":" + UpnpPort + "/description.xml", Player.State.Uuid);
 						// The search reaches only this address (no multicast off this machine), so the
@@ -178,6 +179,9 @@ namespace MusicPlayer
 			} catch (Exception ex) {
 				reply = Reply.Text (ex.Message, status: 500);
 			}
+			var action = request.Headers ["SOAPACTION"]?.Trim ('"');
+			Console.WriteLine ("[http " + Address + ":" + request.LocalEndPoint.Port + "] " + request.HttpMethod + " " + request.RawUrl
+				+ (action == null ? "" : " " + action.Substring (action.IndexOf ('#') + 1)) + " -> " + reply.Status);
 			try {
 				context.Response.StatusCode = reply.Status;
 				context.Response.ContentType = reply.ContentType;
@@ -254,6 +258,7 @@ namespace MusicPlayer
 							var length = BitConverter.ToInt32 (header, 4);
 							var message = Encoding.UTF8.GetString (ReadExactly (stream, length));
 							var reply = Player.Mcu (message);
+							Console.WriteLine ("[8899 " + Address + "] " + message + " -> " + (reply == null ? "no answer" : reply.Length + " bytes"));
 							if (reply != null) {
 								var data = Encoding.UTF8.GetBytes (reply);
 								var frame = new byte [20 + data.Length];
