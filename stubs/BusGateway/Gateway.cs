@@ -856,10 +856,11 @@ namespace BusGateway
 		}
 
 		/// <summary>Music module commands: zone (*Z1ON, *Z1OFF, *Z1SRCn, *Z1VOLn with 0 loudest .. 79 silent, *Z1STATUS?) and the
-		/// source's player (*S&lt;n&gt;PLAY, STOP, PLAYSTOP, NEXT, PREV, MODE+, UPDATELIST). Answers with the zone status line, then,
-		/// for a source with song lists, the lines the app shows: DISPINFO (duration, position in tenths of a second, STATUS1
-		/// playing / STATUS2 not: the app reads 2 as not playing), DISPLINE1-4 (list number, list name, song number, song name)
-		/// and DISPMODE (play mode 1 single, 2 single repeat, 3 in order, 4 list repeat).</summary>
+		/// source's player (*S&lt;n&gt;PLAY, STOP, PLAYSTOP, NEXT, PREV, MODE+, UPDATELIST). Answers with the zone status line; a
+		/// status read, a source command or a song played (cmd "") also get, for a source with song lists, the lines the app
+		/// shows: DISPINFO (duration, position in tenths of a second, STATUS1 playing / STATUS2 not: the app reads 2 as not
+		/// playing), DISPLINE1-4 (list number, list name, song number, song name) and DISPMODE (play mode 1 single, 2 single
+		/// repeat, 3 in order, 4 list repeat).</summary>
 		List<byte[]> Music(Device d, string cmd)
 		{
 			MusicAdvance(d);
@@ -890,7 +891,7 @@ namespace BusGateway
 			}
 			var lines = new List<byte[]> { Encoding.ASCII.GetBytes(string.Format("#Z1,{0},SRC{1},VOL{2}\r\n", d.MusicOn ? "ON" : "OFF", d.MusicSource, d.MusicVolume)) };
 			List<MusicList> lists;
-			if (!d.Library.TryGetValue(d.MusicSource, out lists) || lists.Count == 0)
+			if ((cmd.StartsWith("*Z1") && cmd != "*Z1STATUS?") || !d.Library.TryGetValue(d.MusicSource, out lists) || lists.Count == 0)
 				return lines;
 			var list = lists[d.MusicListIndex % lists.Count];
 			var song = list.Songs.Count > 0 ? list.Songs[d.Track % list.Songs.Count] : null;
