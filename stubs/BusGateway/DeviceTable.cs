@@ -18,14 +18,17 @@ namespace BusGateway
 		[JsonConverter(typeof(StringEnumConverter))]
 		public DeviceType? Type;
 		/// <summary>Brightness 0-100, switch, curtain status (0 stop, 1 open, 2 close), roller percent, sensor value,
-		/// dry contact / lock status, security arm type.</summary>
+		/// dry contact / lock / motion status, security arm type, thermostat extension power.</summary>
 		public int Level;
-		/// <summary>Dry contact mode, curtain run time (s) etc.</summary>
+		/// <summary>Dry contact mode, curtain run time (s), motion sensitivity etc.</summary>
 		public int Mode;
 		/// <summary>Full state block: HVAC (13 bytes as ReadACModeACK), floor heat module (14 bytes as ReadFoolHeatACK),
-		/// fresh air (6 bytes: loop, switch, wind, pattern, enable1, enable2), thermostat host (53 bytes).</summary>
+		/// fresh air (6 bytes: loop, switch, wind, pattern, enable1, enable2), thermostat host (53 bytes; the readings from
+		/// Values).</summary>
 		public int[] State;
-		/// <summary>Fresh air readings: in temp, out temp, humidity, PM2.5, TVOC, CO2.</summary>
+		/// <summary>Fresh air readings: in temp, out temp, humidity, PM2.5, TVOC, CO2. Thermostat: the host's indoor temp,
+		/// humidity, CO2, TVOC, PM2.5, outdoor temp, humidity, PM2.5, then the extension's indoor temp, set temp, humidity,
+		/// set humidity.</summary>
 		public float[] Values;
 		/// <summary>Panel keys (InstructionPanelKey): key number -> value.</summary>
 		public Dictionary<int, int> Keys = new Dictionary<int, int>();

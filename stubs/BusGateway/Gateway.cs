@@ -20,6 +20,8 @@ namespace BusGateway
 		public List<IPEndPoint> AppEndPoints = new List<IPEndPoint>();
 		/// <summary>Set by Remote: publishes a frame to the app over MQTT.</summary>
 		public Action<byte[]> RemotePublish;
+		/// <summary>Set by Remote: reports a sensor channel's new value to the cloud (the sensor history).</summary>
+		public Action<Device, Loop> SensorChanged;
 		public bool Log = true;
 
 		/// <summary>UDP port of the remote-access server the installer registers the gateway with (SendRemoteInfoToServer,
@@ -337,6 +339,10 @@ namespace BusGateway
 				case DeviceType.DryContact:
 					extra.AddRange(new byte[] { (byte)l.Mode, (byte)l.Level });
 					break;
+				case DeviceType.SensorMobileDetection:
+					// Enabled, sensitivity (Mode), current status (Level).
+					extra.AddRange(new byte[] { 1, (byte)l.Mode, (byte)l.Level });
+					break;
 				case DeviceType.LogicModule:
 					extra.AddRange(new byte[] { l.AreaID, l.AreaSceneID });
 					break;
@@ -438,6 +444,54 @@ namespace BusGateway
 			if (l.RealType == DeviceType.SensorTemperature)
 				return new byte[] { dataType, l.LoopID, (byte)(v < 0 ? 0x80 : 0), (byte)Math.Abs(v) };
 			return new byte[] { dataType, l.LoopID, (byte)(v / 256), (byte)(v % 256) };
+		}
+
+		/// <summary>Sensor reading as ReadAnalogACK: type (2), loop, value kind, 0, value (4): a temperature as a float with its
+		/// low byte first (kind 3), the others as a whole number, high byte first (kind 1), as CommonPage reads them.</summary>
+		static byte[] AnalogReading(Loop l)
+		{
+			byte[] b = new byte[9];
+			b[0] = (byte)((int)l.RealType / 256);
+			b[1] = (byte)((int)l.RealType % 256);
+			b[2] = l.LoopID;
+			if (l.RealType == DeviceType.SensorTemperature)
+			{
+				b[3] = 3;
+				byte[] f = BitConverter.GetBytes((float)l.Level);
+				if (!BitConverter.IsLittleEndian) Array.Reverse(f);
+				Array.Copy(f, 0, b, 5, 4);
+			}
+			else
+			{
+				b[3] = 1;
+				for (int i = 0; i < 4; i++) b[5 + i] = (byte)(l.Level >> (24 - 8 * i));
+			}
+			return b;
+		}
+
+		/// <summary>Thermostat host readings (Values 0-7: indoor temperature, humidity, CO2, TVOC, PM2.5, outdoor temperature,
+		/// humidity, PM2.5) into the host block: each a float, high byte first, from byte 21, and flagged in byte 20.</summary>
+		static void ThermostatReadings(Loop l, int[] s)
+		{
+			byte[] b = new byte[4];
+			for (int i = 0; i < 8 && l.Values != null && i < l.Values.Length; i++)
+			{
+				s[20] |= 1 << i;
+				FloatBE(b, 0, l.Values[i]);
+				for (int k = 0; k < 4; k++) s[21 + 4 * i + k] = b[k];
+			}
+		}
+
+		/// <summary>Thermostat extension (ReadThermostatExtensionACK): extension, power (Level), 0x0F, then indoor temperature,
+		/// set temperature, indoor humidity, set humidity (Values 8-11) as floats, high byte first.</summary>
+		static byte[] ThermostatExtension(Loop l)
+		{
+			byte[] b = new byte[19];
+			b[0] = l.ExtensionID;
+			b[1] = (byte)l.Level;
+			b[2] = 0x0F;
+			for (int i = 0; i < 4; i++) FloatBE(b, 3 + 4 * i, l.Values != null && 8 + i < l.Values.Length ? l.Values[8 + i] : 0);
+			return b;
 		}
 
 		static byte SensorDataType(DeviceType t)
@@ -618,7 +672,23 @@ namespace BusGateway
 						s[0] = l.HostID;
 						if (f.Command == Command.SetThermostatHost)
 							for (int i = 1; i < 7 && i < p.Length; i++) s[i] = p[i];
+						ThermostatReadings(l, s);
 						Answer(d, f, ack, Bytes(s), reply);
+						break;
+					}
+				case Command.ReadThermostatExtension:
+				case Command.SetThermostatExtension:
+					{
+						// Set: extension, power, set temperature (4), set humidity (4), floats high byte first.
+						if (p.Length < 1 || (l = d.Loops.Find(x => x.ExtensionID == p[0])) == null) return;
+						if (f.Command == Command.SetThermostatExtension && p.Length >= 10)
+						{
+							if (l.Values == null || l.Values.Length < 12) Array.Resize(ref l.Values, 12);
+							l.Level = p[1];
+							l.Values[9] = BitConverter.ToSingle(BitConverter.IsLittleEndian ? new[] { p[5], p[4], p[3], p[2] } : new[] { p[2], p[3], p[4], p[5] }, 0);
+							l.Values[11] = BitConverter.ToSingle(BitConverter.IsLittleEndian ? new[] { p[9], p[8], p[7], p[6] } : new[] { p[6], p[7], p[8], p[9] }, 0);
+						}
+						Answer(d, f, ack, ThermostatExtension(l), reply);
 						break;
 					}
 				case Command.ReadAnalogValue:
@@ -631,6 +701,11 @@ namespace BusGateway
 						break;
 					}
 					Answer(d, f, ack, AnalogValue(p[0], l), reply);
+					break;
+				case Command.ReadAnalog:
+					// Type (2), loop: the sensor answers its reading.
+					if (p.Length < 3 || (l = d.FindLoop(p[2])) == null || SensorDataType(l.RealType) == 0) return;
+					Answer(d, f, ack, AnalogReading(l), reply);
 					break;
 				case Command.ReadDryContactStatus:
 					if (p.Length < 2 || (l = d.FindLoop(p[1])) == null) return;
@@ -890,6 +965,7 @@ namespace BusGateway
 						Report(d, Command.UpdataCurtainModelStutasACK, new byte[] { (byte)(l.LoopID + 0x10), (byte)l.Level });
 						break;
 					case DeviceType.DryContact:
+					case DeviceType.SensorMobileDetection:
 						Report(d, Command.BroadcastDryContactStatus, new byte[] { 1, l.LoopID, (byte)l.Level });
 						break;
 					case DeviceType.DoorLock:
@@ -909,7 +985,12 @@ namespace BusGateway
 						break;
 					default:
 						if (SensorDataType(l.RealType) != 0)
+						{
+							// A sensor tells its new value on the bus both ways the app reads it, and to the cloud.
 							Report(d, Command.ReadAnalogValueACK, AnalogValue(SensorDataType(l.RealType), l));
+							Report(d, Command.ReadAnalogACK, AnalogReading(l));
+							SensorChanged?.Invoke(d, l);
+						}
 						else
 							Report(d, Command.SetSingleLightACK, LightStatus(d, l));
 						break;

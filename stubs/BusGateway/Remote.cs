@@ -1,6 +1,6 @@
 // Stand-in for the bus gateway's cloud link: an MQTT client of the cloud stand-in's broker, taking the app's frames
 // from /ClientToBusGateWay/{macMark}/Common/ON and answering on /BusGateWayToClient/{macMark}/Common/ON
-// (CheckGateway is answered by the broker).
+// (CheckGateway is answered by the broker); it also reports sensor values to the cloud stand-in.
 using System;
 using System.Buffers;
 using System.IO;
@@ -43,6 +43,27 @@ namespace BusGateway
 			this.gateway = gateway;
 			this.home = home;
 			uniqueId = string.Concat(home.MacBytes.Select(b => b.ToString("X2")));
+			gateway.SensorChanged = ReportSensor;
+		}
+
+		/// <summary>Tells the cloud a sensor's new value (POST /api/ReportSensorValue: our MAC, the channel, its type as large
+		/// and small type), which the app's sensor history reads back.</summary>
+		void ReportSensor(Device d, Loop l)
+		{
+			if (string.IsNullOrEmpty(Cloud)) return;
+			var uri = new Uri(Cloud.TrimEnd('/') + "/api/ReportSensorValue");
+			if (!uri.IsLoopback) return;
+			string body = new JObject { ["MAC"] = uniqueId, ["SubnetID"] = d.SubnetID, ["DeviceID"] = d.DeviceID, ["LoopID"] = l.LoopID,
+				["LargeType"] = (int)l.RealType / 256, ["SmallType"] = (int)l.RealType % 256, ["Value"] = l.Level }.ToString();
+			Task.Run(() =>
+			{
+				try
+				{
+					using (var http = new System.Net.Http.HttpClient())
+						http.PostAsync(uri, new System.Net.Http.StringContent(body, Encoding.UTF8, "application/json")).Wait();
+				}
+				catch (Exception e) { Console.WriteLine("cloud: " + (e.InnerException ?? e).Message); }
+			});
 		}
 
 		public void Start()

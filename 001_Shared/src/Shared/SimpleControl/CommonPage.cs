@@ -172,6 +172,7 @@ namespace Shared.SimpleControl {
                                             UserConfig.Instance.pm25.values = floatChange(usefullBytes[5], usefullBytes[6], usefullBytes[7], usefullBytes[8]);
                                             break;
                                     }
+                                    Phone.UserRoom.UpdateHomePageSensor(DeviceType.SensorPM25, UserConfig.Instance.pm25);
                                 }
                                 break;
                             case DeviceType.SensorTemperature:
@@ -190,6 +191,7 @@ namespace Shared.SimpleControl {
                                             UserConfig.Instance.temp.values = floatChange(usefullBytes[8], usefullBytes[7], usefullBytes[6], usefullBytes[5]);
                                             break;
                                     }
+                                    Phone.UserRoom.UpdateHomePageSensor(DeviceType.SensorTemperature, UserConfig.Instance.temp);
                                 }
                                 break;
                             case DeviceType.SensorCO2:
@@ -208,6 +210,7 @@ namespace Shared.SimpleControl {
                                             UserConfig.Instance.co2.values = floatChange(usefullBytes[8], usefullBytes[7], usefullBytes[6], usefullBytes[5]);
                                             break;
                                     }
+                                    Phone.UserRoom.UpdateHomePageSensor(DeviceType.SensorCO2, UserConfig.Instance.co2);
                                 }
                                 break;
                             case DeviceType.SensorHumidity:
@@ -226,6 +229,7 @@ namespace Shared.SimpleControl {
                                             UserConfig.Instance.humidity.values = floatChange(usefullBytes[8], usefullBytes[7], usefullBytes[6], usefullBytes[5]);
                                             break;
                                     }
+                                    Phone.UserRoom.UpdateHomePageSensor(DeviceType.SensorHumidity, UserConfig.Instance.humidity);
                                 }
                                 break;
                             case DeviceType.SensorTVOC:
@@ -244,6 +248,7 @@ namespace Shared.SimpleControl {
                                             UserConfig.Instance.tvoc.values = floatChange(usefullBytes[8], usefullBytes[7], usefullBytes[6], usefullBytes[5]);
                                             break;
                                     }
+                                    Phone.UserRoom.UpdateHomePageSensor(DeviceType.SensorTVOC, UserConfig.Instance.tvoc);
                                 }
                                 break;
                         }
@@ -610,7 +615,7 @@ namespace Shared.SimpleControl {
                                         var loopId = device.CommonLoopID;
                                         if (Application.IsPad) break;
                                         Phone.UserDeviceToSocket.UpdataEnergy(loopId, usefullBytes[2] * 256 + usefullBytes[3]);
-                                        Phone.UserRoom.UpdataEnergy(loopId, usefullBytes[2] * 256 + usefullBytes[3]);
+                                        Phone.UserRoom.UpdataEnergy(device.Type + "_" + loopId, usefullBytes[2] * 256 + usefullBytes[3]);
                                         break;
                                     }
 

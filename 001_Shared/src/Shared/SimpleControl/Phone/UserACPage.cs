@@ -283,7 +283,7 @@ namespace Shared.SimpleControl.Phone
                                  19,   
                                 ac.LoopID, ac.LoopID });
                         //panel 切换摄氏度华氏度
-                        Control.ControlBytesSend(Command.ReadPanelTempTypeACK, ac.SubnetID, ac.DeviceID, new byte[] { });
+                        Control.ControlBytesSend(Command.ReadPanelTempType, ac.SubnetID, ac.DeviceID, new byte[] { });
 
 
                         //室内温度

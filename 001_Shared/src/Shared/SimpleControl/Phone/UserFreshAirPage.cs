@@ -287,7 +287,8 @@ namespace Shared.SimpleControl.Phone
                 Height = Application.GetMinRealAverage(115),
                 X = Application.GetRealWidth(520),
                 UnSelectedImagePath = "FH/FH_Switch.png",
-                SelectedImagePath = "FH/FH_Switch_on.png"
+                SelectedImagePath = "FH/FH_Switch_on.png",
+                IsSelected = freshAir.SwitchStatus == 1
             };
             headItem1.AddChidren(btnSwitch);
             // The local selection is flipped and sent before the device confirms. A later status

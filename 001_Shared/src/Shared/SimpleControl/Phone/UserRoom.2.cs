@@ -433,11 +433,11 @@ namespace Shared.SimpleControl.Phone
             }
 
 
-            // Each location file whose name starts with the numeric DeviceType value becomes one
-            // row, so only sensors of the requested type are listed. The files are read and
+            // Each channel file of the requested type ("Equipment_<type>_<subnet>_<device>_<loop>")
+            // becomes one row, so only sensors of that type are listed. The files are read and
             // deserialized every time the picker opens.
             foreach (var variable in UserDeviceView.allLocationFiles.FindAll((string obj) =>
-                { return obj.StartsWith(((int) deviceType) + ""); }))
+                { return obj.StartsWith("Equipment_" + deviceType + "_") && obj.Split('_').Length == 5; }))
             {
                 var sensor = JsonConvert.DeserializeObject<Common>(CommonPage.MyEncodingUTF8.GetString(FileUtils.ReadFile(variable)));
 

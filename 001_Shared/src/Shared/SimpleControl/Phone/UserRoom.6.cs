@@ -25,7 +25,7 @@ namespace Shared.SimpleControl.Phone
 				}
 				// Panel air conditioners also get a temperature-type read and a temperature read.
 				// The method then returns, so the HVAC/infrared read below never runs for a panel.
-				Control.ControlBytesSend (Command.ReadPanelTempTypeACK, ac.SubnetID, ac.DeviceID, new byte [0], SendCount.Zero, null);
+				Control.ControlBytesSend (Command.ReadPanelTempType, ac.SubnetID, ac.DeviceID, new byte [0], SendCount.Zero, null);
 				Control.ControlBytesSend (Command.ReadPanleTemp, ac.SubnetID, ac.DeviceID, new byte [] { ac.LoopID }, SendCount.Zero, null);
 				return;
 			}

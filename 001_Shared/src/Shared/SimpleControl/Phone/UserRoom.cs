@@ -49,10 +49,14 @@ namespace Shared.SimpleControl.Phone
             topView.AddChidren(btnRight);
             if (roomFilePath == Room.FavoriteRoom)
             {
-                // On the Favorite tab the left button switches the home and the right one picks the home-page sensors.
+                // On the Favorite tab the left button switches the home, the right one picks the devices (as in a room)
+                // and the one beside it the home-page sensors.
                 btnLeft.UnSelectedImagePath = "Item/Menu.png"; btnLeft.SelectedImagePath = "Item/MenuSelected.png";
                 btnLeft.MouseUpEventHandler += ClickChange;
-                btnRight.MouseUpEventHandler += (sender, e) => ShowSettingHomePageSensor();
+                btnRight.MouseUpEventHandler += ClickEdit;
+                var btnSensor = new Button { X = Application.GetRealWidth(460), Y = Application.GetRealHeight(36), Width = Application.GetRealWidth(90), Height = Application.GetRealHeight(90), UnSelectedImagePath = "Sensor/Sensor.png", SelectedImagePath = "Sensor/Sensor.png" };
+                topView.AddChidren(btnSensor);
+                btnSensor.MouseUpEventHandler += (sender, e) => ShowSettingHomePageSensor();
             }
             else
             {
@@ -61,6 +65,8 @@ namespace Shared.SimpleControl.Phone
             }
             RoomView = new VerticalScrolViewLayout { Y = topView.Bottom, Height = Height - topView.Height };
             AddChidren(RoomView);
+            if (roomFilePath == Room.FavoriteRoom && UserConfig.Instance.IsSetHomePageSensor)
+                AddHomePageSensorRow();
             showList.Clear();
             EnergtLightList.Clear();
             foreach (var common in room.DeviceList)
@@ -76,11 +82,41 @@ namespace Shared.SimpleControl.Phone
         }
 
         /// <summary>
+        /// The Favorite tab's row of the home-page sensors chosen in ShowSettingHomePageSensor (temperature, PM2.5,
+        /// humidity): name and value. Each chosen sensor is asked once (ReadAnalog); its answers and reports
+        /// (ReadAnalogACK) reach the value buttons through CommonPage and UpdateHomePageSensor.
+        /// </summary>
+        void AddHomePageSensorRow()
+        {
+            var row = new FrameLayout { Height = Application.GetRealHeight(130), BackgroundColor = SkinStyle.Current.ViewColor };
+            RoomView.AddChidren(row);
+            var sensors = new[] { UserConfig.Instance.temp, UserConfig.Instance.pm25, UserConfig.Instance.humidity };
+            var types = new[] { DeviceType.SensorTemperature, DeviceType.SensorPM25, DeviceType.SensorHumidity };
+            var values = new Button[sensors.Length];
+            for (int i = 0; i < sensors.Length; i++)
+            {
+                row.AddChidren(new Button { X = Application.GetRealWidth(213 * i), Width = Application.GetRealWidth(213), Height = Application.GetRealHeight(60), Text = sensors[i].Name, TextColor = SkinStyle.Current.TextColor1 });
+                values[i] = new Button { X = Application.GetRealWidth(213 * i), Y = Application.GetRealHeight(60), Width = Application.GetRealWidth(213), Height = Application.GetRealHeight(70), Text = string.IsNullOrEmpty(sensors[i].Name) ? "" : sensors[i].values + "", TextColor = SkinStyle.Current.TextColor1 };
+                row.AddChidren(values[i]);
+                if (!string.IsNullOrEmpty(sensors[i].Name))
+                    Control.ControlBytesSend(Command.ReadAnalog, sensors[i].SubnetID, sensors[i].DeviceID, new byte[] { (byte)((int)types[i] / 256), (byte)((int)types[i] % 256), sensors[i].LoopID });
+            }
+            btnTempSensorValues = values[0];
+            btnPM25Values = values[1];
+            btnhumidityValues = values[2];
+        }
+
+        /// <summary>
         /// One card: a name button, and a switch button wired by the device kind through the Add*,
         /// Switch*, Show* methods and handler classes of this class.
         /// </summary>
         void AddDeviceCard(Common common)
         {
+            if (common is SensorPM25 pm25)
+            {
+                AddRow(pm25);
+                return;
+            }
             var card = new FrameLayout { Height = Application.GetRealHeight(130), Tag = common.Type == DeviceType.Thermostat ? common.Type.ToString() : common.Type + "_" + common.CommonLoopID, BackgroundColor = SkinStyle.Current.ViewColor };
             RoomView.AddChidren(card);
             var btnName = new Button { X = Application.GetRealWidth(30), Width = Application.GetRealWidth(380), Text = common.Name, TextAlignment = TextAlignment.CenterLeft, TextColor = SkinStyle.Current.TextColor1 };
@@ -174,19 +210,22 @@ namespace Shared.SimpleControl.Phone
             }
             else if (common is SensorTemperature temperature)
             {
-                // The temperature is shown beside the name and read again once a minute, as the other sensors.
+                // The temperature is shown beside the name and read again once a minute, as the other sensors, while
+                // the reader is in UserMiddle.updateSensorhreadList (RemoveFromParent and a page switch empty it).
                 tempSwitch.Visible = false;
                 var btnValues = new Button { X = Application.GetRealWidth(400), Width = Application.GetRealWidth(110), TextColor = SkinStyle.Current.TextColor1, Text = temperature.CurrentTemperature + "°C" };
                 card.AddChidren(btnValues);
-                new Thread(() =>
+                var reader = new Thread(() =>
                 {
-                    while (true)
+                    while (UserMiddle.updateSensorhreadList.Contains(Thread.CurrentThread))
                     {
                         Control.ControlBytesSendHasReturn(Command.ReadDeviceLoopInfo, temperature.SubnetID, temperature.DeviceID, new byte[] { temperature.BigClass, temperature.MinClass, temperature.LoopID });
                         Application.RunOnMainThread(() => btnValues.Text = temperature.CurrentTemperature + "°C");
                         Thread.Sleep(60000);
                     }
-                }) { IsBackground = true }.Start();
+                }) { IsBackground = true };
+                UserMiddle.updateSensorhreadList.Add(reader);
+                reader.Start();
             }
             else if (common is SenMobileDetection)
             {
