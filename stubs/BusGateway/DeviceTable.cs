@@ -40,6 +40,8 @@ namespace BusGateway
 		public Dictionary<string, string> Slots = new Dictionary<string, string>();
 		public List<int[]> Records = new List<int[]>();
 		public int[] TempPassword;
+		/// <summary>Security area: the zones bypassed (SetSecurityByPass): zone number -> 1 bypassed, 0 not.</summary>
+		public Dictionary<int, int> ByPass = new Dictionary<int, int>();
 
 		[JsonIgnore]
 		public DeviceType RealType;
@@ -99,6 +101,11 @@ namespace BusGateway
 		public int PositionMillis;
 		[JsonIgnore]
 		public DateTime PlayingSince = DateTime.Now;
+		/// <summary>Smart panel (in Panels): its classes (large class, subclass, channel count); its channels' fields by
+		/// "large,sub,channel" (field number -> bytes hex); its scene buttons' target entries by "channel,entry" (bytes hex).</summary>
+		public List<int[]> Classes = new List<int[]>();
+		public Dictionary<string, Dictionary<int, string>> Channels = new Dictionary<string, Dictionary<int, string>>();
+		public Dictionary<string, string> ButtonKeys = new Dictionary<string, string>();
 
 		public bool IsGateway
 		{
@@ -129,6 +136,8 @@ namespace BusGateway
 	public class DeviceTable
 	{
 		public List<Device> Devices = new List<Device>();
+		/// <summary>Smart panels ("granite"): answered only by their address, so the installer's search does not list them.</summary>
+		public List<Device> Panels = new List<Device>();
 
 		public static DeviceTable Load(string path)
 		{

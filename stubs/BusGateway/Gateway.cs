@@ -197,6 +197,12 @@ namespace BusGateway
 		{
 			bool toAll = f.TargetSubnet == 0xFF && f.TargetDevice == 0xFF;
 			var p = f.Payload;
+			var panel = toAll ? null : Table.Panels.Find(x => x.SubnetID == f.TargetSubnet && x.DeviceID == f.TargetDevice);
+			if (panel != null)
+			{
+				PanelCommand(panel, f, p, reply);
+				return;
+			}
 			if (f.Command == Command.ReadGateway && p.Length >= 2)
 			{
 				foreach (var g in Table.Devices.Where(d => d.IsGateway))
@@ -721,10 +727,12 @@ namespace BusGateway
 				case Command.ReadSecurityStatus:
 					if (p.Length < 2) return;
 					l = d.FindLoop(p[0]);
-					Answer(d, f, ack, new byte[] { p[0], p[1], (byte)(l != null && l.Level > 0 ? 1 : 0), 0 }, reply);
+					Answer(d, f, ack, new byte[] { p[0], p[1], (byte)(l != null && l.Level > 0 ? 1 : 0), (byte)(l != null ? l.ByPass.GetValueOrDefault(p[1]) : 0) }, reply);
 					break;
 				case Command.SetSecurityByPass:
-					if (p.Length < 3) return;
+					// Area (its loop), zone number, 1 bypassed / 0 not: kept by the area.
+					if (p.Length < 3 || (l = d.FindLoop(p[0])) == null) return;
+					l.ByPass[p[1]] = p[2];
 					Answer(d, f, ack, p, reply);
 					break;
 				case Command.SetCommonSwitch:
@@ -806,6 +814,82 @@ namespace BusGateway
 					break;
 				default:
 					if (Log) Console.WriteLine("   (no handler for {0})", f.Command);
+					break;
+			}
+		}
+
+		/// <summary>A smart panel ("granite"): answers only when asked by its address (not in the installer's search). Its classes
+		/// are (large class, subclass, channel count); a channel's fields are kept as YIPanelDeviceModify wrote them (bytes from 4,
+		/// by field number at byte 3: 0 the name, else the channel's target, enable or icon) and read back by YIPanelDeviceInof;
+		/// a 10-byte write with 0 at byte 4 clears the channel. WriteWirelessPanelButtonKey keeps a scene button's target entry
+		/// (scene channel, entry number, ...).</summary>
+		void PanelCommand(Device d, Frame f, byte[] p, Action<byte[]> reply)
+		{
+			Command ack = (Command)((int)f.Command + 1);
+			switch (f.Command)
+			{
+				case Command.ReadDeviceModul:
+					{
+						// random(2), name(20), the panel's type and class count, then (large class, subclass, channel count) per class.
+						if (p.Length < 2) return;
+						var b = new List<byte> { p[0], p[1] };
+						b.AddRange(Name20(d.Name));
+						b.AddRange(new[] { (byte)((int)d.Type / 256), (byte)((int)d.Type % 256), (byte)d.Classes.Count });
+						foreach (var c in d.Classes) b.AddRange(Bytes(c));
+						Answer(d, f, ack, b.ToArray(), reply);
+						break;
+					}
+				case Command.YIPanelDevice:
+					{
+						// large class, subclass, channel count, then the channels in use as a bitmap (bit 0 of byte 3 = channel 1).
+						int[] c;
+						if (p.Length < 2 || (c = d.Classes.Find(x => x[0] == p[0] && x[1] == p[1])) == null) return;
+						byte[] b = new byte[3 + Math.Max(8, (c[2] + 7) / 8)];
+						b[0] = p[0];
+						b[1] = p[1];
+						b[2] = (byte)c[2];
+						foreach (var k in d.Channels.Keys.Select(k => k.Split(',').Select(int.Parse).ToArray()).Where(k => k[0] == p[0] && k[1] == p[1] && k[2] >= 1 && k[2] <= c[2]))
+							b[3 + (k[2] - 1) / 8] |= (byte)(1 << ((k[2] - 1) % 8));
+						Answer(d, f, ack, b, reply);
+						break;
+					}
+				case Command.YIPanelDeviceInof:
+					{
+						// large class, subclass, channel, field, then the field's bytes (20 zero bytes when never written).
+						if (p.Length < 4) return;
+						Dictionary<int, string> fields;
+						string v = null;
+						if (d.Channels.TryGetValue(p[0] + "," + p[1] + "," + p[2], out fields)) fields.TryGetValue(p[3], out v);
+						var b = new List<byte>(p.Take(4));
+						b.AddRange(v == null ? new byte[20] : Hex(v));
+						Answer(d, f, ack, b.ToArray(), reply);
+						break;
+					}
+				case Command.YIPanelDeviceModify:
+					{
+						if (p.Length < 5) return;
+						string key = p[0] + "," + p[1] + "," + p[2];
+						Dictionary<int, string> fields;
+						if (p.Length >= 10 && p[3] != 0 && p[4] == 0)
+							d.Channels.Remove(key);
+						else
+						{
+							if (!d.Channels.TryGetValue(key, out fields)) d.Channels[key] = fields = new Dictionary<int, string>();
+							fields[p[3]] = BitConverter.ToString(p, 4).Replace("-", "");
+						}
+						if (Log) Console.WriteLine("   table: {0} channel {1} = {2}", d.Name, key, d.Channels.TryGetValue(key, out fields) ? Newtonsoft.Json.JsonConvert.SerializeObject(fields) : "(cleared)");
+						Answer(d, f, ack, new byte[] { p[0], p[1], p[2], p[3], 0xF8 }, reply);
+						break;
+					}
+				case Command.WriteWirelessPanelButtonKey:
+					if (p.Length < 2) return;
+					d.ButtonKeys[p[0] + "," + p[1]] = BitConverter.ToString(p).Replace("-", "");
+					if (Log) Console.WriteLine("   table: {0} button {1},{2} = {3}", d.Name, p[0], p[1], d.ButtonKeys[p[0] + "," + p[1]]);
+					Answer(d, f, ack, p, reply);
+					break;
+				default:
+					// The rest (e.g. the panel's name) as for any module.
+					DeviceCommand(d, f, p, reply);
 					break;
 			}
 		}

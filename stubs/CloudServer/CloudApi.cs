@@ -25,6 +25,9 @@ namespace CloudServer
 		readonly Broker broker;
 		readonly int port;
 		HttpListener listener;
+		/// <summary>Port of the region servers' HTTP API (http://&lt;EmqDomainOrIp&gt;/App/...: the Alexa lists); 0 = not served.</summary>
+		public int RegionPort = 80;
+		HttpListener regionListener;
 
 		public CloudApi(Store store, Broker broker, int port)
 		{
@@ -51,11 +54,35 @@ namespace CloudServer
 				}
 			});
 			Console.WriteLine("[http] cloud API on " + Host + "/api/ and " + Host + ZigbeeBase);
+			if (RegionPort <= 0) return;
+			try
+			{
+				// The regions of GetAllRegionEmqServerList are this process: the app asks http://<EmqDomainOrIp>/App/<M> there.
+				regionListener = new HttpListener();
+				foreach (var s in store.D.EmqServers) regionListener.Prefixes.Add("http://" + s.EmqDomainOrIp + ":" + RegionPort + "/");
+				regionListener.Start();
+				Task.Run(async () =>
+				{
+					while (regionListener.IsListening)
+					{
+						HttpListenerContext ctx;
+						try { ctx = await regionListener.GetContextAsync(); }
+						catch { break; }
+						_ = Task.Run(() => Handle(ctx));
+					}
+				});
+				Console.WriteLine("[http] region servers' API on port " + RegionPort);
+			}
+			catch (Exception e)
+			{
+				Console.WriteLine("[http] region servers' API not served: " + e.Message);
+			}
 		}
 
 		public void Stop()
 		{
 			try { listener?.Stop(); listener?.Close(); } catch { }
+			try { regionListener?.Stop(); regionListener?.Close(); } catch { }
 		}
 
 		#region transport
@@ -431,6 +458,16 @@ namespace CloudServer
 					return Ok(o);
 				}
 
+				case "EditTimer":
+				{
+					var t = store.D.Timers.Find(x => (string)x["Guid"] == S(o, "Guid"));
+					var home = t == null ? null : store.D.Homes.Find(h => h.Id == (string)t["RegionID"]);
+					if (home == null || !CanSee(me, home)) return Fail("NoRecord", "The timer does not exist.");
+					o["RegionID"] = home.Id;
+					store.D.Timers[store.D.Timers.IndexOf(t)] = o;
+					return Ok(o);
+				}
+
 				case "IsEnableTimer":
 				case "DeleteTimer":
 				{
@@ -537,6 +574,12 @@ namespace CloudServer
 		bool CanSee(AccountRec a, HomeRec h)
 		{
 			return h.OwnerId == a.Id || h.SubAccountIds.Contains(a.Id);
+		}
+
+		/// <summary>Whether macMark is the gateway of a home the account has (the Alexa lists are kept by it).</summary>
+		bool AlexaMac(AccountRec a, string macMark)
+		{
+			return !string.IsNullOrEmpty(macMark) && store.D.Gateways.Exists(g => g.MacMark == macMark && store.D.Homes.Exists(h => h.Mac == g.Mac && CanSee(a, h)));
 		}
 
 		/// <summary>Finds a home the caller may work on: its own, or the shared one its token is for.</summary>
@@ -745,6 +788,50 @@ namespace CloudServer
 						connEmqPwd = me.MqttPwd,
 						AccountAllGateways = gws
 					});
+				}
+
+				case "GetDeviceList":
+				case "GetSceneList":
+				{
+					if (!AlexaMac(me, S(o, "MAC"))) return Fail("NoRecord");
+					var list = method == "GetDeviceList" ? store.D.AlexaDevices : store.D.AlexaScenes;
+					return Ok(list.Where(x => (string)x["MAC"] == S(o, "MAC") && (string)x["UserID"] == me.Id).ToList());
+				}
+
+				case "AddDevice":
+				case "AddScene":
+				{
+					// Devices come as a list, a scene alone; each gets an Id (a scene keeps the app's scene id when it has one).
+					var added = method == "AddDevice" ? JToken.Parse(Encoding.UTF8.GetString(body)) as JArray : new JArray(o);
+					if (added == null || added.Count == 0 || added.Any(x => !AlexaMac(me, S(x as JObject, "MAC")))) return Fail("NoRecord");
+					var list = method == "AddDevice" ? store.D.AlexaDevices : store.D.AlexaScenes;
+					foreach (JObject x in added)
+					{
+						if (string.IsNullOrEmpty(S(x, "Id")) || list.Exists(y => (string)y["Id"] == S(x, "Id"))) x["Id"] = Store.NewId();
+						x["UserID"] = me.Id;
+						x["CreatedOnUtc"] = DateTime.UtcNow;
+						list.Add(x);
+					}
+					return Ok();
+				}
+
+				case "EditDevice":
+				case "EditScene":
+				{
+					var list = method == "EditDevice" ? store.D.AlexaDevices : store.D.AlexaScenes;
+					var x = list.Find(y => (string)y["Id"] == S(o, "Id") && (string)y["UserID"] == me.Id);
+					if (x == null) return Fail("NoRecord");
+					foreach (var p in o.Properties())
+						if (p.Name != "Id" && p.Name != "UserID" && p.Name != "CreatedOnUtc") x[p.Name] = p.Value;
+					return Ok();
+				}
+
+				case "DeleteDevice":
+				case "DeleteScene":
+				{
+					var ids = method == "DeleteDevice" ? (o["Ids"] as JArray ?? new JArray()).Select(t => t.ToString()).ToList() : new List<string> { S(o, "Id") };
+					var list = method == "DeleteDevice" ? store.D.AlexaDevices : store.D.AlexaScenes;
+					return list.RemoveAll(y => ids.Contains((string)y["Id"]) && (string)y["UserID"] == me.Id) > 0 ? Ok() : Fail("NoRecord");
 				}
 
 				case "GetAllRegionEmqServerList":

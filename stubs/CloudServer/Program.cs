@@ -14,7 +14,7 @@ namespace CloudServer
 		public CloudApi Api;
 
 		/// <summary>Starts both servers; the data folder keeps cloud.json, backups/ and AppDownload/apk/.</summary>
-		public static async Task<CloudHost> StartAsync(int port, int mqttPort, string dataDir)
+		public static async Task<CloudHost> StartAsync(int port, int mqttPort, string dataDir, int regionPort = 0)
 		{
 			var h = new CloudHost();
 			h.Store = new Store(dataDir);
@@ -28,7 +28,7 @@ namespace CloudServer
 			}
 			h.Broker = new Broker(h.Store, mqttPort);
 			await h.Broker.StartAsync();
-			h.Api = new CloudApi(h.Store, h.Broker, port);
+			h.Api = new CloudApi(h.Store, h.Broker, port) { RegionPort = regionPort };
 			h.Api.Start();
 			return h;
 		}
@@ -44,7 +44,7 @@ namespace CloudServer
 	{
 		public static int Main(string[] args)
 		{
-			int port = 5080, mqttPort = 1883;
+			int port = 5080, mqttPort = 1883, regionPort = 80;
 			string data = Path.Combine(Path.GetTempPath(), "cloudserver-data");
 			for (int i = 0; i + 1 < args.Length; i += 2)
 			{
@@ -53,10 +53,11 @@ namespace CloudServer
 					case "--port": port = int.Parse(args[i + 1]); break;
 					case "--mqtt-port": mqttPort = int.Parse(args[i + 1]); break;
 					case "--data": data = args[i + 1]; break;
-					default: Console.Error.WriteLine("usage: CloudServer [--port 5080] [--mqtt-port 1883] [--data DIR]"); return 2;
+					case "--region-port": regionPort = int.Parse(args[i + 1]); break;
+					default: Console.Error.WriteLine("usage: CloudServer [--port 5080] [--mqtt-port 1883] [--data DIR] [--region-port 80]"); return 2;
 				}
 			}
-			var host = CloudHost.StartAsync(port, mqttPort, data).GetAwaiter().GetResult();
+			var host = CloudHost.StartAsync(port, mqttPort, data, regionPort).GetAwaiter().GetResult();
 			Console.WriteLine("[cloud] data in " + host.Store.Dir + "; Ctrl+C stops");
 			var stop = new ManualResetEventSlim();
 			Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };

@@ -127,6 +127,9 @@ namespace CloudServer
 		public Dictionary<string, List<string>> PushQueue = new Dictionary<string, List<string>>();
 		public List<SensorRec> Sensors = new List<SensorRec>();
 		public List<JObject> Timers = new List<JObject>();
+		/// <summary>The devices and scenes an account gave the voice assistant (Alexa lists), by the gateway's macMark.</summary>
+		public List<JObject> AlexaDevices = new List<JObject>();
+		public List<JObject> AlexaScenes = new List<JObject>();
 		public List<PushRuleRec> PushRules = new List<PushRuleRec>();
 		public List<EmqServerRec> EmqServers = new List<EmqServerRec>();
 		public long NextMsgId = 1;

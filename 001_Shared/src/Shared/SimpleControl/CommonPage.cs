@@ -2310,7 +2310,7 @@ namespace Shared.SimpleControl {
                                     UserConfig.Instance.RemoteModeFile = fileName;
                                     UserConfig.Instance.SaveUserConfig();
                                 }
-                                if (fileName.Split('_')[1] == typeof(SecurityModul).Name) {
+                                if (fileName.Split('_')[1] == DeviceType.SecurityModule.ToString()) {
                                     if (UserConfig.Instance.HideDeviceTypes.Contains(R.MyInternationalizationString.Security)) {
                                         UserConfig.Instance.HideDeviceTypes.Remove(R.MyInternationalizationString.Security);
                                         UserConfig.Instance.SaveUserConfig();

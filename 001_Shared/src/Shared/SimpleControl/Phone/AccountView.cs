@@ -713,6 +713,44 @@ namespace Shared.SimpleControl.Phone
                 btnLine9.Height = Application.GetRealHeight(5);
                 btnLine9.BackgroundColor = SkinStyle.Current.MainColor;
                 ScrollLayout.AddChidren(btnLine9);
+
+                var frameVoiceDevice = new FrameLayout();
+                frameVoiceDevice.Height = Application.GetRealHeight(100);
+                ScrollLayout.AddChidren(frameVoiceDevice);
+
+                Button btnVoiceDevice = new Button();
+                btnVoiceDevice.X = Application.GetRealWidth(40);
+                btnVoiceDevice.TextID = MyInternationalizationString.VoiceDevice;
+                btnVoiceDevice.TextAlignment = TextAlignment.Left;
+                btnVoiceDevice.TextColor = SkinStyle.Current.TextColor1;
+                frameVoiceDevice.AddChidren(btnVoiceDevice);
+
+                Button btnVoiceDeviceNext = new Button();
+                btnVoiceDeviceNext.X = Application.GetRealWidth(580);
+                btnVoiceDeviceNext.Width = Application.GetRealWidth(28);
+                btnVoiceDeviceNext.Height = Application.GetRealHeight(40);
+                btnVoiceDeviceNext.Gravity = Gravity.CenterVertical;
+                btnVoiceDeviceNext.UnSelectedImagePath = "Item/Right.png";
+                btnVoiceDeviceNext.SelectedImagePath = "Item/RightSelected.png";
+                frameVoiceDevice.AddChidren(btnVoiceDeviceNext);
+
+                // 进入语音设备(Alexa)的设备和场景列表
+                EventHandler<MouseEventArgs> VoiceDeviceReset = delegate (object sender, MouseEventArgs e)
+                {
+                    AlexaDeviceListPage alexaDeviceListPage = new AlexaDeviceListPage();
+                    ((ViewGroup)UserMiddle.SettingPageView).AddChidren(alexaDeviceListPage);
+                    alexaDeviceListPage.ShowPage();
+                    UserMiddle.SettingPageView.PageIndex = ((ViewGroup)UserMiddle.SettingPageView).ChildrenCount - 1;
+                };
+
+                frameVoiceDevice.MouseUpEventHandler += VoiceDeviceReset;
+                btnVoiceDevice.MouseUpEventHandler += VoiceDeviceReset;
+                btnVoiceDeviceNext.MouseUpEventHandler += VoiceDeviceReset;
+
+                Button btnLine10 = new Button();
+                btnLine10.Height = Application.GetRealHeight(5);
+                btnLine10.BackgroundColor = SkinStyle.Current.MainColor;
+                ScrollLayout.AddChidren(btnLine10);
             }
 
             FrameLayout btnLogoutFrame = new FrameLayout();

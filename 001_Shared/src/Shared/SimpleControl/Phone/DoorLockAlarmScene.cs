@@ -287,6 +287,15 @@ namespace Shared.SimpleControl.Phone
                     }
                 };
                 btnSwitch.MouseUpEventHandler += mouseUp;
+                // The row's name opens the scene this alarm runs (DoorLockAlarmSceneTargets counts the
+                // alarms from 1, after the hijack alarm).
+                Label2.MouseUpEventHandler += (sender, e) =>
+                {
+                    var doorLockAlarmSceneTargets = new DoorLockAlarmSceneTargets(doorLock, alarmID + 1);
+                    UserMiddle.DevicePageView.AddChidren(doorLockAlarmSceneTargets);
+                    doorLockAlarmSceneTargets.DoorLockAlarmSceneShow(alarmID + 1);
+                    UserMiddle.DevicePageView.PageIndex = UserMiddle.DevicePageView.ChildrenCount - 1;
+                };
             }
         }
         /// <summary>

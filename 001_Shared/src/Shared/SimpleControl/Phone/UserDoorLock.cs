@@ -72,9 +72,9 @@ namespace Shared.SimpleControl.Phone
             };
             AddChidren(currentScrolView);
 
-            // Indices 0 to 4 map to fixed menu entries; index 3 is skipped, so only four rows are
+            // Indices 0 to 6 map to fixed menu entries; index 3 is skipped, so only six rows are
             // built and the handler never sees 3.
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < 7; i++)
             {
                 if (i == 3)
                 {
@@ -126,6 +126,14 @@ namespace Shared.SimpleControl.Phone
                 else if (i == 4)
                 {
                     textButton.TextID = MyInternationalizationString.SystemSetting;
+                }
+                else if (i == 5)
+                {
+                    textButton.TextID = MyInternationalizationString.UserTempPassword;
+                }
+                else if (i == 6)
+                {
+                    textButton.TextID = MyInternationalizationString.SceneAlarmSetting;
                 }
 
                 var rightImage = new Button()
@@ -193,6 +201,17 @@ namespace Shared.SimpleControl.Phone
                         var doorLockSystemSetting = new DoorLockSystemSetting(doorLock);
                         UserMiddle.DevicePageView.AddChidren(doorLockSystemSetting);
                         doorLockSystemSetting.ShowUserRemoteUnLock();
+                        UserMiddle.DevicePageView.PageIndex = UserMiddle.DevicePageView.ChildrenCount - 1;
+                    }
+                    else if (currentIndex == 5)
+                    {
+                        new TemporaryPassword(doorLock).Show();
+                    }
+                    else if (currentIndex == 6)
+                    {
+                        var doorLockAlarmScene = new DoorLockAlarmScene(doorLock);
+                        UserMiddle.DevicePageView.AddChidren(doorLockAlarmScene);
+                        doorLockAlarmScene.DoorLockAlarmSceneShow();
                         UserMiddle.DevicePageView.PageIndex = UserMiddle.DevicePageView.ChildrenCount - 1;
                     }
                 };

@@ -352,6 +352,36 @@ namespace Shared.SimpleControl.Phone
                 BackgroundColor = SkinStyle.Current.MainColor
             };
             UserMiddle.SettingView.AddChidren(vBottomSettingBackground);
+            //-------------定时--------------------
+            var vScheduleSettingBackground = new FrameLayout
+            {
+                Width = Application.GetRealWidth(640),
+                Height = Application.GetRealHeight(100),
+                BackgroundColor = SkinStyle.Current.ViewColor
+            };
+            UserMiddle.SettingView.AddChidren(vScheduleSettingBackground);
+            var txtSchedule = new Button
+            {
+                X = Application.GetRealWidth(125),
+                TextAlignment = TextAlignment.Left,
+                TextID = R.MyInternationalizationString.Schedule,
+                TextColor = SkinStyle.Current.TextColor1
+            };
+            vScheduleSettingBackground.AddChidren(txtSchedule);
+            System.EventHandler<MouseEventArgs> schedule = (object sender, MouseEventArgs e) =>
+            {
+                var vUserSchedule = new UserSchedule();
+                UserMiddle.SettingPageView.AddChidren(vUserSchedule);
+                vUserSchedule.ShowPage();
+                UserMiddle.SettingPageView.PageIndex = 1;
+            };
+            vScheduleSettingBackground.MouseUpEventHandler += schedule;
+            txtSchedule.MouseUpEventHandler += schedule;
+            UserMiddle.SettingView.AddChidren(new Button
+            {
+                Height = Application.GetRealHeight(5),
+                BackgroundColor = SkinStyle.Current.MainColor
+            });
             //-------------皮肤----------------
             var fSkinsSettingBackground = new FrameLayout
             {
