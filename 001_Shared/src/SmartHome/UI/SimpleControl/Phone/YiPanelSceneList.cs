@@ -827,7 +827,7 @@ namespace SmartHome.UI.SimpleControl.Phone
                         {
                             byte[] array = new byte[10];
                             array[0] = scene.LargeClass;
-                            array[1] = scene.sub;
+                            array[1] = 1;
                             array[2] = scene.Channelnumber;
                             array[3] = 1;
                             array[4] = 0;
