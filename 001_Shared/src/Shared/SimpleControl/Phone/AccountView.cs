@@ -785,10 +785,10 @@ namespace Shared.SimpleControl.Phone
             btnLocalConnection.MouseUpEventHandler += LocalConnectionReset;
             btnLocalConnectionNext.MouseUpEventHandler += LocalConnectionReset;
 
-            Button btnLine10 = new Button();
-            btnLine10.Height = Application.GetRealHeight(5);
-            btnLine10.BackgroundColor = SkinStyle.Current.MainColor;
-            ScrollLayout.AddChidren(btnLine10);
+            Button btnLine11 = new Button();
+            btnLine11.Height = Application.GetRealHeight(5);
+            btnLine11.BackgroundColor = SkinStyle.Current.MainColor;
+            ScrollLayout.AddChidren(btnLine11);
 
             FrameLayout btnLogoutFrame = new FrameLayout();
             btnLogoutFrame.Y = ScrollLayout.Bottom;
