@@ -22,6 +22,9 @@ namespace BusGateway
 		public int Level;
 		/// <summary>Dry contact mode, curtain run time (s) etc.</summary>
 		public int Mode;
+		/// <summary>Dimmer: lowest and highest output (%).</summary>
+		public int Min;
+		public int Max = 100;
 		/// <summary>Full state block: HVAC (13 bytes as ReadACModeACK), floor heat module (14 bytes as ReadFoolHeatACK),
 		/// fresh air (6 bytes: loop, switch, wind, pattern, enable1, enable2), thermostat host (53 bytes).</summary>
 		public int[] State;

@@ -307,10 +307,10 @@ namespace BusGateway
 			{
 				case DeviceType.LightDimming:
 				case DeviceType.LightDALI:
-					extra.AddRange(new byte[] { 0, 100, (byte)l.Level, l.LoopID });
+					extra.AddRange(new byte[] { (byte)l.Min, (byte)l.Max, (byte)l.Level, l.LoopID });
 					break;
 				case DeviceType.LightMixDimming:
-					extra.AddRange(new byte[] { 0, 100, (byte)l.Level, l.LoopID });
+					extra.AddRange(new byte[] { (byte)l.Min, (byte)l.Max, (byte)l.Level, l.LoopID });
 					break;
 				case DeviceType.LightSwitch:
 				case DeviceType.LightEnergySwitch:
@@ -320,7 +320,8 @@ namespace BusGateway
 					break;
 				case DeviceType.CurtainModel:
 					{
-						int runTime = (l.Mode > 0 ? l.Mode : 30) * 10;
+						// In hundredths of a second (CommonPage keeps tenths: the value / 10).
+						int runTime = (l.Mode > 0 ? l.Mode : 30) * 100;
 						extra.AddRange(new byte[] { (byte)(runTime / 256), (byte)(runTime % 256), (byte)l.Level });
 						break;
 					}
@@ -486,8 +487,77 @@ namespace BusGateway
 					l = d.FindLoop(p[2]);
 					if (l == null) return;
 					l.Name = Encoding.UTF8.GetString(p, 3, 20).TrimEnd('\0');
+					// A dimmer's page writes its lowest and highest output after the name.
+					if (p.Length >= 25 && (l.RealType == DeviceType.LightDimming || l.RealType == DeviceType.LightDALI || l.RealType == DeviceType.LightMixDimming))
+					{
+						l.Min = p[23];
+						l.Max = p[24];
+					}
 					Answer(d, f, ack, p, reply);
 					break;
+				case Command.YIPanelName:
+					// A module's (or panel's) own name, 20 bytes; ReadDeviceModul and ReadGateway answer with it.
+					if (p.Length < 1) return;
+					d.Name = Encoding.UTF8.GetString(p, 0, Math.Min(20, p.Length)).TrimEnd('\0');
+					if (Log) Console.WriteLine("   {0}/{1} is now named \"{2}\"", d.SubnetID, d.DeviceID, d.Name);
+					Answer(d, f, ack, new byte[] { 0xF8 }, reply);
+					break;
+				case Command.PositioningEquipment:
+					// The module blinks to be found (the byte: for how many seconds); the last request is kept.
+					d.Settings["PositioningEquipment"] = BitConverter.ToString(p).Replace("-", "");
+					if (Log) Console.WriteLine("   {0}/{1} \"{2}\" blinks for {3} s", d.SubnetID, d.DeviceID, d.Name, p.Length > 0 ? p[0] : 0);
+					Answer(d, f, ack, new byte[] { 0xF8 }, reply);
+					break;
+				case Command.UpLoadInfrared:
+					{
+						// IR module: a code goes to a slot (a channel's loop or the test slot) in two frames: the header
+						// (slot, 0, type-1, code number high, low, byte count, 20 name bytes, AC flag), then the body
+						// (slot, 1, code bytes). Longer bodies come in frames (0x19, frame number, bytes). Each is echoed.
+						if (p.Length < 2) return;
+						bool frame = p[0] == 0x19 && p.Length == 0x42;
+						if (frame)
+							d.Settings["InfraredFrame" + p[1]] = BitConverter.ToString(p, 2).Replace("-", "");
+						else if (p[1] == 0 && p.Length >= 27)
+						{
+							d.Settings["Infrared" + p[0]] = BitConverter.ToString(p).Replace("-", "");
+							d.Settings.Remove("InfraredCode" + p[0]);
+						}
+						else if (p[1] == 1)
+							d.Settings["InfraredCode" + p[0]] = BitConverter.ToString(p, 2).Replace("-", "");
+						if (Log && !frame && p[1] <= 1)
+							Console.WriteLine("   {0}/{1} IR slot {2}: {3}", d.SubnetID, d.DeviceID, p[0], p[1] == 0 ? "code " + (p[3] * 256 + p[4]) + ", type " + (p[2] + 1) + ", " + p[5] + " bytes" : (p.Length - 2) + " code bytes");
+						Answer(d, f, ack, new byte[] { p[0], p[1], 0xF8 }, reply);
+						break;
+					}
+				case Command.DownloadInfrared:
+					{
+						// What a slot holds: slot, 0, type-1 (0xFF: empty), code number high, low, byte count, AC flag, then
+						// the 20 name bytes of the header (CommonPage reads byte 2, the IR page bytes 7-26).
+						if (p.Length < 2) return;
+						string v;
+						byte[] h = d.Settings.TryGetValue("Infrared" + p[0], out v) ? Hex(v) : null;
+						byte[] b = new byte[27];
+						b[0] = p[0];
+						b[1] = p[1];
+						b[2] = h == null ? (byte)0xFF : h[2];
+						if (h != null)
+						{
+							Array.Copy(h, 3, b, 3, 3);
+							b[6] = h[26];
+							Array.Copy(h, 6, b, 7, 20);
+						}
+						Answer(d, f, ack, b, reply);
+						break;
+					}
+				case Command.UpdataCurtainModelRunTime:
+					{
+						// Run time in tenths of a second for a relay channel: a curtain module drives each curtain with two
+						// channels (loop n: channels 2n-1 and 2n); kept in whole seconds as the curtain's Mode.
+						if (p.Length < 3 || (l = d.FindLoop(d.Type == DeviceType.CurtainModel ? (p[0] + 1) / 2 : p[0])) == null) return;
+						l.Mode = (p[1] * 256 + p[2]) / 10;
+						Answer(d, f, ack, new byte[] { p[0], p[1], p[2] }, reply);
+						break;
+					}
 				case Command.SetSingleLight:
 					if (p.Length < 2 || (l = d.FindLoop(p[0])) == null) return;
 					l.Level = Clamp(l.RealType, p[1]);

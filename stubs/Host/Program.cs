@@ -16,6 +16,8 @@ public static class Program
 	{
 		// Android's personal folder (Environment.SpecialFolder.Personal, the app's files) is $HOME/Documents here.
 		Directory.CreateDirectory(Path.Combine(Environment.GetEnvironmentVariable("HOME") ?? ".", "Documents"));
+		// The app runs in its bundle, where the files it ships lie (relative paths such as "InfraredType/5.txt").
+		Directory.SetCurrentDirectory(Path.Combine(AppContext.BaseDirectory, "Resources"));
 		BaseActivity.PermissionRequested = name =>
 		{
 			Console.WriteLine("permission granted: " + name);

@@ -125,14 +125,22 @@ namespace Shared.SimpleControl.Phone
             {
                 // A null reply means no answer from the unit. The page is then built from the
                 // object passed in, showing whatever values it already held.
-                if (Control.ControlBytesSendHasReturn(Command.FreshAirRead, fresAir.SubnetID, fresAir.DeviceID, new byte[] { fresAir.LoopID }) != null)
+                byte[] faBytes = Control.ControlBytesSendHasReturn(Command.FreshAirRead, fresAir.SubnetID, fresAir.DeviceID, new byte[] { fresAir.LoopID });
+                if (faBytes != null)
                 {
                     try
                     {
-                        // After a reply, the fresh state is loaded from the stored equipment
-                        // message. If that fails to parse, the empty catch keeps the passed-in
-                        // object, so a bad file never blocks the page.
-                        fresAir = JsonConvert.DeserializeObject<FreshAir>(FileUtils.ReadEquipmentMessage(fresAir));
+                        // After a reply, the loop's state is taken from it (laid out as CommonPage
+                        // reads FreshAirReadACK). A short reply keeps the rest of the passed-in object.
+                        fresAir.SwitchStatus = faBytes[1];
+                        fresAir.WindSpeed = faBytes[2];
+                        fresAir.SetPattern = faBytes[3];
+                        fresAir.InTemp = CommonPage.floatChange(faBytes[6], faBytes[7], faBytes[8], faBytes[9]);
+                        fresAir.OutTemp = CommonPage.floatChange(faBytes[10], faBytes[11], faBytes[12], faBytes[13]);
+                        fresAir.Humidity = CommonPage.floatChange(faBytes[14], faBytes[15], faBytes[16], faBytes[17]);
+                        fresAir.PM25 = CommonPage.floatChange(faBytes[18], faBytes[19], faBytes[20], faBytes[21]);
+                        fresAir.TVOC = CommonPage.floatChange(faBytes[22], faBytes[23], faBytes[24], faBytes[25]);
+                        fresAir.CO2 = CommonPage.floatChange(faBytes[26], faBytes[27], faBytes[28], faBytes[29]);
                     }
                     catch { }
                 }
@@ -310,6 +318,7 @@ namespace Shared.SimpleControl.Phone
                 X = Application.GetRealWidth(520),
                 UnSelectedImagePath = "FH/FH_Switch.png",
                 SelectedImagePath = "FH/FH_Switch_on.png",
+                IsSelected = freshAir.SwitchStatus == 1,
             };
             layTop.AddChidren(btnSwitch);
             // The selected state is flipped before sending, so the icon shows the new state right

@@ -23,12 +23,12 @@ namespace Shared.SimpleControl.Phone
                 IsSelected = fhPanel.Status != 0
             };
             body.AddChidren(btnSwitch);
-            // Status 0 is off, anything else on; the switch command goes out on a worker thread.
+            // Status 0 is off, anything else on; a panel is switched with its key 20, as UserFHPage does.
             btnSwitch.MouseUpEventHandler += (sender, e) =>
             {
                 btnSwitch.IsSelected = !btnSwitch.IsSelected;
                 fhPanel.Status = (byte)(btnSwitch.IsSelected ? 1 : 0);
-                Task.Run(() => fhPanel.Serverx_FH_CMD(FoolHeat.CommandType.Switch, null));
+                Control.ControlBytesSend(Command.InstructionPanelKey, fhPanel.SubnetID, fhPanel.DeviceID, new byte[] { 20, fhPanel.Status, fhPanel.LoopID }, SendCount.Three);
             };
         }
     }

@@ -3100,6 +3100,15 @@ namespace Shared.SimpleControl.Phone
                                    };
                                    btn1.MouseUpEventHandler += eventHandler;
                                    btn2.MouseUpEventHandler += eventHandler;
+                                   // A tap on the name opens the module's page on the equipment tab, where its channel pages open.
+                                   btn.MouseUpEventHandler += (sender, e) =>
+                                   {
+                                     var systemEquipmentBase = new SystemEquipmentBase();
+                                     SystemHomePage.sysMiddleDevicePageView.AddChidren(systemEquipmentBase);
+                                     systemEquipmentBase.EquipmentBaseViewShow(common);
+                                     SystemHomePage.sysMiddleDevicePageView.PageIndex = SystemHomePage.sysMiddleDevicePageView.ChildrenCount - 1;
+                                     (SystemHomePage.sysMiddleDevicePageView.Parent as PageLayout).PageIndex = 1;
+                                   };
                                    flGatewayMapping4.AddChidren(btn1);
                                    flGatewayMapping4.AddChidren(btn);
                                    flGatewayMapping4.AddChidren(btn2);

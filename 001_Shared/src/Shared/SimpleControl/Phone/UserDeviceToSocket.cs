@@ -880,6 +880,8 @@ namespace Shared.SimpleControl.Phone
                 }
                 Task.Run(() =>
                 {
+                    // The switch resends the last state read; on a module not read yet it is read first.
+                    if (fh.FH_Bytes == null) fh.Serverx_FH_CMD(FoolHeat.CommandType.Read);
                     fh.Serverx_FH_CMD(FoolHeat.CommandType.Switch,null);
                 });
             };
