@@ -120,6 +120,9 @@ namespace Shared
 			{
 				if (width != LayoutParams.MatchParent)
 					return width;
+				var stacked = parent?.StackedWidth(this);
+				if (stacked.HasValue)
+					return stacked.Value;
 				return parent == null ? ScreenWidth : parent.Width;
 			}
 			set { width = value; }
@@ -329,9 +332,12 @@ namespace Shared
 		}
 
 		/// <summary>A tap: MouseDownEventHandler, MouseUpEventHandler, MouseClick (sender: the view). A view without
-		/// touch handlers passes the tap to the nearest ancestor with one. False when that view is disabled or none listens.</summary>
+		/// touch handlers passes the tap to the nearest ancestor with one. False when that view is disabled or none listens.
+		/// A tap on the content of a row showing its swipe-in actions only hides them (RowLayout).</summary>
 		public virtual bool Tap()
 		{
+			if (RowLayout.CloseAround(this))
+				return true;
 			var target = TouchTarget(false);
 			if (target == null || !Enable || !target.Enable)
 				return false;
@@ -365,7 +371,8 @@ namespace Shared
 		}
 
 		/// <summary>A swipe on the view: the scroll view holding it moves its content by delta pixels (up, or left
-		/// in a horizontal one; back when negative). False when none moves.</summary>
+		/// in a horizontal one; back when negative), or the row holding it shows (delta &gt; 0) or hides its swipe-in
+		/// actions (RowLayout). False when none moves.</summary>
 		public virtual bool Scroll(int delta)
 		{
 			return parent != null && parent.Scroll(delta);

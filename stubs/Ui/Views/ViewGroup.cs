@@ -1,5 +1,6 @@
 // Stand-in for the maker's UI framework: the views that hold views (ViewGroup, FrameLayout, RowLayout,
 // the two scroll views, PageLayout). Headless: real children, parents, page index, scroll offset; nothing is drawn.
+// A row's swipe-in actions (RowLayout.AddRightView) show only after a swipe, a quarter of the row wide where the app set no width.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -79,6 +80,12 @@ namespace Shared
 
 		/// <summary>The X a group that lines its children up gives this child; null where the child's own X counts.</summary>
 		internal virtual int? StackedX(View child)
+		{
+			return null;
+		}
+
+		/// <summary>The width a group gives a child that has none of its own; null where the parent's width counts.</summary>
+		internal virtual int? StackedWidth(View child)
 		{
 			return null;
 		}
@@ -181,12 +188,59 @@ namespace Shared
 		}
 	}
 
-	/// <summary>A list row: its children, plus views on its right (revealed by a swipe; listed with the row here).</summary>
+	/// <summary>A list row: its children, plus views on its right (the swipe-in actions). These are hidden (not drawn, not
+	/// touchable) until a swipe moves the row left (Scroll with delta &gt; 0); then they stand side by side at the row's right
+	/// edge, over its content, each at its own width, or a quarter of the row's width where the app set none. A swipe back
+	/// (delta &lt; 0) or a tap on the row's content hides them again; opening one row hides those of the rows beside it.</summary>
 	public class RowLayout : ViewGroup
 	{
 		readonly List<View> rightViews = new List<View>();
+		bool opened;
 
 		public uint LineColor { get; set; }
+
+		/// <summary>A right view without a width of its own is a quarter of the row wide.</summary>
+		internal override int? StackedWidth(View child)
+		{
+			lock (TreeLock)
+				return rightViews.Contains(child) ? Width / 4 : (int?)null;
+		}
+
+		/// <summary>Host: a swipe on the row; one moving it left (delta &gt; 0) shows its right views, one back hides them.
+		/// A row without right views passes the swipe on.</summary>
+		public override bool Scroll(int delta)
+		{
+			lock (TreeLock)
+			{
+				if (rightViews.Count == 0 || delta == 0)
+					return base.Scroll(delta);
+				if (opened == delta > 0)
+					return false;
+				opened = delta > 0;
+				if (opened && parent != null)
+					foreach (var row in parent.Snapshot())
+						if (row is RowLayout other && other != this)
+							other.opened = false;
+				return true;
+			}
+		}
+
+		/// <summary>A tap on the content of an open row (not on its right views) only hides the right views: true when it did.</summary>
+		internal static bool CloseAround(View view)
+		{
+			lock (TreeLock)
+			{
+				for (View v = view, below = null; v != null; below = v, v = v.parent)
+				{
+					if (v is RowLayout row && row.opened && !row.rightViews.Contains(below))
+					{
+						row.opened = false;
+						return true;
+					}
+				}
+				return false;
+			}
+		}
 
 		/// <summary>The right views stand side by side at the row's right edge, the first added leftmost.</summary>
 		internal override int? StackedX(View child)
@@ -242,7 +296,8 @@ namespace Shared
 			lock (TreeLock)
 			{
 				var list = new List<View>(children);
-				list.AddRange(rightViews);
+				if (opened)
+					list.AddRange(rightViews);
 				return list;
 			}
 		}
