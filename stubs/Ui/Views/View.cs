@@ -1,7 +1,7 @@
 // Stand-in for the maker's UI framework: View, the base of every view of the tree.
 // Headless: it keeps the real state (place, size, text, tags, parent, events) and draws nothing.
 // The host-facing part (VisibleViews, Describe, Tap, LongPress, Type, Seek, Scroll) lets stubs/Host print the
-// screen and touch it; /work/notes/ui-host-api.md lists it.
+// screen and touch it; the README's host table lists its commands.
 using System;
 using System.Collections.Generic;
 using System.Text;
