@@ -222,11 +222,11 @@ namespace Shared.SimpleControl.Phone
                                             // numbers, for example 23.6 becomes "24°C".
                                             if (childButton.Tag.ToString() == "ThermometerValues")
                                             {
-                                                childButton.Text = Math.Round(thermostat.Indoor_Temperature_Values, 0) + "°C";
+                                                childButton.Text = Math.Round(cac.Indoor_Temperature_Values, 0) + "°C";
                                             }
                                             else if (childButton.Tag.ToString() == "RoomHumidityValues")
                                             {
-                                                childButton.Text = Math.Round(thermostat.Indoor_Humidity_Values, 0) + "%";
+                                                childButton.Text = Math.Round(cac.Indoor_Humidity_Values, 0) + "%";
                                             }
                                         }
                                     }

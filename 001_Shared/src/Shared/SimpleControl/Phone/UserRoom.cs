@@ -180,6 +180,7 @@ namespace Shared.SimpleControl.Phone
                 card.AddChidren(new Button { X = Application.GetRealWidth(300), Width = Application.GetRealWidth(100), Tag = "CapillaryACThermometerValues", TextColor = SkinStyle.Current.TextColor1 });
                 card.AddChidren(new Button { X = Application.GetRealWidth(400), Width = Application.GetRealWidth(100), Tag = "CapillaryACHumidityValues", TextColor = SkinStyle.Current.TextColor1 });
                 btnName.MouseUpEventHandler += new ThermostatClickHandler { capillaryAC = thermostat, userRoom = this }.OnThermostatClick;
+                Control.ControlBytesSend(Command.ReadThermostatExtension, thermostat.SubnetID, thermostat.DeviceID, new byte[] { thermostat.ExtensionID });
             }
             else if (common is FreshAir freshAir)
             {
@@ -187,6 +188,7 @@ namespace Shared.SimpleControl.Phone
                 var freshAirHandler = new FreshAirHandler { freshAirCommon = freshAir, tempSiwtch = tempSwitch, context = new FreshAirContext { bLL = new FreshAirBLL(), userRoom = this } };
                 tempSwitch.MouseUpEventHandler += freshAirHandler.OnSwitchClick;
                 btnName.MouseUpEventHandler += freshAirHandler.OnFreshAirClick;
+                Control.ControlBytesSend(Command.FreshAirRead, freshAir.SubnetID, freshAir.DeviceID, new byte[] { freshAir.LoopID });
             }
             else if (common is FreshAirThirdParty thirdParty)
             {
