@@ -194,7 +194,9 @@ namespace Shared.SimpleControl
                                                     if (BSaveGateWay)
                                                     {
                                                         BSaveGateWay = false;
-                                                        FileUtils.SaveEquipmentMessage(gb);
+                                                        // The file keeps its own type's fields (IPMAC ...): the base's values go into it.
+                                                        var file = Newtonsoft.Json.Linq.JObject.Parse(v1); file.Merge(Newtonsoft.Json.Linq.JObject.FromObject(gb));
+                                                        FileUtils.WriteFileByBytes(item, CommonPage.MyEncodingUTF8.GetBytes(file.ToString(Formatting.None)));
                                                     }
                                                     // The server gets the MAC with dots removed and in
                                                     // upper case, so a stored MAC "ab.cd" is sent as
