@@ -1,6 +1,6 @@
 // Stand-in for Android's part in running the app: it runs the one UI thread, creates MainActivity and runs its
 // create step, grants the permission requests, and is the touch screen. After each command it prints the
-// views a finger can reach, numbered: inside the screen (and inside the scroll views holding them), and while a
+// views a finger can reach, numbered: inside the screen (and inside every view holding them), and while a
 // Dialog or Alert is open only those on the topmost one; it reads commands from standard input:
 //   tap N | long N | type N TEXT | seek N VALUE | scroll N D | back | wait SECONDS | quit
 using System;
@@ -108,19 +108,17 @@ public static class Program
 		return false;
 	}
 
-	/// <summary>True when a part of the view lies inside the screen and inside every scroll view holding it.</summary>
+	/// <summary>True when a part of the view lies inside the screen and inside every view holding it (a group clips its
+	/// children to its bounds, a scroll view to its visible area).</summary>
 	static bool OnScreen(View v)
 	{
 		int left = 0, top = 0, right = View.ScreenWidth, bottom = View.ScreenHeight;
 		for (View a = v; a != null; a = a.Parent)
 		{
-			if (a == v || a is VerticalScrolViewLayout || a is HorizontalScrolViewLayout)
-			{
-				left = Math.Max(left, a.ScreenX);
-				top = Math.Max(top, a.ScreenY);
-				right = Math.Min(right, a.ScreenX + a.Width);
-				bottom = Math.Min(bottom, a.ScreenY + a.Height);
-			}
+			left = Math.Max(left, a.ScreenX);
+			top = Math.Max(top, a.ScreenY);
+			right = Math.Min(right, a.ScreenX + a.Width);
+			bottom = Math.Min(bottom, a.ScreenY + a.Height);
 		}
 		return left < right && top < bottom;
 	}
