@@ -272,7 +272,8 @@ namespace BusGateway
 			if (Log) Console.WriteLine("   table: {0}/{1} \"{2}\" ip {3} router {4} mask {5} dhcp {6}", g.SubnetID, g.DeviceID, g.Name, g.IPAddress, g.RouteIPAddress, g.SubnetMask, g.DHCP);
 		}
 
-		/// <summary>ReadDeviceModulACK: random(2), name(20) at 2, then (type hi, type lo, channel count) per channel type.</summary>
+		/// <summary>ReadDeviceModulACK: random(2), name(20) at 2, then (type hi, type lo, channel count) per channel type; the count
+		/// is the highest channel number of that type, as the app reads channels 1 to it (lights by number alone, whatever type).</summary>
 		byte[] ModuleInfo(Device d, byte r0, byte r1)
 		{
 			var types = new List<DeviceType> { d.Type };
@@ -286,7 +287,7 @@ namespace BusGateway
 			{
 				b[22 + 3 * i] = (byte)((int)types[i] / 256);
 				b[23 + 3 * i] = (byte)((int)types[i] % 256);
-				b[24 + 3 * i] = (byte)Math.Max(d.Loops.Count(l => l.RealType == types[i]), d.IsGateway && i == 0 ? 1 : 0);
+				b[24 + 3 * i] = (byte)Math.Max(d.Loops.Where(l => l.RealType == types[i]).Select(l => (int)l.LoopID).DefaultIfEmpty(0).Max(), d.IsGateway && i == 0 ? 1 : 0);
 			}
 			return b;
 		}
