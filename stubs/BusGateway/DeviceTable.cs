@@ -26,8 +26,8 @@ namespace BusGateway
 		public int Min;
 		public int Max = 100;
 		/// <summary>Full state block: HVAC (13 bytes as ReadACModeACK), floor heat module (14 bytes as ReadFoolHeatACK),
-		/// fresh air (6 bytes: loop, switch, wind, pattern, enable1, enable2), thermostat host (53 bytes; the readings from
-		/// Values).</summary>
+		/// fresh air (6 bytes: loop, switch, wind, pattern, enable1, enable2), thermostat host (53 bytes as ReadThermostatHostACK:
+		/// host, power, mode, scene, humidity level, filter %, extension count ...; the readings from Values).</summary>
 		public int[] State;
 		/// <summary>Fresh air readings: in temp, out temp, humidity, PM2.5, TVOC, CO2. Thermostat: the host's indoor temp,
 		/// humidity, CO2, TVOC, PM2.5, outdoor temp, humidity, PM2.5, then the extension's indoor temp, set temp, humidity,
