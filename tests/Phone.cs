@@ -1,0 +1,180 @@
+extern alias BusGatewayStandIn;
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using Shared;
+using Xunit;
+using GW = BusGatewayStandIn::BusGateway;
+
+// The app keeps its state in statics and the stand-ins take fixed ports: one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+	/// <summary>A job test: its body runs in a process of its own (a fresh phone, fresh stand-ins: the cloud, the bus
+	/// gateway, the music player on the settings' addresses), with MainActivity started there as the host starts it.</summary>
+	public abstract class JobTest
+	{
+		protected void Run(Action<Phone> body, [CallerMemberName] string test = null)
+		{
+			if (Phone.Current != null)
+			{
+				body(Phone.Current);
+				return;
+			}
+			var dir = Path.Combine(Path.GetTempPath(), "t21-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Path.Combine(dir, "home", "Documents"));
+			var start = new ProcessStartInfo("dotnet", new[] { typeof(Phone).Assembly.Location, GetType().FullName, test })
+			{ RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+			start.Environment["HOME"] = Path.Combine(dir, "home");
+			using (var child = Process.Start(start))
+			{
+				var err = child.StandardError.ReadToEndAsync();
+				var output = child.StandardOutput.ReadToEndAsync();
+				if (!child.WaitForExit(180000))
+					child.Kill(true);
+				child.WaitForExit();
+				var log = output.Result + err.Result;
+				try { Directory.Delete(dir, true); } catch { }
+				Assert.True(child.ExitCode == 0, log.Length > 12000 ? log.Substring(log.Length - 12000) : log);
+			}
+		}
+	}
+
+	/// <summary>The phone of a job test: finds the views a finger could reach by their text, taps and types, and
+	/// holds the stand-ins the app talks to.</summary>
+	public class Phone
+	{
+		public static Phone Current;
+		public CloudServer.CloudHost Cloud;
+		public GW.Gateway Gateway;
+		public MusicPlayer.MusicHost Music;
+
+		/// <summary>The child process: runs one job test (type, method) and exits 0 when it passes.</summary>
+		public static int Main(string[] args)
+		{
+			var home = Environment.GetEnvironmentVariable("HOME");
+			var p = Current = new Phone();
+			try
+			{
+				p.Cloud = CloudServer.CloudHost.StartAsync(new Uri(AppSettings.Get("MainPage.RequestHttpsHost", "")).Port, 1883, Path.Combine(home, "..", "cloud")).Result;
+				p.Gateway = new GW.Gateway(GW.DeviceTable.Load(Path.Combine(AppContext.BaseDirectory, "devices.json")), IPAddress.Parse("127.0.0.2"), 6000, new IPEndPoint(IPAddress.Loopback, 6000));
+				p.Gateway.Start();
+				new GW.Remote(p.Gateway, p.Gateway.Table.Devices.First(d => d.IsGateway)) { Cloud = "http://127.0.0.1:" + new Uri(AppSettings.Get("MainPage.RequestHttpsHost", "")).Port }.Start();
+				p.Music = MusicPlayer.MusicHost.Start(AppSettings.Get("MusicPlayerAddress", "127.0.0.3"), Path.Combine(home, "..", "music"));
+				// As stubs/Host: the UI thread, MainActivity created on it, permissions granted.
+				BaseActivity.PermissionRequested = name => true;
+				new Thread(Application.RunMainLoop) { IsBackground = true }.Start();
+				Application.RunOnMainThread(() => StandIn.ActivityManager.Create(new MainActivity()));
+				Application.WaitIdle();
+				var test = typeof(Phone).Assembly.GetType(args[0]);
+				test.GetMethod(args[1]).Invoke(Activator.CreateInstance(test), null);
+				Console.Out.Flush();
+				Environment.Exit(0);
+			}
+			catch (Exception e)
+			{
+				Console.WriteLine((e is TargetInvocationException ? e.InnerException : e) + "\n---- screen\n" + p.Screen());
+			}
+			Console.Out.Flush();
+			Environment.Exit(1);
+			return 1;
+		}
+
+		/// <summary>Runs f on the UI thread and waits for its result.</summary>
+		public static T Ui<T>(Func<T> f)
+		{
+			T result = default;
+			Exception error = null;
+			using (var done = new ManualResetEventSlim())
+			{
+				Application.RunOnMainThread(() => { try { result = f(); } catch (Exception e) { error = e; } done.Set(); });
+				if (!done.Wait(30000)) throw new TimeoutException("UI thread busy");
+			}
+			if (error != null) throw new Exception("on the UI thread", error);
+			return result;
+		}
+
+		/// <summary>The views a finger could reach: on the topmost Dialog/Alert (none while Loading is on top), else the
+		/// page; visible, enabled, their centre inside the screen.</summary>
+		public View[] Reachable()
+		{
+			return Ui(() =>
+			{
+				var top = Application.Overlays.LastOrDefault();
+				var views = top is Loading ? new View[0] : top != null ? top.VisibleViews().ToArray()
+					: Application.MainPage.VisibleViews().Where(v => !(v.Parent is Loading) && !(v is Loading)).ToArray();
+				return views.Where(v => v.Enable && v.ScreenX + v.Width / 2 is >= 0 and < 1080 && v.ScreenY + v.Height / 2 is >= 0 and < 1920).ToArray();
+			});
+		}
+
+		static bool Shows(View v, string text)
+		{
+			var t = v as TextView;
+			return t != null && (t.Text == text || (t as EditText)?.PlaceholderText == text || t.CurrentImagePath == text);
+		}
+
+		/// <summary>Waits (up to seconds) until the condition holds; false when it never does.</summary>
+		public static bool WaitFor(Func<bool> condition, int seconds = 15)
+		{
+			var end = DateTime.Now.AddSeconds(seconds);
+			while (!condition())
+			{
+				if (DateTime.Now > end) return false;
+				Thread.Sleep(100);
+			}
+			return true;
+		}
+
+		/// <summary>The nth reachable view showing the text (or image), waited for.</summary>
+		public View Find(string text, int nth = 0, int seconds = 15)
+		{
+			View found = null;
+			if (!WaitFor(() => (found = Reachable().Where(v => Shows(v, text)).Skip(nth).FirstOrDefault()) != null, seconds))
+				throw new Exception("not on the screen: \"" + text + "\"");
+			return found;
+		}
+
+		/// <summary>True when the text shows up (within seconds) where a finger could reach it.</summary>
+		public bool Sees(string text, int seconds = 15)
+		{
+			return WaitFor(() => Reachable().Any(v => Shows(v, text)), seconds);
+		}
+
+		/// <summary>Taps the nth view showing the text, then lets the UI thread settle.</summary>
+		public void Tap(string text, int nth = 0)
+		{
+			var v = Find(text, nth);
+			Assert.True(Ui(() => v.Tap()), "not taken: " + text);
+			Application.WaitIdle();
+		}
+
+		/// <summary>Types into the field labelled so: its placeholder, or the first field after the label.</summary>
+		public void Type(string label, string value)
+		{
+			Find(label);
+			var views = Reachable();
+			var field = views.Skip(Array.FindIndex(views, v => Shows(v, label))).OfType<EditText>().First();
+			Assert.True(Ui(() => field.Type(value)), "not typed: " + label);
+			Application.WaitIdle();
+		}
+
+		public void Back()
+		{
+			Ui(() => Application.PressBack());
+			Application.WaitIdle();
+		}
+
+		/// <summary>What a finger could reach now, one view a line (as the host prints it).</summary>
+		public string Screen()
+		{
+			try { return string.Join("\n", Reachable().Select(v => v.Describe())); }
+			catch (Exception e) { return e.Message; }
+		}
+	}
+}
