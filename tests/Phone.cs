@@ -54,12 +54,33 @@ namespace Tests
 		public CloudServer.CloudHost Cloud;
 		public GW.Gateway Gateway;
 		public MusicPlayer.MusicHost Music;
+		readonly StringWriter printed = new StringWriter();
+
+		/// <summary>Copies the console (where the stand-ins print their mail and SMS) into printed.</summary>
+		class Tee : TextWriter
+		{
+			public TextWriter A, B;
+			public override System.Text.Encoding Encoding => A.Encoding;
+			public override void Write(char c) { lock (B) { A.Write(c); B.Write(c); } }
+			public override void Write(string s) { lock (B) { A.Write(s); B.Write(s); } }
+		}
+
+		string Log() { lock (printed) return printed.ToString(); }
+
+		/// <summary>The last group 1 of the pattern in what the stand-ins printed (a mail, an SMS), waited for.</summary>
+		public string Printed(string pattern)
+		{
+			System.Text.RegularExpressions.Match m = null;
+			Assert.True(WaitFor(() => (m = System.Text.RegularExpressions.Regex.Matches(Log(), pattern).LastOrDefault()) != null), "not printed: " + pattern);
+			return m.Groups[1].Value;
+		}
 
 		/// <summary>The child process: runs one job test (type, method) and exits 0 when it passes.</summary>
 		public static int Main(string[] args)
 		{
 			var home = Environment.GetEnvironmentVariable("HOME");
 			var p = Current = new Phone();
+			Console.SetOut(new Tee { A = Console.Out, B = p.printed });
 			try
 			{
 				p.Cloud = CloudServer.CloudHost.StartAsync(new Uri(AppSettings.Get("MainPage.RequestHttpsHost", "")).Port, 1883, Path.Combine(home, "..", "cloud")).Result;
@@ -162,6 +183,29 @@ namespace Tests
 			var field = views.Skip(Array.FindIndex(views, v => Shows(v, label))).OfType<EditText>().First();
 			Assert.True(Ui(() => field.Type(value)), "not typed: " + label);
 			Application.WaitIdle();
+		}
+
+		/// <summary>A new user: registers on the login screen and logs in.</summary>
+		public void SignUp(string account, string password)
+		{
+			Tap("Register");
+			Type("Account", account);
+			Type("Password", password);
+			Type("Repeat password", password);
+			Tap("OK");
+			Tap("Log in");
+			Tap("Close");
+			Assert.True(Sees("Category"));
+		}
+
+		/// <summary>On the house list: a new home with its gateway's MAC.</summary>
+		public void AddHome(string name, string mac)
+		{
+			Tap("Increase the area");
+			Type("Residence name", name);
+			Type("Gateway MAC", mac);
+			Tap("SAVE");
+			Tap("Close");
 		}
 
 		public void Back()
