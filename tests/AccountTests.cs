@@ -174,6 +174,7 @@ namespace Tests
 			p.Tap("Delete");
 			p.Tap("Confirm");
 			Assert.True(Phone.WaitFor(() => p.Cloud.Store.D.Homes.Single().SubAccountIds.Count == 0));
+			Assert.True(p.Sees("Item/+.png"));
 			Assert.False(p.Sees("Account:   gus@example.com", 1));
 		});
 	}

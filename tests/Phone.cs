@@ -136,8 +136,7 @@ namespace Tests
 
 		static bool Shows(View v, string text)
 		{
-			var t = v as TextView;
-			return t != null && (t.Text == text || (t as EditText)?.PlaceholderText == text || t.CurrentImagePath == text);
+			return v.BackgroundImagePath == text || v is TextView t && (t.Text == text || (t as EditText)?.PlaceholderText == text || t.CurrentImagePath == text);
 		}
 
 		/// <summary>Waits (up to seconds) until the condition holds; false when it never does.</summary>
@@ -206,6 +205,19 @@ namespace Tests
 			Type("Gateway MAC", mac);
 			Tap("SAVE");
 			Tap("Close");
+		}
+
+		/// <summary>A new user with the home of the gateway stand-in (MAC 0A1B2C3D4E5F6071) in use; ends on Settings.</summary>
+		public void SignUpWithHome(string account, string password)
+		{
+			SignUp(account, password);
+			Tap("Settings");
+			Tap("House list");
+			AddHome("Flat", "0A1B2C3D4E5F6071");
+			Tap("Flat");
+			Tap("Change");
+			Tap("Close");
+			Tap("Item/Back.png");
 		}
 
 		public void Back()

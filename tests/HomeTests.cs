@@ -1,0 +1,157 @@
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>Jobs of a home: rooms, the installer's search, the gateway found from the cloud, the local or remote
+	/// link, backups, messages, the app update.</summary>
+	public class HomeTests : JobTest
+	{
+		static string Documents(string file) => Path.Combine(System.Environment.GetEnvironmentVariable("HOME"), "Documents", file);
+
+		[Fact] // job 11: a room added with an icon, renamed, deleted
+		public void Rooms() => Run(p =>
+		{
+			p.SignUpWithHome("ann@example.com", "first1");
+			p.Tap("Rooms");
+			p.Tap("Item/+.png");
+			p.Type("Room name", "Kitchen");
+			p.Tap("Room/r2.png");
+			p.Tap("SAVE");
+			Assert.True(p.Sees("Room/r2.png"));
+			p.Tap("Item/Editor.png");
+			p.Type("Room name", "Galley");
+			p.Tap("SAVE");
+			Assert.True(p.Sees("Galley"));
+			Assert.Contains("Room_Galley", File.ReadAllText(Documents("RoomList")));
+			p.Tap("Item/Editor.png");
+			p.Tap("Delete");
+			p.Tap("Confirm");
+			Assert.True(p.Sees("Item/+.png"));
+			Assert.False(p.Sees("Galley", 1));
+			Assert.DoesNotContain("Room_Galley", File.ReadAllText(Documents("RoomList")));
+		});
+
+		[Fact] // job 32: the installer's search lists what answers on the bus
+		public void InstallerSearch() => Run(p =>
+		{
+			p.SignUp("bob@example.com", "first1");
+			p.Tap("Settings");
+			p.Tap("House list");
+			p.AddHome("Flat", "0A1B2C3D4E5F6071");
+			p.Tap("Item/Right.png");
+			p.Tap("Confirm");
+			p.Tap("Close");
+			p.Tap("Add system equipment");
+			foreach (var found in new[] { "Home Gateway", "Music module", "Super gateway" })
+				Assert.True(p.Sees(found));
+		});
+
+		[Fact] // jobs 39 and 36: at login the home's gateway comes from the cloud and answers on the local bus
+		public void GatewayFromCloudAnswersLocally() => Run(p =>
+		{
+			p.SignUpWithHome("cat@example.com", "first1");
+			Assert.False(File.Exists(Documents("Equipment_OnePortBus_1_1")));
+			p.Tap("Account");
+			p.Tap("Log out");
+			p.Tap("Yes");
+			p.Type("Please enter password", "first1");
+			p.Tap("Log in");
+			Assert.True(p.Sees("Category"));
+			Assert.True(Phone.WaitFor(() => File.Exists(Documents("Equipment_OnePortBus_1_1"))));
+			Assert.Contains("0A.1B.2C.3D.4E.5F.60.71", File.ReadAllText(Documents("Equipment_OnePortBus_1_1")));
+			p.Printed("(<- ReadGateWayModelInfo 1/1)"); // asked only after the gateway answered ReadGateway with its MAC
+		});
+
+		[Fact] // job 36: away from home (no answer on the bus) the app reaches the gateway over the cloud's broker
+		public void RemoteOverMqtt() => Run(p =>
+		{
+			p.SignUpWithHome("dan@example.com", "first1");
+			p.Gateway.Stop(); // the bus is out of reach; the gateway stays on the broker
+			p.Tap("Account");
+			p.Tap("Log out");
+			p.Tap("Yes");
+			p.Type("Please enter password", "first1");
+			p.Tap("Log in");
+			Assert.True(p.Sees("Category"));
+			p.Printed("\\[mqtt\\] connected (app-\\S+)[\\s\\S]*<- ReadGateway 1/1"); // the app on the broker, then the gateway asked through it
+			Assert.True(Phone.WaitFor(() => Phone.Ui(() => Shared.SimpleControl.Phone.UserMiddle.LinkStatusTip.BackgroundColor) == 0xAA69E64A)); // the cloud-link colour
+		});
+
+		[Fact] // job 35: a backup of the home goes up to the cloud and brings a deleted room back
+		public void BackupUpAndDown() => Run(p =>
+		{
+			p.SignUpWithHome("eve@example.com", "first1");
+			p.Tap("Rooms");
+			p.Tap("Item/+.png");
+			p.Type("Room name", "Kitchen");
+			p.Tap("SAVE");
+			p.Tap("Settings");
+			p.Tap("Backup manage");
+			p.Tap("Item/+.png");
+			p.Type("Remark", "Monday");
+			p.Tap("SAVE");
+			Assert.True(p.Sees("File backed up successfully"));
+			p.Tap("Close");
+			var backup = p.Cloud.Store.D.Backups.Single();
+			Assert.Equal("Monday", backup.Name);
+			Assert.Contains("Room_Kitchen", backup.Files);
+			p.Tap("Item/Back.png");
+			p.Tap("Rooms");
+			p.Tap("Item/Editor.png");
+			p.Tap("Delete");
+			p.Tap("Confirm");
+			p.Tap("Settings");
+			p.Tap("Backup manage");
+			p.Tap("Register/Backup_ restores.png");
+			p.Tap("Confirm");
+			p.Tap("Close");
+			p.Tap("Rooms");
+			Assert.True(p.Sees("Kitchen"));
+		});
+
+		[Fact] // job 37: an alarm pushed to the phone is listed under Message alert and cleared
+		public void Messages() => Run(p =>
+		{
+			p.SignUpWithHome("fay@example.com", "first1");
+			using (var http = new HttpClient()) // the door lock's alarm, as the push service gets it
+			{
+				var alarm = "{\"Mac\":\"0A1B2C3D4E5F6071\",\"SubnetID\":1,\"DeviceID\":51,\"SwitchNum\":1,\"DetailMessage\":\"Front door forced\"}";
+				http.PostAsync("http://127.0.0.1:5080/api/AddPushMessage", new StringContent(alarm, Encoding.UTF8)).Result.EnsureSuccessStatusCode();
+				http.PostAsync("http://127.0.0.1:5080/api/TriggerPushMessage", new StringContent(alarm, Encoding.UTF8)).Result.EnsureSuccessStatusCode();
+			}
+			p.Tap("Read"); // the push's alert
+			Assert.True(p.Sees("Front door forced"));
+			p.Tap("Clear information");
+			p.Tap("Confirm");
+			Assert.True(Phone.WaitFor(() => p.Cloud.Store.D.Messages.Count == 0));
+			Assert.False(p.Sees("Front door forced", 1));
+		});
+
+		[Fact] // job 38: a newer version on the update server is offered, downloaded and handed to the installer
+		public void AppUpdate() => Run(p =>
+		{
+			var apk = Path.Combine(p.Cloud.Store.Dir, "AppDownload", "apk");
+			File.WriteAllText(Path.Combine(apk, "app.json"), "{\"CodeIDString\":\"99.1\",\"UpdateVersionType_IOS\":1,\"UpdateVersionType_Android\":1}");
+			var package = Encoding.UTF8.GetBytes(string.Concat(Enumerable.Repeat("package ", 5000)));
+			File.WriteAllBytes(Path.Combine(apk, "app.apk"), package);
+			p.Tap("Register");
+			p.Type("Account", "gus@example.com");
+			p.Type("Password", "first1");
+			p.Type("Repeat password", "first1");
+			p.Tap("OK");
+			p.Tap("Log in");
+			p.Tap("Ignore"); // offered after login, as the version row offers it
+			p.Tap("Close");
+			p.Tap("Settings");
+			p.Tap("Version : 2.509032");
+			p.Tap("Update");
+			Assert.True(Phone.WaitFor(() => { lock (StandIn.ActivityManager.Started) return StandIn.ActivityManager.Started.Any(i => i.Type == "application/vnd.android.package-archive" && i.Data.ToString().EndsWith("/on.apk")); }));
+			var saved = new Java.IO.File(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads), "on.apk").Path;
+			Assert.Equal(package, File.ReadAllBytes(saved));
+		});
+	}
+}
