@@ -122,7 +122,8 @@ namespace Tests
 		}
 
 		/// <summary>The views a finger could reach: on the topmost Dialog/Alert (none while Loading is on top), else the
-		/// page; visible, enabled, their centre inside the screen.</summary>
+		/// page; visible, enabled, their centre inside the screen. A view in a scroll view counts where its scroll view is
+		/// (a finger scrolls it into sight; the stand-in keeps no scroll offset).</summary>
 		public View[] Reachable()
 		{
 			return Ui(() =>
@@ -130,8 +131,16 @@ namespace Tests
 				var top = Application.Overlays.LastOrDefault();
 				var views = top is Loading ? new View[0] : top != null ? top.VisibleViews().ToArray()
 					: Application.MainPage.VisibleViews().Where(v => !(v.Parent is Loading) && !(v is Loading)).ToArray();
-				return views.Where(v => v.Enable && v.ScreenX + v.Width / 2 is >= 0 and < 1080 && v.ScreenY + v.Height / 2 is >= 0 and < 1920).ToArray();
+				return views.Where(v => v.Enable && OnScreen(v)).ToArray();
 			});
+		}
+
+		static bool OnScreen(View v)
+		{
+			for (var a = v.Parent; a != null; a = a.Parent)
+				if (a is VerticalScrolViewLayout || a is HorizontalScrolViewLayout)
+					return OnScreen(a);
+			return v.ScreenX + v.Width / 2 is >= 0 and < 1080 && v.ScreenY + v.Height / 2 is >= 0 and < 1920;
 		}
 
 		static bool Shows(View v, string text)
@@ -218,6 +227,15 @@ namespace Tests
 			Tap("Change");
 			Tap("Close");
 			Tap("Item/Back.png");
+		}
+
+		/// <summary>Moves the nth reachable slider to the value.</summary>
+		public void Seek(int nth, int value)
+		{
+			View bar = null;
+			Assert.True(WaitFor(() => (bar = Reachable().OfType<HorizontalSeekBar>().Skip(nth).FirstOrDefault()) != null), "no slider");
+			Assert.True(Ui(() => bar.Seek(value)));
+			Application.WaitIdle();
 		}
 
 		public void Back()

@@ -1,0 +1,84 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>Jobs 28, 30, 31, 43: the network music player, cameras, the video intercom, the biometric prompt.</summary>
+	public class MediaTests : JobTest
+	{
+		/// <summary>Shows a category on the Category tab (Account, Function list management).</summary>
+		static void ShowCategory(Phone p, string category)
+		{
+			p.Tap("Settings");
+			p.Tap("Account");
+			p.Tap("Function list management");
+			p.Tap(category);
+			p.Tap("Confirm");
+			p.Tap("Item/Back.png");
+			p.Tap("Category");
+		}
+
+		[Fact] // job 30: a URL camera added on the monitor page
+		public void Cameras() => Run(p =>
+		{
+			p.SignUpWithHome("ann@example.com", "first1");
+			ShowCategory(p, "Monitor");
+			p.Tap("Item/Monitor.png");
+			p.Tap("URL");
+			p.Tap("Item/+.png");
+			p.Type("Please enter monitor name", "Porch");
+			p.Type("URL", "http://127.0.0.1/porch");
+			p.Tap("SAVE");
+			Assert.True(p.Sees("Porch"));
+			Assert.Contains("http://127.0.0.1/porch", File.ReadAllText(Path.Combine(Environment.GetEnvironmentVariable("HOME"), "Documents", "MonitorInfo_Porch")));
+		});
+
+		[Fact] // job 28: the music page finds the network player; its row's slider sets the player's volume
+		public void MusicPlayer() => Run(p =>
+		{
+			p.SignUpWithHome("bob@example.com", "first1");
+			ShowCategory(p, "Music");
+			p.Tap("Item/Music.png");
+			Assert.True(p.Sees("Player 3", 20));
+			p.Seek(0, 37);
+			Assert.True(Phone.WaitFor(() => p.Music.Player.State.Volume == 37));
+		});
+
+		[Fact] // job 31: an account with an intercom user starts the intercom at login and opens it from its category
+		public void VideoIntercom() => Run(p =>
+		{
+			p.SignUpWithHome("cat@example.com", "first1");
+			var sip = Guid.NewGuid().ToString("N");
+			p.Cloud.Store.AccountByName("cat@example.com").AllVisionRegisterDevUserNameGuid = sip; // the intercom service's user
+			p.Tap("Account");
+			p.Tap("Log out");
+			p.Tap("Yes");
+			p.Type("Please enter password", "first1");
+			p.Tap("Log in");
+			p.Printed("\\[video\\] Init sip=(" + sip + ")");
+			p.Tap("Category");
+			p.Tap("VideoIntercom/VideoIntercom.png");
+			p.Printed("\\[video\\] ShowVideo sip=(" + sip + ")");
+		});
+
+		[Fact] // job 43: the biometric-prompt example, as it is run: the enrolled finger passes, another fails
+		public void BiometricPrompt()
+		{
+			// Not a phone job: the binding is not joined to the app; the example is how it runs.
+			foreach (var (finger, callback) in new[] { ("right thumb", "OnAuthenticationSucceeded"), ("left thumb", "OnAuthenticationFailed") })
+			{
+				var start = new ProcessStartInfo("dotnet", new[] { Path.Combine(AppContext.BaseDirectory, "BiometricPrompt.dll"), finger }) { RedirectStandardOutput = true };
+				using (var example = Process.Start(start))
+				{
+					var output = example.StandardOutput.ReadToEnd();
+					example.WaitForExit();
+					Assert.Contains("callback: " + callback, output);
+					Assert.Contains("prompt showed: Unlock", output);
+				}
+			}
+		}
+	}
+}
