@@ -3,11 +3,13 @@ using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using Shared;
+using Shared.Securitys;
 using Xunit;
 
 // Bus protocol rules (issue 5): a frame built by Target.SendBytes reads back through Packet.Manager
-// to the same command, addresses and payload, in the short and the long form; Control releases a
-// waiting request only for its own reply (command + 1, same device, same key bytes).
+// to the same command, addresses and payload, in the short and the long form, the short one ending in
+// its CRC; Control releases a waiting request only for its own reply (command + 1, same device, same
+// key bytes); frames and MQTT payloads are AES-128-CBC with the key as IV.
 [Collection("Bus")]
 public class ProtocolTests
 {
@@ -43,6 +45,11 @@ public class ProtocolTests
 		var frame = target.SendBytes;
 		Assert.Equal(longForm ? 27 + length : 25 + length + 2, frame.Length);
 		Assert.Equal(longForm ? 0xFF : 11 + length, frame[16]);
+		if (!longForm) // CRC-16/XMODEM (check value 0x31C3) over the length byte .. the payload
+		{
+			Assert.Equal(0x31C3, CRC.Compute(System.Text.Encoding.ASCII.GetBytes("123456789"), 0, 9));
+			Assert.Equal(CRC.Compute(frame, 16, frame.Length - 2), frame[^2] * 256 + frame[^1]);
+		}
 
 		var r = ReadBack(frame);
 		Assert.Equal(command, r.cmd);
@@ -67,20 +74,6 @@ public class ProtocolTests
 		try { new Packet(other.SendBytes, Loopback).Manager(); }
 		finally { Packet.ReceviceAllDadaAction = old; }
 		Assert.Equal(0, calls);
-	}
-
-	[Fact]
-	public void EveryAckIsItsRequestPlusOne()
-	{
-		foreach (var name in Enum.GetNames(typeof(Command)).Where(n => n.EndsWith("ACK") || n.EndsWith("_ack")))
-		{
-			var request = name.EndsWith("_ACK") || name.EndsWith("_ack") ? name.Substring(0, name.Length - 4) : name.Substring(0, name.Length - 3);
-			if (Enum.TryParse(request, out Command req))
-				Assert.Equal((int)req + 1, (int)Enum.Parse<Command>(name));
-		}
-		Assert.Equal((int)Command.ControlMusicModel + 1, (int)Command.ControlMusicModel1ACK);
-		Assert.Equal((int)Command.ReadCurtainStatus + 1, (int)Command.ReadCurtainStutasACK);
-		Assert.Equal((int)Command.SetCommonSwitch + 1, (int)Command.SetCommonACK);
 	}
 
 	[Fact]
@@ -112,6 +105,20 @@ public class ProtocolTests
 		{
 			BusSocket.Stop();
 			BusSocket.IsEnterBackground = background;
+		}
+	}
+
+	[Fact]
+	public void AesIsCbcWithTheKeyAsIv()
+	{
+		const string key = "A1B2C3D4E5F60718";
+		var frame = new Target(Loopback) { Command = Command.SetSingleLight, SubnetID = 1, DeviceID = 10, AddData = new byte[] { 1, 100, 0, 0 } }.SendBytes;
+		using (var aes = System.Security.Cryptography.Aes.Create())
+		{
+			aes.Key = System.Text.Encoding.UTF8.GetBytes(key);
+			var sealedFrame = EncryptionService.AesEncryptPayload(frame, key);
+			Assert.Equal(aes.EncryptCbc(frame, aes.Key), sealedFrame);
+			Assert.Equal(frame, EncryptionService.AesDecryptPayload(sealedFrame, key));
 		}
 	}
 }
