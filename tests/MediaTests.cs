@@ -9,23 +9,11 @@ namespace Tests
 	/// <summary>Jobs 28, 30, 31, 43: the network music player, cameras, the video intercom, the biometric prompt.</summary>
 	public class MediaTests : JobTest
 	{
-		/// <summary>Shows a category on the Category tab (Account, Function list management).</summary>
-		static void ShowCategory(Phone p, string category)
-		{
-			p.Tap("Settings");
-			p.Tap("Account");
-			p.Tap("Function list management");
-			p.Tap(category);
-			p.Tap("Confirm");
-			p.Tap("Item/Back.png");
-			p.Tap("Category");
-		}
-
 		[Fact] // job 30: a URL camera added on the monitor page
 		public void Cameras() => Run(p =>
 		{
 			p.SignUpWithHome("ann@example.com", "first1");
-			ShowCategory(p, "Monitor");
+			p.ShowCategory("Monitor");
 			p.Tap("Item/Monitor.png");
 			p.Tap("URL");
 			p.Tap("Item/+.png");
@@ -40,7 +28,7 @@ namespace Tests
 		public void MusicPlayer() => Run(p =>
 		{
 			p.SignUpWithHome("bob@example.com", "first1");
-			ShowCategory(p, "Music");
+			p.ShowCategory("Music");
 			p.Tap("Item/Music.png");
 			Assert.True(p.Sees("Player 3", 20));
 			p.Seek(0, 37);

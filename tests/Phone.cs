@@ -20,16 +20,39 @@ namespace Tests
 	/// gateway, the music player on the settings' addresses), with MainActivity started there as the host starts it.</summary>
 	public abstract class JobTest
 	{
-		protected void Run(Action<Phone> body, [CallerMemberName] string test = null)
+		/// <summary>A phone (home/) and cloud (cloud/) the installer set up through the screens (Installation), once a run.</summary>
+		static string installed;
+
+		protected void Run(Action<Phone> body, [CallerMemberName] string test = null) => Run(body, false, test);
+
+		/// <summary>Runs the body on a copy of the installed phone and cloud: logged in, the gateway's devices found by
+		/// the installer's search and put in the room "Living".</summary>
+		protected void RunInstalled(Action<Phone> body, [CallerMemberName] string test = null) => Run(body, true, test);
+
+		void Run(Action<Phone> body, bool onInstalled, string test)
 		{
 			if (Phone.Current != null)
 			{
 				body(Phone.Current);
 				return;
 			}
-			var dir = Path.Combine(Path.GetTempPath(), "t21-" + Guid.NewGuid().ToString("N"));
+			if (onInstalled && installed == null)
+			{
+				var dir = Path.Combine(Path.GetTempPath(), "t21-installed-" + Guid.NewGuid().ToString("N"));
+				Child(typeof(Installation).FullName, nameof(Installation.Install), dir, null);
+				installed = dir;
+			}
+			Child(GetType().FullName, test, Path.Combine(Path.GetTempPath(), "t21-" + Guid.NewGuid().ToString("N")), onInstalled ? installed : null);
+		}
+
+		/// <summary>Runs type.method in a child process with its phone and cloud in dir (copied from the folder from).</summary>
+		static void Child(string type, string method, string dir, string from)
+		{
 			Directory.CreateDirectory(Path.Combine(dir, "home", "Documents"));
-			var start = new ProcessStartInfo("dotnet", new[] { typeof(Phone).Assembly.Location, GetType().FullName, test })
+			if (from != null)
+				foreach (var f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+					File.Copy(f, Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(dir, Path.GetRelativePath(from, f)))).FullName + "/" + Path.GetFileName(f), true);
+			var start = new ProcessStartInfo("dotnet", new[] { typeof(Phone).Assembly.Location, type, method })
 			{ RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
 			start.Environment["HOME"] = Path.Combine(dir, "home");
 			using (var child = Process.Start(start))
@@ -40,10 +63,48 @@ namespace Tests
 					child.Kill(true);
 				child.WaitForExit();
 				var log = output.Result + err.Result;
-				try { Directory.Delete(dir, true); } catch { }
+				if (type != typeof(Installation).FullName)
+					try { Directory.Delete(dir, true); } catch { }
 				Assert.True(child.ExitCode == 0, log.Length > 12000 ? log.Substring(log.Length - 12000) : log);
 			}
 		}
+	}
+
+	/// <summary>The installer's work on a new phone, through the screens: an account with the gateway's home, a login
+	/// (the gateway comes from the cloud, answers locally), the search on the super gateway's device list, the room
+	/// "Living" with one device of each kind. The phone's and the cloud's files are then kept for RunInstalled.</summary>
+	public class Installation : JobTest
+	{
+		public void Install() => Run(p =>
+		{
+			p.SignUpWithHome("installer@example.com", "first1");
+			p.Tap("Account");
+			p.Tap("Log out");
+			p.Tap("Yes");
+			p.Type("Please enter password", "first1");
+			p.Tap("Log in");
+			p.Tap("Settings");
+			p.Tap("House list");
+			p.Tap("Item/Right.png");
+			p.Tap("Add system equipment");
+			p.Tap("Super gateway");
+			p.Tap("Gateway list");
+			foreach (var module in new[] { 10, 20, 30, 33, 40, 90 }) // the modules of the devices put in the room, found and read
+				Assert.True(Phone.WaitFor(() => Directory.GetFiles(Phone.Documents, "Equipment_*_1_" + module + "_01").Length > 0, 60), "not found: 1/" + module);
+			p.Tap("Item/Back.png", 1);
+			p.Tap("Item/Back.png");
+			p.Tap("Rooms");
+			p.Tap("Item/+.png");
+			p.Type("Room name", "Living");
+			p.Tap("SAVE");
+			p.Tap("Living");
+			p.Tap("Item/Editor.png");
+			foreach (var device in new[] { "Living ceiling", "Living curtain", "Living AC", "Kitchen fl", "Living temperature", "Evening lights" })
+				p.TapBeside(device, "SyterioAdd/Choose.png");
+			p.Tap("Confirm");
+			Assert.True(p.Sees("Evening lights"));
+			Application.WaitIdle(1000); // its folder is kept (Child) for the tests that run on it
+		});
 	}
 
 	/// <summary>The phone of a job test: finds the views a finger could reach by their text, taps and types, and
@@ -51,6 +112,8 @@ namespace Tests
 	public class Phone
 	{
 		public static Phone Current;
+		/// <summary>The app's files folder (Android's personal folder).</summary>
+		public static string Documents => Path.Combine(Environment.GetEnvironmentVariable("HOME"), "Documents");
 		public CloudServer.CloudHost Cloud;
 		public GW.Gateway Gateway;
 		public MusicPlayer.MusicHost Music;
@@ -183,6 +246,15 @@ namespace Tests
 			Application.WaitIdle();
 		}
 
+		/// <summary>Taps the view showing image in the row (the same parent) of the view showing text.</summary>
+		public void TapBeside(string text, string image)
+		{
+			var row = Find(text).Parent;
+			var v = Find(image, Array.FindIndex(Reachable().Where(x => Shows(x, image)).ToArray(), x => x.Parent == row));
+			Assert.True(Ui(() => v.Tap()), "not taken: " + image + " beside " + text);
+			Application.WaitIdle();
+		}
+
 		/// <summary>Types into the field labelled so: its placeholder, or the first field after the label.</summary>
 		public void Type(string label, string value)
 		{
@@ -236,6 +308,18 @@ namespace Tests
 			Assert.True(WaitFor(() => (bar = Reachable().OfType<HorizontalSeekBar>().Skip(nth).FirstOrDefault()) != null), "no slider");
 			Assert.True(Ui(() => bar.Seek(value)));
 			Application.WaitIdle();
+		}
+
+		/// <summary>Shows a category on the Category tab (Account, Function list management) and opens that tab.</summary>
+		public void ShowCategory(string category)
+		{
+			Tap("Settings");
+			Tap("Account");
+			Tap("Function list management");
+			Tap(category);
+			Tap("Confirm");
+			Tap("Item/Back.png");
+			Tap("Category");
 		}
 
 		public void Back()

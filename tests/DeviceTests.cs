@@ -1,0 +1,114 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>Device jobs, on the installed phone (RunInstalled): the room "Living" holds a light, a curtain, an AC,
+	/// a floor heating, a temperature sensor and a logic module of the gateway stand-in; the security module and the
+	/// door lock have categories of their own.</summary>
+	public class DeviceTests : JobTest
+	{
+		static int Level(Phone p, byte subnet, byte device, int loop) => p.Gateway.Table.Find(subnet, device).FindLoop(loop).Level;
+
+		[Fact] // job 13: the light switched on, then dimmed
+		public void Lights() => RunInstalled(p =>
+		{
+			p.Tap("Category");
+			p.Tap("Item/Light.png");
+			p.Tap("Item/SwitchClose.png");
+			Assert.True(Phone.WaitFor(() => Level(p, 1, 10, 1) == 100));
+			Assert.True(p.Sees("Item/SwitchOpen.png"));
+			p.Seek(0, 40);
+			Assert.True(Phone.WaitFor(() => Level(p, 1, 10, 1) == 40));
+		});
+
+		[Fact] // job 15: the curtain opened, then closed
+		public void Curtain() => RunInstalled(p =>
+		{
+			p.Tap("Category");
+			p.Tap("Curtain/Curtain.png");
+			Assert.True(p.Sees("Living-Living curtain"));
+			p.Tap("Curtain/CurtainOpen.png");
+			Assert.True(Phone.WaitFor(() => Level(p, 1, 20, 1) == 1)); // 1 open
+			p.Tap("Curtain/CurtainClose.png");
+			Assert.True(Phone.WaitFor(() => Level(p, 1, 20, 1) == 2)); // 2 close
+		});
+
+		[Fact] // job 16: the AC switched on in the category, off on its own page
+		public void AirConditioner() => RunInstalled(p =>
+		{
+			var ac = p.Gateway.Table.Find(1, 30).FindLoop(1);
+			p.Tap("Category");
+			p.Tap("AC/AC.png");
+			Assert.True(p.Sees("Living - Living AC"));
+			p.Tap("Item/SwitchClose.png");
+			Assert.True(Phone.WaitFor(() => ac.State?[8] == 1)); // power on
+			Assert.True(p.Sees("Item/SwitchOpen.png"));
+			p.Tap("AC/ACRefrigeration.png"); // the AC's page
+			System.Threading.Thread.Sleep(1000); // as on the floor heating's page, no change in its first 0.8 s
+			p.Tap("FH/FH_Switch_on.png");
+			Assert.True(Phone.WaitFor(() => ac.State[8] == 0));
+		});
+
+		[Fact] // job 17: the floor heating switched on on its page
+		public void FloorHeat() => RunInstalled(p =>
+		{
+			p.Tap("Category");
+			p.Tap("Item/FloorHeating.png");
+			p.Tap("Living-Kitchen fl"); // its page reads the module's state
+			System.Threading.Thread.Sleep(1000); // the page takes no change in its first 0.8 s
+			p.Tap("FH/FH_Switch.png");
+			Assert.True(Phone.WaitFor(() => (p.Gateway.Table.Find(1, 33).FindLoop(1).State?[1] & 0x0F) == 1)); // status on
+			Assert.True(p.Sees("FH/FH_Switch_on.png"));
+		});
+
+		[Fact] // job 25: the area armed "leave home", then disarmed with the arm password
+		public void Security() => RunInstalled(p =>
+		{
+			p.ShowCategory("Security");
+			p.Tap("Item/Security.png");
+			p.Tap("House");
+			p.Tap("Leave home");
+			Assert.True(p.Sees("Armed successfully"));
+			p.Tap("Close");
+			Assert.Equal(2, p.Gateway.Table.Find(1, 60).FindLoop(1).Level);
+			p.Tap("Disarm");
+			for (int i = 0; i < 8; i++)
+				p.Tap("TV/TV2_10.png"); // 0
+			p.Tap("Confirm");
+			Assert.True(p.Sees("Disarmed successfully"));
+			Assert.Equal(6, p.Gateway.Table.Find(1, 60).FindLoop(1).Level);
+		});
+
+		[Fact] // job 22: the lock's records listed, the lock unlocked remotely after setting the unlock password
+		public void DoorLock() => RunInstalled(p =>
+		{
+			p.Tap("Category");
+			p.Tap("DoorLockPic/doorLockHomePage.png");
+			p.Tap("Front door lock");
+			p.Tap("Unlock record");
+			Assert.True(p.Sees("Mom"));
+			p.Tap("Item/Back.png");
+			p.Tap("Remotely unlock");
+			p.Tap("Set now");
+			p.Type("Set a 6-digit password", "135790");
+			p.Type("Confirm password", "135790");
+			p.Tap("OK");
+			p.Type("Enter a 6-digit password", "135790");
+			p.Tap("DoorLockPic/door_lock_close.png");
+			Assert.True(Phone.WaitFor(() => Level(p, 1, 51, 1) == 1)); // unlocked through the lock's session key
+		});
+
+		[Fact] // job 23: the sensor's live value, and its change on the gateway side
+		public void Sensors() => RunInstalled(p =>
+		{
+			p.Tap("Category");
+			p.Tap("Sensor/Sensor.png");
+			p.Tap("Item/Right.png");
+			Assert.True(p.Sees("23"));
+			p.Gateway.SetLevel(p.Gateway.Table.Find(1, 40), 1, 26);
+			Assert.True(p.Sees("26"));
+		});
+	}
+}
