@@ -46,9 +46,32 @@ namespace Tests
 			Assert.True(Phone.WaitFor(() => ac.State?[8] == 1)); // power on
 			Assert.True(p.Sees("Item/SwitchOpen.png"));
 			p.Tap("AC/ACRefrigeration.png"); // the AC's page
-			System.Threading.Thread.Sleep(1000); // as on the floor heating's page, no change in its first 0.8 s
+			System.Threading.Thread.Sleep(1000); // the page holds back a change within 0.8 s of the last
 			p.Tap("FH/FH_Switch_on.png");
 			Assert.True(Phone.WaitFor(() => ac.State[8] == 0));
+		});
+
+		[Fact] // job 24: a scene made of the light at 70 %, run from the scene list
+		public void Scenes() => RunInstalled(p =>
+		{
+			p.Tap("Category");
+			p.Tap("Scene/Scene.png");
+			p.Tap("Living");
+			p.Tap("Item/SceneAdd.png");
+			p.Type("Scene name", "Movie");
+			p.Tap("SAVE");
+			p.LongPress("Movie");
+			p.Tap("Item/UserSceneEditIcon.png");
+			p.Tap("Add new device");
+			p.Tap("Living ceiling");
+			p.Tap("Confirm");
+			p.Tap("Living ceiling");
+			p.Seek(0, 70);
+			p.Tap("SAVE");
+			p.Tap("Item/Back.png");
+			p.Gateway.SetLevel(p.Gateway.Table.Find(1, 10), 1, 0); // off again (the slider above tried the level)
+			p.Tap("Movie");
+			Assert.True(Phone.WaitFor(() => Level(p, 1, 10, 1) == 70));
 		});
 
 		[Fact] // job 17: the floor heating switched on on its page
@@ -57,7 +80,7 @@ namespace Tests
 			p.Tap("Category");
 			p.Tap("Item/FloorHeating.png");
 			p.Tap("Living-Kitchen fl"); // its page reads the module's state
-			System.Threading.Thread.Sleep(1000); // the page takes no change in its first 0.8 s
+			System.Threading.Thread.Sleep(1000); // the page holds back a change within 0.8 s of the last
 			p.Tap("FH/FH_Switch.png");
 			Assert.True(Phone.WaitFor(() => (p.Gateway.Table.Find(1, 33).FindLoop(1).State?[1] & 0x0F) == 1)); // status on
 			Assert.True(p.Sees("FH/FH_Switch_on.png"));

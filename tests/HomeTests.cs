@@ -66,19 +66,22 @@ namespace Tests
 			p.Printed("(<- ReadGateWayModelInfo 1/1)"); // asked only after the gateway answered ReadGateway with its MAC
 		});
 
-		[Fact] // job 36: away from home (no answer on the bus) the app reaches the gateway over the cloud's broker
-		public void RemoteOverMqtt() => Run(p =>
+		[Fact] // job 36: away from home (no answer on the bus) the app goes over the cloud's broker and switches a light
+		public void RemoteOverMqtt() => RunInstalled(p =>
 		{
-			p.SignUpWithHome("dan@example.com", "first1");
 			p.Gateway.Stop(); // the bus is out of reach; the gateway stays on the broker
+			p.Tap("Settings");
 			p.Tap("Account");
 			p.Tap("Log out");
 			p.Tap("Yes");
 			p.Type("Please enter password", "first1");
 			p.Tap("Log in");
-			Assert.True(p.Sees("Category"));
 			p.Printed("\\[mqtt\\] connected (app-\\S+)[\\s\\S]*<- ReadGateway 1/1"); // the app on the broker, then the gateway asked through it
 			Assert.True(Phone.WaitFor(() => Phone.Ui(() => Shared.SimpleControl.Phone.UserMiddle.LinkStatusTip.BackgroundColor) == 0xAA69E64A)); // the cloud-link colour
+			p.Tap("Category");
+			p.Tap("Item/Light.png");
+			p.Tap("Item/SwitchClose.png");
+			Assert.True(Phone.WaitFor(() => p.Gateway.Table.Find(1, 10).FindLoop(1).Level == 100));
 		});
 
 		[Fact] // job 35: a backup of the home goes up to the cloud and brings a deleted room back

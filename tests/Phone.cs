@@ -246,6 +246,14 @@ namespace Tests
 			Application.WaitIdle();
 		}
 
+		/// <summary>Long-presses the nth view showing the text.</summary>
+		public void LongPress(string text, int nth = 0)
+		{
+			var v = Find(text, nth);
+			Assert.True(Ui(() => v.LongPress()), "not taken: " + text);
+			Application.WaitIdle();
+		}
+
 		/// <summary>Taps the view showing image in the row (the same parent) of the view showing text.</summary>
 		public void TapBeside(string text, string image)
 		{
