@@ -5,7 +5,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>Device jobs, on the installed phone (RunInstalled): the room "Living" holds a light, a curtain, an AC,
-	/// a floor heating, a temperature sensor and a logic module of the gateway stand-in; the security module and the
+	/// a floor heating and a temperature sensor of the gateway stand-in; the security module and the
 	/// door lock have categories of their own.</summary>
 	public class DeviceTests : JobTest
 	{

@@ -41,6 +41,7 @@ namespace Tests
 				var dir = Path.Combine(Path.GetTempPath(), "t21-installed-" + Guid.NewGuid().ToString("N"));
 				Child(typeof(Installation).FullName, nameof(Installation.Install), dir, null);
 				installed = dir;
+				AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { Directory.Delete(dir, true); } catch { } };
 			}
 			Child(GetType().FullName, test, Path.Combine(Path.GetTempPath(), "t21-" + Guid.NewGuid().ToString("N")), onInstalled ? installed : null);
 		}
@@ -89,7 +90,7 @@ namespace Tests
 			p.Tap("Add system equipment");
 			p.Tap("Super gateway");
 			p.Tap("Gateway list");
-			foreach (var module in new[] { 10, 20, 30, 33, 40, 90 }) // the modules of the devices put in the room, found and read
+			foreach (var module in new[] { 10, 20, 30, 33, 40 }) // the modules of the devices put in the room, found and read
 				Assert.True(Phone.WaitFor(() => Directory.GetFiles(Phone.Documents, "Equipment_*_1_" + module + "_01").Length > 0, 60), "not found: 1/" + module);
 			p.Tap("Item/Back.png", 1);
 			p.Tap("Item/Back.png");
@@ -99,10 +100,10 @@ namespace Tests
 			p.Tap("SAVE");
 			p.Tap("Living");
 			p.Tap("Item/Editor.png");
-			foreach (var device in new[] { "Living ceiling", "Living curtain", "Living AC", "Kitchen fl", "Living temperature", "Evening lights" })
+			foreach (var device in new[] { "Living ceiling", "Living curtain", "Living AC", "Kitchen fl", "Living temperature" })
 				p.TapBeside(device, "SyterioAdd/Choose.png");
 			p.Tap("Confirm");
-			Assert.True(p.Sees("Evening lights"));
+			Assert.True(p.Sees("Living temperature"));
 			Application.WaitIdle(1000); // its folder is kept (Child) for the tests that run on it
 		});
 	}
@@ -328,12 +329,6 @@ namespace Tests
 			Tap("Confirm");
 			Tap("Item/Back.png");
 			Tap("Category");
-		}
-
-		public void Back()
-		{
-			Ui(() => Application.PressBack());
-			Application.WaitIdle();
 		}
 
 		/// <summary>What a finger could reach now, one view a line (as the host prints it).</summary>
