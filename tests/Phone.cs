@@ -38,10 +38,11 @@ namespace Tests
 			}
 			if (onInstalled && installed == null)
 			{
-				var dir = Path.Combine(Path.GetTempPath(), "t21-installed-" + Guid.NewGuid().ToString("N"));
+				var dir = Path.Combine(AppContext.BaseDirectory, "installed-phone"); // beside the tests, made anew each run
+				if (Directory.Exists(dir))
+					Directory.Delete(dir, true);
 				Child(typeof(Installation).FullName, nameof(Installation.Install), dir, null);
 				installed = dir;
-				AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { Directory.Delete(dir, true); } catch { } };
 			}
 			Child(GetType().FullName, test, Path.Combine(Path.GetTempPath(), "t21-" + Guid.NewGuid().ToString("N")), onInstalled ? installed : null);
 		}
