@@ -1,0 +1,342 @@
+extern alias BusGatewayStandIn;
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using Shared;
+using Xunit;
+using GW = BusGatewayStandIn::BusGateway;
+
+// The app keeps its state in statics and the stand-ins take fixed ports: one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+	/// <summary>A job test: its body runs in a process of its own (a fresh phone, fresh stand-ins: the cloud, the bus
+	/// gateway, the music player on the settings' addresses), with MainActivity started there as the host starts it.</summary>
+	public abstract class JobTest
+	{
+		/// <summary>A phone (home/) and cloud (cloud/) the installer set up through the screens (Installation), once a run.</summary>
+		static string installed;
+
+		protected void Run(Action<Phone> body, [CallerMemberName] string test = null) => Run(body, false, test);
+
+		/// <summary>Runs the body on a copy of the installed phone and cloud: logged in, the gateway's devices found by
+		/// the installer's search and put in the room "Living".</summary>
+		protected void RunInstalled(Action<Phone> body, [CallerMemberName] string test = null) => Run(body, true, test);
+
+		void Run(Action<Phone> body, bool onInstalled, string test)
+		{
+			if (Phone.Current != null)
+			{
+				body(Phone.Current);
+				return;
+			}
+			if (onInstalled && installed == null)
+			{
+				var dir = Path.Combine(AppContext.BaseDirectory, "installed-phone"); // beside the tests, made anew each run
+				if (Directory.Exists(dir))
+					Directory.Delete(dir, true);
+				Child(typeof(Installation).FullName, nameof(Installation.Install), dir, null);
+				installed = dir;
+			}
+			Child(GetType().FullName, test, Path.Combine(Path.GetTempPath(), "t21-" + Guid.NewGuid().ToString("N")), onInstalled ? installed : null);
+		}
+
+		/// <summary>Runs type.method in a child process with its phone and cloud in dir (copied from the folder from).</summary>
+		static void Child(string type, string method, string dir, string from)
+		{
+			Directory.CreateDirectory(Path.Combine(dir, "home", "Documents"));
+			if (from != null)
+				foreach (var f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+					File.Copy(f, Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(dir, Path.GetRelativePath(from, f)))).FullName + "/" + Path.GetFileName(f), true);
+			var start = new ProcessStartInfo("dotnet", new[] { typeof(Phone).Assembly.Location, type, method })
+			{ RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+			start.Environment["HOME"] = Path.Combine(dir, "home");
+			using (var child = Process.Start(start))
+			{
+				var err = child.StandardError.ReadToEndAsync();
+				var output = child.StandardOutput.ReadToEndAsync();
+				if (!child.WaitForExit(180000))
+					child.Kill(true);
+				child.WaitForExit();
+				var log = output.Result + err.Result;
+				if (type != typeof(Installation).FullName)
+					try { Directory.Delete(dir, true); } catch { }
+				Assert.True(child.ExitCode == 0, log.Length > 12000 ? log.Substring(log.Length - 12000) : log);
+			}
+		}
+	}
+
+	/// <summary>The installer's work on a new phone, through the screens: an account with the gateway's home, a login
+	/// (the gateway comes from the cloud, answers locally), the search on the super gateway's device list, the room
+	/// "Living" with one device of each kind. The phone's and the cloud's files are then kept for RunInstalled.</summary>
+	public class Installation : JobTest
+	{
+		public void Install() => Run(p =>
+		{
+			p.SignUpWithHome("installer@example.com", "first1");
+			p.Tap("Account");
+			p.Tap("Log out");
+			p.Tap("Yes");
+			p.Type("Please enter password", "first1");
+			p.Tap("Log in");
+			p.Tap("Settings");
+			p.Tap("House list");
+			p.Tap("Item/Right.png");
+			p.Tap("Add system equipment");
+			p.Tap("Super gateway");
+			p.Tap("Gateway list");
+			foreach (var module in new[] { 10, 20, 30, 33, 40 }) // the modules of the devices put in the room, found and read
+				Assert.True(Phone.WaitFor(() => Directory.GetFiles(Phone.Documents, "Equipment_*_1_" + module + "_01").Length > 0, 60), "not found: 1/" + module);
+			p.Tap("Item/Back.png", 1);
+			p.Tap("Item/Back.png");
+			p.Tap("Rooms");
+			p.Tap("Item/+.png");
+			p.Type("Room name", "Living");
+			p.Tap("SAVE");
+			p.Tap("Living");
+			p.Tap("Item/Editor.png");
+			foreach (var device in new[] { "Living ceiling", "Living curtain", "Living AC", "Kitchen fl", "Living temperature" })
+				p.TapBeside(device, "SyterioAdd/Choose.png");
+			p.Tap("Confirm");
+			Assert.True(p.Sees("Living temperature"));
+			Application.WaitIdle(1000); // its folder is kept (Child) for the tests that run on it
+		});
+	}
+
+	/// <summary>The phone of a job test: finds the views a finger could reach by their text, taps and types, and
+	/// holds the stand-ins the app talks to.</summary>
+	public class Phone
+	{
+		public static Phone Current;
+		/// <summary>The app's files folder (Android's personal folder).</summary>
+		public static string Documents => Path.Combine(Environment.GetEnvironmentVariable("HOME"), "Documents");
+		public CloudServer.CloudHost Cloud;
+		public GW.Gateway Gateway;
+		public MusicPlayer.MusicHost Music;
+		readonly StringWriter printed = new StringWriter();
+
+		/// <summary>Copies the console (where the stand-ins print their mail and SMS) into printed.</summary>
+		class Tee : TextWriter
+		{
+			public TextWriter A, B;
+			public override System.Text.Encoding Encoding => A.Encoding;
+			public override void Write(char c) { lock (B) { A.Write(c); B.Write(c); } }
+			public override void Write(string s) { lock (B) { A.Write(s); B.Write(s); } }
+		}
+
+		string Log() { lock (printed) return printed.ToString(); }
+
+		/// <summary>The last group 1 of the pattern in what the stand-ins printed (a mail, an SMS), waited for.</summary>
+		public string Printed(string pattern)
+		{
+			System.Text.RegularExpressions.Match m = null;
+			Assert.True(WaitFor(() => (m = System.Text.RegularExpressions.Regex.Matches(Log(), pattern).LastOrDefault()) != null), "not printed: " + pattern);
+			return m.Groups[1].Value;
+		}
+
+		/// <summary>The child process: runs one job test (type, method) and exits 0 when it passes.</summary>
+		public static int Main(string[] args)
+		{
+			var home = Environment.GetEnvironmentVariable("HOME");
+			var p = Current = new Phone();
+			Console.SetOut(new Tee { A = Console.Out, B = p.printed });
+			try
+			{
+				p.Cloud = CloudServer.CloudHost.StartAsync(new Uri(AppSettings.Get("MainPage.RequestHttpsHost", "")).Port, 1883, Path.Combine(home, "..", "cloud")).Result;
+				p.Gateway = new GW.Gateway(GW.DeviceTable.Load(Path.Combine(AppContext.BaseDirectory, "devices.json")), IPAddress.Parse("127.0.0.2"), 6000, new IPEndPoint(IPAddress.Loopback, 6000));
+				p.Gateway.Start();
+				new GW.Remote(p.Gateway, p.Gateway.Table.Devices.First(d => d.IsGateway)) { Cloud = "http://127.0.0.1:" + new Uri(AppSettings.Get("MainPage.RequestHttpsHost", "")).Port }.Start();
+				p.Music = MusicPlayer.MusicHost.Start(AppSettings.Get("MusicPlayerAddress", "127.0.0.3"), Path.Combine(home, "..", "music"));
+				// As stubs/Host: the UI thread, MainActivity created on it, permissions granted.
+				BaseActivity.PermissionRequested = name => true;
+				new Thread(Application.RunMainLoop) { IsBackground = true }.Start();
+				Application.RunOnMainThread(() => StandIn.ActivityManager.Create(new MainActivity()));
+				Application.WaitIdle();
+				var test = typeof(Phone).Assembly.GetType(args[0]);
+				test.GetMethod(args[1]).Invoke(Activator.CreateInstance(test), null);
+				Console.Out.Flush();
+				Environment.Exit(0);
+			}
+			catch (Exception e)
+			{
+				Console.WriteLine((e is TargetInvocationException ? e.InnerException : e) + "\n---- screen\n" + p.Screen());
+			}
+			Console.Out.Flush();
+			Environment.Exit(1);
+			return 1;
+		}
+
+		/// <summary>Runs f on the UI thread and waits for its result.</summary>
+		public static T Ui<T>(Func<T> f)
+		{
+			T result = default;
+			Exception error = null;
+			using (var done = new ManualResetEventSlim())
+			{
+				Application.RunOnMainThread(() => { try { result = f(); } catch (Exception e) { error = e; } done.Set(); });
+				if (!done.Wait(30000)) throw new TimeoutException("UI thread busy");
+			}
+			if (error != null) throw new Exception("on the UI thread", error);
+			return result;
+		}
+
+		/// <summary>The views a finger could reach: on the topmost Dialog/Alert (none while Loading is on top), else the
+		/// page; visible, enabled, their centre inside the screen. A view in a scroll view counts where its scroll view is
+		/// (a finger scrolls it into sight; the stand-in keeps no scroll offset).</summary>
+		public View[] Reachable()
+		{
+			return Ui(() =>
+			{
+				var top = Application.Overlays.LastOrDefault();
+				var views = top is Loading ? new View[0] : top != null ? top.VisibleViews().ToArray()
+					: Application.MainPage.VisibleViews().Where(v => !(v.Parent is Loading) && !(v is Loading)).ToArray();
+				return views.Where(v => v.Enable && OnScreen(v)).ToArray();
+			});
+		}
+
+		static bool OnScreen(View v)
+		{
+			for (var a = v.Parent; a != null; a = a.Parent)
+				if (a is VerticalScrolViewLayout || a is HorizontalScrolViewLayout)
+					return OnScreen(a);
+			return v.ScreenX + v.Width / 2 is >= 0 and < 1080 && v.ScreenY + v.Height / 2 is >= 0 and < 1920;
+		}
+
+		static bool Shows(View v, string text)
+		{
+			return v.BackgroundImagePath == text || v is TextView t && (t.Text == text || (t as EditText)?.PlaceholderText == text || t.CurrentImagePath == text);
+		}
+
+		/// <summary>Waits (up to seconds) until the condition holds; false when it never does.</summary>
+		public static bool WaitFor(Func<bool> condition, int seconds = 15)
+		{
+			var end = DateTime.Now.AddSeconds(seconds);
+			while (!condition())
+			{
+				if (DateTime.Now > end) return false;
+				Thread.Sleep(100);
+			}
+			return true;
+		}
+
+		/// <summary>The nth reachable view showing the text (or image), waited for.</summary>
+		public View Find(string text, int nth = 0, int seconds = 15)
+		{
+			View found = null;
+			if (!WaitFor(() => (found = Reachable().Where(v => Shows(v, text)).Skip(nth).FirstOrDefault()) != null, seconds))
+				throw new Exception("not on the screen: \"" + text + "\"");
+			return found;
+		}
+
+		/// <summary>True when the text shows up (within seconds) where a finger could reach it.</summary>
+		public bool Sees(string text, int seconds = 15)
+		{
+			return WaitFor(() => Reachable().Any(v => Shows(v, text)), seconds);
+		}
+
+		/// <summary>Taps the nth view showing the text, then lets the UI thread settle.</summary>
+		public void Tap(string text, int nth = 0)
+		{
+			var v = Find(text, nth);
+			Assert.True(Ui(() => v.Tap()), "not taken: " + text);
+			Application.WaitIdle();
+		}
+
+		/// <summary>Long-presses the nth view showing the text.</summary>
+		public void LongPress(string text, int nth = 0)
+		{
+			var v = Find(text, nth);
+			Assert.True(Ui(() => v.LongPress()), "not taken: " + text);
+			Application.WaitIdle();
+		}
+
+		/// <summary>Taps the view showing image in the row (the same parent) of the view showing text.</summary>
+		public void TapBeside(string text, string image)
+		{
+			var row = Find(text).Parent;
+			var v = Find(image, Array.FindIndex(Reachable().Where(x => Shows(x, image)).ToArray(), x => x.Parent == row));
+			Assert.True(Ui(() => v.Tap()), "not taken: " + image + " beside " + text);
+			Application.WaitIdle();
+		}
+
+		/// <summary>Types into the field labelled so: its placeholder, or the first field after the label.</summary>
+		public void Type(string label, string value)
+		{
+			Find(label);
+			var views = Reachable();
+			var field = views.Skip(Array.FindIndex(views, v => Shows(v, label))).OfType<EditText>().First();
+			Assert.True(Ui(() => field.Type(value)), "not typed: " + label);
+			Application.WaitIdle();
+		}
+
+		/// <summary>A new user: registers on the login screen and logs in.</summary>
+		public void SignUp(string account, string password)
+		{
+			Tap("Register");
+			Type("Account", account);
+			Type("Password", password);
+			Type("Repeat password", password);
+			Tap("OK");
+			Tap("Log in");
+			Tap("Close");
+			Assert.True(Sees("Category"));
+		}
+
+		/// <summary>On the house list: a new home with its gateway's MAC.</summary>
+		public void AddHome(string name, string mac)
+		{
+			Tap("Increase the area");
+			Type("Residence name", name);
+			Type("Gateway MAC", mac);
+			Tap("SAVE");
+			Tap("Close");
+		}
+
+		/// <summary>A new user with the home of the gateway stand-in (MAC 0A1B2C3D4E5F6071) in use; ends on Settings.</summary>
+		public void SignUpWithHome(string account, string password)
+		{
+			SignUp(account, password);
+			Tap("Settings");
+			Tap("House list");
+			AddHome("Flat", "0A1B2C3D4E5F6071");
+			Tap("Flat");
+			Tap("Change");
+			Tap("Close");
+			Tap("Item/Back.png");
+		}
+
+		/// <summary>Moves the nth reachable slider to the value.</summary>
+		public void Seek(int nth, int value)
+		{
+			View bar = null;
+			Assert.True(WaitFor(() => (bar = Reachable().OfType<HorizontalSeekBar>().Skip(nth).FirstOrDefault()) != null), "no slider");
+			Assert.True(Ui(() => bar.Seek(value)));
+			Application.WaitIdle();
+		}
+
+		/// <summary>Shows a category on the Category tab (Account, Function list management) and opens that tab.</summary>
+		public void ShowCategory(string category)
+		{
+			Tap("Settings");
+			Tap("Account");
+			Tap("Function list management");
+			Tap(category);
+			Tap("Confirm");
+			Tap("Item/Back.png");
+			Tap("Category");
+		}
+
+		/// <summary>What a finger could reach now, one view a line (as the host prints it).</summary>
+		public string Screen()
+		{
+			try { return string.Join("\n", Reachable().Select(v => v.Describe())); }
+			catch (Exception e) { return e.Message; }
+		}
+	}
+}
