@@ -19,6 +19,7 @@ namespace Tests
 			p.Type("Password", "secret1");
 			p.Type("Repeat password", "secret1");
 			p.Tap("OK");
+			p.Tap("Close"); // the registration's alert, above the login screen
 			Assert.True(p.Sees("Log in"));
 			Assert.NotNull(p.Cloud.Store.AccountByName("ann@example.com"));
 
@@ -28,7 +29,6 @@ namespace Tests
 			p.Tap("Close");
 			p.Type("Please enter password", "secret1");
 			p.Tap("Log in");
-			p.Tap("Close"); // the registration's alert, under the login screen until now
 			Assert.True(p.Sees("Category"));
 			Assert.Single(p.Cloud.Store.AccountByName("ann@example.com").RegIds);
 		});
@@ -45,9 +45,9 @@ namespace Tests
 			p.Type("Email address", "bob@example.com");
 			p.Tap("Send");
 			var mailed = p.Printed("to bob@example.com: your password was reset, the new password is (\\S+)");
+			p.Tap("Close"); // the mail's alert, above the login screen
 			p.Type("Please enter password", mailed);
 			p.Tap("Log in");
-			p.Tap("Close"); // the mail's alert, under the login screen until now
 			Assert.True(p.Sees("Category"));
 		});
 
@@ -82,16 +82,10 @@ namespace Tests
 			Assert.True(Phone.WaitFor(() => p.Cloud.Store.AccountByName("dan@example.com").RegIds.Count == 0));
 		});
 
-		[Fact] // job 7: language and skin, chosen in their dialogs, are kept
+		[Fact] // job 7: skin and language, chosen in their dialogs, are kept
 		public void LanguageAndSkin() => Run(p =>
 		{
 			p.SignUp("eve@example.com", "first1");
-			p.Tap("Settings");
-			p.Tap("Account");
-			p.Tap("Language settings");
-			p.Tap("Czech");
-			p.Tap("Confirm");
-			Assert.Equal("Czech", (string)Saved()["SetLanguage"]);
 			p.Tap("Settings");
 			p.Tap("Skin");
 			p.Tap("White style");
@@ -99,6 +93,13 @@ namespace Tests
 			Assert.Equal(1, (int)Saved()["SkinCode"]);
 			p.Tap("Skin");
 			Assert.Same(p.Find("White style").Parent, p.Find("Skin/Check.png").Parent);
+			p.Tap("Confirm");
+			p.Tap("Account");
+			p.Tap("Language settings");
+			p.Tap("Czech");
+			p.Tap("Confirm");
+			Assert.Equal("Czech", (string)Saved()["SetLanguage"]);
+			Assert.True(p.Sees("Nastavení")); // the Settings tab, in Czech
 		});
 
 		[Fact] // job 8: homes added with their gateway MAC, switched, renamed, deleted
@@ -117,6 +118,7 @@ namespace Tests
 			p.Tap("SAVE");
 			p.Tap("Close");
 			Assert.Contains(p.Cloud.Store.D.Homes, h => h.Name == "Cottage");
+			p.SwipeRow("Cottage");
 			p.Tap("Delete"); // only the home not in use has it
 			p.Type("Delete the area", "first1");
 			p.Tap("Confirm");
@@ -171,6 +173,7 @@ namespace Tests
 			Assert.True(p.Sees("Account:   gus@example.com"));
 			var gus = p.Cloud.Store.AccountByName("gus@example.com").Id;
 			Assert.Equal(new[] { gus }, p.Cloud.Store.D.Homes.Single().SubAccountIds);
+			p.SwipeRow("Account:   gus@example.com");
 			p.Tap("Delete");
 			p.Tap("Confirm");
 			Assert.True(Phone.WaitFor(() => p.Cloud.Store.D.Homes.Single().SubAccountIds.Count == 0));

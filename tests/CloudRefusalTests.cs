@@ -33,15 +33,15 @@ namespace Tests
 			p.Type("Password", "second2");
 			p.Type("Confirm password", "second2");
 			p.Tap("Confirm");
-			p.Tap("Log in");
 			p.Tap("Close");
+			p.Tap("Log in");
 			p.Tap("Settings");
 			p.Tap("House list");
 			p.Tap("Increase the area");
 			p.Type("Residence name", "Mine");
 			p.Type("Gateway MAC", "0A1B2C3D4E5F6071");
 			p.Tap("SAVE");
-			Assert.True(p.Sees("Gateway is boundown@example.com"));
+			Assert.True(p.Sees("Gateway is bound: own@example.com"));
 			p.Tap("Close");
 			p.AddHome("Mine", "1122334455667788");
 			p.Tap("Item/Back.png");

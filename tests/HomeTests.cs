@@ -146,9 +146,9 @@ namespace Tests
 			p.Type("Password", "first1");
 			p.Type("Repeat password", "first1");
 			p.Tap("OK");
+			p.Tap("Close");
 			p.Tap("Log in");
 			p.Tap("Ignore"); // offered after login, as the version row offers it
-			p.Tap("Close");
 			p.Tap("Settings");
 			p.Tap("Version : 2.509032");
 			p.Tap("Update");

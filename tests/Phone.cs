@@ -1,5 +1,6 @@
 extern alias BusGatewayStandIn;
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -22,6 +23,7 @@ namespace Tests
 	{
 		/// <summary>A phone (home/) and cloud (cloud/) the installer set up through the screens (Installation), once a run.</summary>
 		static string installed;
+		static Exception installFailed; // the tests on it fail at once after a failed installation
 
 		protected void Run(Action<Phone> body, [CallerMemberName] string test = null) => Run(body, false, test);
 
@@ -36,12 +38,15 @@ namespace Tests
 				body(Phone.Current);
 				return;
 			}
+			if (onInstalled && installFailed != null)
+				throw new Exception("the installation failed", installFailed);
 			if (onInstalled && installed == null)
 			{
 				var dir = Path.Combine(AppContext.BaseDirectory, "installed-phone"); // beside the tests, made anew each run
 				if (Directory.Exists(dir))
 					Directory.Delete(dir, true);
-				Child(typeof(Installation).FullName, nameof(Installation.Install), dir, null);
+				try { Child(typeof(Installation).FullName, nameof(Installation.Install), dir, null); }
+				catch (Exception e) { installFailed = e; throw; }
 				installed = dir;
 			}
 			Child(GetType().FullName, test, Path.Combine(Path.GetTempPath(), "t21-" + Guid.NewGuid().ToString("N")), onInstalled ? installed : null);
@@ -93,7 +98,7 @@ namespace Tests
 			p.Tap("Gateway list");
 			foreach (var module in new[] { 10, 20, 30, 33, 40 }) // the modules of the devices put in the room, found and read
 				Assert.True(Phone.WaitFor(() => Directory.GetFiles(Phone.Documents, "Equipment_*_1_" + module + "_01").Length > 0, 60), "not found: 1/" + module);
-			p.Tap("Item/Back.png", 1);
+			p.TapBeside("Flat", "Item/Back.png"); // the installer's own (the gateway page's is scrolled away)
 			p.Tap("Item/Back.png");
 			p.Tap("Rooms");
 			p.Tap("Item/+.png");
@@ -186,26 +191,65 @@ namespace Tests
 			return result;
 		}
 
-		/// <summary>The views a finger could reach: on the topmost Dialog/Alert (none while Loading is on top), else the
-		/// page; visible, enabled, their centre inside the screen. A view in a scroll view counts where its scroll view is
-		/// (a finger scrolls it into sight; the stand-in keeps no scroll offset).</summary>
-		public View[] Reachable()
+		/// <summary>What a finger reaches, by the host's own rule (stubs/Host, Program.Reachable), on the UI thread; none
+		/// while Loading is on top (a finger waits for it).</summary>
+		static List<View> HostReachable() => Application.Overlays.LastOrDefault() is Loading ? new List<View>() : hostReachable();
+		static readonly Func<List<View>> hostReachable = System.Type.GetType("Program, Host").GetMethod("Reachable", BindingFlags.NonPublic | BindingFlags.Static).CreateDelegate<Func<List<View>>>();
+
+		/// <summary>The enabled views a finger could reach.</summary>
+		public View[] Reachable() => Ui(() => HostReachable().Where(v => v.Enable).ToArray());
+
+		/// <summary>A view showing the text that swipes on a reachable scroll view holding it would bring into reach.</summary>
+		View Hidden(string text)
 		{
 			return Ui(() =>
 			{
-				var top = Application.Overlays.LastOrDefault();
-				var views = top is Loading ? new View[0] : top != null ? top.VisibleViews().ToArray()
-					: Application.MainPage.VisibleViews().Where(v => !(v.Parent is Loading) && !(v is Loading)).ToArray();
-				return views.Where(v => v.Enable && OnScreen(v)).ToArray();
+				var reach = HostReachable();
+				return Application.Overlays.Prepend(Application.MainPage).SelectMany(o => o.VisibleViews()).FirstOrDefault(v => Shows(v, text) && v.Enable && ScrollingParent(v, reach).view != null);
 			});
 		}
 
-		static bool OnScreen(View v)
+		/// <summary>The innermost reachable scroll view holding v with v's centre outside its visible part, and the swipe
+		/// (px) that brings v to the middle of that part.</summary>
+		static (View view, int delta) ScrollingParent(View v, List<View> reach)
 		{
 			for (var a = v.Parent; a != null; a = a.Parent)
-				if (a is VerticalScrolViewLayout || a is HorizontalScrolViewLayout)
-					return OnScreen(a);
-			return v.ScreenX + v.Width / 2 is >= 0 and < 1080 && v.ScreenY + v.Height / 2 is >= 0 and < 1920;
+			{
+				bool vertical = a is VerticalScrolViewLayout;
+				if (!vertical && !(a is HorizontalScrolViewLayout) || !reach.Contains(a))
+					continue;
+				int low = 0, high = vertical ? View.ScreenHeight : View.ScreenWidth; // a's part inside the screen and its groups
+				for (View g = a; g != null; g = g.Parent)
+				{
+					low = Math.Max(low, vertical ? g.ScreenY : g.ScreenX);
+					high = Math.Min(high, vertical ? g.ScreenY + g.Height : g.ScreenX + g.Width);
+				}
+				int centre = vertical ? v.ScreenY + v.Height / 2 : v.ScreenX + v.Width / 2;
+				if (centre < low || centre >= high)
+					return (a, centre - (low + high) / 2);
+			}
+			return (null, 0);
+		}
+
+		/// <summary>Scroll to: swipes the scroll views holding v (as the host's "scroll N D") until a finger reaches it.</summary>
+		void ScrollTo(View v)
+		{
+			for (int i = 0; i < 10 && !Reachable().Contains(v); i++)
+			{
+				if (!Ui(() => { var (a, delta) = ScrollingParent(v, HostReachable()); return a != null && a.Scroll(delta); }))
+					break;
+				Application.WaitIdle();
+			}
+			Assert.True(Reachable().Contains(v), "not reached by scrolling: " + Ui(() => v.Describe()));
+		}
+
+		/// <summary>Swipes the row of the view showing the text to the left (the host's "scroll N 300"): its swipe-in
+		/// actions (Delete, Edit ...) show.</summary>
+		public void SwipeRow(string text)
+		{
+			var v = Find(text);
+			Assert.True(Ui(() => v.Scroll(300)), "not swiped: " + text);
+			Application.WaitIdle();
 		}
 
 		static bool Shows(View v, string text)
@@ -225,19 +269,22 @@ namespace Tests
 			return true;
 		}
 
-		/// <summary>The nth reachable view showing the text (or image), waited for.</summary>
+		/// <summary>The nth reachable view showing the text (or image), waited for; the first one a scroll view hides is
+		/// scrolled to (ScrollTo).</summary>
 		public View Find(string text, int nth = 0, int seconds = 15)
 		{
-			View found = null;
-			if (!WaitFor(() => (found = Reachable().Where(v => Shows(v, text)).Skip(nth).FirstOrDefault()) != null, seconds))
+			View found = null, hidden = null;
+			if (!WaitFor(() => (found = Reachable().Where(v => Shows(v, text)).Skip(nth).FirstOrDefault()) != null || nth == 0 && (hidden = Hidden(text)) != null, seconds))
 				throw new Exception("not on the screen: \"" + text + "\"");
+			if (found == null)
+				ScrollTo(found = hidden);
 			return found;
 		}
 
-		/// <summary>True when the text shows up (within seconds) where a finger could reach it.</summary>
+		/// <summary>True when the text shows up (within seconds) where a finger could reach it, at once or by scrolling.</summary>
 		public bool Sees(string text, int seconds = 15)
 		{
-			return WaitFor(() => Reachable().Any(v => Shows(v, text)), seconds);
+			return WaitFor(() => Reachable().Any(v => Shows(v, text)) || Hidden(text) != null, seconds);
 		}
 
 		/// <summary>Taps the nth view showing the text, then lets the UI thread settle.</summary>
@@ -260,8 +307,8 @@ namespace Tests
 		public void TapBeside(string text, string image)
 		{
 			var row = Find(text).Parent;
-			var v = Find(image, Array.FindIndex(Reachable().Where(x => Shows(x, image)).ToArray(), x => x.Parent == row));
-			Assert.True(Ui(() => v.Tap()), "not taken: " + image + " beside " + text);
+			var v = Reachable().FirstOrDefault(x => Shows(x, image) && x.Parent == row);
+			Assert.True(v != null && Ui(() => v.Tap()), "not taken: " + image + " beside " + text);
 			Application.WaitIdle();
 		}
 
@@ -283,8 +330,8 @@ namespace Tests
 			Type("Password", password);
 			Type("Repeat password", password);
 			Tap("OK");
-			Tap("Log in");
 			Tap("Close");
+			Tap("Log in");
 			Assert.True(Sees("Category"));
 		}
 
@@ -332,10 +379,10 @@ namespace Tests
 			Tap("Category");
 		}
 
-		/// <summary>What a finger could reach now, one view a line (as the host prints it).</summary>
+		/// <summary>What a finger could reach now, one view a line, as the host prints it.</summary>
 		public string Screen()
 		{
-			try { return string.Join("\n", Reachable().Select(v => v.Describe())); }
+			try { return string.Join("\n", Ui(() => hostReachable().Select(v => v.Describe()).ToArray())); }
 			catch (Exception e) { return e.Message; }
 		}
 	}
