@@ -1,0 +1,286 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Reflection;
+using System.Text;
+using Shared;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>Jobs 10, 22 (temporary password, alarm push), 25 (bypass), 27, 40, 41, 42: the shared home's control
+	/// token, the door lock's extras, a zone bypassed, a smart panel's button, the voice-assistant lists, timers, the
+	/// gateway MAC scanned from its QR code.</summary>
+	public class ExtrasTests : JobTest
+	{
+		static string Documents(string file) => Path.Combine(Phone.Documents, file);
+
+		/// <summary>A file from the PC configuration tool, sent to the app's LAN listener (port 6001).</summary>
+		static void PcToolUpload(string name, string json)
+		{
+			using (var http = new HttpClient())
+				http.PostAsync("http://" + AppSettings.Get("NetWiFi.IpAddress", "") + ":6001/?Command=Upload" + name, new StringContent(json, Encoding.UTF8)).Result.EnsureSuccessStatusCode();
+		}
+
+		/// <summary>Taps the topmost (last reachable) view showing the text: pages stacked on the main frame each keep
+		/// their own back button.</summary>
+		static void TapTop(Phone p, string text)
+		{
+			var v = p.Reachable().Last(x => Phone.Ui(() => x is TextView t && (t.Text == text || t.CurrentImagePath == text)));
+			Assert.True(Phone.Ui(() => v.Tap()), "not taken: " + text);
+			Application.WaitIdle();
+		}
+
+		[Fact] // job 22: a temporary password set on the lock; a use count over 15 is refused and nothing is sent
+		public void TemporaryPassword() => RunInstalled(p =>
+		{
+			var lockLoop = p.Gateway.Table.Find(1, 51).FindLoop(1);
+			p.Tap("Category");
+			p.Tap("DoorLockPic/doorLockHomePage.png");
+			p.Tap("Front door lock");
+			p.Tap("Temporary password");
+			p.Type("Valid count", "20");
+			p.Tap("Generate temporary password");
+			p.Tap("Confirm");
+			Assert.True(p.Sees("Close")); // "Maximum valid count"
+			p.Tap("Close");
+			p.Type("Valid time", "30");
+			p.Type("Valid count", "3");
+			p.Tap("Generate temporary password");
+			p.Tap("Confirm");
+			Assert.True(Phone.WaitFor(() => lockLoop.TempPassword != null, 20)); // sent 6 s after the tap
+			Assert.Equal(new[] { 1, 3, 30, 0 }, lockLoop.TempPassword.Take(4)); // on, 3 uses, 30 minutes (low, high)
+			Assert.Single(lockLoop.Records, r => r[0] == 6); // the refused one never reached the lock
+			var digits = string.Concat(lockLoop.TempPassword.Skip(4));
+			Assert.True(Phone.WaitFor(() => // the page shows what it read back from the lock
+			{
+				var views = p.Reachable();
+				var label = Array.FindIndex(views, v => Phone.Ui(() => (v as TextView)?.Text == "Dynamic temp password"));
+				return label >= 0 && string.Concat(views.Skip(label + 1).Take(6).Select(v => Phone.Ui(() => ((TextView)v).Text))) == digits;
+			}));
+		});
+
+		[Fact] // job 22: an alarm switched on tells "No gateway" until the installer ticks the gateway's remote access; then the push service keeps the alarm's rule
+		public void DoorLockAlarmPush() => Run(p =>
+		{
+			p.SignUpWithHome("lee@example.com", "first1");
+			p.Tap("House list");
+			p.Tap("Item/Right.png");
+			p.Tap("Add system equipment");
+			Assert.True(p.Sees("Home Gateway"));
+			p.TapBeside("Flat", "Item/Back.png");
+			p.Tap("Item/Back.png");
+			p.Tap("Logo/Logo.png"); // Settings entered again: the link check lets local sends out
+			p.Tap("House list");
+			p.Tap("Item/Right.png");
+			p.Tap("Super gateway");
+			p.Tap("Gateway list");
+			Assert.True(Phone.WaitFor(() => File.Exists(Documents("Equipment_DoorLock_1_51_01")), 60));
+			p.TapBeside("Flat", "Item/Back.png");
+			p.Tap("Item/Back.png");
+			p.ShowCategory("Door lock");
+			p.Tap("DoorLockPic/doorLockHomePage.png");
+			p.Tap("Front door lock");
+			p.Tap("Scene alarm setting");
+			p.TapBeside("Door not closed alarm", "Item/SwitchClose.png");
+			p.Tap("Confirm");
+			Assert.True(p.Sees("No gateway"));
+			Assert.Empty(p.Cloud.Store.D.PushRules);
+
+			p.Tap("Item/Back.png");
+			p.Tap("Item/Back.png");
+			p.Tap("Item/Back.png");
+			p.Tap("Settings");
+			p.Tap("House list");
+			p.Tap("Item/Right.png");
+			p.Tap("Home Gateway");
+			p.TapBeside("Remote access", "Item/Check.png");
+			p.TapBeside("Flat", "Item/Back.png");
+			p.Tap("Item/Back.png");
+			p.Tap("Category");
+			p.Tap("DoorLockPic/doorLockHomePage.png");
+			p.Tap("Front door lock");
+			p.Tap("Scene alarm setting");
+			p.TapBeside("Low voltage alarm", "Item/SwitchClose.png");
+			p.Tap("Confirm");
+			Assert.True(Phone.WaitFor(() => p.Cloud.Store.D.PushRules.Count == 1));
+			var rule = p.Cloud.Store.D.PushRules.Single();
+			Assert.Equal(("0A1B2C3D4E5F6071", 1, 51, 211, "Low voltage alarm"), (rule.Mac, rule.SubnetID, rule.DeviceID, rule.SwitchNum, rule.DetailMessage));
+			Assert.True(p.Sees("Notifications synchronised"));
+		});
+
+		[Fact] // job 25: a zone of the uploaded security module bypassed on the area's State tab, read back from the gateway
+		public void SecurityBypass() => RunInstalled(p =>
+		{
+			PcToolUpload("Equipment_SecurityModule_1_60_01", "{\"Name\":\"House\",\"SubnetID\":1,\"DeviceID\":60,\"LoopID\":1,\"SensorList\":[{\"Name\":\"Back door\",\"AreaNumber\":1,\"IndexOfScurity\":1,\"SensorType\":1}]}");
+			p.Tap("Category"); // the uploaded security module shows the category
+			p.Tap("Item/Security.png");
+			p.Tap("House");
+			p.Tap("State");
+			Assert.True(p.Sees("Back door"));
+			p.LongPress("Close"); // the zone's state
+			Assert.True(Phone.WaitFor(() => p.Gateway.Table.Find(1, 60).FindLoop(1).ByPass.GetValueOrDefault(1) == 1));
+			Assert.True(p.Sees("Bypass"));
+			p.Tap("Security state");
+			p.Tap("State");
+			Assert.True(p.Sees("Bypass"));
+		});
+
+		[Fact] // job 27: the PC tool's smart panel listed under Granite; a light put on one of its buttons
+		public void SmartPanel() => RunInstalled(p =>
+		{
+			PcToolUpload("Equipment_YIPanel_1_100", "{\"Name\":\"Hall panel\",\"SubnetID\":1,\"DeviceID\":100}");
+			p.ShowCategory("Granite");
+			p.Tap("Item/PanelIcon.png");
+			p.Tap("Hall panel");
+			p.Tap("Device");
+			p.Tap("Lights");
+			p.Tap("MusicIcon/add.png");
+			p.TapBeside("Living ceiling", "Light/Check.png");
+			TapTop(p, "MusicIcon/HomepageBack.png");
+			p.Tap("Synchronise panel data");
+			p.Tap("Confirm");
+			var panel = p.Gateway.Table.Panels.Single();
+			Dictionary<int, string> button = null;
+			Assert.True(Phone.WaitFor(() => panel.Channels.TryGetValue("1,12,1", out button) && button.ContainsKey(0))); // lights, button 1
+			Assert.Equal("01010A010001", button[8]); // a light: 1/10 loop 1
+			Assert.StartsWith(BitConverter.ToString(Encoding.UTF8.GetBytes("Living ceiling")).Replace("-", ""), button[0]);
+		});
+
+		[Fact] // job 40: devices and a scene given to the voice assistant, one device taken back
+		public void VoiceAssistant() => RunInstalled(p =>
+		{
+			// The region servers' API (http://<EmqDomainOrIp>/App/..., port 80), off in the cloud stand-in the phone
+			// starts: a second listener of the cloud stand-in on the same store serves it.
+			new CloudServer.CloudApi(p.Cloud.Store, p.Cloud.Broker, new Uri(AppSettings.Get("MainPage.RequestHttpsHost", "")).Port + 1) { RegionPort = 80 }.Start();
+			PcToolUpload("GlobalScene_Movie", "{\"Name\":\"Movie\",\"SceneID\":\"movie-1\"}");
+			var d = p.Cloud.Store.D;
+			p.Tap("Settings");
+			p.Tap("Account");
+			p.Tap("Voice device");
+			p.Tap("Item/+.png");
+			p.TapBeside("Living AC", "SyterioAdd/Choose.png");
+			p.TapBeside("Living ceiling", "SyterioAdd/Choose.png");
+			p.Tap("Confirm");
+			Assert.True(Phone.WaitFor(() => d.AlexaDevices.Count == 2));
+			Assert.True(p.Sees("Living AC"));
+			p.Tap("Scene");
+			p.Tap("Item/+.png");
+			p.TapBeside("Movie", "SyterioAdd/Choose.png");
+			p.Tap("Confirm");
+			Assert.True(Phone.WaitFor(() => d.AlexaScenes.Count == 1));
+			Assert.Equal("Movie", (string)d.AlexaScenes.Single()["SceneMark"]);
+			p.Tap("Device");
+			p.SwipeRow("Living AC");
+			p.Tap("Delete");
+			p.Tap("Confirm");
+			Assert.True(Phone.WaitFor(() => d.AlexaDevices.Count == 1));
+			Assert.Equal("Living ceiling", (string)d.AlexaDevices.Single()["Remark"]);
+			Assert.False(p.Sees("Living AC", 1));
+		});
+
+		[Fact] // job 41: a timer saved (not before a day is chosen), switched on and off, deleted
+		public void Schedules() => RunInstalled(p =>
+		{
+			var timers = p.Cloud.Store.D.Timers;
+			p.Tap("Settings");
+			p.Tap("Schedule");
+			p.Tap("Item/+.png");
+			p.Type("The name", "Wake");
+			var time = p.Reachable().OfType<TimeView>().Single();
+			Assert.True(Phone.Ui(() => time.Type("07:30")));
+			p.Tap(new[] { "Sun.", "Mon.", "Tues.", "Wed.", "Thur.", "Fri.", "Sat." }[(int)DateTime.Now.DayOfWeek]); // today's, chosen for a new timer, off
+			p.Tap("SAVE");
+			Assert.True(p.Sees("Please fill in everything"));
+			Assert.Empty(timers);
+			p.Tap("Mon.");
+			p.Tap("Wed.");
+			p.Tap("SAVE");
+			Assert.True(p.Sees("Mon.Wed."));
+			var timer = timers.Single();
+			Assert.Equal(("Wake", "07:30", "13", false), ((string)timer["TimerName"], (string)timer["ExecutionTime"], (string)timer["Periodicity"], (bool)timer["IsStart"]));
+			p.Tap("Item/SwitchClose.png");
+			Assert.True(Phone.WaitFor(() => (bool)timers.Single()["IsStart"]));
+			p.Tap("Item/SwitchOpen.png");
+			Assert.True(Phone.WaitFor(() => !(bool)timers.Single()["IsStart"]));
+			p.SwipeRow("Wake");
+			p.Tap("Delete");
+			Assert.True(Phone.WaitFor(() => timers.Count == 0));
+			Assert.False(p.Sees("Wake", 1));
+		});
+
+		[Fact] // job 10: a member, away from the home shared with it, logs in: the app keeps the master account's token, with which (the fetch lags the first login's gateway request) the next login brings the home's gateway, reached over the broker
+		public void SharedHome() => Run(p =>
+		{
+			p.SignUpWithHome("own@example.com", "first1");
+			p.Tap("Account");
+			p.Tap("Log out");
+			p.Tap("Yes");
+			p.Tap("Register");
+			p.Type("Account", "kin@example.com");
+			p.Type("Password", "first1");
+			p.Type("Repeat password", "first1");
+			p.Tap("OK");
+			p.Tap("Close");
+			var store = p.Cloud.Store;
+			var home = store.D.Homes.Single();
+			var member = store.AccountByName("kin@example.com").Id;
+			lock (store.Lock)
+				home.SubAccountIds.Add(member); // the owner's invitation (AccountTests.SubAccounts)
+			p.Gateway.Stop(); // the bus is out of reach; the gateway stays on the broker
+			p.Tap("Log in");
+			Assert.True(p.Sees("Category"));
+			Assert.True(Phone.WaitFor(() => store.D.SharedTokens.Any(t => t.MemberId == member && t.HomeId == home.Id)));
+			var token = store.D.SharedTokens.Single().Token;
+			Assert.True(Phone.WaitFor(() => File.ReadAllText(Documents("UserConfig")).Contains("\"MasterAccountToken\":\"" + token + "\"")));
+			p.Tap("Settings");
+			p.Tap("Account");
+			p.Tap("Log out");
+			p.Tap("Yes");
+			p.Type("Please enter password", "first1");
+			p.Tap("Log in");
+			Assert.True(Phone.WaitFor(() => File.Exists(Documents("Equipment_OnePortBus_1_1")))); // GetBusRemoteSwitchInfo, with the master's token
+			p.Printed("\\[mqtt\\] connected (app-" + member + "\\S*)[\\s\\S]*<- ReadGateway 1/1"); // its gateway list asked with that token too, then the gateway answers
+		});
+
+		/// <summary>What the camera stand-in sees: a PNG of a QR code holding the text. The setting it reads
+		/// (Scanner.ImageFile) ships empty and is read once, so it is set in the settings reader's table.</summary>
+		static void CameraSees(string text)
+		{
+			var matrix = new ZXing.QrCode.QRCodeWriter().encode(text, ZXing.BarcodeFormat.QR_CODE, 240, 240);
+			var png = BigGustave.PngBuilder.Create(matrix.Width, matrix.Height, false);
+			for (int y = 0; y < matrix.Height; y++)
+				for (int x = 0; x < matrix.Width; x++)
+				{
+					byte c = matrix[x, y] ? (byte)0 : (byte)255;
+					png.SetPixel(c, c, c, x, y);
+				}
+			var path = Path.Combine(Phone.Documents, "..", "camera-" + Guid.NewGuid().ToString("N") + ".png"); // in the test's folder
+			File.WriteAllBytes(path, png.Save());
+			var values = (Dictionary<string, string>)typeof(AppSettings).GetField("values", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			lock (values)
+				values["Scanner.ImageFile"] = path;
+		}
+
+		[Fact] // job 42: the gateway MAC scanned from its QR code in the add-home dialog; a code that is no MAC is refused
+		public void ScanGatewayMac() => Run(p =>
+		{
+			p.SignUp("amy@example.com", "first1");
+			p.Tap("Settings");
+			p.Tap("House list");
+			p.Tap("Increase the area");
+			p.Type("Residence name", "Flat");
+			CameraSees("Home Gateway");
+			p.Tap("Item/Scan.png");
+			Assert.True(p.Sees("Scan failed"));
+			CameraSees(Convert.ToUInt64("0A1B2C3D4E5F6071", 16).ToString()); // the label's code: the MAC as a number
+			p.Tap("Item/Scan.png");
+			Assert.True(p.Sees("0A1B2C3D4E5F6071"));
+			p.Tap("SAVE");
+			p.Tap("Close");
+			Assert.Equal(("Flat", "0A1B2C3D4E5F6071"), (p.Cloud.Store.D.Homes.Single().Name, p.Cloud.Store.D.Homes.Single().Mac));
+		});
+	}
+}
