@@ -162,7 +162,6 @@ namespace Tests
 		[Fact] // job 20: the IR channel set up as a TV from the brand list, its code uploaded; the TV switched from its category
 		public void InfraredTv() => RunInstalled(p =>
 		{
-			System.IO.Directory.SetCurrentDirectory(System.IO.Path.Combine(AppContext.BaseDirectory, "Resources")); // the app's bundle, as stubs/Host runs it
 			var emitter = p.Gateway.Table.Find(1, 52);
 			OpenInstaller(p);
 			OpenModule(p, "Super gateway", "IR emitter");

@@ -158,7 +158,8 @@ namespace Tests
 				p.Gateway.Start();
 				new GW.Remote(p.Gateway, p.Gateway.Table.Devices.First(d => d.IsGateway)) { Cloud = "http://127.0.0.1:" + new Uri(AppSettings.Get("MainPage.RequestHttpsHost", "")).Port }.Start();
 				p.Music = MusicPlayer.MusicHost.Start(AppSettings.Get("MusicPlayerAddress", "127.0.0.3"), Path.Combine(home, "..", "music"));
-				// As stubs/Host: the UI thread, MainActivity created on it, permissions granted.
+				// As stubs/Host: the app in its bundle (Resources/), the UI thread, MainActivity created on it, permissions granted.
+				Directory.SetCurrentDirectory(Path.Combine(AppContext.BaseDirectory, "Resources"));
 				BaseActivity.PermissionRequested = name => true;
 				new Thread(Application.RunMainLoop) { IsBackground = true }.Start();
 				Application.RunOnMainThread(() => StandIn.ActivityManager.Create(new MainActivity()));
