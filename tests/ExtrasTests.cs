@@ -236,11 +236,7 @@ namespace Tests
 			var token = store.D.SharedTokens.Single().Token;
 			Assert.True(Phone.WaitFor(() => File.ReadAllText(Documents("UserConfig")).Contains("\"MasterAccountToken\":\"" + token + "\"")));
 			p.Tap("Settings");
-			p.Tap("Account");
-			p.Tap("Log out");
-			p.Tap("Yes");
-			p.Type("Please enter password", "first1");
-			p.Tap("Log in");
+			p.LogOutAndIn("first1");
 			Assert.True(Phone.WaitFor(() => File.Exists(Documents("Equipment_OnePortBus_1_1")))); // GetBusRemoteSwitchInfo, with the master's token
 			p.Printed("\\[mqtt\\] connected (app-" + member + "\\S*)[\\s\\S]*<- ReadGateway 1/1"); // its gateway list asked with that token too, then the gateway answers
 		});

@@ -55,11 +55,7 @@ namespace Tests
 		{
 			p.SignUpWithHome("cat@example.com", "first1");
 			Assert.False(File.Exists(Documents("Equipment_OnePortBus_1_1")));
-			p.Tap("Account");
-			p.Tap("Log out");
-			p.Tap("Yes");
-			p.Type("Please enter password", "first1");
-			p.Tap("Log in");
+			p.LogOutAndIn("first1");
 			Assert.True(p.Sees("Category"));
 			Assert.True(Phone.WaitFor(() => File.Exists(Documents("Equipment_OnePortBus_1_1"))));
 			Assert.Contains("0A.1B.2C.3D.4E.5F.60.71", File.ReadAllText(Documents("Equipment_OnePortBus_1_1")));
@@ -71,11 +67,7 @@ namespace Tests
 		{
 			p.Gateway.Stop(); // the bus is out of reach; the gateway stays on the broker
 			p.Tap("Settings");
-			p.Tap("Account");
-			p.Tap("Log out");
-			p.Tap("Yes");
-			p.Type("Please enter password", "first1");
-			p.Tap("Log in");
+			p.LogOutAndIn("first1");
 			p.Printed("\\[mqtt\\] connected (app-\\S+)[\\s\\S]*<- ReadGateway 1/1"); // the app on the broker, then the gateway asked through it
 			Assert.True(Phone.WaitFor(() => Phone.Ui(() => Shared.SimpleControl.Phone.UserMiddle.LinkStatusTip.BackgroundColor) == 0xAA69E64A)); // the cloud-link colour
 			p.Tap("Category");

@@ -41,11 +41,7 @@ namespace Tests
 			p.SignUpWithHome("cat@example.com", "first1");
 			var sip = Guid.NewGuid().ToString("N");
 			p.Cloud.Store.AccountByName("cat@example.com").AllVisionRegisterDevUserNameGuid = sip; // the intercom service's user
-			p.Tap("Account");
-			p.Tap("Log out");
-			p.Tap("Yes");
-			p.Type("Please enter password", "first1");
-			p.Tap("Log in");
+			p.LogOutAndIn("first1");
 			p.Printed("\\[video\\] Init sip=(" + sip + ")");
 			p.Tap("Category");
 			p.Tap("VideoIntercom/VideoIntercom.png");

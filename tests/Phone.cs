@@ -85,11 +85,7 @@ namespace Tests
 		public void Install() => Run(p =>
 		{
 			p.SignUpWithHome("installer@example.com", "first1");
-			p.Tap("Account");
-			p.Tap("Log out");
-			p.Tap("Yes");
-			p.Type("Please enter password", "first1");
-			p.Tap("Log in");
+			p.LogOutAndIn("first1");
 			p.Tap("Settings");
 			p.Tap("House list");
 			p.Tap("Item/Right.png");
@@ -334,6 +330,16 @@ namespace Tests
 			Tap("Close");
 			Tap("Log in");
 			Assert.True(Sees("Category"));
+		}
+
+		/// <summary>From Settings: Account → Log out, then Log in again with the saved account.</summary>
+		public void LogOutAndIn(string password)
+		{
+			Tap("Account");
+			Tap("Log out");
+			Tap("Yes");
+			Type("Please enter password", password);
+			Tap("Log in");
 		}
 
 		/// <summary>On the house list: a new home with its gateway's MAC.</summary>
