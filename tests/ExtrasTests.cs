@@ -70,11 +70,6 @@ namespace Tests
 			p.Tap("Item/Right.png");
 			p.Tap("Add system equipment");
 			Assert.True(p.Sees("Home Gateway"));
-			p.TapBeside("Flat", "Item/Back.png");
-			p.Tap("Item/Back.png");
-			p.Tap("Logo/Logo.png"); // Settings entered again: the link check lets local sends out
-			p.Tap("House list");
-			p.Tap("Item/Right.png");
 			p.Tap("Super gateway");
 			p.Tap("Gateway list");
 			Assert.True(Phone.WaitFor(() => File.Exists(Documents("Equipment_DoorLock_1_51_01")), 60));

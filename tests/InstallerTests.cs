@@ -54,11 +54,6 @@ namespace Tests
 			OpenInstaller(p);
 			p.Tap("Add system equipment");
 			Assert.True(p.Sees("Home Gateway"));
-			p.TapBeside("Flat", "Item/Back.png"); // the installer's own
-			p.Tap("Item/Back.png");
-			p.Tap("Logo/Logo.png"); // the Settings tab's logo: the link check, as on re-entering Settings
-			p.Tap("House list");
-			p.Tap("Item/Right.png");
 			OpenModule(p, "Home Gateway", "Dimmer 4CH");
 			p.Tap("Living ceiling");
 			p.Type("100", "80"); // the field of "Maximum output" (a label no finger takes)
@@ -69,7 +64,11 @@ namespace Tests
 			p.Tap("Living ceiling");
 			Assert.True(p.Sees("80"));
 
-			p.Tap("Gateway");
+			p.TapBeside("Flat", "Item/Back.png"); // the installer's own; its gateway tab lists the saved gateways when opened
+			p.Tap("Item/Back.png");
+			p.Tap("House list");
+			p.Tap("Item/Right.png");
+			TapBesideLabel(p, "Gateway", "Item/Back.png"); // the search page, shown first, back to the gateway list
 			p.Tap("MAC:0A.1B.2C.3D.4E.5F.60.71");
 			TapBesideLabel(p, "Home Gateway", "Item/Editor.png");
 			p.Type("Home Gateway", "Hall gateway");

@@ -216,6 +216,7 @@ namespace Shared.SimpleControl.Phone
                                 {
                                     FileUtils.SaveEquipmentMessage(common, "");
                                 }
+                                EquipmentPublicClass.CheckLinkRemote(UserConfig.Instance.internetStatus, true);
                             }
                             else if (MainPage.LoginUser.AccountString == "test.account@mail.example")
                             {
@@ -224,6 +225,7 @@ namespace Shared.SimpleControl.Phone
                                     //兼容方便测试用
                                     FileUtils.SaveEquipmentMessage(common, "");
                                 }
+                                EquipmentPublicClass.CheckLinkRemote(UserConfig.Instance.internetStatus, true);
                             }
                             else
                             {
