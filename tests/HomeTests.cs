@@ -112,18 +112,15 @@ namespace Tests
 		public void Messages() => Run(p =>
 		{
 			p.SignUpWithHome("fay@example.com", "first1");
-			using (var http = new HttpClient()) // the door lock's alarm, as the push service gets it
-			{
-				var alarm = "{\"Mac\":\"0A1B2C3D4E5F6071\",\"SubnetID\":1,\"DeviceID\":51,\"SwitchNum\":1,\"DetailMessage\":\"Front door forced\"}";
-				http.PostAsync("http://127.0.0.1:5080/api/AddPushMessage", new StringContent(alarm, Encoding.UTF8)).Result.EnsureSuccessStatusCode();
-				http.PostAsync("http://127.0.0.1:5080/api/TriggerPushMessage", new StringContent(alarm, Encoding.UTF8)).Result.EnsureSuccessStatusCode();
-			}
+			using (var http = new HttpClient()) // the door lock's alarm text, as Scene alarm setting registers it
+				http.PostAsync("http://127.0.0.1:5080/api/AddPushMessage", new StringContent("{\"Mac\":\"0A1B2C3D4E5F6071\",\"SubnetID\":1,\"DeviceID\":51,\"SwitchNum\":211,\"DetailMessage\":\"Low voltage alarm\"}", Encoding.UTF8)).Result.EnsureSuccessStatusCode();
+			p.Gateway.SetLevel(p.Gateway.Table.Find(1, 51), 211, 1); // the lock's alarm, as the gateway console's "set 1 51 211 1"
 			p.Tap("Read"); // the push's alert
-			Assert.True(p.Sees("Front door forced"));
+			Assert.True(p.Sees("Low voltage alarm"));
 			p.Tap("Clear information");
 			p.Tap("Confirm");
 			Assert.True(Phone.WaitFor(() => p.Cloud.Store.D.Messages.Count == 0));
-			Assert.False(p.Sees("Front door forced", 1));
+			Assert.False(p.Sees("Low voltage alarm", 1));
 		});
 
 		[Fact] // job 38: a newer version on the update server is offered, downloaded and handed to the installer

@@ -48,6 +48,8 @@ namespace BusGateway
 		public int[] TempPassword;
 		/// <summary>Security area: the zones bypassed (SetSecurityByPass): zone number -> 1 bypassed, 0 not.</summary>
 		public Dictionary<int, int> ByPass = new Dictionary<int, int>();
+		/// <summary>Security area: its zones' state (console set): zone number -> 0 closed (at first), 1 open.</summary>
+		public Dictionary<int, int> Zones = new Dictionary<int, int>();
 
 		[JsonIgnore]
 		public DeviceType RealType;

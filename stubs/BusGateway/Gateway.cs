@@ -22,6 +22,8 @@ namespace BusGateway
 		public Action<byte[]> RemotePublish;
 		/// <summary>Set by Remote: reports a sensor channel's new value to the cloud (the sensor history).</summary>
 		public Action<Device, Loop> SensorChanged;
+		/// <summary>Set by Remote: tells the cloud a door lock's alarm (its switch number 210-214) for the push.</summary>
+		public Action<Device, int> DoorLockAlarm;
 		public bool Log = true;
 
 		/// <summary>UDP port of the remote-access server the installer registers the gateway with (SendRemoteInfoToServer,
@@ -890,7 +892,7 @@ namespace BusGateway
 				case Command.ReadSecurityStatus:
 					if (p.Length < 2) return;
 					l = d.FindLoop(p[0]);
-					Answer(d, f, ack, new byte[] { p[0], p[1], (byte)(l != null && l.Level > 0 ? 1 : 0), (byte)(l != null ? l.ByPass.GetValueOrDefault(p[1]) : 0) }, reply);
+					Answer(d, f, ack, new byte[] { p[0], p[1], (byte)(l != null ? l.Zones.GetValueOrDefault(p[1]) : 0), (byte)(l != null ? l.ByPass.GetValueOrDefault(p[1]) : 0) }, reply);
 					break;
 				case Command.SetSecurityByPass:
 					// Area (its loop), zone number, 1 bypassed / 0 not: kept by the area.
@@ -1263,9 +1265,29 @@ namespace BusGateway
 			}
 		}
 
+		/// <summary>Changes a security zone's state from the gateway side (console): 0 closed, 1 open; the module reports it
+		/// as it answers ReadSecurityStatus.</summary>
+		public bool SetZone(Device d, int area, int zone, int state)
+		{
+			var l = d.FindLoop(area);
+			if (l == null || l.RealType != DeviceType.SecurityModule) return false;
+			lock (stateLock)
+			{
+				l.Zones[zone] = state;
+				Report(d, Command.ReadSecurityStatusACK, new byte[] { l.LoopID, (byte)zone, (byte)state, (byte)l.ByPass.GetValueOrDefault(zone) });
+			}
+			return true;
+		}
+
 		/// <summary>Changes a channel from the gateway side (console, scene, timer) and reports it as the device would.</summary>
 		public bool SetLevel(Device d, int loopID, int level, bool report = true)
 		{
+			// A door lock's alarms (the switches 210-214 its alarm scenes target, DoorLockAlarmScene) go to the cloud's push.
+			if (d.Type == DeviceType.DoorLock && loopID >= 210 && loopID <= 214)
+			{
+				if (level > 0) DoorLockAlarm?.Invoke(d, loopID);
+				return true;
+			}
 			var l = d.FindLoop(loopID);
 			if (l == null) return false;
 			lock (stateLock)

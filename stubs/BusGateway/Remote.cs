@@ -1,6 +1,6 @@
 // Stand-in for the bus gateway's cloud link: an MQTT client of the cloud stand-in's broker, taking the app's frames
 // from /ClientToBusGateWay/{macMark}/Common/ON and answering on /BusGateWayToClient/{macMark}/Common/ON
-// (CheckGateway is answered by the broker); it also reports sensor values to the cloud stand-in.
+// (CheckGateway is answered by the broker); it also reports sensor values and door-lock alarms to the cloud stand-in.
 using System;
 using System.Buffers;
 using System.IO;
@@ -44,17 +44,30 @@ namespace BusGateway
 			this.home = home;
 			uniqueId = string.Concat(home.MacBytes.Select(b => b.ToString("X2")));
 			gateway.SensorChanged = ReportSensor;
+			gateway.DoorLockAlarm = ReportAlarm;
 		}
 
 		/// <summary>Tells the cloud a sensor's new value (POST /api/ReportSensorValue: our MAC, the channel, its type as large
 		/// and small type), which the app's sensor history reads back.</summary>
 		void ReportSensor(Device d, Loop l)
 		{
+			Post("ReportSensorValue", new JObject { ["MAC"] = uniqueId, ["SubnetID"] = d.SubnetID, ["DeviceID"] = d.DeviceID, ["LoopID"] = l.LoopID,
+				["LargeType"] = (int)l.RealType / 256, ["SmallType"] = (int)l.RealType % 256, ["Value"] = l.Level });
+		}
+
+		/// <summary>Tells the cloud a door lock's alarm (POST /api/TriggerPushMessage: our MAC, the lock, the alarm's switch
+		/// number as the app registered its text with AddPushMessage), which pushes that text to the home's phones.</summary>
+		void ReportAlarm(Device d, int switchNum)
+		{
+			Post("TriggerPushMessage", new JObject { ["Mac"] = uniqueId, ["SubnetID"] = d.SubnetID, ["DeviceID"] = d.DeviceID, ["SwitchNum"] = switchNum });
+		}
+
+		void Post(string method, JObject json)
+		{
 			if (string.IsNullOrEmpty(Cloud)) return;
-			var uri = new Uri(Cloud.TrimEnd('/') + "/api/ReportSensorValue");
+			var uri = new Uri(Cloud.TrimEnd('/') + "/api/" + method);
 			if (!uri.IsLoopback) return;
-			string body = new JObject { ["MAC"] = uniqueId, ["SubnetID"] = d.SubnetID, ["DeviceID"] = d.DeviceID, ["LoopID"] = l.LoopID,
-				["LargeType"] = (int)l.RealType / 256, ["SmallType"] = (int)l.RealType % 256, ["Value"] = l.Level }.ToString();
+			string body = json.ToString();
 			Task.Run(() =>
 			{
 				try
