@@ -176,7 +176,7 @@ namespace Tests
 			Assert.False(p.Sees("Living AC", 1));
 		});
 
-		[Fact] // job 41: a timer saved (not before a day is chosen), switched on and off, deleted
+		[Fact] // job 41: a timer saved (not before a day and a device are chosen) with the room's devices it sets and the bytes the app sends them, switched on and off, deleted
 		public void Schedules() => RunInstalled(p =>
 		{
 			var timers = p.Cloud.Store.D.Timers;
@@ -192,10 +192,20 @@ namespace Tests
 			Assert.Empty(timers);
 			p.Tap("Mon.");
 			p.Tap("Wed.");
+			p.Tap("Living");
+			p.Tap("SAVE"); // no device chosen: refused, the page stays
+			p.Seek(0, 60); // the ceiling dimmer's level
+			p.TapBeside("Living ceiling", "SyterioAdd/Choose.png");
+			p.TapBeside("Living curtain", "Item/SwitchClose.png"); // open
+			p.TapBeside("Living curtain", "SyterioAdd/Choose.png");
 			p.Tap("SAVE");
 			Assert.True(p.Sees("Mon.Wed."));
+			Assert.True(p.Sees("Living"));
 			var timer = timers.Single();
-			Assert.Equal(("Wake", "07:30", "13", false), ((string)timer["TimerName"], (string)timer["ExecutionTime"], (string)timer["Periodicity"], (bool)timer["IsStart"]));
+			Assert.Equal(("Wake", "07:30", "13", false, "Living"), ((string)timer["TimerName"], (string)timer["ExecutionTime"], (string)timer["Periodicity"], (bool)timer["IsStart"], (string)timer["RoomName"]));
+			var devices = Newtonsoft.Json.JsonConvert.DeserializeObject<List<DeviceInfo>>((string)timer["ControlDeviceData"]);
+			Assert.Equal(new[] { ("Equipment_LightDimming_1_10_01", 1, "1/10", (int)Command.SetSingleLight, "1,60,0,0"), ("Equipment_CurtainModel_1_20_01", 2, "1/20", (int)Command.UpdataCurtainModelStutas, "1,1") },
+				devices.Select(d => (d.DevicePath, d.DeviceType, d.SubnetID + "/" + d.DeviceID, d.Command, string.Join(",", d.SendBytes))));
 			p.Tap("Item/SwitchClose.png");
 			Assert.True(Phone.WaitFor(() => (bool)timers.Single()["IsStart"]));
 			p.Tap("Item/SwitchOpen.png");

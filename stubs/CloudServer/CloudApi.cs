@@ -458,16 +458,6 @@ namespace CloudServer
 					return Ok(o);
 				}
 
-				case "EditTimer":
-				{
-					var t = store.D.Timers.Find(x => (string)x["Guid"] == S(o, "Guid"));
-					var home = t == null ? null : store.D.Homes.Find(h => h.Id == (string)t["RegionID"]);
-					if (home == null || !CanSee(me, home)) return Fail("NoRecord", "The timer does not exist.");
-					o["RegionID"] = home.Id;
-					store.D.Timers[store.D.Timers.IndexOf(t)] = o;
-					return Ok(o);
-				}
-
 				case "IsEnableTimer":
 				case "DeleteTimer":
 				{

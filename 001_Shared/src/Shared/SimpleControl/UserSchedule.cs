@@ -87,7 +87,7 @@ namespace Shared.SimpleControl
 									this.initSchedule(obj);
 								});
 								UserMiddle.SettingPageView.AddChidren(newSechedule);
-								newSechedule.ShowPage(schedule, false);
+								newSechedule.ShowPage(schedule);
 								// Assumes the add page ends up at index 2 of SettingPageView.
 								UserMiddle.SettingPageView.PageIndex = 2;
 							});
