@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Reflection;
 using System.Text;
 using Shared;
 using Xunit;
@@ -44,7 +43,7 @@ namespace Tests
 			p.Type("Valid count", "20");
 			p.Tap("Generate temporary password");
 			p.Tap("Confirm");
-			Assert.True(p.Sees("Close")); // "Maximum valid count"
+			Assert.True(p.Sees("Close") && p.Sees("Maximum valid count")); // the refusal's alert (the page's own hint is under it)
 			p.Tap("Close");
 			p.Type("Valid time", "30");
 			p.Type("Valid count", "3");
@@ -236,8 +235,8 @@ namespace Tests
 			p.Printed("\\[mqtt\\] connected (app-" + member + "\\S*)[\\s\\S]*<- ReadGateway 1/1"); // its gateway list asked with that token too, then the gateway answers
 		});
 
-		/// <summary>What the camera stand-in sees: a PNG of a QR code holding the text. The setting it reads
-		/// (Scanner.ImageFile) ships empty and is read once, so it is set in the settings reader's table.</summary>
+		/// <summary>What the camera stand-in sees: a PNG of a QR code holding the text, named by its setting
+		/// Scanner.ImageFile in the settings file the running app reads (the stand-in reads it at each scan).</summary>
 		static void CameraSees(string text)
 		{
 			var matrix = new ZXing.QrCode.QRCodeWriter().encode(text, ZXing.BarcodeFormat.QR_CODE, 240, 240);
@@ -250,28 +249,35 @@ namespace Tests
 				}
 			var path = Path.Combine(Phone.Documents, "..", "camera-" + Guid.NewGuid().ToString("N") + ".png"); // in the test's folder
 			File.WriteAllBytes(path, png.Save());
-			var values = (Dictionary<string, string>)typeof(AppSettings).GetField("values", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-			lock (values)
-				values["Scanner.ImageFile"] = path;
+			var settings = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(SettingsFile));
+			settings["Scanner.ImageFile"] = path;
+			File.WriteAllText(SettingsFile, settings.ToJsonString());
 		}
+
+		static readonly string SettingsFile = Path.Combine(AppContext.BaseDirectory, "Resources", "Settings.json");
 
 		[Fact] // job 42: the gateway MAC scanned from its QR code in the add-home dialog; a code that is no MAC is refused
 		public void ScanGatewayMac() => Run(p =>
 		{
-			p.SignUp("amy@example.com", "first1");
-			p.Tap("Settings");
-			p.Tap("House list");
-			p.Tap("Increase the area");
-			p.Type("Residence name", "Flat");
-			CameraSees("Home Gateway");
-			p.Tap("Item/Scan.png");
-			Assert.True(p.Sees("Scan failed"));
-			CameraSees(Convert.ToUInt64("0A1B2C3D4E5F6071", 16).ToString()); // the label's code: the MAC as a number
-			p.Tap("Item/Scan.png");
-			Assert.True(p.Sees("0A1B2C3D4E5F6071"));
-			p.Tap("SAVE");
-			p.Tap("Close");
-			Assert.Equal(("Flat", "0A1B2C3D4E5F6071"), (p.Cloud.Store.D.Homes.Single().Name, p.Cloud.Store.D.Homes.Single().Mac));
+			var shipped = File.ReadAllText(SettingsFile);
+			try
+			{
+				p.SignUp("amy@example.com", "first1");
+				p.Tap("Settings");
+				p.Tap("House list");
+				p.Tap("Increase the area");
+				p.Type("Residence name", "Flat");
+				CameraSees("Home Gateway");
+				p.Tap("Item/Scan.png");
+				Assert.True(p.Sees("Scan failed"));
+				CameraSees(Convert.ToUInt64("0A1B2C3D4E5F6071", 16).ToString()); // the label's code: the MAC as a number
+				p.Tap("Item/Scan.png");
+				Assert.True(p.Sees("0A1B2C3D4E5F6071"));
+				p.Tap("SAVE");
+				p.Tap("Close");
+				Assert.Equal(("Flat", "0A1B2C3D4E5F6071"), (p.Cloud.Store.D.Homes.Single().Name, p.Cloud.Store.D.Homes.Single().Mac));
+			}
+			finally { File.WriteAllText(SettingsFile, shipped); } // the other tests see the shipped file
 		});
 	}
 }

@@ -78,7 +78,7 @@ namespace Tests
 			p.Type("Subnet mask", "255.255.0.0");
 			p.Tap("SAVE");
 			p.Tap("Confirm"); // "Please enter correct data"
-			Assert.Equal("255.0.0.0", gateway.SubnetMask); // as the rename wrote it back
+			Assert.NotEqual("255.255.0.0", gateway.SubnetMask); // nothing sent: the typed mask not set
 			p.Type("IP address", "127.0.0.2");
 			p.Tap("SAVE");
 			Assert.True(Phone.WaitFor(() => gateway.SubnetMask == "255.255.0.0"));

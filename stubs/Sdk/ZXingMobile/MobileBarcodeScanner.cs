@@ -1,6 +1,7 @@
 // Stand-in for ZXing.Net.Mobile's camera scanner (ZXing.Mobile). There is no camera here: the
 // "camera frame" is the image file (PNG) named by the setting Scanner.ImageFile (a path, absolute or
-// beside the program), which the served ZXing.Net decodes. ScanContinuously looks at that file on a
+// beside the program; read afresh from the settings file at each look, so a user may change it while
+// the app runs), which the served ZXing.Net decodes. ScanContinuously looks at that file on a
 // worker thread until Cancel, hands each decoded result to the callback (on that thread, as the
 // camera's frames are), and waits DelayBetweenContinuousScans after each result.
 using System;
@@ -59,14 +60,15 @@ namespace ZXing.Mobile
 		// The barcode in the image file, or null when there is no file or nothing decodes.
 		static Result DecodeFrame ()
 		{
-			var path = Shared.AppSettings.Get ("Scanner.ImageFile", "");
-			if (path == "")
-				return null;
-			if (!Path.IsPathRooted (path))
-				path = Path.Combine (AppContext.BaseDirectory, path);
-			if (!File.Exists (path))
-				return null;
+			var path = "";
 			try {
+				path = Shared.AppSettings.Read ("Scanner.ImageFile", "");
+				if (path == "")
+					return null;
+				if (!Path.IsPathRooted (path))
+					path = Path.Combine (AppContext.BaseDirectory, path);
+				if (!File.Exists (path))
+					return null;
 				var png = Png.Open (File.ReadAllBytes (path), (IChunkVisitor)null);
 				var rgb = new byte [png.Width * png.Height * 3];
 				for (int y = 0, i = 0; y < png.Height; y++) {

@@ -1,5 +1,6 @@
 // Stand-in for the app's settings source: Resources/Settings.json beside the program (a flat JSON
-// object, key -> string), read once. Every host, URL or address the app calls comes from here.
+// object, key -> string), read once; Read reads one key afresh. Every host, URL or address the app
+// calls comes from here.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,6 +21,12 @@ namespace Shared
 					values = Load ();
 			}
 			return values.TryGetValue (key, out var value) && value != null ? value : fallback;
+		}
+
+		/// <summary>As Get, but from the file as it is now (a setting its user may change while the app runs).</summary>
+		public static string Read (string key, string fallback)
+		{
+			return Load ().TryGetValue (key, out var value) && value != null ? value : fallback;
 		}
 
 		static Dictionary<string, string> Load ()
