@@ -76,14 +76,16 @@ namespace Tests
 			Assert.True(p.Sees("75°F")); // 24 °C
 		});
 
-		[Fact] // job 23: the sensor's history chart shows the day's average of what the gateway reported to the cloud
+		[Fact] // job 23: the sensor's live value; its history chart shows the day's average of what the gateway reported to the cloud
 		public void SensorHistory() => RunInstalled(p =>
 		{
 			p.Tap("Category");
 			p.Tap("Sensor/Sensor.png");
 			p.Tap("Item/Right.png");
+			Assert.True(p.Sees("23"));
 			p.Gateway.SetLevel(p.Gateway.Table.Find(1, 40), 1, 26);
 			p.Gateway.SetLevel(p.Gateway.Table.Find(1, 40), 1, 30);
+			Assert.True(p.Sees("30"));
 			Assert.True(Phone.WaitFor(() => { lock (p.Cloud.Store.Lock) return p.Cloud.Store.D.Sensors.Count(s => s.DeviceID == 40) == 2; }));
 			p.Tap("Temp");
 			View chart = null;

@@ -51,7 +51,7 @@ namespace Tests
 			Assert.True(Phone.WaitFor(() => ac.State[8] == 0));
 		});
 
-		[Fact] // job 24: a scene made of the light at 70 %, run from the scene list
+		[Fact] // job 24: a scene made of the light at 70 %, run from the scene list, deleted
 		public void Scenes() => RunInstalled(p =>
 		{
 			p.Tap("Category");
@@ -72,6 +72,29 @@ namespace Tests
 			p.Gateway.SetLevel(p.Gateway.Table.Find(1, 10), 1, 0); // off again (the slider above tried the level)
 			p.Tap("Movie");
 			Assert.True(Phone.WaitFor(() => Level(p, 1, 10, 1) == 70));
+			p.LongPress("Movie");
+			p.Tap("Item/UserSceneDelIcon.png");
+			Assert.DoesNotContain("RoomScene_Living_Movie", File.ReadAllText(Path.Combine(Phone.Documents, "Room_Living"))); // the room's scene list
+			Assert.False(File.Exists(Path.Combine(Phone.Documents, "RoomScene_Living_Movie")));
+		});
+
+		[Fact] // job 21: the PC tool's universal device, put in the room, switched on and off on the room's page of its category
+		public void UniversalDevice() => RunInstalled(p =>
+		{
+			ExtrasTests.PcToolUpload("Equipment_UniversalDevice_1_90_01", "{\"Name\":\"Garden pump\",\"SubnetID\":1,\"DeviceID\":90,\"LoopID\":1,\"ActionType\":2,\"SendBytes\":[3]}");
+			p.Tap("Rooms");
+			p.Tap("Living");
+			p.Tap("Item/Editor.png");
+			p.TapBeside("Garden pump", "SyterioAdd/Choose.png");
+			p.Tap("Confirm");
+			p.Tap("Item/Back.png");
+			p.Tap("Category");
+			p.Tap("UniversalDevice/UniversalDevice.png");
+			p.Tap("Living");
+			p.Tap("ON");
+			Assert.True(Phone.WaitFor(() => p.Gateway.Table.Find(1, 90).Switches.TryGetValue(3, out var on) && on == 255)); // switch 3 on
+			p.Tap("OFF");
+			Assert.True(Phone.WaitFor(() => p.Gateway.Table.Find(1, 90).Switches[3] == 0));
 		});
 
 		[Fact] // job 17: the floor heating switched on on its page
@@ -121,17 +144,6 @@ namespace Tests
 			p.Type("Enter a 6-digit password", "135790");
 			p.Tap("DoorLockPic/door_lock_close.png");
 			Assert.True(Phone.WaitFor(() => Level(p, 1, 51, 1) == 1)); // unlocked through the lock's session key
-		});
-
-		[Fact] // job 23: the sensor's live value, and its change on the gateway side
-		public void Sensors() => RunInstalled(p =>
-		{
-			p.Tap("Category");
-			p.Tap("Sensor/Sensor.png");
-			p.Tap("Item/Right.png");
-			Assert.True(p.Sees("23"));
-			p.Gateway.SetLevel(p.Gateway.Table.Find(1, 40), 1, 26);
-			Assert.True(p.Sees("26"));
 		});
 	}
 }

@@ -18,7 +18,7 @@ namespace Tests
 		static string Documents(string file) => Path.Combine(Phone.Documents, file);
 
 		/// <summary>A file from the PC configuration tool, sent to the app's LAN listener (port 6001).</summary>
-		static void PcToolUpload(string name, string json)
+		internal static void PcToolUpload(string name, string json)
 		{
 			using (var http = new HttpClient())
 				http.PostAsync("http://" + AppSettings.Get("NetWiFi.IpAddress", "") + ":6001/?Command=Upload" + name, new StringContent(json, Encoding.UTF8)).Result.EnsureSuccessStatusCode();

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Jobs of a home: rooms, the installer's search, the gateway found from the cloud, the local or remote
+	/// <summary>Jobs of a home: rooms, the gateway found from the cloud, the local or remote
 	/// link, backups, messages, the app update.</summary>
 	public class HomeTests : JobTest
 	{
@@ -33,21 +33,6 @@ namespace Tests
 			Assert.True(p.Sees("Item/+.png"));
 			Assert.False(p.Sees("Galley", 1));
 			Assert.DoesNotContain("Room_Galley", File.ReadAllText(Documents("RoomList")));
-		});
-
-		[Fact] // job 32: the installer's search lists what answers on the bus
-		public void InstallerSearch() => Run(p =>
-		{
-			p.SignUp("bob@example.com", "first1");
-			p.Tap("Settings");
-			p.Tap("House list");
-			p.AddHome("Flat", "0A1B2C3D4E5F6071");
-			p.Tap("Item/Right.png");
-			p.Tap("Confirm");
-			p.Tap("Close");
-			p.Tap("Add system equipment");
-			foreach (var found in new[] { "Home Gateway", "Music module", "Super gateway" })
-				Assert.True(p.Sees(found));
 		});
 
 		[Fact] // jobs 39 and 36: at login the home's gateway comes from the cloud and answers on the local bus

@@ -53,7 +53,8 @@ namespace Tests
 			p.SignUpWithHome("ivy@example.com", "first1");
 			OpenInstaller(p);
 			p.Tap("Add system equipment");
-			Assert.True(p.Sees("Home Gateway"));
+			foreach (var found in new[] { "Home Gateway", "Music module", "Super gateway" })
+				Assert.True(p.Sees(found));
 			OpenModule(p, "Home Gateway", "Dimmer 4CH");
 			p.Tap("Living ceiling");
 			p.Type("100", "80"); // the field of "Maximum output" (a label no finger takes)

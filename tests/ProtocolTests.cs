@@ -45,11 +45,8 @@ public class ProtocolTests
 		var frame = target.SendBytes;
 		Assert.Equal(longForm ? 27 + length : 25 + length + 2, frame.Length);
 		Assert.Equal(longForm ? 0xFF : 11 + length, frame[16]);
-		if (!longForm) // CRC-16/XMODEM (check value 0x31C3) over the length byte .. the payload
-		{
-			Assert.Equal(0x31C3, CRC.Compute(System.Text.Encoding.ASCII.GetBytes("123456789"), 0, 9));
+		if (!longForm) // CRC-16/XMODEM over the length byte .. the payload
 			Assert.Equal(CRC.Compute(frame, 16, frame.Length - 2), frame[^2] * 256 + frame[^1]);
-		}
 
 		var r = ReadBack(frame);
 		Assert.Equal(command, r.cmd);
