@@ -69,6 +69,7 @@ namespace Tests
 			p.Tap("Item/Right.png");
 			p.Tap("Add system equipment");
 			Assert.True(p.Sees("Home Gateway"));
+			Assert.True(p.Sees("Gateway found")); // the link check after the search
 			p.Tap("Super gateway");
 			p.Tap("Gateway list");
 			Assert.True(Phone.WaitFor(() => File.Exists(Documents("Equipment_DoorLock_1_51_01")), 60));

@@ -55,6 +55,7 @@ namespace Tests
 			p.Tap("Add system equipment");
 			foreach (var found in new[] { "Home Gateway", "Music module", "Super gateway" })
 				Assert.True(p.Sees(found));
+			Assert.True(p.Sees("Gateway found")); // the link check after the search: the found gateway answers
 			OpenModule(p, "Home Gateway", "Dimmer 4CH");
 			p.Tap("Living ceiling");
 			p.Type("100", "80"); // the field of "Maximum output" (a label no finger takes)

@@ -109,6 +109,7 @@ namespace Shared.SimpleControl.Phone
 
                 Task.Run(() =>
                 {
+                    bool saved = false;
                     try
                     {
                         CommonPage.LocalPhoneFindDevice = true;
@@ -216,7 +217,7 @@ namespace Shared.SimpleControl.Phone
                                 {
                                     FileUtils.SaveEquipmentMessage(common, "");
                                 }
-                                EquipmentPublicClass.CheckLinkRemote(UserConfig.Instance.internetStatus, true);
+                                saved = true;
                             }
                             else if (MainPage.LoginUser.AccountString == "test.account@mail.example")
                             {
@@ -225,7 +226,7 @@ namespace Shared.SimpleControl.Phone
                                     //兼容方便测试用
                                     FileUtils.SaveEquipmentMessage(common, "");
                                 }
-                                EquipmentPublicClass.CheckLinkRemote(UserConfig.Instance.internetStatus, true);
+                                saved = true;
                             }
                             else
                             {
@@ -265,6 +266,9 @@ namespace Shared.SimpleControl.Phone
                         Application.RunOnMainThread(() =>
                         {
                             MainPage.Loading.Hide();
+                            // As "Add gateway" does after its save: the link check, with its own loading indicator.
+                            if (saved)
+                                EquipmentPublicClass.CheckLinkRemote(UserConfig.Instance.internetStatus, true);
                         });
                     }
                 });
