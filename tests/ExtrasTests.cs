@@ -91,6 +91,7 @@ namespace Tests
 			p.Tap("House list");
 			p.Tap("Item/Right.png");
 			p.Tap("Home Gateway");
+			Assert.True(p.Sees(" 127.0.0.2")); // the page grows once the gateway's network parameters are read
 			p.TapBeside("Remote access", "Item/Check.png");
 			p.TapBeside("Flat", "Item/Back.png");
 			p.Tap("Item/Back.png");
