@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text;
 using Shared;
@@ -18,11 +19,15 @@ namespace Tests
 			p.Tap("Item/Right.png");
 		}
 
-		/// <summary>A module's page from a gateway's "Gateway list" (a tap on the module's name).</summary>
+		/// <summary>A module's page from a gateway's "Gateway list" (a tap on the module's name), once the list has read
+		/// its modules' channels (their files unchanged for 3 s): the page reads those files as it opens.</summary>
 		static void OpenModule(Phone p, string gateway, string module)
 		{
 			p.Tap(gateway);
 			p.Tap("Gateway list");
+			Assert.True(p.Sees(module));
+			var start = DateTime.UtcNow;
+			Assert.True(Phone.WaitFor(() => DateTime.UtcNow - Directory.GetFiles(Phone.Documents, "Equipment_*").Select(File.GetLastWriteTimeUtc).Append(start).Max() > TimeSpan.FromSeconds(3), 60));
 			p.Tap(module);
 		}
 
