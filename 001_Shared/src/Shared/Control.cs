@@ -346,6 +346,7 @@ namespace Shared {
                 }
                 // Every pending Control with an equal flag is released, so duplicate requests for
                 // the same flag all receive this reply.
+                lock (controlList) {
                 for (int i=0;i< controlList.Count;i++) {
                     // Each entry has its own try, so a failure on one entry does not stop the rest
                     // of the list from being checked.
@@ -362,6 +363,7 @@ namespace Shared {
                     catch {
                     }
                 }
+                }
             }
             catch(Exception e) {
                 Utlis.WriteLine("ManagerReceive抛出异常：" + e.ToString());
@@ -374,8 +376,8 @@ namespace Shared {
         private void add() {
             // Pruning happens only once the list holds more than 50 entries. Finished entries
             // (count 3) and answered entries (count 4) are removed then.
-            if (50 < controlList.Count) {
-                lock (controlList) {
+            lock (controlList) {
+                if (50 < controlList.Count) {
                     int i = 0;
                     while (i < controlList.Count) {
                         if (controlList[i] == null || 3 <= controlList[i].Packet.HaveSendCount) {
@@ -386,9 +388,9 @@ namespace Shared {
                         }
                     }
                 }
+                // The new entry is appended inside the same lock.
+                controlList.Add(this);
             }
-            // The new entry is appended outside the lock.
-            controlList.Add(this);
         }
         protected string SendFlag {
             get {
@@ -461,7 +463,6 @@ namespace Shared {
                     SendFlag += string.Format("{0}", target.AddData[0]);
                     break;
                 case Command.ReadSecurityStatus:
-                case Command.ReadHornTargetState:
                 case Command.ReadDeviceModul:
                 case Command.ReadGateway:
                     // This replaces the whole flag with two data bytes, to match the ACK handling
@@ -583,6 +584,7 @@ namespace Shared {
                 case Command.ReadInstructionPanelKey:
                 case Command.UpdataCurtainModelStutas:
                 case Command.SetHornTargetState:
+                case Command.ReadHornTargetState:
                     sendFlag += string.Format("{0},{1}", target.AddData[0], target.AddData[1]);
                     break;
                 case Command.AssignedAddress:
