@@ -168,15 +168,15 @@ namespace Shared.IO
             {
                 return;
             }
-            // The target is deleted first because FileInfo.MoveTo fails when the destination
-            // exists. DeleteFile skips protected names, so renaming onto Language.ini or
-            // AccountListDB still fails in MoveTo.
-            DeleteFile(newFilePath);
+            // When the source exists, the target is deleted first because FileInfo.MoveTo fails
+            // when the destination exists. DeleteFile skips protected names, so renaming onto
+            // Language.ini or AccountListDB still fails in MoveTo.
             // Both names are relative to Application.RootPath, joined by concatenation rather than
             // Path.Combine.
             var fileInfo = new System.IO.FileInfo(Application.RootPath + oldFilePath);
             if (fileInfo.Exists)
             {
+                DeleteFile(newFilePath);
                 fileInfo.MoveTo(Application.RootPath + newFilePath);
             }
         }
@@ -267,6 +267,8 @@ namespace Shared.IO
             if(common.Type.ToString()=="WirelessPanel")
             {
                 name += DeviceType.ButtonPanel.ToString() + "_" + common.SubnetID.ToString() + "_" + common.DeviceID.ToString();
+            }else if (common.Type == DeviceType.LightSwitchSocket){
+                name += DeviceType.LightSwitch.ToString() + "_" + common.SubnetID.ToString() + "_" + common.DeviceID.ToString();
             }else{
                 name += common.Type.ToString() + "_" + common.SubnetID.ToString() + "_" + common.DeviceID.ToString();
                 
