@@ -386,7 +386,6 @@ namespace Shared
                         text = Language.StringByID(Shared.SimpleControl.R.MyInternationalizationString.Mute);
                         break;
                     case 13:
-                        text = Language.StringByID(Shared.SimpleControl.R.MyInternationalizationString.back);
                         break;
                     case 20:
                         text = Language.StringByID(Shared.SimpleControl.R.MyInternationalizationString.back);
