@@ -22,7 +22,14 @@ namespace Shared
         /// </summary>
         static RemoteInfo()
         {
-            Current = JsonConvert.DeserializeObject<RemoteInfo>(CommonPage.MyEncodingUTF8.GetString(FileUtils.ReadFile("RemoteInfoMsgList")));
+            try
+            {
+                Current = JsonConvert.DeserializeObject<RemoteInfo>(CommonPage.MyEncodingUTF8.GetString(FileUtils.ReadFile("RemoteInfoMsgList")));
+            }
+            catch (JsonException)
+            {
+                Current = null;
+            }
             if (Current == null)
             {
                 Current = new RemoteInfo();
