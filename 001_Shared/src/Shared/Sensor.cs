@@ -391,7 +391,7 @@ namespace Shared
 
         public SensorVelocity()
         {
-            Type = DeviceType.SensorHeightLength;
+            Type = DeviceType.SensorVelocity;
             DeviceTextID = R.MyInternationalizationString.Sensor;
             SensorTypeTestID = R.MyInternationalizationString.SensorVelocity;
         }
@@ -442,7 +442,7 @@ namespace Shared
 
         public SensorCurrent()
         {
-            Type = DeviceType.SensorVoltage;
+            Type = DeviceType.SensorCurrent;
             DeviceTextID = R.MyInternationalizationString.Sensor;
             SensorTypeTestID = R.MyInternationalizationString.SensorCurrent;
         }
