@@ -164,12 +164,12 @@ namespace Shared.SimpleControl {
                                             break;
                                         case 2:
                                             if (usefullBytes[5] > 128) {//符号位
-                                                UserConfig.Instance.pm25.values = 1 - (int)(usefullBytes[5] - 128) * 256 * 256 * 256 + (int)usefullBytes[6] * 256 * 256 + (int)usefullBytes[7] * 256 + (int)usefullBytes[8];
+                                                UserConfig.Instance.pm25.values = 0 - ((int)(usefullBytes[5] - 128) * 256 * 256 * 256 + (int)usefullBytes[6] * 256 * 256 + (int)usefullBytes[7] * 256 + (int)usefullBytes[8]);
                                             } else
                                                 UserConfig.Instance.pm25.values = (int)usefullBytes[5] * 256 * 256 * 256 + (int)usefullBytes[6] * 256 * 256 + (int)usefullBytes[7] * 256 + (int)usefullBytes[8];
                                             break;
                                         case 3:
-                                            UserConfig.Instance.pm25.values = floatChange(usefullBytes[5], usefullBytes[6], usefullBytes[7], usefullBytes[8]);
+                                            UserConfig.Instance.pm25.values = floatChange(usefullBytes[8], usefullBytes[7], usefullBytes[6], usefullBytes[5]);
                                             break;
                                     }
                                     Phone.UserRoom.UpdateHomePageSensor(DeviceType.SensorPM25, UserConfig.Instance.pm25);
@@ -183,7 +183,7 @@ namespace Shared.SimpleControl {
                                             break;
                                         case 2:
                                             if ((usefullBytes[5]) > 128) {//符号位
-                                                UserConfig.Instance.temp.values = 1 - (int)(usefullBytes[5] - 128) * 256 * 256 * 256 + (int)usefullBytes[6] * 256 * 256 + (int)usefullBytes[7] * 256 + (int)usefullBytes[8];
+                                                UserConfig.Instance.temp.values = 0 - ((int)(usefullBytes[5] - 128) * 256 * 256 * 256 + (int)usefullBytes[6] * 256 * 256 + (int)usefullBytes[7] * 256 + (int)usefullBytes[8]);
                                             } else
                                                 UserConfig.Instance.temp.values = (int)usefullBytes[5] * 256 * 256 * 256 + (int)usefullBytes[6] * 256 * 256 + (int)usefullBytes[7] * 256 + (int)usefullBytes[8];
                                             break;
@@ -202,7 +202,7 @@ namespace Shared.SimpleControl {
                                             break;
                                         case 2:
                                             if (usefullBytes[5] > 128) {//符号位
-                                                UserConfig.Instance.co2.values = 1 - (int)(usefullBytes[5] - 128) * 256 * 256 * 256 + (int)usefullBytes[6] * 256 * 256 + (int)usefullBytes[7] * 256 + (int)usefullBytes[8];
+                                                UserConfig.Instance.co2.values = 0 - ((int)(usefullBytes[5] - 128) * 256 * 256 * 256 + (int)usefullBytes[6] * 256 * 256 + (int)usefullBytes[7] * 256 + (int)usefullBytes[8]);
                                             } else
                                                 UserConfig.Instance.co2.values = (int)usefullBytes[5] * 256 * 256 * 256 + (int)usefullBytes[6] * 256 * 256 + (int)usefullBytes[7] * 256 + (int)usefullBytes[8];
                                             break;
@@ -221,7 +221,7 @@ namespace Shared.SimpleControl {
                                             break;
                                         case 2:
                                             if (usefullBytes[5] > 128) {//符号位
-                                                UserConfig.Instance.humidity.values = 1 - (int)(usefullBytes[5] - 128) * 256 * 256 * 256 + (int)usefullBytes[6] * 256 * 256 + (int)usefullBytes[7] * 256 + (int)usefullBytes[8];
+                                                UserConfig.Instance.humidity.values = 0 - ((int)(usefullBytes[5] - 128) * 256 * 256 * 256 + (int)usefullBytes[6] * 256 * 256 + (int)usefullBytes[7] * 256 + (int)usefullBytes[8]);
                                             } else
                                                 UserConfig.Instance.humidity.values = (int)usefullBytes[5] * 256 * 256 * 256 + (int)usefullBytes[6] * 256 * 256 + (int)usefullBytes[7] * 256 + (int)usefullBytes[8];
                                             break;
@@ -240,7 +240,7 @@ namespace Shared.SimpleControl {
                                             break;
                                         case 2:
                                             if (usefullBytes[5] > 128) {//符号位
-                                                UserConfig.Instance.tvoc.values = 1 - (int)(usefullBytes[5] - 128) * 256 * 256 * 256 + (int)usefullBytes[6] * 256 * 256 + (int)usefullBytes[7] * 256 + (int)usefullBytes[8];
+                                                UserConfig.Instance.tvoc.values = 0 - ((int)(usefullBytes[5] - 128) * 256 * 256 * 256 + (int)usefullBytes[6] * 256 * 256 + (int)usefullBytes[7] * 256 + (int)usefullBytes[8]);
                                             } else
                                                 UserConfig.Instance.tvoc.values = (int)usefullBytes[5] * 256 * 256 * 256 + (int)usefullBytes[6] * 256 * 256 + (int)usefullBytes[7] * 256 + (int)usefullBytes[8];
                                             break;
@@ -513,7 +513,7 @@ namespace Shared.SimpleControl {
                                 }
                                 device.LastUpdateTime = DateTime.Now;
                                 var isUpdateView = true;
-                                if (device.Type == DeviceType.LightSwitch || device.Type == DeviceType.LightSwitchSocket || device.Type == DeviceType.LightSwitchSocket) {
+                                if (device.Type == DeviceType.LightSwitch || device.Type == DeviceType.LightSwitchSocket || device.Type == DeviceType.LightEnergySwitch) {
                                     if ((device as LightSwitch).CurrentBrightness == usefullBytes[2]) isUpdateView = false;
                                     (device as LightSwitch).CurrentBrightness = usefullBytes[2];
                                 } else if (device.Type == DeviceType.LightDimming) {
@@ -568,7 +568,7 @@ namespace Shared.SimpleControl {
                                 }
                                 device.LastUpdateTime = DateTime.Now;
                                 var isUpdateView = true;
-                                if (device.Type == DeviceType.LightSwitch || device.Type == DeviceType.LightSwitchSocket || device.Type == DeviceType.LightSwitchSocket) {
+                                if (device.Type == DeviceType.LightSwitch || device.Type == DeviceType.LightSwitchSocket || device.Type == DeviceType.LightEnergySwitch) {
                                     if ((device as LightSwitch).CurrentBrightness == value) isUpdateView = false;
                                     (device as LightSwitch).CurrentBrightness = value;
                                 } else if (device.Type == DeviceType.LightDimming) {
