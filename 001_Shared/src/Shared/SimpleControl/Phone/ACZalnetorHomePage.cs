@@ -86,6 +86,7 @@ namespace Shared.SimpleControl.Phone
             {
                 PageLayout bodyPageLayout = Parent as PageLayout;
                 bodyPageLayout.PageIndex = bodyPageLayout.PageIndex - 1;
+                SaveMerrilEquipmentMessage();
                 // Clearing curView here makes later network replies skip this page once the user
                 // has navigated back.
                 curView = null;
