@@ -281,8 +281,11 @@ namespace Shared.SimpleControl.Phone
                         Shared.IO.FileUtils.DeleteRegionFiles(regionPath);
                     }
 
-                    MainPage.LoginUser.LastTime = DateTime.Now;
-                    MainPage.LoginUser.SaveUserInfo();
+                    if (MainPage.LoginUser != null)
+                    {
+                        MainPage.LoginUser.LastTime = DateTime.Now;
+                        MainPage.LoginUser.SaveUserInfo();
+                    }
                     UserConfig.Instance.SaveUserConfig();
                     Room.Lists.Clear();
                     Utlis.ShowAppLinkStatus(AppLinkStatus.WiFi);
