@@ -70,6 +70,11 @@ namespace Shared.SimpleControl.Phone
         /// </summary>
         int show = 99;
 
+        /// <summary>
+        /// 当前设备列表的加载序号
+        /// </summary>
+        int listVersion = 0;
+
 
         /// <summary>
         /// 显示
@@ -170,6 +175,7 @@ namespace Shared.SimpleControl.Phone
         private void InitDeviceList()
         {
             ((ViewGroup)this.deviceScrolView).RemoveAll();
+            int version = ++this.listVersion;
 
             // The file scan and JSON parsing run on a worker thread, so every change to a view
             // below is posted through Application.RunOnMainThread. Each type change calls this
@@ -377,6 +383,10 @@ namespace Shared.SimpleControl.Phone
                         // and deviceFilePath of this iteration, so every row keeps its own paths.
                         Application.RunOnMainThread(() =>
                         {
+                            if (version != this.listVersion)
+                            {
+                                return;
+                            }
                             RowLayout rowlayout = new RowLayout() { Height = Application.GetRealHeight(120) };
                             ((ViewGroup)this.deviceScrolView).AddChidren(rowlayout);
 
@@ -436,7 +446,7 @@ namespace Shared.SimpleControl.Phone
                                     {
                                         this.roomDeviceFilePathList.Add(((View)sendere).Tag.ToString());
                                     }
-                                    this.showList.Add(((View)sendere).Tag.ToString());
+                                    this.showList.Add(((View)sendere).GetTagByKey("DeviceFilePath").ToString());
                                 }
                                 else
                                 {
@@ -452,7 +462,7 @@ namespace Shared.SimpleControl.Phone
                                         this.roomDeviceFilePathList.Remove(((View)sendere).GetTagByKey("DeviceFilePath").ToString());
                                         this.roomDeviceFilePathList.Remove(((View)sendere).Tag.ToString());
                                     }
-                                    this.showList.Remove(((View)sendere).Tag.ToString());
+                                    this.showList.Remove(((View)sendere).GetTagByKey("DeviceFilePath").ToString());
                                 }
                             };
                         });
