@@ -18,9 +18,8 @@ namespace Shared.SimpleControl.Phone
         VerticalScrolViewLayout typeLayout;
         FrameLayout bodyView;
         /// <summary>
-        /// Holds scene ids, not file paths: it is seeded from room.SceneFilePathList, but rows are
-        /// matched against it through SceneObj.Id, so a row shows as pre-selected only when its id
-        /// equals an entry here.
+        /// Holds scene ids: the caller seeds room.SceneFilePathList with the ids of the linked
+        /// scenes, and a row shows as pre-selected when its SceneObj.Id equals an entry here.
         /// </summary>
         List<string> showList = new List<string>();
         String selectedDeviceType = "Scene";
@@ -364,10 +363,10 @@ namespace Shared.SimpleControl.Phone
                                 if (showList.Contains(mSceneObj.Id))
                                 {
                                     btnChoose.Enable = false;
-                                    // Pre-selected paths are added every time rows are rebuilt. If
-                                    // InitDeviceList runs again, such as after a type change, the
-                                    // same paths are added more than once.
-                                    roomSceneFilePathList.Add(mSceneObj.FilePath);
+                                    // Pre-selected paths are added only once, even when
+                                    // InitDeviceList runs again, such as after a type change.
+                                    if (!roomSceneFilePathList.Contains(mSceneObj.FilePath))
+                                        roomSceneFilePathList.Add(mSceneObj.FilePath);
                                 }
                                 btnChoose.MouseUpEventHandler += delegate
                                 {
