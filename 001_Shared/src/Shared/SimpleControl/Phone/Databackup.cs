@@ -673,10 +673,6 @@ namespace Shared.SimpleControl.Phone
                     {
                         try
                         {
-                            // Local files are cleared before the list is fetched, so a failure
-                            // after this point leaves the home without its files.
-                            ReadFilesAndDelete();
-
                             GetHomeDataBackupUploadListPaggerObj objData = new GetHomeDataBackupUploadListPaggerObj();
                             objData.HomeId = UserConfig.Instance.CurrentRegion.Id;
                             objData.BackupClassId = BackupClassId;
@@ -714,10 +710,17 @@ namespace Shared.SimpleControl.Phone
                                     mDownLoad.LoginAccessToken = UserConfig.Instance.MasterAccountToken;
                                 }
 
+                                // Local files are cleared only once the file list has been fetched.
+                                ReadFilesAndDelete();
+
                                 // Runs on this worker thread and blocks it until every download
                                 // has been attempted; the finally block below hides the loading
                                 // view only after that.
                                 MultiThreadDownload(LoadBackupFileList, mDownLoad, mBaseUrlNew, 5);
+                            }
+                            else
+                            {
+                                IMessageCommon.Current.ShowErrorInfoAlter(API.GetHomeDataBackupUploadListPagger, pack.StateCode);
                             }
                         }
                         catch (Exception ple)
@@ -846,8 +849,12 @@ namespace Shared.SimpleControl.Phone
             {
                 return false;
             }
-            mmDownLoad.BackupFileName = file.BackupFileName;
-            string str2 = JsonConvert.SerializeObject(mmDownLoad);
+            string str2;
+            lock (mmDownLoad)
+            {
+                mmDownLoad.BackupFileName = file.BackupFileName;
+                str2 = JsonConvert.SerializeObject(mmDownLoad);
+            }
             byte[] backMsg = MainPage.RequestHttpsReturnByte(API.DownloadSomeDataBackup, str2, false, mUrlHead);
             if (backMsg != null)
             {
