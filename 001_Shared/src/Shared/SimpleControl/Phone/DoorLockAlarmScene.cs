@@ -157,9 +157,8 @@ namespace Shared.SimpleControl.Phone
                 }, sceneType);
                 EventHandler<MouseEventArgs> mouseUp = (object sender, MouseEventArgs e) =>
                 {
-                    // The switch flips before the dialog appears, and choosing Cancel does not
-                    // flip it back, so the switch can show a state that was never sent to the
-                    // lock.
+                    // The switch flips before the dialog appears, and choosing Cancel flips it
+                    // back to the state it showed before the tap.
                     btnSwitch.IsSelected = !btnSwitch.IsSelected;
                     if (btnSwitch.IsSelected)
                     {
@@ -220,13 +219,16 @@ namespace Shared.SimpleControl.Phone
                                             new Tip { MaxWidth = 150, Text = Language.StringByID(R.MyInternationalizationString.OpenDoorLockNotificationsUnSuccessfully), Direction = AMPopTipDirection.Down, CloseTime = 2 }.Show(btnSwitch);
                                         });
                                         // Reverts the optimistic flip after the lock rejects the
-                                        // change; this runs on the worker thread, outside
-                                        // RunOnMainThread.
-                                        btnSwitch.IsSelected = false;
+                                        // change; this is marshalled to the UI thread.
+                                        Application.RunOnMainThread(() => { btnSwitch.IsSelected = false; });
                                     }
                                     
                                 });
 
+                            }
+                            else
+                            {
+                                btnSwitch.IsSelected = false;
                             }
                         };
                         alert.Show ();
@@ -276,11 +278,15 @@ namespace Shared.SimpleControl.Phone
                                             new Tip { MaxWidth = 150, Text = Language.StringByID(R.MyInternationalizationString.CloseDoorLockNotificationsUnSuccessfully), Direction = AMPopTipDirection.Down, CloseTime = 2 }.Show(btnSwitch);
                                         });
                                         // Reverts to on after a rejected close; like the open
-                                        // path, it runs on the worker thread.
-                                        btnSwitch.IsSelected = true;
+                                        // path, it is marshalled to the UI thread.
+                                        Application.RunOnMainThread(() => { btnSwitch.IsSelected = true; });
                                     }
                                 });
 
+                            }
+                            else
+                            {
+                                btnSwitch.IsSelected = true;
                             }
                         };
                         alert.Show();
@@ -342,8 +348,8 @@ namespace Shared.SimpleControl.Phone
         private String requestWeb(String data)
         {
             WebClient webClient = new WebClient();
-            webClient.Headers.Remove("ContentType");
-            webClient.Headers.Add("ContentType", "application/json");
+            webClient.Headers.Remove("Content-Type");
+            webClient.Headers.Add("Content-Type", "application/json");
             byte[] test = webClient.UploadData(AppSettings.Get("DoorLockAlarmScene.PushApi", "https://developer.push-service.example/api/") + "AddPushMessage", "POST", Encoding.UTF8.GetBytes(data));
             if (test == null)
             {
