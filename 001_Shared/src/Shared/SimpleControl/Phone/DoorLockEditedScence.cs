@@ -56,12 +56,13 @@ namespace Shared.SimpleControl.Phone
                     // in a row, so one lost reply does not end the scan.
                     for (int i = 0; i < 19; i++)
                     {
-                        // An empty entry is appended on every pass, even when the reply is null.
-                        // The list therefore gains one slot per attempt, and index i always has an
+                        // An empty entry is appended when index i has none yet, even when the reply
+                        // is null. Existing slots are reused, and index i always has an
                         // entry for a reply to fill.
-                        door_lock.doorLockSceneTargetsList.Add(new DoorLockSceneTargets());
+                        if (door_lock.doorLockSceneTargetsList.Count <= i)
+                            door_lock.doorLockSceneTargetsList.Add(new DoorLockSceneTargets());
                         //01  01(场景01号) 01(添加模式) * 01（role角色） 00 00 00 00 00 00 00 00 00 00 00 00 
-                        byte[] bytes = Control.ControlBytesSendHasReturn(Command.ReadDoorLockSceneObj, door_lock.SubnetID, door_lock.DeviceID, new byte[] { door_lock.PhysicsLoopID, 1, (byte)door_lock.doorLockSceneTargetsMethod, (byte)door_lock.doorLockSceneTargetsUserID, 1 });
+                        byte[] bytes = Control.ControlBytesSendHasReturn(Command.ReadDoorLockSceneObj, door_lock.SubnetID, door_lock.DeviceID, new byte[] { door_lock.PhysicsLoopID, 1, (byte)door_lock.doorLockSceneTargetsMethod, (byte)door_lock.doorLockSceneTargetsUserID, (byte)i });
                         if (bytes == null)
                         {
                             failCount++;
@@ -82,8 +83,8 @@ namespace Shared.SimpleControl.Phone
                             dlst.TargetSunbetID = bytes[6];
                             dlst.TargetDeviceID = bytes[7];
                             dlst.TargetLoopID = bytes[8];
-                            dlst.Parameter3 = bytes[9];
-                            dlst.Parameter3 = bytes[10];
+                            dlst.Parameter1 = bytes[9];
+                            dlst.Parameter2 = bytes[10];
                             dlst.Parameter3 = bytes[11];
                         }
                         if (failCount >= 2)
@@ -260,7 +261,7 @@ namespace Shared.SimpleControl.Phone
                 {
                     //设置设备
                     Control.ControlBytesSend(Command.SetDoorLockSceneObj, door_lock.SubnetID, door_lock.DeviceID, new Byte[] { door_lock.PhysicsLoopID, 0x01, (byte)door_lock.doorLockSceneTargetsMethod,
-                        (byte)door_lock.doorLockSceneTargetsUserID, (byte)i, door_lock.doorLockSceneTargetsControlType, door_lock.doorLockSceneTargetSunbetID, door_lock.doorLockSceneTargetDeviceID, door_lock.doorLockSceneTargetLoopID, door_lock.doorLockSceneTargetsParameter1, door_lock.doorLockSceneTargetParameter2, door_lock.doorLockSceneParameter3 });
+                        (byte)door_lock.doorLockSceneTargetsUserID, (byte)i, targetList[i][5], targetList[i][6], targetList[i][7], targetList[i][8], targetList[i][9], targetList[i][10], targetList[i][11] });
                 }
             };
         }
@@ -280,8 +281,12 @@ namespace Shared.SimpleControl.Phone
                 {
                     foreach (string f in deviceFileList)
                     {
-                        dataList.Add(f);
-                        break;
+                        string[] fInfos = f.Split('_');
+                        if (bytes[6] + "_" + bytes[7] == fInfos[2] + "_" + fInfos[3] && (fInfos[1] == DeviceType.CurtainRoller.ToString() || fInfos[1] == DeviceType.CurtainTrietex.ToString() || bytes[8].ToString() == fInfos[4].TrimStart('0')))
+                        {
+                            dataList.Add(f);
+                            break;
+                        }
                     }
                 }
             }
@@ -349,7 +354,7 @@ namespace Shared.SimpleControl.Phone
                 {
                     if (currentBtn != null)
                     {
-                        if ((bool)currentBtn.Tag)
+                        if (currentBtn.Tag is bool && (bool)currentBtn.Tag)
                         {
                             btnRight.IsSelected = true;
                         }
@@ -371,8 +376,8 @@ namespace Shared.SimpleControl.Phone
                 if (targetList.Find((bytes) =>
                 {
                     if (device.Type == DeviceType.CurtainRoller || device.Type == DeviceType.CurtainTrietex)
-                        return bytes[3] + "_" + bytes[4] == strInfos[2] + "_" + strInfos[3];
-                    return bytes[3] + "_" + bytes[4] + "_" + bytes[5] == strInfos[2] + "_" + strInfos[3] + "_" + strInfos[4].TrimStart('0');
+                        return bytes[6] + "_" + bytes[7] == strInfos[2] + "_" + strInfos[3];
+                    return bytes[6] + "_" + bytes[7] + "_" + bytes[8] == strInfos[2] + "_" + strInfos[3] + "_" + strInfos[4].TrimStart('0');
                 }) != null)
                 {//已配置
                     btnRight.BackgroundColor = 0x99123456;
@@ -408,14 +413,14 @@ namespace Shared.SimpleControl.Phone
             {
                 tempBytes = targetList.Find((obj) =>
                 {
-                    return obj[3] + "_" + obj[4] == commonObj.SubnetID + "_" + commonObj.DeviceID;
+                    return obj[6] + "_" + obj[7] == commonObj.SubnetID + "_" + commonObj.DeviceID;
                 });
             }
             else
             {
                 tempBytes = targetList.Find((obj) =>
                 {
-                    return obj[3] + "_" + obj[4] + "_" + obj[5] == commonObj.SubnetID + "_" + commonObj.DeviceID + "_" + commonObj.LoopID;
+                    return obj[6] + "_" + obj[7] + "_" + obj[8] == commonObj.SubnetID + "_" + commonObj.DeviceID + "_" + commonObj.LoopID;
                 });
             }
             if (tempBytes == null)
@@ -604,7 +609,7 @@ namespace Shared.SimpleControl.Phone
                         currentBtn.IsSelected = true;
 
                         // Copies the saved frame into the lock's target fields and stores the
-                        // lock. The main save button sends those fields.
+                        // lock. The main save button sends each entry of targetList.
                         AddBytesInfo(door_lock, sendBytes);
                     };
                     #endregion
@@ -677,7 +682,7 @@ namespace Shared.SimpleControl.Phone
                         Height = Application.GetRealHeight(80),
                         X = seekBarBackgroud.Right,
                         Y = zero.Y,
-                        Text = (sendBytes[10] * 256 + sendBytes[11]) + "%",
+                        Text = sendBytes[9] + "%",
                         TextColor = 0xFF555555
                     };
                     if (isShowProgress)
@@ -1066,7 +1071,7 @@ namespace Shared.SimpleControl.Phone
                             X = Application.GetRealWidth(20),
                             Y = Application.GetRealHeight(80),
                             TextAlignment = TextAlignment.Left,
-                            Text = Language.StringByID(R.MyInternationalizationString.CurrentStatusProgress) + ":" + sendBytes[6] + "%"
+                            Text = Language.StringByID(R.MyInternationalizationString.CurrentStatusProgress) + ":" + sendBytes[9] + "%"
                         };
                         middleLayout.AddChidren(curtainbtnCurrentStatus);
                         //亮度
@@ -1117,7 +1122,7 @@ namespace Shared.SimpleControl.Phone
                             else
                             {
                                 curtainhorizontalSeekBar.Progress = sendBytes[9];
-                                curtainbtnCurrentStatus.Text = Language.StringByID(R.MyInternationalizationString.CurrentStatusProgress) + ":" + sendBytes[6] + "%";
+                                curtainbtnCurrentStatus.Text = Language.StringByID(R.MyInternationalizationString.CurrentStatusProgress) + ":" + sendBytes[9] + "%";
                             }
                         }
                         var cMaxBrightness = new Button
@@ -1224,8 +1229,8 @@ namespace Shared.SimpleControl.Phone
         #endregion
         #region 修改数据库状态状态
         /// <summary>
-        /// Writes the tapped device's subnet, device and loop into bytes 6–8, then asks the curtain
-        /// for its status. A null reply shows the offline alert on the main thread.
+        /// Writes the tapped device's subnet and device into bytes 6–7, then asks the curtain on its
+        /// loop for its status. A null reply shows the offline alert on the main thread.
         /// </summary>
         private void UpdataStatus(Byte[] sendBytes)
         {
@@ -1234,8 +1239,8 @@ namespace Shared.SimpleControl.Phone
                 return;
             sendBytes[6] = commonObj.SubnetID;
             sendBytes[7] = commonObj.DeviceID;
-            sendBytes[8] = commonObj.LoopID;
-            byte[] bytes = Control.ControlBytesSendHasReturn(Command.UpdataCurtainModelStutas, sendBytes[6], sendBytes[7], new Byte[] { sendBytes[8], 0x01 });
+            byte loopID = commonObj.LoopID;
+            byte[] bytes = Control.ControlBytesSendHasReturn(Command.UpdataCurtainModelStutas, sendBytes[6], sendBytes[7], new Byte[] { loopID, 0x01 });
             if (bytes == null)
             {
                 Application.RunOnMainThread(() =>
