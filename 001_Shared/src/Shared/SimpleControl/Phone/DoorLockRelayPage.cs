@@ -46,6 +46,7 @@ namespace Shared.SimpleControl.Phone
                         return;
 
                     curView.mLightDoorLock.CurrentStatus = status;
+                    if (curView.btnOpen != null && curView.btnClose != null)
                         curView.RefreshButtonStatus();
                 });
             }
