@@ -223,9 +223,8 @@ namespace Shared.SimpleControl.Phone
 
         private void RefreshButtonStatus()
         {
-            // This reads through curView, so it needs curView set; after the Back button clears
-            // it, this throws.
-            string status = curView.mDoorLock.CurrentStatus > 0 ? Language.StringByID(R.MyInternationalizationString.DoorlockOpen)
+            // This reads this page's own lock, so it works whether or not curView is set.
+            string status = mDoorLock.CurrentStatus > 0 ? Language.StringByID(R.MyInternationalizationString.DoorlockOpen)
                                 : Language.StringByID(R.MyInternationalizationString.DoorlockClosed);
 
             btnOpenText.Text = Language.StringByID(R.MyInternationalizationString.CurrentStatus) + ": " + status;
