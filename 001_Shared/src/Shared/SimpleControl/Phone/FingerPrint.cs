@@ -22,18 +22,19 @@ namespace Shared.SimpleControl.Phone
         public FingerPrint(DoorLock door_lock, int pageIndex = 0)
         {
             doorLock = door_lock;
-            // showUserFingerprint runs before pageIndex is assigned, so the first read and draw
-            // use page 0 whatever pageIndex was passed.
-            showUserFingerprint();
+            // pageIndex is assigned before showUserFingerprint runs, so the first read and draw
+            // use the page that was passed.
             this.pageIndex = pageIndex;
+            showUserFingerprint();
             BackgroundColor = SkinStyle.Current.MainColor;
         }
         /// <summary>
-        /// Reads the remarks for the current page from the lock and then runs action on the UI
-        /// thread; the loading spinner stays up until that point.
+        /// Reads the remarks for the current page from the lock and then, if that page is still
+        /// shown, runs action on the UI thread; the loading spinner stays up until that point.
         /// </summary>
         private void readHistory(Action action)
         {
+            int page = pageIndex;
             Task.Run(() =>
             {
                 Application.RunOnMainThread(new Action(() =>
@@ -45,7 +46,7 @@ namespace Shared.SimpleControl.Phone
                     // Pads the list with "Unknown" placeholders up to the end of this page so that
                     // later indexing by pageIndex * 10 + i never runs past the end; for example,
                     // page 2 needs at least 30 entries.
-                    for (int i = pageIndex * 10; i < pageIndex * 10 + 10; i++)
+                    for (int i = doorLock.fingerprintList.Count; i < page * 10 + 10; i++)
                     {
                         if (doorLock.fingerprintList.Count - 1 < i)
                         {
@@ -59,7 +60,7 @@ namespace Shared.SimpleControl.Phone
                     int invalidTimesTotal = 0;
                     // The slot number i is sent as the user number, so slot n in the list always
                     // matches user n on the lock.
-                    for (int i = pageIndex * 10; i < pageIndex * 10 + 10; i++)
+                    for (int i = page * 10; i < page * 10 + 10; i++)
                     {
                         var res = Control.ControlBytesSendHasReturn(Command.ReadDoorLockUseRemark, doorLock.SubnetID, doorLock.DeviceID, new byte[] { doorLock.PhysicsLoopID, 1, (byte)i });
                         if (res == null)
@@ -101,7 +102,10 @@ namespace Shared.SimpleControl.Phone
                     Application.RunOnMainThread(new Action(() =>
                     {
                         MainPage.Loading.Hide();
-                        action();
+                        if (page == pageIndex)
+                        {
+                            action();
+                        }
                     }));
                 }
             });
@@ -298,6 +302,7 @@ namespace Shared.SimpleControl.Phone
                     BackgroundColor = SkinStyle.Current.TitileView
                 });
             }
+            bodyView.PageIndex = pageIndex;
             bodyView.PageChange += (PageLayout s, int i) =>
             {
                 pageIndex = i;
@@ -315,9 +320,9 @@ namespace Shared.SimpleControl.Phone
                     showPage();
                 }
             };
-            // On first open, a list of under 10 entries means page 0 has not been filled, so it is
-            // read from the lock.
-            if (doorLock.fingerprintList.Count == 0 || doorLock.fingerprintList.Count < 10)
+            // On first open, a list that does not reach the end of the requested page means that
+            // page has not been filled, so it is read from the lock.
+            if (doorLock.fingerprintList.Count == 0 || doorLock.fingerprintList.Count < pageIndex * 10 + 10)
             {
                 readHistory(new Action(() =>
                 {
