@@ -326,7 +326,7 @@ namespace Shared.SimpleControl.Phone
                                         // Devices past that are dropped.
                                         if (sceneCount > 19)
                                         {
-                                            sceneCount = 19;
+                                            sceneCount = 20;
                                             break;
                                         }
                                         byte[] sendbytes = new byte[12];
