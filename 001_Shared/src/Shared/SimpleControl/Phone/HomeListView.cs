@@ -973,7 +973,7 @@ namespace Shared.SimpleControl.Phone
 
         /// <summary>
         /// Rebinds a home to a new gateway. On success the new gateway is stored as
-        /// UserConfig.GatewayMAC whatever home was edited, and the remote link is checked again.
+        /// UserConfig.GatewayMAC when the edited home is the current region, and the remote link is checked again.
         /// </summary>
         private void ChangeHomeMACByHomeId(string homeId, string macString)
         {
@@ -994,7 +994,10 @@ namespace Shared.SimpleControl.Phone
                         {
                             new Alert(Language.StringByID(MyInternationalizationString.Tip), Language.StringByID(MyInternationalizationString.AmendTheSuccess), Language.StringByID(MyInternationalizationString.Close)).Show();
 
-                            UserConfig.Instance.GatewayMAC = macString;
+                            if (homeId == UserConfig.Instance.CurrentRegion.Id)
+                            {
+                                UserConfig.Instance.GatewayMAC = macString;
+                            }
                             UserConfig.Instance.SaveUserConfig();
                             ShowHomeList();
                             // bSUCCESS is set inside a posted action. The finally block posts
