@@ -213,9 +213,11 @@ namespace Shared.SimpleControl.Phone
                         {
                             if (e)
                             {
-                                // The delete request runs synchronously inside the alert callback,
-                                // not on a worker thread.
+                                // The delete request runs on a worker thread started from the
+                                // alert callback.
                                 MainPage.Loading.Start(Language.StringByID(MyInternationalizationString.load));
+                                Task.Run(delegate
+                                {
                                 try
                                 {
                                     DeletedSubAccountObj reqObj = new DeletedSubAccountObj
@@ -254,6 +256,7 @@ namespace Shared.SimpleControl.Phone
                                         MainPage.Loading.Hide();
                                     });
                                 }
+                                });
                             }
                         }));
                     };
