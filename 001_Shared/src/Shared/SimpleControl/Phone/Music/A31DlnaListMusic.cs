@@ -244,10 +244,9 @@ namespace Shared.SimpleControl.Phone.Music
 								// children. The new page reuses this list object.
 								list.Clear ();
 								// The Browse reply carries DIDL-Lite as escaped text, so the
-								// entities are decoded first. Any '&' left after that is dropped
-								// so LoadXml does not fail on bare ampersands, and names that
-								// contain '&' lose it.
-								text=text.Replace ("&amp;", "&").Replace ("&lt;", "<").Replace ("&gt;", ">").Replace ("&quot;", "\"").Replace("<?xml version=\"1.0\" encoding=\"UTF-8\"?>","").Replace("&","");
+								// entities are decoded once, "&amp;" last, so that entities inside
+								// names and URLs stay valid XML and LoadXml gives them back.
+								text=text.Replace ("&lt;", "<").Replace ("&gt;", ">").Replace ("&quot;", "\"").Replace ("&amp;", "&").Replace("<?xml version=\"1.0\" encoding=\"UTF-8\"?>","");
 								// Cuts out just the DIDL-Lite element, leaving out the SOAP
 								// envelope around it.
 								int start=text.IndexOf("<DIDL-Lite"), end = text.IndexOf("</DIDL-Lite>") + "</DIDL-Lite>".Length;
