@@ -115,11 +115,21 @@ namespace Shared.SimpleControl.Phone.Music
         }
         void updateStatus()
         {
-            MyWebClient myWebClient = new MyWebClient();
-            try
+            Task.Run(() =>
             {
-                var bytes = myWebClient.DownloadData(new Uri("http://" + currentMusiceA31.IPAddress + "/httpapi.asp?command=getEqualizer"));
-                string result = Encoding.UTF8.GetString(bytes, 0, bytes.Length);
+                MyWebClient myWebClient = new MyWebClient();
+                try
+                {
+                    var bytes = myWebClient.DownloadData(new Uri("http://" + currentMusiceA31.IPAddress + "/httpapi.asp?command=getEqualizer"));
+                    return Encoding.UTF8.GetString(bytes, 0, bytes.Length);
+                }
+                catch
+                {
+                    return null;
+                }
+            }).ContinueWith(t => Application.RunOnMainThread(() =>
+            {
+                string result = t.Result;
                 if (result == "1")
                 {
                     classicalmodel.TextColor = 0xFFFE5E00; 
@@ -140,13 +150,7 @@ namespace Shared.SimpleControl.Phone.Music
                 {
                     closemodel.TextColor = 0xFFFE5E00;
                 }
-
-
-            }
-            catch
-            {
-
-            }
+            }));
         }
     }
 }
