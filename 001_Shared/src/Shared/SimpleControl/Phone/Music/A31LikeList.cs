@@ -492,7 +492,7 @@ namespace Shared.SimpleControl.Phone.Music
             // This outer XML carries the SOAP envelope; everything inside QueueContext is a second
             // XML document sent as escaped text, and each track's Metadata is a third document
             // escaped once more, hence &amp;lt; there.
-            sb.AppendLine("<? xml version = \"1.0\" encoding = \"utf-8\" ?> ");
+            sb.AppendLine("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
             sb.AppendLine("<s:Envelope s:encodingStyle=\"http://schemas.xmlsoap.org/soap/encoding/\" xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\">");
             sb.AppendLine("<s:Body>");
             sb.AppendLine("<u:CreateQueue xmlns:u=\"urn:schemas-wiimu-com:service:PlayQueue:1\">");
@@ -536,7 +536,7 @@ namespace Shared.SimpleControl.Phone.Music
                 // Track elements are numbered from 1 in window order, so the speaker's index lines
                 // up with j.
                 sb.AppendLine("&lt;Track" + j.ToString() + "&gt;");
-                sb.AppendLine("&lt;URL&gt;" + music.URL + "&lt;/URL&gt;");
+                sb.AppendLine("&lt;URL&gt;" + (music.URL ?? "").Replace("&", "&amp;amp;") + "&lt;/URL&gt;");
                 
                 sb.AppendLine("&lt;Metadata&gt;&amp;lt;?xml version=&amp;quot;1.0&amp;quot; encoding=&amp;quot;UTF-8&amp;quot;?&amp;gt;");
                 sb.AppendLine("&amp;lt;DIDL-Lite xmlns:dc=&amp;quot;http://purl.org/dc/elements/1.1/&amp;quot; xmlns:upnp=&amp;quot;urn:schemas-upnp-org:metadata-1-0/upnp/&amp;quot; xmlns:song=&amp;quot;www.wiimu.com/song/&amp;quot; xmlns=&amp;quot;urn:schemas-upnp-org:metadata-1-0/DIDL-Lite/&amp;quot;&amp;gt;");
@@ -550,11 +550,11 @@ namespace Shared.SimpleControl.Phone.Music
                 sb.AppendLine("&amp;lt;song:like&amp;gt;0&amp;lt;/song:like&amp;gt;");
                 sb.AppendLine("&amp;lt;song:singerid&amp;gt;0&amp;lt;/song:singerid&amp;gt;");
                 sb.AppendLine("&amp;lt;song:albumid&amp;gt;" + music.AlbumId + "&amp;lt;/song:albumid&amp;gt;");
-                sb.AppendLine("&amp;lt;res protocolInfo=&amp;quot;http-get:*:audio/mpeg:DLNA.ORG_PN=MP3;DLNA.ORG_OP=01;&amp;quot; duration=&amp;quot;0:0:0.0&amp;quot;&amp;gt;" + music.URL + "&amp;lt;/res&amp;gt;");
-                sb.AppendLine("&amp;lt;dc:title&amp;gt;" + music.Title + "&amp;lt;/dc:title&amp;gt;");
+                sb.AppendLine("&amp;lt;res protocolInfo=&amp;quot;http-get:*:audio/mpeg:DLNA.ORG_PN=MP3;DLNA.ORG_OP=01;&amp;quot; duration=&amp;quot;0:0:0.0&amp;quot;&amp;gt;" + escapeMetadata(music.URL) + "&amp;lt;/res&amp;gt;");
+                sb.AppendLine("&amp;lt;dc:title&amp;gt;" + escapeMetadata(music.Title) + "&amp;lt;/dc:title&amp;gt;");
                 sb.AppendLine("&amp;lt;dc:creator&amp;gt;DJ Sanny J&amp;lt;/dc:creator&amp;gt;");
-                sb.AppendLine("&amp;lt;upnp:artist&amp;gt;" + music.Artist + "&amp;lt;/upnp:artist&amp;gt;");
-                sb.AppendLine("&amp;lt;upnp:album&amp;gt;" + music.Album + "&amp;lt;/upnp:album&amp;gt;");
+                sb.AppendLine("&amp;lt;upnp:artist&amp;gt;" + escapeMetadata(music.Artist) + "&amp;lt;/upnp:artist&amp;gt;");
+                sb.AppendLine("&amp;lt;upnp:album&amp;gt;" + escapeMetadata(music.Album) + "&amp;lt;/upnp:album&amp;gt;");
                 sb.AppendLine("&amp;lt;upnp:albumArtURI&amp;gt;unknown&amp;lt;/upnp:albumArtURI&amp;gt;");
 
                 sb.AppendLine("&amp;lt;/item&amp;gt;");
@@ -565,7 +565,7 @@ namespace Shared.SimpleControl.Phone.Music
 
                 sb.AppendLine("&lt;Id&gt;" + music.ID + "&lt;/Id&gt;");
                 sb.AppendLine("&lt;Source&gt;STATION-NETWORK&lt;/Source&gt;");
-                sb.AppendLine("&lt;Key&gt;" + music.URL + "&lt;/Key&gt;");
+                sb.AppendLine("&lt;Key&gt;" + (music.URL ?? "").Replace("&", "&amp;amp;") + "&lt;/Key&gt;");
                 
                 sb.AppendLine("&lt;/Track" + j.ToString() + "&gt;");
             }
@@ -596,6 +596,18 @@ namespace Shared.SimpleControl.Phone.Music
 
             play(a31.IPAddress, a31.Port, sb1.ToString());
 
+        }
+
+        /// <summary>
+        /// Escapes text for the Metadata document, which sits inside two further escaped layers.
+        /// </summary>
+        private static string escapeMetadata(string text)
+        {
+            if (text == null)
+            {
+                return "";
+            }
+            return text.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("&", "&amp;amp;");
         }
 
         /// <summary>
@@ -693,7 +705,7 @@ namespace Shared.SimpleControl.Phone.Music
             sb.AppendLine("&amp;lt;song:singerid&amp;gt;0&amp;lt;/song:singerid&amp;gt;");
             sb.AppendLine("&amp;lt;song:albumid&amp;gt;0&amp;lt;/song:albumid&amp;gt;");
             sb.AppendLine("&amp;lt;res protocolInfo=&amp;quot;http-get:*:audio/mpeg:DLNA.ORG_PN=MP3;DLNA.ORG_OP=01;&amp;quot; duration=&amp;quot;1000&amp;quot;&amp;gt;" + URL + "&amp;lt;/res&amp;gt;");
-            sb.AppendLine("&amp;lt;dc:title&amp;gt;" + musicInfo.Title + "&amp;lt;/dc:title&amp;gt;");
+            sb.AppendLine("&amp;lt;dc:title&amp;gt;" + escapeMetadata(musicInfo.Title) + "&amp;lt;/dc:title&amp;gt;");
             sb.AppendLine("&amp;lt;upnp:artist&amp;gt;TuneIn&amp;lt;/upnp:artist&amp;gt;");
             sb.AppendLine("&amp;lt;upnp:album&amp;gt;&amp;lt;/upnp:album&amp;gt;");
             sb.AppendLine("&amp;lt;upnp:albumArtURI&amp;gt;" + musicInfo.Image + "&amp;lt;/upnp:albumArtURI&amp;gt;");
