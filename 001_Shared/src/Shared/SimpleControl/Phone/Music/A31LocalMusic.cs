@@ -233,11 +233,11 @@ namespace Shared.SimpleControl.Phone.Music
                                 Thread.Sleep(50);
                                 Application.RunOnMainThread(() =>
                                 {
-                                    // When leaving from this tab, two views below this page are
-                                    // removed instead of one.
-                                    Parent.RemoveAt(Parent.ChildrenCount - 3);
+                                    // Removes the view just below this page in the parent, then
+                                    // this page. Any open play page is replaced by a fresh one.
                                     Parent.RemoveAt(Parent.ChildrenCount - 2);
                                     RemoveFromParent();
+                                    MainPage.MainFrameLayout.RemoveViewByTag(nameof(A31PlayMusicPage));
                                     A31PlayMusicPage a31PlayMusicPage = new A31PlayMusicPage();
                                     MainPage.MainFrameLayout.AddChidren(a31PlayMusicPage);
                                     a31PlayMusicPage.Show(MusicInfo.MusicInfoList);
@@ -338,7 +338,7 @@ namespace Shared.SimpleControl.Phone.Music
                     RowLayout listMusicRows = new RowLayout { Height = Application.GetRealHeight(100), LineColor = SkinStyle.Current.MusicRowLayoutLineColor };
                     middle.AddChidren(listMusicRows);
                     // An empty album name is shown as "Unkown". The filter below compares against
-                    // the shown text.
+                    // the stored name.
                     Button btnmusicalbum = new Button { Height = Application.GetRealHeight(100), Text = album == "" ? "Unkown" : album, TextAlignment = TextAlignment.Center, X = Application.GetRealWidth(20) };
                     btnmusicalbum.TextColor = SkinStyle.Current.MusicTextColor;
                     listMusicRows.AddChidren(btnmusicalbum);
@@ -351,7 +351,7 @@ namespace Shared.SimpleControl.Phone.Music
                         List<MusicInfo> albummusiclist = new List<MusicInfo>();
                         for (int i = 0; i < MusicInfo.MusicInfoList.Count; i++)
                         {
-                            if (MusicInfo.MusicInfoList[i].Album == ((string)btnmusicalbum.Text).ToString())
+                            if (MusicInfo.MusicInfoList[i].Album == album)
                             {
                                 albummusiclist.Add(MusicInfo.MusicInfoList[i]);
                             }
@@ -482,13 +482,14 @@ namespace Shared.SimpleControl.Phone.Music
                     // from the current Wi-Fi address and port so the speaker can fetch the file.
                     music.URL = "http://" + new Shared.Net.NetWiFi().IpAddress + ":" + com.renveto.on.Server.Port + "/" + music.ID;
                 }
-                // The URL goes into XML text below, so XML special characters such as & have to be
-                // escaped first. The escaped value is also written back to the shared MusicInfo.
-                music.URL = System.Security.SecurityElement.Escape(music.URL);
+                // The URL is text of the playlist, itself text of the SOAP body, so XML special
+                // characters such as & are escaped twice (three times inside the Metadata). The
+                // escaped value is kept in a local copy.
+                string url = System.Security.SecurityElement.Escape(System.Security.SecurityElement.Escape(music.URL));
                 // Track elements are numbered from 1 in window order. The Id and song:id values
                 // use the index in the full list instead.
                 stringBuilder.AppendLine("&lt;Track" + i2 + "&gt;");
-                stringBuilder.AppendLine("&lt;URL&gt;" + music.URL + "&lt;/URL&gt;");
+                stringBuilder.AppendLine("&lt;URL&gt;" + url + "&lt;/URL&gt;");
                 stringBuilder.AppendLine("&lt;Metadata&gt;");
                 // The DIDL-Lite metadata sits one level deeper, as text inside the already-escaped
                 // playlist, so it is escaped twice, for example &amp;lt;.
@@ -502,18 +503,18 @@ namespace Shared.SimpleControl.Phone.Music
                 stringBuilder.AppendLine("&amp;lt;song:like&amp;gt;0&amp;lt;/song:like&amp;gt;");
                 stringBuilder.AppendLine("&amp;lt;song:singerid&amp;gt;0&amp;lt;/song:singerid&amp;gt;");
                 stringBuilder.AppendLine("&amp;lt;song:albumid&amp;gt;" + music.AlbumId + "&amp;lt;/song:albumid&amp;gt;");
-                stringBuilder.AppendLine("&amp;lt;res protocolInfo=&amp;quot;http-get:*:audio/mpeg:DLNA.ORG_PN=MP3;DLNA.ORG_OP=01;&amp;quot; duration=&amp;quot;" + music.Duration + "&amp;quot;&amp;gt;" + music.URL + "&amp;lt;/res&amp;gt;");
-                stringBuilder.AppendLine("&amp;lt;dc:title&amp;gt;" + music.Title + "&amp;lt;/dc:title&amp;gt;");
+                stringBuilder.AppendLine("&amp;lt;res protocolInfo=&amp;quot;http-get:*:audio/mpeg:DLNA.ORG_PN=MP3;DLNA.ORG_OP=01;&amp;quot; duration=&amp;quot;" + music.Duration + "&amp;quot;&amp;gt;" + System.Security.SecurityElement.Escape(url) + "&amp;lt;/res&amp;gt;");
+                stringBuilder.AppendLine("&amp;lt;dc:title&amp;gt;" + System.Security.SecurityElement.Escape(System.Security.SecurityElement.Escape(System.Security.SecurityElement.Escape(music.Title))) + "&amp;lt;/dc:title&amp;gt;");
                 stringBuilder.AppendLine("&amp;lt;dc:creator&amp;gt;DJ Sanny J&amp;lt;/dc:creator&amp;gt;");
-                stringBuilder.AppendLine("&amp;lt;upnp:artist&amp;gt;" + music.Artist + "&amp;lt;/upnp:artist&amp;gt;");
-                stringBuilder.AppendLine("&amp;lt;upnp:album&amp;gt;" + music.Album + "&amp;lt;/upnp:album&amp;gt;");
+                stringBuilder.AppendLine("&amp;lt;upnp:artist&amp;gt;" + System.Security.SecurityElement.Escape(System.Security.SecurityElement.Escape(System.Security.SecurityElement.Escape(music.Artist))) + "&amp;lt;/upnp:artist&amp;gt;");
+                stringBuilder.AppendLine("&amp;lt;upnp:album&amp;gt;" + System.Security.SecurityElement.Escape(System.Security.SecurityElement.Escape(System.Security.SecurityElement.Escape(music.Album))) + "&amp;lt;/upnp:album&amp;gt;");
                 stringBuilder.AppendLine("&amp;lt;upnp:albumArtURI&amp;gt;unknown&amp;lt;/upnp:albumArtURI&amp;gt;");
                 stringBuilder.AppendLine("&amp;lt;/item&amp;gt;");
                 stringBuilder.AppendLine("&amp;lt;/DIDL-Lite&amp;gt;");
                 stringBuilder.AppendLine("&lt;/Metadata&gt;");
                 stringBuilder.AppendLine("&lt;Id&gt;" + i + "&lt;/Id&gt;");
                 stringBuilder.AppendLine("&lt;Source&gt;iPhone5s_ttpod_Local&lt;/Source&gt;");
-                stringBuilder.AppendLine("&lt;Key&gt;" + music.URL + "&lt;/Key&gt;");
+                stringBuilder.AppendLine("&lt;Key&gt;" + url + "&lt;/Key&gt;");
                 stringBuilder.AppendLine("&lt;/Track" + i2 + "&gt;");
                 i2++;
             }
