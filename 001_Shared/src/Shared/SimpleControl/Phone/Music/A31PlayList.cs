@@ -229,6 +229,7 @@ namespace Shared.SimpleControl.Phone.Music
                     }
                     rowsong.RemoveFromParent();
                 };
+                rowsong.AddRightView(del);
             }
 
         }
