@@ -962,7 +962,10 @@ namespace Shared.SimpleControl.Phone.Music
                                         string imagePath = FileUtils.DownLoadImageFormBaidu(album, artist);
                                         if (imagePath != null)
                                         {
-                                            portrait.ImagePath = imagePath;
+                                            Application.RunOnMainThread(() =>
+                                            {
+                                                portrait.ImagePath = imagePath;
+                                            });
                                         }
                                     });
                                 }
