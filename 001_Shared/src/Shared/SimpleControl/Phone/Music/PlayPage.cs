@@ -592,8 +592,9 @@ namespace Shared.SimpleControl.Phone.Music
             horizontalSeekBarVol.ProgressChanged += delegate (View sender, int p)
               {
                   // Converts the slider position back to device volume. For example, position 49
-                  // sends VOL30. It fires on every progress change, including the change
-                  // readStatus makes each second.
+                  // sends VOL30. The volume is kept in the model, so the readStatus refresh shows
+                  // it instead of the last reported one.
+                  currentMusicModel.CurVol = (79 - p).ToString();
                   send("*Z1VOL" + (79 - p) );
               }
               ;
@@ -721,9 +722,9 @@ namespace Shared.SimpleControl.Phone.Music
                                    }
 
                                }else if(currentMusicModel.SourceID=="2") {
-                                   // For NAS, the lookup goes through NasSongList rather than
-                                   // LovePlayList.
-                                   KeyAndValue found = currentMusicModel.NasSongList.Find(like => like.number == currentMusicModel.curTypeNumber + currentMusicModel.curListNumber + currentMusicModel.curSongNumber);
+                                   // For NAS, the heart also shows whether the current song is in
+                                   // the favourites.
+                                   KeyAndValue found = currentMusicModel.LovePlayList.Find(like => like.number == currentMusicModel.curTypeNumber + currentMusicModel.curListNumber + currentMusicModel.curSongNumber);
                                    if (found == null)
                                    {
                                        like.IsSelected = false;
