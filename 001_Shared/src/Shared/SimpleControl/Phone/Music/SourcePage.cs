@@ -162,7 +162,7 @@ namespace Shared.SimpleControl.Phone.Music
             };
 
             // Reads the SD card lists off the UI thread, then builds one row per list on the main
-            // thread. Rows are appended to sdContentSD, which is not cleared first.
+            // thread. Old rows are removed from sdContentSD before the new ones are added.
             readSDList.MouseUpEventHandler += (object sender, MouseEventArgs e) =>
             {
                 readSDList.IsSelected = true;
@@ -178,6 +178,7 @@ namespace Shared.SimpleControl.Phone.Music
                         readSDList.IsSelected = false;
                         // The arrow is marked as expanded so that its next tap collapses the list.
                         nextSD.IsSelected=true;
+                        while (sdContentSD.ChildrenCount > 0) sdContentSD.RemoveAt(0);
                         for (int i = 0; i < musicModel.SDCardListList.Count; i++)
                         {
                             var rowLayout = new RowLayout()
@@ -243,6 +244,7 @@ namespace Shared.SimpleControl.Phone.Music
                 nextSD.IsSelected = !nextSD.IsSelected;
                 if (nextSD.IsSelected)
                 {
+                    while (sdContentSD.ChildrenCount > 0) sdContentSD.RemoveAt(0);
                     for (int i = 0; i < musicModel.SDCardListList.Count; i++)
                     {
                         var rowLayout = new RowLayout()
@@ -377,6 +379,7 @@ namespace Shared.SimpleControl.Phone.Music
                          MainPage.Loading.Hide();
                          readListNAS.IsSelected = false;
                          nextnas.IsSelected = true;
+                         while (sdContentNAS.ChildrenCount > 0) sdContentNAS.RemoveAt(0);
                          for (int i = 0; i < musicModel.NASListList.Count; i++)
                          {
                              var rowLayout = new RowLayout()
@@ -440,6 +443,7 @@ namespace Shared.SimpleControl.Phone.Music
                 nextnas.IsSelected = !nextnas.IsSelected;
                 if (nextnas.IsSelected)
                 {
+                    while (sdContentNAS.ChildrenCount > 0) sdContentNAS.RemoveAt(0);
                     for (int j = 0; j < musicModel.NASListList.Count; j++) 
                     {
                         var rowLayout = new RowLayout()
