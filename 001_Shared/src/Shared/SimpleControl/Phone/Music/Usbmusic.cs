@@ -102,11 +102,16 @@ namespace Shared.SimpleControl.Phone.Music
                 rowsong.AddChidren(usbmusic);
                 usbmusic.MouseUpEventHandler += (sender, e) =>//播放音乐
                 {
-                    // The request runs on the UI thread and blocks until the player answers or the
-                    // request throws.
-                    serarchSong(a31.IPAddress, usbmusic.Tag);
+                    // The request runs on a worker thread because it blocks until the player
+                    // answers or the request throws.
+                    var songTag = usbmusic.Tag;
+                    System.Threading.Tasks.Task.Run(() =>
+                    {
+                        serarchSong(a31.IPAddress, songTag);
+                    });
                     this.RemoveFromParent();
                     A31PlayMusicPage page = new A31PlayMusicPage();
+                    MainPage.MainFrameLayout.AddChidren(page);
                     page.Show(new List<MusicInfo>());
 
                 };
