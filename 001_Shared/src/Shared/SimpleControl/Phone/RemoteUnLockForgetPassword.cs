@@ -178,14 +178,14 @@ namespace Shared.SimpleControl.Phone
             btnOK.MouseUpEventHandler += (sender, e) =>
             {
                 
-                if (etPassword.Text == "" && etConfirmPasswrod.Text == "")
+                if (etConfirmPasswrod.Text == "" && txtRepeatPassword.Text == "")
                 {
                     Alert alert = new Alert(Language.StringByID(MyInternationalizationString.Tip), Language.StringByID(MyInternationalizationString.PleaseWriteTheCompleteContent), Language.StringByID(MyInternationalizationString.Close));
                     alert.Show();
                 }
                 else
                 {
-                    if (etPassword.Text.Trim().Length != 6)
+                    if (etConfirmPasswrod.Text.Trim().Length != 6)
                     {
                         Tip tip = new Tip()
                         {
@@ -198,14 +198,14 @@ namespace Shared.SimpleControl.Phone
                     }
                     else
                     {
-                        if (etPassword.Text.Trim() != etConfirmPasswrod.Text.Trim())
+                        if (etConfirmPasswrod.Text.Trim() != txtRepeatPassword.Text.Trim())
                         {
                             Alert alert = new Alert(Language.StringByID(MyInternationalizationString.Tip), Language.StringByID(MyInternationalizationString.RepeatPasswordsDidNotmatch), Language.StringByID(MyInternationalizationString.Close));
                             alert.Show();
                         }
                         else
                         {
-                            doorLock.AddDoorLockPassword(etPassword.Text.Trim());
+                            doorLock.AddDoorLockPassword(etConfirmPasswrod.Text.Trim());
                             FileUtils.SaveEquipmentMessage(doorLock, "");
                             Tip successTip = new Tip()
                             {
