@@ -95,6 +95,7 @@ namespace Shared.SimpleControl.Phone
                 TextAlignment = TextAlignment.Center,
                 Radius = (uint)Application.GetRealHeight(3),
                 BorderColor = (uint)Application.GetMinRealAverage(3),
+                SecureTextEntry = true,
                 UnSelectedImagePath = "Register/Register_Password_kuang.png",
                 
             };
@@ -119,6 +120,7 @@ namespace Shared.SimpleControl.Phone
                 Height = Application.GetRealHeight(85),
                 Gravity = Gravity.Bottom,
                 Y = btnOldPassword.Bottom,
+                SecureTextEntry = true,
                 UnSelectedImagePath = "Register/Register_Password_kuang.png",
                 TextAlignment = TextAlignment.Center,
                 Radius = (uint)Application.GetRealHeight(0)
@@ -144,6 +146,7 @@ namespace Shared.SimpleControl.Phone
                 Height = Application.GetRealHeight(85),
                 Gravity = Gravity.Bottom,
                 Y = etRepeatPassword.Bottom,
+                SecureTextEntry = true,
                 UnSelectedImagePath = "Register/Register_Password_kuang.png",
                 TextAlignment = TextAlignment.Center,
                 Radius = (uint)Application.GetRealHeight(0)
