@@ -265,10 +265,9 @@ namespace Shared.SimpleControl.Phone
                     }
                     else
                     {
-                        // When editing, a name already in this list is allowed, because the file
-                        // is the scene's own or one the list already tracks. Only a file outside
-                        // the list blocks the save.
-                        if (!sceneFileList.Contains(path) && FileUtils.Exists(path))
+                        // When editing, only the scene's own name is allowed. Any other name in
+                        // this list, or any existing file, blocks the save.
+                        if (path != sceneFilePath && (sceneFileList.Contains(path) || FileUtils.Exists(path)))
                         {
                             new Alert(Language.StringByID(R.MyInternationalizationString.Tip), Language.StringByID(R.MyInternationalizationString.HaveTheSame), Language.StringByID(R.MyInternationalizationString.Close)).Show();
                             return;
@@ -340,7 +339,7 @@ namespace Shared.SimpleControl.Phone
                     {
                         // The same duplicate rule as for global scenes, checked against this
                         // room's scene list.
-                        if (!room.SceneFilePathList.Contains(path) && FileUtils.Exists(path))
+                        if (path != sceneFilePath && (room.SceneFilePathList.Contains(path) || FileUtils.Exists(path)))
                         {
                             new Alert(Language.StringByID(R.MyInternationalizationString.Tip), Language.StringByID(R.MyInternationalizationString.HaveTheSame), Language.StringByID(R.MyInternationalizationString.Close)).Show();
                             return;
@@ -398,7 +397,6 @@ namespace Shared.SimpleControl.Phone
                     int sceneDeviceCount = tempScene.DeviceFilePathList.Count;
                     Int32 controlDeviceIndex = 0;
                     Int32 mSendCount = 0;
-                    Byte[] replyBytes = null;
                     // busScene picks the payload source: false reads each device file from
                     // DeviceFilePathList, true sends the raw entries in GlobalSceneDeviceList.
                     if (tempScene.busScene==false)
@@ -413,6 +411,7 @@ namespace Shared.SimpleControl.Phone
                             {
                                 try
                                 {//记录发送的条数，该条数会在业务结束时减少，一旦操作超时，界面将取消遮罩
+                                    Byte[] replyBytes = null;
                                     // The sends run on parallel threads, so the in-flight counter
                                     // is changed only under SendLocker.
                                     lock (SendLocker)
@@ -757,6 +756,7 @@ namespace Shared.SimpleControl.Phone
                             {
                                 try
                                 { 
+                                    Byte[] replyBytes = null;
                                     // obj1 selects the command and obj2..obj5 are sent as its four
                                     // payload bytes unchanged. Values not listed send nothing but
                                     // still decrement the counter.
