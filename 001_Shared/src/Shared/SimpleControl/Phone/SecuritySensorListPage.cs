@@ -66,15 +66,17 @@ namespace Shared.SimpleControl.Phone
                 curView = null;
             };
 
-            // The list fills the design height minus the 90-unit bar at the bottom of the page.
+            // The list fills the space between the header and the 90-unit bar at the bottom of the page.
             VerticalScrolViewLayout roomListView = new VerticalScrolViewLayout()
             {
-                Height = Application.GetRealHeight(Application.DesignHeight - 90),
+                Y = topFrameLayout.Bottom,
+                Height = Application.GetRealHeight(Application.DesignHeight - 90) - topFrameLayout.Bottom,
             };
             AddChidren(roomListView);
 
             FrameLayout bottomFrameLayout = new FrameLayout()
             {
+                Y = roomListView.Bottom,
                 Height = Application.GetRealHeight(90),
             };
             AddChidren(bottomFrameLayout);
