@@ -418,8 +418,8 @@ namespace Shared.SimpleControl.Phone
                                     byte[] rbytes = System.Text.Encoding.UTF8.GetBytes(json.ToString());
                                     var recData = Control.ControlBytesSendHasReturn(Command.SonosControl, SuperGateWay.ScenePage.SubnetID, SuperGateWay.ScenePage.DeviceID, rbytes);
                                     DateTime dtstart = DateTime.Now;
-                                    // Waits for up to 10 s for a reply with event.success true,
-                                    // then rebuilds the page whatever the outcome.
+                                    // Checks the reply once for event.success true, then
+                                    // rebuilds the page whatever the outcome.
                                     while ((DateTime.Now - dtstart).TotalSeconds < 10)
                                     {
                                         if (recData != null)
@@ -434,6 +434,7 @@ namespace Shared.SimpleControl.Phone
                                                 }
                                             }
                                         }
+                                        break;
                                     }
 
                                     // The page is rebuilt by adding a fresh SonosMusicPage while
@@ -860,9 +861,8 @@ namespace Shared.SimpleControl.Phone
 
                                                 // One SonosMusic is built per gateway object, and
                                                 // every function of that object appends its sid to
-                                                // the same instance. Later functions of that object
-                                                // therefore share one entry, even when their channel
-                                                // differs.
+                                                // the current instance. A function on a new channel
+                                                // starts a new entry.
                                                 SonosMusic tempsonosMusic = new SonosMusic();
                                                 foreach (var fun in functionList)
                                                 {
@@ -888,6 +888,8 @@ namespace Shared.SimpleControl.Phone
                                                         var CommonLoopID = subnetId.ToString() + "_" + deviceId.ToString() + "_" + chn.ToString();
                                                         if (SonosMusic.SonosMusicList.Find(c => c.CommonLoopID == CommonLoopID) == null)
                                                         {
+                                                            if (SonosMusic.SonosMusicList.Contains(tempsonosMusic))
+                                                                tempsonosMusic = new SonosMusic();
                                                             tempsonosMusic.SubnetID = subnetId;
                                                             tempsonosMusic.DeviceID = deviceId;
                                                             // Only the low byte of the 16-bit channel is kept,
