@@ -300,6 +300,8 @@ namespace Shared.SimpleControl.Phone
                     string[] s = str.Split('_');
                     if (s.Length == 4 && s[0] == "Equipment")
                     {
+                        try
+                        {
                         string jsonString = Encoding.UTF8.GetString(FileUtils.ReadFile(str));
                         // The file is parsed first as Common only to read obj1 and skip empty
                         // content. Files that parse to null are skipped without a row.
@@ -592,10 +594,15 @@ namespace Shared.SimpleControl.Phone
                                 }, rowView);
                             }
                         }
+                        }
+                        catch (Exception ex)
+                        {
+                            Utlis.WriteLine(ex.ToString());
+                        }
 
                     }
-                    // This hides the loading indicator after a normal rebuild. If an exception is
-                    // thrown, it is only logged and this line is not reached.
+                    // This hides the loading indicator after a normal rebuild. If reading the file
+                    // list throws, it is only logged and this line is not reached.
                     Application.RunOnMainThread(() =>
                     {
                         MainPage.Loading.Hide();
