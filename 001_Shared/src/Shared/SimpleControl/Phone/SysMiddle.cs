@@ -116,6 +116,8 @@ namespace Shared.SimpleControl.Phone
                                 };
                             };
 
+                            rowLayout.AddRightView(buttonDel);
+
                             // The container grows by one row per visible device, and Tag keeps the
                             // same running total, e.g. 3 rows give 3 × GetRealHeight(93).
                             f.Height += Application.GetRealHeight(93);
