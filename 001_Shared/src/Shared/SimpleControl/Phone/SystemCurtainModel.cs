@@ -310,11 +310,14 @@ namespace Shared.SimpleControl.Phone
                         return;
                     }
 
+                    int sendTime = runTime;
+                    Task.Run(() =>
+                    {
                     if (curtainModel.MixType == DeviceType.RCU)
                     {
                         // The run time goes out as a big-endian 16-bit value. For example, 300
                         // becomes the bytes 1 and 44.
-                        Control.ControlBytesSendHasReturn(Command.UpdataCurtainModelRunTime, curtainModel.SubnetID, curtainModel.DeviceID, new byte[] { curtainModel.LoopID, (byte)(runTime / 256), (byte)(runTime % 256) });
+                        Control.ControlBytesSendHasReturn(Command.UpdataCurtainModelRunTime, curtainModel.SubnetID, curtainModel.DeviceID, new byte[] { curtainModel.LoopID, (byte)(sendTime / 256), (byte)(sendTime % 256) });
                     }
                     else
                     {
@@ -323,7 +326,7 @@ namespace Shared.SimpleControl.Phone
                             // This branch sets the run time on two loops, LoopID*2 and then
                             // LoopID*2-1. For example, LoopID 3 writes loop 6 and then loop 5. If
                             // either write gets no reply, the loop stops and shows a failure.
-                            if (Control.ControlBytesSendHasReturn(Command.UpdataCurtainModelRunTime, curtainModel.SubnetID, curtainModel.DeviceID, new byte[] { (byte)(curtainModel.LoopID * 2 - i), (byte)(runTime / 256), (byte)(runTime % 256) }) == null)
+                            if (Control.ControlBytesSendHasReturn(Command.UpdataCurtainModelRunTime, curtainModel.SubnetID, curtainModel.DeviceID, new byte[] { (byte)(curtainModel.LoopID * 2 - i), (byte)(sendTime / 256), (byte)(sendTime % 256) }) == null)
                             {
                                 Application.RunOnMainThread(() =>
                                 {
@@ -335,11 +338,15 @@ namespace Shared.SimpleControl.Phone
                             // acknowledged, so a half-applied change is never written to the file.
                             if (i == 1)
                             {
-                                curtainModel.RunTime = runTime;
-                                FileUtils.SaveEquipmentMessage(curtainModel, curtainModel.LoopID.ToString());
+                                Application.RunOnMainThread(() =>
+                                {
+                                    curtainModel.RunTime = sendTime;
+                                    FileUtils.SaveEquipmentMessage(curtainModel, curtainModel.LoopID.ToString());
+                                });
                             }
                         }
                     }
+                    });
                 }
                 else changeTime = etMaxout.Foucs = true;
 
