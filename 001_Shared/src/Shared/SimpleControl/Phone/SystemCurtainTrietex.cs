@@ -122,21 +122,21 @@ namespace Shared.SimpleControl.Phone
                 btnOpenCurtain.IsSelected = true;
                 btnStopCurtain.IsSelected = false;
                 btnCloseCurtain.IsSelected = false;
-                UpdataStatus(curtainTrietex, 1);
+                System.Threading.Tasks.Task.Run(() => UpdataStatus(curtainTrietex, 1));
             };
             btnStopCurtain.MouseUpEventHandler += delegate
             {
                 btnStopCurtain.IsSelected = true;
                 btnCloseCurtain.IsSelected = false;
                 btnOpenCurtain.IsSelected = false;
-                UpdataStatus(curtainTrietex, 0);
+                System.Threading.Tasks.Task.Run(() => UpdataStatus(curtainTrietex, 0));
             };
             btnCloseCurtain.MouseUpEventHandler += delegate
             {
                 btnCloseCurtain.IsSelected = true;
                 btnStopCurtain.IsSelected = false;
                 btnOpenCurtain.IsSelected = false;
-                UpdataStatus(curtainTrietex, 2);
+                System.Threading.Tasks.Task.Run(() => UpdataStatus(curtainTrietex, 2));
             };
 
             // The initial highlight comes from the saved status. A status that is not Open, Close
@@ -171,8 +171,11 @@ namespace Shared.SimpleControl.Phone
             {
                 // Status is stored and saved only after the device confirms. On failure the button
                 // selection changed by the caller is not rolled back.
-                curtainTrietex.Status = (CurtainStatus)status;
-                FileUtils.SaveEquipmentMessage(curtainTrietex, curtainTrietex.LoopID.ToString());
+                Application.RunOnMainThread(() =>
+                {
+                    curtainTrietex.Status = (CurtainStatus)status;
+                    FileUtils.SaveEquipmentMessage(curtainTrietex, curtainTrietex.LoopID.ToString());
+                });
             }
         }
     }
