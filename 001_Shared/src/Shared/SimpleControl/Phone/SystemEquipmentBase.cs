@@ -344,6 +344,7 @@ namespace Shared.SimpleControl.Phone
             // If any record is cached, no request is sent.
             if (loadList.Count != 0)
             {
+                CommonPage.LocalPhoneFindDevice = false;
                 return;
             }
            
@@ -353,6 +354,7 @@ namespace Shared.SimpleControl.Phone
             // A BigClass of 0xFE skips probing entirely.
             if (bigclass == 0xFE)
             {
+                CommonPage.LocalPhoneFindDevice = false;
                 return;
             }
             int contNo = 0;
@@ -603,7 +605,10 @@ namespace Shared.SimpleControl.Phone
                                  
                                 byte[] res = Control.ControlBytesSendHasReturn(Command.ReadDeviceLoopInfo, wpButtonKey.SubnetID, wpButtonKey.DeviceID, new byte[] { wpButtonKey.BigClass, wpButtonKey.MinClass, wpButtonKey.LoopID });
                                     // Mode is taken from byte 23 of the reply.
-                                    wpButtonKey.Mode = res[23];
+                                    if (res != null)
+                                    {
+                                        wpButtonKey.Mode = res[23];
+                                    }
                                     Shared.Application.RunOnMainThread(() => {
                                         MainPage.Loading.Hide();
                                         SystemPanel systemPanel = new SystemPanel();
