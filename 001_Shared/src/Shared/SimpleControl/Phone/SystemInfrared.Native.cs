@@ -2259,10 +2259,8 @@ namespace Shared.SimpleControl.Phone {
 
                                                 infraredName = btnBrandData_Tag.ToString().Split('_')[nameNum] + "  " + (infraredDataIndex + 1);
                                                 modelData = btnBrandData_Tag.ToString();
-                                                // Labels use the dialog's original row index i, not
-                                                // the current infraredDataIndex.
-                                                if (modelData.Split(',')[(i + 1)].Contains("%")) {
-                                                    infraredName = modelData.Split(',')[(i + 1)].Replace('%', ';').Trim();
+                                                if (modelData.Split(',')[(infraredDataIndex + 1)].Contains("%")) {
+                                                    infraredName = modelData.Split(',')[(infraredDataIndex + 1)].Replace('%', ';').Trim();
                                                 }
 
                                                 btnInfraredName_Dialog.Text = infraredName;
@@ -2283,6 +2281,7 @@ namespace Shared.SimpleControl.Phone {
                                         return;
                                     }
                                     Task.Run(() => {
+                                        try {
                                         Application.RunOnMainThread(() => {
                                             MainPage.Loading.Start();
                                         });
@@ -2328,14 +2327,20 @@ namespace Shared.SimpleControl.Phone {
 
                                             infraredName = btnBrandData_Tag.ToString().Split('_')[nameNum] + "  " + (infraredDataIndex + 1);
                                             modelData = btnBrandData_Tag.ToString();
-                                            if (modelData.Split(',')[(i + 1)].Contains("%")) {
-                                                infraredName = modelData.Split(',')[(i + 1)].Replace('%', ';').Trim();
+                                            if (modelData.Split(',')[(infraredDataIndex + 1)].Contains("%")) {
+                                                infraredName = modelData.Split(',')[(infraredDataIndex + 1)].Replace('%', ';').Trim();
                                             }
 
                                             btnInfraredName_Dialog.Text = infraredName;
                                             MainPage.Loading.Hide();
                                         });
-
+                                        } catch (Exception ex) {
+                                            Utlis.WriteLine(ex.Message);
+                                        } finally {
+                                            Application.RunOnMainThread(() => {
+                                                MainPage.Loading.Hide();
+                                            });
+                                        }
                                     });
                                 };
                                 btnAutoTest.MouseUpEventHandler += (sender, e) => {
@@ -2347,6 +2352,7 @@ namespace Shared.SimpleControl.Phone {
                                         btnAutoTest.TextColor = SkinStyle.Current.SelectedColor;
                                         btnAutoTest.BorderColor = SkinStyle.Current.SelectedColor;
                                         Task.Run(() => {
+                                            try {
                                             while (btnAutoTest.IsSelected) {
                                                 Application.RunOnMainThread(() => {
                                                     MainPage.Loading.Start();
@@ -2415,6 +2421,13 @@ namespace Shared.SimpleControl.Phone {
                                                 // Waits the chosen interval between candidates so
                                                 // the user can watch the appliance.
                                                 Thread.Sleep(textTime * 1000);
+                                            }
+                                            } catch (Exception ex) {
+                                                Utlis.WriteLine(ex.Message);
+                                            } finally {
+                                                Application.RunOnMainThread(() => {
+                                                    MainPage.Loading.Hide();
+                                                });
                                             }
                                         });
                                     } else {
