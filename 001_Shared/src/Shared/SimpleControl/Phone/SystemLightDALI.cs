@@ -25,9 +25,9 @@ namespace Shared.SimpleControl.Phone
             {
                 try
                 {
-                    // The reply is kept for the whole page. The save handler later writes the
-                    // limits into bytes 23 and 24 and sends the whole buffer back, so every field
-                    // the app does not edit goes back to the device as it was read.
+                    // The reply is kept for the whole page. The save handler reads it again when
+                    // it can, writes the limits into bytes 23 and 24 and sends the whole buffer
+                    // back, so every field the app does not edit goes back to the device as read.
                     var lightDimmingBytes = Control.ControlBytesSendHasReturn(Command.ReadDeviceLoopInfo, lightDimming.SubnetID, lightDimming.DeviceID, new byte[] { lightDimming.BigClass, lightDimming.MinClass, lightDimming.LoopID });
                     // If the first read returns null, one more read is made. When that read also
                     // returns null, indexing it throws, the catch swallows the exception, and no
@@ -254,14 +254,22 @@ namespace Shared.SimpleControl.Phone
                                 try
                                 {
                                     // After the byte cast, the < 0 checks can never be true.
-                                    // Out-of-range or inverted limits only raise an alert. The
-                                    // bytes are still written and sent below.
+                                    // Out-of-range or inverted limits raise an alert, and nothing
+                                    // is written or sent.
                                     if (lightDimming.MaxLevel < lightDimming.Minimum || lightDimming.MaxLevel > 100 || lightDimming.MaxLevel < 0 || lightDimming.Minimum > 100 || lightDimming.Minimum < 0)
                                     {
-                                        Task.Run(() =>
+                                        Application.RunOnMainThread(() =>
                                         {
                                             new Alert(Language.StringByID(MyInternationalizationString.Tip), Language.StringByID(MyInternationalizationString.PleaseEnterTheCorrectData), Language.StringByID(MyInternationalizationString.Close)).Show();
                                         });
+                                        return;
+                                    }
+                                    // The loop info is read again so fields changed since the page
+                                    // opened, such as the name, are not overwritten.
+                                    var reData = Control.ControlBytesSendHasReturn(Command.ReadDeviceLoopInfo, lightDimming.SubnetID, lightDimming.DeviceID, new byte[] { lightDimming.BigClass, lightDimming.MinClass, lightDimming.LoopID });
+                                    if (reData != null)
+                                    {
+                                        lightDimmingBytes = reData;
                                     }
                                     // Byte 23 holds the minimum output and byte 24 the maximum, as
                                     // offsets in the reply from ReadDeviceLoopInfo.
@@ -270,13 +278,13 @@ namespace Shared.SimpleControl.Phone
                                 }
                                 catch
                                 {
-                                    Task.Run(() =>
+                                    Application.RunOnMainThread(() =>
                                     {
                                         new Alert(Language.StringByID(MyInternationalizationString.Tip), Language.StringByID(MyInternationalizationString.PleaseEnterTheCorrectData), Language.StringByID(MyInternationalizationString.Close)).Show();
                                     });
                                 }
-                                // This send runs even when the range check failed or the catch
-                                // ran. The device gets whatever values were placed in the buffer.
+                                // This send runs even when the catch ran. The device gets
+                                // whatever values were placed in the buffer.
                                 var send = Control.ControlBytesSendHasReturn(Command.SetDeviceLoopInfo, lightDimming.SubnetID, lightDimming.DeviceID, lightDimmingBytes);
                                 if (send == null)
                                 {
@@ -414,10 +422,10 @@ namespace Shared.SimpleControl.Phone
 
                         horizontalSeekBar.MouseUpEventHandler += (s, e) =>
                         {
-                            // The slider sends the level but never writes CurrentBrightness or
-                            // saves it. The switch handler therefore still sees the level from
-                            // before any slider movement.
+                            // The slider sends the level and writes CurrentBrightness without
+                            // saving it, so the switch handler sees the slider's level.
                             Control.ControlBytesSend(Command.SetSingleLight, lightDimming.SubnetID, lightDimming.DeviceID, new byte[] { lightDimming.LoopID, (byte)horizontalSeekBar.Progress, lightDimming.DelayTimeHeight, lightDimming.DelayTimeLow }, SendCount.Three);
+                            lightDimming.CurrentBrightness = (byte)horizontalSeekBar.Progress;
                             if (horizontalSeekBar.Progress == 0)
                             {
                                 btnSwitch.IsSelected = false;
