@@ -57,6 +57,10 @@ namespace Shared.SimpleControl.Phone
                         lightDimmingBytes[0] = lightDimming.BigClass;
                         lightDimmingBytes[1] = lightDimming.MinClass;
                         lightDimmingBytes[2] = lightDimming.LoopID;
+                        Application.RunOnMainThread(() =>
+                        {
+                            new Alert(Language.StringByID(MyInternationalizationString.Tip), Language.StringByID(MyInternationalizationString.TipEquipmentNotOnline), Language.StringByID(MyInternationalizationString.Close)).Show();
+                        });
                     }
                     else
                     {
@@ -269,9 +273,9 @@ namespace Shared.SimpleControl.Phone
                                 //最大输出
                                 if (int.TryParse(etMaxout.Text.Trim(), out maxout))
                                 {
-                                    // The byte cast keeps only the low 8 bits before the range
-                                    // check below runs. For example, 300 becomes 44 and -1 becomes
-                                    // 255, so the check sees the cast value, not the typed one.
+                                    // The byte cast keeps only the low 8 bits. For example, 300
+                                    // becomes 44 and -1 becomes 255, so the check below also tests
+                                    // the typed value.
                                     lightDimming.MaxLevel = (byte)maxout;
                                 }
                                 //最小输出
@@ -288,9 +292,9 @@ namespace Shared.SimpleControl.Phone
                                         // Accepts the values only when the maximum is at least the
                                         // minimum and both are at most 100. For example, max 80
                                         // and min 20 pass, and max 20 with min 80 shows the alert.
-                                        if (lightDimming.MaxLevel < lightDimming.Minimum || lightDimming.MaxLevel > 100 || lightDimming.MaxLevel < 0 || lightDimming.Minimum > 100 || lightDimming.Minimum < 0)
+                                        if (lightDimming.MaxLevel < lightDimming.Minimum || lightDimming.MaxLevel > 100 || lightDimming.MaxLevel < 0 || lightDimming.Minimum > 100 || lightDimming.Minimum < 0 || maxout > 100 || maxout < 0 || minout > 100 || minout < 0)
                                         {
-                                            Task.Run(() =>
+                                            Application.RunOnMainThread(() =>
                                             {
                                                 new Alert(Language.StringByID(MyInternationalizationString.Tip), Language.StringByID(MyInternationalizationString.PleaseEnterTheCorrectData), Language.StringByID(MyInternationalizationString.Close)).Show();
                                             });
@@ -307,7 +311,7 @@ namespace Shared.SimpleControl.Phone
                                     }
                                     catch
                                     {
-                                        Task.Run(() =>
+                                        Application.RunOnMainThread(() =>
                                         {
                                             new Alert(Language.StringByID(MyInternationalizationString.Tip), Language.StringByID(MyInternationalizationString.PleaseEnterTheCorrectData), Language.StringByID(MyInternationalizationString.Close)).Show();
                                         });
