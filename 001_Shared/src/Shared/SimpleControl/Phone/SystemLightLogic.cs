@@ -159,6 +159,24 @@ namespace Shared.SimpleControl.Phone
                     middle.AddChidren(colorPicker);
                     // MinValue lets the first change always pass the time check.
                     DateTime colorChangeTime = DateTime.MinValue;
+                    // A change that arrives inside the 50 ms window is kept in the buffer and sent
+                    // once the window has passed, so the last position of a drag reaches the device.
+                    bool trailingSendPending = false;
+                    Action scheduleTrailingSend = () =>
+                    {
+                        if (trailingSendPending)
+                            return;
+                        trailingSendPending = true;
+                        Task.Run(async () =>
+                        {
+                            await Task.Delay(50);
+                            Application.RunOnMainThread(() =>
+                            {
+                                trailingSendPending = false;
+                                Control.ControlBytesSend(Command.SetLogicLoopColor, lightLogic.SubnetID, lightLogic.DeviceID, lightLigicBytes);
+                            });
+                        });
+                    };
 
                     // Bytes 6, 7 and 8 of the reply are red, green and blue, with alpha forced to
                     // opaque; 0x12, 0x34, 0x56 give 0xFF123456.
@@ -201,9 +219,20 @@ namespace Shared.SimpleControl.Phone
                     colorPicker.ColorChaged += (sender, e) =>
                     {
                         // colorChangeTime is shared by the picker, the slider and the switch, so
-                        // any event within 50 ms of the last send from any of them is dropped,
-                        // including the final position of a fast drag.
-                        if ((DateTime.Now - colorChangeTime).TotalMilliseconds > 50)
+                        // any event within 50 ms of the last send from any of them is sent later
+                        // by the trailing send instead of at once.
+                        if ((DateTime.Now - colorChangeTime).TotalMilliseconds <= 50)
+                        {
+                            lightLigicBytes[6] = e[0];
+                            lightLigicBytes[7] = e[1];
+                            lightLigicBytes[8] = e[2];
+                            btnColorSwitch.BackgroundColor = (uint)(0xff000000 + lightLigicBytes[6] * 256 * 256 + lightLigicBytes[7] * 256 + lightLigicBytes[8]);
+                            lightLogic.RStatus = e[0];
+                            lightLogic.GStatus = e[1];
+                            lightLogic.BStatus = e[2];
+                            scheduleTrailingSend();
+                        }
+                        else
                         {
                             lightLigicBytes[6] = e[0];
                             lightLigicBytes[7] = e[1];
@@ -222,7 +251,17 @@ namespace Shared.SimpleControl.Phone
                     };
                     seekBarLighting.ProgressChanged += (sender, percent) =>
                     {
-                        if ((DateTime.Now - colorChangeTime).TotalMilliseconds > 50)
+                        if ((DateTime.Now - colorChangeTime).TotalMilliseconds <= 50)
+                        {
+                            if ((byte)percent != lightLigicBytes[1])
+                            {
+                                lightLigicBytes[1] = (byte)percent;
+                                btnLightingText.Text = percent.ToString() + "%";
+                                lightLogic.LastOpenBrightness = (byte)percent;
+                                scheduleTrailingSend();
+                            }
+                        }
+                        else
                         {
                             lightLigicBytes[1] = (byte)percent;
                             Control.ControlBytesSend(Command.SetLogicLoopColor, lightLogic.SubnetID, lightLogic.DeviceID, lightLigicBytes);
