@@ -279,10 +279,16 @@ namespace Shared.SimpleControl.Phone
                 // handler.
                 FileUtils.SaveEquipmentMessage(lightMixDimming, lightMixDimming.LoopID.ToString());
 
-                // Convert.ToByte throws on the UI thread for text that is not a number from 0 to
-                // 255, before the range check below runs.
-                byte MaxoutByte = Convert.ToByte(etMaxout.Text.Trim());
-                byte MinoutByte = Convert.ToByte(etMinout.Text.Trim());
+                // Text that is not a number from 0 to 255 shows the correct-data hint before the
+                // range check below runs.
+                byte MaxoutByte = 0;
+                byte MinoutByte = 0;
+                if (!byte.TryParse(etMaxout.Text.Trim(), out MaxoutByte) || !byte.TryParse(etMinout.Text.Trim(), out MinoutByte))
+                {
+                    new Alert(Language.StringByID(MyInternationalizationString.Tip),
+                              Language.StringByID(MyInternationalizationString.PleaseEnterTheCorrectData), Language.StringByID(MyInternationalizationString.Close)).Show();
+                    return;
+                }
                 // When min and max are unchanged nothing is sent to the device and success is
                 // reported right away.
                 if (lightMixDimming.MaxLevel == MaxoutByte && lightMixDimming.Minimum == MinoutByte)
@@ -306,15 +312,27 @@ namespace Shared.SimpleControl.Phone
                     }
                     catch
                     {
-                        Task.Run(() =>
+                        Application.RunOnMainThread(() =>
                                  {
                                      new Alert(Language.StringByID(MyInternationalizationString.Tip),
                                                Language.StringByID(MyInternationalizationString.PleaseEnterTheCorrectData), Language.StringByID(MyInternationalizationString.Close)).Show();
                                  });
                         return;
                     }
-                    // Writes the whole loop-info buffer back, so the other fields come from the
-                    // last read, or are zeros if the read failed.
+                    // Reads the loop info again and writes the whole buffer back, so the other
+                    // fields come from this read; nothing is written if the read fails.
+                    byte[] readResult = Control.ControlBytesSendHasReturn(Command.ReadDeviceLoopInfo, lightMixDimming.SubnetID, lightMixDimming.DeviceID, new[] { lightMixDimming.BigClass, lightMixDimming.MinClass, lightMixDimming.PhysicsLoopID });
+                    if (readResult == null)
+                    {
+                        Application.RunOnMainThread(() =>
+                                                    new Alert(Language.StringByID(MyInternationalizationString.Tip), 
+                                                    Language.StringByID(MyInternationalizationString.ModifythefailurePleasechecktheequipmentisonline),
+                                                     Language.StringByID(MyInternationalizationString.Close)).Show());
+                        return;
+                    }
+                    lightDimmingBytes = readResult;
+                    lightDimmingBytes[23] = MinoutByte;
+                    lightDimmingBytes[24] = MaxoutByte;
                     byte[] localResult = Control.ControlBytesSendHasReturn(Command.SetDeviceLoopInfo, lightMixDimming.SubnetID, lightMixDimming.DeviceID, lightDimmingBytes);
                     if (localResult == null)
                     {
@@ -416,7 +434,7 @@ namespace Shared.SimpleControl.Phone
             MianSeekBarView.AddChidren(btnMaxBrightness);
 
             // Holds the level most recently sent by the switch button; the handler below sets it
-            // again from CurrentBrightness before each send.
+            // again from the switch state before each send.
             byte switchLighting = 0;
             if (lightMixDimming.CurrentBrightness > 0)
             {
@@ -432,9 +450,9 @@ namespace Shared.SimpleControl.Phone
             }
             btnSwitch.MouseUpEventHandler += (sender, e) =>
             {
-                // Any brightness above zero counts as on, so pressing turns it off (0); otherwise
-                // the light goes to full (100).
-                if (lightMixDimming.CurrentBrightness > 0)
+                // When the switch shows on, pressing turns it off (0); otherwise the light goes
+                // to full (100).
+                if (btnSwitch.IsSelected)
                 {
                     switchLighting = 0;
                     btnMaxBrightness.Text = switchLighting.ToString() + "%";
