@@ -330,14 +330,13 @@ namespace Shared.SimpleControl.Phone
                             }
                         }
                     }
-                    // Runs once per listed file, not once after the loop, so the loading indicator
-                    // is hidden only when at least one file passed the filter.
-                    Application.RunOnMainThread(() =>
-                    {
-                        MainPage.Loading.Hide();
-                    });
                 }
-
+                // Runs once after the loop, so the loading indicator is hidden even when no file
+                // passed the filter.
+                Application.RunOnMainThread(() =>
+                {
+                    MainPage.Loading.Hide();
+                });
             }
             catch (Exception ex)
             {
@@ -606,10 +605,9 @@ namespace Shared.SimpleControl.Phone
                     alert.Show();
                     return;
                 }
-                // Convert.ToInt32 throws on text that is not a number, such as a stray sign or a
-                // value too large for int. This runs outside the try below, so the handler ends
-                // without an alert.
-                int subnetId = Convert.ToInt32(etSubnetIDName.Text.Trim());
+                // Text that is not a number, or too large for int, leaves subnetId at 0 and is
+                // rejected below with an alert.
+                int.TryParse(etSubnetIDName.Text.Trim(), out int subnetId);
                 // Subnet must be 1 to 254; 0 and 255 are rejected.
                 if (subnetId <= 0 || subnetId >= 255)
                 {
@@ -623,7 +621,10 @@ namespace Shared.SimpleControl.Phone
                     alert.Show();
                     return;
                 }
-                int deviceId = Convert.ToInt32(etDeviceIDName.Text.Trim());
+                if (!int.TryParse(etDeviceIDName.Text.Trim(), out int deviceId))
+                {
+                    deviceId = -1;
+                }
                 // Device ID may be 0 to 254; only 255 and above, or negatives, are rejected.
                 if (deviceId < 0 || deviceId >= 255)
                 {
