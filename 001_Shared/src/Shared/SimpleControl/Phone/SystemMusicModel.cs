@@ -442,9 +442,10 @@ namespace Shared.SimpleControl.Phone
                     {
                         Application.RunOnMainThread(() =>
                         {
-                            // Rebuilds the page by adding a fresh set of views to this same
-                            // layout.
-                            ShowMusicModel(musicModel);
+                            // Rebuilds the page by clearing this layout and adding a fresh set
+                            // of views from the model just read.
+                            RemoveAll();
+                            ShowMusicModel(means);
                             MainPage.Loading.Hide();
                         });
                     }
