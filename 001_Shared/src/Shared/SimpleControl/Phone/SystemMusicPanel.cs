@@ -203,8 +203,9 @@ namespace Shared.SimpleControl.Phone
                                         {
                                             new Alert(Language.StringByID(R.MyInternationalizationString.Tip), Language.StringByID(R.MyInternationalizationString.ThePerationWasSuccessful), Language.StringByID(R.MyInternationalizationString.Close)).Show();
                                         }
-                                        // Adds a new set of views onto this same layout without
-                                        // clearing it first, so the binding is read again.
+                                        // Clears this layout and builds the panel again, so the
+                                        // binding is read again.
+                                        this.RemoveAll();
                                         ShowSystemMusicPanel(musicPanel, bp);
                                     });
                                 });
@@ -237,6 +238,7 @@ namespace Shared.SimpleControl.Phone
                                         {
                                             new Alert(Language.StringByID(R.MyInternationalizationString.Tip), Language.StringByID(R.MyInternationalizationString.ThePerationWasSuccessful), Language.StringByID(R.MyInternationalizationString.Close)).Show();
                                         }
+                                        this.RemoveAll();
                                         ShowSystemMusicPanel(musicPanel, bp);
                                     });
                                 });
