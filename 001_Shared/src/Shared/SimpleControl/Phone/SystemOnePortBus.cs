@@ -62,23 +62,35 @@ namespace Shared.SimpleControl.Phone
                     // The name goes at offset 11, 20 bytes, right before the IP address at 31.
                     Array.Copy(gatewayNameBytes, 0, bytes, 11, gatewayNameBytes.Length > 20 ? 20 : gatewayNameBytes.Length);
 
-                    string[] ips = gateway.IPAddress.Split('.');
-                    for (int i = 0; i < ips.Length; i++)
+                    try
                     {
-                        // The IP goes at 31–34, the router at 35–38, the mask at 45–48 and the
-                        // DHCP flag at 49. byte.Parse throws on bad or out-of-range parts, and
-                        // nothing here catches it inside the task.
-                        bytes[31 + i] = byte.Parse(ips[i]);
+                        string[] ips = gateway.IPAddress.Split('.');
+                        for (int i = 0; i < ips.Length; i++)
+                        {
+                            // The IP goes at 31–34, the router at 35–38, the mask at 45–48 and the
+                            // DHCP flag at 49. byte.Parse throws on bad or out-of-range parts, and
+                            // the catch below shows an alert and stops before anything is sent.
+                            bytes[31 + i] = byte.Parse(ips[i]);
+                        }
+                        string[] ips1 = gateway.RouteIPAddress.Split('.');
+                        for (int i = 0; i < ips1.Length; i++)
+                        {
+                            bytes[35 + i] = byte.Parse(ips1[i]);
+                        }
+                        string[] ips2 = gateway.SubnetMask.Split('.');
+                        for (int i = 0; i < ips2.Length; i++)
+                        {
+                            bytes[45 + i] = byte.Parse(ips2[i]);
+                        }
                     }
-                    string[] ips1 = gateway.RouteIPAddress.Split('.');
-                    for (int i = 0; i < ips1.Length; i++)
+                    catch
                     {
-                        bytes[35 + i] = byte.Parse(ips1[i]);
-                    }
-                    string[] ips2 = gateway.SubnetMask.Split('.');
-                    for (int i = 0; i < ips2.Length; i++)
-                    {
-                        bytes[45 + i] = byte.Parse(ips2[i]);
+                        Application.RunOnMainThread(() =>
+                        {
+                            MainPage.Loading.Hide();
+                            new Alert(Language.StringByID(MyInternationalizationString.Tip), Language.StringByID(MyInternationalizationString.TipPleaseEnterTheCorrectData), Language.StringByID(MyInternationalizationString.Close)).Show();
+                        });
+                        return;
                     }
                     bytes[49] = gateway.DHCP ? (byte)1 : (byte)0;
                     byte[] controlResult = Shared.Control.ControlBytesSendHasReturn(Command.SetGateway, gateway.SubnetID, gateway.DeviceID, bytes);
@@ -583,10 +595,10 @@ namespace Shared.SimpleControl.Phone
                                 byte[] ipBytes = new byte[21];
                                 ipBytes[20] = gatewayDevice.DHCP ? (byte)1 : (byte)0;
                                 IPAddress ip;
-                                // IPAddress.TryParse accepts more forms than dotted quads. The
-                                // split below still expects four decimal parts, and anything else
-                                // ends in the catch alert.
-                                if (IPAddress.TryParse(gatewayDevice.IPAddress, out ip))
+                                // IPAddress.TryParse accepts more forms than dotted quads, so
+                                // four decimal parts are required as well; anything else ends in
+                                // the catch alert.
+                                if (IPAddress.TryParse(gatewayDevice.IPAddress, out ip) && gatewayDevice.IPAddress.Split('.').Length == 4)
                                 {
                                     string[] ips1 = gatewayDevice.IPAddress.Split('.');
                                     for (int i = 0; i < ips1.Length; i++)
@@ -599,7 +611,7 @@ namespace Shared.SimpleControl.Phone
                                     throw new Exception();
                                 }
 
-                                if (IPAddress.TryParse(gatewayDevice.RouteIPAddress, out ip))
+                                if (IPAddress.TryParse(gatewayDevice.RouteIPAddress, out ip) && gatewayDevice.RouteIPAddress.Split('.').Length == 4)
                                 {
                                     string[] ips2 = gatewayDevice.RouteIPAddress.Split('.');
                                     for (int i = 0; i < ips2.Length; i++)
@@ -635,10 +647,16 @@ namespace Shared.SimpleControl.Phone
                                 // The model is saved locally only if the gateway replies. With no
                                 // reply, no alert is shown and the toggled model state is not
                                 // written.
-                                if (Control.ControlBytesSendHasReturn(Command.UpdateGatewayIp, gatewayDevice.SubnetID, gatewayDevice.DeviceID, ipBytes) != null)
+                                Task.Run(() =>
                                 {
-                                    FileUtils.SaveEquipmentMessage(gatewayDevice, "");
-                                }
+                                    if (Control.ControlBytesSendHasReturn(Command.UpdateGatewayIp, gatewayDevice.SubnetID, gatewayDevice.DeviceID, ipBytes) != null)
+                                    {
+                                        Application.RunOnMainThread(() =>
+                                        {
+                                            FileUtils.SaveEquipmentMessage(gatewayDevice, "");
+                                        });
+                                    }
+                                });
                             }
                             catch
                             {
@@ -662,7 +680,7 @@ namespace Shared.SimpleControl.Phone
                                 byte[] ipBytes = new byte[21];
                                 ipBytes[20] = gatewayDevice.DHCP ? (byte)1 : (byte)0;
                                 IPAddress ip;
-                                if (IPAddress.TryParse(gatewayDevice.IPAddress, out ip))
+                                if (IPAddress.TryParse(gatewayDevice.IPAddress, out ip) && gatewayDevice.IPAddress.Split('.').Length == 4)
                                 {
                                     string[] ips1 = gatewayDevice.IPAddress.Split('.');
                                     for (int i = 0; i < ips1.Length; i++)
@@ -675,7 +693,7 @@ namespace Shared.SimpleControl.Phone
                                     throw new Exception();
                                 }
 
-                                if (IPAddress.TryParse(gatewayDevice.RouteIPAddress, out ip))
+                                if (IPAddress.TryParse(gatewayDevice.RouteIPAddress, out ip) && gatewayDevice.RouteIPAddress.Split('.').Length == 4)
                                 {
                                     string[] ips2 = gatewayDevice.RouteIPAddress.Split('.');
                                     for (int i = 0; i < ips2.Length; i++)
@@ -705,10 +723,16 @@ namespace Shared.SimpleControl.Phone
                                     ipBytes[i + 16] = byte.Parse(ips3[i]);
                                 }
 
-                                if (Control.ControlBytesSendHasReturn(Command.UpdateGatewayIp, gatewayDevice.SubnetID, gatewayDevice.DeviceID, ipBytes) != null)
+                                Task.Run(() =>
                                 {
-                                    FileUtils.SaveEquipmentMessage(gatewayDevice, "");
-                                }                               
+                                    if (Control.ControlBytesSendHasReturn(Command.UpdateGatewayIp, gatewayDevice.SubnetID, gatewayDevice.DeviceID, ipBytes) != null)
+                                    {
+                                        Application.RunOnMainThread(() =>
+                                        {
+                                            FileUtils.SaveEquipmentMessage(gatewayDevice, "");
+                                        });
+                                    }
+                                });
                             }
                             catch
                             {
@@ -1079,8 +1103,8 @@ namespace Shared.SimpleControl.Phone
                                     string alternativeServerIP = serverIPBytes[6].ToString() + "." + serverIPBytes[7].ToString() + "." + serverIPBytes[8].ToString() + "." + serverIPBytes[9].ToString();
                                     string serverIP2Point = (serverIPBytes[10] * 256 + serverIPBytes[11]).ToString();
                                     etServerIP.Text = serverIP;
-                                    // A port of 0 is shown as 9999. The displayed value is then
-                                    // kept as the port that Save will send.
+                                    // A port of 0 is shown as 9999. Save sends the port that is
+                                    // in the field when it is tapped.
                                     etServerIPPoint.Text = serverIP1Point == "0" ? "9999" : serverIP1Point;
                                     serverIP1Point = etServerIPPoint.Text;
                                     etAlternativeServerIP.Text = alternativeServerIP;
@@ -1096,6 +1120,8 @@ namespace Shared.SimpleControl.Phone
 
                                         string[] strServerIP = etServerIP.Text.Split('.');
                                         string[] strServerIP1 = etAlternativeServerIP.Text.Split('.');
+                                        serverIP1Point = etServerIPPoint.Text.Trim();
+                                        serverIP2Point = etAlternativeServerIPPoint.Text.Trim();
 
                                         FileUtils.SaveEquipmentMessage(gatewayDevice, "");
 
