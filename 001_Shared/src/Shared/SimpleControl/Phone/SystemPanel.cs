@@ -43,18 +43,24 @@ namespace Shared.SimpleControl.Phone
 			{
 				foreach (byte[] target in targetList)
 				{
+					bool found = false;
 					foreach (string supportDeviceFile in supportDeviceFileList)
 					{
 						// Device files end in subnet_device_loop, with the loop sometimes written
 						// with a leading zero. For example, a target 1,20,3 matches both
-						// "…_1_20_3" and "…_1_20_03".
-						if (supportDeviceFile.EndsWith(target[3] + "_" + target[4] + "_" + target[5]) || supportDeviceFile.EndsWith(target[3] + "_" + target[4] + "_0" + target[5]))
+						// "…_1_20_3" and "…_1_20_03". Rollers and Trietex curtains match on subnet
+						// and device only: their byte 5 is a state/progress flag.
+						string[] fileParts = supportDeviceFile.Split('_');
+						if ((fileParts[1] == DeviceType.CurtainRoller.ToString() || fileParts[1] == DeviceType.CurtainTrietex.ToString()) ? fileParts[2] + "_" + fileParts[3] == target[3] + "_" + target[4] : (supportDeviceFile.EndsWith(target[3] + "_" + target[4] + "_" + target[5]) || supportDeviceFile.EndsWith(target[3] + "_" + target[4] + "_0" + target[5])))
 						{
 							list.Add(supportDeviceFile);
+							found = true;
 							break;
 						}
+					}
+					if (!found)
+					{
 						notInLocalDeviceList.Add(target[3] + "_" + target[4] + "_" + target[5]);
-						break;
 					}
 				}
 			}
@@ -480,14 +486,15 @@ namespace Shared.SimpleControl.Phone
 							btnMechanicalSwitch.MouseUpEventHandler += delegate(object sender, MouseEventArgs e)
 							{
 								MainPage.Loading.Start("Loading..");
+								// The toggle flips before the read, so the label and the
+								// set shown both follow the new state.
+								btnMechanicalSwitch.IsSelected = !btnMechanicalSwitch.IsSelected;
+								bool showSecondSet = btnMechanicalSwitch.IsSelected;
 								Task.Run(delegate
 								{
 									try
 									{
-										// The toggle flips before the read, so the label and the
-										// set shown both follow the new state.
-										btnMechanicalSwitch.IsSelected = !btnMechanicalSwitch.IsSelected;
-										if (btnMechanicalSwitch.IsSelected)
+										if (showSecondSet)
 										{
 											ReadEnableTarget(deviceLoop, panelDevice, (byte)(deviceLoop.LoopID + 100));
 											Application.RunOnMainThread(delegate
@@ -1600,7 +1607,7 @@ namespace Shared.SimpleControl.Phone
 							{
 								try
 								{
-									byte[] array3 = targetList.Find((byte[] obj) => obj[3] + "_" + obj[4] + "_" + obj[5] == btnTagDeviceFilePath);
+									byte[] array3 = (common != null && (common.Type == DeviceType.CurtainRoller || common.Type == DeviceType.CurtainTrietex)) ? targetList.Find((byte[] obj) => obj[3] + "_" + obj[4] == common.SubnetID + "_" + common.DeviceID) : targetList.Find((byte[] obj) => obj[3] + "_" + obj[4] + "_" + obj[5] == btnTagDeviceFilePath);
 									if (array3 == null)
 									{
 										return;
@@ -1842,14 +1849,13 @@ namespace Shared.SimpleControl.Phone
 			{
 				return;
 			}
-			// Overwrites bytes 3..5 with the IDs from the selected device file before querying.
-			// Byte 5 therefore holds the loop ID after this call, not the state flag.
+			// Overwrites bytes 3..4 with the IDs from the selected device file before querying.
+			// Byte 5 keeps the state flag; the loop ID is taken from the file.
 			sendBytes[3] = common.SubnetID;
 			sendBytes[4] = common.DeviceID;
-			sendBytes[5] = common.LoopID;
 			if (Control.ControlBytesSendHasReturn(Command.UpdataCurtainModelStutas, sendBytes[3], sendBytes[4], new byte[2]
 			{
-				sendBytes[5],
+				common.LoopID,
 				1
 			}) == null)
 			{
