@@ -79,6 +79,8 @@ namespace Shared.SimpleControl.Phone
 
                 // IP octets go to offsets 31..34. Each part must parse as 0..255, and byte.Parse
                 // throws otherwise.
+                try
+                {
                 string[] str = gateway.IPAddress.Split('.');
                 for (int i = 0; i < str.Length; i++)
                 {
@@ -96,6 +98,17 @@ namespace Shared.SimpleControl.Phone
                 for (int i = 0; i < srtSubnetMask.Length; i++)
                 {
                     bytes[i + 45] = byte.Parse(srtSubnetMask[i]);
+                }
+                }
+                catch
+                {
+                    Application.RunOnMainThread(() =>
+                    {
+                        MainPage.Loading.Hide();
+
+                        new Alert(Language.StringByID(R.MyInternationalizationString.Tip), Language.StringByID(R.MyInternationalizationString.TipPleaseEnterTheCorrectData), Language.StringByID(R.MyInternationalizationString.Close)).Show();
+                    });
+                    return;
                 }
                 // Offset 49 is the DHCP flag: 1 means on, 0 means off.
                 bytes[49] = gateway.DHCP ? (byte)1 : (byte)0;
