@@ -176,6 +176,7 @@ namespace Shared.SimpleControl.Phone
 
           if (gatewayInfo == null)
           {
+            MainPage.Loading.Hide();
             new Alert(Language.StringByID(MyInternationalizationString.Tip), Language.StringByID(MyInternationalizationString.TipEquipmentNotOnline), Language.StringByID(MyInternationalizationString.Close)).Show();
             return;
           }
