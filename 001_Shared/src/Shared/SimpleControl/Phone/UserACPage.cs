@@ -531,6 +531,7 @@ namespace Shared.SimpleControl.Phone
             // The switch starts from the cached power state. UpdateStatus at the end of showRoomAC
             // then sets the enabled flags to match.
             btnACSwitch.IsSelected = ac.Power == 1;
+            DateTime powerTime = DateTime.MinValue;
             btnACSwitch.MouseUpEventHandler += (sender, e) => {
                 btnACSwitch.IsSelected = !btnACSwitch.IsSelected;
                 // The model is changed before sending, so the merged send and the UI both use the
@@ -541,14 +542,16 @@ namespace Shared.SimpleControl.Phone
                 // moves controlTime forward and returns, because the task started by the first tap
                 // is still waiting and will send the latest state. Only the first tap of a burst
                 // starts a sender.
-                if (controlTime.AddSeconds(0.8) > DateTime.Now)
+                if (powerTime.AddSeconds(0.8) > DateTime.Now)
                 {
                     controlTime = DateTime.Now;
+                    powerTime = controlTime;
                     return;
                 }
                 else
                 {
                     controlTime = DateTime.Now;
+                    powerTime = controlTime;
                     Utlis.WriteLine("controlTime reset");
                 }
 
@@ -726,6 +729,7 @@ namespace Shared.SimpleControl.Phone
                         btnReduceTemperature.IsSelected = true;
 
             };
+            DateTime temperatureTime = DateTime.MinValue;
             btnReduceTemperature.MouseUpEventHandler += (sender, e) =>
             {
                 btnReduceTemperature.IsSelected = false;
@@ -782,17 +786,19 @@ namespace Shared.SimpleControl.Phone
                 }
                
                 UpdateStatus(ac, true);
-                // This uses the same 0.8 s merge as the power button. controlTime is static, so a
+                // Only taps on - and + merge into their own pending sender. controlTime is static, so a
                 // tap on any control on this page extends the wait of a sender already pending
                 // from another control.
-                if (controlTime.AddSeconds(0.8) > DateTime.Now)
+                if (temperatureTime.AddSeconds(0.8) > DateTime.Now)
                 {
                     controlTime = DateTime.Now;
+                    temperatureTime = controlTime;
                     return;
                 }
                 else
                 {
                     controlTime = DateTime.Now;
+                    temperatureTime = controlTime;
                     Utlis.WriteLine("controlTime reset");
                 }
 
@@ -945,14 +951,16 @@ namespace Shared.SimpleControl.Phone
                         break;
                 }
                 UpdateStatus(ac, true);
-                if (controlTime.AddSeconds(0.8) > DateTime.Now)
+                if (temperatureTime.AddSeconds(0.8) > DateTime.Now)
                 {
                     controlTime = DateTime.Now;
+                    temperatureTime = controlTime;
                     return;
                 }
                 else
                 {
                     controlTime = DateTime.Now;
+                    temperatureTime = controlTime;
                     Utlis.WriteLine("controlTime reset");
                 }
                 Task.Run(() =>
@@ -1077,6 +1085,7 @@ namespace Shared.SimpleControl.Phone
             };
             middleGroundModeFrame.AddChidren(btnACModeRight);
             btnACModeRight.MouseDownEventHandler += (sender, e) => { btnACModeRight.IsSelected = true;};
+            DateTime modeTime = DateTime.MinValue;
             btnACModeRight.MouseUpEventHandler += (sender, e) =>
             {
 
@@ -1098,14 +1107,16 @@ namespace Shared.SimpleControl.Phone
                         ac.SetMode = 0;
                     }
                     UpdateStatus(ac, true);
-                    if (controlTime.AddSeconds(0.8) > DateTime.Now)
+                    if (modeTime.AddSeconds(0.8) > DateTime.Now)
                     {
                         controlTime = DateTime.Now;
+                        modeTime = controlTime;
                         return;
                     }
                     else
                     {
                         controlTime = DateTime.Now;
+                        modeTime = controlTime;
                         Utlis.WriteLine("controlTime reset");
                     }
                     Task.Run(() =>
@@ -1194,14 +1205,16 @@ namespace Shared.SimpleControl.Phone
                     ac.SetMode = 4;
                 }
                 UpdateStatus(ac, true);
-                if (controlTime.AddSeconds(0.8) > DateTime.Now)
+                if (modeTime.AddSeconds(0.8) > DateTime.Now)
                 {
                     controlTime = DateTime.Now;
+                    modeTime = controlTime;
                     return;
                 }
                 else
                 {
                     controlTime = DateTime.Now;
+                    modeTime = controlTime;
                     Utlis.WriteLine("controlTime reset");
                 }
                 Task.Run(() =>
@@ -1212,8 +1225,8 @@ namespace Shared.SimpleControl.Phone
                         Utlis.WriteLine("sleep 800");
                     }
                     
-                    // This icon update runs on the sender task, not on the main thread.
-                    acM.UpdataACHostModeIcon(ac.SetMode, btnModeIcon);
+                    // This icon update is posted from the sender task to the main thread.
+                    Application.RunOnMainThread(() => acM.UpdataACHostModeIcon(ac.SetMode, btnModeIcon));
                         if (ac.Type == DeviceType.ACPanel)
                         {
                             Control.ControlBytesSend(Command.InstructionPanelKey, ac.SubnetID, ac.DeviceID, new byte[]{
@@ -1332,6 +1345,7 @@ namespace Shared.SimpleControl.Phone
             };
 
             btnACWindLeft.MouseDownEventHandler += (sender, e) => { btnACWindLeft.IsSelected = true; };
+            DateTime windTime = DateTime.MinValue;
             btnACWindLeft.MouseUpEventHandler += (sender, e) =>
             {
                                 
@@ -1349,14 +1363,16 @@ namespace Shared.SimpleControl.Phone
                     ac.SetFanSpeed = 0;
                 }
                 UpdateStatus(ac, true);
-                if (controlTime.AddSeconds(0.8) > DateTime.Now)
+                if (windTime.AddSeconds(0.8) > DateTime.Now)
                 {
                     controlTime = DateTime.Now;
+                    windTime = controlTime;
                     return;
                 }
                 else
                 {
                     controlTime = DateTime.Now;
+                    windTime = controlTime;
                     Utlis.WriteLine("controlTime reset");
                 }
 
@@ -1432,14 +1448,16 @@ namespace Shared.SimpleControl.Phone
                 catch
                 { ac.SetFanSpeed = 3; }
                 UpdateStatus(ac, true);
-                if (controlTime.AddSeconds(0.8) > DateTime.Now)
+                if (windTime.AddSeconds(0.8) > DateTime.Now)
                 {
                     controlTime = DateTime.Now;
+                    windTime = controlTime;
                     return;
                 }
                 else
                 {
                     controlTime = DateTime.Now;
+                    windTime = controlTime;
                     Utlis.WriteLine("controlTime reset");
                 }
 
