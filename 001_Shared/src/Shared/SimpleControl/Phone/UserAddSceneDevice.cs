@@ -1694,6 +1694,7 @@ namespace Shared.SimpleControl.Phone
                             // sending nothing further.
                             lightRGB.DelayTimeHeigh = (byte)(delayTime / 256);
                             lightRGB.DelayTimeLow = (byte)(delayTime % 256);
+                            lightRGB.CustomDelayTimeOpen = delayTime;
                             lightRGB.RStatus = lightLigicBytes[6];
                             lightRGB.GStatus = lightLigicBytes[7];
                             lightRGB.BStatus = lightLigicBytes[8];
@@ -3625,10 +3626,9 @@ namespace Shared.SimpleControl.Phone
                     {
                         if (btnEquipment.IsSelected)
                         {
-                            // A copy is made only when the scene has no entry for this device yet.
-                            // Reselecting a device already in the scene adds nothing, so the
-                            // confirm step does not duplicate it.
-                            if (scene.DeviceFilePathList.Find(obj => obj.EndsWith(btnEquipment.Tag + "")) == null)
+                            // A copy is made only when addDeviceList has no entry for this device
+                            // yet, so the confirm step does not duplicate it.
+                            if (addDeviceList.Find(obj => obj.EndsWith(btnEquipment.Tag + "")) == null)
                             {
                                 // A global-scene entry is a new file named "GlobalScene" + ticks +
                                 // "_" + type + "_" + the original equipment file name. Because the
@@ -3675,11 +3675,10 @@ namespace Shared.SimpleControl.Phone
                         }
                         else
                         {
-                            // Deselecting looks the entry up in the scene that ShowScene loaded,
-                            // not in addDeviceList. A device selected and then deselected in the
-                            // same dialog session is found only if the loaded scene already held
-                            // it. Its copied file is not deleted here.
-                            var addingDeviceFilePath = scene.DeviceFilePathList.Find(
+                            // Deselecting looks the entry up in addDeviceList, so a device
+                            // selected earlier in the same dialog session is found too. Its
+                            // copied file is not deleted here.
+                            var addingDeviceFilePath = addDeviceList.Find(
                             obj => obj.EndsWith(btnEquipment.Tag + ""));
                             if (addingDeviceFilePath != null)
                             {
@@ -3692,7 +3691,7 @@ namespace Shared.SimpleControl.Phone
                 {
                     if (btnEquipment.IsSelected)
                     {
-                        if (scene.DeviceFilePathList.Find(
+                        if (addDeviceList.Find(
                             obj => obj.EndsWith(btnEquipment.Tag + "")) == null)
                         {
                                 // Room scenes use the same naming rule with a "RoomScene" prefix.
@@ -3730,7 +3729,7 @@ namespace Shared.SimpleControl.Phone
                     }
                     else
                     {
-                        var addingDeviceFilePath = scene.DeviceFilePathList.Find(
+                        var addingDeviceFilePath = addDeviceList.Find(
                             obj => obj.EndsWith(btnEquipment.Tag + ""));
                         if (addingDeviceFilePath != null)
                         {
