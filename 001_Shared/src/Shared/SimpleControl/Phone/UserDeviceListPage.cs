@@ -702,8 +702,15 @@ namespace Shared.SimpleControl.Phone
                                              }
 
                                          }
-                                         catch
+                                         catch (Exception ex)
                                          {
+                                             Utlis.WriteLine(ex.Message);
+                                             Application.RunOnMainThread(() =>
+                                             {
+                                                 new Alert(Language.StringByID(MyInternationalizationString.Tip), Language.StringByID(MyInternationalizationString.FailureToModify), Language.StringByID(MyInternationalizationString.Close)).Show();
+                                                 MainPage.Loading.Hide();
+                                                 dialog.Close();
+                                             });
                                          }
                                      });
                                  };
