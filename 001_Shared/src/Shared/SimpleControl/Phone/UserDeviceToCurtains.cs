@@ -143,9 +143,10 @@ namespace Shared.SimpleControl.Phone
                 }
                 finally
                 {
-                    // Clear the shared field whether the pass ends normally, throws or is aborted,
-                    // so the next call does not try to abort a finished thread.
-                    thread = null;
+                    // Clear the shared field, if it still holds this thread, whether the pass ends
+                    // normally, throws or is aborted, so the next call does not try to abort a
+                    // finished thread.
+                    Interlocked.CompareExchange(ref thread, null, Thread.CurrentThread);
                 }
             });
             thread.Start();
