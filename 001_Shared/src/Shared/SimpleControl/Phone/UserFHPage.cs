@@ -261,7 +261,7 @@ namespace Shared.SimpleControl.Phone
 			{
 				return;
 			}
-			if (curView.fh.SubnetID != updataFH.SubnetID && curView.fh.DeviceID != updataFH.DeviceID)
+			if (curView.fh.SubnetID != updataFH.SubnetID || curView.fh.DeviceID != updataFH.DeviceID)
 			{
 				return;
 			}
@@ -722,11 +722,12 @@ namespace Shared.SimpleControl.Phone
                     return;
                 }
                 btnReduceTemperature.IsSelected = false;
-                // fh is changed before the range check. At 5 or below, the handler returns without
-                // storing the preset, updating the label or sending.
+                // fh is changed before the range check. At 5 or below, the change is undone and the
+                // handler returns without storing the preset, updating the label or sending.
                 fh.WorkingTemperature -= 1;
                 if (fh.WorkingTemperature <= 5)
                 {
+                    fh.WorkingTemperature += 1;
                     return;
                 }
                 // The new target is also written to the slot of the active preset (1 normal, 2
@@ -811,8 +812,8 @@ namespace Shared.SimpleControl.Phone
             {
                 btnAddTemperature.IsSelected = true;
             };
-            // Mirror of the decrease handler. Above 128 it returns after changing fh, without
-            // showing or sending the value.
+            // Mirror of the decrease handler. Above 128 the change is undone and it returns
+            // without showing or sending the value.
             btnAddTemperature.MouseUpEventHandler += (sender, e) =>
             {
                 if (fh.TemperatureType == 5)
@@ -823,6 +824,7 @@ namespace Shared.SimpleControl.Phone
                 fh.WorkingTemperature += 1;
                 if (fh.WorkingTemperature > 128)
                 {
+                    fh.WorkingTemperature -= 1;
                     return;
                 }
                 switch (fh.TemperatureType)
@@ -1125,9 +1127,9 @@ namespace Shared.SimpleControl.Phone
                     if (fh.Type == DeviceType.FoolHeatPanel)
                     {
                         Control.ControlBytesSend(Command.InstructionPanelKey, fh.SubnetID, fh.DeviceID, new byte[] { 21, fh.TemperatureType, fh.LoopID }, SendCount.Three);
-                        // Day mode on a panel also sends a second frame with key 26, with the loop
-                        // number in the value byte. This does not happen for the other presets.
-                        Control.ControlBytesSend(Command.InstructionPanelKey, fh.SubnetID, fh.DeviceID, new byte[] { 26, (byte)(fh.LoopID), fh.LoopID }, SendCount.Three);
+                        // Day mode on a panel also sends a second frame with key 26, with the day
+                        // temperature in the value byte. This does not happen for the other presets.
+                        Control.ControlBytesSend(Command.InstructionPanelKey, fh.SubnetID, fh.DeviceID, new byte[] { 26, fh.DayTemperature, fh.LoopID }, SendCount.Three);
                     }
                     else if (fh.Type == DeviceType.FoolHeat)
                     {
