@@ -71,10 +71,9 @@ namespace Shared.SimpleControl.Phone
                         curView.btnLowWind.Enable = true;
                         curView.btnMiddleWind.Enable = true;
                         curView.btnHighWind.Enable = true;
-                        // Only device type 1 is handled here. The heating and mode buttons exist
-                        // whenever the type is below 2, so for type 0 they keep their earlier
-                        // enable state.
-                        if (ac.LongXiDeviceType == 1)
+                        // The heating and mode buttons exist whenever the type is below 2, so
+                        // every such type is handled here.
+                        if (ac.LongXiDeviceType < 2)
                         {
                             curView.btnElectricHeating.Enable = true;
                             curView.btnElectricHeating.IsSelected = false;
@@ -85,10 +84,9 @@ namespace Shared.SimpleControl.Phone
                                 curView.btnModeChange.Text = "自动开";
                         }
 
-                        // This runs for every device type, but btnElectricHeating only exists when
-                        // the type is below 2. Any other type throws here, and the catch stops the
-                        // rest of the redraw.
-                        if (ac.ElectricHeating == 1)
+                        // btnElectricHeating only exists when the type is below 2, so other types
+                        // skip this.
+                        if (ac.LongXiDeviceType < 2 && ac.ElectricHeating == 1)
                             curView.btnElectricHeating.IsSelected = true;
                         // Mode 0 means manual and mode 3 means auto. Any other value leaves both
                         // mode buttons unselected.
@@ -128,7 +126,7 @@ namespace Shared.SimpleControl.Phone
                         curView.btnLowWind.Enable = false;
                         curView.btnMiddleWind.Enable = false;
                         curView.btnHighWind.Enable = false;
-                        if (ac.LongXiDeviceType == 1)
+                        if (ac.LongXiDeviceType < 2)
                         {
                             curView.btnElectricHeating.Enable = false;
                             curView.btnElectricHeating.IsSelected = false;
