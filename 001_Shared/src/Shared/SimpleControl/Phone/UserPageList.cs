@@ -162,9 +162,9 @@ namespace Shared.SimpleControl.Phone
                         break;
                 }
                 // The lock is read when the cache is too short to cover this page. For example, on
-                // page 2 a read happens if fewer than 29 entries are cached. Otherwise the cached
+                // page 2 a read happens if fewer than 30 entries are cached. Otherwise the cached
                 // remarks are shown with no traffic.
-                if ( userLength < pageIndex * 10 + 9 )
+                if ( userLength < pageIndex * 10 + 10 )
                 {
                     readUserRemark (() =>
                     {
