@@ -406,8 +406,8 @@ namespace Shared.SimpleControl.Phone
 
 			btnBack.MouseUpEventHandler += delegate
 			{
-				// Back closes only the picker page. The dialog and its first page stay open.
-				viewLayout.GetOriginalView().Close();
+				// Back pages back to the settings page. The dialog and its first page stay open.
+				viewLayout.PageIndex = 0;
 			};
 
 
@@ -490,9 +490,9 @@ namespace Shared.SimpleControl.Phone
                     // button was built with Text rather than TextID, so the prefix depends on what
                     // TextID holds for it.
                     targetButton.Text = Language.StringByID(targetButton.TextID) + sensor.Name;
-                    // Closing the picker page brings the dialog back to the settings page, where
-                    // the updated label is visible.
-                    btnBack.GetOriginalView().Close();
+                    // Paging back to the first page brings the dialog back to the settings page,
+                    // where the updated label is visible.
+                    viewLayout.PageIndex = 0;
                     return;
                 };
 
@@ -507,7 +507,7 @@ namespace Shared.SimpleControl.Phone
                     };
                     viewLayout.Title = sensor.Name;
                     targetButton.Text = Language.StringByID(targetButton.TextID) + sensor.Name;
-                    btnBack.GetOriginalView().Close();
+                    viewLayout.PageIndex = 0;
                     return;
                 };
 
