@@ -24,9 +24,10 @@ namespace Shared.SimpleControl.Phone
 
 
 		/// <summary>
-		/// Adds a fresh set of views on every call; refreshes call it again on the same page.
+		/// Clears and rebuilds the views on every call; refreshes call it again on the same page.
 		/// </summary>
 		public void ShowUserScene(Room room) {
+			RemoveAll();
 
 			FrameLayout topView = new FrameLayout
 			{
