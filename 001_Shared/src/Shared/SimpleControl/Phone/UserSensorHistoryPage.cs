@@ -268,9 +268,12 @@ namespace Shared.SimpleControl.Phone
                         }
                         else
                         {
-                            ystrings.AddRange(new List<string>() { "0" });
-                            xstrings.AddRange(new List<string>() { "无数据" });
-                            historyView.Show(unitText, xstrings.ToArray(), ystrings.ToArray());
+                            Application.RunOnMainThread(() =>
+                            {
+                                ystrings.AddRange(new List<string>() { "0" });
+                                xstrings.AddRange(new List<string>() { "无数据" });
+                                historyView.Show(unitText, xstrings.ToArray(), ystrings.ToArray());
+                            });
                         }
                     }
                     catch (Exception ex)
@@ -394,9 +397,12 @@ namespace Shared.SimpleControl.Phone
                                 }
                                 else
                                 {
-                                    ystrings.AddRange(new List<string>() { "0" });
-                                    xstrings.AddRange(new List<string>() { "无数据" });
-                                    historyView.Show(unitText, xstrings.ToArray(), ystrings.ToArray());
+                                    Application.RunOnMainThread(() =>
+                                    {
+                                        ystrings.AddRange(new List<string>() { "0" });
+                                        xstrings.AddRange(new List<string>() { "无数据" });
+                                        historyView.Show(unitText, xstrings.ToArray(), ystrings.ToArray());
+                                    });
                                 }
                             }
                             catch (Exception ex)
@@ -481,9 +487,12 @@ namespace Shared.SimpleControl.Phone
                         }
                         else
                         {
-                            ystrings.AddRange(new List<string>() { "0" });
-                            xstrings.AddRange(new List<string>() { "无数据" });
-                            historyView.Show(unitText, xstrings.ToArray(), ystrings.ToArray());
+                            Application.RunOnMainThread(() =>
+                            {
+                                ystrings.AddRange(new List<string>() { "0" });
+                                xstrings.AddRange(new List<string>() { "无数据" });
+                                historyView.Show(unitText, xstrings.ToArray(), ystrings.ToArray());
+                            });
                         }
                     }
                     catch (Exception ex)
@@ -565,9 +574,12 @@ namespace Shared.SimpleControl.Phone
                         }
                         else
                         {
-                            ystrings.AddRange(new List<string>() { "0" });
-                            xstrings.AddRange(new List<string>() { "无数据" });
-                            historyView.Show(unitText, xstrings.ToArray(), ystrings.ToArray());
+                            Application.RunOnMainThread(() =>
+                            {
+                                ystrings.AddRange(new List<string>() { "0" });
+                                xstrings.AddRange(new List<string>() { "无数据" });
+                                historyView.Show(unitText, xstrings.ToArray(), ystrings.ToArray());
+                            });
                         }
                     }
                     catch (Exception ex)
