@@ -290,7 +290,7 @@ namespace Shared.SimpleControl.Phone
 							bntTitle.Text = Language.StringByID(R.MyInternationalizationString.Humidity);
 							bntContent.Text = (sensor as SensorHumidity).CurrentHumidity.ToString();
 							//匹配不同Humidity值
-							if ((sensor as SensorHumidity).CurrentHumidity < 40)
+							if ((sensor as SensorHumidity).CurrentHumidity <= 30)
 							{
 								view.BorderColor = SkinStyle.Current.SensorLevel4;
 							}
@@ -298,11 +298,11 @@ namespace Shared.SimpleControl.Phone
 							{
 								view.BorderColor = SkinStyle.Current.SensorLevel1;
 							}
-							else if ((sensor as SensorHumidity).CurrentHumidity < 70)
+							else if ((sensor as SensorHumidity).CurrentHumidity <= 70)
 							{
 								view.BorderColor = SkinStyle.Current.SensorLevel2;
 							}
-							else if ((sensor as SensorHumidity).CurrentHumidity > 80)
+							else if ((sensor as SensorHumidity).CurrentHumidity > 70)
 							{
 								view.BorderColor = SkinStyle.Current.SensorLevel3;
 							}
