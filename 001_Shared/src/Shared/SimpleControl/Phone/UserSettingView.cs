@@ -50,7 +50,7 @@ namespace Shared.SimpleControl.Phone
             };
             vTopBackground.AddChidren(txtSetting);
 
-            if (MainPage.LoginUser.AccountString == "tester@mail.example")
+            if (MainPage.LoginUser != null && MainPage.LoginUser.AccountString == "tester@mail.example")
             {
                 txtSetting.MouseUpEventHandler += (object sender, MouseEventArgs e) =>
                 {
