@@ -195,7 +195,7 @@ namespace Shared.SimpleControl
             //2. check creat 
             if (UploadConfig.Instance.IfNeedCreateHome)
             {
-                ShowCreateHomeAlter(UploadConfig.Instance.HomeID, UploadConfig.Instance.HomeMac, true);
+                ShowCreateHomeAlter(UploadConfig.Instance.HomeID, UploadConfig.Instance.HomeMac, false);
                 return;
             }
 
@@ -473,8 +473,9 @@ namespace Shared.SimpleControl
                     // restored, and only then is the temporary home merged on top of it.
                     FileUtils.DeleteAllFile();
                     FileUtils.RestoreRegionFiles(FileUtils.CreateRegionBackup(mRegionInfoRes.Id.ToString()));
-                    // SetRoomSceneList reads Room.Lists, so this merge runs against rooms that
-                    // were loaded before the switch.
+                    // SetRoomSceneList reads Room.Lists, so the rooms of the target home are
+                    // loaded before this merge runs.
+                    Room.InitAllRoom();
                     SetRoomSceneList();
                     FileUtils.RestoreRegionFilesNEW(FileUtils.CreateRegionBackupTemporaryHome());
                     RestoreConfiguration();
