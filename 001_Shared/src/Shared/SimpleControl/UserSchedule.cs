@@ -313,19 +313,32 @@ namespace Shared.SimpleControl
 					rowView.AddRightView(delButton);
 					delButton.MouseUpEventHandler += (sender, er) =>
 					{
-						// This request runs on the UI thread with no loading indicator, so the
-						// page waits for the reply.
+						// This request runs on a worker thread with no loading indicator; the
+						// row is removed on the main thread once the reply arrives.
 						var dataIn = JsonConvert.SerializeObject(new Timer
 						{
 							Guid = (sender as Button).Tag.ToString(),
 						});
-						var backPack = MainPage.RequestHttps("DeleteTimer", dataIn, true, true);
-						if (backPack.StateCode == "SUCCESS")
+						System.Threading.Tasks.Task.Run(() =>
 						{
-							// The row is removed only after the server confirms the delete; on
-							// failure it stays and no message is shown.
-							rowView.RemoveFromParent();
-						}
+							try
+							{
+								var backPack = MainPage.RequestHttps("DeleteTimer", dataIn, true, true);
+								if (backPack.StateCode == "SUCCESS")
+								{
+									// The row is removed only after the server confirms the delete; on
+									// failure it stays and no message is shown.
+									Application.RunOnMainThread(() =>
+									{
+										rowView.RemoveFromParent();
+									});
+								}
+							}
+							catch (Exception ex)
+							{
+								Utlis.WriteLine(ex.Message);
+							}
+						});
 					};
 				});
 			}
