@@ -182,6 +182,12 @@ namespace Shared
         public class DeviceSettingInfo { public bool Visible; }
         public HomePageSensor temp = new HomePageSensor(), pm25 = new HomePageSensor(), humidity = new HomePageSensor(), co2 = new HomePageSensor(), tvoc = new HomePageSensor(), formaldehyde = new HomePageSensor();
         RegionInfoRes currentRegion = new RegionInfoRes();
+        [NonSerialized]
+        bool isDeserializing;
+        [System.Runtime.Serialization.OnDeserializing]
+        void OnDeserializingMethod(System.Runtime.Serialization.StreamingContext context) { isDeserializing = true; }
+        [System.Runtime.Serialization.OnDeserialized]
+        void OnDeserializedMethod(System.Runtime.Serialization.StreamingContext context) { isDeserializing = false; }
         public List<RegionInfoRes> HomeLists = new List<RegionInfoRes>();
         public List<string> RometoUserInfoKeys = new List<string>();
         /// <summary>
@@ -203,6 +209,7 @@ namespace Shared
             set
             {
                 currentRegion = value;
+                if (isDeserializing) return;
                 this.CheckIfNeedGetMasterAccountToken();
                 this.MacMark = "";
                 BusSocket.IsLocalEncrypt = false;
