@@ -249,7 +249,7 @@ namespace SmartHome
 			tracksb.AppendLine("<u:CreateQueue xmlns:u=\"urn:schemas-wiimu-com:service:PlayQueue:1\">");
 			tracksb.AppendLine("<QueueContext>&lt;?xml version=\"1.0\"?&gt;");
 			tracksb.AppendLine("&lt;PlayList&gt;");
-			tracksb.AppendLine("&lt;ListName&gt;DLNA" + listname + "&lt;/ListName&gt;");
+			tracksb.AppendLine("&lt;ListName&gt;DLNA" + EscapeXml(EscapeXml(listname)) + "&lt;/ListName&gt;");
 			tracksb.AppendLine("&lt;ListInfo&gt;");
 			tracksb.AppendLine("&lt;Radio&gt;0&lt;/Radio&gt;");
 			tracksb.AppendLine("&lt;SourceName&gt;UPnPServer&lt;/SourceName&gt;");
@@ -287,7 +287,7 @@ namespace SmartHome
 				// The queue XML is escaped once because it sits as text inside the SOAP body. The
 				// DIDL metadata is escaped twice because it is text inside that queue XML.
 				tracksb.AppendLine("&lt;Track"+j+"&gt;");
-				tracksb.AppendLine("&lt;URL&gt;"+ item.URL +"&lt;/URL&gt;");
+				tracksb.AppendLine("&lt;URL&gt;"+ EscapeXml(EscapeXml(item.URL)) +"&lt;/URL&gt;");
 				tracksb.AppendLine("&lt;Metadata&gt;&amp;lt;?xml version=&amp;quot;1.0&amp;quot; encoding=&amp;quot;UTF-8&amp;quot;?&amp;gt;");
 				tracksb.AppendLine("&amp;lt;DIDL-Lite xmlns:dc=&amp;quot;http://purl.org/dc/elements/1.1/&amp;quot; xmlns:upnp=&amp;quot;urn:schemas-upnp-org:metadata-1-0/upnp/&amp;quot; xmlns:song=&amp;quot;www.wiimu.com/song/&amp;quot; xmlns=&amp;quot;urn:schemas-upnp-org:metadata-1-0/DIDL-Lite/&amp;quot;&amp;gt;");
 				tracksb.AppendLine("&amp;lt;upnp:class&amp;gt;object.item.audioItem.musicTrack&amp;lt;/upnp:class&amp;gt;");
@@ -299,11 +299,11 @@ namespace SmartHome
 				tracksb.AppendLine("&amp;lt;song:like&amp;gt;0&amp;lt;/song:like&amp;gt;");
 				tracksb.AppendLine("&amp;lt;song:singerid&amp;gt;0&amp;lt;/song:singerid&amp;gt;");
 				tracksb.AppendLine("&amp;lt;song:albumid&amp;gt;"+ item.AlbumId +"&amp;lt;/song:albumid&amp;gt;");
-				tracksb.AppendLine("&amp;lt;res protocolInfo=&amp;quot;http-get:*:audio/mpeg:DLNA.ORG_PN=MP3;DLNA.ORG_OP=01;&amp;quot; duration=&amp;quot;0:0:0.0&amp;quot;&amp;gt;"+ item.URL  +"&amp;lt;/res&amp;gt;");
-				tracksb.AppendLine("&amp;lt;dc:title&amp;gt;"+ item.Title  +"&amp;lt;/dc:title&amp;gt;");
+				tracksb.AppendLine("&amp;lt;res protocolInfo=&amp;quot;http-get:*:audio/mpeg:DLNA.ORG_PN=MP3;DLNA.ORG_OP=01;&amp;quot; duration=&amp;quot;0:0:0.0&amp;quot;&amp;gt;"+ EscapeXml(EscapeXml(EscapeXml(item.URL)))  +"&amp;lt;/res&amp;gt;");
+				tracksb.AppendLine("&amp;lt;dc:title&amp;gt;"+ EscapeXml(EscapeXml(EscapeXml(item.Title)))  +"&amp;lt;/dc:title&amp;gt;");
 				tracksb.AppendLine("&amp;lt;dc:creator&amp;gt;DJ Sanny J&amp;lt;/dc:creator&amp;gt;");
-				tracksb.AppendLine("&amp;lt;upnp:artist&amp;gt;"+ item.Artist  +"&amp;lt;/upnp:artist&amp;gt;");
-				tracksb.AppendLine("&amp;lt;upnp:album&amp;gt;"+ item.Album  +"&amp;lt;/upnp:album&amp;gt;");
+				tracksb.AppendLine("&amp;lt;upnp:artist&amp;gt;"+ EscapeXml(EscapeXml(EscapeXml(item.Artist)))  +"&amp;lt;/upnp:artist&amp;gt;");
+				tracksb.AppendLine("&amp;lt;upnp:album&amp;gt;"+ EscapeXml(EscapeXml(EscapeXml(item.Album)))  +"&amp;lt;/upnp:album&amp;gt;");
 				tracksb.AppendLine("&amp;lt;upnp:albumArtURI&amp;gt;unknown&amp;lt;/upnp:albumArtURI&amp;gt;");
 				tracksb.AppendLine("&amp;lt;/item&amp;gt;");
 				tracksb.AppendLine("&amp;lt;/DIDL-Lite&amp;gt;");
@@ -311,7 +311,7 @@ namespace SmartHome
 
 				tracksb.AppendLine("&lt;Id&gt;" + item.ID + "&lt;/Id&gt;");
 				tracksb.AppendLine("&lt;Source&gt;STATION-NETWORK&lt;/Source&gt;");
-				tracksb.AppendLine("&lt;Key&gt;"+ item.URL +"&lt;/Key&gt;");
+				tracksb.AppendLine("&lt;Key&gt;"+ EscapeXml(EscapeXml(item.URL)) +"&lt;/Key&gt;");
 				tracksb.AppendLine("&lt;/Track"+j+"&gt;");
 			}
 
@@ -333,7 +333,7 @@ namespace SmartHome
 			playSb.AppendLine("<s:Body>");
 			playSb.AppendLine("<u:PlayQueueWithIndex xmlns:u=\"urn:schemas-wiimu-com:service:PlayQueue:1\">");
 			// Index selects the tapped track within the queue just created.
-			playSb.AppendLine("<QueueName>DLNA" + listname + "</QueueName>");
+			playSb.AppendLine("<QueueName>DLNA" + EscapeXml(listname) + "</QueueName>");
 			playSb.AppendLine("<Index>" + index.ToString() + "</Index>");
 			playSb.AppendLine("</u:PlayQueueWithIndex>");
 			playSb.AppendLine("</s:Body>");
@@ -385,6 +385,15 @@ namespace SmartHome
 			catch
 			{
 			}
+		}
+
+		private static string EscapeXml(string value)
+		{
+			if (value == null)
+			{
+				return null;
+			}
+			return value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", "&quot;");
 		}
 
 	}
