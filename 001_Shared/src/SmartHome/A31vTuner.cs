@@ -236,7 +236,7 @@ namespace SmartHome
 			// here is entity-encoded once.
 			CreateQueue.AppendLine("&lt;?xml version=&quot;1.0&quot; ?&gt;");
 			CreateQueue.AppendLine("&lt;PlayList&gt;");
-			CreateQueue.AppendLine("&lt;ListName&gt;" + listName + "&lt;/ListName&gt;");
+			CreateQueue.AppendLine("&lt;ListName&gt;" + SecurityElement.Escape(SecurityElement.Escape(listName)) + "&lt;/ListName&gt;");
 			CreateQueue.AppendLine("&lt;ListInfo&gt;");
 			CreateQueue.AppendLine("&lt;Radio&gt;1&lt;/Radio&gt;");
 			CreateQueue.AppendLine("&lt;SourceName&gt;TuneIn&lt;/SourceName&gt;");
@@ -277,7 +277,7 @@ namespace SmartHome
 			CreateQueue.AppendLine("&amp;lt;song:singerid&amp;gt;0&amp;lt;/song:singerid&amp;gt;");
 			CreateQueue.AppendLine("&amp;lt;song:albumid&amp;gt;0&amp;lt;/song:albumid&amp;gt;");
 			CreateQueue.AppendLine("&amp;lt;res protocolInfo=&amp;quot;http-get:*:audio/mpeg:DLNA.ORG_PN=MP3;DLNA.ORG_OP=01;&amp;quot; duration=&amp;quot;1000&amp;quot;&amp;gt;" + url + "&amp;lt;/res&amp;gt;");
-			CreateQueue.AppendLine("&amp;lt;dc:title&amp;gt;" + musicInfo.Title + "&amp;lt;/dc:title&amp;gt;");
+			CreateQueue.AppendLine("&amp;lt;dc:title&amp;gt;" + SecurityElement.Escape(SecurityElement.Escape(SecurityElement.Escape(musicInfo.Title))) + "&amp;lt;/dc:title&amp;gt;");
 			CreateQueue.AppendLine("&amp;lt;upnp:artist&amp;gt;TuneIn&amp;lt;/upnp:artist&amp;gt;");
 			CreateQueue.AppendLine("&amp;lt;upnp:album&amp;gt;&amp;lt;/upnp:album&amp;gt;");
 			CreateQueue.AppendLine("&amp;lt;upnp:albumArtURI&amp;gt;" + musicInfo.Image + "&amp;lt;/upnp:albumArtURI&amp;gt;");
@@ -303,7 +303,7 @@ namespace SmartHome
 			PlayQueueWithIndex.AppendLine("<u:PlayQueueWithIndex xmlns:u=\"urn:schemas-wiimu-com:service:PlayQueue:1\">");
 			// QueueName must match the ListName sent in CreateQueue, because both come from the
 			// same listName.
-			PlayQueueWithIndex.AppendLine("<QueueName>" + listName + "</QueueName>");
+			PlayQueueWithIndex.AppendLine("<QueueName>" + SecurityElement.Escape(listName) + "</QueueName>");
 			// The index is 1-based, pointing at the single Track1 entry created above.
 			PlayQueueWithIndex.AppendLine("<Index>" + 1 + "</Index>");
 			PlayQueueWithIndex.AppendLine("</u:PlayQueueWithIndex>");
