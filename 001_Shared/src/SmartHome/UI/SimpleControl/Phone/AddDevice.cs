@@ -597,6 +597,10 @@ namespace SmartHome.UI.SimpleControl.Phone
                              data.typevalue = devdata[8];
 
                          }
+                         if (devdata == null)
+                         {
+                             continue;
+                         }
                          switch (devdata[0])
                          {
                              case 1:
