@@ -163,6 +163,9 @@ namespace SmartHome.UI.SimpleControl.Phone
                 maxchannelnumber = 8;
 
 
+            // A channel is taken only within the device's own class: switches and dimmers share
+            // the lights' channels, and the three curtain types share the curtains'.
+            Func<DeviceType, int> largeClass = t => t == DeviceType.LightSwitch || t == DeviceType.LightDimming ? 1 : t == DeviceType.CurtainModel || t == DeviceType.CurtainTrietex || t == DeviceType.CurtainRoller ? 2 : (int)t;
             foreach (var device in AddDevice.displaydevicelist)
             {
                 if (device.channelnumber == 0)
@@ -171,7 +174,7 @@ namespace SmartHome.UI.SimpleControl.Phone
                     // never get the same number. If every channel is used the device keeps 0.
                     for (int i = 1; i < maxchannelnumber; i++)
                     {
-                        if (AddDevice.displaydevicelist.Find(dev => 0 != dev.channelnumber && dev.channelnumber == (byte)i) == null)
+                        if (AddDevice.displaydevicelist.Find(dev => largeClass(dev.Type) == largeClass(device.Type) && 0 != dev.channelnumber && dev.channelnumber == (byte)i) == null)
                         {
                             device.channelnumber = (byte)i;
                             break;
