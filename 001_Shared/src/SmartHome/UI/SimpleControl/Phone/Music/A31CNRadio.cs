@@ -54,6 +54,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                     MainPage.Loading.Start(Language.StringByID(MyInternationalizationString.load));
                     System.Threading.Tasks.Task.Run(() =>
                     {
+                        bool loaded = false;
                         try
                         {
                             string data = readRadioList(url.Tag.ToString());
@@ -122,6 +123,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                                     }
                                 }
                             }
+                            loaded = true;
                         }
                         catch
                         {
@@ -131,6 +133,10 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                             Application.RunOnMainThread(delegate ()
                             {
                                 MainPage.Loading.Hide();
+                                if (!loaded)
+                                {
+                                    return;
+                                }
                                 A31CnList a31cnList0 = new A31CnList();
                                 MainPage.MainFrameLayout.AddChidren(a31cnList0);
                                 a31cnList0.Show(a31, url.Text);
