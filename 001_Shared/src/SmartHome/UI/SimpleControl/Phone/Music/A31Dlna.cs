@@ -173,10 +173,9 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                             // empty or partly filled list that the finally block still shows.
                             list.Clear();
                             // The Browse result arrives escaped inside the SOAP body; unescaping
-                            // turns it into raw DIDL-Lite markup. Any leftover ampersand is then
-                            // dropped so the XML parser does not reject it, e.g. "Rock & Roll"
-                            // becomes "Rock  Roll".
-                            xml = xml.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("<?xml version=\"1.0\" encoding=\"UTF-8\"?>", "").Replace("&", "");
+                            // turns it into raw DIDL-Lite markup. "&amp;" is replaced last so only
+                            // one level is removed and entities inside titles stay valid XML.
+                            xml = xml.Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&amp;", "&").Replace("<?xml version=\"1.0\" encoding=\"UTF-8\"?>", "");
                             int start = xml.IndexOf("<DIDL-Lite");
                             // If the closing tag is missing, IndexOf gives -1 and end becomes 11,
                             // which the check below treats as no result.
