@@ -204,7 +204,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
             // tags appear as &lt; and &gt;.
             stringBuilder.AppendLine(@"<QueueContext>&lt;?xml version=""1.0""?&gt;");
             stringBuilder.AppendLine(@"&lt;PlayList&gt;");
-            stringBuilder.AppendLine(@"&lt;ListName&gt;" + listName + "&lt;/ListName&gt;");
+            stringBuilder.AppendLine(@"&lt;ListName&gt;" + xmlEscape(listName, 2) + "&lt;/ListName&gt;");
             stringBuilder.AppendLine(@"&lt;ListInfo&gt;");
             stringBuilder.AppendLine(@"&lt;MarkSearch&gt;0&lt;/MarkSearch&gt;");
             // Track count for the window; 0..79 gives 80.
@@ -249,12 +249,11 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                 stringBuilder.AppendLine(@"&amp;lt;song:singerid&amp;gt;0&amp;lt;/song:singerid&amp;gt;");
                 stringBuilder.AppendLine(@"&amp;lt;song:albumid&amp;gt;" + music.AlbumId + "&amp;lt;/song:albumid&amp;gt;");
                 stringBuilder.AppendLine(@"&amp;lt;res protocolInfo=&amp;quot;http-get:*:audio/mpeg:DLNA.ORG_PN=MP3;DLNA.ORG_OP=01;&amp;quot; duration=&amp;quot;" + music.Duration + "&amp;quot;&amp;gt;" + music.URL + "&amp;lt;/res&amp;gt;");
-                // Title, artist, album and URL go in without escaping; an ampersand or angle
-                // bracket in them changes the XML the speaker receives.
-                stringBuilder.AppendLine(@"&amp;lt;dc:title&amp;gt;" + music.Title + "&amp;lt;/dc:title&amp;gt;");
+                // Title, artist and album are escaped once per level they are nested in.
+                stringBuilder.AppendLine(@"&amp;lt;dc:title&amp;gt;" + xmlEscape(music.Title, 3) + "&amp;lt;/dc:title&amp;gt;");
                 stringBuilder.AppendLine(@"&amp;lt;dc:creator&amp;gt;Sample Artist&amp;lt;/dc:creator&amp;gt;");
-                stringBuilder.AppendLine(@"&amp;lt;upnp:artist&amp;gt;" + music.Artist + "&amp;lt;/upnp:artist&amp;gt;");
-                stringBuilder.AppendLine(@"&amp;lt;upnp:album&amp;gt;" + music.Album + "&amp;lt;/upnp:album&amp;gt;");
+                stringBuilder.AppendLine(@"&amp;lt;upnp:artist&amp;gt;" + xmlEscape(music.Artist, 3) + "&amp;lt;/upnp:artist&amp;gt;");
+                stringBuilder.AppendLine(@"&amp;lt;upnp:album&amp;gt;" + xmlEscape(music.Album, 3) + "&amp;lt;/upnp:album&amp;gt;");
                 stringBuilder.AppendLine(@"&amp;lt;upnp:albumArtURI&amp;gt;unknown&amp;lt;/upnp:albumArtURI&amp;gt;");
                 stringBuilder.AppendLine(@"&amp;lt;/item&amp;gt;");
                 stringBuilder.AppendLine(@"&amp;lt;/DIDL-Lite&amp;gt;");
@@ -284,13 +283,25 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
             builder.AppendLine(@"<u:PlayQueueWithIndex xmlns:u=""urn:schemas-wiimu-com:service:PlayQueue:1"">");
             // QueueName must match the ListName used in CreateQueue for the speaker to find the
             // new queue.
-            builder.AppendLine(@"<QueueName>" + listName + "</QueueName>");
+            builder.AppendLine(@"<QueueName>" + xmlEscape(listName, 1) + "</QueueName>");
             builder.AppendLine(@"<Index>" + playIndex + "</Index>");
             builder.AppendLine(@"</u:PlayQueueWithIndex>");
             builder.AppendLine(@"</s:Body>");
             builder.AppendLine(@"</s:Envelope>");
             play(a31.IPAddress, a31.Port, builder.ToString());
 
+        }
+        private static string xmlEscape(string text, int times)
+        {
+            if (text == null)
+            {
+                return text;
+            }
+            for (int n = 0; n < times; n++)
+            {
+                text = text.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
+            }
+            return text;
         }
         /// <summary>
         /// Posts a PlayQueue SOAP action to the speaker with a 5000 timeout; the response is read
