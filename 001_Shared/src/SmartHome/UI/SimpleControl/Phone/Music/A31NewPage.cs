@@ -278,7 +278,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
             {
                 MusicInfo info = musicList[i - 1];
                 list.AppendLine("&lt;Track" + i.ToString() + "&gt;");
-                list.AppendLine("&lt;URL&gt;" + info.URL + "&lt;/URL&gt;");
+                list.AppendLine("&lt;URL&gt;" + escapeText(info.URL, 2) + "&lt;/URL&gt;");
                 list.AppendLine("&lt;Source&gt;Tidal&lt;/Source&gt;");
                 list.AppendLine("&lt;Metadata&gt;");
                 // The DIDL-Lite metadata sits inside the escaped QueueContext, so it is escaped
@@ -291,11 +291,11 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                 list.AppendLine("&amp;lt;song:singerid&amp;gt;0&amp;lt;/song:singerid&amp;gt;");
                 list.AppendLine("&amp;lt;song:albumid&amp;gt;0&amp;lt;/song:albumid&amp;gt;");
                 // The URL appears twice: once as the track URL and once as the DIDL res element.
-                list.AppendLine("&amp;lt;res protocolInfo=&amp;quot;http-get:*:audio/mpeg:DLNA.ORG_PN=MP3;DLNA.ORG_OP=01;&amp;quot; duration=&amp;quot;1000&amp;quot;&amp;gt;" + info.URL + "&amp;lt;/res&amp;gt;");
-                list.AppendLine("&amp;lt;dc:title&amp;gt;" + info.Title + "&amp;lt;/dc:title&amp;gt;");
-                list.AppendLine("&amp;lt;upnp:artist&amp;gt;" + info.Artist + "&amp;lt;/upnp:artist&amp;gt;");
+                list.AppendLine("&amp;lt;res protocolInfo=&amp;quot;http-get:*:audio/mpeg:DLNA.ORG_PN=MP3;DLNA.ORG_OP=01;&amp;quot; duration=&amp;quot;1000&amp;quot;&amp;gt;" + escapeText(info.URL, 3) + "&amp;lt;/res&amp;gt;");
+                list.AppendLine("&amp;lt;dc:title&amp;gt;" + escapeText(info.Title, 3) + "&amp;lt;/dc:title&amp;gt;");
+                list.AppendLine("&amp;lt;upnp:artist&amp;gt;" + escapeText(info.Artist, 3) + "&amp;lt;/upnp:artist&amp;gt;");
                 list.AppendLine("&amp;lt;upnp:album&amp;gt;&amp;lt;/upnp:album&amp;gt;");
-                list.AppendLine("&amp;lt;upnp:albumArtURI&amp;gt;" + info.Image + "&amp;lt;/upnp:albumArtURI&amp;gt;");
+                list.AppendLine("&amp;lt;upnp:albumArtURI&amp;gt;" + escapeText(info.Image, 3) + "&amp;lt;/upnp:albumArtURI&amp;gt;");
                 list.AppendLine("&amp;lt;/item&amp;gt;");
                 list.AppendLine("&amp;lt;/DIDL-Lite&amp;gt;");
                 list.AppendLine("&lt;/Metadata&gt;");
@@ -308,6 +308,22 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
             list.AppendLine("</s:Body>");
             list.AppendLine("</s:Envelope>");
             sendMusicLists(A31MusicModel.Current.IPAddress, A31MusicModel.Current.Port, "CreateQueue", list.ToString());
+        }
+
+        /// <summary>
+        /// Escapes XML markup characters the given number of times, once per nesting level.
+        /// </summary>
+        private static string escapeText(string s, int times)
+        {
+            if (s == null)
+            {
+                return string.Empty;
+            }
+            for (int n = 0; n < times; n++)
+            {
+                s = s.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", "&quot;");
+            }
+            return s;
         }
 
         static System.Threading.Thread thread = null;
