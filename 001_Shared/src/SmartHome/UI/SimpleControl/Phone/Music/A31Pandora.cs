@@ -193,10 +193,21 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                 password.Text = pandoraConfig.Passwrod;
                 Task.Run(() =>
                 {
-                    readList(a31, pandoraConfig.UserName, pandoraConfig.Passwrod);
+                    bool loaded = false;
+                    try
+                    {
+                        loaded = readList(a31, pandoraConfig.UserName, pandoraConfig.Passwrod);
+                    }
+                    catch
+                    {
+                    }
                     Application.RunOnMainThread(() =>
                     {
                         SimpleControl.MainPage.Loading.Hide();
+                        if (!loaded)
+                        {
+                            return;
+                        }
                         this.RemoveFromParent();
                         A31PandoraList a31Search = new A31PandoraList();
                         SimpleControl.MainPage.MainFrameLayout.AddChidren(a31Search);
@@ -222,7 +233,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                         s = s.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("<?xml version=\"1.0\" encoding=\"UTF-8\"?>", "").Replace("&lt", "").Replace("&gt", "").Replace("&amp;", "").Replace("&quot;", "");
                         int startindex = s.IndexOf("<PlayList>");
                         int endindex = s.IndexOf("</PlayList>") + "</PlayList>".Length;
-                        if (endindex > startindex)
+                        if (startindex >= 0 && endindex > startindex)
                         {
                             var s2 = s.Substring(startindex, endindex - startindex);
                             XmlDocument xml = new XmlDocument();
@@ -246,19 +257,19 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
             }
             return result;
         }
-        void readList(A31MusicModel a31, string username, string password)
+        bool readList(A31MusicModel a31, string username, string password)
         {
             var list = PandoraList();
             if (list == null)
             {
-                return;
+                return false;
             }
             list = list.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("<?xml version=\"1.0\" encoding=\"UTF-8\"?>", "").Replace("&lt", "").Replace("&gt", "").Replace("&amp;", "").Replace("&quot;", "");
             int startindex = list.IndexOf("<PlayQueue>");
             int endindex = list.IndexOf("</PlayQueue>") + "</PlayQueue>".Length;
             if (startindex < 0 || endindex <= startindex)
             {
-                return;
+                return false;
             }
             string s2 = list.Substring(startindex, endindex - startindex);
             XmlDocument xml = new XmlDocument();
@@ -319,6 +330,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                 Passwrod = password
             }));
             FileUtils.WriteFileByBytes(PandoraConfig.FileName, bytes2);
+            return true;
         }
         private string Login(string username, string password)
         {
