@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Security;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -90,9 +91,10 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
             // i counts playable rows only, so a row's Tag equals its index in CnRadioInfoList;
             // skipped folder rows must not advance it.
             int i = 0;
-            // The list is replaced on every show, so opening a sub-directory discards the stations
-            // of the level below it.
-            a31.CnRadioInfoList = new List<MusicInfo>();
+            // Each level keeps its own station list; opening a sub-directory replaces
+            // CnRadioInfoList, so a tapped station puts its level's list back before pushList.
+            List<MusicInfo> radioList = new List<MusicInfo>();
+            a31.CnRadioInfoList = radioList;
             foreach (Airable radio in airable.content.entries)
             {
                 if (isRadios(radio.id))
@@ -145,6 +147,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                                 // on the speaker in the background.
                                 ac.Show(new List<MusicInfo>());
                                 a31.A31PlayStatus.Title = radioname.Text;
+                                a31.CnRadioInfoList = radioList;
                                 Task.Run(() =>
                                 {
                                     // Runs off the UI thread because pushList makes several
@@ -270,15 +273,14 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
             // SOAP body.
             createstr.AppendLine(@"&lt;?xml version=&quot;1.0&quot; ?&gt;");
             createstr.AppendLine(@"&lt;PlayList&gt;");
-            createstr.AppendLine(@"&lt;ListName&gt;" + listName + "&lt;/ListName&gt;");
+            createstr.AppendLine(@"&lt;ListName&gt;" + SecurityElement.Escape(SecurityElement.Escape(listName)) + "&lt;/ListName&gt;");
             createstr.AppendLine(@"&lt;ListInfo&gt;");
             createstr.AppendLine(@"&lt;SourceName&gt;&lt;/SourceName&gt;");
             createstr.AppendLine(@"&lt;TrackNumber&gt;1&lt;/TrackNumber&gt;");
             createstr.AppendLine(@"&lt;SearchUrl&gt;searchurl&lt;/SearchUrl&gt;");
             createstr.AppendLine(@"&lt;/ListInfo&gt;");
             createstr.AppendLine(@"&lt;Tracks&gt;");
-            // tag is the row index set in show; it must still match CnRadioInfoList, which a later
-            // show call replaces.
+            // tag is the row index set in show, into the list of the tapped station's level.
             MusicInfo mi = a31.CnRadioInfoList[int.Parse(tag.ToString())];
             string playurl = GetPlayUrl(mi.URL);
             createstr.AppendLine(@"&lt;Track" + 1 + "&gt;");
@@ -297,7 +299,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
             // The same resolved URL goes into both the track URL and the res element; an empty
             // playurl is still sent.
             createstr.AppendLine(@"&amp;lt;res protocolInfo=&amp;quot;http-get:*:audio/mpeg:DLNA.ORG_PN=MP3;DLNA.ORG_OP=01;&amp;quot; duration=&amp;quot;1000&amp;quot;&amp;gt;" + playurl + "&amp;lt;/res&amp;gt;");
-            createstr.AppendLine(@"&amp;lt;dc:title&amp;gt;" + mi.Title + "&amp;lt;/dc:title&amp;gt;");
+            createstr.AppendLine(@"&amp;lt;dc:title&amp;gt;" + SecurityElement.Escape(SecurityElement.Escape(SecurityElement.Escape(mi.Title))) + "&amp;lt;/dc:title&amp;gt;");
             createstr.AppendLine(@"&amp;lt;upnp:artist&amp;gt;TuneIn&amp;lt;/upnp:artist&amp;gt;");
             createstr.AppendLine(@"&amp;lt;upnp:album&amp;gt;&amp;lt;/upnp:album&amp;gt;");
             createstr.AppendLine(@"&amp;lt;upnp:albumArtURI&amp;gt;" + mi.Image + "&amp;lt;/upnp:albumArtURI&amp;gt;");
@@ -319,7 +321,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
             play.AppendLine(@"<s:Envelope s:encodingStyle=""http://schemas.xmlsoap.org/soap/encoding/"" xmlns:s=""http://schemas.xmlsoap.org/soap/envelope/"">");
             play.AppendLine(@"<s:Body>");
             play.AppendLine(@"<u:PlayQueueWithIndex xmlns:u=""urn:schemas-wiimu-com:service:PlayQueue:1"">");
-            play.AppendLine(@"<QueueName>" + listName + "</QueueName>");
+            play.AppendLine(@"<QueueName>" + SecurityElement.Escape(listName) + "</QueueName>");
             // Index is 1-based, matching Track1 above.
             play.AppendLine(@"<Index>" + 1 + "</Index>");
             play.AppendLine(@"</u:PlayQueueWithIndex>");
