@@ -70,7 +70,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
 				global::System.Threading.Tasks.Task.Run((Action)delegate
 				{
 					Airable airable = serarchSong(devicename.Text);
-					// When the search yields null, the loading indicator is never hidden and the
+					// When the search yields null, the loading indicator is hidden and the
 					// dialog stays open.
 					if (airable != null)
 					{
@@ -82,6 +82,13 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
 							A31RadioList a31RadioList = new A31RadioList();
 							MainPage.MainFrameLayout.AddChidren(a31RadioList);
 							a31RadioList.show(a31, airable, "");
+						});
+					}
+					else
+					{
+						Application.RunOnMainThread(delegate
+						{
+							MainPage.Loading.Hide();
 						});
 					}
 				});
