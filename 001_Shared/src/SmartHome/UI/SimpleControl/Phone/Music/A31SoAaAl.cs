@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Net;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Shared;
 using Shared.Net;
 using Shared.SimpleControl;
@@ -96,6 +97,10 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
 							Thread.Sleep(100);
 							Application.RunOnMainThread(delegate
 							{
+								if (base.Parent == null)
+								{
+									return;
+								}
 								// Removes three siblings just below this page from the parent.
 								// Each RemoveAt lowers ChildrenCount by one, so the offsets 4, 3
 								// and 2 each point at the entry just below this page at that
@@ -110,7 +115,12 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
 								// a31.CurrentPlayMusicInfoList, so the two lists must agree for
 								// the index to select the tapped song.
 								a31PlayMusicPage.Show(MusicInfo.MusicInfoList);
-								pushList(a31, btnplayMusic.Tag, Language.StringByID(Shared.SimpleControl.R.MyInternationalizationString.LocalMusic));
+								object playIndex = btnplayMusic.Tag;
+								string queueName = Language.StringByID(Shared.SimpleControl.R.MyInternationalizationString.LocalMusic);
+								global::System.Threading.Tasks.Task.Run(delegate
+								{
+									pushList(a31, playIndex, queueName);
+								});
 							});
 						});
 					};
@@ -227,9 +237,8 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
 			// The per-track Metadata nests DIDL-Lite inside that, so it is escaped twice.
 			stringBuilder.AppendLine("<QueueContext>&lt;?xml version=\"1.0\"?&gt;");
 			stringBuilder.AppendLine("&lt;PlayList&gt;");
-			// The list name and the track fields are inserted without escaping, so a value
-			// containing & or < corrupts the envelope.
-			stringBuilder.AppendLine("&lt;ListName&gt;" + listName + "&lt;/ListName&gt;");
+			// The list name, title, artist and album are escaped once per level they are nested in.
+			stringBuilder.AppendLine("&lt;ListName&gt;" + escapeXml(listName, 2) + "&lt;/ListName&gt;");
 			stringBuilder.AppendLine("&lt;ListInfo&gt;");
 			stringBuilder.AppendLine("&lt;MarkSearch&gt;0&lt;/MarkSearch&gt;");
 			// The track count must match the number of Track elements written below.
@@ -261,10 +270,10 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
 				stringBuilder.AppendLine("&amp;lt;song:singerid&amp;gt;0&amp;lt;/song:singerid&amp;gt;");
 				stringBuilder.AppendLine("&amp;lt;song:albumid&amp;gt;" + item.AlbumId + "&amp;lt;/song:albumid&amp;gt;");
 				stringBuilder.AppendLine("&amp;lt;res protocolInfo=&amp;quot;http-get:*:audio/mpeg:DLNA.ORG_PN=MP3;DLNA.ORG_OP=01;&amp;quot; duration=&amp;quot;" + item.Duration + "&amp;quot;&amp;gt;" + item.URL + "&amp;lt;/res&amp;gt;");
-				stringBuilder.AppendLine("&amp;lt;dc:title&amp;gt;" + item.Title + "&amp;lt;/dc:title&amp;gt;");
+				stringBuilder.AppendLine("&amp;lt;dc:title&amp;gt;" + escapeXml(item.Title, 3) + "&amp;lt;/dc:title&amp;gt;");
 				stringBuilder.AppendLine("&amp;lt;dc:creator&amp;gt;DJ Sanny J&amp;lt;/dc:creator&amp;gt;");
-				stringBuilder.AppendLine("&amp;lt;upnp:artist&amp;gt;" + item.Artist + "&amp;lt;/upnp:artist&amp;gt;");
-				stringBuilder.AppendLine("&amp;lt;upnp:album&amp;gt;" + item.Album + "&amp;lt;/upnp:album&amp;gt;");
+				stringBuilder.AppendLine("&amp;lt;upnp:artist&amp;gt;" + escapeXml(item.Artist, 3) + "&amp;lt;/upnp:artist&amp;gt;");
+				stringBuilder.AppendLine("&amp;lt;upnp:album&amp;gt;" + escapeXml(item.Album, 3) + "&amp;lt;/upnp:album&amp;gt;");
 				stringBuilder.AppendLine("&amp;lt;upnp:albumArtURI&amp;gt;unknown&amp;lt;/upnp:albumArtURI&amp;gt;");
 				stringBuilder.AppendLine("&amp;lt;/item&amp;gt;");
 				stringBuilder.AppendLine("&amp;lt;/DIDL-Lite&amp;gt;");
@@ -286,12 +295,22 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
 			stringBuilder2.AppendLine("<s:Envelope s:encodingStyle=\"http://schemas.xmlsoap.org/soap/encoding/\" xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\">");
 			stringBuilder2.AppendLine("<s:Body>");
 			stringBuilder2.AppendLine("<u:PlayQueueWithIndex xmlns:u=\"urn:schemas-wiimu-com:service:PlayQueue:1\">");
-			stringBuilder2.AppendLine("<QueueName>" + listName + "</QueueName>");
+			stringBuilder2.AppendLine("<QueueName>" + escapeXml(listName, 1) + "</QueueName>");
 			stringBuilder2.AppendLine("<Index>" + tag + "</Index>");
 			stringBuilder2.AppendLine("</u:PlayQueueWithIndex>");
 			stringBuilder2.AppendLine("</s:Body>");
 			stringBuilder2.AppendLine("</s:Envelope>");
 			play(a31.IPAddress, a31.Port, stringBuilder2.ToString());
+		}
+
+		private static string escapeXml(string value, int times)
+		{
+			string text = value ?? string.Empty;
+			for (int i = 0; i < times; i++)
+			{
+				text = text.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
+			}
+			return text;
 		}
 
 		/// <summary>
