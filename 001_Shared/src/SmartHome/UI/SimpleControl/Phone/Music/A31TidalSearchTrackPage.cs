@@ -115,9 +115,9 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                 middle.RemoveAll();
                 string str = search.Text;
 
-                // The text is joined into the query as typed, without URL encoding, so spaces or
-                // '&' in the keyword change the request. An empty box sends an empty q.
-                Tidal.ReadPlayList("tidal/search?q=" + str + "&t=tracks", () =>
+                // The text is URL-encoded before it is joined into the query. An empty box sends
+                // an empty q.
+                Tidal.ReadPlayList("tidal/search?q=" + Uri.EscapeDataString(str ?? string.Empty) + "&t=tracks", () =>
                 {
                     Application.RunOnMainThread(() =>
                     {
