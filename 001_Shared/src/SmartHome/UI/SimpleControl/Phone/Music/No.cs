@@ -278,7 +278,15 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                     try
                     {
                         string result = Login(tempusername, temppassword);
-                        if (result == null) { return; }
+                        if (result == null)
+                        {
+                            Application.RunOnMainThread(() =>
+                            {
+                                Shared.SimpleControl.MainPage.Loading.Hide();
+                                new Alert(Language.StringByID(Shared.SimpleControl.R.MyInternationalizationString.Tip), Language.StringByID(Shared.SimpleControl.R.MyInternationalizationString.networkerrors), Language.StringByID(Shared.SimpleControl.R.MyInternationalizationString.Close)).Show();
+                            });
+                            return;
+                        }
                         int markSearch = 3;
                         DateTime date = DateTime.Now;
                         while ((DateTime.Now - date).TotalMilliseconds < 9000)
@@ -301,7 +309,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                                            .Replace("&quot;", "");
                             int playListPos1 = listresult.IndexOf("<PlayList>");
                             int playListPos2 = listresult.IndexOf("</PlayList>") + "</PlayList>".Length;
-                            if (playListPos2 <= playListPos1)
+                            if (playListPos1 < 0 || playListPos2 <= playListPos1)
                             {
                                 continue;
                             }
@@ -321,6 +329,11 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                             string listresult = PandoraList();
                             if (listresult == null)
                             {
+                                Application.RunOnMainThread(() =>
+                                {
+                                    Shared.SimpleControl.MainPage.Loading.Hide();
+                                    new Alert(Language.StringByID(Shared.SimpleControl.R.MyInternationalizationString.Tip), Language.StringByID(Shared.SimpleControl.R.MyInternationalizationString.networkerrors), Language.StringByID(Shared.SimpleControl.R.MyInternationalizationString.Close)).Show();
+                                });
                                 return;
                             }
                             listresult = listresult.Replace("&amp;", "&")
@@ -334,11 +347,15 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                                            .Replace("&quot;", "");
                             int playListPos1 = listresult.IndexOf("<PlayQueue>");
                             int playListPos2 = listresult.IndexOf("</PlayQueue>") + "</PlayQueue>".Length;
-                            string listXml1 = listresult.Substring(playListPos1, playListPos2 - playListPos1);
-                            if (playListPos2 <= playListPos1)
+                            if (playListPos1 < 0 || playListPos2 <= playListPos1)
                             {
+                                Application.RunOnMainThread(() =>
+                                {
+                                    Shared.SimpleControl.MainPage.Loading.Hide();
+                                });
                                 return;
                             }
+                            string listXml1 = listresult.Substring(playListPos1, playListPos2 - playListPos1);
                             System.Xml.XmlDocument xmldoc = new System.Xml.XmlDocument();
                             xmldoc.LoadXml(listXml1);
                             System.Xml.XmlNode playQueueXN = xmldoc.SelectSingleNode("PlayQueue");
@@ -431,6 +448,11 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                     }
                     catch
                     {
+                        Application.RunOnMainThread(() =>
+                        {
+                            Shared.SimpleControl.MainPage.Loading.Hide();
+                            new Alert(Language.StringByID(Shared.SimpleControl.R.MyInternationalizationString.Tip), Language.StringByID(Shared.SimpleControl.R.MyInternationalizationString.networkerrors), Language.StringByID(Shared.SimpleControl.R.MyInternationalizationString.Close)).Show();
+                        });
                     }
                 });
 
