@@ -119,6 +119,8 @@ namespace SmartHome.UI.SimpleControl.Phone
                     return obj.StartsWith("RoomScene_") || obj.StartsWith("GlobalScene_");
                 }))
                 {
+                    try
+                    {
                     var json = Encoding.UTF8.GetString(FileUtils.ReadFile(netItem));
                     if (json != null)
                     {
@@ -128,8 +130,8 @@ namespace SmartHome.UI.SimpleControl.Phone
                             YiPanelScene yiPanelScene = new YiPanelScene();
                             yiPanelScene.Name = data["Name"]?.ToString();
                             // DeviceFilePathList holds file names of device records. If the key is
-                            // missing, JArray.Parse(null) throws and the catch below stops all
-                            // remaining loading.
+                            // missing, JArray.Parse(null) throws and the catch below skips this
+                            // file only.
                             var list = JArray.Parse(data["DeviceFilePathList"]?.ToString());
                             foreach (var devicepath in list)
                             {
@@ -300,6 +302,10 @@ namespace SmartHome.UI.SimpleControl.Phone
                             localSceneList.Add(yiPanelScene);
                         }
                     }
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
                 // Merge step: for each panel scene whose name matches, a local device with the
                 // same Type and CommonLoopID replaces the existing entry and keeps its channel
@@ -432,10 +438,15 @@ namespace SmartHome.UI.SimpleControl.Phone
                         array[3] = 0;
                         byte[] bytes = Encoding.UTF8.GetBytes(yiPanelScene.Name);
                         Array.Copy(bytes, 0, array, 4, (bytes.Length > 20) ? 20 : bytes.Length);
-                        // If the name write gets no reply, the whole sync stops here. Scenes that
-                        // were already sent stay written and the remaining scenes are skipped.
+                        // If the name write gets no reply, the whole sync stops here and the user
+                        // is told the panel is not online. Scenes that were already sent stay
+                        // written and the remaining scenes are skipped.
                         if (ControlBytesSendHasReturn(Command.YIPanelDeviceModify, yipanel.SubnetID, yipanel.DeviceID,array)==null)
                         {
+                            Application.RunOnMainThread(() =>
+                            {
+                                new Alert(Language.StringByID(R.MyInternationalizationString.prompt), Language.StringByID(R.MyInternationalizationString.TipEquipmentNotOnline), Language.StringByID(R.MyInternationalizationString.cancel), Language.StringByID(R.MyInternationalizationString.confirm)).Show();
+                            });
                             return;
                         };
 
@@ -538,8 +549,8 @@ namespace SmartHome.UI.SimpleControl.Phone
                                         ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, array2);
                                         // The temperature field depends on the mode: 0→4, 1→7,
                                         // 3→8, 4→19. Mode 2 and any other mode leave byte 5 at 6,
-                                        // the mode field, so the temperature is written into the
-                                        // mode slot.
+                                        // the mode field, and then no temperature entry is
+                                        // sent.
                                         switch (yiPanelHVAC.SetMode)
                                         {
                                             case 0:
@@ -556,10 +567,13 @@ namespace SmartHome.UI.SimpleControl.Phone
                                                 array2[5] = 19;
                                                 break;
                                         }
-                                        ++configCount;
-                                        array2[1] = (byte)configCount;
-                                        array2[6] = yiPanelHVAC.SetTemperature;
-                                        ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, array2);
+                                        if (array2[5] != 6)
+                                        {
+                                            ++configCount;
+                                            array2[1] = (byte)configCount;
+                                            array2[6] = yiPanelHVAC.SetTemperature;
+                                            ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, array2);
+                                        }
                                         break;
                                     }
                                 case DeviceType.FoolHeat:
@@ -579,7 +593,7 @@ namespace SmartHome.UI.SimpleControl.Phone
                                         ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, array2);
                                         // The field for the set value depends on TemperatureType,
                                         // 1..4 mapping to 25..28. Any other type leaves byte 5 at
-                                        // 21, so the value overwrites the type field.
+                                        // 21, the type field, and then no set value is sent.
                                         switch (yiPanelFoolHeat.TemperatureType)
                                         {
                                             case 1:
@@ -595,10 +609,13 @@ namespace SmartHome.UI.SimpleControl.Phone
                                                 array2[5] = 28;
                                                 break;
                                         }
-                                        ++configCount;
-                                        array2[1] = (byte)configCount;
-                                        array2[6] = yiPanelFoolHeat.TemperatureTypeValue;
-                                        ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, array2);
+                                        if (array2[5] != 21)
+                                        {
+                                            ++configCount;
+                                            array2[1] = (byte)configCount;
+                                            array2[6] = yiPanelFoolHeat.TemperatureTypeValue;
+                                            ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, array2);
+                                        }
 
 
                                         break;
@@ -623,7 +640,7 @@ namespace SmartHome.UI.SimpleControl.Phone
                                         array2[5] = 5;
                                         // CurVol is kept as a string. Convert.ToByte throws if it
                                         // is not a number from 0 to 255, and the catch below then
-                                        // ends the whole sync silently.
+                                        // ends the whole sync and shows the error.
                                         array2[6] = Convert.ToByte(yiPanelMusicModel.CurVol);
                                         ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, array2);
                                         break;
@@ -632,8 +649,12 @@ namespace SmartHome.UI.SimpleControl.Phone
                         }
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    Application.RunOnMainThread(() =>
+                    {
+                        new Alert(Language.StringByID(R.MyInternationalizationString.prompt), ex.Message, Language.StringByID(R.MyInternationalizationString.cancel), Language.StringByID(R.MyInternationalizationString.confirm)).Show();
+                    });
                 }
                 finally
                 {
