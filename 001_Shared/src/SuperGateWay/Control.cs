@@ -14,6 +14,7 @@ namespace SuperGateWay
     {
         static Queue<PacketInfo> controlList = new Queue<PacketInfo>();
         static Thread sendThread;
+        static readonly object controlLock = new object();
         /// <summary>
         /// Reads a directory listing from the gateway in two phases: one 0x06 request that returns
         /// the total size, then repeated 0x06 requests that page through the text. Each line of the
@@ -84,9 +85,8 @@ namespace SuperGateWay
                     for (int i = packetInfo1.Buffer.Length; i < packetInfo1.ResponeBytes.Length; i++)
                         strList.Add(packetInfo1.ResponeBytes[i]);
                 }
-                // The listing is decoded as ASCII, so any non-ASCII byte in a name comes back as
-                // '?'.
-                var sr = new StringReader(Encoding.ASCII.GetString(strList.ToArray()));
+                // The listing is decoded as UTF-8, the same encoding used for the paths.
+                var sr = new StringReader(Encoding.UTF8.GetString(strList.ToArray()));
                 string line = null;
                 List<string> fileLIst = new List<string>();
                 while ((line = sr.ReadLine()) != null)
@@ -201,35 +201,45 @@ namespace SuperGateWay
         /// </summary>
         public static void addPacketInfo(PacketInfo packetInfo)
         {
-            controlList.Enqueue(packetInfo);
-            // Only one sender thread drains the queue. It is created on demand and clears
-            // sendThread when its loop ends, so the next call starts a new one.
-            if (sendThread == null)
-            {
-                sendThread = new Thread(() => 
-                {
-                    while (true)
-                    {
-                        try
-                        {
-                            PacketInfo packet = controlList.Dequeue();
-                            if(packet == null)
-                                break;
-
-                            sendData(packet);
-                        }
-                        catch { }
-                        // The 10 ms pause keeps the drain loop from spinning at full speed while
-                        // the queue is empty.
-                        Thread.Sleep(10);
-                    }
-                    sendThread = null;
-                });
-                sendThread.Start();
-            }
-            // The event is reset here, after the packet has been queued, and then waited on until
+            // The event is reset here, before the packet is queued, and then waited on until
             // sendData sets it.
             packetInfo.ManualResetEvent.Reset();
+            lock (controlLock)
+            {
+                controlList.Enqueue(packetInfo);
+                // Only one sender thread drains the queue. It is created on demand and clears
+                // sendThread when its loop ends, so the next call starts a new one.
+                if (sendThread == null)
+                {
+                    sendThread = new Thread(() => 
+                    {
+                        while (true)
+                        {
+                            PacketInfo packet = null;
+                            try
+                            {
+                                lock (controlLock)
+                                    packet = controlList.Dequeue();
+                                if(packet == null)
+                                    break;
+
+                                sendData(packet);
+                            }
+                            catch
+                            {
+                                if (packet != null)
+                                    packet.ManualResetEvent.Set();
+                            }
+                            // The 10 ms pause keeps the drain loop from spinning at full speed while
+                            // the queue is empty.
+                            Thread.Sleep(10);
+                        }
+                        lock (controlLock)
+                            sendThread = null;
+                    });
+                    sendThread.Start();
+                }
+            }
             packetInfo.ManualResetEvent.WaitOne();
         }
         #endregion
