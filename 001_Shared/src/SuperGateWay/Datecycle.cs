@@ -143,6 +143,7 @@ namespace SuperGateWay
                 {
                     // The height is 200 real-width units, which holds the two 100-unit rows.
                     dateVerticalScrolViewLayout.Height = Application.GetRealWidth(200);
+                    dateVerticalScrolViewLayout.RemoveAll();
                     RowLayout startdateRowLayout = new RowLayout { Height = Application.GetRealHeight(100) };
                     dateVerticalScrolViewLayout.AddChidren(startdateRowLayout);
                     Button startdateBtn = new Button { X=Application.GetRealWidth(40),TextAlignment=TextAlignment.MiddleCenter,Gravity=Gravity.CenterVertical, Width=Application.GetRealWidth(210),TextID=SimpleControl.R.MyInternationalizationString.startdate };
@@ -164,7 +165,7 @@ namespace SuperGateWay
                     Button endPass = new Button { Width = Application.GetRealWidth(87), Height = Application.GetRealHeight(100), UnSelectedImagePath = "MusicIcon/Next.png", SelectedImagePath = "MusicIcon/NextSelecte.png", X = Application.GetRealWidth(550) };
                     enddateRowLayout.AddChidren(endPass);
 
-                    // datetext is set only when the saved range has two different dates, so this
+                    // datetext holds the saved range with two different dates or the last picked range, so this
                     // block refills both date buttons and their yyyyMMdd Tags from a stored
                     // "yyyy/MM/dd-yyyy/MM/dd" range. Without it, the range checks would see Tag
                     // "0" and skip validation against the saved dates.
@@ -278,6 +279,7 @@ namespace SuperGateWay
                             // open-time code below relies on this when it splits on '-'.
                             Logic.CurrentLogic.date.Add("type", "day");
                             Logic.CurrentLogic.date.Add("date", btnStartdate.Text + "-" + btndateEnddate.Text);
+                            datetext = btnStartdate.Text + "-" + btndateEnddate.Text;
                         };
 
                     };
@@ -348,6 +350,7 @@ namespace SuperGateWay
                             }
                             Logic.CurrentLogic.date.Add("type", "day");
                             Logic.CurrentLogic.date.Add("date", btnStartdate.Text + "-" + btndateEnddate.Text);
+                            datetext = btnStartdate.Text + "-" + btndateEnddate.Text;
                         };
 
                     };
