@@ -1018,7 +1018,7 @@ namespace SuperGateWay
                         common.Add("Power", acPower);
                         common.Add("Mode", acMode);
                         common.Add("Speed", acSpeed);
-                        common.Add("acScavenging", acScavenging);
+                        common.Add("Scavenging", acScavenging);
                         dialog.Close();
                         Control.ModifyScene(scene, delegate
                         {
@@ -2589,9 +2589,8 @@ namespace SuperGateWay
                             if (DeviceIfonChangedataPage.Isdevicd(common, 6))
                             {
                                 int parsedIndex;
-                                // The text is read on MouseUp of the edit box, not on save. A
-                                // number typed after the last tap on the box is not captured. Text
-                                // that does not parse leaves index at its previous value.
+                                // The text is read on MouseUp of the edit box and again on save.
+                                // Text that does not parse leaves index at its previous value.
                                 if (Int32.TryParse(select.Text, out parsedIndex))
                                 {
                                     index = parsedIndex;
@@ -2670,6 +2669,12 @@ namespace SuperGateWay
                             if (upper != 5)
                             {
                                 common.Add("Upper", upper);
+                            }
+
+                            int savedIndex;
+                            if (Int32.TryParse(select.Text, out savedIndex) && DeviceIfonChangedataPage.Isdevicd(common, 6))
+                            {
+                                index = savedIndex;
                             }
 
                             // 1000 marks "no song index entered", so Index is written only after a
