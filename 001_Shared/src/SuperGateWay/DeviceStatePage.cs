@@ -31,8 +31,8 @@ namespace SuperGateWay
             // 8 is not one of the channels the editor branches test (0, 1, 2, 3, 5, 0x0a). So if
             // no sid is decoded, none of the channel-based presets run.
             byte channel = 8;// 第几个通道
-            // Default used when not editing. FreshAir mode stepping and its icons read this
-            // directly, so 25 falls into their default case, which is mode 0.
+            // Default used when not editing. The FreshAir case resets it to mode 0 unless a
+            // stored mode was loaded.
             string statevalue = "25";
             if (IsDeviceEditor == true)
             {
@@ -1542,6 +1542,10 @@ namespace SuperGateWay
                             }
                         }
                     }
+                    if (channel != 0x01)
+                    {
+                        statevalue = "0";
+                    }
                     break;
                 case DeviceType.MechanicalSwitch://无线开关
                     {
@@ -2237,11 +2241,11 @@ namespace SuperGateWay
                         };
                         triggerrowlayout.AddChidren(triggerbtn);
 
-                        // Unlike the other types, DoorLock handlers never set
-                        // SelectedDeviceStatus. A fresh pick here alone does not let the complete
-                        // button add the output.
+                        // Like the other types, each DoorLock handler marks a choice, so a fresh
+                        // pick lets the complete button add the output.
                         EventHandler<MouseEventArgs> openmouseuo = (object sender, MouseEventArgs e) =>
                         {
+                            SelectedDeviceStatus = "yes";
                             openrowlayout.BackgroundColor = 0xffff8c00;
                             closerowlayout.BackgroundColor = 0x00000000;
                             normalrowlayout.BackgroundColor = 0x00000000;
@@ -2265,6 +2269,7 @@ namespace SuperGateWay
 
                         EventHandler<MouseEventArgs> closemouseup = (object sender, MouseEventArgs e) =>
                         {
+                            SelectedDeviceStatus = "yes";
                             closerowlayout.BackgroundColor = 0xffff8c00;
                             openrowlayout.BackgroundColor = 0x00000000;
                             normalrowlayout.BackgroundColor = 0x00000000;
@@ -2291,6 +2296,7 @@ namespace SuperGateWay
                         // and non-trigger versus trigger writes 0/1 on channel 2.
                         EventHandler<MouseEventArgs> normalopemouseup = (object sender, MouseEventArgs e) =>
                         {
+                            SelectedDeviceStatus = "yes";
                             openrowlayout.BackgroundColor = 0x00000000;
                             closerowlayout.BackgroundColor = 0x00000000;
                             normalrowlayout.BackgroundColor = 0xffff8c00;
@@ -2314,6 +2320,7 @@ namespace SuperGateWay
 
                         EventHandler<MouseEventArgs> lowlargebtnmouseup = (object sender, MouseEventArgs e) =>
                         {
+                            SelectedDeviceStatus = "yes";
                             openrowlayout.BackgroundColor = 0x00000000;
                             closerowlayout.BackgroundColor = 0x00000000;
                             normalrowlayout.BackgroundColor = 0x00000000;
@@ -2337,6 +2344,7 @@ namespace SuperGateWay
 
                         EventHandler<MouseEventArgs> nontriggerbtnmouseup = (object sender, MouseEventArgs e) =>
                         {
+                            SelectedDeviceStatus = "yes";
                             openrowlayout.BackgroundColor = 0x00000000;
                             closerowlayout.BackgroundColor = 0x00000000;
                             normalrowlayout.BackgroundColor = 0x00000000;
@@ -2360,6 +2368,7 @@ namespace SuperGateWay
 
                         EventHandler<MouseEventArgs> triggerbtnmouseup = (object sender, MouseEventArgs e) =>
                         {
+                            SelectedDeviceStatus = "yes";
                             openrowlayout.BackgroundColor = 0x00000000;
                             closerowlayout.BackgroundColor = 0x00000000;
                             normalrowlayout.BackgroundColor = 0x00000000;
@@ -2485,9 +2494,10 @@ namespace SuperGateWay
                         triggerrowlayout.AddChidren(triggerbtn);
 
                         // DoorLockID writes trigger state on channel 0: 0 non-trigger, 1 trigger.
-                        // These handlers also leave SelectedDeviceStatus unchanged.
+                        // These handlers also mark a choice.
                         EventHandler<MouseEventArgs> nontriggerbtnmouseup = (object sender, MouseEventArgs e) =>
                         {
+                            SelectedDeviceStatus = "yes";
                             nontriggerrowlayout.BackgroundColor = 0xffff8c00;
                             triggerrowlayout.BackgroundColor = 0x00000000;
                             if (dictionary.ContainsKey("sid") == false)
@@ -2507,6 +2517,7 @@ namespace SuperGateWay
 
                         EventHandler<MouseEventArgs> triggerbtnmouseup = (object sender, MouseEventArgs e) =>
                         {
+                            SelectedDeviceStatus = "yes";
                             nontriggerrowlayout.BackgroundColor = 0x00000000;
                             triggerrowlayout.BackgroundColor = 0xffff8c00;
                             if (dictionary.ContainsKey("sid") == false)
