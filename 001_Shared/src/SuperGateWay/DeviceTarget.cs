@@ -211,14 +211,14 @@ namespace SuperGateWay
 
             btnRowScene.MouseUpEventHandler += btnMouseUpSceneEventHandler;
             btnNextScene.MouseUpEventHandler += btnMouseUpSceneEventHandler;
-            // This row is never added to verticalScrolViewLayout, so it does not appear, even
-            // though its handlers are wired.
+            // This row is added to verticalScrolViewLayout under the scene row.
             var rowLayoutHome = new RowLayout
             {
                 Height = Application.GetRealHeight(100),
                 BackgroundColor = 0xFF323232,
                 Y = rowLayoutScene.Bottom
             };
+            verticalScrolViewLayout.AddChidren(rowLayoutHome);
             var btnRowHome = new Button
             {
                 Width = Application.GetRealWidth(200),
@@ -330,6 +330,7 @@ namespace SuperGateWay
                                 }
                             }
                         }
+                        superGateWay.save("DeviceListFilePath");
                     }
                 }
                 catch
