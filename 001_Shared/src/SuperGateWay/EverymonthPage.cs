@@ -140,8 +140,8 @@ namespace SuperGateWay
             string endvalue = "";//记录结束时间
 
 
-            // Each open adds two new rows to dateVerticalScrolViewLayout without removing the
-            // earlier ones, and closing only sets the height to 0.
+            // Each open clears dateVerticalScrolViewLayout and adds two new rows, and closing only
+            // sets the height to 0.
             EventHandler<MouseEventArgs> btnMouseUpEventHandler = (sender, e) =>
               {
 
@@ -153,6 +153,7 @@ namespace SuperGateWay
                   {
                       // 200 units fits the two 100-unit rows. It is scaled by width, not height.
                       dateVerticalScrolViewLayout.Height = Application.GetRealWidth(200);
+                      dateVerticalScrolViewLayout.RemoveAll();
 
                       RowLayout rowLayout1 = new RowLayout
                       {
