@@ -123,8 +123,9 @@ namespace SuperGateWay
                 dayString.Add(new KeyValuePair<string, string[]>(i + " " + Language.StringByID(MyInternationalizationString.month), daath.ToArray()));
             }
 
-            // Each tap toggles the panel. Opening gives it two rows' height and adds fresh start
-            // and end rows. Closing only sets the height back to 0.
+            // Each tap toggles the panel. Opening gives it two rows' height and, the first time,
+            // adds the start and end rows. Closing only sets the height back to 0.
+            bool dateRowsAdded = false;
             EventHandler<MouseEventArgs> datemouse = (sender, e) =>
             {
                 dateRowLayout.BackgroundColor = (0xfffe5e00);
@@ -132,6 +133,11 @@ namespace SuperGateWay
                 if (btndisplaydate.IsSelected)
                 {
                     dateVerticalScrolViewLayout.Height = Application.GetRealWidth(200);
+                    if (dateRowsAdded)
+                    {
+                        return;
+                    }
+                    dateRowsAdded = true;
                     var rowLayout0 = new RowLayout()
                     {
                         Height = Application.GetRealHeight(100),
@@ -254,7 +260,7 @@ namespace SuperGateWay
                         // and elements 1 and 2 are taken as month and day. For
                         // "2020/3/5-2020/12/25", start is "03/05" and end is "12/25".
                         var str = CurrentLogic.date["date"]?.ToString();
-                        if (str != "")
+                        if (!string.IsNullOrEmpty(str))
                         {
                             // The whole string is split on '-' once more, so the two halves can be
                             // compared below to tell a single day from a range.
