@@ -564,7 +564,7 @@ namespace SuperGateWay
                                     // The function list is stored as a JSON string under
                                     // "function" inside each object and is deserialized a second
                                     // time below.
-                                    string superFunctionList = item["function"]?.ToString();
+                                    string superFunctionList = item.ContainsKey("function") ? item["function"]?.ToString() : null;
                                     if (superFunctionList != null)
                                     {
                                         List<Function> functionList = JsonConvert.DeserializeObject<List<Function>>(superFunctionList);
@@ -583,7 +583,7 @@ namespace SuperGateWay
                                                         gateWay.Commons.Add(device);
                                                         // A missing name becomes an empty string, so rows
                                                         // never display null.
-                                                        if (item["name"] != null)
+                                                        if (item.ContainsKey("name") && item["name"] != null)
                                                         {
                                                             device.Name = item["name"]?.ToString();
                                                         }
