@@ -677,6 +677,7 @@ namespace SuperGateWay
 
                             return;
                         }
+                        gateWay.Commons = dversL;
                         LogicCommunalPage addLogic = new LogicCommunalPage();
                         SimpleControl.MainPage.MainFrameLayout.AddChidren(addLogic);
                         addLogic.Show(this.gateWay, () =>
