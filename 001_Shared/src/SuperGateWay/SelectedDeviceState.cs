@@ -2206,11 +2206,11 @@ namespace SuperGateWay
                     };
                     triggerrowlayout.AddChidren(btntrigger);
 
-                    // Unlike the other devices, the door-lock handlers never set
-                    // SelectedDeviceStatuscondition. Complete therefore does not save a door-lock
-                    // choice unless another handler has marked the page.
+                    // As with the other devices, each door-lock handler sets
+                    // SelectedDeviceStatuscondition so Complete saves the choice.
                     openrowlayout8.MouseUpEventHandler += (sender, e) =>
                     {
+                        SelectedDeviceStatuscondition = "yes";
                         openrowlayout8.BackgroundColor = 0xFFFE5E00;
                         closerowlayout8.BackgroundColor = 0x00000000;
                         normalrowlayout.BackgroundColor = 0x00000000;
@@ -2223,6 +2223,7 @@ namespace SuperGateWay
                     };
                     open8.MouseUpEventHandler += (sender, e) =>
                     {
+                        SelectedDeviceStatuscondition = "yes";
                         openrowlayout8.BackgroundColor = 0xFFFE5E00;
                         closerowlayout8.BackgroundColor = 0x00000000;
                         normalrowlayout.BackgroundColor = 0x00000000;
@@ -2235,6 +2236,7 @@ namespace SuperGateWay
                     };
                     closerowlayout8.MouseUpEventHandler += (sender, e) =>
                     {
+                        SelectedDeviceStatuscondition = "yes";
                         openrowlayout8.BackgroundColor = 0x00000000;
                         closerowlayout8.BackgroundColor = 0xFFFE5E00;
                         normalrowlayout.BackgroundColor = 0x00000000;
@@ -2247,6 +2249,7 @@ namespace SuperGateWay
                     };
                     close8.MouseUpEventHandler += (sender, e) =>
                     {
+                        SelectedDeviceStatuscondition = "yes";
                         openrowlayout8.BackgroundColor = 0x00000000;
                         closerowlayout8.BackgroundColor = 0xFFFE5E00;
                         normalrowlayout.BackgroundColor = 0x00000000;
@@ -2260,6 +2263,7 @@ namespace SuperGateWay
 
                     normalrowlayout.MouseUpEventHandler += (sender, e) =>
                     {
+                        SelectedDeviceStatuscondition = "yes";
                         openrowlayout8.BackgroundColor = 0x00000000;
                         closerowlayout8.BackgroundColor = 0x00000000;
                         normalrowlayout.BackgroundColor = 0xFFFE5E00;
@@ -2272,6 +2276,7 @@ namespace SuperGateWay
                     };
                     btnnormal.MouseUpEventHandler += (sender, e) =>
                     {
+                        SelectedDeviceStatuscondition = "yes";
                         openrowlayout8.BackgroundColor = 0x00000000;
                         closerowlayout8.BackgroundColor = 0x00000000;
                         normalrowlayout.BackgroundColor = 0xFFFE5E00;
@@ -2284,6 +2289,7 @@ namespace SuperGateWay
                     };
                     lowrowlayout.MouseUpEventHandler += (sender, e) =>
                     {
+                        SelectedDeviceStatuscondition = "yes";
                         openrowlayout8.BackgroundColor = 0x00000000;
                         closerowlayout8.BackgroundColor = 0x00000000;
                         normalrowlayout.BackgroundColor = 0x00000000;
@@ -2296,6 +2302,7 @@ namespace SuperGateWay
                     };
                     btnlow.MouseUpEventHandler += (sender, e) =>
                     {
+                        SelectedDeviceStatuscondition = "yes";
                         openrowlayout8.BackgroundColor = 0x00000000;
                         closerowlayout8.BackgroundColor = 0x00000000;
                         normalrowlayout.BackgroundColor = 0x00000000;
@@ -2308,6 +2315,7 @@ namespace SuperGateWay
                     };
                     nontriggerrowlayout.MouseUpEventHandler += (sender, e) =>
                     {
+                        SelectedDeviceStatuscondition = "yes";
                         openrowlayout8.BackgroundColor = 0x00000000;
                         closerowlayout8.BackgroundColor = 0x00000000;
                         normalrowlayout.BackgroundColor = 0x00000000;
@@ -2320,6 +2328,7 @@ namespace SuperGateWay
                     };
                     btnnontrigger.MouseUpEventHandler += (sender, e) =>
                     {
+                        SelectedDeviceStatuscondition = "yes";
                         openrowlayout8.BackgroundColor = 0x00000000;
                         closerowlayout8.BackgroundColor = 0x00000000;
                         normalrowlayout.BackgroundColor = 0x00000000;
@@ -2332,6 +2341,7 @@ namespace SuperGateWay
                     };
                     triggerrowlayout.MouseUpEventHandler += (sender, e) =>
                     {
+                        SelectedDeviceStatuscondition = "yes";
                         openrowlayout8.BackgroundColor = 0x00000000;
                         closerowlayout8.BackgroundColor = 0x00000000;
                         normalrowlayout.BackgroundColor = 0x00000000;
@@ -2344,6 +2354,7 @@ namespace SuperGateWay
                     };
                     btntrigger.MouseUpEventHandler += (sender, e) =>
                     {
+                        SelectedDeviceStatuscondition = "yes";
                         openrowlayout8.BackgroundColor = 0x00000000;
                         closerowlayout8.BackgroundColor = 0x00000000;
                         normalrowlayout.BackgroundColor = 0x00000000;
@@ -2425,7 +2436,7 @@ namespace SuperGateWay
                     break;
                     }
                 // Door-lock ID condition. Uses state id 0: value 1 means trigger, 0 means
-                // non-trigger. These handlers also leave SelectedDeviceStatuscondition unchanged.
+                // non-trigger. These handlers also set SelectedDeviceStatuscondition.
                 case DeviceType.DoorLockID:
                     {
                     var nontriggerrowlayout1 = new RowLayout()
@@ -2463,6 +2474,7 @@ namespace SuperGateWay
 
                     nontriggerrowlayout1.MouseUpEventHandler += (sender, e) =>
                     {
+                        SelectedDeviceStatuscondition = "yes";
                         nontriggerrowlayout1.BackgroundColor = 0xFFFE5E00;
                         triggerrowlayout1.BackgroundColor = 0x00000000;
                         if (inputifon.sid == "") { inputifon.sid = Sid(common, 0); }
@@ -2471,6 +2483,7 @@ namespace SuperGateWay
                     };
                     btnnontrigger1.MouseUpEventHandler += (sender, e) =>
                     {
+                        SelectedDeviceStatuscondition = "yes";
                         nontriggerrowlayout1.BackgroundColor = 0xFFFE5E00;
                         triggerrowlayout1.BackgroundColor = 0x00000000;
                         if (inputifon.sid == "") { inputifon.sid = Sid(common, 0); }
@@ -2479,6 +2492,7 @@ namespace SuperGateWay
                     };
                     triggerrowlayout1.MouseUpEventHandler += (sender, e) =>
                     {
+                        SelectedDeviceStatuscondition = "yes";
                         nontriggerrowlayout1.BackgroundColor = 0x00000000;
                         triggerrowlayout1.BackgroundColor = 0xFFFE5E00;
                         if (inputifon.sid == "") { inputifon.sid = Sid(common, 0); }
@@ -2487,6 +2501,7 @@ namespace SuperGateWay
                     };
                     btntrigger1.MouseUpEventHandler += (sender, e) =>
                     {
+                        SelectedDeviceStatuscondition = "yes";
                         nontriggerrowlayout1.BackgroundColor = 0x00000000;
                         triggerrowlayout1.BackgroundColor = 0xFFFE5E00;
                         if (inputifon.sid == "") { inputifon.sid = Sid(common, 0); }
