@@ -449,9 +449,8 @@ namespace SuperGateWay
             X2.AddChidren(AddOutputButton1);//加号
             foreach (Output output in logicedit.output)
             {
-                // This height is reassigned for each Output rather than added up, so it ends up
-                // sized only by the last Output's object count.
-                ScrollView3.Height = Shared.Application.GetRealHeight((100 * (output.objects.Count)));
+                // This height is added up over every Output, one 100-unit row per object.
+                ScrollView3.Height += Shared.Application.GetRealHeight((100 * (output.objects.Count)));
 
                 foreach (Dictionary<string, object> objects in output.objects)
                 {
@@ -877,7 +876,7 @@ namespace SuperGateWay
                         // The week list is round-tripped through JSON so that whatever object type
                         // the dictionary holds becomes an int[]. Days are numbered 0 for Sunday
                         // through 6 for Saturday.
-                        int[] Weekday = JsonConvert.DeserializeObject<int[]>(JsonConvert.SerializeObject(Logic.CurrentLogic.date["week"]));
+                        int[] Weekday = JsonConvert.DeserializeObject<int[]>(JsonConvert.SerializeObject(logicedit.date["week"]));
                         if (Weekday != null)
                         {
                             int tt =Array.IndexOf(Weekday, 0);
