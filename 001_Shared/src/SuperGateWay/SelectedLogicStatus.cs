@@ -91,7 +91,6 @@ namespace SuperGateWay
             // The condition holds when the automation's state equals the chosen value.
             inputifon.compare = "=";
             inputifon.sid = logic.sid;
-            Logic.CurrentLogic.AddInput(inputifon);
 
             RowLayout openRowLayout = new RowLayout() { Height = Application.GetRealHeight(100) }; editorLayout.AddChidren(openRowLayout);
             Button openButton = new Button() { Width = Application.GetRealWidth(200), TextID = R.MyInternationalizationString.open1, TextAlignment = TextAlignment.BottomLeft, X = Application.GetRealWidth(40) };
