@@ -88,6 +88,7 @@ namespace SuperGateWay
                             case 4:
                                 // The reply is accepted only if bytes 1 to 4 match the sent
                                 // buffer.
+                                if (bytes.Length < 5 || CurrentPacketInfo.Buffer.Length < 5) { return; }
                                 for (int i = 1; i < 5; i++)
                                 {
                                     if (bytes[i] != CurrentPacketInfo.Buffer[i])
@@ -108,7 +109,8 @@ namespace SuperGateWay
                                 break;
                             case 6:
                                 // Bytes from index 5 up to the buffer length must match; a reply
-                                // shorter than the buffer throws IndexOutOfRangeException.
+                                // shorter than the buffer is ignored.
+                                if (bytes.Length < CurrentPacketInfo.Buffer.Length) { return; }
                                 for (int i = 5; i < CurrentPacketInfo.Buffer.Length; i++)
                                 {
                                     if (bytes[i] != CurrentPacketInfo.Buffer[i])
