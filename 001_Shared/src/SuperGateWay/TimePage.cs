@@ -386,9 +386,9 @@ namespace SuperGateWay
                     {
                         btnEndTime.Text = btnStartTime.Text;
                     }
-                    // The cap is checked before both the edit and add branches. Once the list
-                    // holds eight entries, even an edit of an existing range is refused.
-                    if (Logic.CurrentLogic.time.Count == 8)
+                    // The cap is checked only for new ranges. An edit replaces an existing entry,
+                    // so it is allowed even when the list holds eight entries.
+                    if (!IsDeviceEditor && Logic.CurrentLogic.time.Count == 8)
                     {
                         var dis = new Alert(Language.StringByID(R.MyInternationalizationString.Tip), Language.StringByID(R.MyInternationalizationString.Support8), Language.StringByID(R.MyInternationalizationString.Close));
                         dis.Show();
