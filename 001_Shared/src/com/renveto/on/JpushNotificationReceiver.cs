@@ -48,7 +48,7 @@ namespace com.renveto.on
                     if (Shared.Application.Activity == null)
                     {
                         var activityIntent = new Intent(context, typeof(Shared.BaseActivity));
-                        activityIntent.SetFlags(ActivityFlags.BroughtToFront);
+                        activityIntent.SetFlags(ActivityFlags.BroughtToFront | ActivityFlags.NewTask);
                         context.StartActivity(activityIntent);
                     }
                     else
