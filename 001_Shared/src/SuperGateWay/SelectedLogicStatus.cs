@@ -171,8 +171,9 @@ namespace SuperGateWay
 
             completeButton.MouseUpEventHandler += (sedder, e) =>
             {
-                // Completion is refused once the condition list holds exactly eight entries.
-                if(Logic.CurrentLogic.input.Count == 8)
+                // A new condition is refused once the list holds eight entries. An edit replaces
+                // the entry with the same sid, so it is allowed.
+                if(!IsDeviceEditor && Logic.CurrentLogic.input.Count == 8)
                 {
                     new Alert(Language.StringByID(R.MyInternationalizationString.Tip), 
                         Language.StringByID(R.MyInternationalizationString.Morethan8), Language.StringByID(R.MyInternationalizationString.Close)).Show();
