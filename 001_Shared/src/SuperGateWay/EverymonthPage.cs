@@ -281,8 +281,7 @@ namespace SuperGateWay
                     // The value is expected as two parts joined by "-", each split on "/". For
                     // example "2020/01/05-2020/01/20" gives start "05" and end "20".
                     string Date = Logic.CurrentLogic.date["date"]?.ToString();
-                    // A null date passes this check, and the Split call below would then throw.
-                    if (Date != "")
+                    if (!string.IsNullOrEmpty(Date))
                     {
                         var dates = Date.Split('-');
                         string start = Date.Split('-')[0].Split('/')[2];
