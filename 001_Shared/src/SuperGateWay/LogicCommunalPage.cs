@@ -1288,9 +1288,8 @@ namespace SuperGateWay
             foreach (Output deviceoutput in Logic.CurrentLogic.output)
             {
                 
-                // The target list height is set from the current output's object count. With
-                // several outputs, the last output's count decides the height.
-                time1.Height = Application.GetRealHeight(100 * deviceoutput.objects.Count);
+                // The target list height is added up over every output, one row per object.
+                time1.Height += Application.GetRealHeight(100 * deviceoutput.objects.Count);
                 foreach (var device in deviceoutput.objects)
                 {
                     if (device.ContainsKey("sid"))
