@@ -282,9 +282,8 @@ namespace SuperGateWay
 
                                     foreach (Dictionary<string, object> obj in classDevice.objects)
                                     {
-                                        // obj["function"] throws if the key is absent; the catch
-                                        // below swallows that and ends the whole scan.
-                                        var functionSting = obj["function"]?.ToString();
+                                        // An object without a "function" key is skipped.
+                                        var functionSting = obj.ContainsKey("function") ? obj["function"]?.ToString() : null;
                                         if (functionSting != null)
                                         {
                                             List<Function> functionlist = JsonConvert.DeserializeObject<List<Function>>(functionSting);
@@ -302,7 +301,7 @@ namespace SuperGateWay
                                                         if (superGateWay.Commons.Find(c => c.Type == device.Type && c.CommonLoopID == device.CommonLoopID) == null)//设备加入列表
                                                         {
                                                                superGateWay.Commons.Add(device);
-                                                            if (obj["name"] != null)
+                                                            if (obj.ContainsKey("name") && obj["name"] != null)
                                                             {
                                                                 device.Name = obj["name"]?.ToString();
                                                             }
