@@ -782,7 +782,7 @@ namespace SuperGateWay
                                 {
                                     foreach (Dictionary<string, object> obj in common.objects)
                                     {
-                                        string function = obj["function"]?.ToString();
+                                        string function = obj.ContainsKey("function") ? obj["function"]?.ToString() : null;
                                         if (function != null)
                                         {
                                             List<Function> fun = JsonConvert.DeserializeObject<List<Function>>(function);
@@ -796,10 +796,7 @@ namespace SuperGateWay
                                                         if (this.gateWay.Commons.Find((c) => { return (c.Type == device.Type && c.CommonLoopID == device.CommonLoopID); }) == null)
                                                         {
                                                             this.gateWay.Commons.Add(device);
-                                                            // Indexing obj["name"] throws when the key is
-                                                            // missing. The outer catch then ends the whole
-                                                            // refresh.
-                                                            if (obj["name"] != null)
+                                                            if (obj.ContainsKey("name") && obj["name"] != null)
                                                             {
                                                                 device.Name = obj["name"]?.ToString();
                                                             }
