@@ -250,7 +250,7 @@ namespace SuperGateWay
                                 {
                                     // "function" holds a JSON string that is deserialized again
                                     // into a list of functions.
-                                    var value = t2["function"]?.ToString();
+                                    var value = t2.ContainsKey("function") ? t2["function"]?.ToString() : null;
                                     if (value != null)
                                     {
                                         var functions = JsonConvert.DeserializeObject<List<Function>>(value);
@@ -266,7 +266,7 @@ namespace SuperGateWay
                                                     if (!(superGateWay.Commons.Find(c => c.Type == Device.Type && c.CommonLoopID == Device.CommonLoopID) != null))
                                                     {
                                                         superGateWay.Commons.Add(Device);
-                                                        if (t2["name"] != null)
+                                                        if (t2.ContainsKey("name") && t2["name"] != null)
                                                         {
                                                             // A missing "name" becomes an empty string, never
                                                             // null.
