@@ -247,7 +247,7 @@ namespace SuperGateWay
                                 foreach (var objects in superObj.objects)
                                 {
                                     // Objects without a "function" entry are skipped.
-                                    var functionlist = objects["function"]?.ToString();
+                                    var functionlist = objects.ContainsKey("function") ? objects["function"]?.ToString() : null;
                                     if (functionlist != null)
                                     {
                                         var actionlist = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Function>>(functionlist);
@@ -267,7 +267,7 @@ namespace SuperGateWay
                                                 if (superGateWay.Commons.Find(c => c.Type == _device.Type && c.CommonLoopID == _device.CommonLoopID) == null)
                                                 {
                                                     superGateWay.Commons.Add(_device);
-                                                    if (objects["name"] != null)
+                                                    if (objects.ContainsKey("name") && objects["name"] != null)
                                                     {
                                                         // A device gets the object's "name" value, or an
                                                         // empty name when the object has none.
