@@ -288,7 +288,7 @@ namespace SuperGateWay
                         {
                             // The "function" field holds a JSON array encoded as a string, so it
                             // is deserialized a second time into the function list.
-                            string function = common["function"]?.ToString();
+                            string function = common.ContainsKey("function") ? common["function"]?.ToString() : null;
                             if (function == null)
                                 continue ;
 
@@ -313,7 +313,7 @@ namespace SuperGateWay
                                 {
                                     superGateWay.Commons.Add(device);
 
-                                    if(common["name"] != null)
+                                    if(common.ContainsKey("name") && common["name"] != null)
                                     {
                                         device.Name = common["name"]?.ToString();
                                     }
