@@ -608,6 +608,7 @@ namespace SuperGateWay
                             }
                         }
                     }
+                    gateWay.save("DeviceListFilePath");
                 }
                 catch
                 {
