@@ -820,6 +820,7 @@ namespace SuperGateWay
                                 }
                             }
                         }
+                        this.gateWay.save("DeviceListFilePath");
                     }
                     catch
                     {
