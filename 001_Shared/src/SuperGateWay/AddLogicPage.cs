@@ -277,7 +277,7 @@ namespace SuperGateWay
                                                             Device.Name = "";
                                                         }
                                                         // The whole list is saved once for each newly added
-                                                        // device, not once at the end.
+                                                        // device, and once more at the end.
                                                         superGateWay.save("DeviceListFilePath");
                                                     }
                                                     if (function.sid != null)
@@ -292,6 +292,7 @@ namespace SuperGateWay
                             }
                         }
                     }
+                    superGateWay.save("DeviceListFilePath");
                 }
                 catch { }
                 finally
