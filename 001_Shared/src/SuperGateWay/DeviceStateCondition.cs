@@ -278,7 +278,7 @@ namespace SuperGateWay
                                                         _device.Name = "";
                                                     }
                                                     // The list is saved after each newly added device
-                                                    // rather than once at the end, so a failure later in
+                                                    // and once more at the end, so a failure later in
                                                     // the loop still leaves the devices found so far on
                                                     // disk.
                                                     superGateWay.save("DeviceListFilePath");
@@ -294,6 +294,7 @@ namespace SuperGateWay
                             }
                         }
                     }
+                    superGateWay.save("DeviceListFilePath");
                 }
                 catch
                 {
