@@ -334,6 +334,7 @@ namespace SuperGateWay
                             }
                         }
                     }
+                    superGateWay.save("DeviceListFilePath");
                 }
                 catch
                 {
