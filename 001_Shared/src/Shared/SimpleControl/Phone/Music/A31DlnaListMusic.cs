@@ -388,9 +388,9 @@ namespace Shared.SimpleControl.Phone.Music
 					playIndex = i - start + 1;
 				}
 				createQueue.AppendLine ("&lt;Track" + (i - start + 1).ToString () + "&gt;");
-				// Values are added without escaping, so an '&' or '<' in a URL, title, artist or
-				// album passes into the XML as is.
-				createQueue.AppendLine ("&lt;URL&gt;" + music.URL + "&lt;/URL&gt;");
+				// Values are escaped once per layer they sit in: the URL twice, the metadata three
+				// times, so an '&' or '<' in a URL, title, artist or album reaches the player as is.
+				createQueue.AppendLine ("&lt;URL&gt;" + System.Security.SecurityElement.Escape(System.Security.SecurityElement.Escape(music.URL)) + "&lt;/URL&gt;");
 				// The metadata is DIDL-Lite inside the PlayList XML, which itself sits as text
 				// inside the SOAP body. It is therefore escaped twice, as &amp;lt; and not &lt;.
 				createQueue.AppendLine ("&lt;Metadata&gt;&amp;lt;?xml version=&amp;quot;1.0&amp;quot; encoding=&amp;quot;UTF-8&amp;quot;?&amp;gt;");
@@ -404,18 +404,18 @@ namespace Shared.SimpleControl.Phone.Music
 				createQueue.AppendLine ("&amp;lt;song:like&amp;gt;0&amp;lt;/song:like&amp;gt;");
 				createQueue.AppendLine ("&amp;lt;song:singerid&amp;gt;0&amp;lt;/song:singerid&amp;gt;");
 				createQueue.AppendLine ("&amp;lt;song:albumid&amp;gt;" + music.AlbumId + "&amp;lt;/song:albumid&amp;gt;");
-				createQueue.AppendLine ("&amp;lt;res protocolInfo=&amp;quot;http-get:*:audio/mpeg:DLNA.ORG_PN=MP3;DLNA.ORG_OP=01;&amp;quot; duration=&amp;quot;0:0:0.0&amp;quot;&amp;gt;" + music.URL + "&amp;lt;/res&amp;gt;");
-				createQueue.AppendLine ("&amp;lt;dc:title&amp;gt;" + music.Title + "&amp;lt;/dc:title&amp;gt;");
+				createQueue.AppendLine ("&amp;lt;res protocolInfo=&amp;quot;http-get:*:audio/mpeg:DLNA.ORG_PN=MP3;DLNA.ORG_OP=01;&amp;quot; duration=&amp;quot;0:0:0.0&amp;quot;&amp;gt;" + System.Security.SecurityElement.Escape(System.Security.SecurityElement.Escape(System.Security.SecurityElement.Escape(music.URL))) + "&amp;lt;/res&amp;gt;");
+				createQueue.AppendLine ("&amp;lt;dc:title&amp;gt;" + System.Security.SecurityElement.Escape(System.Security.SecurityElement.Escape(System.Security.SecurityElement.Escape(music.Title))) + "&amp;lt;/dc:title&amp;gt;");
 				createQueue.AppendLine ("&amp;lt;dc:creator&amp;gt;DJ Sanny J&amp;lt;/dc:creator&amp;gt;");
-				createQueue.AppendLine ("&amp;lt;upnp:artist&amp;gt;" + music.Artist + "&amp;lt;/upnp:artist&amp;gt;");
-				createQueue.AppendLine ("&amp;lt;upnp:album&amp;gt;" + music.Album + "&amp;lt;/upnp:album&amp;gt;");
+				createQueue.AppendLine ("&amp;lt;upnp:artist&amp;gt;" + System.Security.SecurityElement.Escape(System.Security.SecurityElement.Escape(System.Security.SecurityElement.Escape(music.Artist))) + "&amp;lt;/upnp:artist&amp;gt;");
+				createQueue.AppendLine ("&amp;lt;upnp:album&amp;gt;" + System.Security.SecurityElement.Escape(System.Security.SecurityElement.Escape(System.Security.SecurityElement.Escape(music.Album))) + "&amp;lt;/upnp:album&amp;gt;");
 				createQueue.AppendLine ("&amp;lt;upnp:albumArtURI&amp;gt;unknown&amp;lt;/upnp:albumArtURI&amp;gt;");
 				createQueue.AppendLine ("&amp;lt;/item&amp;gt;");
 				createQueue.AppendLine ("&amp;lt;/DIDL-Lite&amp;gt;");
 				createQueue.AppendLine ("&lt;/Metadata&gt;");
 				createQueue.AppendLine ("&lt;Id&gt;" + music.ID + "&lt;/Id&gt;");
 				createQueue.AppendLine ("&lt;Source&gt;UPnPServer&lt;/Source&gt;");
-				createQueue.AppendLine ("&lt;Key&gt;" + music.URL + "&lt;/Key&gt;");
+				createQueue.AppendLine ("&lt;Key&gt;" + System.Security.SecurityElement.Escape(System.Security.SecurityElement.Escape(music.URL)) + "&lt;/Key&gt;");
 				createQueue.AppendLine ("&lt;/Track" + (i - start + 1).ToString () + "&gt;");
 			}
 			createQueue.AppendLine ("&lt;/Tracks&gt;");
