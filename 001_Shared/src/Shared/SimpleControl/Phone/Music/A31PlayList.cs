@@ -430,7 +430,7 @@ namespace Shared.SimpleControl.Phone.Music
         public void pushList(MusicInfo musicInfo,string listName, string sourceName)
         {
             var listInfo = new StringBuilder();
-            listInfo.AppendLine("<? xml version = \"1.0\" encoding = \"utf-8\" ?>");
+            listInfo.AppendLine("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
             listInfo.AppendLine("<s:Envelope s:encodingStyle=\"http://schemas.xmlsoap.org/soap/encoding/\" xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\">");
             listInfo.AppendLine("<s:Body>");
             listInfo.AppendLine("<u:CreateQueue xmlns:u=\"urn:schemas-wiimu-com:service:PlayQueue:1\">");
@@ -466,7 +466,7 @@ namespace Shared.SimpleControl.Phone.Music
                 }
                 // Track elements are numbered from 1 in list order: Track1, Track2 and so on.
                 listInfo.AppendLine("&lt;Track" + _count.ToString() + "&gt;");
-                listInfo.AppendLine("&lt;URL&gt;" + music.URL + "&lt;/URL&gt;");
+                listInfo.AppendLine("&lt;URL&gt;" + System.Security.SecurityElement.Escape(System.Security.SecurityElement.Escape(music.URL)) + "&lt;/URL&gt;");
                 // The Metadata is escaped twice. QueueContext holds the PlayList as escaped text,
                 // and the DIDL document inside Metadata is escaped once more within it.
                 listInfo.AppendLine("&lt;Metadata&gt;&amp;lt;?xml version=&amp;quot;1.0&amp;quot; encoding=&amp;quot;UTF-8&amp;quot;?&amp;gt;");
@@ -480,11 +480,11 @@ namespace Shared.SimpleControl.Phone.Music
                 listInfo.AppendLine("&amp;lt;song:like&amp;gt;0&amp;lt;/song:like&amp;gt;");
                 listInfo.AppendLine("&amp;lt;song:singerid&amp;gt;0&amp;lt;/song:singerid&amp;gt;");
                 listInfo.AppendLine("&amp;lt;song:albumid&amp;gt;" + music.AlbumId + "&amp;lt;/song:albumid&amp;gt;");
-                listInfo.AppendLine("&amp;lt;res protocolInfo=&amp;quot;http-get:*:audio/mpeg:DLNA.ORG_PN=MP3;DLNA.ORG_OP=01;&amp;quot; duration=&amp;quot;" + music.Duration + "&amp;quot;&amp;gt;" + music.URL + "&amp;lt;/res&amp;gt;");
-                listInfo.AppendLine("&amp;lt;dc:title&amp;gt;" + music.Title + "&amp;lt;/dc:title&amp;gt;");
+                listInfo.AppendLine("&amp;lt;res protocolInfo=&amp;quot;http-get:*:audio/mpeg:DLNA.ORG_PN=MP3;DLNA.ORG_OP=01;&amp;quot; duration=&amp;quot;" + music.Duration + "&amp;quot;&amp;gt;" + System.Security.SecurityElement.Escape(System.Security.SecurityElement.Escape(System.Security.SecurityElement.Escape(music.URL))) + "&amp;lt;/res&amp;gt;");
+                listInfo.AppendLine("&amp;lt;dc:title&amp;gt;" + System.Security.SecurityElement.Escape(System.Security.SecurityElement.Escape(System.Security.SecurityElement.Escape(music.Title))) + "&amp;lt;/dc:title&amp;gt;");
                 listInfo.AppendLine("&amp;lt;dc:creator&amp;gt;DJ Sanny J&amp;lt;/dc:creator&amp;gt;");
-                listInfo.AppendLine("&amp;lt;upnp:artist&amp;gt;" + music.Artist + "&amp;lt;/upnp:artist&amp;gt;");
-                listInfo.AppendLine("&amp;lt;upnp:album&amp;gt;" + music.Album + "&amp;lt;/upnp:album&amp;gt;");
+                listInfo.AppendLine("&amp;lt;upnp:artist&amp;gt;" + System.Security.SecurityElement.Escape(System.Security.SecurityElement.Escape(System.Security.SecurityElement.Escape(music.Artist))) + "&amp;lt;/upnp:artist&amp;gt;");
+                listInfo.AppendLine("&amp;lt;upnp:album&amp;gt;" + System.Security.SecurityElement.Escape(System.Security.SecurityElement.Escape(System.Security.SecurityElement.Escape(music.Album))) + "&amp;lt;/upnp:album&amp;gt;");
                 listInfo.AppendLine("&amp;lt;upnp:albumArtURI&amp;gt;unknown&amp;lt;/upnp:albumArtURI&amp;gt;");
                 listInfo.AppendLine("&amp;lt;/item&amp;gt;");
                 listInfo.AppendLine("&amp;lt;/DIDL-Lite&amp;gt;");
