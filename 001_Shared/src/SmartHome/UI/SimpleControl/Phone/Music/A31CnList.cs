@@ -138,6 +138,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                         MainPage.Loading.Start(Language.StringByID(R.MyInternationalizationString.load));
                         System.Threading.Tasks.Task.Run(delegate ()
                         {
+                            bool loaded = false;
                             try
                             {
                                 // Tag holds the folder's link URL, set when the row was built.
@@ -170,7 +171,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                                 }
                                 // The shared list is cleared only after the body parsed. An early
                                 // return or an exception before this point leaves the previous
-                                // entries in place.
+                                // entries in place, and no new page is opened.
                                 a31.CnRadioInfoList.Clear();
                                 foreach (XmlNode node in xmlNode.ChildNodes)
                                 {
@@ -241,6 +242,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                                     }
                                     #endregion
                                 }
+                                loaded = true;
                             }
                             catch { }
                             finally
@@ -248,6 +250,10 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                                 Application.RunOnMainThread(delegate ()
                                 {
                                     MainPage.Loading.Hide();
+                                    if (!loaded)
+                                    {
+                                        return;
+                                    }
                                     var fm = new A31CnList();
                                     MainPage.MainFrameLayout.AddChidren(fm);
                                     // The tapped folder's title becomes the heading of the next
