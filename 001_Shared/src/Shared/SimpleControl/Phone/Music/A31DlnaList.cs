@@ -75,9 +75,9 @@ namespace Shared.SimpleControl.Phone.Music
 							list.Clear();
 
 							// The DIDL-Lite listing arrives escaped inside the SOAP reply, so
-							// entities are unescaped once; an '&' of a name or URL is still &amp;
-							// in the DIDL-Lite, and LoadXml gives it back as '&'.
-							res = res.Replace("&amp;", "&").Replace("&lt;", ("<")).Replace("&gt;", (">")).Replace("&quot;", ("\"")).Replace("<?xml version=\"1.0\" encoding=\"UTF-8\"?>", "");
+							// entities are unescaped first. "&amp;" is replaced last so only one
+							// level is removed and entities inside titles stay valid XML.
+							res = res.Replace("&lt;", ("<")).Replace("&gt;", (">")).Replace("&quot;", ("\"")).Replace("&amp;", "&").Replace("<?xml version=\"1.0\" encoding=\"UTF-8\"?>", "");
 							int start = res.IndexOf("<DIDL-Lite");
 							// IndexOf gives -1 when the closing tag is absent, so end becomes -1 +
 							// 12 = 11.
