@@ -621,9 +621,9 @@ namespace Shared.SimpleControl.Phone.Music
                             {
                                 // The Browse result is DIDL-Lite escaped inside the SOAP body. It
                                 // is unescaped and then cut down to the DIDL-Lite element, so it
-                                // can be loaded as its own document. The replacements are applied
-                                // in this order, so "&amp;lt;" ends up as "<".
-                                dlnaList = dlnaList.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("<?xml version=\"1.0\" encoding=\"UTF-8\"?>", "");
+                                // can be loaded as its own document. "&amp;" is replaced last, so
+                                // "&amp;lt;" ends up as "&lt;" and titles stay valid XML.
+                                dlnaList = dlnaList.Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&amp;", "&").Replace("<?xml version=\"1.0\" encoding=\"UTF-8\"?>", "");
                                 int index = dlnaList.IndexOf("<DIDL-Lite");
                                 int lastindex = dlnaList.IndexOf("</DIDL-Lite>") + "</DIDL-Lite>".Length;
                                 // If either tag is missing, index is -1 or lastindex is too small
