@@ -419,9 +419,9 @@ namespace Shared.SimpleControl.Phone.Music
 			WebClient weeClient = new WebClient();
 			try
 			{
-				// The song name is appended to the query as typed, and the response body is
+				// The song name is URL-encoded into the query, and the response body is
 				// decoded as UTF-8 JSON text.
-				Byte[] pageData = weeClient.DownloadData(new Uri(Shared.AppSettings.Get("BaiduMusicUrl", "http://tingapi.ting.baidu.com") + "/v1/restserver/ting?format=json&calback=&from=webapp_music&method=baidu.ting.search.catalogSug&query=" + songName));
+				Byte[] pageData = weeClient.DownloadData(new Uri(Shared.AppSettings.Get("BaiduMusicUrl", "http://tingapi.ting.baidu.com") + "/v1/restserver/ting?format=json&calback=&from=webapp_music&method=baidu.ting.search.catalogSug&query=" + Uri.EscapeDataString(songName ?? string.Empty)));
                 return Encoding.UTF8.GetString(pageData, 0, pageData.Length);
 			}
 			catch
