@@ -583,9 +583,10 @@ namespace Shared.SimpleControl.Phone
                             byte[] bytes = new byte[21];
                             bytes[20] = gatewayDevice.DHCP ? (byte)1 : (byte)0;
                             IPAddress address;
-                            // TryParse accepts the address before the dotted octets are read. Any
-                            // parse error jumps to the correct-data alert with nothing sent.
-                            if (IPAddress.TryParse(gatewayDevice.IPAddress, out address))
+                            // TryParse and four dotted parts are required before the octets are
+                            // read. Any parse error jumps to the correct-data alert with nothing
+                            // sent.
+                            if (IPAddress.TryParse(gatewayDevice.IPAddress, out address) && gatewayDevice.IPAddress.Split('.').Length == 4)
                             {
                                 string[] str = gatewayDevice.IPAddress.Split('.');
                                 for (int i = 0; i < str.Length; i++)
@@ -596,7 +597,7 @@ namespace Shared.SimpleControl.Phone
                             else
                                 throw new Exception();
 
-                            if (IPAddress.TryParse(gatewayDevice.RouteIPAddress, out address))
+                            if (IPAddress.TryParse(gatewayDevice.RouteIPAddress, out address) && gatewayDevice.RouteIPAddress.Split('.').Length == 4)
                             {
                                 string[] strRout = gatewayDevice.RouteIPAddress.Split('.');
                                 for (int i = 0; i < strRout.Length; i++)
@@ -627,10 +628,16 @@ namespace Shared.SimpleControl.Phone
 
                             // The file is saved only when the gateway replies. With no reply the
                             // model keeps the new values in memory but they are not persisted.
-                            if (Control.ControlBytesSendHasReturn(Command.UpdateGatewayIp, gatewayDevice.SubnetID, gatewayDevice.DeviceID, bytes) != null)
+                            Task.Run(() =>
                             {
-                                FileUtils.SaveEquipmentMessage(gatewayDevice);
-                            }
+                                if (Control.ControlBytesSendHasReturn(Command.UpdateGatewayIp, gatewayDevice.SubnetID, gatewayDevice.DeviceID, bytes) != null)
+                                {
+                                    Application.RunOnMainThread(() =>
+                                    {
+                                        FileUtils.SaveEquipmentMessage(gatewayDevice);
+                                    });
+                                }
+                            });
                         }
                         catch
                         {
@@ -651,7 +658,7 @@ namespace Shared.SimpleControl.Phone
                             byte[] bytes = new byte[21];
                             bytes[20] = gatewayDevice.DHCP ? (byte)1 : (byte)0;
                             IPAddress address;
-                            if (IPAddress.TryParse(gatewayDevice.IPAddress, out address))
+                            if (IPAddress.TryParse(gatewayDevice.IPAddress, out address) && gatewayDevice.IPAddress.Split('.').Length == 4)
                             {
                                 string[] str = gatewayDevice.IPAddress.Split('.');
                                 for (int i = 0; i < str.Length; i++)
@@ -662,7 +669,7 @@ namespace Shared.SimpleControl.Phone
                             else
                                 throw new Exception();
 
-                            if (IPAddress.TryParse(gatewayDevice.RouteIPAddress, out address))
+                            if (IPAddress.TryParse(gatewayDevice.RouteIPAddress, out address) && gatewayDevice.RouteIPAddress.Split('.').Length == 4)
                             {
                                 string[] strRout = gatewayDevice.RouteIPAddress.Split('.');
                                 for (int i = 0; i < strRout.Length; i++)
@@ -689,10 +696,16 @@ namespace Shared.SimpleControl.Phone
                                 bytes[i + 16] = byte.Parse(srtSubnetMask[i]);
                             }
 
-                            if (Control.ControlBytesSendHasReturn(Command.UpdateGatewayIp, gatewayDevice.SubnetID, gatewayDevice.DeviceID, bytes) != null)
+                            Task.Run(() =>
                             {
-                                FileUtils.SaveEquipmentMessage(gatewayDevice);
-                            }
+                                if (Control.ControlBytesSendHasReturn(Command.UpdateGatewayIp, gatewayDevice.SubnetID, gatewayDevice.DeviceID, bytes) != null)
+                                {
+                                    Application.RunOnMainThread(() =>
+                                    {
+                                        FileUtils.SaveEquipmentMessage(gatewayDevice);
+                                    });
+                                }
+                            });
                         }
                         catch
                         {
