@@ -619,9 +619,9 @@ namespace Shared.SimpleControl.Phone
                 byte[] bytes = new byte[21];
                 bytes[20] = gatewayDevice.DHCP ? (byte)1 : (byte)0;
                 IPAddress ip = null;
-                // An IP or route address that fails to parse throws into the catch. The catch
-                // shows the bad-data alert and sends nothing.
-                if (IPAddress.TryParse(gatewayDevice.IPAddress, out ip))
+                // An IP or route address that fails to parse, or has not four dotted parts,
+                // throws into the catch. The catch shows the bad-data alert and sends nothing.
+                if (IPAddress.TryParse(gatewayDevice.IPAddress, out ip) && gatewayDevice.IPAddress.Split('.').Length == 4)
                 {
                   string[] tempIP = gatewayDevice.IPAddress.Split('.');
                   for (int i = 0; i < tempIP.Length; i++)
@@ -633,7 +633,7 @@ namespace Shared.SimpleControl.Phone
                 {
                   throw new Exception();
                 }
-                if (IPAddress.TryParse(gatewayDevice.RouteIPAddress, out ip))
+                if (IPAddress.TryParse(gatewayDevice.RouteIPAddress, out ip) && gatewayDevice.RouteIPAddress.Split('.').Length == 4)
                 {
                   string[] temp1 = gatewayDevice.RouteIPAddress.Split('.');
                   for (int i = 0; i < temp1.Length; i++)
@@ -661,12 +661,18 @@ namespace Shared.SimpleControl.Phone
                   bytes[i + 16] = byte.Parse(tempMask[i]);
                 }
 
-                var gatewayValue = Control.ControlBytesSendHasReturn(Command.UpdateGatewayIp, gatewayDevice.SubnetID, gatewayDevice.DeviceID, bytes);
-                // The local file is saved only when the gateway replies.
-                if (gatewayValue != null)
+                Task.Run(() =>
                 {
-                  FileUtils.SaveEquipmentMessage(gatewayDevice);
-                }
+                  var gatewayValue = Control.ControlBytesSendHasReturn(Command.UpdateGatewayIp, gatewayDevice.SubnetID, gatewayDevice.DeviceID, bytes);
+                  // The local file is saved only when the gateway replies.
+                  if (gatewayValue != null)
+                  {
+                    Application.RunOnMainThread(() =>
+                    {
+                      FileUtils.SaveEquipmentMessage(gatewayDevice);
+                    });
+                  }
+                });
               }
               catch
               {
@@ -689,7 +695,7 @@ namespace Shared.SimpleControl.Phone
                 byte[] bytes = new byte[21];
                 bytes[20] = gatewayDevice.DHCP ? (byte)1 : (byte)0;
                 IPAddress ip = null;
-                if (IPAddress.TryParse(gatewayDevice.IPAddress, out ip))
+                if (IPAddress.TryParse(gatewayDevice.IPAddress, out ip) && gatewayDevice.IPAddress.Split('.').Length == 4)
                 {
                   string[] tempIP = gatewayDevice.IPAddress.Split('.');
                   for (int i = 0; i < tempIP.Length; i++)
@@ -701,7 +707,7 @@ namespace Shared.SimpleControl.Phone
                 {
                   throw new Exception();
                 }
-                if (IPAddress.TryParse(gatewayDevice.RouteIPAddress, out ip))
+                if (IPAddress.TryParse(gatewayDevice.RouteIPAddress, out ip) && gatewayDevice.RouteIPAddress.Split('.').Length == 4)
                 {
                   string[] temp1 = gatewayDevice.RouteIPAddress.Split('.');
                   for (int i = 0; i < temp1.Length; i++)
@@ -729,11 +735,17 @@ namespace Shared.SimpleControl.Phone
                   bytes[i + 16] = byte.Parse(tempMask[i]);
                 }
 
-                var gatewayValue = Control.ControlBytesSendHasReturn(Command.UpdateGatewayIp, gatewayDevice.SubnetID, gatewayDevice.DeviceID, bytes);
-                if (gatewayValue != null)
+                Task.Run(() =>
                 {
-                  FileUtils.SaveEquipmentMessage(gatewayDevice);
-                }
+                  var gatewayValue = Control.ControlBytesSendHasReturn(Command.UpdateGatewayIp, gatewayDevice.SubnetID, gatewayDevice.DeviceID, bytes);
+                  if (gatewayValue != null)
+                  {
+                    Application.RunOnMainThread(() =>
+                    {
+                      FileUtils.SaveEquipmentMessage(gatewayDevice);
+                    });
+                  }
+                });
 
               }
               catch
