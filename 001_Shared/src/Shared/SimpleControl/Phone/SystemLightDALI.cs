@@ -30,11 +30,18 @@ namespace Shared.SimpleControl.Phone
                     // back, so every field the app does not edit goes back to the device as read.
                     var lightDimmingBytes = Control.ControlBytesSendHasReturn(Command.ReadDeviceLoopInfo, lightDimming.SubnetID, lightDimming.DeviceID, new byte[] { lightDimming.BigClass, lightDimming.MinClass, lightDimming.LoopID });
                     // If the first read returns null, one more read is made. When that read also
-                    // returns null, indexing it throws, the catch swallows the exception, and no
-                    // controls are built.
+                    // returns null, the not-online alert is shown and no controls are built.
                     if (lightDimmingBytes == null)
                     {
                         lightDimmingBytes = Control.ControlBytesSendHasReturn(Command.ReadDeviceLoopInfo, lightDimming.SubnetID, lightDimming.DeviceID, new byte[] { lightDimming.BigClass, lightDimming.MinClass, lightDimming.LoopID });
+                        if (lightDimmingBytes == null)
+                        {
+                            Application.RunOnMainThread(() =>
+                            {
+                                new Alert(Language.StringByID(MyInternationalizationString.Tip), Language.StringByID(MyInternationalizationString.TipEquipmentNotOnline), Language.StringByID(MyInternationalizationString.Close)).Show();
+                            });
+                            return;
+                        }
                         // The first three bytes are reset to this circuit's class and loop bytes.
                         // This keeps the buffer addressed to this loop when it is sent back with
                         // SetDeviceLoopInfo.
@@ -253,10 +260,10 @@ namespace Shared.SimpleControl.Phone
                             {
                                 try
                                 {
-                                    // After the byte cast, the < 0 checks can never be true.
-                                    // Out-of-range or inverted limits raise an alert, and nothing
-                                    // is written or sent.
-                                    if (lightDimming.MaxLevel < lightDimming.Minimum || lightDimming.MaxLevel > 100 || lightDimming.MaxLevel < 0 || lightDimming.Minimum > 100 || lightDimming.Minimum < 0)
+                                    // After the byte cast, the < 0 checks can never be true, so
+                                    // the typed values are checked too. Out-of-range or inverted
+                                    // limits raise an alert, and nothing is written or sent.
+                                    if (lightDimming.MaxLevel < lightDimming.Minimum || lightDimming.MaxLevel > 100 || lightDimming.MaxLevel < 0 || lightDimming.Minimum > 100 || lightDimming.Minimum < 0 || maxLevel > 100 || maxLevel < 0 || minimum > 100 || minimum < 0)
                                     {
                                         Application.RunOnMainThread(() =>
                                         {
