@@ -303,6 +303,13 @@ namespace Shared.SimpleControl.Phone
                                             // memory.
                                             return;
                                         }
+                                        // The loop info is read again so fields changed since the
+                                        // page opened, such as the name, are not overwritten.
+                                        var reData = Control.ControlBytesSendHasReturn(Command.ReadDeviceLoopInfo, lightDimming.SubnetID, lightDimming.DeviceID, new byte[] { lightDimming.BigClass, lightDimming.MinClass, lightDimming.LoopID });
+                                        if (reData != null)
+                                        {
+                                            lightDimmingBytes = reData;
+                                        }
                                         // The minimum and maximum sit at bytes 23 and 24, right
                                         // after the 3 class and loop bytes and the 20 name bytes.
                                         // Every buffer built here has at least 26 bytes.
@@ -316,9 +323,8 @@ namespace Shared.SimpleControl.Phone
                                             new Alert(Language.StringByID(MyInternationalizationString.Tip), Language.StringByID(MyInternationalizationString.PleaseEnterTheCorrectData), Language.StringByID(MyInternationalizationString.Close)).Show();
                                         });
                                     }
-                                    // The write goes out whenever the range check did not return.
-                                    // The same buffer from the first query is reused, so each save
-                                    // sends the latest minimum and maximum.
+                                    // The write goes out whenever the range check did not return,
+                                    // with the latest minimum and maximum.
                                     byte[] feedbackInformation = Control.ControlBytesSendHasReturn(Command.SetDeviceLoopInfo, lightDimming.SubnetID, lightDimming.DeviceID, lightDimmingBytes);
                                     if (feedbackInformation == null)
                                     {
@@ -467,9 +473,9 @@ namespace Shared.SimpleControl.Phone
                                 // The slider level is sent as is, so the slider's range must fit
                                 // in a byte. Releasing the slider at 0 counts as switching off.
                                 Control.ControlBytesSend(Command.SetSingleLight, lightDimming.SubnetID, lightDimming.DeviceID, new byte[] { lightDimming.LoopID, (byte)horizontalSeekBar.Progress, lightDimming.DelayTimeHeight, lightDimming.DelayTimeLow }, SendCount.Three, null);
-                                // Only the button's look and text follow the slider. The stored
-                                // CurrentBrightness is not updated here, so the switch toggle
-                                // still acts on the last value it recorded.
+                                // CurrentBrightness follows the slider without being saved, so
+                                // the switch toggle acts on the level now set.
+                                lightDimming.CurrentBrightness = (byte)horizontalSeekBar.Progress;
                                 if (horizontalSeekBar.Progress == 0)
                                 {
                                     btnSwitch.IsSelected = false;
