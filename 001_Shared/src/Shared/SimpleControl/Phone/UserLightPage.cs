@@ -1760,20 +1760,44 @@ namespace Shared.SimpleControl.Phone
                                      };
                                      dialog.AddChidren(colorPicker);
                                      DateTime colorChangeTime = DateTime.MinValue;
+                                     // A change that arrives inside the window is kept in the
+                                     // buffer and sent once the window has passed, so the last
+                                     // position of a drag reaches the device.
+                                     bool trailingSendPending = false;
+                                     Action<int> scheduleTrailingSend = (window) =>
+                                     {
+                                         if (trailingSendPending)
+                                             return;
+                                         trailingSendPending = true;
+                                         Task.Run(async () =>
+                                         {
+                                             await Task.Delay(window);
+                                             Application.RunOnMainThread(() =>
+                                             {
+                                                 trailingSendPending = false;
+                                                 Control.ControlBytesSend(Command.SetLogicLoopColor, tempLightRGB.SubnetID, tempLightRGB.DeviceID, lightLigicBytes);
+                                             });
+                                         });
+                                     };
                                      colorPicker.ColorChaged += (sender2, e2) =>
                                      {
-                                         // Colour changes are sent at most once every 500 ms.
-                                         // colorChangeTime is shared with the brightness slider
-                                         // below, so a colour send also holds off brightness sends
-                                         // for that moment, and the other way round.
+                                         // Colour changes are sent at most once every 500 ms; a
+                                         // change inside the window is sent later by the trailing
+                                         // send. colorChangeTime is shared with the brightness
+                                         // slider below, so a colour send also holds off brightness
+                                         // sends for that moment, and the other way round.
+                                         lightLigicBytes[6] = e2[0];
+                                         lightLigicBytes[7] = e2[1];
+                                         lightLigicBytes[8] = e2[2];
+                                         btnColor.BackgroundColor = (uint)(0xFF000000 + lightLigicBytes[6] * 256 * 256 + lightLigicBytes[7] * 256 + lightLigicBytes[8]);
                                          if ((DateTime.Now - colorChangeTime).TotalMilliseconds > 500)
                                          {
-                                             lightLigicBytes[6] = e2[0];
-                                             lightLigicBytes[7] = e2[1];
-                                             lightLigicBytes[8] = e2[2];
                                              Control.ControlBytesSend(Command.SetLogicLoopColor, tempLightRGB.SubnetID, tempLightRGB.DeviceID, lightLigicBytes);
                                              colorChangeTime = DateTime.Now;
-                                             btnColor.BackgroundColor = (uint)(0xFF000000 + lightLigicBytes[6] * 256 * 256 + lightLigicBytes[7] * 256 + lightLigicBytes[8]);
+                                         }
+                                         else
+                                         {
+                                             scheduleTrailingSend(500);
                                          }
                                      };
                                      Button btnDelayTimeON = new Button()
@@ -2028,13 +2052,17 @@ namespace Shared.SimpleControl.Phone
                                          // Brightness sends in this dialog reuse the whole 11-byte
                                          // frame read from the device, so colour and delay bytes
                                          // go out unchanged and only byte 1, the level, changes.
+                                         lightLigicBytes[1] = (byte)e3;
+                                         btnLightingText.Text = e3.ToString() + "%";
+                                         tempLightRGB.LastOpenBrightness = (byte)e3;
                                          if ((DateTime.Now - colorChangeTime).TotalMilliseconds > 50)
                                          {
-                                             lightLigicBytes[1] = (byte)e3;
                                              Control.ControlBytesSend(Command.SetLogicLoopColor, tempLightRGB.SubnetID, tempLightRGB.DeviceID, lightLigicBytes);
                                              colorChangeTime = DateTime.Now;
-                                             btnLightingText.Text = e3.ToString() + "%";
-                                             tempLightRGB.LastOpenBrightness = (byte)e3;
+                                         }
+                                         else
+                                         {
+                                             scheduleTrailingSend(50);
                                          }
                                      };
                                      FrameLayout backView = new FrameLayout()
