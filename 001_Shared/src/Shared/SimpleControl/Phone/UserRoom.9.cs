@@ -106,21 +106,44 @@ namespace Shared.SimpleControl.Phone
                         // brightness handler also resets this stamp, so the two controls share one
                         // throttle.
                         DateTime colorChangeTime = DateTime.MinValue;
+                        // A change that arrives inside the window is kept in the buffer and sent
+                        // once the window has passed, so the last position of a drag reaches the
+                        // device.
+                        bool trailingSendPending = false;
+                        Action<int> scheduleTrailingSend = (window) =>
+                        {
+                            if (trailingSendPending)
+                                return;
+                            trailingSendPending = true;
+                            Task.Run(async () =>
+                            {
+                                await Task.Delay(window);
+                                Application.RunOnMainThread(() =>
+                                {
+                                    trailingSendPending = false;
+                                    Control.ControlBytesSend(Command.SetLogicLoopColor, rgbLight.SubnetID, rgbLight.DeviceID, lightLigicBytes);
+                                });
+                            });
+                        };
                         colorPicker.ColorChaged += (sender1, e1) =>
                         {
                             // Sends at most one colour frame every 300 ms while the wheel is
-                            // dragged. Moves inside that window are dropped, not queued, so the
-                            // last colour shown may lag the finger.
+                            // dragged. A move inside that window is sent later by the trailing
+                            // send.
+                            // Only the RGB bytes change; the brightness in byte 1 and the
+                            // other bytes go back to the device unchanged.
+                            lightLigicBytes[6] = e1[0];
+                            lightLigicBytes[7] = e1[1];
+                            lightLigicBytes[8] = e1[2];
+                            btnCurrentColor.BackgroundColor = (uint)(0xFF000000 + lightLigicBytes[6] * 256 * 256 + lightLigicBytes[7] * 256 + lightLigicBytes[8]);
                             if ((DateTime.Now - colorChangeTime).TotalMilliseconds > 300)
                             {
-                                // Only the RGB bytes change; the brightness in byte 1 and the
-                                // other bytes go back to the device unchanged.
-                                lightLigicBytes[6] = e1[0];
-                                lightLigicBytes[7] = e1[1];
-                                lightLigicBytes[8] = e1[2];
                                 Control.ControlBytesSend(Command.SetLogicLoopColor, rgbLight.SubnetID, rgbLight.DeviceID, lightLigicBytes);
                                 colorChangeTime = DateTime.Now;
-                                btnCurrentColor.BackgroundColor = (uint)(0xFF000000 + lightLigicBytes[6] * 256 * 256 + lightLigicBytes[7] * 256 + lightLigicBytes[8]);
+                            }
+                            else
+                            {
+                                scheduleTrailingSend(300);
                             }
                         };
                         //Delay Time on
@@ -433,8 +456,8 @@ namespace Shared.SimpleControl.Phone
                             {
                                 lightLigicBytes[1] = (byte)e2;
                                 Control.ControlBytesSend(Command.SetLogicLoopColor, rgbLight.SubnetID, rgbLight.DeviceID, lightLigicBytes);
-                                // Setting the stamp here makes the 500 ms check below fail at
-                                // once, so an end value is not sent twice.
+                                // The stamp is set here as for any send, so the next value
+                                // waits out the 500 ms window.
                                 colorChangeTime = DateTime.Now;
                                 btnLightingText.Text = e2 + "%";
                                 // The last sent brightness is stored on the light as soon as it is
@@ -442,16 +465,24 @@ namespace Shared.SimpleControl.Phone
                                 rgbLight.LastOpenBrightness = (byte)e2;
                             }
 
-                            // Other values are throttled to one send every 500 ms. The stamp is
-                            // shared with the colour picker, so a recent colour send also holds
-                            // back brightness.
-                            if ((DateTime.Now - colorChangeTime).TotalMilliseconds > 500)
+                            // Other values are throttled to one send every 500 ms; a value inside
+                            // the window is sent later by the trailing send. The stamp is shared
+                            // with the colour picker, so a recent colour send also holds back
+                            // brightness.
+                            else if ((DateTime.Now - colorChangeTime).TotalMilliseconds > 500)
                             {
                                 lightLigicBytes[1] = (byte)e2;
                                 Control.ControlBytesSend(Command.SetLogicLoopColor, rgbLight.SubnetID, rgbLight.DeviceID, lightLigicBytes);
                                 colorChangeTime = DateTime.Now;
                                 btnLightingText.Text = e2 + "%";
                                 rgbLight.LastOpenBrightness = (byte)e2;
+                            }
+                            else
+                            {
+                                lightLigicBytes[1] = (byte)e2;
+                                btnLightingText.Text = e2 + "%";
+                                rgbLight.LastOpenBrightness = (byte)e2;
+                                scheduleTrailingSend(500);
                             }
                         };
                         //close ,save button panel
