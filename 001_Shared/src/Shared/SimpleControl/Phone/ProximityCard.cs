@@ -19,14 +19,14 @@ namespace Shared.SimpleControl.Phone
         private string flag;
 
         /// <summary>
-        /// The layout is built before pageIndex is assigned, so the first read and draw use the
-        /// field's value at that point.
+        /// pageIndex is assigned before the layout is built, so the first read and draw use the
+        /// page that was passed.
         /// </summary>
         public ProximityCard(DoorLock door_lock, int pageIndex = 0)
         {
             doorLock = door_lock;
-            showUserProximitycard();
             this.pageIndex = pageIndex;
+            showUserProximitycard();
             BackgroundColor = SkinStyle.Current.MainColor;
         }
         /// <summary>
@@ -35,6 +35,7 @@ namespace Shared.SimpleControl.Phone
         /// <param name="action"></param>
         private void readHistory(Action action)
         {
+            int page = pageIndex;
             Task.Run(() => {
                 Application.RunOnMainThread(() =>
                 {
@@ -47,12 +48,12 @@ namespace Shared.SimpleControl.Phone
                     //查看使用历史
                     int ReadCnt = 10;
                     // On a converter lock, page 6 fills only 6 placeholder slots instead of 10.
-                    if (doorLock.isDoorLockConverter && pageIndex == 6)
+                    if (doorLock.isDoorLockConverter && page == 6)
                         ReadCnt = 6;
                     // Fills the shared list with placeholder entries up to the end of this page,
                     // so the indexer in the read loop below and in showPage has a slot to use.
                     // Entries already present are left as they are.
-                    for (int i = pageIndex * 10; i < pageIndex * 10 + ReadCnt; i++)
+                    for (int i = doorLock.proximityCarList.Count; i < page * 10 + ReadCnt; i++)
                     {
                         if (doorLock.proximityCarList.Count - 1 < i)
                         {
@@ -68,7 +69,7 @@ namespace Shared.SimpleControl.Phone
                     // Asks the lock for each of the ten slots on this page, e.g. page 2 asks for
                     // indices 20 to 29. The request is the loop ID, the value 3 and the slot
                     // index.
-                    for (int k = pageIndex * 10; k < pageIndex * 10 + 10; k++)
+                    for (int k = page * 10; k < page * 10 + 10; k++)
                     {
                         byte[] result = Control.ControlBytesSendHasReturn(Command.ReadDoorLockUseRemark,
                             doorLock.SubnetID, doorLock.DeviceID, new byte[]
@@ -114,11 +115,14 @@ namespace Shared.SimpleControl.Phone
                 finally
                 {
                     // Runs on the main thread whether the read succeeded, failed or threw, so the
-                    // loader is always hidden and the page is always redrawn.
+                    // loader is always hidden and the page is redrawn if it is still shown.
                     Application.RunOnMainThread(() =>
                     {
                         MainPage.Loading.Hide();
-                        action();
+                        if (page == pageIndex)
+                        {
+                            action();
+                        }
                     });
                 }
             });
@@ -317,6 +321,7 @@ namespace Shared.SimpleControl.Phone
                     BackgroundColor = SkinStyle.Current.ViewColor
                 });
             }
+            bodyView.PageIndex = pageIndex;
             //pageview 改变时读取卡的记录显示界面
             bodyView.PageChange += (s, i) => {
                 pageIndex = i;
@@ -334,8 +339,8 @@ namespace Shared.SimpleControl.Phone
                     showPage();
                 }
             };
-            //第一次界面显示 当返回开门记录小于10时则读取0页的内容显示
-            if (doorLock.proximityCarList.Count == 0 || doorLock.proximityCarList.Count < 10)
+            //第一次界面显示 当记录未到所请求页的末尾时则读取该页的内容显示
+            if (doorLock.proximityCarList.Count == 0 || doorLock.proximityCarList.Count < pageIndex * 10 + 10)
             {
                 readHistory(() =>
                 {
