@@ -641,8 +641,8 @@ namespace Shared.SimpleControl.Phone
         string requestWeb(string data, string url)
         {
             WebClient client = new WebClient();
-            client.Headers.Remove("ContentType");
-            client.Headers.Add("ContentType", "application/json");
+            client.Headers.Remove("Content-Type");
+            client.Headers.Add("Content-Type", "application/json");
             byte[] response = client.UploadData(url, "POST", Encoding.UTF8.GetBytes(data));
             return response == null ? null : Encoding.UTF8.GetString(response);
         }
