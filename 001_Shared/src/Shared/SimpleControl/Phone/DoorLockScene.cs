@@ -975,8 +975,8 @@ namespace Shared.SimpleControl.Phone
         private string requestWeb(string data, string url)
         {
             WebClient webc = new WebClient();
-            webc.Headers.Remove("ContentType");
-            webc.Headers.Add("ContentType", "application/json");
+            webc.Headers.Remove("Content-Type");
+            webc.Headers.Add("Content-Type", "application/json");
             byte[] pagedata = webc.UploadData(url, "POST", Encoding.UTF8.GetBytes(data));
             if (pagedata == null)
             {
