@@ -502,7 +502,7 @@ namespace Shared.SimpleControl.Phone
 					}
 					finally
 					{
-						thread = null;
+						Interlocked.CompareExchange(ref thread, null, Thread.CurrentThread);
 					}
 				}));
 
