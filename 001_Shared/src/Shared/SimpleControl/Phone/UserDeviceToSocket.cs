@@ -693,7 +693,7 @@ namespace Shared.SimpleControl.Phone
                 {
                     // Clearing the field lets a later call skip the Abort when the sweep has
                     // already finished.
-                    thread = null;
+                    System.Threading.Interlocked.CompareExchange(ref thread, null, System.Threading.Thread.CurrentThread);
                 }
             }));
             thread.Start();
