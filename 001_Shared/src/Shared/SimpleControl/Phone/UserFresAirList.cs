@@ -481,7 +481,7 @@ namespace Shared.SimpleControl.Phone
                 {
                     // Clearing the static reference when the pass ends means the next call has no
                     // thread to abort and simply starts a fresh one.
-                    thread = null;
+                    Interlocked.CompareExchange(ref thread, null, Thread.CurrentThread);
                 }
             });
             thread.Start();
