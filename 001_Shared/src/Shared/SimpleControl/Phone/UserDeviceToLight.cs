@@ -1571,7 +1571,7 @@ namespace Shared.SimpleControl.Phone
                 {
                     // Cleared whether the read finishes or throws, so the next call does not abort
                     // a finished thread.
-                    thread = null;
+                    Interlocked.CompareExchange(ref thread, null, Thread.CurrentThread);
                 }
             });
             thread.Start();
