@@ -794,7 +794,7 @@ namespace Shared.SimpleControl.Phone
                 {
                     // Cleared when the pass ends, even after an error, so the next call does not
                     // try to stop a thread that has already finished.
-                    thread = null;
+                    Interlocked.CompareExchange(ref thread, null, Thread.CurrentThread);
                 }
             });
 			thread.Start();
