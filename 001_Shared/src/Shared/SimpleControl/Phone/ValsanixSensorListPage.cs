@@ -517,7 +517,7 @@ namespace Shared.SimpleControl.Phone
                 }
                 finally
                 {
-                    ValsanixSensorListPage.thread = null;
+                    Interlocked.CompareExchange(ref ValsanixSensorListPage.thread, null, Thread.CurrentThread);
                 }
             });
             ValsanixSensorListPage.thread.Start();
