@@ -506,6 +506,7 @@ namespace Shared.SimpleControl.Phone
                 FH_Heat.IsSelected = true;
             }
 
+            DateTime heatTime = DateTime.MinValue;
             FH_Heat.MouseUpEventHandler += (sender, e) =>
             {
                 if (!FH_Heat.IsSelected)
@@ -521,12 +522,14 @@ namespace Shared.SimpleControl.Phone
                 // Debounce. Every tap moves controlTime forward, but only a tap that comes 0.8 s
                 // or more after the previous one starts a sender task. Later taps in the same
                 // burst just extend the wait, and the one running task sends the final state.
-                if ((controlTime.AddSeconds(0.8)) > DateTime.Now)
+                if ((heatTime.AddSeconds(0.8)) > DateTime.Now)
                 {
                     controlTime = DateTime.Now;
+                    heatTime = controlTime;
                     return;
                 }
                 controlTime = DateTime.Now;
+                heatTime = controlTime;
                 Utlis.WriteLine("controlTime reset");
                 // Waits in 800 ms steps until 0.8 s have passed with no tap, then sends once. For
                 // example, taps at 0, 0.5 and 1.0 s give one task, and it sends about 1.8 s or
@@ -575,6 +578,7 @@ namespace Shared.SimpleControl.Phone
             // The screen updates right away: the switch, the temperatures, and the enabled state
             // of the -/+ and preset buttons. The device is sent the change after the same 0.8 s
             // debounce as the mode toggle.
+            DateTime switchTime = DateTime.MinValue;
             btnFHSwitch.MouseUpEventHandler += (sender, e) =>
             {
                 if (!btnFHSwitch.IsSelected)
@@ -605,12 +609,14 @@ namespace Shared.SimpleControl.Phone
                     Go_away.Enable = false;
                     FH_Auto.Enable = false;
                 }
-                if ((controlTime.AddSeconds(0.8)) > DateTime.Now)
+                if ((switchTime.AddSeconds(0.8)) > DateTime.Now)
                 {
                     controlTime = DateTime.Now;
+                    switchTime = controlTime;
                     return;
                 }
                 controlTime = DateTime.Now;
+                switchTime = controlTime;
                 Utlis.WriteLine("controlTime reset");
                 System.Threading.Tasks.Task.Run(() =>
                 {
@@ -715,6 +721,7 @@ namespace Shared.SimpleControl.Phone
             };
             // In timer mode (type 5) the target is not changed by hand, and the button stays
             // highlighted because the early return comes before IsSelected is cleared.
+            DateTime temperatureTime = DateTime.MinValue;
             btnReduceTemperature.MouseUpEventHandler += (sender, e) =>
             {
                 if (fh.TemperatureType == 5)
@@ -753,12 +760,14 @@ namespace Shared.SimpleControl.Phone
                 btnInterior.Text = fh.IndoorTemperature.ToString() + "°";
                 // Uses the same debounce as the other controls, so holding several -/+ taps sends
                 // only the last target once the user pauses for 0.8 s.
-                if ((controlTime.AddSeconds(0.8)) > DateTime.Now)
+                if ((temperatureTime.AddSeconds(0.8)) > DateTime.Now)
                 {
                     controlTime = DateTime.Now;
+                    temperatureTime = controlTime;
                     return;
                 }
                 controlTime = DateTime.Now;
+                temperatureTime = controlTime;
                 Utlis.WriteLine("controlTime reset");
                 System.Threading.Tasks.Task.Run(() =>
                 {
@@ -846,12 +855,14 @@ namespace Shared.SimpleControl.Phone
                 }
                 btnSetTemperature.Text = fh.WorkingTemperature.ToString() + "°";
                 btnInterior.Text = fh.IndoorTemperature.ToString() + "°";
-                if ((controlTime.AddSeconds(0.8)) > DateTime.Now)
+                if ((temperatureTime.AddSeconds(0.8)) > DateTime.Now)
                 {
                     controlTime = DateTime.Now;
+                    temperatureTime = controlTime;
                     return;
                 }
                 controlTime = DateTime.Now;
+                temperatureTime = controlTime;
                 Utlis.WriteLine("controlTime reset");
                 System.Threading.Tasks.Task.Run(() =>
                 {
