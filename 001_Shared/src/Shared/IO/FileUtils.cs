@@ -596,8 +596,7 @@ namespace Shared.IO
 
         public static string DownLoadImageFormBaidu(string album,string artist)
         {
-            // The artist is appended to the query without URL encoding.
-            string url = Shared.AppSettings.Get("BaiduMusicUrl", "http://tingapi.ting.baidu.com") + "/v1/restserver/ting?from=qianqian&version=2.1.0&method=baidu.ting.search.catalogSug&format=json&query=" + artist;
+            string url = Shared.AppSettings.Get("BaiduMusicUrl", "http://tingapi.ting.baidu.com") + "/v1/restserver/ting?from=qianqian&version=2.1.0&method=baidu.ting.search.catalogSug&format=json&query=" + Uri.EscapeDataString(artist ?? string.Empty);
             string imageFolder = "MusicImage";
             imageFolder = System.IO.Path.Combine(RootPath, imageFolder);
             if (!Directory.Exists(imageFolder))
