@@ -852,7 +852,7 @@ namespace Shared.SimpleControl.Phone
                                     foreach (var obj in data.objects)
                                     {
                                         // Objects without a "function" field are skipped.
-                                        var function = obj["function"]?.ToString();
+                                        var function = obj.ContainsKey("function") ? obj["function"]?.ToString() : null;
                                         if (function != null)
                                         {
                                             List<Function> functionList = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Function>>(function);
@@ -898,7 +898,7 @@ namespace Shared.SimpleControl.Phone
                                                             tempsonosMusic.LoopID = (byte)chn;
                                                             tempsonosMusic.Type = DeviceType.SonosMusic;
                                                             tempsonosMusic.IsCanShow = true;
-                                                            if (obj["name"] != null)
+                                                            if (obj.ContainsKey("name") && obj["name"] != null)
                                                             {
                                                                 tempsonosMusic.name = obj["name"]?.ToString();
                                                             }
