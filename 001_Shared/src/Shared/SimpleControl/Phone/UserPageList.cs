@@ -643,12 +643,12 @@ namespace Shared.SimpleControl.Phone
         }
 
         /// <summary>
-        /// Reads the remarks for the page at pageIndex from the lock on a background thread, then
-        /// runs action on the UI thread. The action always runs, even after an exception, so the
-        /// caller's UpdateList is never skipped.
+        /// Reads the remarks for the page at pageIndex from the lock on a background thread, then,
+        /// if that page is still shown, runs action on the UI thread, even after an exception.
         /// </summary>
         private void readUserRemark (Action action)
         {
+            int page = pageIndex;
             // A background thread, so the app's exit is not held up while a slow device is being
             // queried.
             new System.Threading.Thread (() =>
@@ -662,7 +662,7 @@ namespace Shared.SimpleControl.Phone
                     switch ( curUserType )
                     {
                         case 1:
-                            for ( int i = pageIndex * 10 ; i < pageIndex * 10 + 10 ; i++ )
+                            for ( int i = doorLock.fingerprintList.Count ; i < page * 10 + 10 ; i++ )
                             {
                                 // The list is padded with placeholder users up to the end of the
                                 // page first. This keeps every index that the read loop and
@@ -676,12 +676,12 @@ namespace Shared.SimpleControl.Phone
                                     });
                                 }
                             }
-                            int index1 = pageIndex * 10;
+                            int index1 = page * 10;
                             int n = 0;
                             // Each slot is queried with loop ID, user kind and index. Two null
                             // replies in a row end the page early and leave the remaining slots as
                             // placeholders or old values. Any successful reply resets the count.
-                            while ( index1 < pageIndex * 10 + 10 )
+                            while ( index1 < page * 10 + 10 )
                             {
                                 byte[] result = Control.ControlBytesSendHasReturn (
                Command.ReadDoorLockUseRemark, doorLock.SubnetID, doorLock.DeviceID, new byte[] { doorLock.PhysicsLoopID, 1, (byte) index1 });
@@ -714,7 +714,7 @@ namespace Shared.SimpleControl.Phone
                             }
                             break;
                         case 2:
-                            for ( int i = pageIndex * 10 ; i < pageIndex * 10 + 10 ; i++ )
+                            for ( int i = doorLock.passwordList.Count ; i < page * 10 + 10 ; i++ )
                             {
                                 if ( doorLock.passwordList.Count - 1 < i )
                                 {
@@ -725,9 +725,9 @@ namespace Shared.SimpleControl.Phone
                                     });
                                 }
                             }
-                            int index2 = pageIndex * 10;
+                            int index2 = page * 10;
                             int z = 0;
-                            while ( index2 < pageIndex * 10 + 10 )
+                            while ( index2 < page * 10 + 10 )
                             {
                                 byte[] result = Control.ControlBytesSendHasReturn (
                Command.ReadDoorLockUseRemark, doorLock.SubnetID, doorLock.DeviceID, new byte[] { doorLock.PhysicsLoopID, 2, (byte) index2 });
@@ -755,7 +755,7 @@ namespace Shared.SimpleControl.Phone
                             }
                             break;
                         case 3:
-                            for ( int i = pageIndex * 10 ; i < pageIndex * 10 + 10 ; i++ )
+                            for ( int i = doorLock.proximityCarList.Count ; i < page * 10 + 10 ; i++ )
                             {
                                 if ( doorLock.proximityCarList.Count - 1 < i )
                                 {
@@ -766,9 +766,9 @@ namespace Shared.SimpleControl.Phone
                                     });
                                 }
                             }
-                            int index3 = pageIndex * 10;
+                            int index3 = page * 10;
                             int k = 0;
-                            while ( index3 < pageIndex * 10 + 10 )
+                            while ( index3 < page * 10 + 10 )
                             {
                                 byte[] result = Control.ControlBytesSendHasReturn (
                                    Command.ReadDoorLockUseRemark, doorLock.SubnetID, doorLock.DeviceID, new byte[] { doorLock.PhysicsLoopID, 3, (byte) index3 });
@@ -806,7 +806,8 @@ namespace Shared.SimpleControl.Phone
                     Application.RunOnMainThread (() =>
                     {
                         MainPage.Loading.Hide ();
-                        action ();
+                        if ( page == pageIndex )
+                            action ();
                     });
                 }
             })
