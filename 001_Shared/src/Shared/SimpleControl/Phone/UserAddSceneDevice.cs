@@ -1466,27 +1466,45 @@ namespace Shared.SimpleControl.Phone
                         dialogView.AddChidren(colorPicker);
                         // The colour wheel and the brightness slider share one timestamp, so
                         // together they send at most one command per 50 ms. A change inside the
-                        // window is dropped, not queued.
+                        // window is kept and sent once the window has passed, so the last position
+                        // of a drag reaches the light and the scene.
                         DateTime colorChangeTime = DateTime.MinValue;
-                        colorPicker.ColorChaged += delegate (View sender, byte[] e)
+                        bool trailingSendPending = false;
+                        Action sendColor = () =>
                         {
                             if ((DateTime.Now - colorChangeTime).TotalMilliseconds > 50)
                             {
-                                lightLigicBytes[6] = e[0];
-                                lightLigicBytes[7] = e[1];
-                                lightLigicBytes[8] = e[2];
-
                                 Control.ControlBytesSend(Command.SetLogicLoopColor, lightRGB.SubnetID, lightRGB.DeviceID, lightLigicBytes);
                                 colorChangeTime = DateTime.Now;
-
-                                color.BackgroundColor = (uint)(
-                                  0xff000000 +
-                                 lightLigicBytes[6] * 256 * 256 +
-                                 lightLigicBytes[7] * 256 +
-                                 lightLigicBytes[8]);
                             }
+                            else if (!trailingSendPending)
+                            {
+                                trailingSendPending = true;
+                                System.Threading.Tasks.Task.Run(async () =>
+                                {
+                                    await System.Threading.Tasks.Task.Delay(50);
+                                    Application.RunOnMainThread(() =>
+                                    {
+                                        trailingSendPending = false;
+                                        Control.ControlBytesSend(Command.SetLogicLoopColor, lightRGB.SubnetID, lightRGB.DeviceID, lightLigicBytes);
+                                        colorChangeTime = DateTime.Now;
+                                    });
+                                });
+                            }
+                        };
+                        colorPicker.ColorChaged += delegate (View sender, byte[] e)
+                        {
+                            lightLigicBytes[6] = e[0];
+                            lightLigicBytes[7] = e[1];
+                            lightLigicBytes[8] = e[2];
 
+                            sendColor();
 
+                            color.BackgroundColor = (uint)(
+                              0xff000000 +
+                             lightLigicBytes[6] * 256 * 256 +
+                             lightLigicBytes[7] * 256 +
+                             lightLigicBytes[8]);
                         };
 
 
@@ -1639,16 +1657,12 @@ namespace Shared.SimpleControl.Phone
 
                         seekBarLighting.ProgressChanged += delegate (View sender, int e)
                         {
-                            if ((DateTime.Now - colorChangeTime).TotalMilliseconds > 50)
-                            {
-                                lightLigicBytes[1] = (byte)e;
+                            lightLigicBytes[1] = (byte)e;
 
-                                Control.ControlBytesSend(Command.SetLogicLoopColor, lightRGB.SubnetID, lightRGB.DeviceID, lightLigicBytes);
-                                colorChangeTime = DateTime.Now;
+                            sendColor();
 
-                                btnLightingText.Text = e + "%";
-                                lightRGB.CurrentBrightness = (byte)e;
-                            }
+                            btnLightingText.Text = e + "%";
+                            lightRGB.CurrentBrightness = (byte)e;
                         };
 
                         
