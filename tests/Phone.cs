@@ -90,6 +90,8 @@ namespace Tests
 			p.Tap("House list");
 			p.Tap("Item/Right.png");
 			p.Tap("Add system equipment");
+			Assert.True(p.Sees("Super gateway"));
+			Application.WaitIdle(1000); // the link check after the search starts: until it ends the bus takes no local frame
 			p.Tap("Super gateway");
 			p.Tap("Gateway list");
 			foreach (var module in new[] { 10, 20, 30, 33, 40 }) // the modules of the devices put in the room, found and read
