@@ -115,8 +115,12 @@ namespace Tests
 			p.Tap("Close");
 			p.Tap("Flat");
 			p.Type("Residence name", "Cottage");
+			p.Type("Gateway MAC", "8877665544332211"); // another gateway for the home not in use
 			p.Tap("SAVE");
 			p.Tap("Close");
+			p.Tap("Close"); // the name's alert and the gateway's
+			Assert.True(Phone.WaitFor(() => p.Cloud.Store.D.Homes.Any(h => h.Name == "Cottage" && h.Mac == "8877665544332211")));
+			Assert.Equal("1122334455667788", (string)Saved()["GatewayMAC"]); // the current home keeps its own gateway
 			Assert.Contains(p.Cloud.Store.D.Homes, h => h.Name == "Cottage");
 			p.SwipeRow("Cottage");
 			p.Tap("Delete"); // only the home not in use has it
