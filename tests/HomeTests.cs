@@ -91,6 +91,17 @@ namespace Tests
 			p.Tap("Close");
 			p.Tap("Rooms");
 			Assert.True(p.Sees("Kitchen"));
+			p.Tap("Settings"); // a backup deleted from another phone, restored from the list shown before: refused, the home kept
+			p.Tap("Backup manage");
+			Assert.True(p.Sees("Monday"));
+			lock (p.Cloud.Store.Lock) p.Cloud.Store.D.Backups.Clear();
+			p.Tap("Register/Backup_ restores.png");
+			p.Tap("Confirm");
+			Assert.True(p.Sees("No record found"));
+			p.Tap("Close");
+			p.Tap("Item/Back.png");
+			p.Tap("Rooms");
+			Assert.True(p.Sees("Kitchen"));
 		});
 
 		[Fact] // job 37: an alarm pushed to the phone is listed under Message alert and cleared
