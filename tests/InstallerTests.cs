@@ -63,7 +63,11 @@ namespace Tests
 			Assert.True(p.Sees("Gateway found")); // the link check after the search: the found gateway answers
 			OpenModule(p, "Home Gateway", "Dimmer 4CH");
 			p.Tap("Living ceiling");
-			p.Type("100", "80"); // the field of "Maximum output" (a label no finger takes)
+			p.Type("100", "300"); // the field of "Maximum output" (a label no finger takes); above 100: refused
+			p.Tap("SAVE");
+			p.Tap("Close"); // "Please enter the correct data"
+			Assert.Equal(100, p.Gateway.Table.Find(1, 10).FindLoop(1).Max); // nothing written (not 300 cut to 44)
+			p.Type("300", "80");
 			p.Tap("SAVE");
 			p.Tap("Close"); // "Operation successful"
 			Assert.Equal(80, p.Gateway.Table.Find(1, 10).FindLoop(1).Max);
@@ -94,6 +98,12 @@ namespace Tests
 			p.Tap("MAC:0A.1B.2C.3D.4E.5F.60.71");
 			Assert.True(p.Sees(" 255.255.0.0"));
 			Assert.Contains("[Hall gateway] [disabled]", p.Screen()); // the name, shown; editable after its pencil
+			Assert.True(p.Sees("9999")); // the gateway's server port read (its part folded)
+			p.TapBeside("Remote access", "Item/Check.png");
+			p.Type("9999", "9000"); // the main server's port
+			p.TapBeside("Server IP", "SAVE");
+			p.Tap("Confirm"); // "Operation successful"
+			Assert.Equal(new byte[] { 0x23, 0x28 }, Kept(p, "GatewayServerIP").Skip(4).Take(2).ToArray()); // the typed port, not the one read
 		});
 
 		[Fact] // job 33: a gateway added by its MAC (a short MAC refused) set up for the cloud with one key
