@@ -35,10 +35,17 @@ namespace Tests
 			Assert.True(Phone.WaitFor(() => Level(p, 1, 20, 1) == 2)); // 2 close
 		});
 
-		[Fact] // job 16: the AC switched on in the category, off on its own page
+		[Fact] // job 16: the AC switched on in the category, off on its own page; the AC panel on and at once 1° down on its page
 		public void AirConditioner() => RunInstalled(p =>
 		{
 			var ac = p.Gateway.Table.Find(1, 30).FindLoop(1);
+			var panel = p.Gateway.Table.Find(1, 31).FindLoop(1);
+			p.Tap("Rooms");
+			p.Tap("Living");
+			p.Tap("Item/Editor.png");
+			p.TapBeside("Bedroom AC", "SyterioAdd/Choose.png");
+			p.Tap("Confirm");
+			p.Tap("Item/Back.png");
 			p.Tap("Category");
 			p.Tap("AC/AC.png");
 			Assert.True(p.Sees("Living - Living AC"));
@@ -49,9 +56,16 @@ namespace Tests
 			System.Threading.Thread.Sleep(1000); // the page holds back a change within 0.8 s of the last
 			p.Tap("FH/FH_Switch_on.png");
 			Assert.True(Phone.WaitFor(() => ac.State[8] == 0));
+			p.Tap("Item/Back.png");
+			p.Tap("Living - Bedroom AC");
+			System.Threading.Thread.Sleep(1000);
+			var cool = panel.Keys[4];
+			p.Tap("FH/FH_Switch.png");
+			p.Tap("AC/ac-1.png"); // within 0.8 s of the power: its own send
+			Assert.True(Phone.WaitFor(() => panel.Keys[4] == cool - 1)); // key 4, the cool temperature
 		});
 
-		[Fact] // job 24: a scene made of the light at 70 %, run from the scene list, deleted
+		[Fact] // job 24: a scene made of the light at 70 %, another not renamed onto it, run from the scene list, deleted
 		public void Scenes() => RunInstalled(p =>
 		{
 			p.Tap("Category");
@@ -68,6 +82,18 @@ namespace Tests
 			p.Tap("Living ceiling");
 			p.Seek(0, 70);
 			p.Tap("SAVE");
+			p.Tap("Item/Back.png");
+			p.Tap("Item/SceneAdd.png");
+			p.Type("Scene name", "Night");
+			p.Tap("SAVE");
+			p.LongPress("Night");
+			p.Tap("Item/UserSceneEditIcon.png");
+			p.Tap("Item/Editor.png");
+			p.Type("Scene name", "Movie"); // renamed onto Movie
+			p.Tap("SAVE");
+			Assert.True(p.Sees("The same name already exists"));
+			p.Tap("Close");
+			p.Tap("Item/PositioningDialogBack.png");
 			p.Tap("Item/Back.png");
 			p.Gateway.SetLevel(p.Gateway.Table.Find(1, 10), 1, 0); // off again (the slider above tried the level)
 			p.Tap("Movie");
