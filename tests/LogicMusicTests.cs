@@ -73,6 +73,10 @@ namespace Tests
 			p.Tap("Play");
 			TapTop(p, "Complete");
 			p.TapBeside("Targets", "MusicIcon/add.png");
+			Assert.True(p.Sees("Already automated")); // a logic as a target
+			p.Tap("Already automated");
+			Assert.Equal(2, p.Reachable().Count(v => v is TextView t && t.Text == "Night mode")); // listed over the logic list's own
+			TapTop(p, "MusicIcon/HomepageBack.png");
 			p.Tap("Device");
 			p.Tap("Music model");
 			p.Tap("Kitchen Sonos");
@@ -104,9 +108,20 @@ namespace Tests
 			p.Tap("End time");
 			PickTime(p, "09:15");
 			TapTop(p, "Complete");
+			p.TapBeside("Condition", "MusicIcon/add.png"); // Night mode on, then edited untouched
+			p.Tap("Automation");
+			TapTop(p, "Night mode");
+			TapTop(p, "Complete");
+			p.Tap("Open");
+			TapTop(p, "Complete");
+			p.SwipeRow("Open");
+			TapTop(p, "Edit");
+			TapTop(p, "Complete");
 			TapTop(p, "Complete");
 			p.Tap("Confirm");
 			Assert.True(Phone.WaitFor(() => (string)LogicFile(p, "Morning")?["time"]?.Single() == "07:30:00-09:15:00", 30), "not edited");
+			var night = (string)LogicFile(p, "Night mode")["sid"];
+			Assert.Equal(1, (int)LogicFile(p, "Morning")["input"].Single(i => (string)i["sid"] == night)["value"]);
 
 			p.SwipeRow("Morning");
 			TapTop(p, "Delete");
@@ -171,6 +186,11 @@ namespace Tests
 			p.Tap("MusicIcon/PlayBack.png");
 			TapImage(p, "MusicIcon/musicplay1.png"); // the network player's play page
 			p.Tap("MusicIcon/PlayMusicset.png");
+			p.Tap("DLNA");
+			p.Tap("Playlists");
+			Assert.True(p.Sees("Rock & Roll")); // the library's playlist, its "&" unescaped once
+			TapTop(p, "MusicIcon/HomepageBack.png");
+			TapTop(p, "MusicIcon/HomepageBack.png");
 			p.Tap("Pandora");
 			p.Type("Your email", "listener@home.test");
 			p.Type("Your password", "not-the-password");
