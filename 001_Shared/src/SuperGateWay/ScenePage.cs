@@ -677,6 +677,7 @@ namespace SuperGateWay
 
                             return;
                         }
+                        gateWay.Commons = dversL;
                         LogicCommunalPage addLogic = new LogicCommunalPage();
                         SimpleControl.MainPage.MainFrameLayout.AddChidren(addLogic);
                         addLogic.Show(this.gateWay, () =>
@@ -781,7 +782,7 @@ namespace SuperGateWay
                                 {
                                     foreach (Dictionary<string, object> obj in common.objects)
                                     {
-                                        string function = obj["function"]?.ToString();
+                                        string function = obj.ContainsKey("function") ? obj["function"]?.ToString() : null;
                                         if (function != null)
                                         {
                                             List<Function> fun = JsonConvert.DeserializeObject<List<Function>>(function);
@@ -795,10 +796,7 @@ namespace SuperGateWay
                                                         if (this.gateWay.Commons.Find((c) => { return (c.Type == device.Type && c.CommonLoopID == device.CommonLoopID); }) == null)
                                                         {
                                                             this.gateWay.Commons.Add(device);
-                                                            // Indexing obj["name"] throws when the key is
-                                                            // missing. The outer catch then ends the whole
-                                                            // refresh.
-                                                            if (obj["name"] != null)
+                                                            if (obj.ContainsKey("name") && obj["name"] != null)
                                                             {
                                                                 device.Name = obj["name"]?.ToString();
                                                             }
@@ -822,6 +820,7 @@ namespace SuperGateWay
                                 }
                             }
                         }
+                        this.gateWay.save("DeviceListFilePath");
                     }
                     catch
                     {

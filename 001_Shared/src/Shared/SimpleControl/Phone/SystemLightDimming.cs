@@ -57,6 +57,10 @@ namespace Shared.SimpleControl.Phone
                         lightDimmingBytes[0] = lightDimming.BigClass;
                         lightDimmingBytes[1] = lightDimming.MinClass;
                         lightDimmingBytes[2] = lightDimming.LoopID;
+                        Application.RunOnMainThread(() =>
+                        {
+                            new Alert(Language.StringByID(MyInternationalizationString.Tip), Language.StringByID(MyInternationalizationString.TipEquipmentNotOnline), Language.StringByID(MyInternationalizationString.Close)).Show();
+                        });
                     }
                     else
                     {
@@ -269,9 +273,9 @@ namespace Shared.SimpleControl.Phone
                                 //最大输出
                                 if (int.TryParse(etMaxout.Text.Trim(), out maxout))
                                 {
-                                    // The byte cast keeps only the low 8 bits before the range
-                                    // check below runs. For example, 300 becomes 44 and -1 becomes
-                                    // 255, so the check sees the cast value, not the typed one.
+                                    // The byte cast keeps only the low 8 bits. For example, 300
+                                    // becomes 44 and -1 becomes 255, so the check below also tests
+                                    // the typed value.
                                     lightDimming.MaxLevel = (byte)maxout;
                                 }
                                 //最小输出
@@ -288,9 +292,9 @@ namespace Shared.SimpleControl.Phone
                                         // Accepts the values only when the maximum is at least the
                                         // minimum and both are at most 100. For example, max 80
                                         // and min 20 pass, and max 20 with min 80 shows the alert.
-                                        if (lightDimming.MaxLevel < lightDimming.Minimum || lightDimming.MaxLevel > 100 || lightDimming.MaxLevel < 0 || lightDimming.Minimum > 100 || lightDimming.Minimum < 0)
+                                        if (lightDimming.MaxLevel < lightDimming.Minimum || lightDimming.MaxLevel > 100 || lightDimming.MaxLevel < 0 || lightDimming.Minimum > 100 || lightDimming.Minimum < 0 || maxout > 100 || maxout < 0 || minout > 100 || minout < 0)
                                         {
-                                            Task.Run(() =>
+                                            Application.RunOnMainThread(() =>
                                             {
                                                 new Alert(Language.StringByID(MyInternationalizationString.Tip), Language.StringByID(MyInternationalizationString.PleaseEnterTheCorrectData), Language.StringByID(MyInternationalizationString.Close)).Show();
                                             });
@@ -298,6 +302,13 @@ namespace Shared.SimpleControl.Phone
                                             // are never sent. They are still left in the model in
                                             // memory.
                                             return;
+                                        }
+                                        // The loop info is read again so fields changed since the
+                                        // page opened, such as the name, are not overwritten.
+                                        var reData = Control.ControlBytesSendHasReturn(Command.ReadDeviceLoopInfo, lightDimming.SubnetID, lightDimming.DeviceID, new byte[] { lightDimming.BigClass, lightDimming.MinClass, lightDimming.LoopID });
+                                        if (reData != null)
+                                        {
+                                            lightDimmingBytes = reData;
                                         }
                                         // The minimum and maximum sit at bytes 23 and 24, right
                                         // after the 3 class and loop bytes and the 20 name bytes.
@@ -307,14 +318,13 @@ namespace Shared.SimpleControl.Phone
                                     }
                                     catch
                                     {
-                                        Task.Run(() =>
+                                        Application.RunOnMainThread(() =>
                                         {
                                             new Alert(Language.StringByID(MyInternationalizationString.Tip), Language.StringByID(MyInternationalizationString.PleaseEnterTheCorrectData), Language.StringByID(MyInternationalizationString.Close)).Show();
                                         });
                                     }
-                                    // The write goes out whenever the range check did not return.
-                                    // The same buffer from the first query is reused, so each save
-                                    // sends the latest minimum and maximum.
+                                    // The write goes out whenever the range check did not return,
+                                    // with the latest minimum and maximum.
                                     byte[] feedbackInformation = Control.ControlBytesSendHasReturn(Command.SetDeviceLoopInfo, lightDimming.SubnetID, lightDimming.DeviceID, lightDimmingBytes);
                                     if (feedbackInformation == null)
                                     {
@@ -463,9 +473,9 @@ namespace Shared.SimpleControl.Phone
                                 // The slider level is sent as is, so the slider's range must fit
                                 // in a byte. Releasing the slider at 0 counts as switching off.
                                 Control.ControlBytesSend(Command.SetSingleLight, lightDimming.SubnetID, lightDimming.DeviceID, new byte[] { lightDimming.LoopID, (byte)horizontalSeekBar.Progress, lightDimming.DelayTimeHeight, lightDimming.DelayTimeLow }, SendCount.Three, null);
-                                // Only the button's look and text follow the slider. The stored
-                                // CurrentBrightness is not updated here, so the switch toggle
-                                // still acts on the last value it recorded.
+                                // CurrentBrightness follows the slider without being saved, so
+                                // the switch toggle acts on the level now set.
+                                lightDimming.CurrentBrightness = (byte)horizontalSeekBar.Progress;
                                 if (horizontalSeekBar.Progress == 0)
                                 {
                                     btnSwitch.IsSelected = false;

@@ -79,6 +79,8 @@ namespace Shared.SimpleControl.Phone
 
                 // IP octets go to offsets 31..34. Each part must parse as 0..255, and byte.Parse
                 // throws otherwise.
+                try
+                {
                 string[] str = gateway.IPAddress.Split('.');
                 for (int i = 0; i < str.Length; i++)
                 {
@@ -96,6 +98,17 @@ namespace Shared.SimpleControl.Phone
                 for (int i = 0; i < srtSubnetMask.Length; i++)
                 {
                     bytes[i + 45] = byte.Parse(srtSubnetMask[i]);
+                }
+                }
+                catch
+                {
+                    Application.RunOnMainThread(() =>
+                    {
+                        MainPage.Loading.Hide();
+
+                        new Alert(Language.StringByID(R.MyInternationalizationString.Tip), Language.StringByID(R.MyInternationalizationString.TipPleaseEnterTheCorrectData), Language.StringByID(R.MyInternationalizationString.Close)).Show();
+                    });
+                    return;
                 }
                 // Offset 49 is the DHCP flag: 1 means on, 0 means off.
                 bytes[49] = gateway.DHCP ? (byte)1 : (byte)0;
@@ -570,9 +583,10 @@ namespace Shared.SimpleControl.Phone
                             byte[] bytes = new byte[21];
                             bytes[20] = gatewayDevice.DHCP ? (byte)1 : (byte)0;
                             IPAddress address;
-                            // TryParse accepts the address before the dotted octets are read. Any
-                            // parse error jumps to the correct-data alert with nothing sent.
-                            if (IPAddress.TryParse(gatewayDevice.IPAddress, out address))
+                            // TryParse and four dotted parts are required before the octets are
+                            // read. Any parse error jumps to the correct-data alert with nothing
+                            // sent.
+                            if (IPAddress.TryParse(gatewayDevice.IPAddress, out address) && gatewayDevice.IPAddress.Split('.').Length == 4)
                             {
                                 string[] str = gatewayDevice.IPAddress.Split('.');
                                 for (int i = 0; i < str.Length; i++)
@@ -583,7 +597,7 @@ namespace Shared.SimpleControl.Phone
                             else
                                 throw new Exception();
 
-                            if (IPAddress.TryParse(gatewayDevice.RouteIPAddress, out address))
+                            if (IPAddress.TryParse(gatewayDevice.RouteIPAddress, out address) && gatewayDevice.RouteIPAddress.Split('.').Length == 4)
                             {
                                 string[] strRout = gatewayDevice.RouteIPAddress.Split('.');
                                 for (int i = 0; i < strRout.Length; i++)
@@ -614,10 +628,16 @@ namespace Shared.SimpleControl.Phone
 
                             // The file is saved only when the gateway replies. With no reply the
                             // model keeps the new values in memory but they are not persisted.
-                            if (Control.ControlBytesSendHasReturn(Command.UpdateGatewayIp, gatewayDevice.SubnetID, gatewayDevice.DeviceID, bytes) != null)
+                            Task.Run(() =>
                             {
-                                FileUtils.SaveEquipmentMessage(gatewayDevice);
-                            }
+                                if (Control.ControlBytesSendHasReturn(Command.UpdateGatewayIp, gatewayDevice.SubnetID, gatewayDevice.DeviceID, bytes) != null)
+                                {
+                                    Application.RunOnMainThread(() =>
+                                    {
+                                        FileUtils.SaveEquipmentMessage(gatewayDevice);
+                                    });
+                                }
+                            });
                         }
                         catch
                         {
@@ -638,7 +658,7 @@ namespace Shared.SimpleControl.Phone
                             byte[] bytes = new byte[21];
                             bytes[20] = gatewayDevice.DHCP ? (byte)1 : (byte)0;
                             IPAddress address;
-                            if (IPAddress.TryParse(gatewayDevice.IPAddress, out address))
+                            if (IPAddress.TryParse(gatewayDevice.IPAddress, out address) && gatewayDevice.IPAddress.Split('.').Length == 4)
                             {
                                 string[] str = gatewayDevice.IPAddress.Split('.');
                                 for (int i = 0; i < str.Length; i++)
@@ -649,7 +669,7 @@ namespace Shared.SimpleControl.Phone
                             else
                                 throw new Exception();
 
-                            if (IPAddress.TryParse(gatewayDevice.RouteIPAddress, out address))
+                            if (IPAddress.TryParse(gatewayDevice.RouteIPAddress, out address) && gatewayDevice.RouteIPAddress.Split('.').Length == 4)
                             {
                                 string[] strRout = gatewayDevice.RouteIPAddress.Split('.');
                                 for (int i = 0; i < strRout.Length; i++)
@@ -676,10 +696,16 @@ namespace Shared.SimpleControl.Phone
                                 bytes[i + 16] = byte.Parse(srtSubnetMask[i]);
                             }
 
-                            if (Control.ControlBytesSendHasReturn(Command.UpdateGatewayIp, gatewayDevice.SubnetID, gatewayDevice.DeviceID, bytes) != null)
+                            Task.Run(() =>
                             {
-                                FileUtils.SaveEquipmentMessage(gatewayDevice);
-                            }
+                                if (Control.ControlBytesSendHasReturn(Command.UpdateGatewayIp, gatewayDevice.SubnetID, gatewayDevice.DeviceID, bytes) != null)
+                                {
+                                    Application.RunOnMainThread(() =>
+                                    {
+                                        FileUtils.SaveEquipmentMessage(gatewayDevice);
+                                    });
+                                }
+                            });
                         }
                         catch
                         {

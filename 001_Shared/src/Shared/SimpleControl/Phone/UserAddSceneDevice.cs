@@ -1466,27 +1466,45 @@ namespace Shared.SimpleControl.Phone
                         dialogView.AddChidren(colorPicker);
                         // The colour wheel and the brightness slider share one timestamp, so
                         // together they send at most one command per 50 ms. A change inside the
-                        // window is dropped, not queued.
+                        // window is kept and sent once the window has passed, so the last position
+                        // of a drag reaches the light and the scene.
                         DateTime colorChangeTime = DateTime.MinValue;
-                        colorPicker.ColorChaged += delegate (View sender, byte[] e)
+                        bool trailingSendPending = false;
+                        Action sendColor = () =>
                         {
                             if ((DateTime.Now - colorChangeTime).TotalMilliseconds > 50)
                             {
-                                lightLigicBytes[6] = e[0];
-                                lightLigicBytes[7] = e[1];
-                                lightLigicBytes[8] = e[2];
-
                                 Control.ControlBytesSend(Command.SetLogicLoopColor, lightRGB.SubnetID, lightRGB.DeviceID, lightLigicBytes);
                                 colorChangeTime = DateTime.Now;
-
-                                color.BackgroundColor = (uint)(
-                                  0xff000000 +
-                                 lightLigicBytes[6] * 256 * 256 +
-                                 lightLigicBytes[7] * 256 +
-                                 lightLigicBytes[8]);
                             }
+                            else if (!trailingSendPending)
+                            {
+                                trailingSendPending = true;
+                                System.Threading.Tasks.Task.Run(async () =>
+                                {
+                                    await System.Threading.Tasks.Task.Delay(50);
+                                    Application.RunOnMainThread(() =>
+                                    {
+                                        trailingSendPending = false;
+                                        Control.ControlBytesSend(Command.SetLogicLoopColor, lightRGB.SubnetID, lightRGB.DeviceID, lightLigicBytes);
+                                        colorChangeTime = DateTime.Now;
+                                    });
+                                });
+                            }
+                        };
+                        colorPicker.ColorChaged += delegate (View sender, byte[] e)
+                        {
+                            lightLigicBytes[6] = e[0];
+                            lightLigicBytes[7] = e[1];
+                            lightLigicBytes[8] = e[2];
 
+                            sendColor();
 
+                            color.BackgroundColor = (uint)(
+                              0xff000000 +
+                             lightLigicBytes[6] * 256 * 256 +
+                             lightLigicBytes[7] * 256 +
+                             lightLigicBytes[8]);
                         };
 
 
@@ -1639,16 +1657,12 @@ namespace Shared.SimpleControl.Phone
 
                         seekBarLighting.ProgressChanged += delegate (View sender, int e)
                         {
-                            if ((DateTime.Now - colorChangeTime).TotalMilliseconds > 50)
-                            {
-                                lightLigicBytes[1] = (byte)e;
+                            lightLigicBytes[1] = (byte)e;
 
-                                Control.ControlBytesSend(Command.SetLogicLoopColor, lightRGB.SubnetID, lightRGB.DeviceID, lightLigicBytes);
-                                colorChangeTime = DateTime.Now;
+                            sendColor();
 
-                                btnLightingText.Text = e + "%";
-                                lightRGB.CurrentBrightness = (byte)e;
-                            }
+                            btnLightingText.Text = e + "%";
+                            lightRGB.CurrentBrightness = (byte)e;
                         };
 
                         
@@ -1694,6 +1708,7 @@ namespace Shared.SimpleControl.Phone
                             // sending nothing further.
                             lightRGB.DelayTimeHeigh = (byte)(delayTime / 256);
                             lightRGB.DelayTimeLow = (byte)(delayTime % 256);
+                            lightRGB.CustomDelayTimeOpen = delayTime;
                             lightRGB.RStatus = lightLigicBytes[6];
                             lightRGB.GStatus = lightLigicBytes[7];
                             lightRGB.BStatus = lightLigicBytes[8];
@@ -3625,10 +3640,9 @@ namespace Shared.SimpleControl.Phone
                     {
                         if (btnEquipment.IsSelected)
                         {
-                            // A copy is made only when the scene has no entry for this device yet.
-                            // Reselecting a device already in the scene adds nothing, so the
-                            // confirm step does not duplicate it.
-                            if (scene.DeviceFilePathList.Find(obj => obj.EndsWith(btnEquipment.Tag + "")) == null)
+                            // A copy is made only when addDeviceList has no entry for this device
+                            // yet, so the confirm step does not duplicate it.
+                            if (addDeviceList.Find(obj => obj.EndsWith(btnEquipment.Tag + "")) == null)
                             {
                                 // A global-scene entry is a new file named "GlobalScene" + ticks +
                                 // "_" + type + "_" + the original equipment file name. Because the
@@ -3675,11 +3689,10 @@ namespace Shared.SimpleControl.Phone
                         }
                         else
                         {
-                            // Deselecting looks the entry up in the scene that ShowScene loaded,
-                            // not in addDeviceList. A device selected and then deselected in the
-                            // same dialog session is found only if the loaded scene already held
-                            // it. Its copied file is not deleted here.
-                            var addingDeviceFilePath = scene.DeviceFilePathList.Find(
+                            // Deselecting looks the entry up in addDeviceList, so a device
+                            // selected earlier in the same dialog session is found too. Its
+                            // copied file is not deleted here.
+                            var addingDeviceFilePath = addDeviceList.Find(
                             obj => obj.EndsWith(btnEquipment.Tag + ""));
                             if (addingDeviceFilePath != null)
                             {
@@ -3692,7 +3705,7 @@ namespace Shared.SimpleControl.Phone
                 {
                     if (btnEquipment.IsSelected)
                     {
-                        if (scene.DeviceFilePathList.Find(
+                        if (addDeviceList.Find(
                             obj => obj.EndsWith(btnEquipment.Tag + "")) == null)
                         {
                                 // Room scenes use the same naming rule with a "RoomScene" prefix.
@@ -3730,7 +3743,7 @@ namespace Shared.SimpleControl.Phone
                     }
                     else
                     {
-                        var addingDeviceFilePath = scene.DeviceFilePathList.Find(
+                        var addingDeviceFilePath = addDeviceList.Find(
                             obj => obj.EndsWith(btnEquipment.Tag + ""));
                         if (addingDeviceFilePath != null)
                         {

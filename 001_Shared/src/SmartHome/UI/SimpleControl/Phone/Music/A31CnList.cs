@@ -138,6 +138,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                         MainPage.Loading.Start(Language.StringByID(R.MyInternationalizationString.load));
                         System.Threading.Tasks.Task.Run(delegate ()
                         {
+                            bool loaded = false;
                             try
                             {
                                 // Tag holds the folder's link URL, set when the row was built.
@@ -170,7 +171,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                                 }
                                 // The shared list is cleared only after the body parsed. An early
                                 // return or an exception before this point leaves the previous
-                                // entries in place.
+                                // entries in place, and no new page is opened.
                                 a31.CnRadioInfoList.Clear();
                                 foreach (XmlNode node in xmlNode.ChildNodes)
                                 {
@@ -241,6 +242,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                                     }
                                     #endregion
                                 }
+                                loaded = true;
                             }
                             catch { }
                             finally
@@ -248,6 +250,10 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                                 Application.RunOnMainThread(delegate ()
                                 {
                                     MainPage.Loading.Hide();
+                                    if (!loaded)
+                                    {
+                                        return;
+                                    }
                                     var fm = new A31CnList();
                                     MainPage.MainFrameLayout.AddChidren(fm);
                                     // The tapped folder's title becomes the heading of the next
@@ -321,7 +327,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
             xml.AppendLine("&amp;lt;song:singerid&amp;gt;0&amp;lt;/song:singerid&amp;gt;");
             xml.AppendLine("&amp;lt;song:albumid&amp;gt;0&amp;lt;/song:albumid&amp;gt;");
             xml.AppendLine("&amp;lt;res protocolInfo=&amp;quot;http-get:*:audio/mpeg:DLNA.ORG_PN=MP3;DLNA.ORG_OP=01;&amp;quot; duration=&amp;quot;1000&amp;quot;&amp;gt;" + cnlisturl + "&amp;lt;/res&amp;gt;");
-            xml.AppendLine("&amp;lt;dc:title&amp;gt;" + musicInfo.Title + "&amp;lt;/dc:title&amp;gt;");
+            xml.AppendLine("&amp;lt;dc:title&amp;gt;" + musicInfo.Title.Replace("&", "&amp;amp;amp;") + "&amp;lt;/dc:title&amp;gt;");
             xml.AppendLine("&amp;lt;upnp:artist&amp;gt;TuneIn&amp;lt;/upnp:artist&amp;gt;");
             xml.AppendLine("&amp;lt;upnp:album&amp;gt;&amp;lt;/upnp:album&amp;gt;");
             xml.AppendLine("&amp;lt;upnp:albumArtURI&amp;gt;" + musicInfo.Image + "&amp;lt;/upnp:albumArtURI&amp;gt;");
