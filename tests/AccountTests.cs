@@ -5,13 +5,13 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Jobs 1-9: the account and the homes, from the login screen on.</summary>
+	/// <summary>The account and the homes, from the login screen on.</summary>
 	public class AccountTests : JobTest
 	{
 		/// <summary>What the app saved in its settings file (UserConfig).</summary>
 		static JObject Saved() => JObject.Parse(File.ReadAllText(Path.Combine(System.Environment.GetEnvironmentVariable("HOME"), "Documents", "UserConfig")));
 
-		[Fact] // jobs 3 and 1: register by mail, then log in (a wrong password first)
+		[Fact] // register by mail, then log in (a wrong password first)
 		public void RegisterThenLogIn() => Run(p =>
 		{
 			p.Tap("Register");
@@ -33,7 +33,7 @@ namespace Tests
 			Assert.Single(p.Cloud.Store.AccountByName("ann@example.com").RegIds);
 		});
 
-		[Fact] // job 4: forgot password by mail; the mailed password logs in
+		[Fact] // forgot password by mail; the mailed password logs in
 		public void ForgotPassword() => Run(p =>
 		{
 			p.SignUp("bob@example.com", "first1");
@@ -51,7 +51,7 @@ namespace Tests
 			Assert.True(p.Sees("Category"));
 		});
 
-		[Fact] // job 5: change password; a wrong old one is refused
+		[Fact] // change password; a wrong old one is refused
 		public void ChangePassword() => Run(p =>
 		{
 			p.SignUp("cat@example.com", "first1");
@@ -70,7 +70,7 @@ namespace Tests
 			Assert.Equal(CloudServer.Store.Md5("second2"), p.Cloud.Store.AccountByName("cat@example.com").PasswordMd5);
 		});
 
-		[Fact] // job 2: log out: the push id leaves the cloud, the login screen comes back
+		[Fact] // log out: the push id leaves the cloud, the login screen comes back
 		public void LogOut() => Run(p =>
 		{
 			p.SignUp("dan@example.com", "first1");
@@ -82,7 +82,7 @@ namespace Tests
 			Assert.True(Phone.WaitFor(() => p.Cloud.Store.AccountByName("dan@example.com").RegIds.Count == 0));
 		});
 
-		[Fact] // job 7: skin and language, chosen in their dialogs, are kept
+		[Fact] // skin and language, chosen in their dialogs, are kept
 		public void LanguageAndSkin() => Run(p =>
 		{
 			p.SignUp("eve@example.com", "first1");
@@ -102,7 +102,7 @@ namespace Tests
 			Assert.True(p.Sees("Nastavení")); // the Settings tab, in Czech
 		});
 
-		[Fact] // job 8: homes added with their gateway MAC, switched, renamed, deleted
+		[Fact] // homes added with their gateway MAC, switched, renamed, deleted
 		public void Homes() => Run(p =>
 		{
 			p.SignUp("fay@example.com", "first1");
@@ -130,7 +130,7 @@ namespace Tests
 			Assert.Equal("Villa", p.Cloud.Store.D.Homes.Single().Name);
 		});
 
-		[Fact] // job 6: the account's server region, picked from the list
+		[Fact] // the account's server region, picked from the list
 		public void Region() => Run(p =>
 		{
 			p.SignUp("ida@example.com", "first1");
@@ -154,7 +154,7 @@ namespace Tests
 			Assert.Equal("2", p.Cloud.Store.AccountByName("ida@example.com").EmqServerId);
 		});
 
-		[Fact] // job 9: a sub-account invited to a home, listed, removed
+		[Fact] // a sub-account invited to a home, listed, removed
 		public void SubAccounts() => Run(p =>
 		{
 			p.SignUp("gus@example.com", "first1");

@@ -21,7 +21,7 @@ namespace Tests
 			p.Tap("Item/Back.png");
 		}
 
-		[Fact] // job 12: two devices picked for the Favorite page, one switched there; two sensors chosen for its panel follow the gateway
+		[Fact] // two devices picked for the Favorite page, one switched there; two sensors chosen for its panel follow the gateway
 		public void Favorites() => RunInstalled(p =>
 		{
 			p.Tap("Item/Editor.png");
@@ -44,7 +44,7 @@ namespace Tests
 			Assert.True(p.Sees("27") && p.Sees("35"));
 		});
 
-		[Fact] // job 18: the thermostat host's readings shown, a mode change sent to it
+		[Fact] // the thermostat host's readings shown, a mode change sent to it
 		public void Thermostat() => RunInstalled(p =>
 		{
 			p.ShowCategory("Thermostat");
@@ -54,7 +54,7 @@ namespace Tests
 			Assert.True(Phone.WaitFor(() => p.Gateway.Table.Find(1, 35).FindLoop(1).State[2] == 4)); // mode 4 dehumidification
 		});
 
-		[Fact] // job 19: the fresh air unit's switch shows it on; one tap switches it off
+		[Fact] // the fresh air unit's switch shows it on; one tap switches it off
 		public void FreshAir() => RunInstalled(p =>
 		{
 			AddToLiving(p, "Fresh air"); // its category shows with it
@@ -66,7 +66,7 @@ namespace Tests
 			Assert.True(p.Sees("Item/SwitchClose.png"));
 		});
 
-		[Fact] // job 16: the AC page asks the panel its temperature unit and shows the indoor temperature in it
+		[Fact] // the AC page asks the panel its temperature unit and shows the indoor temperature in it
 		public void AirConditionerFahrenheit() => RunInstalled(p =>
 		{
 			p.Gateway.Table.Find(1, 30).Settings["PanelTempType"] = "01"; // the unit answers Fahrenheit
@@ -76,7 +76,7 @@ namespace Tests
 			Assert.True(p.Sees("75°F")); // 24 °C
 		});
 
-		[Fact] // job 23: the sensor's live value; its history chart shows the day's average of what the gateway reported to the cloud
+		[Fact] // the sensor's live value; its history chart shows the day's average of what the gateway reported to the cloud
 		public void SensorHistory() => RunInstalled(p =>
 		{
 			p.Tap("Category");
@@ -93,7 +93,7 @@ namespace Tests
 				&& Phone.Ui(() => chart.Describe()).EndsWith(System.DateTime.Now.ToString("MM/dd") + "=28")), Phone.Ui(() => chart?.Describe()));
 		});
 
-		[Fact] // job 23: the motion sensor's page shows a trigger on the gateway side
+		[Fact] // the motion sensor's page shows a trigger on the gateway side
 		public void MotionSensor() => RunInstalled(p =>
 		{
 			AddToLiving(p, "Hall motion"); // its category (Sensor) shows with it

@@ -11,7 +11,7 @@ namespace Tests
 	{
 		static int Level(Phone p, byte subnet, byte device, int loop) => p.Gateway.Table.Find(subnet, device).FindLoop(loop).Level;
 
-		[Fact] // job 13: the light switched on, then dimmed
+		[Fact] // the light switched on, then dimmed
 		public void Lights() => RunInstalled(p =>
 		{
 			p.Tap("Category");
@@ -23,7 +23,7 @@ namespace Tests
 			Assert.True(Phone.WaitFor(() => Level(p, 1, 10, 1) == 40));
 		});
 
-		[Fact] // job 15: the curtain opened, then closed
+		[Fact] // the curtain opened, then closed
 		public void Curtain() => RunInstalled(p =>
 		{
 			p.Tap("Category");
@@ -35,7 +35,7 @@ namespace Tests
 			Assert.True(Phone.WaitFor(() => Level(p, 1, 20, 1) == 2)); // 2 close
 		});
 
-		[Fact] // job 16: the AC switched on in the category, off on its own page; the AC panel on and at once 1° down on its page
+		[Fact] // the AC switched on in the category, off on its own page; the AC panel on and at once 1° down on its page
 		public void AirConditioner() => RunInstalled(p =>
 		{
 			var ac = p.Gateway.Table.Find(1, 30).FindLoop(1);
@@ -65,7 +65,7 @@ namespace Tests
 			Assert.True(Phone.WaitFor(() => panel.Keys[4] == cool - 1)); // key 4, the cool temperature
 		});
 
-		[Fact] // job 24: a scene made of the light at 70 %, another not renamed onto it, run from the scene list, deleted
+		[Fact] // a scene made of the light at 70 %, another not renamed onto it, run from the scene list, deleted
 		public void Scenes() => RunInstalled(p =>
 		{
 			p.Tap("Category");
@@ -104,7 +104,7 @@ namespace Tests
 			Assert.False(File.Exists(Path.Combine(Phone.Documents, "RoomScene_Living_Movie")));
 		});
 
-		[Fact] // job 21: the PC tool's universal device, put in the room, switched on and off on the room's page of its category
+		[Fact] // the PC tool's universal device, put in the room, switched on and off on the room's page of its category
 		public void UniversalDevice() => RunInstalled(p =>
 		{
 			ExtrasTests.PcToolUpload("Equipment_UniversalDevice_1_90_01", "{\"Name\":\"Garden pump\",\"SubnetID\":1,\"DeviceID\":90,\"LoopID\":1,\"ActionType\":2,\"SendBytes\":[3]}");
@@ -123,7 +123,7 @@ namespace Tests
 			Assert.True(Phone.WaitFor(() => p.Gateway.Table.Find(1, 90).Switches[3] == 0));
 		});
 
-		[Fact] // job 17: the floor heating switched on on its page
+		[Fact] // the floor heating switched on on its page
 		public void FloorHeat() => RunInstalled(p =>
 		{
 			p.Tap("Category");
@@ -135,7 +135,7 @@ namespace Tests
 			Assert.True(p.Sees("FH/FH_Switch_on.png"));
 		});
 
-		[Fact] // job 25: the area armed "leave home", then disarmed with the arm password
+		[Fact] // the area armed "leave home", then disarmed with the arm password
 		public void Security() => RunInstalled(p =>
 		{
 			p.ShowCategory("Security");
@@ -153,7 +153,7 @@ namespace Tests
 			Assert.Equal(6, p.Gateway.Table.Find(1, 60).FindLoop(1).Level);
 		});
 
-		[Fact] // job 22: the lock's records listed, the lock unlocked remotely after setting the unlock password
+		[Fact] // the lock's records listed, the lock unlocked remotely after setting the unlock password
 		public void DoorLock() => RunInstalled(p =>
 		{
 			p.Tap("Category");

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Jobs 10, 22 (temporary password, alarm push), 25 (bypass), 27, 40, 41, 42: the shared home's control
+	/// <summary>The shared home's control
 	/// token, the door lock's extras, a zone bypassed, a smart panel's button, the voice-assistant lists, timers, the
 	/// gateway MAC scanned from its QR code.</summary>
 	public class ExtrasTests : JobTest
@@ -32,7 +32,7 @@ namespace Tests
 			Application.WaitIdle();
 		}
 
-		[Fact] // job 22: a temporary password set on the lock; a use count over 15 is refused and nothing is sent
+		[Fact] // a temporary password set on the lock; a use count over 15 is refused and nothing is sent
 		public void TemporaryPassword() => RunInstalled(p =>
 		{
 			var lockLoop = p.Gateway.Table.Find(1, 51).FindLoop(1);
@@ -61,7 +61,7 @@ namespace Tests
 			}));
 		});
 
-		[Fact] // job 22: an alarm switched on tells "No gateway" until the installer ticks the gateway's remote access; then the push service keeps the alarm's rule
+		[Fact] // an alarm switched on tells "No gateway" until the installer ticks the gateway's remote access; then the push service keeps the alarm's rule
 		public void DoorLockAlarmPush() => Run(p =>
 		{
 			p.SignUpWithHome("lee@example.com", "first1");
@@ -107,7 +107,7 @@ namespace Tests
 			Assert.True(p.Sees("Notifications synchronised"));
 		});
 
-		[Fact] // job 25: a zone of the uploaded security module bypassed on the area's State tab, read back from the gateway
+		[Fact] // a zone of the uploaded security module bypassed on the area's State tab, read back from the gateway
 		public void SecurityBypass() => RunInstalled(p =>
 		{
 			PcToolUpload("Equipment_SecurityModule_1_60_01", "{\"Name\":\"House\",\"SubnetID\":1,\"DeviceID\":60,\"LoopID\":1,\"SensorList\":[{\"Name\":\"Back door\",\"AreaNumber\":1,\"IndexOfScurity\":1,\"SensorType\":1}]}");
@@ -124,7 +124,7 @@ namespace Tests
 			Assert.True(p.Sees("Bypass"));
 		});
 
-		[Fact] // job 27: the PC tool's smart panel listed under Granite; a light put on one of its buttons
+		[Fact] // the PC tool's smart panel listed under Granite; a light put on one of its buttons
 		public void SmartPanel() => RunInstalled(p =>
 		{
 			PcToolUpload("Equipment_YIPanel_1_100", "{\"Name\":\"Hall panel\",\"SubnetID\":1,\"DeviceID\":100}");
@@ -145,7 +145,7 @@ namespace Tests
 			Assert.StartsWith(BitConverter.ToString(Encoding.UTF8.GetBytes("Living ceiling")).Replace("-", ""), button[0]);
 		});
 
-		[Fact] // job 40: devices and a scene given to the voice assistant, one device taken back
+		[Fact] // devices and a scene given to the voice assistant, one device taken back
 		public void VoiceAssistant() => RunInstalled(p =>
 		{
 			// The region servers' API (http://<EmqDomainOrIp>/App/..., port 80), off in the cloud stand-in the phone
@@ -177,7 +177,7 @@ namespace Tests
 			Assert.False(p.Sees("Living AC", 1));
 		});
 
-		[Fact] // job 41: a timer saved (not before a day and a device are chosen) with the room's devices it sets and the bytes the app sends them, switched on and off, deleted
+		[Fact] // a timer saved (not before a day and a device are chosen) with the room's devices it sets and the bytes the app sends them, switched on and off, deleted
 		public void Schedules() => RunInstalled(p =>
 		{
 			var timers = p.Cloud.Store.D.Timers;
@@ -217,7 +217,7 @@ namespace Tests
 			Assert.False(p.Sees("Wake", 1));
 		});
 
-		[Fact] // job 10: a member, away from the home shared with it, logs in: the app keeps the master account's token, with which (the fetch lags the first login's gateway request) the next login brings the home's gateway, reached over the broker
+		[Fact] // a member, away from the home shared with it, logs in: the app keeps the master account's token, with which (the fetch lags the first login's gateway request) the next login brings the home's gateway, reached over the broker
 		public void SharedHome() => Run(p =>
 		{
 			p.SignUpWithHome("own@example.com", "first1");
@@ -268,7 +268,7 @@ namespace Tests
 
 		static readonly string SettingsFile = Path.Combine(AppContext.BaseDirectory, "Resources", "Settings.json");
 
-		[Fact] // job 42: the gateway MAC scanned from its QR code in the add-home dialog; a code that is no MAC is refused
+		[Fact] // the gateway MAC scanned from its QR code in the add-home dialog; a code that is no MAC is refused
 		public void ScanGatewayMac() => Run(p =>
 		{
 			var shipped = File.ReadAllText(SettingsFile);

@@ -12,7 +12,7 @@ namespace Tests
 	{
 		static string Documents(string file) => Path.Combine(System.Environment.GetEnvironmentVariable("HOME"), "Documents", file);
 
-		[Fact] // job 11: a room added with an icon, renamed, deleted
+		[Fact] // a room added with an icon, renamed, deleted
 		public void Rooms() => Run(p =>
 		{
 			p.SignUpWithHome("ann@example.com", "first1");
@@ -35,7 +35,7 @@ namespace Tests
 			Assert.DoesNotContain("Room_Galley", File.ReadAllText(Documents("RoomList")));
 		});
 
-		[Fact] // jobs 39 and 36: at login the home's gateway comes from the cloud and answers on the local bus
+		[Fact] // at login the home's gateway comes from the cloud and answers on the local bus
 		public void GatewayFromCloudAnswersLocally() => Run(p =>
 		{
 			p.SignUpWithHome("cat@example.com", "first1");
@@ -47,7 +47,7 @@ namespace Tests
 			p.Printed("(<- ReadGateWayModelInfo 1/1)"); // asked only after the gateway answered ReadGateway with its MAC
 		});
 
-		[Fact] // job 36: away from home (no answer on the bus) the app goes over the cloud's broker and switches a light
+		[Fact] // away from home (no answer on the bus) the app goes over the cloud's broker and switches a light
 		public void RemoteOverMqtt() => RunInstalled(p =>
 		{
 			p.Gateway.Stop(); // the bus is out of reach; the gateway stays on the broker
@@ -61,7 +61,7 @@ namespace Tests
 			Assert.True(Phone.WaitFor(() => p.Gateway.Table.Find(1, 10).FindLoop(1).Level == 100));
 		});
 
-		[Fact] // job 35: a backup of the home goes up to the cloud and brings a deleted room back
+		[Fact] // a backup of the home goes up to the cloud and brings a deleted room back
 		public void BackupUpAndDown() => Run(p =>
 		{
 			p.SignUpWithHome("eve@example.com", "first1");
@@ -104,7 +104,7 @@ namespace Tests
 			Assert.True(p.Sees("Kitchen"));
 		});
 
-		[Fact] // job 37: an alarm pushed to the phone is listed under Message alert and cleared
+		[Fact] // an alarm pushed to the phone is listed under Message alert and cleared
 		public void Messages() => Run(p =>
 		{
 			p.SignUpWithHome("fay@example.com", "first1");
@@ -119,7 +119,7 @@ namespace Tests
 			Assert.False(p.Sees("Low voltage alarm", 1));
 		});
 
-		[Fact] // job 38: a newer version on the update server is offered, downloaded and handed to the installer
+		[Fact] // a newer version on the update server is offered, downloaded and handed to the installer
 		public void AppUpdate() => Run(p =>
 		{
 			var apk = Path.Combine(p.Cloud.Store.Dir, "AppDownload", "apk");

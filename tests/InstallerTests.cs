@@ -51,7 +51,7 @@ namespace Tests
 
 		static string Text(byte[] b, int start, int length) => Encoding.ASCII.GetString(b, start, length).TrimEnd('\0');
 
-		[Fact] // job 32: a fresh home's search; the dimmer's highest output set on its page; the wired gateway renamed, a wrong IP refused, its mask set
+		[Fact] // a fresh home's search; the dimmer's highest output set on its page; the wired gateway renamed, a wrong IP refused, its mask set
 		public void ModulePageAndGatewaySettings() => Run(p =>
 		{
 			var gateway = p.Gateway.Table.Find(1, 1);
@@ -106,7 +106,7 @@ namespace Tests
 			Assert.Equal(new byte[] { 0x23, 0x28 }, Kept(p, "GatewayServerIP").Skip(4).Take(2).ToArray()); // the typed port, not the one read
 		});
 
-		[Fact] // job 33: a gateway added by its MAC (a short MAC refused) set up for the cloud with one key
+		[Fact] // a gateway added by its MAC (a short MAC refused) set up for the cloud with one key
 		public void OneKeyMqttSetup() => Run(p =>
 		{
 			p.SignUpWithHome("jay@example.com", "first1");
@@ -146,7 +146,7 @@ namespace Tests
 			p.Tap("SAVE");
 		}
 
-		[Fact] // job 34: with the key set, the gateway started with it takes the app's frames; with a wrong key it refuses them
+		[Fact] // with the key set, the gateway started with it takes the app's frames; with a wrong key it refuses them
 		public void LocalConnectionKey() => RunInstalled(p =>
 		{
 			SetLocalKey(p, "Abcdefgh12345678");
@@ -175,7 +175,7 @@ namespace Tests
 			p.Printed("---- wrong key[\\s\\S]*-> (Password error)[\\s\\S]*<- ReadGateWayLocalEncryption 1/1"); // then the app asks the gateway for its key over the cloud
 		});
 
-		[Fact] // job 20: the IR channel set up as a TV from the brand list, its code uploaded; the TV switched from its category
+		[Fact] // the IR channel set up as a TV from the brand list, its code uploaded; the TV switched from its category
 		public void InfraredTv() => RunInstalled(p =>
 		{
 			var emitter = p.Gateway.Table.Find(1, 52);
@@ -210,7 +210,7 @@ namespace Tests
 			p.Printed("<- InfraredControl 1/52 \\[(01-01-06)-"); // port 1, channel 1, power
 		});
 
-		[Fact] // job 14: the socket module's page; its Heater channel made a socket, put in the room and switched; the TV socket's watts
+		[Fact] // the socket module's page; its Heater channel made a socket, put in the room and switched; the TV socket's watts
 		public void Sockets() => RunInstalled(p =>
 		{
 			var socket = p.Gateway.Table.Find(1, 12);

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Jobs 26, 28, 29 on the installed phone: the super gateway's logic list, the bus music module and the network
+	/// <summary>On the installed phone: the super gateway's logic list, the bus music module and the network
 	/// player's Pandora login, the Sonos players behind the super gateway.</summary>
 	public class LogicMusicTests : JobTest
 	{
@@ -46,7 +46,7 @@ namespace Tests
 			catch (System.Exception) { return null; } // the gateway wrote meanwhile
 		}
 
-		[Fact] // job 26: a logic added on the super gateway (time, weekdays, a player's state, another's volume), edited, deleted
+		[Fact] // a logic added on the super gateway (time, weekdays, a player's state, another's volume), edited, deleted
 		public void SuperWirelessLogic() => RunInstalled(p =>
 		{
 			p.ShowCategory("Super wireless");
@@ -130,7 +130,7 @@ namespace Tests
 			Assert.NotNull(LogicFile(p, "Night mode"));
 		});
 
-		[Fact] // job 29: a favourite played on a Sonos player, paused, played from its tile, its volume set, the other player grouped with it
+		[Fact] // a favourite played on a Sonos player, paused, played from its tile, its volume set, the other player grouped with it
 		public void Sonos() => RunInstalled(p =>
 		{
 			var living = p.Gateway.Table.Find(1, 81);
@@ -159,7 +159,7 @@ namespace Tests
 			Assert.True(Phone.WaitFor(() => p.Reachable().Count(v => v is TextView t && t.Text == "Sync") == 1)); // the member has none
 		});
 
-		[Fact] // job 28: the bus music module played, skipped, its song shown, its volume set; the network player's Pandora refuses a wrong password
+		[Fact] // the bus music module played, skipped, its song shown, its volume set; the network player's Pandora refuses a wrong password
 		public void Music() => RunInstalled(p =>
 		{
 			var module = p.Gateway.Table.Find(1, 70);

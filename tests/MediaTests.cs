@@ -6,10 +6,10 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Jobs 28, 30, 31, 43: the network music player, cameras, the video intercom, the biometric prompt.</summary>
+	/// <summary>The network music player, cameras, the video intercom, the biometric prompt.</summary>
 	public class MediaTests : JobTest
 	{
-		[Fact] // job 30: a URL camera added on the monitor page
+		[Fact] // a URL camera added on the monitor page
 		public void Cameras() => Run(p =>
 		{
 			p.SignUpWithHome("ann@example.com", "first1");
@@ -24,7 +24,7 @@ namespace Tests
 			Assert.Contains("http://127.0.0.1/porch", File.ReadAllText(Path.Combine(Environment.GetEnvironmentVariable("HOME"), "Documents", "MonitorInfo_Porch")));
 		});
 
-		[Fact] // job 28: the music page finds the network player; its row's slider sets the player's volume
+		[Fact] // the music page finds the network player; its row's slider sets the player's volume
 		public void MusicPlayer() => Run(p =>
 		{
 			p.SignUpWithHome("bob@example.com", "first1");
@@ -35,7 +35,7 @@ namespace Tests
 			Assert.True(Phone.WaitFor(() => p.Music.Player.State.Volume == 37));
 		});
 
-		[Fact] // job 31: an account with an intercom user starts the intercom at login and opens it from its category
+		[Fact] // an account with an intercom user starts the intercom at login and opens it from its category
 		public void VideoIntercom() => Run(p =>
 		{
 			p.SignUpWithHome("cat@example.com", "first1");
@@ -48,7 +48,7 @@ namespace Tests
 			p.Printed("\\[video\\] ShowVideo sip=(" + sip + ")");
 		});
 
-		[Fact] // job 43: the biometric-prompt example, as it is run: the enrolled finger passes, another fails
+		[Fact] // the biometric-prompt example, as it is run: the enrolled finger passes, another fails
 		public void BiometricPrompt()
 		{
 			// Not a phone job: the binding is not joined to the app; the example is how it runs.

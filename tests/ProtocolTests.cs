@@ -6,7 +6,7 @@ using Shared;
 using Shared.Securitys;
 using Xunit;
 
-// Bus protocol rules (issue 5): a frame built by Target.SendBytes reads back through Packet.Manager
+// Bus protocol rules: a frame built by Target.SendBytes reads back through Packet.Manager
 // to the same command, addresses and payload, in the short and the long form, the short one ending in
 // its CRC; Control releases a waiting request only for its own reply (command + 1, same device, same
 // key bytes); frames and MQTT payloads are AES-128-CBC with the key as IV.
