@@ -19,7 +19,7 @@ namespace Shared.SimpleControl.Phone
         }
 
         /// <summary>
-        /// The list the device cards go into (UserRoom.7 adds cards with Parent = DevicesContentView).
+        /// The list the device cards go into (UserRoom.DimmingCards.cs adds cards with Parent = DevicesContentView).
         /// </summary>
         VerticalScrolViewLayout DevicesContentView => RoomView;
 
@@ -27,7 +27,7 @@ namespace Shared.SimpleControl.Phone
         /// Builds the screen of the room saved at roomFilePath (Room.FavoriteRoom for the Favorite tab):
         /// a top bar, then one card per device of the room. Cards are tagged "Type_CommonLoopID"
         /// (a thermostat: its type name) and their buttons "Switch", "Temperature", "Mode", "Wind",
-        /// "Sen", so the static Update* methods above find them when a status packet arrives.
+        /// "Sen", so the static Update* methods below find them when a status packet arrives.
         /// </summary>
         public void InitRoomView(string roomFilePath)
         {
