@@ -5,20 +5,19 @@ using Shared.SimpleControl;
 using Shared.SimpleControl.Phone;
 using Shared.SimpleControl.R;
 using System;
-using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 
 namespace Shared.SimpleControl.Phone
 {
 	public partial class UserRoom : FrameLayout
 	{
-		private sealed class aua { public Button tempSwitch; }
+		private sealed class SwitchHolder { public Button tempSwitch; }
 
-		private sealed partial class auj
+		private sealed partial class DelayTimeHandler
 		{
 			public LightDimming dimming;
 
-			internal void jur(object sender, MouseEventArgs e)
+			internal void OnDelayTimeClick(object sender, MouseEventArgs e)
 			{
 
 				var dialog = new Dialog();
@@ -383,18 +382,17 @@ namespace Shared.SimpleControl.Phone
 		}
 
 
-		[CompilerGenerated]
-		private sealed class aun
+		private sealed class MixSwitchHandler
 		{
 			public LightMixSwitch dimming;
 
-			public aua jwa;
+			public SwitchHolder switchHolder;
 
-			internal void jwb(object sender3, MouseEventArgs e3)
+			internal void OnSwitchClick(object sender3, MouseEventArgs e3)
 			{
 				// Flips the switch state first, then sends the command that matches the new state.
-				this.jwa.tempSwitch.IsSelected = !this.jwa.tempSwitch.IsSelected;
-				if (this.jwa.tempSwitch.IsSelected)
+				this.switchHolder.tempSwitch.IsSelected = !this.switchHolder.tempSwitch.IsSelected;
+				if (this.switchHolder.tempSwitch.IsSelected)
 				{
 					// A switch light is treated as full on at 100 and off at 0, with no level in
 					// between.
@@ -423,15 +421,14 @@ namespace Shared.SimpleControl.Phone
 			}
 		}
 
-		[CompilerGenerated]
-		private sealed partial class auo
+		private sealed partial class LightLogicSwitchContext
 		{
 			public LightLogic rgbLight;
 
 
-			public UserRoom.aua jwc;
+			public UserRoom.SwitchHolder switchHolder;
 
-			public Action jwd;
+			public Action switchAction;
 
 
 		}
