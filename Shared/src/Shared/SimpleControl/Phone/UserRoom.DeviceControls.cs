@@ -846,7 +846,7 @@ namespace Shared.SimpleControl.Phone
         {
             // Only a visual press feedback is shown here: the border is highlighted for 500 ms,
             // then restored. No command is sent.
-            tempSwitch.MouseUpEventHandler += (sende3r, e3) =>
+            tempSwitch.MouseUpEventHandler += (sender, e) =>
             {
                 Task.Factory.StartNew(() =>
                 {

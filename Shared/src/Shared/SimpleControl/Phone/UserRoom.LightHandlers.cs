@@ -346,28 +346,28 @@ namespace Shared.SimpleControl.Phone
 				btnOperating.AddChidren(btnSave);
 				// Writes the delays to the light, to the room's DelayTime table and to the stored
 				// equipment file, then closes.
-				btnSave.MouseUpEventHandler += delegate (object send3er, MouseEventArgs e3)
+				btnSave.MouseUpEventHandler += delegate (object sender3, MouseEventArgs e3)
 				{
-					var LoopID2 = dimming.CommonLoopID;
+					var commonLoopID = dimming.CommonLoopID;
 					dimming.CustomDelayTimeOpen = delayTimeOn;
 					dimming.CustomDelayTimeClose = delayTimeOff;
 					// Keys are the light's CommonLoopID plus "Open" or "Close"; existing entries
 					// are overwritten so each light has at most one pair.
 					if (UserRoom.room.DelayTime.ContainsKey(dimming.CommonLoopID + "Open"))
 					{
-						UserRoom.room.DelayTime[LoopID2 + "Open"] = delayTimeOn;
+						UserRoom.room.DelayTime[commonLoopID + "Open"] = delayTimeOn;
 					}
 					else
 					{
-						UserRoom.room.DelayTime.Add(LoopID2 + "Open", delayTimeOn);
+						UserRoom.room.DelayTime.Add(commonLoopID + "Open", delayTimeOn);
 					}
-					if (UserRoom.room.DelayTime.ContainsKey(LoopID2 + "Close"))
+					if (UserRoom.room.DelayTime.ContainsKey(commonLoopID + "Close"))
 					{
-						UserRoom.room.DelayTime[LoopID2 + "Close"] = delayTimeOff;
+						UserRoom.room.DelayTime[commonLoopID + "Close"] = delayTimeOff;
 					}
 					else
 					{
-						UserRoom.room.DelayTime.Add(LoopID2 + "Close", delayTimeOff);
+						UserRoom.room.DelayTime.Add(commonLoopID + "Close", delayTimeOff);
 					}
 					// The room is saved under a name built from the type name and the room name,
 					// e.g. "Room_" followed by the room's Name.
