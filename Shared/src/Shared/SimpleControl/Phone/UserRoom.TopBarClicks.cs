@@ -54,7 +54,7 @@ namespace Shared.SimpleControl.Phone
 
             page.ShowPage(UpdateView, UpdateRoom);
         }
-        private void ClickChange(object sdf, MouseEventArgs asf)
+        private void ClickChange(object sender, MouseEventArgs e)
         {
             MainPage.Loading.Start();
             new Task(() =>
@@ -94,7 +94,7 @@ namespace Shared.SimpleControl.Phone
 
 
                     // A tap on the dim area around the list closes the dialog without switching.
-                    bodyView.MouseUpEventHandler += (lkj, oiu) =>
+                    bodyView.MouseUpEventHandler += (sender, e) =>
                     {
                         dialog.Close();
                     };
@@ -150,7 +150,7 @@ namespace Shared.SimpleControl.Phone
                             TextColor = SkinStyle.Current.TextColor1,
                         };
                         body.AddChidren(button1);
-                        button1.MouseUpEventHandler += (ss, ee) =>
+                        button1.MouseUpEventHandler += (sender, e) =>
                         {
                             // Tapping the home that is already current does nothing, so its files
                             // are never backed up onto themselves.
@@ -270,7 +270,7 @@ namespace Shared.SimpleControl.Phone
                                 UnSelectedImagePath = "AccountSettings/Backup.png"
                             };
                             body.AddChidren(button3);
-                            button3.MouseUpEventHandler += (lkj2, oiua) => {
+                            button3.MouseUpEventHandler += (sender, e) => {
                                 Databackup databackup = new Databackup();
                                 UserMiddle.FavoritePageView.AddChidren(databackup);
                                 databackup.DatabackupShow();
