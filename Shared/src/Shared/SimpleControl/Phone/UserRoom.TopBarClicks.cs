@@ -292,7 +292,7 @@ namespace Shared.SimpleControl.Phone
         /// This loop never ends. Each pass sends one read request per light in EnergtLightList and
         /// then waits 10 seconds, so it must run on its own thread and never on the UI thread.
         /// </summary>
-        private void ble(object obj)
+        private void ReadLightEnergy(object obj)
         {
             while (true)
             {

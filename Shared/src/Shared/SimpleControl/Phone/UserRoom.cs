@@ -76,7 +76,7 @@ namespace Shared.SimpleControl.Phone
             }
             if (EnergtLightList.Count > 0 && (readEnergyThead == null || !readEnergyThead.IsAlive))
             {
-                readEnergyThead = new Thread(ble) { IsBackground = true };
+                readEnergyThead = new Thread(ReadLightEnergy) { IsBackground = true };
                 readEnergyThead.Start();
             }
         }
