@@ -180,7 +180,7 @@ namespace Shared.SimpleControl.Phone
                     {
                         //  DeviceRowView
                         FrameLayout DeviceRowView = GetDeviceRow();
-                        Path1(ref DeviceRowView, logicModule);
+                        AddPathTag(ref DeviceRowView, logicModule);
                         // The full scene path serves as the run target and as the key into
                         // UserConfig.Instance.DeviceSetting, so the two must be built the same
                         // way.
@@ -304,7 +304,7 @@ namespace Shared.SimpleControl.Phone
             string text2 = shDevice.Name;
             //  DeviceRowView
             FrameLayout DeviceRowView = GetDeviceRow();
-            Path1(ref DeviceRowView, shDevice);
+            AddPathTag(ref DeviceRowView, shDevice);
             DeviceRowView.Tag = shDevice;
             //  Value
             Button btnValues = new Button()
@@ -367,7 +367,7 @@ namespace Shared.SimpleControl.Phone
             string text2 = shDevice.Name;
             //  DeviceRowView
             FrameLayout DeviceRowView = GetDeviceRow();
-            Path1(ref DeviceRowView, shDevice);
+            AddPathTag(ref DeviceRowView, shDevice);
             DeviceRowView.Tag = shDevice;
             //  Value
             Button btnValues = new Button()
@@ -423,7 +423,7 @@ namespace Shared.SimpleControl.Phone
             string text2 = shDevice.Name;
             //  DeviceRowView
             FrameLayout DeviceRowView = GetDeviceRow();
-            Path1(ref DeviceRowView, shDevice);
+            AddPathTag(ref DeviceRowView, shDevice);
             DeviceRowView.Tag = shDevice;
             //  Value
             Button btnValues = new Button()
@@ -482,7 +482,7 @@ namespace Shared.SimpleControl.Phone
             return new FrameLayout { Height = Application.GetRealHeight(130), BackgroundColor = SkinStyle.Current.ViewColor };
         }
         //  Keeps the file the row's device or scene is stored in on the row
-        private void Path1(ref FrameLayout deviceRowView, object device)
+        private void AddPathTag(ref FrameLayout deviceRowView, object device)
         {
             var logicModule = device as ILogicModule;
             var common = device as Common;
