@@ -8,7 +8,7 @@ using static Shared.Global;
 namespace Shared.SimpleControl.Phone
 {
     public partial class UserRoom : FrameLayout
-    {//  Declare Variables
+    {
         //  Change Language
         public void ChangeLanguage()
         {
