@@ -118,7 +118,7 @@ namespace Shared.SimpleControl.Phone
                     if (logicModule.Type == DeviceType.Badge)
                     {
                         //  DeviceName
-                        string text2 = logicModule.Name;
+                        string deviceName = logicModule.Name;
                         //  DeviceRowView
                         FrameLayout DeviceRowView = GetDeviceRow();
                         // The module is kept on the row so that click handlers and later lookups
@@ -170,7 +170,7 @@ namespace Shared.SimpleControl.Phone
                         //  DeviceName
                         Button btnName = new Button()
                         {
-                            Text = text2,
+                            Text = deviceName,
                         };
 
                         DeviceRowView.BottomAddChidren(btnIcon, btnName);
@@ -186,8 +186,8 @@ namespace Shared.SimpleControl.Phone
                         // way.
                         string scenFilePath = logicModule.FileFolderPath + "\\" + logicModule.FileName;
                         //  DeviceName
-                        string text2 = string.Equals("Floor", room.Name) ? logicModule.AreaSceneName.Split('(')[0] : Path.GetFileNameWithoutExtension(logicModule.FileName);
-                        Button btnName = new Button() { Text = text2, Tag = logicModule.FileFolderPath + "\\" + logicModule.FileName };
+                        string sceneName = string.Equals("Floor", room.Name) ? logicModule.AreaSceneName.Split('(')[0] : Path.GetFileNameWithoutExtension(logicModule.FileName);
+                        Button btnName = new Button() { Text = sceneName, Tag = logicModule.FileFolderPath + "\\" + logicModule.FileName };
                         DeviceRowView.Tag = logicModule;
                         //  DeviceIcon
                         Button btnIcon = new Button();
@@ -301,7 +301,7 @@ namespace Shared.SimpleControl.Phone
         private void AddRow(SensorTVOC shDevice)
         {
             //  DeviceName
-            string text2 = shDevice.Name;
+            string deviceName = shDevice.Name;
             //  DeviceRowView
             FrameLayout DeviceRowView = GetDeviceRow();
             AddPathTag(ref DeviceRowView, shDevice);
@@ -353,7 +353,7 @@ namespace Shared.SimpleControl.Phone
             //  DeviceName
             Button btnName = new Button()
             {
-                Text = text2,
+                Text = deviceName,
             };
 
             DeviceRowView.BottomAddChidren(btnIcon, btnName,btnValues);
@@ -364,7 +364,7 @@ namespace Shared.SimpleControl.Phone
         private void AddRow(SensorTemperature shDevice)
         {
             //  DeviceName
-            string text2 = shDevice.Name;
+            string deviceName = shDevice.Name;
             //  DeviceRowView
             FrameLayout DeviceRowView = GetDeviceRow();
             AddPathTag(ref DeviceRowView, shDevice);
@@ -409,7 +409,7 @@ namespace Shared.SimpleControl.Phone
             //  DeviceName
             Button btnName = new Button()
             {
-                Text = text2,
+                Text = deviceName,
             };
 
             DeviceRowView.BottomAddChidren(btnIcon, btnName, btnValues);
@@ -420,7 +420,7 @@ namespace Shared.SimpleControl.Phone
         private void AddRow(SensorPM25 shDevice)
         {
             //  DeviceName
-            string text2 = shDevice.Name;
+            string deviceName = shDevice.Name;
             //  DeviceRowView
             FrameLayout DeviceRowView = GetDeviceRow();
             AddPathTag(ref DeviceRowView, shDevice);
@@ -464,7 +464,7 @@ namespace Shared.SimpleControl.Phone
             //  DeviceName
             Button btnName = new Button()
             {
-                Text = text2,
+                Text = deviceName,
             };
 
             DeviceRowView.BottomAddChidren(btnIcon, btnName, btnValues);
