@@ -23,16 +23,13 @@ namespace Shared.SimpleControl.Phone
                     // Each value goes to the button and is also kept in the matching AirQ field,
                     // so the panel can be rebuilt from those fields without reading MainPage
                     // again.
-                    string currentResultStr4 = btnCity.Text = airQ.city;
-                    AirQCity = currentResultStr4;
-                    currentResultStr4 = btnTemp.Text = airQ.airQTemp + "°";
-                    AirQTemp = currentResultStr4;
+                    AirQCity = btnCity.Text = airQ.city;
+                    AirQTemp = btnTemp.Text = airQ.airQTemp + "°";
                     // When there is no PM2.5 value, the PM2.5 button shows the weather text
                     // instead, and its AirQ field keeps its previous value.
                     if (airQ.airQAirPM25 != null)
                     {
-                        currentResultStr4 = btnPM25.Text = "PM2.5  " + airQ.airQAirPM25;
-                        AirQAirPM25 = currentResultStr4;
+                        AirQAirPM25 = btnPM25.Text = "PM2.5  " + airQ.airQAirPM25;
                     }
                     else
                     {
@@ -41,12 +38,9 @@ namespace Shared.SimpleControl.Phone
                             btnPM25.Text = airQ.airQAirWeather;
                         }
                     }
-                    currentResultStr4 = btnHumidity.Text = airQ.airQHumidity;
-                    AirQHumidity = currentResultStr4;
-                    string text3 = btnHumidityIcon.UnSelectedImagePath = "AirQuality/HumidityIcon.png";
-                    AirQHumidityIcon = text3;
-                    text3 = btnPM25Icon.UnSelectedImagePath = "AirQuality/PM25Icon.png";
-                    AirQAirPM25Icon = text3;
+                    AirQHumidity = btnHumidity.Text = airQ.airQHumidity;
+                    AirQHumidityIcon = btnHumidityIcon.UnSelectedImagePath = "AirQuality/HumidityIcon.png";
+                    AirQAirPM25Icon = btnPM25Icon.UnSelectedImagePath = "AirQuality/PM25Icon.png";
                     // The divider colour is reset on every refresh so it follows the current skin.
                     btnAirLineNull.BackgroundColor = SkinStyle.Current.White20Transparent;
                     // The weather text is matched exactly as received, in simplified Chinese,
