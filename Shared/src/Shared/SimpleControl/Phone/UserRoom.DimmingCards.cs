@@ -305,26 +305,26 @@ namespace Shared.SimpleControl.Phone
                 horizontalSeekBarView.AddChidren(horizontalSeekBar);
                 // The Tag of the dialog slider is separate from the card slider's Tag, so each
                 // slider throttles on its own.
-                horizontalSeekBar.ProgressChanged += (sender2, e4) =>
+                horizontalSeekBar.ProgressChanged += (sender2, progress) =>
                 {
                     btnCurBrightness.Text = Language.StringByID(MyInternationalizationString.brightness) + "  " + horizontalSeekBar.Progress.ToString() + "%";
-                    dimming.LastOpenBrightness = dimming.CurrentBrightness = (byte)e4;
-                    if (e4 == 0 || e4 == 100)
+                    dimming.LastOpenBrightness = dimming.CurrentBrightness = (byte)progress;
+                    if (progress == 0 || progress == 100)
                     {
                         horizontalSeekBar.Tag = DateTime.Now;
-                        Control.ControlBytesSend(Command.SetSingleLight, dimming.SubnetID, dimming.DeviceID, new byte[] { dimming.LoopID, (byte)e4, 0, 0 }, SendCount.Zero);
-                        dimming.LastOpenBrightness = dimming.CurrentBrightness = (byte)e4; return;
+                        Control.ControlBytesSend(Command.SetSingleLight, dimming.SubnetID, dimming.DeviceID, new byte[] { dimming.LoopID, (byte)progress, 0, 0 }, SendCount.Zero);
+                        dimming.LastOpenBrightness = dimming.CurrentBrightness = (byte)progress; return;
                     }
                     new Thread(() =>
                     {
                         if ((DateTime.Now - (DateTime)horizontalSeekBar.Tag).TotalMilliseconds < 100)
                             return;
                         horizontalSeekBar.Tag = DateTime.Now;
-                        Control.ControlBytesSend(Command.SetSingleLight, dimming.SubnetID, dimming.DeviceID, new byte[] { dimming.LoopID, (byte)e4, 0, 0 }, SendCount.Zero);
+                        Control.ControlBytesSend(Command.SetSingleLight, dimming.SubnetID, dimming.DeviceID, new byte[] { dimming.LoopID, (byte)progress, 0, 0 }, SendCount.Zero);
                     })
                     { IsBackground = true }.Start();
                 };
-                horizontalSeekBar.MouseUpEventHandler += (sender2, e4) =>
+                horizontalSeekBar.MouseUpEventHandler += (sender2, e2) =>
                 {
                     horizontalSeekBar.Tag = DateTime.Now;
                     dimming.CurrentBrightness = (byte)horizontalSeekBar.Progress;
@@ -380,11 +380,11 @@ namespace Shared.SimpleControl.Phone
                     TextAlignment = TextAlignment.TopRight,
                     TextColor = SkinStyle.Current.TextColor,
                 });
-                // Same tone encoding as the card: e4 × 100 + WarmTones, split into high and low
+                // Same tone encoding as the card: progress × 100 + WarmTones, split into high and low
                 // bytes.
-                horizontalToneSeekBar.ProgressChanged += (sender2, e4) =>
+                horizontalToneSeekBar.ProgressChanged += (sender2, progress) =>
                 {
-                    int val = e4 * 100 + dimming.WarmTones;
+                    int val = progress * 100 + dimming.WarmTones;
                     dimming.CurTones_High = (byte)(val / 256);
                     dimming.CurTones_Low = (byte)(val % 256);
                     btnCurTone.Text = Language.StringByID(MyInternationalizationString.Tones) + "  " + dimming.CurTone.ToString() + "K";
@@ -397,7 +397,7 @@ namespace Shared.SimpleControl.Phone
                         Control.ControlBytesSend(Command.control_lamp_color_Temperature, dimming.SubnetID, dimming.DeviceID, new byte[] { dimming.LoopID, dimming.CurTones_High, dimming.CurTones_Low }, SendCount.Zero);
                     });
                 };
-                horizontalToneSeekBar.MouseUpEventHandler += (sender2, e4) =>
+                horizontalToneSeekBar.MouseUpEventHandler += (sender2, e2) =>
                 {
                     horizontalToneSeekBar.Tag = DateTime.Now;
                     int val = horizontalToneSeekBar.Progress * 100 + dimming.WarmTones;
@@ -939,7 +939,7 @@ namespace Shared.SimpleControl.Phone
                 horizontalSeekBarView.AddChidren(btnMaxBrightness);
                 // The dialog slider does not store its value while dragging; CurrentBrightness is
                 // set only on release. The throttle and the end-value sends match the card slider.
-                horizontalSeekBar.ProgressChanged += (sender2, e4) =>
+                horizontalSeekBar.ProgressChanged += (sender2, progress) =>
                 {
                     btnMaxBrightness.Text = horizontalSeekBar.Progress.ToString() + "%";
                     Task.Run(() =>
@@ -947,19 +947,19 @@ namespace Shared.SimpleControl.Phone
                         if ((DateTime.Now - (DateTime)horizontalSeekBar.Tag).TotalMilliseconds < 100)
                             return;
                         horizontalSeekBar.Tag = DateTime.Now;
-                        Control.ControlBytesSend(Command.SetSingleLight, dimming.SubnetID, dimming.DeviceID, new byte[] { dimming.PhysicsLoopID, (byte)e4, 0, 0 }, SendCount.Zero);
+                        Control.ControlBytesSend(Command.SetSingleLight, dimming.SubnetID, dimming.DeviceID, new byte[] { dimming.PhysicsLoopID, (byte)progress, 0, 0 }, SendCount.Zero);
                     });
 
-                    if (e4 == 0 || e4 == 100)
+                    if (progress == 0 || progress == 100)
                     {
                         Task.Run(() =>
                         {
                             horizontalSeekBar.Tag = DateTime.Now;
-                            Control.ControlBytesSend(Command.SetSingleLight, dimming.SubnetID, dimming.DeviceID, new byte[] { dimming.PhysicsLoopID, (byte)e4, 0, 0 }, SendCount.Zero);
+                            Control.ControlBytesSend(Command.SetSingleLight, dimming.SubnetID, dimming.DeviceID, new byte[] { dimming.PhysicsLoopID, (byte)progress, 0, 0 }, SendCount.Zero);
                         });
                     }
                 };
-                horizontalSeekBar.MouseUpEventHandler += (sender2, e4) =>
+                horizontalSeekBar.MouseUpEventHandler += (sender2, e2) =>
                 {
                     horizontalSeekBar.Tag = DateTime.Now;
                     dimming.CurrentBrightness = (byte)horizontalSeekBar.Progress;
