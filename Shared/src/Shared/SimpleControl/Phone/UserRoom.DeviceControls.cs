@@ -852,15 +852,15 @@ namespace Shared.SimpleControl.Phone
                 {
                     Application.RunOnMainThread(() =>
                     {
-                        ((View)DeviceRowView).BorderColor = SkinStyle.Current.SelectedColor;
-                        ((View)tempON).BorderColor = SkinStyle.Current.SelectedColor;
+                        DeviceRowView.BorderColor = SkinStyle.Current.SelectedColor;
+                        tempON.BorderColor = SkinStyle.Current.SelectedColor;
                     });
                     // The sleep runs on a worker task so the UI thread is never blocked.
                     Thread.Sleep(500);
                     Application.RunOnMainThread(() =>
                     {
-                        ((View)DeviceRowView).BorderColor = SkinStyle.Current.Transparent;
-                        ((View)tempON).BorderColor = SkinStyle.Current.BorderColor;
+                        DeviceRowView.BorderColor = SkinStyle.Current.Transparent;
+                        tempON.BorderColor = SkinStyle.Current.BorderColor;
                     });
                 });
             };
