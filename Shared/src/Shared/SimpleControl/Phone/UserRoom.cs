@@ -854,7 +854,7 @@ namespace Shared.SimpleControl.Phone
                                             // The cast is done before the child type check, so it
                                             // runs once per child; a non-AC object with an HVAC or
                                             // infrared type would throw on every tile child.
-                                            var closeType = (AC)common;
+                                            var ac = (AC)common;
                                             if (viewItem.GetChildren(j).GetType() == typeof(Button))
                                             {
                                                 var btn = (Button)viewItem.GetChildren(j);
@@ -863,7 +863,7 @@ namespace Shared.SimpleControl.Phone
                                                     ACMethod acMethod = new ACMethod();
                                                     if (btn.Tag.ToString() == "Switch")
                                                     {
-                                                        if (closeType.Power == 0)
+                                                        if (ac.Power == 0)
                                                         {
                                                             btn.IsSelected = false;
                                                         }
@@ -876,15 +876,15 @@ namespace Shared.SimpleControl.Phone
                                                     {
                                                         // Temperature text depends on the set mode, so
                                                         // ACMethod is given both the device and its mode.
-                                                        acMethod.UpdataACModeTemperature(closeType, closeType.SetMode, btn, true);
+                                                        acMethod.UpdataACModeTemperature(ac, ac.SetMode, btn, true);
                                                     }
                                                     else if (btn.Tag.ToString() == "Mode")
                                                     {
-                                                        acMethod.UpdataACHostModeIcon(closeType.SetMode, btn);
+                                                        acMethod.UpdataACHostModeIcon(ac.SetMode, btn);
                                                     }
                                                     else if (btn.Tag.ToString() == "Wind")
                                                     {
-                                                        acMethod.UpdataACHostWindIcon(closeType.SetFanSpeed, btn);
+                                                        acMethod.UpdataACHostWindIcon(ac.SetFanSpeed, btn);
                                                     }
                                                 }
                                             }
