@@ -420,10 +420,10 @@ namespace Shared.SimpleControl.Phone
             // The picker pre-ticks the row whose subnet, device and loop IDs all match this
             // sensor. With no sensor chosen yet, the 0xff placeholder is used so the comparison
             // below has values to test and normally ticks nothing.
-            HomePageSensor customary = targetButton.Tag as HomePageSensor;
-			if (customary == null)
+            HomePageSensor currentSensor = targetButton.Tag as HomePageSensor;
+			if (currentSensor == null)
             {
-                customary = new HomePageSensor()
+                currentSensor = new HomePageSensor()
                 {
                     SubnetID = 0xff,
                     DeviceID = 0xff,
@@ -457,8 +457,8 @@ namespace Shared.SimpleControl.Phone
                     UnSelectedImagePath = "Item/Transparent.png"
                 };
                 frame.AddChidren(btnCheck);
-                if (customary.SubnetID == sensor.SubnetID && customary.DeviceID == sensor.DeviceID &&
-                    customary.LoopID == sensor.LoopID)
+                if (currentSensor.SubnetID == sensor.SubnetID && currentSensor.DeviceID == sensor.DeviceID &&
+                    currentSensor.LoopID == sensor.LoopID)
                 {
                     btnCheck.IsSelected = true;
                 }
