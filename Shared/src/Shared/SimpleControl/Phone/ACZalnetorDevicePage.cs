@@ -102,12 +102,12 @@ namespace Shared.SimpleControl.Phone
                 SelectedImagePath = "SyterioAdd/EditOn.png",
             };
             titleFrameLayout.AddChidren(editButton);
-            editButton.MouseUpEventHandler += (sd, ds) =>
+            editButton.MouseUpEventHandler += (sender, e) =>
             {
                 editButton.IsSelected = false;
                 ShowDialog(ac);
             };
-            editButton.MouseDownEventHandler += (sd, ds) =>
+            editButton.MouseDownEventHandler += (sender, e) =>
             {
                 editButton.IsSelected = true;
             };
@@ -710,7 +710,7 @@ namespace Shared.SimpleControl.Phone
                 BackgroundColor = SkinStyle.Current.ButtonColor,
             };
             bottomFrameLayout.AddChidren(texitCancel);
-            texitCancel.MouseUpEventHandler += (ddss, dddsss) =>
+            texitCancel.MouseUpEventHandler += (sender, e) =>
             {
                 dialog.Close();
             };
@@ -727,7 +727,7 @@ namespace Shared.SimpleControl.Phone
             bottomFrameLayout.AddChidren(texitSave);
             // Order matters: the model name is updated before SaveMerrilEquipmentMessage so the
             // saved data holds the new name. An empty name is accepted and saved as is.
-            texitSave.MouseUpEventHandler += (dff, ffd) =>
+            texitSave.MouseUpEventHandler += (sender, e) =>
             {
                 titleBtn.Text = etDeviceName.Text;
                 mACZalnetorLoop.Name = etDeviceName.Text;

@@ -126,7 +126,7 @@ namespace Shared.SimpleControl.Phone
             };
             passwordBg.AddChidren(btnShowPassword);
 
-            btnShowPassword.MouseUpEventHandler += (dd, ff) =>
+            btnShowPassword.MouseUpEventHandler += (sender, e) =>
             {
                 btnShowPassword.IsSelected = !btnShowPassword.IsSelected;
                 etPasswrod.SecureTextEntry = !btnShowPassword.IsSelected;
@@ -416,7 +416,7 @@ namespace Shared.SimpleControl.Phone
                                 Text = dbAccount
                             };
                             accountListView.AddChidren(button);
-                            button.MouseUpEventHandler += (asdd, eee) =>
+                            button.MouseUpEventHandler += (sender1, e1) =>
                             {
                                 etPasswrod.Foucs = true;
                                 etAccount.Text = dbAccount;
@@ -469,7 +469,7 @@ namespace Shared.SimpleControl.Phone
                         Text = dbAccount
                     };
                     accountListView.AddChidren(button);
-                    button.MouseUpEventHandler += (asdd, eee) =>
+                    button.MouseUpEventHandler += (sender1, e1) =>
                     {
                         etPasswrod.Foucs = true;
                         etAccount.Text = dbAccount;

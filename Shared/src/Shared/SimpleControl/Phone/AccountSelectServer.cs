@@ -592,7 +592,7 @@ namespace Shared.SimpleControl.Phone
                 BackgroundColor = SkinStyle.Current.DialogTitle
             };
             mButtonFrame.AddChidren(btnClose);
-            btnClose.MouseUpEventHandler += (object asdf, MouseEventArgs eell) =>
+            btnClose.MouseUpEventHandler += (object sender, MouseEventArgs e) =>
             {
                 dialog.Close();
             };
@@ -607,7 +607,7 @@ namespace Shared.SimpleControl.Phone
                 TextAlignment = TextAlignment.Center
             };
             mButtonFrame.AddChidren(btnConfirm);
-            btnConfirm.MouseUpEventHandler += (object dou, MouseEventArgs ni) =>
+            btnConfirm.MouseUpEventHandler += (object sender, MouseEventArgs e) =>
             {
                 String password = etPw.Text.Trim();
                 if (string.IsNullOrEmpty(password))

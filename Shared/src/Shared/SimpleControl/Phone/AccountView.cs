@@ -208,7 +208,7 @@ namespace Shared.SimpleControl.Phone
                 FrameLayout bgMask = new FrameLayout();
                 alertDialog.AddChidren(bgMask);
 
-                bgMask.MouseUpEventHandler += delegate (object d, MouseEventArgs f)
+                bgMask.MouseUpEventHandler += delegate (object sender1, MouseEventArgs e1)
                 {
                     alertDialog.Close();
                 };
@@ -268,7 +268,7 @@ namespace Shared.SimpleControl.Phone
                 btnCancle.BorderWidth = 1;
                 frameButton.AddChidren(btnCancle);
 
-                btnOk.MouseUpEventHandler += delegate (object sdd, MouseEventArgs ff)
+                btnOk.MouseUpEventHandler += delegate (object sender1, MouseEventArgs e1)
                 {
                     alertDialog.Close();
                     BusSocket.IsLocalEncrypt = false;
@@ -291,7 +291,7 @@ namespace Shared.SimpleControl.Phone
                     Utlis.ShowAppLinkStatus(AppLinkStatus.WiFi);
                 };
 
-                btnCancle.MouseUpEventHandler += delegate (object sdd, MouseEventArgs ff)
+                btnCancle.MouseUpEventHandler += delegate (object sender1, MouseEventArgs e1)
                 {
                     alertDialog.Close();
                 };
@@ -504,7 +504,7 @@ namespace Shared.SimpleControl.Phone
                 btnCancel.TextID = MyInternationalizationString.cancel;
                 btnCancel.TextAlignment = TextAlignment.Center;
                 frameButton.AddChidren(btnCancel);
-                btnCancel.MouseUpEventHandler += delegate (object ssd, MouseEventArgs de)
+                btnCancel.MouseUpEventHandler += delegate (object sender1, MouseEventArgs e1)
                 {
                     dialogSetLanguage.Close();
                 };
@@ -516,7 +516,7 @@ namespace Shared.SimpleControl.Phone
                 btnConfirm.TextID = MyInternationalizationString.Confrim;
                 btnConfirm.TextAlignment = TextAlignment.Center;
                 frameButton.AddChidren(btnConfirm);
-                btnConfirm.MouseUpEventHandler += delegate (object ssd, MouseEventArgs de)
+                btnConfirm.MouseUpEventHandler += delegate (object sender1, MouseEventArgs e1)
                 {
                     if (UserConfig.Instance.SetLanguage != setLanguage)
                     {
@@ -660,7 +660,7 @@ namespace Shared.SimpleControl.Phone
                 ok.TextID = MyInternationalizationString.Confrim;
                 ok.TextAlignment = TextAlignment.Center;
                 frameButton.AddChidren(ok);
-                ok.MouseUpEventHandler += delegate (object ssd, MouseEventArgs de)
+                ok.MouseUpEventHandler += delegate (object sender1, MouseEventArgs e1)
                 {
                     dialogSetFunctionList.Close();
                 };
@@ -818,7 +818,7 @@ namespace Shared.SimpleControl.Phone
 
                 Alert alert = new Alert("", Language.StringByID(MyInternationalizationString.LogoutAccountTip), Language.StringByID(MyInternationalizationString.No), Language.StringByID(MyInternationalizationString.Yes));
                 alert.Show();
-                alert.ResultEventHandler += (Alert, isok) =>
+                alert.ResultEventHandler += (sender, isok) =>
                 {
                     if (isok)
                         LogoutAccount();
@@ -942,7 +942,7 @@ namespace Shared.SimpleControl.Phone
             btnShowPassword.BorderWidth = 2;
             btnShowPassword.Radius = 1;
             framePassword.AddChidren(btnShowPassword);
-            btnShowPassword.MouseUpEventHandler += delegate (object d2d, MouseEventArgs ff)
+            btnShowPassword.MouseUpEventHandler += delegate (object sender, MouseEventArgs e)
             {
                 btnShowPassword.IsSelected = !btnShowPassword.IsSelected;
                 etPasswrod.SecureTextEntry = !btnShowPassword.IsSelected;
@@ -967,7 +967,7 @@ namespace Shared.SimpleControl.Phone
             btnCancel.TextSize = 15;
             btnCancel.TextColor = SkinStyle.Current.TextColor1;
             bgFrame.AddChidren(btnCancel);
-            btnCancel.MouseUpEventHandler += (object sende2r, MouseEventArgs e2) =>
+            btnCancel.MouseUpEventHandler += (object sender, MouseEventArgs e) =>
             {
                 dgLogin.Close();
             };
@@ -983,7 +983,7 @@ namespace Shared.SimpleControl.Phone
             btnLogin.TextSize = 15;
             btnLogin.TextColor = SkinStyle.Current.TextColor1;
             bgFrame.AddChidren(btnLogin);
-            btnLogin.MouseDownEventHandler += (object sende2r, MouseEventArgs e2) =>
+            btnLogin.MouseDownEventHandler += (object sender, MouseEventArgs e) =>
             {
                 btnLogin.IsSelected = true;
             };

@@ -251,8 +251,8 @@ namespace Shared.SimpleControl.Phone
 				rightView.MouseUpEventHandler += (sender, e) => {
 					var alert = new Alert (Language.StringByID (MyInternationalizationString.Tip), Language.StringByID (MyInternationalizationString.TipDeleteEquipmentMessage), Language.StringByID (MyInternationalizationString.Cancel), Language.StringByID (MyInternationalizationString.Confrim));
 					alert.Show ();
-					alert.ResultEventHandler += (s, dd) => {
-						if (dd) {
+					alert.ResultEventHandler += (sender1, e1) => {
+						if (e1) {
 							Task.Run (() => {
 								Application.RunOnMainThread(() => {
 									MainPage.Loading.Start(Language.StringByID (MyInternationalizationString.load));
@@ -290,7 +290,7 @@ namespace Shared.SimpleControl.Phone
 				bodyView.AddChidren (rowView);
 				var contentView = new Button () { X = Application.GetRealWidth (60), Width = Application.GetRealWidth (580), Text = scene.SceneMark,TextAlignment=TextAlignment.Left,TextColor=SkinStyle.Current.TextColor1 };
 				rowView.AddChidren (contentView);
-				contentView.MouseUpEventHandler += (dd, ff) => { 	};
+				contentView.MouseUpEventHandler += (sender, e) => { 	};
 				var rightView = new Button (){
 					TextID=MyInternationalizationString.Delete,
 					BackgroundColor=SkinStyle.Current.DelColor
@@ -299,8 +299,8 @@ namespace Shared.SimpleControl.Phone
 				rightView.MouseUpEventHandler += (sender, e) => {
 					var alert = new Alert (Language.StringByID (MyInternationalizationString.Tip), Language.StringByID (MyInternationalizationString.SureDelete), Language.StringByID (MyInternationalizationString.Cancel), Language.StringByID (MyInternationalizationString.Confrim));
 					alert.Show ();
-					alert.ResultEventHandler += (s, dd) => {
-						if (dd) {
+					alert.ResultEventHandler += (sender1, e1) => {
+						if (e1) {
 							Task.Run (() => {
 								Application.RunOnMainThread(() => {
 									MainPage.Loading.Start(Language.StringByID (MyInternationalizationString.load));

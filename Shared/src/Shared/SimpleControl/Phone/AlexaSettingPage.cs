@@ -431,7 +431,7 @@ namespace Shared.SimpleControl.Phone
                             btnChoose.AddTag("DeviceFilePath", deviceFilePath);
                             ((ViewGroup)rowlayout).AddChidren(btnChoose);
 
-                            btnChoose.MouseUpEventHandler += (sendere, ee) =>
+                            btnChoose.MouseUpEventHandler += (sender, e) =>
                             {
                                 btnChoose.IsSelected = !btnChoose.IsSelected;
                                 if (btnChoose.IsSelected)
@@ -440,29 +440,29 @@ namespace Shared.SimpleControl.Phone
                                     // time, not the one active when the row was built.
                                     if (this.selectedDeviceType == "Scene")
                                     {
-                                        this.roomSceneFilePathList.Add(((View)sendere).Tag.ToString());
+                                        this.roomSceneFilePathList.Add(((View)sender).Tag.ToString());
                                     }
                                     else
                                     {
-                                        this.roomDeviceFilePathList.Add(((View)sendere).Tag.ToString());
+                                        this.roomDeviceFilePathList.Add(((View)sender).Tag.ToString());
                                     }
-                                    this.showList.Add(((View)sendere).GetTagByKey("DeviceFilePath").ToString());
+                                    this.showList.Add(((View)sender).GetTagByKey("DeviceFilePath").ToString());
                                 }
                                 else
                                 {
                                     if (this.selectedDeviceType == "Scene")
                                     {
-                                        this.roomSceneFilePathList.Remove(((View)sendere).Tag.ToString());
+                                        this.roomSceneFilePathList.Remove(((View)sender).Tag.ToString());
                                     }
                                     else
                                     {
                                         // Removes both the folded key and the raw path, so an
                                         // entry loaded from the room under either name is cleared.
                                         // Adding always uses the raw path from Tag.
-                                        this.roomDeviceFilePathList.Remove(((View)sendere).GetTagByKey("DeviceFilePath").ToString());
-                                        this.roomDeviceFilePathList.Remove(((View)sendere).Tag.ToString());
+                                        this.roomDeviceFilePathList.Remove(((View)sender).GetTagByKey("DeviceFilePath").ToString());
+                                        this.roomDeviceFilePathList.Remove(((View)sender).Tag.ToString());
                                     }
-                                    this.showList.Remove(((View)sendere).GetTagByKey("DeviceFilePath").ToString());
+                                    this.showList.Remove(((View)sender).GetTagByKey("DeviceFilePath").ToString());
                                 }
                             };
                         });

@@ -49,12 +49,12 @@ namespace Shared.SimpleControl.Phone
             btn_0.TextColor = SkinStyle.Current.TextColor1;
             btn_0.Gravity = Gravity.CenterHorizontal;
             titleBar.AddChidren(btn_0);
-            btn_0.MouseUpEventHandler += (sdf, asf) =>
+            btn_0.MouseUpEventHandler += (sender, e) =>
             {
                 Dialog dialog = new Dialog();
                 FrameLayout dialogBackground = new FrameLayout();
                 dialog.AddChidren(dialogBackground);
-                dialogBackground.MouseUpEventHandler += (lkj, oiu) =>
+                dialogBackground.MouseUpEventHandler += (sender1, e1) =>
                 {
                     dialog.Close();
                 };
@@ -116,7 +116,7 @@ namespace Shared.SimpleControl.Phone
                         backgroundView.AddChidren(select_check);
                     }
 
-                    homeName.MouseUpEventHandler += (ss, ee) =>
+                    homeName.MouseUpEventHandler += (sender1, e1) =>
                     {
                         // Choosing the home that is already current only closes the dialog. The
                         // check compares object references, not Ids.
@@ -282,7 +282,7 @@ namespace Shared.SimpleControl.Phone
                 btnclose.TextID = MyInternationalizationString.Close;
                 btnclose.TextAlignment = TextAlignment.Center;
                 bottom.AddChidren(btnclose);
-                btnclose.MouseUpEventHandler += (send2er, e2) =>
+                btnclose.MouseUpEventHandler += (sender1, e1) =>
                 {
                     dialog.Close();
                 };

@@ -256,7 +256,7 @@ namespace Shared.SimpleControl.Phone
                         btnDel.TextID = MyInternationalizationString.Del;
                         btnDel.BackgroundColor = SkinStyle.Current.DelColor;
                         rayout.AddRightView(btnDel);
-                        EventHandler<MouseEventArgs> CLICK2=(sd, ee) => {
+                        EventHandler<MouseEventArgs> CLICK2=(sender, e) => {
                             Dialog diag = new Dialog();
                             FrameLayout frameLayoutPassword = new FrameLayout();
                             frameLayoutPassword.Width = Application.GetRealWidth(500);
@@ -326,7 +326,7 @@ namespace Shared.SimpleControl.Phone
                                     btnCancelPassword.TextID = MyInternationalizationString.Close;
                                     btnCancelPassword.BackgroundColor = SkinStyle.Current.DialogTitle;
                                     FrameBottom.AddChidren(btnCancelPassword);
-                                    btnCancelPassword.MouseUpEventHandler += (asdf, eell) =>
+                                    btnCancelPassword.MouseUpEventHandler += (sender1, e1) =>
                                     {
                                         diag.Close();
                                     };
@@ -339,7 +339,7 @@ namespace Shared.SimpleControl.Phone
                                     btnOptionPassword.BackgroundColor = SkinStyle.Current.DialogTitle;
                                     btnOptionPassword.TextAlignment = TextAlignment.Center;
                                     FrameBottom.AddChidren(btnOptionPassword);
-                                    btnOptionPassword.MouseUpEventHandler += (dou, ni) =>
+                                    btnOptionPassword.MouseUpEventHandler += (sender1, e1) =>
                                     {
                                         // An empty or whitespace-only password is ignored quietly:
                                         // no alert is shown and no request is sent.
@@ -651,7 +651,7 @@ namespace Shared.SimpleControl.Phone
                         etZoneMAC.Text = gatewayMAC;
                         frameLayout.AddChidren(etZoneMAC);
 
-                        btnScan.MouseUpEventHandler += (sdf, fds) => {
+                        btnScan.MouseUpEventHandler += (sender, e) => {
                             com.renveto.on.Scan.OpenScan((scanMAC) => {
                                 Application.RunOnMainThread(() => {
                                     ulong aaa = 0;
@@ -704,7 +704,7 @@ namespace Shared.SimpleControl.Phone
                         btnCancel.BackgroundColor = SkinStyle.Current.DialogTitle;
                         FrameBottom.AddChidren(btnCancel);
 
-                        btnCancel.MouseUpEventHandler += (sdf, fds) => {
+                        btnCancel.MouseUpEventHandler += (sender, e) => {
                             dialog.Close();
                         };
 
@@ -726,7 +726,7 @@ namespace Shared.SimpleControl.Phone
                             btnOption.TextID = MyInternationalizationString.SAVE;
                         }
 
-                        btnOption.MouseUpEventHandler += (sdf, fds) =>
+                        btnOption.MouseUpEventHandler += (sender, e) =>
                         {
                             if (btnOption.TextID == MyInternationalizationString.Change)
                             {
@@ -790,7 +790,7 @@ namespace Shared.SimpleControl.Phone
                         // Editing the name switches the button to SAVE. Typing the original name
                         // back switches it to Change. For the current home, SAVE turns into Change
                         // this way.
-                        etZoneName.TextChangeEventHandler += (adsf, lkadf) =>
+                        etZoneName.TextChangeEventHandler += (sender, e) =>
                         {
                             if (etZoneName.Text.Trim() != home.Name)
                             {

@@ -222,7 +222,7 @@ namespace Shared.SimpleControl.Phone
             };
             layout2.AddChidren(cancelBtn);
 
-            cancelBtn.MouseUpEventHandler += (ddss, dddsss) =>
+            cancelBtn.MouseUpEventHandler += (sender, e) =>
             {
                 dialog.Close();
             };
@@ -237,7 +237,7 @@ namespace Shared.SimpleControl.Phone
             };
             layout2.AddChidren(ModifyBtn);
 
-            ModifyBtn.MouseUpEventHandler += (dff, ffd) =>
+            ModifyBtn.MouseUpEventHandler += (sender, e) =>
             {
                 string newPas = etPassword.Text;
                 if (string.IsNullOrEmpty(newPas))
