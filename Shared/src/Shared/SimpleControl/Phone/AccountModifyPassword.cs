@@ -19,16 +19,16 @@ namespace Shared.SimpleControl.Phone
             };
             AddChidren(Frame01);
 
-            Button ptt3 = new Button
+            Button btnTitle = new Button
             {
                 TextAlignment = TextAlignment.Middle_Center,
                 Text = Language.StringByID(R.MyInternationalizationString.Account),
                 TextSize = 19,
                 TextColor = SkinStyle.Current.TextColor1,
             };
-            Frame01.AddChidren(ptt3);
+            Frame01.AddChidren(btnTitle);
             //logo图片
-            Button btnpic5 = new Button
+            Button btnLogo = new Button
             {
                 Width = Application.GetRealWidth(154),
                 Height = Application.GetRealHeight(90),
@@ -36,17 +36,17 @@ namespace Shared.SimpleControl.Phone
                 UnSelectedImagePath = MainPage.LogoString,
                 Gravity = Gravity.Left_Center
             };
-            Frame01.AddChidren(btnpic5);
+            Frame01.AddChidren(btnLogo);
             //返回
-            Button btnpic4 = new Button
+            Button btnBack = new Button
             {
                 Height = Application.GetRealHeight(90),
                 Width = Application.GetRealWidth(85),
                 UnSelectedImagePath = "Item/Back.png",
                 Gravity = Gravity.Left_Center,
             };
-            Frame01.AddChidren(btnpic4);
-            btnpic4.MouseUpEventHandler += (sender, e) =>
+            Frame01.AddChidren(btnBack);
+            btnBack.MouseUpEventHandler += (sender, e) =>
             {
                 UserMiddle.SettingPageView.PageIndex
                     = UserMiddle.SettingPageView.ChildrenCount - 2;
@@ -152,7 +152,7 @@ namespace Shared.SimpleControl.Phone
                 CloseTime = 20
             };
 
-            Tip tl = new Tip()
+            Tip tipPasswordLength = new Tip()
             {
                 MaxWidth = 250,
                 Text = Language.StringByID(R.MyInternationalizationString.PasswordLenghtTip),

@@ -54,15 +54,15 @@ namespace Shared.SimpleControl.Phone
                 Height = Application.GetRealHeight(90)
             };
             AddChidren(frameLayout);
-            Button view = new Button
+            Button btnTitle = new Button
             {
                 TextAlignment = TextAlignment.Center,
                 TextID = MyInternationalizationString.selects,
                 TextSize = 19f,
                 TextColor = SkinStyle.Current.TextColor1
             };
-            frameLayout.AddChidren(view);
-            Button view2 = new Button
+            frameLayout.AddChidren(btnTitle);
+            Button btnLogo = new Button
             {
                 Width = Application.GetRealWidth(154),
                 Height = Application.GetRealHeight(90),
@@ -70,7 +70,7 @@ namespace Shared.SimpleControl.Phone
                 UnSelectedImagePath = MainPage.LogoString,
                 Gravity = Gravity.Left
             };
-            frameLayout.AddChidren(view2);
+            frameLayout.AddChidren(btnLogo);
             Button backBtn = new Button
             {
                 Height = Application.GetRealHeight(90),
@@ -85,16 +85,16 @@ namespace Shared.SimpleControl.Phone
                 // index.
                 RemoveFromParent();
             };
-            FrameLayout frameLayout2 = new FrameLayout
+            FrameLayout listLayout = new FrameLayout
             {
                 Width = LayoutParams.MatchParent,
                 Height = Application.GetRealHeight(Application.DesignHeight - 126),
                 Y = frameLayout.Bottom,
                 BackgroundColor = SkinStyle.Current.ViewColor
             };
-            AddChidren(frameLayout2);
+            AddChidren(listLayout);
             VerticalScrolViewLayout VerticalScrolViewMiddle = new VerticalScrolViewLayout();
-            frameLayout2.AddChidren(VerticalScrolViewMiddle);
+            listLayout.AddChidren(VerticalScrolViewMiddle);
             LoadHomeListView(VerticalScrolViewMiddle);
         }
 
@@ -133,14 +133,14 @@ namespace Shared.SimpleControl.Phone
                 Height = Application.GetRealHeight(110)
             };
             VerticalScrolViewMiddle.AddChidren(rowLayout);
-            Button view = new Button
+            Button btnLine = new Button
             {
                 Y = Application.GetRealHeight(107),
                 Height = Application.GetRealHeight(3),
                 BackgroundColor = SkinStyle.Current.Black50Transparent
             };
-            rowLayout.AddChidren(view);
-            Button view2 = new Button
+            rowLayout.AddChidren(btnLine);
+            Button btnPoint = new Button
             {
                 Width = Application.GetRealWidth(10),
                 Height = Application.GetRealHeight(10),
@@ -149,8 +149,8 @@ namespace Shared.SimpleControl.Phone
                 UnSelectedImagePath = "Item/Point.png",
                 SelectedImagePath = "Item/Point.png"
             };
-            rowLayout.AddChidren(view2);
-            Button view3 = new Button
+            rowLayout.AddChidren(btnPoint);
+            Button btnName = new Button
             {
                 Width = Application.GetRealWidth(350),
                 Text = home.Name,
@@ -158,8 +158,8 @@ namespace Shared.SimpleControl.Phone
                 X = Application.GetRealWidth(90),
                 TextColor = SkinStyle.Current.TextColor1
             };
-            rowLayout.AddChidren(view3);
-            Button view4 = new Button
+            rowLayout.AddChidren(btnName);
+            Button btnRight = new Button
             {
                 X = Application.GetRealWidth(550),
                 Width = Application.GetRealWidth(28),
@@ -168,16 +168,16 @@ namespace Shared.SimpleControl.Phone
                 UnSelectedImagePath = "Item/Right.png",
                 SelectedImagePath = "Item/RightSelected.png"
             };
-            rowLayout.AddChidren(view4);
+            rowLayout.AddChidren(btnRight);
             // One handler is shared by the row, the name and the arrow, so a tap on any of them
             // opens the same home.
-            EventHandler<MouseEventArgs> EventHandler = delegate
+            EventHandler<MouseEventArgs> openHome = delegate
             {
                 GotoHomeSubaccountListView(home);
             };
-            rowLayout.MouseUpEventHandler += EventHandler;
-            view4.MouseUpEventHandler += EventHandler;
-            view3.MouseUpEventHandler += EventHandler;
+            rowLayout.MouseUpEventHandler += openHome;
+            btnRight.MouseUpEventHandler += openHome;
+            btnName.MouseUpEventHandler += openHome;
         }
 
         /// <summary>

@@ -52,7 +52,7 @@ namespace Shared.SimpleControl.Phone
                 PageLayout pageLayout = Parent as PageLayout;
                 pageLayout.PageIndex--;
             };
-            Button view = new Button
+            Button btnHomeName = new Button
             {
                 Width = Application.GetMinRealAverage(400),
                 Height = Application.GetMinRealAverage(90),
@@ -63,8 +63,8 @@ namespace Shared.SimpleControl.Phone
                 Y = Application.GetRealHeight(30),
                 TextSize = 20f
             };
-            frameLayout.AddChidren(view);
-            Button view2 = new Button
+            frameLayout.AddChidren(btnHomeName);
+            Button btnAdd = new Button
             {
                 Width = Application.GetMinRealAverage(55),
                 Height = Application.GetMinRealAverage(55),
@@ -73,19 +73,19 @@ namespace Shared.SimpleControl.Phone
                 Y = Application.GetRealHeight(50),
                 X = Application.GetRealWidth(560)
             };
-            frameLayout.AddChidren(view2);
-            EventHandler<MouseEventArgs> EventHandler = delegate
+            frameLayout.AddChidren(btnAdd);
+            EventHandler<MouseEventArgs> openAddSubaccount = delegate
             {
                 AddSubaccount();
             };
-            view2.MouseUpEventHandler += EventHandler;
-            FrameLayout frameLayout2 = new FrameLayout
+            btnAdd.MouseUpEventHandler += openAddSubaccount;
+            FrameLayout accountLayout = new FrameLayout
             {
                 Y = Application.GetRealHeight(126),
                 Height = Application.GetRealHeight(175),
                 BackgroundColor = SkinStyle.Current.ViewColor
             };
-            AddChidren(frameLayout2);
+            AddChidren(accountLayout);
             Button iv_avt = new Button
             {
                 X = Application.GetRealWidth(27),
@@ -97,8 +97,8 @@ namespace Shared.SimpleControl.Phone
                 BorderWidth = 0u,
                 UnSelectedImagePath = "AccountSettings/User.png"
             };
-            frameLayout2.AddChidren(iv_avt);
-            Button view3 = new Button
+            accountLayout.AddChidren(iv_avt);
+            Button btnAccountTitle = new Button
             {
                 X = iv_avt.Right + Application.GetRealWidth(20),
                 Y = Application.GetRealHeight(40),
@@ -108,38 +108,38 @@ namespace Shared.SimpleControl.Phone
                 TextColor = SkinStyle.Current.TextColor1,
                 TextID = MyInternationalizationString.Account
             };
-            frameLayout2.AddChidren(view3);
-            Button view4 = new Button
+            accountLayout.AddChidren(btnAccountTitle);
+            Button btnAccount = new Button
             {
-                X = view3.X,
-                Y = view3.Bottom,
-                Width = view3.Width,
-                Height = view3.Height,
+                X = btnAccountTitle.X,
+                Y = btnAccountTitle.Bottom,
+                Width = btnAccountTitle.Width,
+                Height = btnAccountTitle.Height,
                 TextAlignment = TextAlignment.Left,
                 Text = "",
                 TextColor = SkinStyle.Current.TextColor1
             };
-            frameLayout2.AddChidren(view4);
+            accountLayout.AddChidren(btnAccount);
             // The account line stays empty when no user is logged in.
             if (MainPage.LoginUser != null)
             {
-                view4.Text += MainPage.LoginUser.AccountString;
+                btnAccount.Text += MainPage.LoginUser.AccountString;
             }
-            VerticalScrolViewLayout view5 = new VerticalScrolViewLayout
+            VerticalScrolViewLayout bodyScrolView = new VerticalScrolViewLayout
             {
-                Y = frameLayout2.Bottom,
-                Height = Application.GetRealHeight(Application.DesignHeight) - frameLayout2.Bottom,
+                Y = accountLayout.Bottom,
+                Height = Application.GetRealHeight(Application.DesignHeight) - accountLayout.Bottom,
                 BackgroundColor = SkinStyle.Current.ViewColor,
                 ScrollEnabled = false
             };
-            AddChidren(view5);
-            FrameLayout frameLayout3 = new FrameLayout
+            AddChidren(bodyScrolView);
+            FrameLayout subaccountTitleLayout = new FrameLayout
             {
                 Height = Application.GetRealHeight(50),
                 BackgroundColor = SkinStyle.Current.MainColor
             };
-            view5.AddChidren(frameLayout3);
-            Button view6 = new Button
+            bodyScrolView.AddChidren(subaccountTitleLayout);
+            Button btnSubaccountTitle = new Button
             {
                 X = Application.GetRealWidth(40),
                 Width = Application.GetRealWidth(600),
@@ -147,19 +147,19 @@ namespace Shared.SimpleControl.Phone
                 TextAlignment = TextAlignment.Left,
                 TextColor = SkinStyle.Current.TextColor1
             };
-            frameLayout3.AddChidren(view6);
-            Button view7 = new Button
+            subaccountTitleLayout.AddChidren(btnSubaccountTitle);
+            Button btnLine = new Button
             {
                 Y = Application.GetRealHeight(105),
                 Height = Application.GetRealHeight(10),
                 BackgroundColor = SkinStyle.Current.MainColor
             };
-            frameLayout3.AddChidren(view7);
+            subaccountTitleLayout.AddChidren(btnLine);
             subaccountListView = new VerticalScrolViewLayout
             {
                 Height = Application.GetRealHeight(660)
             };
-            view5.AddChidren(subaccountListView);
+            bodyScrolView.AddChidren(subaccountListView);
             GetSubaccountList();
         }
 
@@ -180,7 +180,7 @@ namespace Shared.SimpleControl.Phone
                         Height = Application.GetRealHeight(110)
                     };
                     subaccountListView.AddChidren(rowLayout);
-                    Button view = new Button
+                    Button btnAccount = new Button
                     {
                         X = Application.GetRealWidth(40),
                         Height = Application.GetRealHeight(110),
@@ -188,22 +188,22 @@ namespace Shared.SimpleControl.Phone
                         TextAlignment = TextAlignment.Left,
                         TextColor = SkinStyle.Current.TextColor1
                     };
-                    rowLayout.AddChidren(view);
-                    Button view2 = new Button
+                    rowLayout.AddChidren(btnAccount);
+                    Button btnLine = new Button
                     {
                         Y = Application.GetRealHeight(105),
                         Height = Application.GetRealHeight(5),
                         BackgroundColor = SkinStyle.Current.MainColor
                     };
-                    rowLayout.AddChidren(view2);
-                    Button view3 = new Button
+                    rowLayout.AddChidren(btnLine);
+                    Button btnDel = new Button
                     {
                         TextID = MyInternationalizationString.Del,
                         BackgroundColor = SkinStyle.Current.DelColor
                     };
                     // The delete button sits in the row's right-hand view.
-                    rowLayout.AddRightView(view3);
-                    view3.MouseUpEventHandler += delegate
+                    rowLayout.AddRightView(btnDel);
+                    btnDel.MouseUpEventHandler += delegate
                     {
                         Alert alert = new Alert(Language.StringByID(MyInternationalizationString.Tip), Language.StringByID(MyInternationalizationString.DeleteSubaccount), Language.StringByID(MyInternationalizationString.cancel), Language.StringByID(MyInternationalizationString.confirm));
                         alert.Show();
@@ -326,7 +326,7 @@ namespace Shared.SimpleControl.Phone
                 Gravity = Gravity.Center
             };
             dialog.AddChidren(frameLayout);
-            Button view = new Button
+            Button btnTitle = new Button
             {
                 Height = Application.GetMinRealAverage(80),
                 BackgroundColor = SkinStyle.Current.DialogTitle,
@@ -334,22 +334,22 @@ namespace Shared.SimpleControl.Phone
                 TextID = MyInternationalizationString.AddSubaccount,
                 TextColor = SkinStyle.Current.DialogTextColor
             };
-            frameLayout.AddChidren(view);
-            Button view2 = new Button
+            frameLayout.AddChidren(btnTitle);
+            Button btnAccountTitle = new Button
             {
                 X = Application.GetMinRealAverage(40),
-                Y = view.Bottom + Application.GetMinRealAverage(20),
+                Y = btnTitle.Bottom + Application.GetMinRealAverage(20),
                 Width = Application.GetMinRealAverage(420),
                 Height = Application.GetMinRealAverage(40),
                 TextID = MyInternationalizationString.Account,
                 TextAlignment = TextAlignment.Left,
                 TextColor = SkinStyle.Current.TextColor
             };
-            frameLayout.AddChidren(view2);
+            frameLayout.AddChidren(btnAccountTitle);
             EditText etEmail = new EditText
             {
                 X = Application.GetMinRealAverage(40),
-                Y = view2.Bottom,
+                Y = btnAccountTitle.Bottom,
                 Width = Application.GetMinRealAverage(420),
                 Height = Application.GetMinRealAverage(80),
                 TextColor = SkinStyle.Current.TextColor,
@@ -359,42 +359,42 @@ namespace Shared.SimpleControl.Phone
                 TextAlignment = TextAlignment.Center
             };
             frameLayout.AddChidren(etEmail);
-            FrameLayout frameLayout2 = new FrameLayout
+            FrameLayout buttonLayout = new FrameLayout
             {
                 Y = frameLayout.Height - Application.GetMinRealAverage(90),
                 Height = Application.GetMinRealAverage(90),
                 BackgroundColor = SkinStyle.Current.DialogTitle
             };
-            frameLayout.AddChidren(frameLayout2);
-            Button view3 = new Button
+            frameLayout.AddChidren(buttonLayout);
+            Button btnCancel = new Button
             {
                 Width = Application.GetMinRealAverage(249),
                 TextAlignment = TextAlignment.Center,
                 TextColor = SkinStyle.Current.DialogTextColor,
                 TextID = MyInternationalizationString.cancel
             };
-            frameLayout2.AddChidren(view3);
-            view3.MouseUpEventHandler += delegate
+            buttonLayout.AddChidren(btnCancel);
+            btnCancel.MouseUpEventHandler += delegate
             {
                 dialog.Close();
             };
-            Button view4 = new Button
+            Button btnLine = new Button
             {
-                X = view3.Right,
+                X = btnCancel.Right,
                 Width = Application.GetMinRealAverage(2),
                 BackgroundColor = SkinStyle.Current.White20Transparent
             };
-            frameLayout2.AddChidren(view4);
-            Button view5 = new Button
+            buttonLayout.AddChidren(btnLine);
+            Button btnSave = new Button
             {
-                X = view4.Right,
+                X = btnLine.Right,
                 Width = Application.GetMinRealAverage(248),
                 TextID = MyInternationalizationString.SAVE,
                 TextColor = SkinStyle.Current.DialogTextColor,
                 TextAlignment = TextAlignment.Center
             };
-            frameLayout2.AddChidren(view5);
-            view5.MouseUpEventHandler += delegate
+            buttonLayout.AddChidren(btnSave);
+            btnSave.MouseUpEventHandler += delegate
             {
                 // Surrounding whitespace is trimmed. Input that is empty or only whitespace shows
                 // a tip and sends nothing.

@@ -87,11 +87,11 @@ namespace Shared.SimpleControl.Phone
             AddChidren(btnServerTip);
 
 
-            FrameLayout IsEncryption = new FrameLayout
+            FrameLayout encryptionLayout = new FrameLayout
             {
                 Height = Application.GetRealHeight(100)
             };
-            layout3.AddChidren(IsEncryption);
+            layout3.AddChidren(encryptionLayout);
 
             Button btnServiceIPTitle = new Button {
                 X = Application.GetRealWidth(40),
@@ -101,7 +101,7 @@ namespace Shared.SimpleControl.Phone
                 SelectedTextColor = SkinStyle.Current.TextColor1,
                 Enable = false
             };
-            IsEncryption.AddChidren(btnServiceIPTitle);
+            encryptionLayout.AddChidren(btnServiceIPTitle);
 
             var tempSiwtch = new Button()
             {
@@ -113,7 +113,7 @@ namespace Shared.SimpleControl.Phone
                 SelectedImagePath = "Item/SwitchOpen.png",
                 IsSelected = BusSocket.IsLocalEncrypt,
             };
-            IsEncryption.AddChidren(tempSiwtch);
+            encryptionLayout.AddChidren(tempSiwtch);
             // The switch state applies to BusSocket immediately; no confirmation is asked.
             tempSiwtch.MouseUpEventHandler +=(sender3, e3) =>
             {
@@ -124,7 +124,7 @@ namespace Shared.SimpleControl.Phone
             FrameLayout layout4 = new FrameLayout
             {
                 Height = Application.GetRealHeight(100),
-                Y = IsEncryption.Bottom
+                Y = encryptionLayout.Bottom
             };
             layout3.AddChidren(layout4);
 
@@ -155,11 +155,11 @@ namespace Shared.SimpleControl.Phone
             btnModifyPas.MouseUpEventHandler += DownEvent;
             imgModifyPas.MouseUpEventHandler += DownEvent;
 
-            Button button7 = new Button {
+            Button btnLine = new Button {
                 Height = Application.GetRealHeight(5),
                 BackgroundColor = SkinStyle.Current.MainColor
             };
-            layout4.AddChidren(button7);
+            layout4.AddChidren(btnLine);
 
             FrameLayout layout5 = new FrameLayout {
                 Height = Application.GetRealHeight(100),
@@ -168,11 +168,11 @@ namespace Shared.SimpleControl.Phone
             layout3.AddChidren(layout5);
 
 
-            Button button = new Button {
+            Button btnBottomLine = new Button {
                 Height = Application.GetRealHeight(5),
                 BackgroundColor = SkinStyle.Current.MainColor
             };
-            layout5.AddChidren(button);
+            layout5.AddChidren(btnBottomLine);
         }
 
         /// <summary>
