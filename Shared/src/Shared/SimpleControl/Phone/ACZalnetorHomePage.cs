@@ -512,15 +512,15 @@ namespace Shared.SimpleControl.Phone
                 // The list fills at least the space left below the divider. With more rows it
                 // grows to 158 design units per row. For example, 5 units need 5 × 158 = 790 units
                 // scaled.
-                int p1 = this.bodyScrolView.Height - this.btnLine3.Bottom;
-                int p2 = Application.GetRealHeight(158) * this.mACZalnetor.mACZalnetorLoopList.Count;
-                if (p2 > p1)
+                int spaceLeft = this.bodyScrolView.Height - this.btnLine3.Bottom;
+                int rowsHeight = Application.GetRealHeight(158) * this.mACZalnetor.mACZalnetorLoopList.Count;
+                if (rowsHeight > spaceLeft)
                 {
-                    this.mACListScrolView.Height = p2;
+                    this.mACListScrolView.Height = rowsHeight;
                 }
                 else
                 {
-                    this.mACListScrolView.Height = p1;
+                    this.mACListScrolView.Height = spaceLeft;
                 }
             }
             catch
@@ -569,8 +569,8 @@ namespace Shared.SimpleControl.Phone
 
         void ShowAllAcOpenAlter()
         {
-            string p1 = tempSwitch.IsSelected ? Language.StringByID(R.MyInternationalizationString.AllACOff) : Language.StringByID(R.MyInternationalizationString.AllACOpen);
-            Alert alert = new Alert(Language.StringByID(R.MyInternationalizationString.Tip), p1, Language.StringByID(R.MyInternationalizationString.Cancel), Language.StringByID(R.MyInternationalizationString.Confrim));
+            string message = tempSwitch.IsSelected ? Language.StringByID(R.MyInternationalizationString.AllACOff) : Language.StringByID(R.MyInternationalizationString.AllACOpen);
+            Alert alert = new Alert(Language.StringByID(R.MyInternationalizationString.Tip), message, Language.StringByID(R.MyInternationalizationString.Cancel), Language.StringByID(R.MyInternationalizationString.Confrim));
             alert.Show();
             alert.ResultEventHandler += (sender2, e2) =>
             {
@@ -766,24 +766,24 @@ namespace Shared.SimpleControl.Phone
 
                 try
                 {
-                    Byte bb = usefullBytes[1];
+                    Byte analogId = usefullBytes[1];
                     // Bytes 5 to 8 hold the value with byte 8 passed first, so the buffer becomes
                     // {usefullBytes[5], [6], [7], [8]} and is read as one float.
-                    float tdxA = floatChange(usefullBytes[8], usefullBytes[7], usefullBytes[6], usefullBytes[5]);
-                    string valueString = tdxA.ToString("F2");
-                    if (bb == (Byte)AnalogID.DayPowerConsumption)
+                    float analogValue = floatChange(usefullBytes[8], usefullBytes[7], usefullBytes[6], usefullBytes[5]);
+                    string valueString = analogValue.ToString("F2");
+                    if (analogId == (Byte)AnalogID.DayPowerConsumption)
                     {
-                        curView.mACZalnetor.DailyPowerConsumption = tdxA;
+                        curView.mACZalnetor.DailyPowerConsumption = analogValue;
                         curView.todayValueBtn.Text = valueString + "KWH";
                     }
-                    else if (bb == (Byte)AnalogID.MonthlyPowerConsumption)
+                    else if (analogId == (Byte)AnalogID.MonthlyPowerConsumption)
                     {
-                        curView.mACZalnetor.MonthlyPowerConsumption = tdxA;
+                        curView.mACZalnetor.MonthlyPowerConsumption = analogValue;
                         curView.monthValueBtn.Text = valueString + "KWH";
                     }
-                    else if (bb == (Byte)AnalogID.KW)
+                    else if (analogId == (Byte)AnalogID.KW)
                     {
-                        curView.mACZalnetor.CurrentPower = tdxA;
+                        curView.mACZalnetor.CurrentPower = analogValue;
                         curView.kwValueBtn.Text = valueString + "KW";
                     }
                 }

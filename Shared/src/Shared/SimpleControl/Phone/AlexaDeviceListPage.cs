@@ -57,13 +57,13 @@ namespace Shared.SimpleControl.Phone
 
 			FrameLayout typeView = new FrameLayout () { Height = Application.GetRealHeight (110), BackgroundColor = SkinStyle.Current.TitileView, Y = titleView.Bottom };
 			AddChidren (typeView);
-			Button btnAllON = new Button () { Width = Application.GetRealWidth (320), TextSize = 16, TextID = MyInternationalizationString.Device, TextColor = SkinStyle.Current.SelectedColor };
-			typeView.AddChidren (btnAllON);
-			Button btnAllOff= new Button () { Width = Application.GetRealWidth (320), X = btnAllON.Right, TextSize = 16, TextID = MyInternationalizationString.scene, TextColor = SkinStyle.Current.TextColor1 };
-			typeView.AddChidren (new Button () {Width=1,BackgroundColor=SkinStyle.Current.White20Transparent,X = btnAllON.Right });
-			btnAllON.MouseUpEventHandler += (sender, e) => {
-				btnAllON.TextColor = SkinStyle.Current.SelectedColor;
-				btnAllOff.TextColor = SkinStyle.Current.TextColor1;
+			Button btnDevice = new Button () { Width = Application.GetRealWidth (320), TextSize = 16, TextID = MyInternationalizationString.Device, TextColor = SkinStyle.Current.SelectedColor };
+			typeView.AddChidren (btnDevice);
+			Button btnScene= new Button () { Width = Application.GetRealWidth (320), X = btnDevice.Right, TextSize = 16, TextID = MyInternationalizationString.scene, TextColor = SkinStyle.Current.TextColor1 };
+			typeView.AddChidren (new Button () {Width=1,BackgroundColor=SkinStyle.Current.White20Transparent,X = btnDevice.Right });
+			btnDevice.MouseUpEventHandler += (sender, e) => {
+				btnDevice.TextColor = SkinStyle.Current.SelectedColor;
+				btnScene.TextColor = SkinStyle.Current.TextColor1;
 				if (!this.IsDeviceList) {
 					IsDeviceList = true;
 					if (alexaDeviceLista != null && alexaDeviceLista.Count > 0) {
@@ -73,11 +73,11 @@ namespace Shared.SimpleControl.Phone
 					}
 				}
 			};
-			typeView.AddChidren (btnAllOff);
+			typeView.AddChidren (btnScene);
 
-			btnAllOff.MouseUpEventHandler += (sender, e) => {
-				btnAllON.TextColor = SkinStyle.Current.TextColor1;
-				btnAllOff.TextColor = SkinStyle.Current.SelectedColor;
+			btnScene.MouseUpEventHandler += (sender, e) => {
+				btnDevice.TextColor = SkinStyle.Current.TextColor1;
+				btnScene.TextColor = SkinStyle.Current.SelectedColor;
 				if (this.IsDeviceList) {
 					IsDeviceList = false;
 					if (alexaSceneList != null && alexaSceneList.Count > 0) {

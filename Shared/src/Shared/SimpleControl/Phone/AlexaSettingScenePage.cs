@@ -233,7 +233,7 @@ namespace Shared.SimpleControl.Phone
                         }
                     }
                 }
-                List<SceneObj> dcmsSrcList = new List<SceneObj>();
+                List<SceneObj> sceneObjList = new List<SceneObj>();
                 if (selectedDeviceType == "Scene")
                 {
                     if (!string.IsNullOrEmpty(room.RoomFilePath) && room.RoomFilePath != Room.FavoriteRoom)
@@ -252,7 +252,7 @@ namespace Shared.SimpleControl.Phone
                     Scene scene = Scene.GetSceneByFilePath(path);
                     if (scene != null)
                     {
-                        dcmsSrcList.Add(new SceneObj()
+                        sceneObjList.Add(new SceneObj()
                         {
                             Id = scene.SceneID,
                             FilePath = path,
@@ -267,7 +267,7 @@ namespace Shared.SimpleControl.Phone
                     Scene scene = Scene.GetSceneByFilePath(filePath);
                     if (scene != null)
                     {
-                        dcmsSrcList.Add(new SceneObj()
+                        sceneObjList.Add(new SceneObj()
                         {
                             Id = scene.SceneID,
                             FilePath = filePath,
@@ -275,7 +275,7 @@ namespace Shared.SimpleControl.Phone
 
                     }
                 }
-                foreach (var mSceneObj in dcmsSrcList)
+                foreach (var mSceneObj in sceneObjList)
                 {
                     Common device;
                     try
@@ -404,14 +404,14 @@ namespace Shared.SimpleControl.Phone
 
         /// <summary>
         /// Builds the type drop-down once. Only the Scenes entry exists, so the "All" branch can
-        /// only run if more names are added to v.
+        /// only run if more names are added to typeNames.
         /// </summary>
         void InitEquipmentTypeView(Button btnEquipmentType, Button btnEquipmentIcon, RowLayout chooseTypeView)
         {
             bodyView.AddChidren(typeLayout);
-            List<String> v = new List<string>();
-            v.Add(Language.StringByID(R.MyInternationalizationString.Scenes));
-            foreach (String typeName in v)
+            List<String> typeNames = new List<string>();
+            typeNames.Add(Language.StringByID(R.MyInternationalizationString.Scenes));
+            foreach (String typeName in typeNames)
             {
                 RowLayout typeItemLayout = new RowLayout()
                 {
@@ -439,7 +439,7 @@ namespace Shared.SimpleControl.Phone
                 };
 
                 typeItemLayout.AddChidren(btnEquipmentTypeItem);
-                EventHandler<MouseEventArgs> mh = delegate (object sender1, MouseEventArgs e1)
+                EventHandler<MouseEventArgs> typeAction = delegate (object sender1, MouseEventArgs e1)
                 {
                     typeLayout.Height = 0;
                     btnEquipmentType.Text = typeName;
@@ -461,8 +461,8 @@ namespace Shared.SimpleControl.Phone
                     // Choosing a type clears and reloads the rows.
                     InitDeviceList();
                 };
-                typeItemLayout.MouseUpEventHandler += mh;
-                btnEquipmentTypeItem.MouseUpEventHandler += mh;
+                typeItemLayout.MouseUpEventHandler += typeAction;
+                btnEquipmentTypeItem.MouseUpEventHandler += typeAction;
             }
         }
 

@@ -41,15 +41,15 @@ namespace Shared.SimpleControl.Phone
             titleBar.BackgroundColor = SkinStyle.Current.MainColor;
             this.AddChidren(titleBar);
 
-             Button btn_0 = new Button();
-            btn_0.TextAlignment = TextAlignment.Center;
-            btn_0.Text = UserConfig.Instance.CurrentRegion.Name+" "+Language.StringByID(MyInternationalizationString.Backup);
-            btn_0.TextSize = 19;
-            btn_0.Width = Application.GetRealWidth(400);
-            btn_0.TextColor = SkinStyle.Current.TextColor1;
-            btn_0.Gravity = Gravity.CenterHorizontal;
-            titleBar.AddChidren(btn_0);
-            btn_0.MouseUpEventHandler += (sender, e) =>
+             Button btnTitle = new Button();
+            btnTitle.TextAlignment = TextAlignment.Center;
+            btnTitle.Text = UserConfig.Instance.CurrentRegion.Name+" "+Language.StringByID(MyInternationalizationString.Backup);
+            btnTitle.TextSize = 19;
+            btnTitle.Width = Application.GetRealWidth(400);
+            btnTitle.TextColor = SkinStyle.Current.TextColor1;
+            btnTitle.Gravity = Gravity.CenterHorizontal;
+            titleBar.AddChidren(btnTitle);
+            btnTitle.MouseUpEventHandler += (sender, e) =>
             {
                 Dialog dialog = new Dialog();
                 FrameLayout dialogBackground = new FrameLayout();
@@ -189,7 +189,7 @@ namespace Shared.SimpleControl.Phone
                                     MainPage.LoginUser.SaveUserInfo();
 
                                 }
-                                catch (Exception ee2)
+                                catch (Exception ex)
                                 {
                                     Application.RunOnMainThread(() =>
                                     {
@@ -197,7 +197,7 @@ namespace Shared.SimpleControl.Phone
                                         // even when the error was in a local file operation.
                                         new Alert(Language.StringByID(MyInternationalizationString.Tip), Language.StringByID(MyInternationalizationString.CheckInternet), Language.StringByID(MyInternationalizationString.Close)).Show();
                                     });
-                                    Utlis.WriteLine(ee2.Message);
+                                    Utlis.WriteLine(ex.Message);
                                 }
                                 finally
                                 {
@@ -552,11 +552,11 @@ namespace Shared.SimpleControl.Phone
                     }
                     return;
                 }
-                catch (Exception ple)
+                catch (Exception ex)
                 {
                     Application.RunOnMainThread(() => {
                         new Alert(Language.StringByID(MyInternationalizationString.Tip), Language.StringByID(MyInternationalizationString.CheckInternet), Language.StringByID(MyInternationalizationString.Close)).Show();
-                        Utlis.WriteLine(ple.Message);
+                        Utlis.WriteLine(ex.Message);
                     });
                     return;
                 }finally
@@ -723,12 +723,12 @@ namespace Shared.SimpleControl.Phone
                                 IMessageCommon.Current.ShowErrorInfoAlter(API.GetHomeDataBackupUploadListPagger, pack.StateCode);
                             }
                         }
-                        catch (Exception ple)
+                        catch (Exception ex)
                         {
                             Application.RunOnMainThread(() => {
                                 new Alert(Language.StringByID(MyInternationalizationString.Tip), Language.StringByID(MyInternationalizationString.CheckInternet), Language.StringByID(MyInternationalizationString.Close)).Show();
                             });
-                            Utlis.WriteLine(ple.ToString());
+                            Utlis.WriteLine(ex.ToString());
 
                         }
                         finally
