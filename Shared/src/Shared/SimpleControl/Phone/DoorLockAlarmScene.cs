@@ -350,12 +350,12 @@ namespace Shared.SimpleControl.Phone
             WebClient webClient = new WebClient();
             webClient.Headers.Remove("Content-Type");
             webClient.Headers.Add("Content-Type", "application/json");
-            byte[] test = webClient.UploadData(AppSettings.Get("DoorLockAlarmScene.PushApi", "https://developer.push-service.example/api/") + "AddPushMessage", "POST", Encoding.UTF8.GetBytes(data));
-            if (test == null)
+            byte[] response = webClient.UploadData(AppSettings.Get("DoorLockAlarmScene.PushApi", "https://developer.push-service.example/api/") + "AddPushMessage", "POST", Encoding.UTF8.GetBytes(data));
+            if (response == null)
             {
                 return null;
             }
-            String result = Encoding.UTF8.GetString(test);
+            String result = Encoding.UTF8.GetString(response);
             return result;
         }
         /// <summary>

@@ -435,8 +435,8 @@ namespace Shared.SimpleControl.Phone
 
                                     else if (filePathDeviceType == DeviceType.FanModule.ToString())
                                     {
-                                        FanModule foolHeat = JsonConvert.DeserializeObject<FanModule>(Encoding.UTF8.GetString(FileUtils.ReadFile(filePathTemp)));
-                                        if (foolHeat == null)
+                                        FanModule fanModule = JsonConvert.DeserializeObject<FanModule>(Encoding.UTF8.GetString(FileUtils.ReadFile(filePathTemp)));
+                                        if (fanModule == null)
                                         {
                                             continue;
                                         }

@@ -46,7 +46,7 @@ namespace Shared.SimpleControl.Phone
                     // Counts consecutive null replies for the fingerprint pass only. Each of the
                     // three passes keeps its own counter, so a failure streak in one kind never
                     // cuts short the next.
-                    var b = 0;
+                    var fingerprintMisses = 0;
                     for (int i = 0; i < doorLock.fingerprintList.Count; i++)
                     {
                         // The slot index is cast to a byte, so indexes above 255 wrap around.
@@ -58,11 +58,11 @@ namespace Shared.SimpleControl.Phone
                         });
                         if (res == null)
                         {
-                            b++;
+                            fingerprintMisses++;
                         }
                         else
                         {
-                            b = 0;
+                            fingerprintMisses = 0;
                             // Bytes 3 to 22 of the reply hold the 20-byte name, decoded as GB2312,
                             // and trailing NUL padding is trimmed so a short name compares and
                             // displays cleanly. A reply shorter than 23 bytes throws here and ends
@@ -82,12 +82,12 @@ namespace Shared.SimpleControl.Phone
                         // tolerated because any successful reply resets the counter to zero. For
                         // example, with replies ok, null, ok, null, null, slots 0 to 3 are
                         // attempted and the loop breaks after slot 4.
-                        if (b >= 2)
+                        if (fingerprintMisses >= 2)
                         {
                             break;
                         }
                     }
-                    var d = 0;
+                    var passwordMisses = 0;
                     for (int i = 0; i < doorLock.passwordList.Count; i++)
                     {
                         byte[] res = Control.ControlBytesSendHasReturn(Command.ReadDoorLockUseRemark, doorLock.SubnetID, doorLock.DeviceID, new byte[]
@@ -98,11 +98,11 @@ namespace Shared.SimpleControl.Phone
                         });
                         if (res == null)
                         {
-                            d++;
+                            passwordMisses++;
                         }
                         else
                         {
-                            d = 0;
+                            passwordMisses = 0;
                             // The password name is decoded from the same 20-byte field, bytes 3 to
                             // 22, as the other two kinds.
                             doorLock.passwordList[i].passwordRemark = CommonPage.MyEncodingGB2312.GetString(res, 3, 20);
@@ -113,12 +113,12 @@ namespace Shared.SimpleControl.Phone
                             // Byte 2 of the reply is the lock's user ID for this password slot.
                             doorLock.passwordList[i].userPasswordID = res[2];
                         }
-                        if (d >= 2)
+                        if (passwordMisses >= 2)
                         {
                             break;
                         }
                     }
-                    var f = 0;
+                    var cardMisses = 0;
                     for (int i = 0; i < doorLock.proximityCarList.Count; i++)
                     {
                         byte[] res = Control.ControlBytesSendHasReturn(Command.ReadDoorLockUseRemark, doorLock.SubnetID, doorLock.DeviceID, new byte[]
@@ -129,11 +129,11 @@ namespace Shared.SimpleControl.Phone
                         });
                         if (res == null)
                         {
-                            f++;
+                            cardMisses++;
                         }
                         else
                         {
-                            f = 0;
+                            cardMisses = 0;
                             doorLock.proximityCarList[i].proximityCardRemark = CommonPage.MyEncodingGB2312.GetString(res, 3, 20).TrimEnd('\0');
                             if (doorLock.proximityCarList[i].proximityCardRemark == "ÿÿÿÿÿÿÿÿÿÿÿÿÿÿÿÿÿÿÿÿ" || String.IsNullOrEmpty(doorLock.proximityCarList[i].proximityCardRemark))
                             {
@@ -142,7 +142,7 @@ namespace Shared.SimpleControl.Phone
                             // Byte 2 of the reply is the lock's card user ID for this slot.
                             doorLock.proximityCarList[i].proximityCardID = res[2];
                         }
-                        if (f >= 2)
+                        if (cardMisses >= 2)
                         {
                             break;
                         }
@@ -392,28 +392,28 @@ namespace Shared.SimpleControl.Phone
                         {
                             case 1:
                                 {
-                                    byte tmbt = (byte)0x04;
+                                    byte modeCommand = (byte)0x04;
                                     // SetMode values 0 to 4 map to one sub-command each. Any other
                                     // mode keeps the 0x04 set at the start.
                                     switch (tempAcPanel.SetMode)
                                     {
                                         case 0:
-                                            tmbt = (byte)0x04;//AC_POWERON
+                                            modeCommand = (byte)0x04;//AC_POWERON
                                             break;
                                         case 1:
-                                            tmbt = (byte)0x07;//AC_COOL
+                                            modeCommand = (byte)0x07;//AC_COOL
                                             break;
                                         case 2:
-                                            tmbt = (byte)0x02;//AC_AIR
+                                            modeCommand = (byte)0x02;//AC_AIR
                                             break;
                                         case 3:
-                                            tmbt = (byte)0x08;//AC_WARM
+                                            modeCommand = (byte)0x08;//AC_WARM
                                             break;
                                         case 4:
-                                            tmbt = (byte)0x13;
+                                            modeCommand = (byte)0x13;
                                             break;
                                     }
-                                    sceneDataByte[8] = (tmbt);
+                                    sceneDataByte[8] = (modeCommand);
                                     sceneDataByte[9] = (tempAcPanel.SetTemperature);
                                     // This panel sends no area type, so byte 11 stays zero, unlike
                                     // the HVAC branch below.
@@ -456,26 +456,26 @@ namespace Shared.SimpleControl.Phone
                         {
                             case 1:
                                 {
-                                    byte tmbt = (byte)0x04;
+                                    byte modeCommand = (byte)0x04;
                                     switch (tempHvac.SetMode)
                                     {
                                         case 0:
-                                            tmbt = (byte)0x04;//AC_POWERON
+                                            modeCommand = (byte)0x04;//AC_POWERON
                                             break;
                                         case 1:
-                                            tmbt = (byte)0x07;//AC_COOL
+                                            modeCommand = (byte)0x07;//AC_COOL
                                             break;
                                         case 2:
-                                            tmbt = (byte)0x02;//AC_AIR
+                                            modeCommand = (byte)0x02;//AC_AIR
                                             break;
                                         case 3:
-                                            tmbt = (byte)0x08;//AC_WARM
+                                            modeCommand = (byte)0x08;//AC_WARM
                                             break;
                                         case 4:
-                                            tmbt = (byte)0x13;
+                                            modeCommand = (byte)0x13;
                                             break;
                                     }
-                                    sceneDataByte[8] = (tmbt);
+                                    sceneDataByte[8] = (modeCommand);
                                     sceneDataByte[9] = (tempHvac.SetTemperature);
                                     sceneDataByte[10] = (tempHvac.LoopID);           //回路
                                     // Byte 11 is the area type, and 1 marks an air conditioner.
@@ -512,12 +512,12 @@ namespace Shared.SimpleControl.Phone
                 }
                 else if (common.Type == DeviceType.FoolHeat)
                 {
-                    var ac = JsonConvert.DeserializeObject<FoolHeat>(System.Text.Encoding.UTF8.GetString(FileUtils.ReadFile(deviceFilePath)));
-                    if (ac != null)
+                    var foolHeat = JsonConvert.DeserializeObject<FoolHeat>(System.Text.Encoding.UTF8.GetString(FileUtils.ReadFile(deviceFilePath)));
+                    if (foolHeat != null)
                     {
                         sceneDataByte[5] = 0x5F;
-                        sceneDataByte[6] = ac.SubnetID;
-                        sceneDataByte[7] = ac.DeviceID;
+                        sceneDataByte[6] = foolHeat.SubnetID;
+                        sceneDataByte[7] = foolHeat.DeviceID;
                         // Floor heating supports only curIndex 1, status, and 2, working
                         // temperature. Other values leave bytes 8 to 11 at zero.
                         switch (curIndex)
@@ -525,16 +525,16 @@ namespace Shared.SimpleControl.Phone
                             case 1:
                                 {
                                     sceneDataByte[8] = (byte)0x14;
-                                    sceneDataByte[9] = (ac.Status);
-                                    sceneDataByte[10] = (ac.LoopID);           //回路
+                                    sceneDataByte[9] = (foolHeat.Status);
+                                    sceneDataByte[10] = (foolHeat.LoopID);           //回路
                                     sceneDataByte[11] = ((byte)2);                   //区域类型(地暖)
                                     break;
                                 }
                             case 2:
                                 {
                                     sceneDataByte[8] = (byte)0x19;
-                                    sceneDataByte[9] = (ac.WorkingTemperature);
-                                    sceneDataByte[10] = (ac.LoopID);         //回路
+                                    sceneDataByte[9] = (foolHeat.WorkingTemperature);
+                                    sceneDataByte[10] = (foolHeat.LoopID);         //回路
                                     sceneDataByte[11] = ((byte)2);            //区域类型(地暖)
                                     break;
                                 }

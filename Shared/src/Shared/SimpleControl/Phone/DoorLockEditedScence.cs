@@ -213,25 +213,25 @@ namespace Shared.SimpleControl.Phone
             showEquipments(door_lock);
             // Each tab clears the list and rebuilds it. The unedited tab lists every stored
             // device; the edited tab passes onlyShowSelected.
-            EventHandler<MouseEventArgs> m = (sender1, e1) =>
+            EventHandler<MouseEventArgs> showUneditedTab = (sender1, e1) =>
             {
                 bodyFrameLayout.RemoveAll();
                 btnUnEditedScence.IsSelected = true;
                 btnEditedDevice.IsSelected = false;
                 showEquipments(door_lock);
             };
-            btnUnEditedScence.MouseUpEventHandler += m;
-            EventHandler<MouseEventArgs> m1 = (sender1, e1) =>
+            btnUnEditedScence.MouseUpEventHandler += showUneditedTab;
+            EventHandler<MouseEventArgs> showEditedTab = (sender1, e1) =>
             {
                 bodyFrameLayout.RemoveAll();
                 btnUnEditedScence.IsSelected = false;
                 btnEditedDevice.IsSelected = true;
                 showEquipments(door_lock, true);
             };
-            btnEditedDevice.MouseUpEventHandler += m1;
+            btnEditedDevice.MouseUpEventHandler += showEditedTab;
             // Invokes the unedited-tab handler directly to set the initial tab state. It clears
             // the list built just above and rebuilds it with the same devices.
-            m(btnEditedDevice, null);
+            showUneditedTab(btnEditedDevice, null);
             #endregion
             //保存并发送
             FrameLayout frameLayout = new FrameLayout()

@@ -214,16 +214,16 @@ namespace Shared.SimpleControl.Phone
                 Task.Run(() =>
                 {
 
-                    byte[] bbb = Control.ControlBytesSendHasReturn(Command.ReadDryContactStatus, 
+                    byte[] statusBytes = Control.ControlBytesSendHasReturn(Command.ReadDryContactStatus, 
                         mLightDoorLock.ReadStatusSubnetID,
                         mLightDoorLock.ReadStatusDeviceID,
                         new byte[] { 1, mLightDoorLock.ReadStatusLoopID });
 
-                    if (bbb != null)
+                    if (statusBytes != null)
                     {
                         Application.RunOnMainThread(() =>
                         {
-                            mLightDoorLock.CurrentStatus = bbb[2];
+                            mLightDoorLock.CurrentStatus = statusBytes[2];
                             RefreshButtonStatus();
                         });
                     }

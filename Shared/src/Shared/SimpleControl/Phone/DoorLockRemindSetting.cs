@@ -39,10 +39,10 @@ namespace Shared.SimpleControl.Phone
                     // The reply from the connection request is read from offset 1, so at least 9
                     // bytes must come back or Array.Copy throws inside the task.
                     Array.Copy(recvBytesArrary1, 1, data1, 0, 8);
-                    byte[] mm = new byte[] { 0x1f, 0x52, door_lock.PhysicsLoopID, };
+                    byte[] key = new byte[] { 0x1f, 0x52, door_lock.PhysicsLoopID, };
                     // The key is the two fixed bytes followed by this lock's PhysicsLoopID, so
                     // each loop gets a different key for the same 8-byte reply.
-                    byte[] data2 = Security.Encryption(data1, mm);
+                    byte[] data2 = Security.Encryption(data1, key);
 
                     //第二次发送密码校验隔离
 
@@ -353,24 +353,24 @@ namespace Shared.SimpleControl.Phone
             itemNoticeFrameLayout.AddChidren(dongXianLine);
 
             // The two options are mutually exclusive. Selecting one always clears the other.
-            EventHandler<MouseEventArgs> a = (sender1, e1) =>
+            EventHandler<MouseEventArgs> selectRemindByPhone = (sender1, e1) =>
             {
                 noticeText.IsSelected = true;
                 noticeText2.IsSelected = false;
             };
 
-            EventHandler<MouseEventArgs> b = (sender1, e1) =>
+            EventHandler<MouseEventArgs> selectNeverRemind = (sender1, e1) =>
             {
                 noticeText2.IsSelected = true;
                 noticeText.IsSelected = false;
             };
 
 
-            noticeText.MouseUpEventHandler += a;
-            noticeText2.MouseUpEventHandler += b;
+            noticeText.MouseUpEventHandler += selectRemindByPhone;
+            noticeText2.MouseUpEventHandler += selectNeverRemind;
 
             // Phone notification is shown as the default choice each time the strip is built.
-            a(noticeText, null);
+            selectRemindByPhone(noticeText, null);
 
         }
     }

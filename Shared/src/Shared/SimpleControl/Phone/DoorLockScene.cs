@@ -843,10 +843,10 @@ namespace Shared.SimpleControl.Phone
                                         rest[10] = 0;
                                         rest[11] = 0;
 
-                                        var b = Control.ControlBytesSendHasReturn(Command.SetDoorLockSceneObj, doorLock.SubnetID, doorLock.DeviceID,
+                                        var reply = Control.ControlBytesSendHasReturn(Command.SetDoorLockSceneObj, doorLock.SubnetID, doorLock.DeviceID,
                                             rest);
 
-                                        if (b == null)
+                                        if (reply == null)
                                         {
                                             new Tip()
                                             {
@@ -870,17 +870,17 @@ namespace Shared.SimpleControl.Phone
                             });
                         };
 
-                        string item2 = null;
-                        doorLock.DictionaryList.TryGetValue("001_" + doorLock.doorLockSceneTargetsMethod.ToString("000") + "_" + doorLock.doorLockSceneTargetsUserID.ToString("000"), out item2);
+                        string assignedScenePath = null;
+                        doorLock.DictionaryList.TryGetValue("001_" + doorLock.doorLockSceneTargetsMethod.ToString("000") + "_" + doorLock.doorLockSceneTargetsUserID.ToString("000"), out assignedScenePath);
                         // Before writing, the current assignment is checked. Choosing the same
                         // scene again only shows a tip. Choosing a different one asks for
                         // confirmation first. If the stored path no longer resolves to a scene,
                         // the write goes ahead with no prompt.
-                        if (Scene.GetSceneByFilePath(item2) != null)
+                        if (Scene.GetSceneByFilePath(assignedScenePath) != null)
                         {
-                            if (item2 != null)
+                            if (assignedScenePath != null)
                             {
-                                if (item2 == sceneFilePath)
+                                if (assignedScenePath == sceneFilePath)
                                 {
                                     Application.RunOnMainThread(new Action(() =>
                                     {

@@ -179,7 +179,7 @@ namespace Shared.SimpleControl.Phone
                 Shared.IO.FileUtils.SaveEquipmentMessage(door_lock, door_lock.LoopID.ToString());
             });
         }
-        private void bip(object sender, MouseEventArgs e)
+        private void RemoveOnTap(object sender, MouseEventArgs e)
         {
             RemoveFromParent();
         }

@@ -334,18 +334,18 @@ namespace Shared.SimpleControl.Phone
                 showPage();
             }
             //刷新按钮
-            FrameLayout fl000 = new FrameLayout()
+            FrameLayout refreshLayout = new FrameLayout()
             {
                 Height = Application.GetRealHeight(90),
                 Y = Application.GetRealHeight(Application.DesignHeight - 100)
             };
-            AddChidren(fl000);
+            AddChidren(refreshLayout);
             Button btnLine0 = new Button()
             {
                 Height = Application.GetRealHeight(1),
                 BackgroundColor = SkinStyle.Current.TitileView
             };
-            fl000.AddChidren(btnLine0);
+            refreshLayout.AddChidren(btnLine0);
             Button btnRefresh = new Button()
             {
                 Y = btnLine0.Bottom,
@@ -354,7 +354,7 @@ namespace Shared.SimpleControl.Phone
                 TextColor = SkinStyle.Current.TextColor1,
                 TextSize = 15
             };
-            fl000.AddChidren(btnRefresh);
+            refreshLayout.AddChidren(btnRefresh);
             // Refresh always reads the current page from the lock again, even when cached entries
             // exist.
             btnRefresh.MouseUpEventHandler += (object sender, MouseEventArgs e) =>

@@ -265,7 +265,7 @@ namespace Shared.SimpleControl.Phone
                     // currentIndex goes up only when a row is added, so e_index equals the row's
                     // child position in middleVerticalScrolViewLayout.
                     uint e_index = currentIndex;
-                    EventHandler<MouseEventArgs> bg = (sender, e) =>
+                    EventHandler<MouseEventArgs> selectScene = (sender, e) =>
                     {
                         // 更换底色
                         void action()
@@ -626,8 +626,8 @@ namespace Shared.SimpleControl.Phone
                     };
                     // The row and its name button share one handler, so tapping either one starts
                     // the same write.
-                    rowLayout.MouseUpEventHandler += bg;
-                    btnRemarkName.MouseUpEventHandler += bg;
+                    rowLayout.MouseUpEventHandler += selectScene;
+                    btnRemarkName.MouseUpEventHandler += selectScene;
                     currentIndex++;
                 }
             }

@@ -654,11 +654,11 @@ namespace Shared.SimpleControl.Phone
                         btnScan.MouseUpEventHandler += (sender, e) => {
                             com.renveto.on.Scan.OpenScan((scanMAC) => {
                                 Application.RunOnMainThread(() => {
-                                    ulong aaa = 0;
+                                    ulong macNumber = 0;
                                     // The scanned text must be a decimal unsigned 64-bit number.
                                     // Anything else, including values that overflow, shows a
                                     // scan-failed tip and leaves the field unchanged.
-                                    if (!ulong.TryParse(scanMAC, out aaa))
+                                    if (!ulong.TryParse(scanMAC, out macNumber))
                                     {
                                         new Tip() { MaxWidth = 150, Text = Language.StringByID(MyInternationalizationString.ScanFail), Direction = AMPopTipDirection.Up, CloseTime = 2 }.Show(etZoneMAC);
                                         return;
@@ -667,7 +667,7 @@ namespace Shared.SimpleControl.Phone
                                     // Formats the number as uppercase hex padded to 16 digits with
                                     // leading zeros, which matches the 16-character length check
                                     // on save. Example: 255 gives "00000000000000FF".
-                                    string _macString = aaa.ToString("X");
+                                    string _macString = macNumber.ToString("X");
                                     int padCount = 16 - _macString.Length;
                                     for (int i = 0; i < padCount; i++)
                                     {

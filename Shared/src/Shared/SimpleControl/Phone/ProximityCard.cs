@@ -571,11 +571,11 @@ namespace Shared.SimpleControl.Phone
                     btnBG.UnSelectedImagePath = butHeadshotPic.UnSelectedImagePath;
                 };
                 hSrolView.AddChidren(butHeadshotPic);
-                Button frameLanguageImage = new Button
+                Button btnSpacer = new Button
                 {
                     Width = 1
                 };
-                hSrolView.AddChidren(frameLanguageImage);
+                hSrolView.AddChidren(btnSpacer);
             }
             FrameLayout frameSaveTitle = new FrameLayout
             {

@@ -18,7 +18,7 @@ namespace Shared.SimpleControl.Phone
         /// <summary>
         ///返回解锁密码
         /// </summary>
-        private String getNum()
+        private String getUnlockPassword()
         {
             return unlockPassword;
         }
