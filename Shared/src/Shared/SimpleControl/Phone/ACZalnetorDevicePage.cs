@@ -464,7 +464,7 @@ namespace Shared.SimpleControl.Phone
                 try
                 {
                     if (ac.SetMode > 2) { ac.SetMode = 2; }
-                    ac.SetMode = (byte)(++ac.SetMode);
+                    ac.SetMode = ++ac.SetMode;
                     if (ac.SetMode > 2) { ac.SetMode = 0; }
                     UpdateACStatus(ac, true);
                     SetACMode(ac);
@@ -490,7 +490,7 @@ namespace Shared.SimpleControl.Phone
                     }
                     else
                     {
-                        ac.SetMode = (byte)(--ac.SetMode);
+                        ac.SetMode = --ac.SetMode;
                     }
                 }
                 catch

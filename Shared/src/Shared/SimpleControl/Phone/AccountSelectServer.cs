@@ -242,7 +242,7 @@ namespace Shared.SimpleControl.Phone
             mPindDelay.AddTag("ID", mServerInfo.Id);
 
             // Tapping the current server does nothing. Any other server opens the password dialog.
-            EventHandler<MouseEventArgs> mMouseUpEventHandler = (EventHandler<MouseEventArgs>)delegate (object sender, MouseEventArgs e)
+            EventHandler<MouseEventArgs> mMouseUpEventHandler = delegate (object sender, MouseEventArgs e)
             {
                 if (mServerInfo.IsCurrentSelect)
                 {

@@ -29,21 +29,21 @@ namespace Shared.SimpleControl.Phone
             btnTitle.Gravity = Gravity.CenterHorizontal;
             btnTitle.TextAlignment = TextAlignment.Center;
             btnTitle.TextSize = 20;
-            ((ViewGroup)frameTitle).AddChidren(btnTitle);
+            frameTitle.AddChidren(btnTitle);
 
             Button btnLog = new Button();
             btnLog.Width = Application.GetRealWidth(154);
             btnLog.Height = Application.GetRealHeight(90);
             btnLog.X = Application.GetRealWidth(486);
             btnLog.UnSelectedImagePath = MainPage.LogoString;
-            ((ViewGroup)frameTitle).AddChidren(btnLog);
+            frameTitle.AddChidren(btnLog);
 
             Button btnBack = new Button();
             btnBack.Height = Application.GetRealHeight(90);
             btnBack.Width = Application.GetRealWidth(85);
             btnBack.UnSelectedImagePath = "Item/Back.png";
             btnBack.SelectedImagePath = "Item/BackSelected.png";
-            ((ViewGroup)frameTitle).AddChidren(btnBack);
+            frameTitle.AddChidren(btnBack);
 
             // 返回
             btnBack.MouseUpEventHandler += (object sender, MouseEventArgs e) =>
@@ -67,7 +67,7 @@ namespace Shared.SimpleControl.Phone
             btnHead.BorderColor = SkinStyle.Current.Transparent;
             btnHead.BorderWidth = 0;
             btnHead.UnSelectedImagePath = "AccountSettings/User.png";
-            ((ViewGroup)frameInfo).AddChidren(btnHead);
+            frameInfo.AddChidren(btnHead);
 
             Button btnAccount = new Button();
             btnAccount.X = btnHead.Right + Application.GetRealWidth(20);
@@ -77,7 +77,7 @@ namespace Shared.SimpleControl.Phone
             btnAccount.TextAlignment = TextAlignment.Left;
             btnAccount.TextColor = SkinStyle.Current.TextColor1;
             btnAccount.TextID = MyInternationalizationString.Account;
-            ((ViewGroup)frameInfo).AddChidren(btnAccount);
+            frameInfo.AddChidren(btnAccount);
 
             Button btnText = new Button();
             btnText.X = btnAccount.X;
@@ -87,7 +87,7 @@ namespace Shared.SimpleControl.Phone
             btnText.TextAlignment = TextAlignment.Left;
             btnText.Text = "";
             btnText.TextColor = SkinStyle.Current.TextColor1;
-            ((ViewGroup)frameInfo).AddChidren(btnText);
+            frameInfo.AddChidren(btnText);
             if (MainPage.LoginUser != null)
             {
                 btnText.Text += MainPage.LoginUser.AccountString;
@@ -130,7 +130,7 @@ namespace Shared.SimpleControl.Phone
             EventHandler<MouseEventArgs> GetBackReset = (object sender, MouseEventArgs e) =>
             {
                 HomeListSubManage SubaccountListView = new HomeListSubManage();
-                ((ViewGroup)UserMiddle.SettingPageView).AddChidren(SubaccountListView);
+                UserMiddle.SettingPageView.AddChidren(SubaccountListView);
                 SubaccountListView.ShowHomeListView();
                 UserMiddle.SettingPageView.PageIndex++;
             };
@@ -168,9 +168,9 @@ namespace Shared.SimpleControl.Phone
             EventHandler<MouseEventArgs> PasswrodReset = delegate (object sender, MouseEventArgs e)
             {
                 AccountModifyPassword accountModifyPassword = new AccountModifyPassword();
-                ((ViewGroup)UserMiddle.SettingPageView).AddChidren(accountModifyPassword);
+                UserMiddle.SettingPageView.AddChidren(accountModifyPassword);
                 accountModifyPassword.ShowAccountModifyPassword();
-                UserMiddle.SettingPageView.PageIndex = ((ViewGroup)UserMiddle.SettingPageView).ChildrenCount - 1;
+                UserMiddle.SettingPageView.PageIndex = UserMiddle.SettingPageView.ChildrenCount - 1;
             };
             framePasswrod.MouseUpEventHandler += PasswrodReset;
             btnPasswordNext.MouseUpEventHandler += PasswrodReset;
@@ -703,9 +703,9 @@ namespace Shared.SimpleControl.Phone
                 EventHandler<MouseEventArgs> GatewayMaintenanceReset = delegate (object sender, MouseEventArgs e)
                 {
                     AccountSelectServer localConnectionSettings = new AccountSelectServer();
-                    ((ViewGroup)UserMiddle.SettingPageView).AddChidren(localConnectionSettings);
+                    UserMiddle.SettingPageView.AddChidren(localConnectionSettings);
                     localConnectionSettings.ShowView();
-                    UserMiddle.SettingPageView.PageIndex = ((ViewGroup)UserMiddle.SettingPageView).ChildrenCount - 1;
+                    UserMiddle.SettingPageView.PageIndex = UserMiddle.SettingPageView.ChildrenCount - 1;
                 };
 
                 frameGatewayMaintenance.MouseUpEventHandler += GatewayMaintenanceReset;
@@ -741,9 +741,9 @@ namespace Shared.SimpleControl.Phone
                 EventHandler<MouseEventArgs> VoiceDeviceReset = delegate (object sender, MouseEventArgs e)
                 {
                     AlexaDeviceListPage alexaDeviceListPage = new AlexaDeviceListPage();
-                    ((ViewGroup)UserMiddle.SettingPageView).AddChidren(alexaDeviceListPage);
+                    UserMiddle.SettingPageView.AddChidren(alexaDeviceListPage);
                     alexaDeviceListPage.ShowPage();
-                    UserMiddle.SettingPageView.PageIndex = ((ViewGroup)UserMiddle.SettingPageView).ChildrenCount - 1;
+                    UserMiddle.SettingPageView.PageIndex = UserMiddle.SettingPageView.ChildrenCount - 1;
                 };
 
                 frameVoiceDevice.MouseUpEventHandler += VoiceDeviceReset;
@@ -780,9 +780,9 @@ namespace Shared.SimpleControl.Phone
             EventHandler<MouseEventArgs> LocalConnectionReset = delegate (object sender, MouseEventArgs e)
             {
                 LocalConnectionSettingsPage localConnectionSettingsPage = new LocalConnectionSettingsPage();
-                ((ViewGroup)UserMiddle.SettingPageView).AddChidren(localConnectionSettingsPage);
+                UserMiddle.SettingPageView.AddChidren(localConnectionSettingsPage);
                 localConnectionSettingsPage.ShowPage();
-                UserMiddle.SettingPageView.PageIndex = ((ViewGroup)UserMiddle.SettingPageView).ChildrenCount - 1;
+                UserMiddle.SettingPageView.PageIndex = UserMiddle.SettingPageView.ChildrenCount - 1;
             };
             frameLocalConnection.MouseUpEventHandler += LocalConnectionReset;
             btnLocalConnection.MouseUpEventHandler += LocalConnectionReset;
@@ -866,8 +866,8 @@ namespace Shared.SimpleControl.Phone
         private void SubaccountListView()
         {
             FrameLayout frameSubaccountListView = new FrameLayout();
-            ((ViewGroup)UserMiddle.SettingPageView).AddChidren(frameSubaccountListView);
-            UserMiddle.SettingPageView.PageIndex = ((ViewGroup)UserMiddle.SettingPageView).ChildrenCount - 1;
+            UserMiddle.SettingPageView.AddChidren(frameSubaccountListView);
+            UserMiddle.SettingPageView.PageIndex = UserMiddle.SettingPageView.ChildrenCount - 1;
         }
 
         void LogIn(AccountListDB accountListDB, string account = "")

@@ -84,10 +84,10 @@ namespace Shared.SimpleControl.Phone
         public void ShowPage(Action action, Action<List<string>, List<string>> saveAction)
         {
             RowLayout titleView = new RowLayout() { Y = Application.GetRealHeight(36), Height = Application.GetRealHeight(90), Width = Application.GetRealWidth(640), BackgroundColor = SkinStyle.Current.MainColor };
-            ((ViewGroup)this.bodyView).AddChidren(titleView);
+            this.bodyView.AddChidren(titleView);
 
             Button btnBack = new Button() { Height = Application.GetRealHeight(90), Width = Application.GetRealWidth(85), UnSelectedImagePath = "Item/Back.png", SelectedImagePath = "Item/BackSelected.png" };
-            ((ViewGroup)titleView).AddChidren(btnBack);
+            titleView.AddChidren(btnBack);
 
             btnBack.MouseUpEventHandler += (sender, e) =>
             {
@@ -95,19 +95,19 @@ namespace Shared.SimpleControl.Phone
             };
 
             Button btnSetting = new Button() { Width = Application.GetRealWidth(400), Height = Application.GetMinReal(90), TextID = MyInternationalizationString.AddNewDevice, SelectedTextColor = SkinStyle.Current.TextColor1, TextColor = SkinStyle.Current.TextColor1, Gravity = Gravity.CENTER, TextAlignment = TextAlignment.CENTER, TextSize = 19 };
-            ((ViewGroup)titleView).AddChidren(btnSetting);
+            titleView.AddChidren(btnSetting);
 
             RowLayout chooseTypeView = new RowLayout() { Y = titleView.Bottom, Height = Application.GetRealHeight(110), BackgroundColor = SkinStyle.Current.ViewColor };
-            ((ViewGroup)bodyView).AddChidren(chooseTypeView);
+            bodyView.AddChidren(chooseTypeView);
 
             Button btnEquipmentIcon = new Button() { Width = Application.GetRealHeight(65), Height = Application.GetRealHeight(65), UnSelectedImagePath = "Item/LogicModule.png", X = Application.GetRealWidth(30), Gravity = Gravity.LEFT };
-            ((ViewGroup)chooseTypeView).AddChidren(btnEquipmentIcon);
+            chooseTypeView.AddChidren(btnEquipmentIcon);
 
             Button btnDown = new Button() { X = Application.GetRealWidth(540), Height = Application.GetRealHeight(46), Width = Application.GetRealWidth(47), UnSelectedImagePath = "Item/Down.png", SelectedImagePath = "Item/DownSelected.png", Gravity = Gravity.LEFT };
-            ((ViewGroup)chooseTypeView).AddChidren(btnDown);
+            chooseTypeView.AddChidren(btnDown);
 
             Button btnEquipmentType = new Button() { Width = Application.GetRealHeight(460), X = btnEquipmentIcon.Right + Application.GetRealWidth(20), TextAlignment = TextAlignment.VIEW_START, Text = Language.StringByID(MyInternationalizationString.All), TextColor = SkinStyle.Current.TextColor1, SelectedTextColor = SkinStyle.Current.DialogTextColor };
-            ((ViewGroup)chooseTypeView).AddChidren(btnEquipmentType);
+            chooseTypeView.AddChidren(btnEquipmentType);
 
             // typeLayout starts at height 0 and is added to bodyView only when it is first built.
             // Because that happens after deviceScrolView is added, the expanded list draws over
@@ -145,7 +145,7 @@ namespace Shared.SimpleControl.Phone
             // The device list starts directly under the type row, and the confirm button sits
             // right below it at deviceScrolView.Bottom.
             deviceScrolView = new VerticalScrolViewLayout() { Y = chooseTypeView.Bottom, Height = Application.GetRealHeight(811), BackgroundColor = SkinStyle.Current.ViewColor };
-            ((ViewGroup)bodyView).AddChidren(deviceScrolView);
+            bodyView.AddChidren(deviceScrolView);
 
             InitDeviceList();
 
@@ -159,7 +159,7 @@ namespace Shared.SimpleControl.Phone
                 TextAlignment = TextAlignment.CENTER,
                 TextSize = 16
             };
-            ((ViewGroup)this.bodyView).AddChidren(btnConfrim);
+            this.bodyView.AddChidren(btnConfrim);
             btnConfrim.MouseUpEventHandler += (sender, e) =>
             {
                 // saveAction receives this page's own working lists, scenes first and then
@@ -174,7 +174,7 @@ namespace Shared.SimpleControl.Phone
         /// </summary>
         private void InitDeviceList()
         {
-            ((ViewGroup)this.deviceScrolView).RemoveAll();
+            this.deviceScrolView.RemoveAll();
             int version = ++this.listVersion;
 
             // The file scan and JSON parsing run on a worker thread, so every change to a view
@@ -388,7 +388,7 @@ namespace Shared.SimpleControl.Phone
                                 return;
                             }
                             RowLayout rowlayout = new RowLayout() { Height = Application.GetRealHeight(120) };
-                            ((ViewGroup)this.deviceScrolView).AddChidren(rowlayout);
+                            this.deviceScrolView.AddChidren(rowlayout);
 
                             Button btnCircle = new Button()
                             {
@@ -400,7 +400,7 @@ namespace Shared.SimpleControl.Phone
                                 BackgroundColor = SkinStyle.Current.TextColor1,
                                 SelectedBackgroundColor = SkinStyle.Current.SelectedColor
                             };
-                            ((ViewGroup)rowlayout).AddChidren(btnCircle);
+                            rowlayout.AddChidren(btnCircle);
 
                             Button btnName = new Button()
                             {
@@ -413,7 +413,7 @@ namespace Shared.SimpleControl.Phone
                                 TextColor = SkinStyle.Current.TextColor1,
                                 Text = commonDevice.Name
                             };
-                            ((ViewGroup)rowlayout).AddChidren(btnName);
+                            rowlayout.AddChidren(btnName);
 
                             // The row starts ticked when showList holds the folded path. showList
                             // starts with every device and scene path saved for the room.
@@ -429,7 +429,7 @@ namespace Shared.SimpleControl.Phone
                                 IsSelected = (showList.Contains(deviceFilePath)),
                             };
                             btnChoose.AddTag("DeviceFilePath", deviceFilePath);
-                            ((ViewGroup)rowlayout).AddChidren(btnChoose);
+                            rowlayout.AddChidren(btnChoose);
 
                             btnChoose.MouseUpEventHandler += (sender, e) =>
                             {
@@ -496,7 +496,7 @@ namespace Shared.SimpleControl.Phone
             foreach (string typeName in list)
             {
                 RowLayout rowlayout = new RowLayout() { Height = Application.GetRealHeight(110) };
-                ((ViewGroup)typeLayout).AddChidren(rowlayout);
+                typeLayout.AddChidren(rowlayout);
 
                 Button btnCircle = new Button()
                 {
@@ -508,10 +508,10 @@ namespace Shared.SimpleControl.Phone
                     BackgroundColor = SkinStyle.Current.TextColor1,
                     SelectedBackgroundColor = SkinStyle.Current.SelectedColor
                 };
-                ((ViewGroup)rowlayout).AddChidren(btnCircle);
+                rowlayout.AddChidren(btnCircle);
 
                 Button btnName = new Button() { Width = Application.GetRealHeight(400), X = btnCircle.Right + Application.GetRealWidth(30), Text = typeName, TextAlignment = TextAlignment.VIEW_START, TextColor = SkinStyle.Current.TextColor1 };
-                ((ViewGroup)rowlayout).AddChidren(btnName);
+                rowlayout.AddChidren(btnName);
 
                 // Picking a type collapses the list, shows the chosen label and icon, sets
                 // selectedDeviceType and then rebuilds the device list.

@@ -202,7 +202,7 @@ namespace Shared.SimpleControl.Phone
                 Y = Application.GetRealHeight(36),
                 Height = Application.GetRealHeight(90),
             };
-            AddChidren(searchLayout as View);
+            AddChidren(searchLayout);
 
             Button topTitle = new Button()
             {
@@ -211,7 +211,7 @@ namespace Shared.SimpleControl.Phone
                 TextSize = 19,
                 TextColor = SkinStyle.Current.TextColor1,
             };
-            searchLayout.AddChidren(topTitle as View);
+            searchLayout.AddChidren(topTitle);
 
             Button mainLogoButton = new Button()
             {
@@ -260,7 +260,7 @@ namespace Shared.SimpleControl.Phone
                 TextColor = SkinStyle.Current.TextColor1,
             };
 
-            searchView.AddChidren(btnSearchTimeSearch as View);
+            searchView.AddChidren(btnSearchTimeSearch);
 
             Button btnSearchTimeThinLine = new Button()
             {
@@ -283,7 +283,7 @@ namespace Shared.SimpleControl.Phone
                 TextColor = SkinStyle.Current.TextColor1,
             };
 
-            searchView.AddChidren(btnSearchIdSearch as View);
+            searchView.AddChidren(btnSearchIdSearch);
 
             Button btnSearchIdThinLine = new Button()
             {
@@ -307,7 +307,7 @@ namespace Shared.SimpleControl.Phone
                 TextColor = SkinStyle.Current.TextColor1,
             };
 
-            searchView.AddChidren(btnSearchTypeSearch as View);
+            searchView.AddChidren(btnSearchTypeSearch);
             // The banner starts at height 0 at the same Y as the list, so it takes no space until
             // a filter sets it to 80.
             diplayTextView = new FrameLayout()
@@ -316,7 +316,7 @@ namespace Shared.SimpleControl.Phone
                 Y = searchView.Bottom,
                 BackgroundColor = 0xff6a6a6a
             };
-            AddChidren(diplayTextView as View);
+            AddChidren(diplayTextView);
             // 812 is the list height when no banner is shown. With the banner at 80, the filters
             // use 812 - 80 = 732, so the list bottom stays in the same place.
             middleVerticalScrolViewLayout = new VerticalScrolViewLayout()
@@ -341,7 +341,7 @@ namespace Shared.SimpleControl.Phone
                 TextSize = 15,
                 TextColor = SkinStyle.Current.TextColor1
             };
-            bottomLayout.AddChidren(btnRefresh as View);
+            bottomLayout.AddChidren(btnRefresh);
             
             // Refresh clears the stored records and any filter layout first, so the full list is
             // drawn in its unfiltered position once the read finishes.
@@ -671,7 +671,7 @@ namespace Shared.SimpleControl.Phone
                 TextColor = SkinStyle.Current.TextColor1,
             };
 
-            typeContentLayout.AddChidren(btnFingerprintNotice as View);
+            typeContentLayout.AddChidren(btnFingerprintNotice);
 
             Button btnPasswordNotice = new Button()
             {
@@ -687,7 +687,7 @@ namespace Shared.SimpleControl.Phone
                 TextColor = SkinStyle.Current.TextColor1,
             };
 
-            typeContentLayout.AddChidren(btnPasswordNotice as View);
+            typeContentLayout.AddChidren(btnPasswordNotice);
 
 
             Button btnProximityNotice = new Button()
@@ -704,7 +704,7 @@ namespace Shared.SimpleControl.Phone
                 X = Application.GetRealWidth(70)
             };
 
-            typeContentLayout.AddChidren(btnProximityNotice as View);
+            typeContentLayout.AddChidren(btnProximityNotice);
 
             Button btnRemoteNotice = new Button()
             {
@@ -719,7 +719,7 @@ namespace Shared.SimpleControl.Phone
                 Y = btnProximityNotice.Bottom + Application.GetRealHeight(10),
                 X = Application.GetRealWidth(70)
             };
-            typeContentLayout.AddChidren(btnRemoteNotice as View);
+            typeContentLayout.AddChidren(btnRemoteNotice);
 
             Button btnAlarm = new Button()
             {
@@ -735,7 +735,7 @@ namespace Shared.SimpleControl.Phone
                 TextID = MyInternationalizationString.AlarmNotice,
             };
 
-            typeContentLayout.AddChidren(btnAlarm as View);
+            typeContentLayout.AddChidren(btnAlarm);
 
             Button typeCloseButton = new Button()
             {
@@ -1099,7 +1099,7 @@ namespace Shared.SimpleControl.Phone
                     TextColor = SkinStyle.Current.TextColor1
                 };
 
-                renderFingerprintInfo.AddChidren(btnId as View);
+                renderFingerprintInfo.AddChidren(btnId);
 
                 Button btnRemark = new Button()
                 {
@@ -1109,7 +1109,7 @@ namespace Shared.SimpleControl.Phone
                     TextColor = SkinStyle.Current.TextColor
                 };
 
-                renderFingerprintInfo.AddChidren(btnRemark as View);
+                renderFingerprintInfo.AddChidren(btnRemark);
 
                 // Each handler captures its own group, so tapping a row shows only that user's
                 // fingerprint records, not all of that user's records.
@@ -1171,7 +1171,7 @@ namespace Shared.SimpleControl.Phone
                     Text = passwordInfocs.userPasswordID.ToString()
                 };
 
-                renderFingerprintInfo.AddChidren(btnId as View);
+                renderFingerprintInfo.AddChidren(btnId);
 
                 Button btnRemark = new Button()
                 {
@@ -1181,7 +1181,7 @@ namespace Shared.SimpleControl.Phone
                     TextColor = SkinStyle.Current.TextColor
                 };
 
-                renderFingerprintInfo.AddChidren(btnRemark as View);
+                renderFingerprintInfo.AddChidren(btnRemark);
 
                 // This shows only this user's password records.
                 btnRemark.MouseUpEventHandler += (sender2, e2) =>
@@ -1240,7 +1240,7 @@ namespace Shared.SimpleControl.Phone
                     Text = proximityInfocs.proximityCardID.ToString()
                 };
 
-                renderFingerprintInfo.AddChidren(btnId as View);
+                renderFingerprintInfo.AddChidren(btnId);
 
                 Button btnRemark = new Button()
                 {
@@ -1250,7 +1250,7 @@ namespace Shared.SimpleControl.Phone
                     TextColor = SkinStyle.Current.TextColor
                 };
 
-                renderFingerprintInfo.AddChidren(btnRemark as View);
+                renderFingerprintInfo.AddChidren(btnRemark);
 
                 // This shows only this user's card records.
                 btnRemark.MouseUpEventHandler += (sender2, e2) =>
@@ -1474,7 +1474,7 @@ namespace Shared.SimpleControl.Phone
                 BackgroundColor = SkinStyle.Current.ButtonColor,
                 TextColor = SkinStyle.Current.TextColor1
             };
-            btnSearchButtonLayout.AddChidren(btnSearchTimeCancel as View);
+            btnSearchButtonLayout.AddChidren(btnSearchTimeCancel);
 
             btnSearchTimeCancel.MouseUpEventHandler += (s, e) =>
             {
@@ -1487,7 +1487,7 @@ namespace Shared.SimpleControl.Phone
                 Width = 1,
                 BackgroundColor = SkinStyle.Current.LineColor
             };
-            btnSearchButtonLayout.AddChidren(btnSearchTimeLineMiddle as View);
+            btnSearchButtonLayout.AddChidren(btnSearchTimeLineMiddle);
 
             Button btnSearchTimeOK = new Button()
             {
@@ -1497,7 +1497,7 @@ namespace Shared.SimpleControl.Phone
                 TextColor = SkinStyle.Current.TextColor1,
                 TextID = MyInternationalizationString.confirm
             };
-            btnSearchButtonLayout.AddChidren(btnSearchTimeOK as View);
+            btnSearchButtonLayout.AddChidren(btnSearchTimeOK);
 
             btnSearchTimeOK.MouseUpEventHandler += (sender2, e2) =>
             {

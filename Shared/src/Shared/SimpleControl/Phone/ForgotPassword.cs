@@ -47,7 +47,7 @@ namespace Shared.SimpleControl.Phone
                 TextSize = 19,
                 TextColor = SkinStyle.Current.TextColor1,
             };
-            ((ViewGroup)titleView).AddChidren(title);
+            titleView.AddChidren(title);
 
 
             //This logo
@@ -59,7 +59,7 @@ namespace Shared.SimpleControl.Phone
                 UnSelectedImagePath = MainPage.LogoString,
                 Gravity = Gravity.LeftCenter,
             };
-            ((ViewGroup)titleView).AddChidren(logo);
+            titleView.AddChidren(logo);
 
             //返回按钮
             var btnBack = new Button()
@@ -69,7 +69,7 @@ namespace Shared.SimpleControl.Phone
                 UnSelectedImagePath = "Item/Back.png", 
                 Gravity = Gravity.LeftCenter,
             };
-            ((ViewGroup)titleView).AddChidren(btnBack);
+            titleView.AddChidren(btnBack);
 
             btnBack.MouseUpEventHandler += (sender, e) =>
             {

@@ -195,7 +195,7 @@ namespace Shared.SimpleControl.Phone
                 frameCard.AddChidren(btnEditor);
                 // Captures the absolute list index for the handlers. The loop variable i alone
                 // would lose the page offset, e.g. page 1, row 4 gives 14.
-                int indexOfClick = (int)(pageIndex * 10 + i);
+                int indexOfClick = pageIndex * 10 + i;
                 btnEditor.MouseUpEventHandler += (s, e) => {
                     showDialog(btnHeadshot, btnRemarkName, (byte)indexOfClick);
                 };
