@@ -335,13 +335,12 @@ namespace Shared.SimpleControl.Phone
                 // its device is already configured.
                 btnName.Tag = false;
                 btnName.X = btnIcon.Right + Application.GetRealWidth(20);
-                Button btnName1 = btnName;
-                row.AddChidren(btnName1);
+                row.AddChidren(btnName);
                 Button btnRight = new Button
                 {
                     Width = Application.GetRealWidth(28),
                     Height = Application.GetRealHeight(40),
-                    X = btnName1.Right + Application.GetRealWidth(200),
+                    X = btnName.Right + Application.GetRealWidth(200),
                     UnSelectedImagePath = "Item/Right.png",
                     SelectedImagePath = "Item/CheckSelected.png",
                     Gravity = Gravity.Left

@@ -287,8 +287,7 @@ namespace Shared.SimpleControl.Phone
                     {
                         Application.RunOnMainThread(delegate
                         {
-                            List<SubAccountNewRes> revertList = JsonConvert.DeserializeObject<List<SubAccountNewRes>>(revertObj.ResponseData.ToString());
-                            subaccountList = revertList;
+                            subaccountList = JsonConvert.DeserializeObject<List<SubAccountNewRes>>(revertObj.ResponseData.ToString());
                             LoadSubaccountListView();
                         });
                     }
