@@ -593,7 +593,7 @@ namespace Shared.SimpleControl.Phone
                 // The first payload byte 2 selects the all on/off channel, and the second byte is
                 // 1 for on or 0 for off. The model is updated before sending, so the cached state
                 // changes even if the send throws.
-                Control.ControlBytesSend(Command.SetCommonSwitch, mACZalnetor.SubnetID, mACZalnetor.DeviceID, new byte[] { 2, mACZalnetor.Power }, SendCount.Three);
+                Control.ControlBytesSend(Command.SetCommonSwitch, mACZalnetor.SubnetID, mACZalnetor.DeviceID, new byte[] { (byte)ZalnetorMasterMode.AllOnAndOffMode, mACZalnetor.Power }, SendCount.Three);
             }
             catch
             {
@@ -606,7 +606,7 @@ namespace Shared.SimpleControl.Phone
             {
                 mACZalnetor.ScenesMode = isAtHome ? (Byte)0 : (Byte)1;
                 // Channel 1 is the scene mode: 0 means at home and 1 means away.
-                Control.ControlBytesSend(Command.SetCommonSwitch, mACZalnetor.SubnetID, mACZalnetor.DeviceID, new byte[] { 1, mACZalnetor.ScenesMode }, SendCount.Three);
+                Control.ControlBytesSend(Command.SetCommonSwitch, mACZalnetor.SubnetID, mACZalnetor.DeviceID, new byte[] { (byte)ZalnetorMasterMode.SceneMode, mACZalnetor.ScenesMode }, SendCount.Three);
             }
             catch
             {
@@ -620,7 +620,7 @@ namespace Shared.SimpleControl.Phone
                 mACZalnetor.WorkMode = mWorkMode;
                 // Channel 3 is the work mode: 0 means cooling, 1 heating and 2 ventilation. The
                 // handlers that call this use the same numbering.
-                Control.ControlBytesSend(Command.SetCommonSwitch, mACZalnetor.SubnetID, mACZalnetor.DeviceID, new byte[] { 3, mWorkMode }, SendCount.Three);
+                Control.ControlBytesSend(Command.SetCommonSwitch, mACZalnetor.SubnetID, mACZalnetor.DeviceID, new byte[] { (byte)ZalnetorMasterMode.WorkMode, mWorkMode }, SendCount.Three);
             }
             catch
             {
@@ -721,13 +721,13 @@ namespace Shared.SimpleControl.Phone
                 if (curView.mACZalnetor == null)
                     return;
                 //总开关
-                if (SwitchID == 0x02)
+                if (SwitchID == (byte)ZalnetorMasterMode.AllOnAndOffMode)
                 {
                     curView.tempSwitch.IsSelected = StatusID > 0;
                     curView.mACZalnetor.Power = StatusID;
                 }
                 //场景模式
-                else if (SwitchID == 0x01)
+                else if (SwitchID == (byte)ZalnetorMasterMode.SceneMode)
                 {
                     curView.mACZalnetor.ScenesMode = StatusID;
                     // Any non-zero scene value counts as away, which matches UpdateACHomeView.
@@ -735,7 +735,7 @@ namespace Shared.SimpleControl.Phone
                     curView.outHomeBtn.IsSelected = StatusID > 0;
                 }
                 //工作模式
-                else if (SwitchID == 0x03)
+                else if (SwitchID == (byte)ZalnetorMasterMode.WorkMode)
                 {
                     curView.coolingBtn.IsSelected = StatusID == 0;
                     curView.heatingBtn.IsSelected = StatusID == 1;

@@ -661,7 +661,7 @@ namespace Shared.SimpleControl.Phone
 							if (fanmodel != null) {
                                 result.Add(new DeviceSceneObj ()
                                 {
-                                    Command = 0x0031,
+                                    Command = (int)Command.SetSingleLight,
                                     SubnetID = fanmodel.SubnetID,
                                     DeviceID =fanmodel.DeviceID,
                                     DetailBytes = new byte[] {
@@ -675,7 +675,7 @@ namespace Shared.SimpleControl.Phone
 							if (item != null) {
                                 result.Add(new DeviceSceneObj ()
 								{
-									Command = 0x0031,
+									Command = (int)Command.SetSingleLight,
 									SubnetID = item.SubnetID,
 									DeviceID = item.DeviceID,
 									DetailBytes = new byte[] {
@@ -691,7 +691,7 @@ namespace Shared.SimpleControl.Phone
 							if (item != null) {
                                 result.Add(new DeviceSceneObj ()
 								{
-									Command = 0x0031,
+									Command = (int)Command.SetSingleLight,
 									SubnetID = item.SubnetID,
 									DeviceID = item.DeviceID,
 									DetailBytes = new byte[] {
@@ -703,7 +703,7 @@ namespace Shared.SimpleControl.Phone
 								});
                                 result.Add(new DeviceSceneObj()
 								{
-									Command = 0x19E2,
+									Command = (int)Command.control_lamp_color_Temperature,
 									SubnetID = item.SubnetID,
 									DeviceID = item.DeviceID,
 									DetailBytes = new byte[] {
@@ -724,7 +724,7 @@ namespace Shared.SimpleControl.Phone
 								};
                                 result.Add(new DeviceSceneObj ()
 								{
-									Command = 0x0031,
+									Command = (int)Command.SetSingleLight,
 									SubnetID = item.SubnetID,
 									DeviceID = item.DeviceID,
 									DetailBytes = tempBytes
@@ -742,7 +742,7 @@ namespace Shared.SimpleControl.Phone
 								};
                                 result.Add(new DeviceSceneObj ()
 								{
-									Command = 0x0031,
+									Command = (int)Command.SetSingleLight,
 									SubnetID = item.SubnetID,
 									DeviceID = item.DeviceID,
 									DetailBytes = tempBytes
@@ -765,7 +765,7 @@ namespace Shared.SimpleControl.Phone
 								};
                                 result.Add(new DeviceSceneObj()
 								{
-									Command = 0xE45C,
+									Command = (int)Command.SetLogicLoopColor,
 									SubnetID = item.SubnetID,
 									DeviceID = item.DeviceID,
 									DetailBytes = tempBytes
@@ -782,7 +782,7 @@ namespace Shared.SimpleControl.Phone
 								};
                                 result.Add(new DeviceSceneObj()
 								{
-									Command = 0x0031,
+									Command = (int)Command.SetSingleLight,
 									SubnetID = item.SubnetID,
 									DeviceID = item.DeviceID,
 									DetailBytes = tempBytes
@@ -800,7 +800,7 @@ namespace Shared.SimpleControl.Phone
 								};
                                 result.Add(new DeviceSceneObj()
 								{
-									Command = 0x0031,
+									Command = (int)Command.SetSingleLight,
 									SubnetID = item.SubnetID,
 									DeviceID = item.DeviceID,
 									DetailBytes = tempBytes
@@ -815,7 +815,7 @@ namespace Shared.SimpleControl.Phone
 								};
                                 result.Add(new DeviceSceneObj()
 								{
-									Command = 0xE3E0, 
+									Command = (int)Command.UpdataCurtainModelStutas, 
 									SubnetID = item.SubnetID,
 									DeviceID = item.DeviceID,
 									DetailBytes = tempBytes
@@ -830,7 +830,7 @@ namespace Shared.SimpleControl.Phone
 								};
                                 result.Add(new DeviceSceneObj()
 								{
-									Command = 0xE3E0,
+									Command = (int)Command.UpdataCurtainModelStutas,
 									SubnetID = item.SubnetID,
 									DeviceID = item.DeviceID,
 									DetailBytes = tempBytes
@@ -845,7 +845,7 @@ namespace Shared.SimpleControl.Phone
 								};
                                 result.Add(new DeviceSceneObj()
 								{
-									Command = 0xE3E0,
+									Command = (int)Command.UpdataCurtainModelStutas,
 									SubnetID = item.SubnetID,
 									DeviceID = item.DeviceID,
 									DetailBytes = tempBytes
@@ -871,7 +871,7 @@ namespace Shared.SimpleControl.Phone
 								};
                                 result.Add(new DeviceSceneObj()
 								{
-									Command = 0x193A,
+									Command = (int)Command.SetACMode,
 									SubnetID = item.SubnetID,
 									DeviceID = item.DeviceID,
 									DetailBytes = tempBytes
@@ -906,7 +906,7 @@ namespace Shared.SimpleControl.Phone
 									};
                                     result.Add(new DeviceSceneObj()
 									{
-                                        Command = 0xE3D8, 
+                                        Command = (int)Command.InstructionPanelKey, 
 										SubnetID = item.SubnetID,
 										DeviceID = item.DeviceID,
 										DetailBytes = tempBytes
@@ -920,7 +920,7 @@ namespace Shared.SimpleControl.Phone
 									};
                                     result.Add(new DeviceSceneObj()
 									{
-                                        Command = 0xE3D8,
+                                        Command = (int)Command.InstructionPanelKey,
 										SubnetID = item.SubnetID,
 										DeviceID = item.DeviceID,
 										DetailBytes = tempBytes
@@ -934,7 +934,7 @@ namespace Shared.SimpleControl.Phone
 									};
                                     result.Add(new DeviceSceneObj()
 									{
-                                        Command = 0xE3D8,
+                                        Command = (int)Command.InstructionPanelKey,
 										SubnetID = item.SubnetID,
 										DeviceID = item.DeviceID,
 										DetailBytes = tempBytes
@@ -948,7 +948,7 @@ namespace Shared.SimpleControl.Phone
 									};
                                     result.Add(new DeviceSceneObj ()
 									{
-                                        Command = 0xE3D8,
+                                        Command = (int)Command.InstructionPanelKey,
 										SubnetID = item.SubnetID,
 										DeviceID = item.DeviceID,
 										DetailBytes = tempBytes
@@ -971,7 +971,7 @@ namespace Shared.SimpleControl.Phone
 								};
                                 result.Add(new DeviceSceneObj()
 								{
-									Command = 0x1C5C,
+									Command = (int)Command.SetFoolHeat,
 									SubnetID = item.SubnetID,
 									DeviceID = item.DeviceID,
 									DetailBytes = tempBytes
@@ -986,7 +986,7 @@ namespace Shared.SimpleControl.Phone
 								};
                                 result.Add(new DeviceSceneObj()
 								{
-									Command = 0x0002,
+									Command = (int)Command.SetScene,
 									SubnetID = item.SubnetID,
 									DeviceID = item.DeviceID,
 									DetailBytes = tempBytes
@@ -1001,7 +1001,7 @@ namespace Shared.SimpleControl.Phone
 								};
                                 result.Add(new DeviceSceneObj()
 								{
-                                    Command = 0xE01C,
+                                    Command = (int)Command.SetCommonSwitch,
 									SubnetID = item.SubnetID,
 									DeviceID = item.DeviceID,
 									DetailBytes = tempBytes
@@ -1021,7 +1021,7 @@ namespace Shared.SimpleControl.Phone
 							};
                             result.Add(new DeviceSceneObj()
 							{
-								Command = 0x0002,
+								Command = (int)Command.SetScene,
 								SubnetID = tempCommonItem.SubnetID,
 								DeviceID = tempCommonItem.DeviceID,
 								DetailBytes = tempListCurtain.ToArray (),
@@ -1030,7 +1030,7 @@ namespace Shared.SimpleControl.Phone
 						case 0x56:
                             result.Add(new DeviceSceneObj()
 							{
-								Command = 0x001A,
+								Command = (int)Command.SetSeries,
 								SubnetID = tempCommonItem.SubnetID,
 								DeviceID = tempCommonItem.DeviceID,
 								DetailBytes = new byte[] {
@@ -1044,7 +1044,7 @@ namespace Shared.SimpleControl.Phone
                         case 0x58:
                             result.Add(new DeviceSceneObj()
                             {
-                                Command = 0xE01C,
+                                Command = (int)Command.SetCommonSwitch,
                                 SubnetID = tempCommonItem.SubnetID,
                                 DeviceID = tempCommonItem.DeviceID,
                                 DetailBytes = new byte[] {
@@ -1058,7 +1058,7 @@ namespace Shared.SimpleControl.Phone
                         case 0x59:
                             result.Add(new DeviceSceneObj()
                             {
-                                Command = 0x0031,
+                                Command = (int)Command.SetSingleLight,
                                 SubnetID = tempCommonItem.SubnetID,
                                 DeviceID = tempCommonItem.DeviceID,
                                 DetailBytes = new byte[] {
@@ -1072,7 +1072,7 @@ namespace Shared.SimpleControl.Phone
                         case 0x5C:
                             result.Add(new DeviceSceneObj()
                             {
-                                Command = 0xE3E0,
+                                Command = (int)Command.UpdataCurtainModelStutas,
                                 SubnetID = tempCommonItem.SubnetID,
                                 DeviceID = tempCommonItem.DeviceID,
                                 DetailBytes = new byte[] {
@@ -1086,7 +1086,7 @@ namespace Shared.SimpleControl.Phone
                         case 0x5E:
                             result.Add(new DeviceSceneObj()
                             {
-                                Command = 0xE3D4,
+                                Command = (int)Command.GPRSControl,
                                 SubnetID = tempCommonItem.SubnetID,
                                 DeviceID = tempCommonItem.DeviceID,
                                 DetailBytes = new byte[] {
@@ -1100,7 +1100,7 @@ namespace Shared.SimpleControl.Phone
                         case 0x5F:
                             result.Add(new DeviceSceneObj()
                             {
-                                Command = 0xE3D8,
+                                Command = (int)Command.InstructionPanelKey,
                                 SubnetID = tempCommonItem.SubnetID,
                                 DeviceID = tempCommonItem.DeviceID,
                                 DetailBytes = new byte[] {
@@ -1114,7 +1114,7 @@ namespace Shared.SimpleControl.Phone
                         case 0x64:
                             result.Add(new DeviceSceneObj()
                             {
-                                Command = 0x0002,
+                                Command = (int)Command.SetScene,
                                 SubnetID = tempCommonItem.SubnetID,
                                 DeviceID = tempCommonItem.DeviceID,
                                 DetailBytes = new byte[] {
@@ -1128,7 +1128,7 @@ namespace Shared.SimpleControl.Phone
                         case 0x65:
                             result.Add(new DeviceSceneObj()
                             {
-                                Command = 0x0031,
+                                Command = (int)Command.SetSingleLight,
                                 SubnetID = tempCommonItem.SubnetID,
                                 DeviceID = tempCommonItem.DeviceID,
                                 DetailBytes = new byte[] {
@@ -1142,7 +1142,7 @@ namespace Shared.SimpleControl.Phone
                         case 0x66:
                             result.Add(new DeviceSceneObj()
                             {
-                                Command = 0x011E,
+                                Command = (int)Command.ReadArm,
                                 SubnetID = tempCommonItem.SubnetID,
                                 DeviceID = tempCommonItem.DeviceID,
                                 DetailBytes = new byte[] {
@@ -1156,7 +1156,7 @@ namespace Shared.SimpleControl.Phone
                         case 0x67:
                             result.Add(new DeviceSceneObj()
                             {
-                                Command = 0x0218,
+                                Command = (int)Command.MusicControl,
                                 SubnetID = tempCommonItem.SubnetID,
                                 DeviceID = tempCommonItem.DeviceID,
                                 DetailBytes = new byte[] {
