@@ -117,23 +117,23 @@ namespace Shared.SimpleControl.Phone
                 switch (i)
                 {
                     case 0:
-                        sceneType = 2;
+                        sceneType = (int)AlarmType.DOOR_OPEN_ALARM;
                         alarmMessage = Language.StringByID(R.MyInternationalizationString.DoorUncloseAlarm);
                         break;
                     case 1:
-                        sceneType = 3;
+                        sceneType = (int)AlarmType.LOW_VOLATE_ALARM;
                         alarmMessage = Language.StringByID(R.MyInternationalizationString.LowVoltageAlarm);
                         break;
                     case 2:
-                        sceneType = 4;
+                        sceneType = (int)AlarmType.PIN_INCORRECT_ALARM;
                         alarmMessage = Language.StringByID(R.MyInternationalizationString.ErrorAlarm);
                         break;
                     case 3:
-                        sceneType = 5;
+                        sceneType = (int)AlarmType.KEY_UNLOCK_ALARM;
                         alarmMessage = Language.StringByID(R.MyInternationalizationString.KeyUnlockAlarm);
                         break;
                     case 4:
-                        sceneType = 6;
+                        sceneType = (int)AlarmType.VIBRATION_ALARM;
                         alarmMessage = Language.StringByID(R.MyInternationalizationString.TamperResistantAlarm);
                         break;
                 }
