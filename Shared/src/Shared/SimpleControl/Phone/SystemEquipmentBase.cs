@@ -673,19 +673,19 @@ namespace Shared.SimpleControl.Phone
                         }
                         else if (listDevice[i].Split('_')[1] == DeviceType.ACPanel.ToString())
                         {
-                            ACPanel acHost2 = JsonConvert.DeserializeObject<ACPanel>(CommonPage.MyEncodingUTF8.GetString(FileUtils.ReadFile(listDevice[i])));
+                            ACPanel acPanel = JsonConvert.DeserializeObject<ACPanel>(CommonPage.MyEncodingUTF8.GetString(FileUtils.ReadFile(listDevice[i])));
                             labCenterText.TextID = R.MyInternationalizationString.ACPanel;
                             LoadInterface((object sender, MouseEventArgs e) =>
                             {
                                 // Reads Equipment_ButtonPanel_<Subnet>_<Device>, the four-part
                                 // module record, not a channel record.
-                                byte[] erererer = FileUtils.ReadFile("Equipment_ButtonPanel_" + device.SubnetID.ToString() + "_" + device.DeviceID.ToString());
-                                ButtonPanel wpButtonKey = JsonConvert.DeserializeObject<ButtonPanel>(CommonPage.MyEncodingUTF8.GetString(erererer));
+                                byte[] moduleFileBytes = FileUtils.ReadFile("Equipment_ButtonPanel_" + device.SubnetID.ToString() + "_" + device.DeviceID.ToString());
+                                ButtonPanel wpButtonKey = JsonConvert.DeserializeObject<ButtonPanel>(CommonPage.MyEncodingUTF8.GetString(moduleFileBytes));
                                 SystemACPanel systemACPanel = new SystemACPanel();
                                 SystemHomePage.sysMiddleDevicePageView.AddChidren(systemACPanel);
-                                systemACPanel.ShowSystemACPanel(acHost2, wpButtonKey);
+                                systemACPanel.ShowSystemACPanel(acPanel, wpButtonKey);
                                 SystemHomePage.sysMiddleDevicePageView.PageIndex = SystemHomePage.sysMiddleDevicePageView.ChildrenCount - 1;//翻转界面
-                            }, acHost2.Name);
+                            }, acPanel.Name);
                             // The colon is added after the TextID is set. Setting the TextID again
                             // later would replace the text and drop it.
                             labCenterText.Text = labCenterText.Text + ":";
@@ -714,8 +714,8 @@ namespace Shared.SimpleControl.Phone
                               
                                 // The floor-heating panel page is also paired with the module's
                                 // four-part ButtonPanel record.
-                                byte[] rertetetetre = FileUtils.ReadFile("Equipment_ButtonPanel_" + device.SubnetID.ToString() + "_" + device.DeviceID.ToString());
-                                ButtonPanel wpButtonKey = JsonConvert.DeserializeObject<ButtonPanel>(CommonPage.MyEncodingUTF8.GetString(rertetetetre));
+                                byte[] moduleFileBytes = FileUtils.ReadFile("Equipment_ButtonPanel_" + device.SubnetID.ToString() + "_" + device.DeviceID.ToString());
+                                ButtonPanel wpButtonKey = JsonConvert.DeserializeObject<ButtonPanel>(CommonPage.MyEncodingUTF8.GetString(moduleFileBytes));
                                 SystemFloorHeatingPanel systemTerrestrialHeat = new SystemFloorHeatingPanel();
                                 SystemHomePage.sysMiddleDevicePageView.AddChidren(systemTerrestrialHeat);
                                 systemTerrestrialHeat.ShowSystemFloorHeatingPanel(terrestrialHeat, wpButtonKey);
@@ -742,15 +742,15 @@ namespace Shared.SimpleControl.Phone
                             // The state is read in the background, so the row appears at once with
                             // the cached value.
                             Task.Run(() => {
-                                byte[] bbb = Control.ControlBytesSendHasReturn(Command.ReadDryContactStatus, dcp.SubnetID, dcp.DeviceID, new byte[] { 0x01, dcp.LoopID });
-                                if (bbb != null)
+                                byte[] statusBytes = Control.ControlBytesSendHasReturn(Command.ReadDryContactStatus, dcp.SubnetID, dcp.DeviceID, new byte[] { 0x01, dcp.LoopID });
+                                if (statusBytes != null)
                                 {
 
                                     Application.RunOnMainThread(() =>
                                     {
                                         // A reply byte [2] of 0x00 maps to Status 100, shown as
                                         // ON. Any other value maps to 0, shown as OFF.
-                                        if (bbb[2] == 0x00)
+                                        if (statusBytes[2] == 0x00)
                                         {
                                             dcp.Status = 100;
                                         }
@@ -793,8 +793,8 @@ namespace Shared.SimpleControl.Phone
                             {
                                 // The file name uses the four-part module pattern
                                 // Equipment_InfraredMode_<Subnet>_<Device>.
-                                byte[] erererer = FileUtils.ReadFile("Equipment_InfraredMode_" + device.SubnetID.ToString() + "_" + device.DeviceID.ToString());
-                                InfraredMode infrared2 = JsonConvert.DeserializeObject<InfraredMode>(CommonPage.MyEncodingUTF8.GetString(erererer));
+                                byte[] moduleFileBytes = FileUtils.ReadFile("Equipment_InfraredMode_" + device.SubnetID.ToString() + "_" + device.DeviceID.ToString());
+                                InfraredMode infrared2 = JsonConvert.DeserializeObject<InfraredMode>(CommonPage.MyEncodingUTF8.GetString(moduleFileBytes));
 
                                 SystemInfrared systemInfrared = new SystemInfrared();
                                 SystemHomePage.sysMiddleDevicePageView.AddChidren(systemInfrared);
@@ -806,14 +806,14 @@ namespace Shared.SimpleControl.Phone
                         {
                             labCenterText.TextID = R.MyInternationalizationString.MusicModel;
                            
-                            MusicModel infrared = JsonConvert.DeserializeObject<MusicModel>(CommonPage.MyEncodingUTF8.GetString(FileUtils.ReadFile(listDevice[i])));
+                            MusicModel musicModel = JsonConvert.DeserializeObject<MusicModel>(CommonPage.MyEncodingUTF8.GetString(FileUtils.ReadFile(listDevice[i])));
                             LoadInterface((object sender, MouseEventArgs e) =>
                             {
                                 // This file name has no underscore between the type and the
                                 // subnet.
-                                byte[] erererer = FileUtils.ReadFile("Equipment_" + DeviceType.MusicModel.ToString() + device.SubnetID.ToString() + "_" + device.DeviceID.ToString());
-                                string sssss = CommonPage.MyEncodingUTF8.GetString(erererer);
-                            }, infrared.Name);
+                                byte[] moduleFileBytes = FileUtils.ReadFile("Equipment_" + DeviceType.MusicModel.ToString() + device.SubnetID.ToString() + "_" + device.DeviceID.ToString());
+                                string moduleJson = CommonPage.MyEncodingUTF8.GetString(moduleFileBytes);
+                            }, musicModel.Name);
                         }
                         else if (listDevice[i].Split('_')[1].Contains(DeviceType.FanModule.ToString()))
                         {
@@ -823,8 +823,8 @@ namespace Shared.SimpleControl.Phone
                             {
                                 // The record read here is not passed to the fan page. The page is
                                 // given the fanModule parsed from the list file.
-                                byte[] erererer = FileUtils.ReadFile("Equipment_" + DeviceType.FanModule.ToString() + device.SubnetID.ToString() + "_" + device.DeviceID.ToString());
-                                string sssss = CommonPage.MyEncodingUTF8.GetString(erererer);
+                                byte[] moduleFileBytes = FileUtils.ReadFile("Equipment_" + DeviceType.FanModule.ToString() + device.SubnetID.ToString() + "_" + device.DeviceID.ToString());
+                                string moduleJson = CommonPage.MyEncodingUTF8.GetString(moduleFileBytes);
                                 SystemFan systemFan = new SystemFan();
                                 SystemHomePage.sysMiddleDevicePageView.AddChidren(systemFan);
                                 systemFan.SystemFanShow(fanModule, device);
