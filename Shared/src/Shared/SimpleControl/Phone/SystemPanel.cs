@@ -35,7 +35,7 @@ namespace Shared.SimpleControl.Phone
 		private void showEquipments(bool onlyShowSelected = false)
 		{
 			inVerticalscrolView.RemoveAll();
-			int num = 0;
+			int buttonIndex = 0;
 			btn = null;
 			List<string> list = new List<string>();
 			notInLocalDeviceList = new List<string>();
@@ -107,20 +107,20 @@ namespace Shared.SimpleControl.Phone
 				// Tag records whether the button is an assigned target, so deselecting it restores
 				// the right colour.
 				btnDevice.Tag = false;
-				string[] array = item.Split('_');
+				string[] fileParts = item.Split('_');
 				// Marks a device as already assigned. The loop part of the file name has leading
 				// zeros trimmed, so "03" matches 3. Rollers and Trietex curtains match on subnet
 				// and device only, as in the Setting handler.
-				if (targetList.Find((byte[] bytes) => (common.Type != DeviceType.CurtainRoller && common.Type != DeviceType.CurtainTrietex) ? (bytes[3] + "_" + bytes[4] + "_" + bytes[5] == array[2] + "_" + array[3] + "_" + array[4].TrimStart('0')) : (bytes[3] + "_" + bytes[4] == array[2] + "_" + array[3])) != null)
+				if (targetList.Find((byte[] bytes) => (common.Type != DeviceType.CurtainRoller && common.Type != DeviceType.CurtainTrietex) ? (bytes[3] + "_" + bytes[4] + "_" + bytes[5] == fileParts[2] + "_" + fileParts[3] + "_" + fileParts[4].TrimStart('0')) : (bytes[3] + "_" + bytes[4] == fileParts[2] + "_" + fileParts[3])) != null)
 				{
 					btnDevice.BackgroundColor = SkinStyle.Current.newDeviceBG;
 					btnDevice.Tag = true;
 				}
 				btnDevice.AddTag("DeviceFilePath", item);
 				// Two-column grid: two buttons per row, rows 90 units apart, starting 13 units
-				// down. For example, the fifth button, num 4, is at row 2, left column.
-				btnDevice.Y = num / 2 * Application.GetRealHeight(90) + Application.GetRealHeight(13);
-				if (num % 2 == 0)
+				// down. For example, the fifth button, buttonIndex 4, is at row 2, left column.
+				btnDevice.Y = buttonIndex / 2 * Application.GetRealHeight(90) + Application.GetRealHeight(13);
+				if (buttonIndex % 2 == 0)
 				{
 					btnDevice.X = Application.GetRealWidth(13);
 				}
@@ -129,7 +129,7 @@ namespace Shared.SimpleControl.Phone
 					// The right column starts one button width plus 27 units from the left edge.
 					btnDevice.X = btnDevice.Width + Application.GetRealWidth(27);
 				}
-				num++;
+				buttonIndex++;
 				// Only one button is highlighted at a time. The previous one returns to the
 				// assigned or plain colour according to its Tag.
 				btnDevice.MouseUpEventHandler += delegate
@@ -168,8 +168,8 @@ namespace Shared.SimpleControl.Phone
 				};
 				btnDevice.Tag = false;
 				btnDevice.AddTag("DeviceFilePath", notInLocalDevice);
-				btnDevice.Y = num / 2 * Application.GetRealHeight(90) + Application.GetRealHeight(13);
-				if (num % 2 == 0)
+				btnDevice.Y = buttonIndex / 2 * Application.GetRealHeight(90) + Application.GetRealHeight(13);
+				if (buttonIndex % 2 == 0)
 				{
 					btnDevice.X = Application.GetRealWidth(13);
 				}
@@ -177,7 +177,7 @@ namespace Shared.SimpleControl.Phone
 				{
 					btnDevice.X = btnDevice.Width + Application.GetRealWidth(27);
 				}
-				num++;
+				buttonIndex++;
 				// Missing-target buttons use the selected state instead of recolouring, and their
 				// Tag stays false.
 				btnDevice.MouseUpEventHandler += delegate(object sender, MouseEventArgs e)
@@ -193,7 +193,7 @@ namespace Shared.SimpleControl.Phone
 			}
 			// Content height allows one spare row. For example, 5 buttons give (5/2+1) = 3 rows of
 			// 93 units.
-			inVerticalscrolView.Height = (num / 2 + 1) * Application.GetRealHeight(93);
+			inVerticalscrolView.Height = (buttonIndex / 2 + 1) * Application.GetRealHeight(93);
 		}
 
 		/// <summary>
@@ -207,14 +207,14 @@ namespace Shared.SimpleControl.Phone
 			RemoveAll();
 			currentSelectedEquipmentType = 0;
 			btn = null;
-			FrameLayout frameLayout = new FrameLayout
+			FrameLayout topFrameLayout = new FrameLayout
 			{
 				Height = Application.GetRealHeight(98),
 				Width = LayoutParams.MatchParent,
 				BackgroundColor = SkinStyle.Current.MainColor
 			};
-			AddChidren(frameLayout);
-			Button button = new Button
+			AddChidren(topFrameLayout);
+			Button btnBack = new Button
 			{
 				Height = Application.GetRealHeight(90),
 				Width = Application.GetRealWidth(85),
@@ -222,16 +222,16 @@ namespace Shared.SimpleControl.Phone
 				SelectedImagePath = "Item/BackSelected.png",
 				Gravity = Gravity.Left
 			};
-			button.MouseUpEventHandler += delegate
+			btnBack.MouseUpEventHandler += delegate
 			{
 				// Going back means stepping the parent page layout back one page.
-				PageLayout obj = Parent as PageLayout;
-				obj.PageIndex--;
+				PageLayout pageLayout = Parent as PageLayout;
+				pageLayout.PageIndex--;
 			};
-			frameLayout.AddChidren(button);
+			topFrameLayout.AddChidren(btnBack);
 			EditText textButton = new EditText
 			{
-				X = Application.GetRealWidth(30) + button.Right,
+				X = Application.GetRealWidth(30) + btnBack.Right,
 				Height = Application.GetRealHeight(41),
 				Width = Application.GetRealWidth(400),
 				Text = deviceLoop.Name,
@@ -242,21 +242,21 @@ namespace Shared.SimpleControl.Phone
 				TextColor = SkinStyle.Current.TextColor1,
 				Enable = false
 			};
-			frameLayout.AddChidren(textButton);
-			Button button2 = new Button
+			topFrameLayout.AddChidren(textButton);
+			Button btnPosition = new Button
 			{
 				Height = Application.GetRealHeight(90),
 				Width = Application.GetRealWidth(90),
 				UnSelectedImagePath = "Panel/Position.png",
 				Gravity = Gravity.Left,
-				X = frameLayout.Width - Application.GetRealWidth(180)
+				X = topFrameLayout.Width - Application.GetRealWidth(180)
 			};
 			// The locate button is shown only for non-dry-contact keys.
 			if (deviceLoop.Type != DeviceType.DryContact)
 			{
-				frameLayout.AddChidren(button2);
+				topFrameLayout.AddChidren(btnPosition);
 			}
-			button2.MouseUpEventHandler += delegate
+			btnPosition.MouseUpEventHandler += delegate
 			{
 				byte[] positionByte = Control.ControlBytesSendHasReturn(Command.ReadInstructionPanelKey, deviceLoop.SubnetID, deviceLoop.DeviceID, new byte[2] { 17, deviceLoop.LoopID });
 				Task.Run(delegate
@@ -279,8 +279,8 @@ namespace Shared.SimpleControl.Phone
 				SelectedImagePath = "Item/EditorSelected.png",
 				Gravity = Gravity.Left
 			};
-			editor.X = frameLayout.Width - editor.Width - Application.GetRealWidth(30);
-			frameLayout.AddChidren(editor);
+			editor.X = topFrameLayout.Width - editor.Width - Application.GetRealWidth(30);
+			topFrameLayout.AddChidren(editor);
 			editor.MouseUpEventHandler += delegate
 			{
 				if (editor.IsSelected)
@@ -294,8 +294,8 @@ namespace Shared.SimpleControl.Phone
 					textButton.IsSelected = (editor.IsSelected = (textButton.Enable = false));
 					Task.Run(delegate
 					{
-						byte[] array = Control.ControlBytesSendHasReturn(Command.ReadDeviceLoopInfo, deviceLoop.SubnetID, deviceLoop.DeviceID, new byte[3] { deviceLoop.BigClass, deviceLoop.MinClass, deviceLoop.LoopID });
-						if (array == null)
+						byte[] loopInfo = Control.ControlBytesSendHasReturn(Command.ReadDeviceLoopInfo, deviceLoop.SubnetID, deviceLoop.DeviceID, new byte[3] { deviceLoop.BigClass, deviceLoop.MinClass, deviceLoop.LoopID });
+						if (loopInfo == null)
 						{
 							Application.RunOnMainThread(delegate
 							{
@@ -308,10 +308,10 @@ namespace Shared.SimpleControl.Phone
 							// The name field is 20 bytes: longer names are cut and shorter ones
 							// are zero-padded. It is written over bytes 3..22 of the loop info
 							// just read back, so other fields are sent unchanged.
-							byte[] array2 = new byte[20];
-							Array.Copy(remakeBytes, 0, array2, 0, (remakeBytes.Length < 20) ? remakeBytes.Length : 20);
-							Array.Copy(array2, 0, array, 3, 20 < array2.Length ? 20 : array2.Length);
-							if (Control.ControlBytesSendHasReturn(Command.SetDeviceLoopInfo, deviceLoop.SubnetID, deviceLoop.DeviceID, array) != null)
+							byte[] nameBytes = new byte[20];
+							Array.Copy(remakeBytes, 0, nameBytes, 0, (remakeBytes.Length < 20) ? remakeBytes.Length : 20);
+							Array.Copy(nameBytes, 0, loopInfo, 3, 20 < nameBytes.Length ? 20 : nameBytes.Length);
+							if (Control.ControlBytesSendHasReturn(Command.SetDeviceLoopInfo, deviceLoop.SubnetID, deviceLoop.DeviceID, loopInfo) != null)
 							{
 								Application.RunOnMainThread(delegate
 								{
@@ -363,28 +363,28 @@ namespace Shared.SimpleControl.Phone
 					Application.RunOnMainThread(delegate
 					{
 						MainPage.Loading.Hide();
-						FrameLayout frameLayout2 = new FrameLayout
+						FrameLayout bodyFrameLayout = new FrameLayout
 						{
 							Height = Application.GetRealHeight(748)
 						};
-						deviceListView.AddChidren(frameLayout2);
-						int num3 = 0;
-						int realHeight = Application.GetRealHeight(70);
-						int realWidth = Application.GetRealWidth(173);
-						int realHeight2 = Application.GetRealHeight(43);
-						int realWidth2 = Application.GetRealWidth(50);
-						Button label = new Button
+						deviceListView.AddChidren(bodyFrameLayout);
+						int row = 0;
+						int rowHeight = Application.GetRealHeight(70);
+						int labelWidth = Application.GetRealWidth(173);
+						int labelHeight = Application.GetRealHeight(43);
+						int leftMargin = Application.GetRealWidth(50);
+						Button lblMode = new Button
 						{
-							Width = realWidth,
-							Height = realHeight2,
-							X = realWidth2,
-							Y = realHeight * num3++ + 10,
+							Width = labelWidth,
+							Height = labelHeight,
+							X = leftMargin,
+							Y = rowHeight * row++ + 10,
 							TextID = R.MyInternationalizationString.Mode,
 							TextAlignment = TextAlignment.Left,
 							TextColor = SkinStyle.Current.TextColor1
 						};
-						frameLayout2.AddChidren(label);
-						string[] source = new string[8]
+						bodyFrameLayout.AddChidren(lblMode);
+						string[] modeNames = new string[8]
 						{
 							Language.StringByID(R.MyInternationalizationString.InvalidMode),
 							Language.StringByID(R.MyInternationalizationString.SingleSwitch),
@@ -400,7 +400,7 @@ namespace Shared.SimpleControl.Phone
 						// per key type.
 						if (deviceLoop.Type == DeviceType.DryContact)
 						{
-							source = new string[8]
+							modeNames = new string[8]
 							{
 								Language.StringByID(R.MyInternationalizationString.MechanicalSwitch),
 								Language.StringByID(R.MyInternationalizationString.SingleOpen),
@@ -412,31 +412,31 @@ namespace Shared.SimpleControl.Phone
 								Language.StringByID(R.MyInternationalizationString.MultiFunction)
 							};
 						}
-						Spinner spinner = new Spinner
+						Spinner modeSpinner = new Spinner
 						{
-							X = label.X + label.Width,
-							Y = label.Y,
-							Width = Application.GetRealWidth(540) - label.Width,
+							X = lblMode.X + lblMode.Width,
+							Y = lblMode.Y,
+							Width = Application.GetRealWidth(540) - lblMode.Width,
 							Height = Application.GetRealHeight(65),
 							TextColor = SkinStyle.Current.TextColor1,
-							AdapterStr = source
+							AdapterStr = modeNames
 						};
-						spinner.SelectedItemChanged += delegate(View sender, int e)
+						modeSpinner.SelectedItemChanged += delegate(View sender, int e)
 						{
 							MainPage.Loading.Start("Loading..");
 							Task.Run(delegate
 							{
 								try
 								{
-									byte[] array3 = Control.ControlBytesSendHasReturn(Command.ReadDeviceLoopInfo, deviceLoop.SubnetID, deviceLoop.DeviceID, new byte[3] { deviceLoop.BigClass, deviceLoop.MinClass, deviceLoop.LoopID });
-									if (array3 != null)
+									byte[] loopInfo = Control.ControlBytesSendHasReturn(Command.ReadDeviceLoopInfo, deviceLoop.SubnetID, deviceLoop.DeviceID, new byte[3] { deviceLoop.BigClass, deviceLoop.MinClass, deviceLoop.LoopID });
+									if (loopInfo != null)
 									{
 										// The mode is byte 23 of the loop info. It is changed in
 										// the read-back copy so the other fields are written back
 										// unchanged.
-										array3[23] = Convert.ToByte(e);
+										loopInfo[23] = Convert.ToByte(e);
 										deviceLoop.Mode = Convert.ToByte(e);
-										Control.ControlBytesSendHasReturn(Command.SetDeviceLoopInfo, deviceLoop.SubnetID, deviceLoop.DeviceID, array3);
+										Control.ControlBytesSendHasReturn(Command.SetDeviceLoopInfo, deviceLoop.SubnetID, deviceLoop.DeviceID, loopInfo);
 										FileUtils.SaveEquipmentMessage(deviceLoop, deviceLoop.LoopID.ToString() ?? "");
 										Application.RunOnMainThread(delegate
 										{
@@ -467,22 +467,22 @@ namespace Shared.SimpleControl.Phone
 								}
 							});
 						};
-						frameLayout2.AddChidren(spinner);
-						spinner.CurrentRow = deviceLoop.Mode;
+						bodyFrameLayout.AddChidren(modeSpinner);
+						modeSpinner.CurrentRow = deviceLoop.Mode;
 						// The second target set exists only for a dry contact in mode 0. The
 						// toggle switches between slots 1.. and 101..
 						if (deviceLoop.Type == DeviceType.DryContact && deviceLoop.Mode == 0)
 						{
 							btnMechanicalSwitch = new Button
 							{
-								X = spinner.Right - Application.GetRealWidth(85),
-								Y = label.Y,
+								X = modeSpinner.Right - Application.GetRealWidth(85),
+								Y = lblMode.Y,
 								Width = Application.GetRealWidth(85),
 								Height = Application.GetRealHeight(65),
 								TextID = R.MyInternationalizationString.ON,
 								TextColor = SkinStyle.Current.TextColor1
 							};
-							frameLayout2.AddChidren(btnMechanicalSwitch);
+							bodyFrameLayout.AddChidren(btnMechanicalSwitch);
 							btnMechanicalSwitch.MouseUpEventHandler += delegate(object sender, MouseEventArgs e)
 							{
 								MainPage.Loading.Start("Loading..");
@@ -528,56 +528,56 @@ namespace Shared.SimpleControl.Phone
 								});
 							};
 						}
-						Button label2 = new Button
+						Button lblDeviceType = new Button
 						{
-							Width = realWidth,
-							Height = realHeight2,
-							X = realWidth2,
-							Y = realHeight * num3++ + 10,
+							Width = labelWidth,
+							Height = labelHeight,
+							X = leftMargin,
+							Y = rowHeight * row++ + 10,
 							TextID = R.MyInternationalizationString.DeviceTyep,
 							TextAlignment = TextAlignment.Left,
 							TextColor = SkinStyle.Current.TextColor1
 						};
-						deviceListView.AddChidren(label2);
-						string[] source2 = new string[4]
+						deviceListView.AddChidren(lblDeviceType);
+						string[] typeNames = new string[4]
 						{
 							Language.StringByID(R.MyInternationalizationString.All),
 							Language.StringByID(R.MyInternationalizationString.Lights),
 							Language.StringByID(R.MyInternationalizationString.Curtain),
 							Language.StringByID(R.MyInternationalizationString.LogicModule)
 						};
-						Spinner spinner2 = new Spinner
+						Spinner typeSpinner = new Spinner
 						{
-							X = label2.X + label2.Width,
-							Y = label2.Y,
-							Width = Application.GetRealWidth(540) - label2.Width,
+							X = lblDeviceType.X + lblDeviceType.Width,
+							Y = lblDeviceType.Y,
+							Width = Application.GetRealWidth(540) - lblDeviceType.Width,
 							Height = Application.GetRealHeight(65),
 							TextColor = SkinStyle.Current.TextColor1
 						};
-						spinner2.AdapterStr = source2;
-						frameLayout2.AddChidren(spinner2);
+						typeSpinner.AdapterStr = typeNames;
+						bodyFrameLayout.AddChidren(typeSpinner);
 						VerticalScrolViewLayout verticalScrolViewLayout = new VerticalScrolViewLayout
 						{
 							Height = Application.GetRealHeight(480),
 							Width = Application.GetRealWidth(540),
 							BackgroundColor = SkinStyle.Current.SysPanleDevicesBox,
-							X = realWidth2,
-							Y = realHeight * num3++ + 10
+							X = leftMargin,
+							Y = rowHeight * row++ + 10
 						};
-						frameLayout2.AddChidren(verticalScrolViewLayout);
+						bodyFrameLayout.AddChidren(verticalScrolViewLayout);
 						inVerticalscrolView = new FrameLayout();
 						verticalScrolViewLayout.AddChidren(inVerticalscrolView);
 						showEquipments();
-						spinner2.SelectedItemChanged += delegate(View sender, int e)
+						typeSpinner.SelectedItemChanged += delegate(View sender, int e)
 						{
 							currentSelectedEquipmentType = e;
 							showEquipments();
 						};
 						Button btnShowEquipments = new Button
 						{
-							Width = realWidth + Application.GetRealWidth(40),
+							Width = labelWidth + Application.GetRealWidth(40),
 							Height = Application.GetRealHeight(50),
-							X = realWidth2,
+							X = leftMargin,
 							Y = verticalScrolViewLayout.Bottom + Application.GetRealHeight(30),
 							TextID = R.MyInternationalizationString.AlreadyConfigured,
 							TextColor = SkinStyle.Current.TextColor1,
@@ -588,12 +588,12 @@ namespace Shared.SimpleControl.Phone
 							BorderColor = SkinStyle.Current.Transparent,
 							TextAlignment = TextAlignment.Center
 						};
-						frameLayout2.AddChidren(btnShowEquipments);
-						Button button5 = new Button
+						bodyFrameLayout.AddChidren(btnShowEquipments);
+						Button btnSetting = new Button
 						{
-							Width = realWidth - Application.GetRealWidth(20),
+							Width = labelWidth - Application.GetRealWidth(20),
 							Height = Application.GetRealHeight(50),
-							X = realWidth2 + btnShowEquipments.Width + Application.GetRealWidth(10),
+							X = leftMargin + btnShowEquipments.Width + Application.GetRealWidth(10),
 							Y = btnShowEquipments.Y,
 							BackgroundColor = SkinStyle.Current.ButtonColor,
 							TextColor = SkinStyle.Current.TextColor1,
@@ -604,8 +604,8 @@ namespace Shared.SimpleControl.Phone
 							TextID = R.MyInternationalizationString.Setting,
 							TextAlignment = TextAlignment.Center
 						};
-						deviceListView.AddChidren(button5);
-						button5.MouseUpEventHandler += delegate
+						deviceListView.AddChidren(btnSetting);
+						btnSetting.MouseUpEventHandler += delegate
 						{
 							if (btn == null)
 							{
@@ -639,31 +639,31 @@ namespace Shared.SimpleControl.Phone
 												// its "subnet_device_loop" label, which is also its
 												// button tag. The lookup therefore compares against
 												// that text.
-												byte[] array3 = targetList.Find((byte[] obj) => obj[3] + "_" + obj[4] + "_" + obj[5] == btnTagDeviceFilePath);
-												if (array3 != null)
+												byte[] removedTarget = targetList.Find((byte[] obj) => obj[3] + "_" + obj[4] + "_" + obj[5] == btnTagDeviceFilePath);
+												if (removedTarget != null)
 												{
-													array3[2] = 0;
-													Control.ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, deviceLoop.SubnetID, deviceLoop.DeviceID, array3);
-													targetList.Remove(array3);
+													removedTarget[2] = 0;
+													Control.ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, deviceLoop.SubnetID, deviceLoop.DeviceID, removedTarget);
+													targetList.Remove(removedTarget);
 													// After a removal the remaining slots are rewritten
 													// to stay contiguous. They run from 101 when the
 													// removed slot was above 100, and from 1 otherwise.
 													// For example, removing slot 2 of 3 moves slot 3 to
 													// slot 2.
-													for (int n2 = 0; n2 < targetList.Count; n2++)
+													for (int slotIndex = 0; slotIndex < targetList.Count; slotIndex++)
 													{
-														byte[] array4 = targetList[n2];
-														if (array3[1] > 100)
+														byte[] movedTarget = targetList[slotIndex];
+														if (removedTarget[1] > 100)
 														{
-															array4[1] = (byte)(n2 + 101);
+															movedTarget[1] = (byte)(slotIndex + 101);
 														}
 														else
 														{
-															array4[1] = (byte)(n2 + 1);
+															movedTarget[1] = (byte)(slotIndex + 1);
 														}
-														Control.ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, deviceLoop.SubnetID, deviceLoop.DeviceID, array4);
+														Control.ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, deviceLoop.SubnetID, deviceLoop.DeviceID, movedTarget);
 													}
-													targetList.Remove(array3);
+													targetList.Remove(removedTarget);
 												}
 											});
 										}
@@ -685,8 +685,8 @@ namespace Shared.SimpleControl.Phone
 									// Curtain rollers and Trietex curtains match on subnet and
 									// device only. Their byte 5 is reused as a state/progress
 									// flag, so it cannot identify the loop.
-									byte[] array2 = ((common.Type != DeviceType.CurtainRoller && common.Type != DeviceType.CurtainTrietex) ? targetList.Find((byte[] obj) => obj[3] + "_" + obj[4] + "_" + obj[5] == common.SubnetID + "_" + common.DeviceID + "_" + common.LoopID) : targetList.Find((byte[] obj) => obj[3] + "_" + obj[4] == common.SubnetID + "_" + common.DeviceID));
-									if (array2 == null)
+									byte[] existingTarget = ((common.Type != DeviceType.CurtainRoller && common.Type != DeviceType.CurtainTrietex) ? targetList.Find((byte[] obj) => obj[3] + "_" + obj[4] + "_" + obj[5] == common.SubnetID + "_" + common.DeviceID + "_" + common.LoopID) : targetList.Find((byte[] obj) => obj[3] + "_" + obj[4] == common.SubnetID + "_" + common.DeviceID));
+									if (existingTarget == null)
 									{
 										if (deviceLoop.Type != DeviceType.DryContact)
 										{
@@ -747,11 +747,11 @@ namespace Shared.SimpleControl.Phone
 										// For an existing target, the dialog edits the very array
 										// stored in targetList. Changes made in the dialog alter
 										// the list entry before Save is pressed.
-										sendBytes = array2;
+										sendBytes = existingTarget;
 									}
 									string equipmentType = common.Type.ToString();
 									Dialog dialog = new Dialog();
-									FrameLayout frameLayout3 = new FrameLayout
+									FrameLayout dialogBody = new FrameLayout
 									{
 										BackgroundColor = SkinStyle.Current.DialogColor,
 										Width = Application.GetRealWidth(480),
@@ -761,8 +761,8 @@ namespace Shared.SimpleControl.Phone
 										BorderWidth = 0u,
 										BorderColor = SkinStyle.Current.Transparent
 									};
-									dialog.AddChidren(frameLayout3);
-									Button label3 = new Button
+									dialog.AddChidren(dialogBody);
+									Button lblDialogTitle = new Button
 									{
 										Height = Application.GetRealHeight(80),
 										TextAlignment = TextAlignment.Center,
@@ -770,39 +770,39 @@ namespace Shared.SimpleControl.Phone
 										BackgroundColor = SkinStyle.Current.DialogTitle,
 										TextColor = SkinStyle.Current.TextColor1
 									};
-									frameLayout3.AddChidren(label3);
-									FrameLayout frameLayout4 = new FrameLayout
+									dialogBody.AddChidren(lblDialogTitle);
+									FrameLayout dialogBottomBar = new FrameLayout
 									{
-										Y = frameLayout3.Height - Application.GetRealHeight(87),
+										Y = dialogBody.Height - Application.GetRealHeight(87),
 										BackgroundColor = SkinStyle.Current.DialogTitle
 									};
-									frameLayout3.AddChidren(frameLayout4);
-									Button button6 = new Button
+									dialogBody.AddChidren(dialogBottomBar);
+									Button btnCancel = new Button
 									{
 										UnSelectedImagePath = "Item/PositioningDialogBack.png",
 										Width = Application.GetRealWidth(123),
 										Height = Application.GetRealHeight(87),
 										BackgroundColor = SkinStyle.Current.ButtonColor
 									};
-									frameLayout4.AddChidren(button6);
-									button6.MouseUpEventHandler += delegate
+									dialogBottomBar.AddChidren(btnCancel);
+									btnCancel.MouseUpEventHandler += delegate
 									{
 										dialog.Close();
 									};
-									Button button7 = new Button
+									Button btnDivider = new Button
 									{
 										Width = 1,
 										Height = Application.GetRealHeight(87),
 										BackgroundColor = SkinStyle.Current.White20Transparent,
-										X = button6.Right
+										X = btnCancel.Right
 									};
-									frameLayout4.AddChidren(button7);
-									Button button8 = new Button
+									dialogBottomBar.AddChidren(btnDivider);
+									Button btnSave = new Button
 									{
-										Width = frameLayout4.Width - Application.GetRealWidth(124),
+										Width = dialogBottomBar.Width - Application.GetRealWidth(124),
 										Height = Application.GetRealHeight(85),
-										X = button6.Right + 1,
-										Y = button6.Y,
+										X = btnCancel.Right + 1,
+										Y = btnCancel.Y,
 										TextID = R.MyInternationalizationString.SAVE,
 										UnSelectedImagePath = "Item/DialogSave2.png",
 										SelectedImagePath = "Item/DialogSave2.png",
@@ -810,29 +810,29 @@ namespace Shared.SimpleControl.Phone
 										BackgroundColor = SkinStyle.Current.ButtonColor,
 										TextAlignment = TextAlignment.Center
 									};
-									frameLayout4.AddChidren(button8);
-									label3.Text = common.Name;
+									dialogBottomBar.AddChidren(btnSave);
+									lblDialogTitle.Text = common.Name;
 									if (equipmentType == DeviceType.LightDimming.ToString() || equipmentType == DeviceType.LightSwitch.ToString() || equipmentType == DeviceType.LightSwitchSocket.ToString())
 									{
 										if (equipmentType == DeviceType.LightSwitch.ToString() || equipmentType == DeviceType.LightSwitchSocket.ToString())
 										{
-											Button label4 = new Button
+											Button lblDelayTime = new Button
 											{
 												X = Application.GetRealWidth(20),
-												Y = label3.Bottom + Application.GetRealHeight(60),
+												Y = lblDialogTitle.Bottom + Application.GetRealHeight(60),
 												Width = Application.GetRealWidth(200),
 												Height = Application.GetRealHeight(60),
 												TextID = R.MyInternationalizationString.DelayTime,
 												TextAlignment = TextAlignment.Left,
 												TextColor = SkinStyle.Current.TextColor
 											};
-											frameLayout3.AddChidren(label4);
+											dialogBody.AddChidren(lblDelayTime);
 											EditText etDelayTime = new EditText
 											{
-												X = label4.Right + Application.GetRealWidth(10),
-												Y = label4.Y,
-												Width = label4.Width,
-												Height = label4.Height,
+												X = lblDelayTime.Right + Application.GetRealWidth(10),
+												Y = lblDelayTime.Y,
+												Width = lblDelayTime.Width,
+												Height = lblDelayTime.Height,
 												TextAlignment = TextAlignment.Left,
 												Text = " " + (sendBytes[7] * 256 + sendBytes[8]),
 												TextColor = SkinStyle.Current.TextColor,
@@ -840,7 +840,7 @@ namespace Shared.SimpleControl.Phone
 												BorderColor = SkinStyle.Current.ButtonColor,
 												BorderWidth = 1u
 											};
-											frameLayout3.AddChidren(etDelayTime);
+											dialogBody.AddChidren(etDelayTime);
 											Button btnTest = new Button
 											{
 												X = etDelayTime.X,
@@ -854,7 +854,7 @@ namespace Shared.SimpleControl.Phone
 												BorderColor = SkinStyle.Current.Transparent,
 												TextID = R.MyInternationalizationString.ON
 											};
-											frameLayout3.AddChidren(btnTest);
+											dialogBody.AddChidren(btnTest);
 											// A stored value of 100 is shown as on. Any other
 											// value is shown as off.
 											if (sendBytes[6] == 100)
@@ -889,16 +889,16 @@ namespace Shared.SimpleControl.Phone
 													sendBytes[8]
 												});
 											};
-											button8.MouseUpEventHandler += delegate
+											btnSave.MouseUpEventHandler += delegate
 											{
 												// Kind 89 marks a light target. It is set before
 												// validation, on the shared array.
 												sendBytes[2] = 89;
-												if (int.TryParse(etDelayTime.Text.Trim().ToString(), out var result5))
+												if (int.TryParse(etDelayTime.Text.Trim().ToString(), out var delayTime))
 												{
 													// Delay must be 0..3600. The upper bound still fits
 													// the two delay bytes.
-													if (result5 > 3600 || result5 < 0)
+													if (delayTime > 3600 || delayTime < 0)
 													{
 														new Alert(Language.StringByID(R.MyInternationalizationString.Tip), Language.StringByID(R.MyInternationalizationString.PleaseEnterTheNumberTwo), Language.StringByID(R.MyInternationalizationString.Close)).Show();
 														return;
@@ -935,23 +935,23 @@ namespace Shared.SimpleControl.Phone
 										}
 										else if (equipmentType == DeviceType.LightDimming.ToString())
 										{
-											Button label5 = new Button
+											Button lblDelayTime = new Button
 											{
 												X = Application.GetRealWidth(10),
-												Y = label3.Bottom + Application.GetRealHeight(20),
+												Y = lblDialogTitle.Bottom + Application.GetRealHeight(20),
 												Width = Application.GetRealWidth(200),
 												Height = Application.GetRealHeight(60),
 												TextID = R.MyInternationalizationString.DelayTime,
 												TextAlignment = TextAlignment.Left,
 												TextColor = SkinStyle.Current.TextColor
 											};
-											frameLayout3.AddChidren(label5);
+											dialogBody.AddChidren(lblDelayTime);
 											EditText etDelayTime = new EditText
 											{
-												X = label5.Right + Application.GetRealWidth(10),
-												Y = label3.Bottom + Application.GetRealHeight(20),
-												Width = label5.Width,
-												Height = label5.Height,
+												X = lblDelayTime.Right + Application.GetRealWidth(10),
+												Y = lblDialogTitle.Bottom + Application.GetRealHeight(20),
+												Width = lblDelayTime.Width,
+												Height = lblDelayTime.Height,
 												TextAlignment = TextAlignment.Left,
 												Text = " " + (sendBytes[7] * 256 + sendBytes[8]),
 												TextColor = SkinStyle.Current.TextColor,
@@ -959,7 +959,7 @@ namespace Shared.SimpleControl.Phone
 												BorderWidth = 1u,
 												BorderColor = SkinStyle.Current.ButtonColor
 											};
-											frameLayout3.AddChidren(etDelayTime);
+											dialogBody.AddChidren(etDelayTime);
 											bool showSeekBar = true;
 											// Lights listed as non-dimmable by subnet_device_loop
 											// get no brightness slider. They keep only the delay
@@ -973,11 +973,11 @@ namespace Shared.SimpleControl.Phone
 												Width = Application.GetRealWidth(390),
 												Height = Application.GetRealHeight(80),
 												X = Application.GetRealWidth(15),
-												Y = label5.Bottom + Application.GetRealHeight(30)
+												Y = lblDelayTime.Bottom + Application.GetRealHeight(30)
 											};
 											if (showSeekBar)
 											{
-												frameLayout3.AddChidren(seekBarLayout);
+												dialogBody.AddChidren(seekBarLayout);
 											}
 											HorizontalSeekBar horizontalSeekBar = new HorizontalSeekBar
 											{
@@ -998,14 +998,14 @@ namespace Shared.SimpleControl.Phone
 											};
 											if (showSeekBar)
 											{
-												frameLayout3.AddChidren(btnMaxBrightness);
+												dialogBody.AddChidren(btnMaxBrightness);
 											}
-											horizontalSeekBar.ProgressChanged += delegate(View s, int ee)
+											horizontalSeekBar.ProgressChanged += delegate(View sender, int progress)
 											{
 												// Each slider move sends the new brightness
 												// immediately with zero delay, so the installer sees
 												// the level live.
-												sendBytes[6] = (byte)ee;
+												sendBytes[6] = (byte)progress;
 												btnMaxBrightness.Text = sendBytes[6] + "%";
 												Control.ControlBytesSend(Command.SetSingleLight, sendBytes[3], sendBytes[4], new byte[4]
 												{
@@ -1017,7 +1017,7 @@ namespace Shared.SimpleControl.Phone
 											};
 											Button btnTest = new Button
 											{
-												X = label3.X,
+												X = lblDialogTitle.X,
 												Y = seekBarLayout.Bottom + Application.GetRealHeight(30),
 												Width = Application.GetRealWidth(200),
 												Height = Application.GetRealHeight(60),
@@ -1029,7 +1029,7 @@ namespace Shared.SimpleControl.Phone
 												TextID = R.MyInternationalizationString.ON,
 												Gravity = Gravity.CenterHorizontal
 											};
-											frameLayout3.AddChidren(btnTest);
+											dialogBody.AddChidren(btnTest);
 											btnTest.MouseUpEventHandler += delegate
 											{
 												btnTest.IsSelected = !btnTest.IsSelected;
@@ -1066,12 +1066,12 @@ namespace Shared.SimpleControl.Phone
 											{
 												btnTest.IsSelected = true;
 											}
-											button8.MouseUpEventHandler += delegate
+											btnSave.MouseUpEventHandler += delegate
 											{
 												sendBytes[2] = 89;
-												if (int.TryParse(etDelayTime.Text.Trim().ToString(), out var result6))
+												if (int.TryParse(etDelayTime.Text.Trim().ToString(), out var delayTime))
 												{
-													if (result6 > 3600 || result6 < 0)
+													if (delayTime > 3600 || delayTime < 0)
 													{
 														new Alert(Language.StringByID(R.MyInternationalizationString.Tip), Language.StringByID(R.MyInternationalizationString.PleaseEnterTheNumberTwo), Language.StringByID(R.MyInternationalizationString.Close)).Show();
 														return;
@@ -1103,7 +1103,7 @@ namespace Shared.SimpleControl.Phone
 									}
 									else if (equipmentType == DeviceType.CurtainModel.ToString() || equipmentType == DeviceType.CurtainTrietex.ToString() || equipmentType == DeviceType.CurtainRoller.ToString())
 									{
-										frameLayout3.BackgroundColor = SkinStyle.Current.SubtitleView;
+										dialogBody.BackgroundColor = SkinStyle.Current.SubtitleView;
 										if (equipmentType == DeviceType.CurtainModel.ToString())
 										{
 											Button btnOpenCurtain = new Button
@@ -1112,10 +1112,10 @@ namespace Shared.SimpleControl.Phone
 												Height = Application.GetRealHeight(125),
 												UnSelectedImagePath = "Curtain/CurtainOpen.png",
 												SelectedImagePath = "Curtain/CurtainOpenSelected.png",
-												X = label3.X,
+												X = lblDialogTitle.X,
 												Y = Application.GetRealHeight(255)
 											};
-											frameLayout3.AddChidren(btnOpenCurtain);
+											dialogBody.AddChidren(btnOpenCurtain);
 											Button btnOpenText = new Button
 											{
 												Width = Application.GetRealWidth(124),
@@ -1125,7 +1125,7 @@ namespace Shared.SimpleControl.Phone
 												TextID = R.MyInternationalizationString.Open,
 												TextColor = SkinStyle.Current.TextColor1
 											};
-											frameLayout3.AddChidren(btnOpenText);
+											dialogBody.AddChidren(btnOpenText);
 											Button btnStopCurtain = new Button
 											{
 												Width = Application.GetRealWidth(124),
@@ -1135,8 +1135,8 @@ namespace Shared.SimpleControl.Phone
 												SelectedImagePath = "Curtain/CurtainTimeOutSelected.png",
 												UnSelectedImagePath = "Curtain/CurtainTimeOut.png"
 											};
-											frameLayout3.AddChidren(btnStopCurtain);
-											Button button9 = new Button
+											dialogBody.AddChidren(btnStopCurtain);
+											Button btnStopText = new Button
 											{
 												Width = Application.GetRealWidth(124),
 												Height = Application.GetRealHeight(30),
@@ -1145,7 +1145,7 @@ namespace Shared.SimpleControl.Phone
 												TextID = R.MyInternationalizationString.Stop,
 												TextColor = SkinStyle.Current.TextColor1
 											};
-											frameLayout3.AddChidren(button9);
+											dialogBody.AddChidren(btnStopText);
 											Button btnCloseCurtain = new Button
 											{
 												Width = Application.GetRealWidth(124),
@@ -1196,9 +1196,9 @@ namespace Shared.SimpleControl.Phone
 												btnStopCurtain.IsSelected = true;
 												sendBytes[6] = 0;
 											};
-											frameLayout3.AddChidren(btnCloseCurtain);
+											dialogBody.AddChidren(btnCloseCurtain);
 											btnStopCurtain.IsSelected = true;
-											Button button10 = new Button
+											Button btnCloseText = new Button
 											{
 												Width = Application.GetRealWidth(94),
 												Height = Application.GetRealHeight(30),
@@ -1207,8 +1207,8 @@ namespace Shared.SimpleControl.Phone
 												TextID = R.MyInternationalizationString.Close,
 												TextColor = SkinStyle.Current.TextColor1
 											};
-											frameLayout3.AddChidren(button10);
-											button8.MouseUpEventHandler += delegate
+											dialogBody.AddChidren(btnCloseText);
+											btnSave.MouseUpEventHandler += delegate
 											{
 												if (hasNotInLocalDevice)
 												{
@@ -1237,13 +1237,13 @@ namespace Shared.SimpleControl.Phone
 												Y = Application.GetRealHeight(75),
 												ScrollEnabled = false
 											};
-											frameLayout3.AddChidren(hSVOption);
+											dialogBody.AddChidren(hSVOption);
 											FrameLayout middleLayout = new FrameLayout
 											{
 												Height = Application.GetRealHeight(292),
 												Y = hSVOption.Bottom
 											};
-											frameLayout3.AddChidren(middleLayout);
+											dialogBody.AddChidren(middleLayout);
 											Button curtainState = new Button
 											{
 												Width = Application.GetRealWidth(240),
@@ -1266,7 +1266,7 @@ namespace Shared.SimpleControl.Phone
 												TextAlignment = TextAlignment.Center
 											};
 											hSVOption.AddChidren(curtainProgress);
-											EventHandler<MouseEventArgs> value3 = delegate
+											EventHandler<MouseEventArgs> showStateTab = delegate
 											{
 												middleLayout.RemoveAll();
 												curtainState.IsSelected = true;
@@ -1377,8 +1377,8 @@ namespace Shared.SimpleControl.Phone
 													UpdataStatus(sendBytes);
 												};
 											};
-											curtainState.MouseUpEventHandler += value3;
-											EventHandler<MouseEventArgs> value4 = delegate
+											curtainState.MouseUpEventHandler += showStateTab;
+											EventHandler<MouseEventArgs> showProgressTab = delegate
 											{
 												middleLayout.RemoveAll();
 												curtainProgress.IsSelected = true;
@@ -1444,29 +1444,29 @@ namespace Shared.SimpleControl.Phone
 													TextColor = SkinStyle.Current.TextColor1
 												};
 												middleLayout.AddChidren(btnMaxProgress);
-												curtainhorizontalSeekBar.ProgressChanged += delegate(View s, int ee)
+												curtainhorizontalSeekBar.ProgressChanged += delegate(View sender, int progress)
 												{
 													// Moving the slider switches the record to
 													// percentage form: byte 5 becomes 17 and byte 6
 													// takes the position.
 													sendBytes[5] = 17;
-													sendBytes[6] = (byte)ee;
+													sendBytes[6] = (byte)progress;
 													curtainhorizontalSeekBar.Progress = sendBytes[6];
 													curtainbtnCurrentStatus.Text = Language.StringByID(R.MyInternationalizationString.CurrentStatusProgress) + ":" + sendBytes[6] + "%";
 												};
 											};
-											curtainProgress.MouseUpEventHandler += value4;
+											curtainProgress.MouseUpEventHandler += showProgressTab;
 											// The tab opened first follows the stored form of the
 											// record: state when byte 5 is 1, progress otherwise.
 											if (sendBytes[5] == 1)
 											{
-												value3(curtainState, null);
+												showStateTab(curtainState, null);
 											}
 											else
 											{
-												value4(curtainProgress, null);
+												showProgressTab(curtainProgress, null);
 											}
-											button8.MouseUpEventHandler += delegate
+											btnSave.MouseUpEventHandler += delegate
 											{
 												if (hasNotInLocalDevice)
 												{
@@ -1498,7 +1498,7 @@ namespace Shared.SimpleControl.Phone
 											BackgroundColor = SkinStyle.Current.ButtonColor,
 											TextColor = SkinStyle.Current.TextColor1
 										};
-										frameLayout3.AddChidren(btnTest);
+										dialogBody.AddChidren(btnTest);
 										btnTest.MouseUpEventHandler += delegate
 										{
 											btnTest.IsSelected = false;
@@ -1512,7 +1512,7 @@ namespace Shared.SimpleControl.Phone
 											btnTest.IsSelected = true;
 											Control.ControlBytesSendHasReturn(Command.SetScene, device.SubnetID, device.DeviceID, new byte[2] { device.AreaID, device.AreaSceneID });
 										};
-										button8.MouseUpEventHandler += delegate
+										btnSave.MouseUpEventHandler += delegate
 										{
 											if (hasNotInLocalDevice)
 											{
@@ -1539,9 +1539,9 @@ namespace Shared.SimpleControl.Phone
 						};
 						Button btnDelete = new Button
 						{
-							Width = realWidth - Application.GetRealWidth(20),
+							Width = labelWidth - Application.GetRealWidth(20),
 							Height = Application.GetRealHeight(50),
-							X = button5.X + button5.Width + Application.GetRealWidth(10),
+							X = btnSetting.X + btnSetting.Width + Application.GetRealWidth(10),
 							Y = btnShowEquipments.Y,
 							TextColor = SkinStyle.Current.TextColor1,
 							BackgroundColor = SkinStyle.Current.ButtonColor,
@@ -1607,30 +1607,30 @@ namespace Shared.SimpleControl.Phone
 							{
 								try
 								{
-									byte[] array3 = (common != null && (common.Type == DeviceType.CurtainRoller || common.Type == DeviceType.CurtainTrietex)) ? targetList.Find((byte[] obj) => obj[3] + "_" + obj[4] == common.SubnetID + "_" + common.DeviceID) : targetList.Find((byte[] obj) => obj[3] + "_" + obj[4] + "_" + obj[5] == btnTagDeviceFilePath);
-									if (array3 == null)
+									byte[] removedTarget = (common != null && (common.Type == DeviceType.CurtainRoller || common.Type == DeviceType.CurtainTrietex)) ? targetList.Find((byte[] obj) => obj[3] + "_" + obj[4] == common.SubnetID + "_" + common.DeviceID) : targetList.Find((byte[] obj) => obj[3] + "_" + obj[4] + "_" + obj[5] == btnTagDeviceFilePath);
+									if (removedTarget == null)
 									{
 										return;
 									}
 									// Kind 0 disables the slot on the panel before the list is
 									// renumbered.
-									array3[2] = 0;
-									Control.ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, deviceLoop.SubnetID, deviceLoop.DeviceID, array3);
-									targetList.Remove(array3);
-									for (int n2 = 0; n2 < targetList.Count; n2++)
+									removedTarget[2] = 0;
+									Control.ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, deviceLoop.SubnetID, deviceLoop.DeviceID, removedTarget);
+									targetList.Remove(removedTarget);
+									for (int slotIndex = 0; slotIndex < targetList.Count; slotIndex++)
 									{
-										byte[] array4 = targetList[n2];
-										if (array3[1] > 100)
+										byte[] movedTarget = targetList[slotIndex];
+										if (removedTarget[1] > 100)
 										{
-											array4[1] = (byte)(n2 + 101);
+											movedTarget[1] = (byte)(slotIndex + 101);
 										}
 										else
 										{
-											array4[1] = (byte)(n2 + 1);
+											movedTarget[1] = (byte)(slotIndex + 1);
 										}
-										Control.ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, deviceLoop.SubnetID, deviceLoop.DeviceID, array4);
+										Control.ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, deviceLoop.SubnetID, deviceLoop.DeviceID, movedTarget);
 									}
-									targetList.Remove(array3);
+									targetList.Remove(removedTarget);
 								}
 								catch (Exception ex)
 								{
@@ -1663,13 +1663,13 @@ namespace Shared.SimpleControl.Phone
 					});
 				}
 			});
-			FrameLayout frameLayout5 = new FrameLayout
+			FrameLayout bottomFrameLayout = new FrameLayout
 			{
 				Height = Application.GetRealHeight(90),
 				Y = Application.GetRealHeight(844)
 			};
-			AddChidren(frameLayout5);
-			Button button3 = new Button
+			AddChidren(bottomFrameLayout);
+			Button btnRefresh = new Button
 			{
 				Width = LayoutParams.MatchParent,
 				Height = LayoutParams.MatchParent,
@@ -1678,18 +1678,18 @@ namespace Shared.SimpleControl.Phone
 				TextColor = SkinStyle.Current.TextColor1,
 				BackgroundColor = SkinStyle.Current.MainColor
 			};
-			frameLayout5.AddChidren(button3);
-			button3.MouseUpEventHandler += delegate
+			bottomFrameLayout.AddChidren(btnRefresh);
+			btnRefresh.MouseUpEventHandler += delegate
 			{
 				MainPage.Loading.Start(Language.StringByID(R.MyInternationalizationString.load));
 				Task.Run(delegate
 				{
 					// Re-reads the mode from byte 23 before rebuilding. If the read fails, the
 					// stored mode is kept.
-					byte[] array = Control.ControlBytesSendHasReturn(Command.ReadDeviceLoopInfo, deviceLoop.SubnetID, deviceLoop.DeviceID, new byte[3] { deviceLoop.BigClass, deviceLoop.MinClass, deviceLoop.LoopID });
-					if (array != null)
+					byte[] loopInfo = Control.ControlBytesSendHasReturn(Command.ReadDeviceLoopInfo, deviceLoop.SubnetID, deviceLoop.DeviceID, new byte[3] { deviceLoop.BigClass, deviceLoop.MinClass, deviceLoop.LoopID });
+					if (loopInfo != null)
 					{
-						deviceLoop.Mode = array[23];
+						deviceLoop.Mode = loopInfo[23];
 					}
 					Application.RunOnMainThread(delegate
 					{
@@ -1703,7 +1703,7 @@ namespace Shared.SimpleControl.Phone
 				Height = 1,
 				BackgroundColor = SkinStyle.Current.White20Transparent
 			};
-			frameLayout5.AddChidren(btnLine);
+			bottomFrameLayout.AddChidren(btnLine);
 		}
 
 		private void ReadEnableTarget(DryContact deviceLoop, Common panelDevice, byte loopID)
@@ -1720,34 +1720,34 @@ namespace Shared.SimpleControl.Phone
 			targetList = new List<byte[]>();
 			// The mask is read with the loopID argument, but each slot below is read with
 			// deviceLoop.LoopID. Only the slot number carries the +100 offset.
-			byte[] array = Control.ControlBytesSendHasReturn(Command.ReadButtonKeyEnable, deviceLoop.SubnetID, deviceLoop.DeviceID, new byte[1] { loopID });
-			if (array == null)
+			byte[] enableMask = Control.ControlBytesSendHasReturn(Command.ReadButtonKeyEnable, deviceLoop.SubnetID, deviceLoop.DeviceID, new byte[1] { loopID });
+			if (enableMask == null)
 			{
 				// If the enable mask cannot be read, a mask is built locally instead. The first
 				// LoopCount bytes are set to 1, and the loop above still starts at index 2. For
 				// example, LoopCount 4 gives bytes {1,1,1,1,0,0}, and slots 1 and 9 are then
 				// probed.
-				array = new byte[panelDevice.LoopCount + 2];
+				enableMask = new byte[panelDevice.LoopCount + 2];
 				for (int i = 0; i < panelDevice.LoopCount; i++)
 				{
-					array[i] = 1;
+					enableMask[i] = 1;
 				}
 			}
 			// Bytes 0 and 1 of the reply are skipped; only bytes from index 2 onward are treated
 			// as the enable bitmask.
-			for (int j = 2; j < array.Length; j++)
+			for (int j = 2; j < enableMask.Length; j++)
 			{
-				if (array[j] <= 0)
+				if (enableMask[j] <= 0)
 				{
 					continue;
 				}
-				string text = Convert.ToString(array[j], 2);
+				string bits = Convert.ToString(enableMask[j], 2);
 				// Walks the binary string from its last character, which is the lowest bit, toward
-				// its first. Convert.ToString drops leading zeros, so text.Length varies from byte
+				// its first. Convert.ToString drops leading zeros, so bits.Length varies from byte
 				// to byte, and the formula above must use it rather than a fixed 8.
-				for (int num = text.Length; num > 0; num--)
+				for (int bitPosition = bits.Length; bitPosition > 0; bitPosition--)
 				{
-					if (text[num - 1] != '1')
+					if (bits[bitPosition - 1] != '1')
 					{
 						continue;
 					}
@@ -1755,24 +1755,24 @@ namespace Shared.SimpleControl.Phone
 					// the first mask byte (index 2). For example, mask byte j=2 with value 5 gives
 					// "101": the rightmost '1' yields 0*8+3-3+1 = 1 and the leftmost yields 3.
 					// Value 1 in byte j=3 yields 8+1-1+1 = 9.
-					int num2 = (j - 2) * 8 + text.Length - num + 1;
+					int slot = (j - 2) * 8 + bits.Length - bitPosition + 1;
 					// A loop ID above 100 addresses the second target set used by the
 					// mechanical-switch toggle. Those slots are numbered from 101, so bit 1
 					// becomes slot 101.
 					if (loopID > 100)
 					{
-						num2 += 100;
+						slot += 100;
 					}
 					// A button panel in mode 6 keeps its targets 50 slots higher, so bit 1 becomes
 					// slot 51. This stacks with the +100 offset when both apply.
 					if (deviceLoop.Type == DeviceType.ButtonPanel && deviceLoop.Mode == 6)
 					{
-						num2 += 50;
+						slot += 50;
 					}
 					byte[] usefullBytes = Control.ControlBytesSendHasReturn(Command.ReadWirelessPanelButtonKey, deviceLoop.SubnetID, deviceLoop.DeviceID, new byte[2]
 					{
 						deviceLoop.LoopID,
-						(byte)num2
+						(byte)slot
 					});
 					// One failed slot read aborts the whole scan. The targets collected so far
 					// stay in targetList, and the user is offered a refresh, which rebuilds the
@@ -1782,9 +1782,9 @@ namespace Shared.SimpleControl.Phone
 						Application.RunOnMainThread(delegate
 						{
 							MainPage.Loading.Hide();
-							Alert obj = new Alert(Language.StringByID(R.MyInternationalizationString.Tip), Language.StringByID(R.MyInternationalizationString.TipEquipmentNotOnline), Language.StringByID(R.MyInternationalizationString.Close), Language.StringByID(R.MyInternationalizationString.ReFresh));
-							obj.Show();
-							obj.ResultEventHandler = (Action<Alert, bool>)Delegate.Combine(obj.ResultEventHandler, (Action<Alert, bool>)delegate(Alert sender_alert, bool e_alert)
+							Alert alert = new Alert(Language.StringByID(R.MyInternationalizationString.Tip), Language.StringByID(R.MyInternationalizationString.TipEquipmentNotOnline), Language.StringByID(R.MyInternationalizationString.Close), Language.StringByID(R.MyInternationalizationString.ReFresh));
+							alert.Show();
+							alert.ResultEventHandler = (Action<Alert, bool>)Delegate.Combine(alert.ResultEventHandler, (Action<Alert, bool>)delegate(Alert sender_alert, bool e_alert)
 							{
 								if (e_alert)
 								{
@@ -1792,8 +1792,8 @@ namespace Shared.SimpleControl.Phone
 								}
 								else
 								{
-									PageLayout obj2 = Parent as PageLayout;
-									obj2.PageIndex--;
+									PageLayout pageLayout = Parent as PageLayout;
+									pageLayout.PageIndex--;
 								}
 							});
 						});
@@ -1806,25 +1806,25 @@ namespace Shared.SimpleControl.Phone
 						// Base slot for the contiguity check: 1 for the normal set and 101 for the
 						// second set. For example, with two targets already listed in the second
 						// set, the next one must be in slot 103.
-						int num3 = 1;
+						int firstSlot = 1;
 						if (loopID > 100)
 						{
-							num3 = 101;
+							firstSlot = 101;
 						}
 						// Keeps slot numbers contiguous: the n-th unique target must sit in slot
 						// n, starting at 1 or at 101. A target found in a different slot is moved
 						// there.
-						if (usefullBytes[1] != targetList.Count + num3)
+						if (usefullBytes[1] != targetList.Count + firstSlot)
 						{
 							// Moving a slot takes two writes. The old slot is first disabled by
 							// writing kind byte 2 as 0, then the same bytes are written to the new
 							// slot with the original kind restored. Without the first write the
 							// panel would hold the target twice.
-							byte b = usefullBytes[2];
+							byte kind = usefullBytes[2];
 							usefullBytes[2] = 0;
 							Control.ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, deviceLoop.SubnetID, deviceLoop.DeviceID, usefullBytes);
-							usefullBytes[1] = (byte)(targetList.Count + num3);
-							usefullBytes[2] = b;
+							usefullBytes[1] = (byte)(targetList.Count + firstSlot);
+							usefullBytes[2] = kind;
 							Control.ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, deviceLoop.SubnetID, deviceLoop.DeviceID, usefullBytes);
 						}
 						targetList.Add(usefullBytes);
