@@ -270,7 +270,7 @@ namespace Shared.SimpleControl.Phone
                             BackgroundColor = 0x00000000
                         };
                         MainPage.MainFrameLayout.AddChidren(flMain);
-                        flMain.MouseUpEventHandler += (sender12, e12) =>
+                        flMain.MouseUpEventHandler += (sender, e) =>
                         {
 
                             flMain.RemoveFromParent();
@@ -373,7 +373,7 @@ namespace Shared.SimpleControl.Phone
                         }
 
 
-                        btnCancel.MouseUpEventHandler += (sender13, e13) =>
+                        btnCancel.MouseUpEventHandler += (sender, e) =>
                         {
                             flMain.RemoveFromParent();
                             

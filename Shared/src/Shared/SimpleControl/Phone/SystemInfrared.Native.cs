@@ -2450,7 +2450,7 @@ namespace Shared.SimpleControl.Phone {
                                     TextColor = SkinStyle.Current.TextColor1,
                                 };
                                 frameLayout2.AddChidren(close);
-                                close.MouseUpEventHandler += (sender01, e01) => {
+                                close.MouseUpEventHandler += (sender, e) => {
                                     // Clearing the selection lets the auto-test loop exit after
                                     // its current sleep.
                                     btnAutoTest.IsSelected = false;

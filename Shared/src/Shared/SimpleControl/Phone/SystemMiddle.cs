@@ -584,7 +584,7 @@ namespace Shared.SimpleControl.Phone
                 BackgroundColor = SkinStyle.Current.DialogTitle
             };
             buttonFrame.AddChidren(buttonClose);
-            buttonClose.MouseUpEventHandler += (sdf, fds) =>
+            buttonClose.MouseUpEventHandler += (sender, e) =>
             {
                 dialog.Close();
             };
@@ -597,7 +597,7 @@ namespace Shared.SimpleControl.Phone
                 BackgroundColor = SkinStyle.Current.DialogTitle
             };
             buttonFrame.AddChidren(buttonPositive);
-            buttonPositive.MouseUpEventHandler += (sdf, fds) =>
+            buttonPositive.MouseUpEventHandler += (sender, e) =>
             {
                 if (etSubnetIDName.Text.Trim() == "")
                 {

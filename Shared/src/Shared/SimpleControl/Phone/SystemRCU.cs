@@ -180,7 +180,7 @@ namespace Shared.SimpleControl.Phone
                         Gravity = Gravity.CenterVertical
                     };
                     frameLayout2BaseInfo.AddChidren(buttonBaseInfoBack);
-                    buttonBaseInfoBack.MouseUpEventHandler += (ss, ee) =>
+                    buttonBaseInfoBack.MouseUpEventHandler += (sender, e) =>
                     {
                         // Going back lowers the PageLayout index and redraws the gateway list. The
                         // parent is expected to be a PageLayout.
@@ -218,7 +218,7 @@ namespace Shared.SimpleControl.Phone
                         Gravity = Gravity.CenterVertical
                     };
                     frameLayout2BaseInfo.AddChidren(editor);
-                    editor.MouseUpEventHandler += (ss, ee) =>
+                    editor.MouseUpEventHandler += (sender, e) =>
                     {
                         // The edit button toggles. The first tap unlocks the name field; the
                         // second tap takes the trimmed text and sends it.
@@ -314,7 +314,7 @@ namespace Shared.SimpleControl.Phone
                     frameLayoutGatewayID.AddChidren(gatewayIDEdit);
 
 
-                    gatewayIDEdit.MouseUpEventHandler += (ss, ee) =>
+                    gatewayIDEdit.MouseUpEventHandler += (sender, e) =>
                       {
                           // The MAC is stored as dot-separated hex parts. Each part becomes one
                           // byte at the front of the 10-byte payload. Example: "1A.2B" gives
@@ -421,9 +421,9 @@ namespace Shared.SimpleControl.Phone
                     // Right-aligned like the ID edit button. The mapping help icon below reuses
                     // this X.
                     tipView.X = frameLayout2BaseInfo.Width - tipView.Width - Application.GetRealWidth(30);
-                    tipView.MouseUpEventHandler += (ss, ee) =>
+                    tipView.MouseUpEventHandler += (sender, e) =>
                     {
-                        new Tip { MaxWidth = 150, Text = Language.StringByID(R.MyInternationalizationString.HelpNetWork), Direction = AMPopTipDirection.DirectionTop, CloseTime = 4 }.Show(ss as View);
+                        new Tip { MaxWidth = 150, Text = Language.StringByID(R.MyInternationalizationString.HelpNetWork), Direction = AMPopTipDirection.DirectionTop, CloseTime = 4 }.Show(sender as View);
                     };
                     
                     frameLayout3.AddChidren(tipView);
@@ -557,7 +557,7 @@ namespace Shared.SimpleControl.Phone
 
                     // Toggling DHCP sends UpdateGatewayIp at once. The fixed-address fields and
                     // the Save button are enabled only while DHCP is off.
-                    btnDHCPCheck.MouseUpEventHandler += (ss, ee) =>
+                    btnDHCPCheck.MouseUpEventHandler += (sender, e) =>
                     {
                         if (btnDHCPCheck.IsSelected)
                         {
@@ -647,7 +647,7 @@ namespace Shared.SimpleControl.Phone
 
                     // Same payload as the DHCP toggle, sent with the current DHCP state and the
                     // edited addresses.
-                    btnDHCPSave.MouseUpEventHandler += (ss, ee) =>
+                    btnDHCPSave.MouseUpEventHandler += (sender, e) =>
                     {
                         gatewayDevice.IPAddress = etIPAddresses.Text.Trim();
                         gatewayDevice.SubnetMask = etSubnetMask.Text.Trim();
@@ -787,9 +787,9 @@ namespace Shared.SimpleControl.Phone
                     // Placed 100 units from the right edge, left of the help icon.
                     btnRemoteAccessCheck.X = frameLayout5.Width - btnRemoteAccessCheck.Width - Application.GetRealWidth(100);
 
-                    baseINfoRemoteAccessHelpView.MouseUpEventHandler += (ss, ee) =>
+                    baseINfoRemoteAccessHelpView.MouseUpEventHandler += (sender, e) =>
                     {
-                        new Tip { MaxWidth = 150, Text = Language.StringByID(R.MyInternationalizationString.HelpRemoteAccess), Direction = AMPopTipDirection.DirectionTop, CloseTime = 4 }.Show(ss as View);
+                        new Tip { MaxWidth = 150, Text = Language.StringByID(R.MyInternationalizationString.HelpRemoteAccess), Direction = AMPopTipDirection.DirectionTop, CloseTime = 4 }.Show(sender as View);
                     };
                     frameLayout5.AddChidren(btnRemoteAccessCheck);
 
@@ -1054,7 +1054,7 @@ namespace Shared.SimpleControl.Phone
 
 
 
-                                btnRemoteAccessCheck.MouseUpEventHandler += (ss, ee) =>
+                                btnRemoteAccessCheck.MouseUpEventHandler += (sender, e) =>
                                 {
 
                                     if (!btnRemoteAccessCheck.IsSelected)
@@ -1101,7 +1101,7 @@ namespace Shared.SimpleControl.Phone
 
 
 
-                                btnGatewaySave.MouseUpEventHandler += (ss, ee) =>
+                                btnGatewaySave.MouseUpEventHandler += (sender, e) =>
                                 {
                                     gatewayDevice.Remote_GroupName = etGroupName.Text.Trim();
                                     gatewayDevice.Remote_ProjectName = etProjectName.Text.Trim();
@@ -1263,7 +1263,7 @@ namespace Shared.SimpleControl.Phone
                             });
                     });
 
-                    ChangeToAuto.MouseUpEventHandler += (ss, ee) =>
+                    ChangeToAuto.MouseUpEventHandler += (sender, e) =>
                     {
                         Dialog dialogRemoteAuto = new Dialog();
 
@@ -1312,7 +1312,7 @@ namespace Shared.SimpleControl.Phone
                             TextAlignment = TextAlignment.CenterHorizontal
                         };
                         frame3.AddChidren(tvButtonCancel);
-                        tvButtonCancel.MouseUpEventHandler += (ssd, de) =>
+                        tvButtonCancel.MouseUpEventHandler += (sender1, e1) =>
                         {
 
                             dialogRemoteAuto.Close();
@@ -1327,7 +1327,7 @@ namespace Shared.SimpleControl.Phone
                             TextAlignment = TextAlignment.CenterHorizontal
                         };
                         frame3.AddChidren(tvButtonOK);
-                        tvButtonOK.MouseUpEventHandler += (ssd, de) =>
+                        tvButtonOK.MouseUpEventHandler += (sender1, e1) =>
                         {
                             // The password must be at least 6 characters. Only its first 8 GB2312
                             // bytes reach the server and the gateway.
@@ -1458,7 +1458,7 @@ namespace Shared.SimpleControl.Phone
                         dialogRemoteAuto.Show();
                     };
 
-                    gatewayInfoSwitch.MouseUpEventHandler += (ss, ee) =>
+                    gatewayInfoSwitch.MouseUpEventHandler += (sender, e) =>
                     {
 
                         gatewayInfoSwitch.IsSelected = !gatewayInfoSwitch.IsSelected;
@@ -1518,9 +1518,9 @@ namespace Shared.SimpleControl.Phone
                         Gravity = Gravity.CenterVertical
                     };
                     helpMapping.X = tipView.X;
-                    helpMapping.MouseUpEventHandler += (ss, ee) =>
+                    helpMapping.MouseUpEventHandler += (sender, e) =>
                     {
-                        new Tip { MaxWidth = 150, Text = Language.StringByID(R.MyInternationalizationString.DistributionMACHelp), Direction = AMPopTipDirection.DirectionTop, CloseTime = 4 }.Show(ss as View);
+                        new Tip { MaxWidth = 150, Text = Language.StringByID(R.MyInternationalizationString.DistributionMACHelp), Direction = AMPopTipDirection.DirectionTop, CloseTime = 4 }.Show(sender as View);
                     };
                     frame7.AddChidren(helpMapping);
 
@@ -1531,7 +1531,7 @@ namespace Shared.SimpleControl.Phone
                     };
                     // The same handler serves the plus icon and the title text. It fills the row
                     // below with the gateways mapped to this MAC, aligned to the help icon.
-                    Action<object, MouseEventArgs> addButtonClik = (ss, ee) =>
+                    Action<object, MouseEventArgs> addButtonClik = (sender, e) =>
                     {
                         SystemWirelessGateway.UpdataGatewayList(helpMapping.X, frameLayout4GatewayMapping4, gatewayDevice.MAC);
                     };
@@ -1555,7 +1555,7 @@ namespace Shared.SimpleControl.Phone
                     frameLayout.AddChidren(baseInfoReturn);
                     Button baseLine4 = new Button { Height = 1, BackgroundColor = SkinStyle.Current.White20Transparent };
                     frameLayout.AddChidren(baseLine4);
-                    baseInfoReturn.MouseUpEventHandler += (ss, ee) =>
+                    baseInfoReturn.MouseUpEventHandler += (sender, e) =>
                       {
                           MainPage.Loading.Start();
                           Task.Run(() =>

@@ -1395,7 +1395,7 @@ namespace Shared.SimpleControl.Phone
               TextAlignment = TextAlignment.Center,
             };
             flRemoteAutoBottom.AddChidren(btnRemotAutocancel);
-            btnRemotAutocancel.MouseUpEventHandler += (ssd, de) =>
+            btnRemotAutocancel.MouseUpEventHandler += (sender, e) =>
             {
               dialogRemoteAuto.Close();
             };
@@ -1408,7 +1408,7 @@ namespace Shared.SimpleControl.Phone
               TextAlignment = TextAlignment.Center,
             };
             flRemoteAutoBottom.AddChidren(btnRemotAutoSure);
-            btnRemotAutoSure.MouseUpEventHandler += (ssd, de) =>
+            btnRemotAutoSure.MouseUpEventHandler += (sender, e) =>
             {
               // The automatic setup needs at least 6 characters of password. Only the first 8
               // bytes are ever sent.
