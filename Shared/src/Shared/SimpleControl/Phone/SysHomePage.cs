@@ -305,7 +305,7 @@ namespace Shared.SimpleControl.Phone
                         string jsonString = Encoding.UTF8.GetString(FileUtils.ReadFile(str));
                         // The file is parsed first as Common only to read obj1 and skip empty
                         // content. Files that parse to null are skipped without a row.
-                        Common common = (Common)Newtonsoft.Json.JsonConvert.DeserializeObject<Common>(jsonString);  //取公有数据
+                        Common common = Newtonsoft.Json.JsonConvert.DeserializeObject<Common>(jsonString);  //取公有数据
 
                         if (common == null)
                         {
@@ -365,7 +365,7 @@ namespace Shared.SimpleControl.Phone
                             {
                                 // The same JSON is parsed again as the specific type, so the
                                 // settings page gets that type's fields.
-                                OnePortWirelessFR obj = (OnePortWirelessFR)Newtonsoft.Json.JsonConvert.DeserializeObject<OnePortWirelessFR>(jsonString);  //取公有数据
+                                OnePortWirelessFR obj = Newtonsoft.Json.JsonConvert.DeserializeObject<OnePortWirelessFR>(jsonString);  //取公有数据
 
                                 if (obj == null)
                                 {
@@ -423,7 +423,7 @@ namespace Shared.SimpleControl.Phone
                             }
                             else if (s[1].ToString() == DeviceType.OnePortBus.ToString())
                             {
-                                OnePortBus obj = (OnePortBus)Newtonsoft.Json.JsonConvert.DeserializeObject<OnePortBus>(jsonString);  //取公有数据
+                                OnePortBus obj = Newtonsoft.Json.JsonConvert.DeserializeObject<OnePortBus>(jsonString);  //取公有数据
 
                                 if (obj == null)
                                 {
@@ -478,7 +478,7 @@ namespace Shared.SimpleControl.Phone
                             }
                             else if (s[1].ToString() == DeviceType.RCU.ToString())
                             {
-                                RCU RCU_Devcie = (RCU)Newtonsoft.Json.JsonConvert.DeserializeObject<RCU>(jsonString);  //取公有数据
+                                RCU RCU_Devcie = Newtonsoft.Json.JsonConvert.DeserializeObject<RCU>(jsonString);  //取公有数据
 
                                 if (RCU_Devcie == null)
                                 {
@@ -539,7 +539,7 @@ namespace Shared.SimpleControl.Phone
                             }
                             else if (s[1].ToString() == DeviceType.MusicModel.ToString() || s[1].ToString() == DeviceType.MusicA31.ToString())//暂时显示外接音乐的
                             {
-                                MusicModel MusicModel_Devcie = (MusicModel)Newtonsoft.Json.JsonConvert.DeserializeObject<MusicModel>(jsonString);  //取公有数据
+                                MusicModel MusicModel_Devcie = Newtonsoft.Json.JsonConvert.DeserializeObject<MusicModel>(jsonString);  //取公有数据
                                 if (MusicModel_Devcie == null)
                                 {
                                     continue;

@@ -1070,7 +1070,7 @@ namespace Shared.SimpleControl.Phone
                                             // Mode 2 is written both into the cached buffer and
                                             // into the model, so the next Save resends the enabled
                                             // mode along with the names.
-                                            gatewayDevice.RometoMode = (byte)(gatewayBytes[0] = (byte)0x02);
+                                            gatewayDevice.RometoMode = gatewayBytes[0] = (byte)0x02;
                                             Shared.Control.ControlBytesSend(Command.SetGateWayModelInfo, gatewayDevice.SubnetID, gatewayDevice.DeviceID, gatewayBytes, SendCount.Three);
                                             // The remembered remote file name follows the
                                             // "Equipment_{Type}_{SubnetID}_{DeviceID}" pattern,
@@ -1084,7 +1084,7 @@ namespace Shared.SimpleControl.Phone
                                             btnRemoteAccessCheck.IsSelected = false;
                                             // Mode 0 turns remote access off. The whole cached
                                             // buffer is sent again with only byte 0 changed.
-                                            gatewayDevice.RometoMode = (byte)(gatewayBytes[0] = (byte)0x00);
+                                            gatewayDevice.RometoMode = gatewayBytes[0] = (byte)0x00;
                                             Shared.Control.ControlBytesSend(Command.SetGateWayModelInfo, gatewayDevice.SubnetID, gatewayDevice.DeviceID, gatewayBytes, SendCount.Three);
                                            
                                             UserConfig.Instance.RemoteModeFile = "";
