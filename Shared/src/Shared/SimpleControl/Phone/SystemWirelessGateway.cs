@@ -1100,7 +1100,7 @@ namespace Shared.SimpleControl.Phone
               {
                 // Byte 0 of the model-info block is the remote mode. Zero means off and anything
                 // else is shown as on.
-                int r = gatewayBytes[0];
+                int remoteMode = gatewayBytes[0];
 
 
                 // Layout of the model-info block: 1..20 group name, 21..40 project name, 41..48
@@ -1204,16 +1204,16 @@ namespace Shared.SimpleControl.Phone
 
                       // The device MAC reply fills bytes 48..55 of the server payload. A null
                       // reply makes the copy throw, which leads to the bad-data alert.
-                      byte[] _value = Control.ControlBytesSendHasReturn(Command.ReadDeviceMac, gatewayDevice.SubnetID, gatewayDevice.DeviceID, new byte[0]);
+                      byte[] gatewayMacBytes = Control.ControlBytesSendHasReturn(Command.ReadDeviceMac, gatewayDevice.SubnetID, gatewayDevice.DeviceID, new byte[0]);
 
                       // Layout of the 56-byte server payload: 0..19 project name, 20..39 group
                       // name, 40..47 user name, 48..55 device MAC. The order is project then
                       // group, the reverse of the gateway block. The password is not included.
-                      byte[] _server = new byte[56];
-                      Array.Copy(bytes2, 0, _server, 0, 20 < bytes2.Length ? 20 : bytes2.Length);
-                      Array.Copy(bytes1, 0, _server, 20, 20 < bytes1.Length ? 20 : bytes1.Length);
-                      Array.Copy(bytes3, 0, _server, 40, 8 < bytes3.Length ? 8 : bytes3.Length);
-                      Array.Copy(_value, 0, _server, 48, 8 < _value.Length ? 8 : _value.Length);
+                      byte[] sendBytes = new byte[56];
+                      Array.Copy(bytes2, 0, sendBytes, 0, 20 < bytes2.Length ? 20 : bytes2.Length);
+                      Array.Copy(bytes1, 0, sendBytes, 20, 20 < bytes1.Length ? 20 : bytes1.Length);
+                      Array.Copy(bytes3, 0, sendBytes, 40, 8 < bytes3.Length ? 8 : bytes3.Length);
+                      Array.Copy(gatewayMacBytes, 0, sendBytes, 48, 8 < gatewayMacBytes.Length ? 8 : gatewayMacBytes.Length);
 
                       Control control = new Control();
                       // The remote info goes to the app's service address on port 9999, addressed
@@ -1225,7 +1225,7 @@ namespace Shared.SimpleControl.Phone
                         Command = Command.SendRemoteInfoToServer,
                         SubnetID = 251,
                         DeviceID = 251,
-                        AddData = _server
+                        AddData = sendBytes
                       }, SendCount.Three, true, false, false, false);
                       byte[] value = control.UsefulBytes;
                       if (value == null || value[0] == 0)
@@ -1261,32 +1261,32 @@ namespace Shared.SimpleControl.Phone
                         serverIPBytes[2] = Convert.ToByte(strServerIP[2]);
                         serverIPBytes[3] = Convert.ToByte(strServerIP[3]);
 
-                        int a = 9999;
+                        int serverPort = 9999;
                         // Port text that is not a number falls back to 9999. A port above 65535
-                        // makes Convert.ToByte(a / 256) throw, which leads to the bad-data alert.
-                        if (!int.TryParse(strServerIP1Point, out a))
+                        // makes Convert.ToByte(serverPort / 256) throw, which leads to the bad-data alert.
+                        if (!int.TryParse(strServerIP1Point, out serverPort))
                         {
-                          a = 9999;
+                          serverPort = 9999;
                         }
-                        serverIPBytes[4] = Convert.ToByte(a / 256);
-                        serverIPBytes[5] = Convert.ToByte(a % 256);
+                        serverIPBytes[4] = Convert.ToByte(serverPort / 256);
+                        serverIPBytes[5] = Convert.ToByte(serverPort % 256);
 
 
                         serverIPBytes[6] = Convert.ToByte(strServerIP1[0]);
                         serverIPBytes[7] = Convert.ToByte(strServerIP1[1]);
                         serverIPBytes[8] = Convert.ToByte(strServerIP1[2]);
                         serverIPBytes[9] = Convert.ToByte(strServerIP1[3]);
-                        int b = 9999;
-                        if (!int.TryParse(strServerIP2Point, out b))
+                        int alternativeServerPort = 9999;
+                        if (!int.TryParse(strServerIP2Point, out alternativeServerPort))
                         {
-                          b = 9999;
+                          alternativeServerPort = 9999;
                         }
-                        serverIPBytes[10] = Convert.ToByte(b / 256);
-                        serverIPBytes[11] = Convert.ToByte(b % 256);
+                        serverIPBytes[10] = Convert.ToByte(alternativeServerPort / 256);
+                        serverIPBytes[11] = Convert.ToByte(alternativeServerPort % 256);
 
-                        byte[] _value1 = Control.ControlBytesSendHasReturn(Command.SetGateWayModelInternetInfo, gatewayDevice.SubnetID, gatewayDevice.DeviceID, serverIPBytes);
+                        byte[] resultBytes = Control.ControlBytesSendHasReturn(Command.SetGateWayModelInternetInfo, gatewayDevice.SubnetID, gatewayDevice.DeviceID, serverIPBytes);
                         // No reply, or a reply whose first byte is 0xF5, is reported as failure.
-                        if (_value1 == null || _value1[0] == 0xF5)
+                        if (resultBytes == null || resultBytes[0] == 0xF5)
                         {
                           Application.RunOnMainThread(() =>
                           {
@@ -1322,9 +1322,9 @@ namespace Shared.SimpleControl.Phone
                 };
 
 
-                // r is the mode read at load time. When it is on, byte 0 is set to 2 so that later
+                // remoteMode is the mode read at load time. When it is on, byte 0 is set to 2 so that later
                 // block writes keep the mode at 2.
-                if (r == 0)
+                if (remoteMode == 0)
                 {
                   flRemoteAccessBody.Height = Application.GetRealHeight(0);
                   btnRemoteAccessCheck.IsSelected = false;
@@ -1465,13 +1465,13 @@ namespace Shared.SimpleControl.Phone
                   var source4 = CommonPage.MyEncodingGB2312.GetBytes(gatewayDevice.Remote_Password);
                   Array.Copy(source4, 0, bytes4, 0, 8 < source4.Length ? 8 : source4.Length);
 
-                  byte[] _value = Control.ControlBytesSendHasReturn(Command.ReadDeviceMac, gatewayDevice.SubnetID, gatewayDevice.DeviceID, new byte[0]);
+                  byte[] gatewayMacBytes = Control.ControlBytesSendHasReturn(Command.ReadDeviceMac, gatewayDevice.SubnetID, gatewayDevice.DeviceID, new byte[0]);
 
-                  byte[] _server = new byte[56];
-                  Array.Copy(bytes2, 0, _server, 0, 20 < bytes2.Length ? 20 : bytes2.Length);
-                  Array.Copy(bytes1, 0, _server, 20, 20 < bytes1.Length ? 20 : bytes1.Length);
-                  Array.Copy(bytes3, 0, _server, 40, 8 < bytes3.Length ? 8 : bytes3.Length);
-                  Array.Copy(_value, 0, _server, 48, 8 < _value.Length ? 8 : _value.Length);
+                  byte[] sendBytes = new byte[56];
+                  Array.Copy(bytes2, 0, sendBytes, 0, 20 < bytes2.Length ? 20 : bytes2.Length);
+                  Array.Copy(bytes1, 0, sendBytes, 20, 20 < bytes1.Length ? 20 : bytes1.Length);
+                  Array.Copy(bytes3, 0, sendBytes, 40, 8 < bytes3.Length ? 8 : bytes3.Length);
+                  Array.Copy(gatewayMacBytes, 0, sendBytes, 48, 8 < gatewayMacBytes.Length ? 8 : gatewayMacBytes.Length);
 
                   Control control = new Control();
                   control.Send(new Target
@@ -1480,7 +1480,7 @@ namespace Shared.SimpleControl.Phone
                     Command = Command.SendRemoteInfoToServer,
                     SubnetID = 251,
                     DeviceID = 251,
-                    AddData = _server
+                    AddData = sendBytes
                   }, SendCount.Three, true, false, false, false);
                   byte[] value = control.UsefulBytes;
 
@@ -1514,23 +1514,23 @@ namespace Shared.SimpleControl.Phone
                     serverIPBytes[2] = Convert.ToByte(strServerIP[2]);
                     serverIPBytes[3] = Convert.ToByte(strServerIP[3]);
 
-                    int a = 9999;
+                    int serverPort = 9999;
                     // 9999 / 256 = 39 and 9999 % 256 = 15.
-                    serverIPBytes[4] = Convert.ToByte(a / 256);
-                    serverIPBytes[5] = Convert.ToByte(a % 256);
+                    serverIPBytes[4] = Convert.ToByte(serverPort / 256);
+                    serverIPBytes[5] = Convert.ToByte(serverPort % 256);
 
 
                     serverIPBytes[6] = Convert.ToByte(strServerIP1[0]);
                     serverIPBytes[7] = Convert.ToByte(strServerIP1[1]);
                     serverIPBytes[8] = Convert.ToByte(strServerIP1[2]);
                     serverIPBytes[9] = Convert.ToByte(strServerIP1[3]);
-                    int b = 9999;
-                    serverIPBytes[10] = Convert.ToByte(b / 256);
-                    serverIPBytes[11] = Convert.ToByte(b % 256);
+                    int alternativeServerPort = 9999;
+                    serverIPBytes[10] = Convert.ToByte(alternativeServerPort / 256);
+                    serverIPBytes[11] = Convert.ToByte(alternativeServerPort % 256);
 
 
-                    byte[] _value1 = Control.ControlBytesSendHasReturn(Command.SetGateWayModelInternetInfo, gatewayDevice.SubnetID, gatewayDevice.DeviceID, serverIPBytes);
-                    if (_value1 == null || _value1[0] == 0xF5)
+                    byte[] resultBytes = Control.ControlBytesSendHasReturn(Command.SetGateWayModelInternetInfo, gatewayDevice.SubnetID, gatewayDevice.DeviceID, serverIPBytes);
+                    if (resultBytes == null || resultBytes[0] == 0xF5)
                     {
                       Application.RunOnMainThread(() =>
                       {
@@ -2292,8 +2292,8 @@ namespace Shared.SimpleControl.Phone
       {
         Application.RunOnMainThread(() =>
         {
-          Alert A = new Alert(Language.StringByID(MyInternationalizationString.Tip), Language.StringByID(MyInternationalizationString.TipAssignedAddress), Language.StringByID(MyInternationalizationString.Cancel), Language.StringByID(MyInternationalizationString.Confrim));
-          A.ResultEventHandler += (sender2, e2) =>
+          Alert alert = new Alert(Language.StringByID(MyInternationalizationString.Tip), Language.StringByID(MyInternationalizationString.TipAssignedAddress), Language.StringByID(MyInternationalizationString.Cancel), Language.StringByID(MyInternationalizationString.Confrim));
+          alert.ResultEventHandler += (sender2, e2) =>
           {
             if (e2)
             {
@@ -2397,7 +2397,7 @@ namespace Shared.SimpleControl.Phone
             }
 
           };
-          A.Show();
+          alert.Show();
 
         });
       });
@@ -3396,27 +3396,27 @@ namespace Shared.SimpleControl.Phone
       CommonPage.RandomHigh = (byte)new Random().Next(255);
       CommonPage.RandomLow = (byte)new Random().Next(255);
       CommonPage.DeviceList.Clear();
-      int ii = 4;
-      while (0 < ii)
+      int roundsLeft = 4;
+      while (0 < roundsLeft)
       {
-        ii--;
+        roundsLeft--;
         MemoryStream memoryStream = new MemoryStream();
         memoryStream.WriteByte(CommonPage.RandomHigh);
         memoryStream.WriteByte(CommonPage.RandomLow);
         var list = CommonPage.DeviceList;
         var oldCount = list.Count;
-        var frist = ";";
+        var sentPairs = ";";
         for (int i = 0; i < list.Count; i++)
         {
           //添加组网过滤
           var comm = list[i];
           if (comm.GatewayMAC == gateWayMAC)
           {
-            // frist collects ";subnet:device;" entries so that each pair is written only once per
+            // sentPairs collects ";subnet:device;" entries so that each pair is written only once per
             // round.
-            if (!frist.Contains(";" + comm.SubnetID.ToString() + ":" + comm.DeviceID.ToString()))
+            if (!sentPairs.Contains(";" + comm.SubnetID.ToString() + ":" + comm.DeviceID.ToString()))
             {
-              frist = frist + comm.SubnetID.ToString() + ":" + comm.DeviceID.ToString() + ";";
+              sentPairs = sentPairs + comm.SubnetID.ToString() + ":" + comm.DeviceID.ToString() + ";";
               memoryStream.WriteByte(comm.SubnetID);
               memoryStream.WriteByte(comm.DeviceID);
             }
@@ -3436,7 +3436,7 @@ namespace Shared.SimpleControl.Phone
         Thread.Sleep(1000);
         if (oldCount != CommonPage.DeviceList.Count)
         {
-          ii = 4;
+          roundsLeft = 4;
         }
       }
 
