@@ -489,15 +489,15 @@ namespace Shared.SimpleControl.Phone
 
                         try
                         {
-                            string md = "SonosMusicImage_";
+                            string imageFilePrefix = "SonosMusicImage_";
 
                             // Cover art is cached under a file name built from the song name, so
                             // two songs with the same name share one image. While the art is
                             // missing, the placeholder is shown and a download is started again on
                             // every tick until the file exists.
-                            if (Shared.IO.FileUtils.Exists(md + currentSonosMusic.sonosPlayStatus.songName))
+                            if (Shared.IO.FileUtils.Exists(imageFilePrefix + currentSonosMusic.sonosPlayStatus.songName))
                             {
-                                portrait.ImagePath = md + currentSonosMusic.sonosPlayStatus.songName;
+                                portrait.ImagePath = imageFilePrefix + currentSonosMusic.sonosPlayStatus.songName;
                             }
                             else
                             {
@@ -586,8 +586,8 @@ namespace Shared.SimpleControl.Phone
                                 // shows 42 s, "00:42". Nothing caps this at the duration, so a
                                 // stale status can show more than the total time.
                                 int playStartTime = currentSonosMusic.sonosPlayStatus.positionMillis / 1000;
-                                int deviff = (int)(DateTime.Now - currentSonosMusic.sonosPlayStatus.DateTime).TotalSeconds;
-                                playStartTime = playStartTime + deviff;
+                                int elapsedSeconds = (int)(DateTime.Now - currentSonosMusic.sonosPlayStatus.DateTime).TotalSeconds;
+                                playStartTime = playStartTime + elapsedSeconds;
 
                                 int startSeconds = playStartTime;
 

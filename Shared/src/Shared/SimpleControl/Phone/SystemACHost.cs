@@ -111,14 +111,14 @@ namespace Shared.SimpleControl.Phone
                         // The name field on the unit is a fixed 20 bytes. Longer GB2312 names are
                         // cut at 20 bytes, which can split a two-byte character. Shorter names are
                         // padded with zeros.
-                        byte[] end = new byte[20];
-                        Array.Copy(remakeBytes, 0, end, 0, remakeBytes.Length < 20 ? remakeBytes.Length : 20);
+                        byte[] nameBytes = new byte[20];
+                        Array.Copy(remakeBytes, 0, nameBytes, 0, remakeBytes.Length < 20 ? remakeBytes.Length : 20);
 
                         // The reply to the loop-info read is reused as the write payload. Only
                         // bytes 3..22 (the name) are overwritten, so the other fields are sent
                         // back unchanged. The reply must be at least 23 bytes long, or the copy
                         // throws.
-                        Array.Copy(end, 0, mybyte, 3, 20 < end.Length ? 20 : end.Length);
+                        Array.Copy(nameBytes, 0, mybyte, 3, 20 < nameBytes.Length ? 20 : nameBytes.Length);
                         if (Control.ControlBytesSendHasReturn(Command.SetDeviceLoopInfo, acHost.SubnetID, acHost.DeviceID, mybyte) != null)
                             Application.RunOnMainThread(() =>
                                                         {

@@ -117,8 +117,8 @@ namespace Shared.SimpleControl.Phone
                         // bytes, which the read request also started with, keep the class and loop
                         // values the device sent.
                         System.Array.Copy(remake, 0, setdata, 3, remake.Length < 20 ? remake.Length : 20);
-                        var land = Control.ControlBytesSendHasReturn(Command.SetDeviceLoopInfo, lightSwitch.SubnetID, lightSwitch.DeviceID, setdata);
-                        if (land == null)
+                        var setResult = Control.ControlBytesSendHasReturn(Command.SetDeviceLoopInfo, lightSwitch.SubnetID, lightSwitch.DeviceID, setdata);
+                        if (setResult == null)
                         {
                             Application.RunOnMainThread(() =>
                             {

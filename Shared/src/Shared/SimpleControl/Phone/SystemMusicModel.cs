@@ -27,34 +27,34 @@ namespace Shared.SimpleControl.Phone
             // Layout of the 51-byte record: 0 BigClass, 1 MinClass, 2 ChNumberCount, 3-10 MAC,
             // 11-30 name, 31-34 IP, 35-38 route IP, 39-44 IPMAC, 45-48 subnet mask. Bytes that no
             // field writes stay zero.
-            byte[] nullKK= new byte[51];
-            nullKK[0] = musciModel.BigClass;
-            nullKK[1] = musciModel.MinClass;
-            nullKK[2] = musciModel.ChNumberCount;
+            byte[] recordBytes= new byte[51];
+            recordBytes[0] = musciModel.BigClass;
+            recordBytes[1] = musciModel.MinClass;
+            recordBytes[2] = musciModel.ChNumberCount;
             // Each dot-separated MAC part is parsed as hex, so "1A" becomes 26. Eight parts fill
             // bytes 3-10. More parts would run into the name field, and a part above FF or not hex
             // throws.
             string[] str = musciModel.MAC.Split(new char[] { '.' });
             for (int i = 0; i < str.Length; i++)
             {
-                nullKK[i + 3] = Convert.ToByte(str[i], 16);
+                recordBytes[i + 3] = Convert.ToByte(str[i], 16);
             }
             byte[] NameB = CommonPage.MyEncodingGB2312.GetBytes(musciModel.Name);
             // The name is GB2312-encoded and cut to 20 bytes. A shorter name leaves the rest of
             // bytes 11-30 zero.
-            Array.Copy(NameB, 0, nullKK, 11, NameB.Length < 20 ? NameB.Length : 20);
+            Array.Copy(NameB, 0, recordBytes, 11, NameB.Length < 20 ? NameB.Length : 20);
             string[] str3 = musciModel.IPAddress.Split('.');
             for (int i = 0; i < str3.Length; i++)
             {
                 // Byte.Parse throws on a part that is empty, not a number, or above 255. An
                 // address with more than four parts would spill into the next field.
-                nullKK[31 + i] = Byte.Parse(str3[i]);
+                recordBytes[31 + i] = Byte.Parse(str3[i]);
             }
 
-            string[] path = musciModel.RouteIPAddress.Split('.');
-            for (int i = 0; i < path.Length; i++)
+            string[] routeParts = musciModel.RouteIPAddress.Split('.');
+            for (int i = 0; i < routeParts.Length; i++)
             {
-                nullKK[35 + i] = Byte.Parse(path[i]);
+                recordBytes[35 + i] = Byte.Parse(routeParts[i]);
             }
 
 
@@ -62,18 +62,18 @@ namespace Shared.SimpleControl.Phone
             // first three parts store only the character code of their first letter, and the last
             // three are parsed as decimal numbers. So "A.B.C.1.2.3" gives 65, 66, 67, 1, 2, 3. An
             // empty part among the first three throws.
-            string[] path2 = musciModel.IPMAC.Split('.');
+            string[] ipmacParts = musciModel.IPMAC.Split('.');
 
-            nullKK[39] = (byte)path2[0].ToCharArray()[0];
-            nullKK[40] = (byte)path2[1].ToCharArray()[0];
-            nullKK[41] = (byte)path2[2].ToCharArray()[0];
-            nullKK[42] = Byte.Parse(path2[3]);
-            nullKK[43] = Byte.Parse(path2[4]);
-            nullKK[44] = Byte.Parse(path2[5]);
+            recordBytes[39] = (byte)ipmacParts[0].ToCharArray()[0];
+            recordBytes[40] = (byte)ipmacParts[1].ToCharArray()[0];
+            recordBytes[41] = (byte)ipmacParts[2].ToCharArray()[0];
+            recordBytes[42] = Byte.Parse(ipmacParts[3]);
+            recordBytes[43] = Byte.Parse(ipmacParts[4]);
+            recordBytes[44] = Byte.Parse(ipmacParts[5]);
             string[] str4 = musciModel.SubnetMask.Split('.');
             for (int i = 0; i < str4.Length; i++)
             {
-                nullKK[45 + i] = Byte.Parse(str4[i]);
+                recordBytes[45 + i] = Byte.Parse(str4[i]);
             }
         }
 
@@ -255,7 +255,7 @@ namespace Shared.SimpleControl.Phone
             #region 网络参数
             // The IP, mask and route fields are editable, and the save button is visible, only
             // when the device type is MusicModel.
-            bool FR = musicModel.Type == DeviceType.MusicModel ? true : false;
+            bool isMusicModel = musicModel.Type == DeviceType.MusicModel ? true : false;
 
             RowLayout rl_NetWork = new RowLayout();
             rl_NetWork.Height =Application.GetRealHeight(98);
@@ -326,7 +326,7 @@ namespace Shared.SimpleControl.Phone
             et_ip.BackgroundColor = SkinStyle.Current.SysEditBox;
             et_ip.SelectedImagePath = "Item/TextBoxSelected.png";
             et_ip.Y =btn_ip.Bottom+ Application.GetRealHeight(2);
-            et_ip.Enable = FR;
+            et_ip.Enable = isMusicModel;
             et_ip.TextColor = SkinStyle.Current.TextColor1;
             frameLayout_NetWork.AddChidren(et_ip);
             // Stores the module IP in shared static state that other pages read.
@@ -351,7 +351,7 @@ namespace Shared.SimpleControl.Phone
             et_Mask.BackgroundColor = SkinStyle.Current.SysEditBox;
             et_Mask.SelectedImagePath = "Item/TextBoxSelected.png";
             et_Mask.Y =btn_Mask.Bottom+ Application.GetRealHeight(2);
-            et_Mask.Enable = FR;
+            et_Mask.Enable = isMusicModel;
             et_Mask.TextColor = SkinStyle.Current.TextColor1;
             frameLayout_NetWork.AddChidren(et_Mask);
 
@@ -374,7 +374,7 @@ namespace Shared.SimpleControl.Phone
             et_RoutingIP.BackgroundColor = SkinStyle.Current.SysEditBox;
             et_RoutingIP.SelectedImagePath = "Item/TextBoxSelectedd.png";
             et_RoutingIP.Y = btn_RoutingIP.Bottom + Application.GetRealHeight(2);
-            et_RoutingIP.Enable =FR;
+            et_RoutingIP.Enable =isMusicModel;
             et_RoutingIP.TextColor = SkinStyle.Current.TextColor1;
             frameLayout_NetWork.AddChidren(et_RoutingIP);
 
@@ -389,7 +389,7 @@ namespace Shared.SimpleControl.Phone
             btn_SaveNetWork.BorderColor = SkinStyle.Current.Transparent;
             btn_SaveNetWork.TextID = MyInternationalizationString.SAVE;
             btn_SaveNetWork.Y = et_RoutingIP.Bottom + Application.GetRealHeight(12);
-            btn_SaveNetWork.Visible = FR;
+            btn_SaveNetWork.Visible = isMusicModel;
             frameLayout_NetWork.AddChidren(btn_SaveNetWork);
 
             // The frame height is recomputed from the save button position, so the scroll view
