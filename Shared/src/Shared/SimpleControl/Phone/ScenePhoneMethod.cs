@@ -688,11 +688,11 @@ namespace Shared.SimpleControl.Phone
                                         {
                                             Application.RunOnMainThread(() =>
                                             {
-                                                string cc = Language.StringByID(R.MyInternationalizationString.ControlFailure);
+                                                string controlFailure = Language.StringByID(R.MyInternationalizationString.ControlFailure);
                                                 Button btnTip = new Button()
                                                 {
                                                     Height = Application.GetRealHeight(140),
-                                                    Text = common.Name + cc + "..." + controlDeviceIndex + "/" + sceneDeviceCount,
+                                                    Text = common.Name + controlFailure + "..." + controlDeviceIndex + "/" + sceneDeviceCount,
                                                     BackgroundColor = SkinStyle.Current.TitileView,
                                                 };
                                                 MainPage.MainFrameLayout.AddChidren(btnTip);

@@ -912,17 +912,17 @@ namespace Shared.SimpleControl.Phone {
                                     Width = Application.GetRealWidth(520),
                                     Height = Application.GetRealHeight(940),
                                 };
-                                FrameLayout bj = new FrameLayout() {
+                                FrameLayout dialogBody = new FrameLayout() {
                                     BackgroundColor = SkinStyle.Current.MainColor,
                                 };
-                                dialog.AddChidren(bj);
+                                dialog.AddChidren(dialogBody);
 
 
                                 FrameLayout btnTitle = new FrameLayout {
                                     Height = Application.GetRealHeight(80),
                                     BackgroundColor = SkinStyle.Current.ViewColor,
                                 };
-                                bj.AddChidren(btnTitle);
+                                dialogBody.AddChidren(btnTitle);
                                 Button btnInfraredName_Dialog = new Button() {
                                     Text = infraredName,
                                     Enable = false,
@@ -937,7 +937,7 @@ namespace Shared.SimpleControl.Phone {
                                     Height = Application.GetRealHeight(90),
                                     Y = btnTitle.Bottom,
                                 };
-                                bj.AddChidren(btnPort);
+                                dialogBody.AddChidren(btnPort);
                                 Button types = new Button() {
                                     X = Application.GetRealWidth(50),
                                     Width = Application.GetRealWidth(130),
@@ -1217,7 +1217,7 @@ namespace Shared.SimpleControl.Phone {
                                             BackgroundColor = 0xFF2F2F2F,
                                             Y = Application.GetRealHeight(670) - 1,
                                         };
-                                        bj.AddChidren(btn);
+                                        dialogBody.AddChidren(btn);
 
                                         // STB and TV attach different key codes to the same
                                         // buttons. Each handler records its code in textByte so
@@ -1818,7 +1818,7 @@ namespace Shared.SimpleControl.Phone {
                                             Height = Application.GetRealHeight(135),
                                             Y = btnPort.Bottom,
                                         };
-                                        bj.AddChidren(temperatureLayout);
+                                        dialogBody.AddChidren(temperatureLayout);
                                         Button btnTemp1 = new Button() {
                                             Height = 1,
                                             Y = 1,
@@ -1928,7 +1928,7 @@ namespace Shared.SimpleControl.Phone {
                                             Width = LayoutParams.MatchParent,
                                             Y = temperatureLayout.Bottom,
                                         };
-                                        bj.AddChidren(acMode);
+                                        dialogBody.AddChidren(acMode);
 
                                         Button btnTem1 = new Button() {
                                             Height = 1,
@@ -2020,7 +2020,7 @@ namespace Shared.SimpleControl.Phone {
                                             Width = LayoutParams.MatchParent,
                                             Y = acMode.Bottom,
                                         };
-                                        bj.AddChidren(acWind);
+                                        dialogBody.AddChidren(acWind);
 
                                         Button btnACWindLeft = new Button() {
                                             Width = Application.GetMinRealAverage(129),
@@ -2100,12 +2100,12 @@ namespace Shared.SimpleControl.Phone {
                                             Control.ControlBytesSend(Command.SetACMode, infraredBase.SubnetID, infraredBase.DeviceID, acHostBytes, SendCount.Three, null);
                                         };
 
-                                        Button btn32 = new Button() {
+                                        Button btnBottomLine = new Button() {
                                             Height = 1,
                                             BackgroundColor = 0xFF2F2F2F,
                                             Y = acWind.Height - 1,
                                         };
-                                        acWind.AddChidren(btn32);
+                                        acWind.AddChidren(btnBottomLine);
                                     }
                                     break;
                                 }
@@ -2115,7 +2115,7 @@ namespace Shared.SimpleControl.Phone {
                                     Height = Application.GetRealHeight(90),
                                     Y = Application.GetRealHeight(670),
                                 };
-                                bj.AddChidren(autoTest);
+                                dialogBody.AddChidren(autoTest);
 
                                 Button btnAutoTestTimeLeft = new Button {
                                     Width = Application.GetRealWidth(158),
@@ -2168,7 +2168,7 @@ namespace Shared.SimpleControl.Phone {
                                     Height = Application.GetRealHeight(90) - 1,
                                     Y = Application.GetRealHeight(760) + 1,
                                 };
-                                bj.AddChidren(autoTest1);
+                                dialogBody.AddChidren(autoTest1);
 
                                 Button btnAutoTestLeft = new Button {
                                     Width = Application.GetRealWidth(158),
@@ -2437,19 +2437,19 @@ namespace Shared.SimpleControl.Phone {
                                     }
                                 };
 
-                                FrameLayout frameLayout2 = new FrameLayout {
+                                FrameLayout dialogBottomBar = new FrameLayout {
                                     Height = Application.GetRealHeight(90),
                                     BackgroundColor = SkinStyle.Current.ViewColor,
                                     Y = Application.GetRealHeight(850),
                                 };
-                                bj.AddChidren(frameLayout2);
+                                dialogBody.AddChidren(dialogBottomBar);
                                 Button close = new Button {
                                     Width = Application.GetRealWidth(258),
                                     TextID = MyInternationalizationString.Close,
                                     TextAlignment = TextAlignment.Center,
                                     TextColor = SkinStyle.Current.TextColor1,
                                 };
-                                frameLayout2.AddChidren(close);
+                                dialogBottomBar.AddChidren(close);
                                 close.MouseUpEventHandler += (sender, e) => {
                                     // Clearing the selection lets the auto-test loop exit after
                                     // its current sleep.
@@ -2462,7 +2462,7 @@ namespace Shared.SimpleControl.Phone {
                                     X = close.Right,
                                     Y = close.Y,
                                 };
-                                frameLayout2.AddChidren(btnFristLine);
+                                dialogBottomBar.AddChidren(btnFristLine);
                                 Button sure = new Button {
                                     Width = Application.GetRealWidth(258),
                                     X = btnFristLine.Right,
@@ -2470,7 +2470,7 @@ namespace Shared.SimpleControl.Phone {
                                     TextAlignment = TextAlignment.Center,
                                     BackgroundColor = SkinStyle.Current.ViewColor,
                                 };
-                                frameLayout2.AddChidren(sure);
+                                dialogBottomBar.AddChidren(sure);
 
 
 

@@ -319,7 +319,7 @@ namespace Shared.SimpleControl.Phone
                           // The MAC is stored as dot-separated hex parts. Each part becomes one
                           // byte at the front of the 10-byte payload. Example: "1A.2B" gives
                           // ids[0]=0x1A and ids[1]=0x2B.
-                          var strang = gatewayDevice.MAC.Split('.');
+                          var macParts = gatewayDevice.MAC.Split('.');
                           if (etGatewayID.Enable)
                           {
                               
@@ -328,9 +328,9 @@ namespace Shared.SimpleControl.Phone
                               gatewayIDEdit.IsSelected = etGatewayID.IsSelected = etGatewayID.Enable = false;
                               byte[] ids = new byte[10];
 
-                              for (int i = 0; i < strang.Length; i++)
+                              for (int i = 0; i < macParts.Length; i++)
                               {
-                                  ids[i] = Convert.ToByte(strang[i], 16);
+                                  ids[i] = Convert.ToByte(macParts[i], 16);
                               }
                               try
                               {
