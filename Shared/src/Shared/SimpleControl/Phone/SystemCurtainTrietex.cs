@@ -122,21 +122,21 @@ namespace Shared.SimpleControl.Phone
                 btnOpenCurtain.IsSelected = true;
                 btnStopCurtain.IsSelected = false;
                 btnCloseCurtain.IsSelected = false;
-                System.Threading.Tasks.Task.Run(() => UpdataStatus(curtainTrietex, 1));
+                System.Threading.Tasks.Task.Run(() => UpdataStatus(curtainTrietex, (byte)CurtainStatus.Open));
             };
             btnStopCurtain.MouseUpEventHandler += delegate
             {
                 btnStopCurtain.IsSelected = true;
                 btnCloseCurtain.IsSelected = false;
                 btnOpenCurtain.IsSelected = false;
-                System.Threading.Tasks.Task.Run(() => UpdataStatus(curtainTrietex, 0));
+                System.Threading.Tasks.Task.Run(() => UpdataStatus(curtainTrietex, (byte)CurtainStatus.Stop));
             };
             btnCloseCurtain.MouseUpEventHandler += delegate
             {
                 btnCloseCurtain.IsSelected = true;
                 btnStopCurtain.IsSelected = false;
                 btnOpenCurtain.IsSelected = false;
-                System.Threading.Tasks.Task.Run(() => UpdataStatus(curtainTrietex, 2));
+                System.Threading.Tasks.Task.Run(() => UpdataStatus(curtainTrietex, (byte)CurtainStatus.Close));
             };
 
             // The initial highlight comes from the saved status. A status that is not Open, Close
@@ -157,8 +157,8 @@ namespace Shared.SimpleControl.Phone
 
         /// <summary>
         /// Runs on the calling thread and blocks until the device replies or the send gives up.
-        /// Status values 1, 0 and 2 are cast straight to CurtainStatus, so they must match that
-        /// enum's values.
+        /// The status is a CurtainStatus value as a byte: it is sent as is and, once the device
+        /// confirms, stored back as CurtainStatus.
         /// </summary>
         private static void UpdataStatus(CurtainTrietex curtainTrietex, byte status)
         {
