@@ -149,7 +149,7 @@ namespace Shared.SimpleControl.Phone
             systemBar.AddChidren(title3);
 
 
-            var log = new Button
+            var logo = new Button
             {
                 Width = Application.GetRealWidth(154),
                 Height = Application.GetRealHeight(90),
@@ -157,7 +157,7 @@ namespace Shared.SimpleControl.Phone
                 Y = Application.GetRealHeight(36),
                 UnSelectedImagePath = MainPage.LogoString
             };
-            systemBar.AddChidren(log);
+            systemBar.AddChidren(logo);
         }
         private void InitMiddleTop()
         {

@@ -251,12 +251,12 @@ namespace Shared.SimpleControl.Phone
             _flayt.AddChidren(_savebtn);
             _savebtn.MouseUpEventHandler += (sender, e) =>
             {
-                int quorumValidation;
+                int delayTime;
                 // Delay must parse as a whole number from 0 to 3600; anything else shows a hint
                 // and nothing is saved.
-                if (int.TryParse((etDelayTime.Text.Trim()).ToString(), out quorumValidation))
+                if (int.TryParse((etDelayTime.Text.Trim()).ToString(), out delayTime))
                 {
-                    if (quorumValidation > 3600 || quorumValidation < 0)
+                    if (delayTime > 3600 || delayTime < 0)
                     {
                         new Alert(Language.StringByID(MyInternationalizationString.Tip),
                                   Language.StringByID(MyInternationalizationString.PleaseEnterTheNumberTwo),

@@ -200,8 +200,8 @@ namespace Shared.SimpleControl.Phone
         public void SystemSensorShow(Sensor sensor, Common common)
         {
             //标题
-            RowLayout DialogForgetPassword = new RowLayout { Height = Application.GetRealHeight(100), BackgroundColor = SkinStyle.Current.MainColor };
-            this.AddChidren(DialogForgetPassword);
+            RowLayout titleBar = new RowLayout { Height = Application.GetRealHeight(100), BackgroundColor = SkinStyle.Current.MainColor };
+            this.AddChidren(titleBar);
 
             Button btnBack = new Button { Height = Application.GetRealHeight(90), Width = Application.GetRealWidth(85), UnSelectedImagePath = "Item/Back.png", SelectedImagePath = "Item/BackSelected.png", Gravity = Gravity.Left };
             // Going back only steps the parent PageLayout down by one page. It assumes this view
@@ -211,15 +211,15 @@ namespace Shared.SimpleControl.Phone
                 PageLayout page = this.Parent as PageLayout;
                 page.PageIndex--;
             };
-            DialogForgetPassword.AddChidren(btnBack);
+            titleBar.AddChidren(btnBack);
 
             // The name field starts read-only. The edit button toggles it between read-only and
             // editable.
             EditText textButton = new EditText { X = btnBack.Right + Application.GetRealWidth(30), Height = Application.GetRealHeight(50), Width = Application.GetRealWidth(400), Text = sensor.Name, TextAlignment = TextAlignment.Left, Gravity = Gravity.Left, BackgroundColor = SkinStyle.Current.Transparent, SelectedBackgroundColor = SkinStyle.Current.SubtitleView, Enable = false, TextColor = SkinStyle.Current.TextColor1 };
-            DialogForgetPassword.AddChidren(textButton);
+            titleBar.AddChidren(textButton);
 
             Button btnEditor = new Button { X = Application.GetRealWidth(520), Height = Application.GetRealHeight(90), Width = Application.GetRealWidth(70), UnSelectedImagePath = "Item/Editor.png", SelectedImagePath = "Item/EditorSelected.png", Gravity = Gravity.Left };
-            DialogForgetPassword.AddChidren(btnEditor);
+            titleBar.AddChidren(btnEditor);
             // The edit button works in two phases. When it is unselected, a press makes the name
             // editable. When it is selected, a press commits the current text to the device.
             btnEditor.MouseUpEventHandler += (sender, e) =>
