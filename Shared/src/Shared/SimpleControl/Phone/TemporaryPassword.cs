@@ -191,7 +191,7 @@ namespace Shared.SimpleControl.Phone
             //生成临时密码
             var button1 = new Button() { Y = passwdButton.Bottom, Height = Application.GetRealHeight(97), TextID = R.MyInternationalizationString.GenerateTemporaryPassword, TextSize = 15, BackgroundColor = 0xFF121212, SelectedBackgroundColor = 0xFFFC5806 };
             bottomViewV.AddChidren(button1);
-            button1.MouseUpEventHandler += (send, e) =>
+            button1.MouseUpEventHandler += (sender, e) =>
              {
                  var alert = new Alert(Language.StringByID(R.MyInternationalizationString.Tip), Language.StringByID(R.MyInternationalizationString.GenerateTemporaryDynamicPasswordAgain), Language.StringByID(R.MyInternationalizationString.cancel), Language.StringByID(R.MyInternationalizationString.confirm));
                  alert.ResultEventHandler += (sender1, e1) =>
@@ -203,7 +203,7 @@ namespace Shared.SimpleControl.Phone
                          // New digits are drawn and shown before the limits are checked. A
                          // rejected count still leaves the new digits on screen, but they are not
                          // sent.
-                         button1_Click(send, e);
+                         button1_Click(sender, e);
                          // An empty box falls back to its placeholder, which holds the value last
                          // read from the lock.
                          if (string.IsNullOrEmpty(inputMinText.Text))
@@ -251,9 +251,9 @@ namespace Shared.SimpleControl.Phone
                                  var received = Control.ControlBytesSendHasReturn(Command.SendEncryptionAfterConnected, doorLock.SubnetID, doorLock.DeviceID, encryptedBytes);
                                  if (received == null)
                                  {
-                                     // The tip is anchored to the tapped button, so send must be a
+                                     // The tip is anchored to the tapped button, so sender must be a
                                      // View.
-                                     Application.RunOnMainThread(() => { new Tip() { MaxWidth = 150, Text = Language.StringByID(R.MyInternationalizationString.TargetsSetFail), Direction = AMPopTipDirection.Left, CloseTime = 2 }.Show((View)send); });
+                                     Application.RunOnMainThread(() => { new Tip() { MaxWidth = 150, Text = Language.StringByID(R.MyInternationalizationString.TargetsSetFail), Direction = AMPopTipDirection.Left, CloseTime = 2 }.Show((View)sender); });
                                      return;
                                  }
                                  var decryptedBytes = Security.Encryption(keys, received);
@@ -262,7 +262,7 @@ namespace Shared.SimpleControl.Phone
                                  var type = decryptedBytes[2];
                                  if (type == 0xf8)
                                  {
-                                     Application.RunOnMainThread(() => { new Tip() { MaxWidth = 150, Text = Language.StringByID(R.MyInternationalizationString.SetSuccessfully), Direction = AMPopTipDirection.Left, CloseTime = 2 }.Show((View)send); });
+                                     Application.RunOnMainThread(() => { new Tip() { MaxWidth = 150, Text = Language.StringByID(R.MyInternationalizationString.SetSuccessfully), Direction = AMPopTipDirection.Left, CloseTime = 2 }.Show((View)sender); });
 
                                      // After a success, the lock is read again so the screen shows
                                      // what it actually stored.

@@ -99,7 +99,7 @@ namespace Shared.SimpleControl.Phone
                 TextColor = SkinStyle.Current.TextColor1
             };
             bodyFrameLayout.AddChidren(btnDownVersion);
-            btnDownVersion.MouseUpEventHandler += (ss, dd) =>
+            btnDownVersion.MouseUpEventHandler += (sender, e) =>
             {
                 // Progress arrives as a percentage string from a background task. The UI is
                 // updated on the main thread. Text that is not a whole number makes

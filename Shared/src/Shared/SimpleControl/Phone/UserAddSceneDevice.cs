@@ -3288,7 +3288,7 @@ namespace Shared.SimpleControl.Phone
             };
             addDeviceDialog.AddChidren(typeLayout);
 
-            btnEquipmentType.MouseUpEventHandler += delegate (object sender33, MouseEventArgs e55)
+            btnEquipmentType.MouseUpEventHandler += delegate (object sender3, MouseEventArgs e3)
             {
                 var types = new List<string>
                 {
@@ -3626,7 +3626,7 @@ namespace Shared.SimpleControl.Phone
             }
 
          
-            EventHandler<MouseEventArgs> eventHandler = delegate (object sendere, MouseEventArgs ee)
+            EventHandler<MouseEventArgs> eventHandler = delegate (object sender, MouseEventArgs e)
             {
                 // The selection is toggled before branching, so IsSelected already holds the new
                 // state that the user wants.

@@ -253,7 +253,7 @@ namespace Shared.SimpleControl.Phone
                     TextAlignment = TextAlignment.Center
                 };
                 flBottom.AddChidren(btnClose);
-                btnClose.MouseUpEventHandler += (send2er, e2) =>
+                btnClose.MouseUpEventHandler += (sender2, e2) =>
                 {
                     dialog.Close();
                 };

@@ -564,7 +564,7 @@ namespace Shared.SimpleControl.Phone
                                  };
                                  okFl.AddChidren(btnHide);
 
-                                 btnHide.MouseUpEventHandler += (ss, ee) =>
+                                 btnHide.MouseUpEventHandler += (sender1, e1) =>
                                  {
                                      dialog.Close();
                                  };
@@ -583,7 +583,7 @@ namespace Shared.SimpleControl.Phone
                                  // The name is encoded in GB2312 on the main thread before the
                                  // worker starts. It is read again with Trim when the result is
                                  // applied.
-                                 btnSave.MouseUpEventHandler += (s, ee) =>
+                                 btnSave.MouseUpEventHandler += (sender1, e1) =>
                                  {
                                      MainPage.Loading.Start();
                                      var remakeBytes = CommonPage.MyEncodingGB2312.GetBytes(etDeviceName.Text.Trim());
@@ -734,26 +734,26 @@ namespace Shared.SimpleControl.Phone
                              // under "Scene" adds to the scene list, and any other filter adds to
                              // the device list. showList is always updated so the tick survives a
                              // later rebuild.
-                             btnChoose.MouseUpEventHandler += (sendere, ee) =>
+                             btnChoose.MouseUpEventHandler += (sender, e) =>
                              {
                                  btnChoose.IsSelected = !btnChoose.IsSelected;
                                  if (btnChoose.IsSelected)
                                  {
                                      if (selectedDeviceType == "Scene")
-                                         this.roomSceneFilePathList.Add(((Button)sendere).Tag.ToString());
+                                         this.roomSceneFilePathList.Add(((Button)sender).Tag.ToString());
                                      else
-                                         this.roomDeviceFilePathList.Add(((Button)sendere).Tag.ToString());
+                                         this.roomDeviceFilePathList.Add(((Button)sender).Tag.ToString());
 
-                                     this.showList.Add(((Button)sendere).Tag.ToString());
+                                     this.showList.Add(((Button)sender).Tag.ToString());
                                  }
                                  else
                                  {
                                      if (selectedDeviceType == "Scene")
-                                         this.roomSceneFilePathList.Remove(((Button)sendere).Tag.ToString());
+                                         this.roomSceneFilePathList.Remove(((Button)sender).Tag.ToString());
                                      else
-                                         this.roomDeviceFilePathList.Remove(((Button)sendere).Tag.ToString());
+                                         this.roomDeviceFilePathList.Remove(((Button)sender).Tag.ToString());
 
-                                     this.showList.Remove(((Button)sendere).Tag.ToString());
+                                     this.showList.Remove(((Button)sender).Tag.ToString());
                                  }
                              };
 

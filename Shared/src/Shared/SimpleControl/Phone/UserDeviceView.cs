@@ -49,7 +49,7 @@ namespace Shared.SimpleControl.Phone
 				btnLogo.Height = Application.GetRealHeight(90);
 				btnLogo.UnSelectedImagePath = MainPage.LogoString;
 				topLayout.AddChidren(btnLogo);
-				btnLogo.MouseUpEventHandler += (sender, s) =>
+				btnLogo.MouseUpEventHandler += (sender, e) =>
 				{ EquipmentPublicClass.CheckLinkRemote(UserConfig.Instance.internetStatus, true); };
 				Button btnName = new Button();
 				btnName.Width = Application.GetRealWidth(400);

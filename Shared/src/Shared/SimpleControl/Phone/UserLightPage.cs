@@ -613,7 +613,7 @@ namespace Shared.SimpleControl.Phone
                     count++;
                 }
                 equipmentListView.AddChidren(btnEquipment);
-                btnEquipment.MouseUpEventHandler += (sende3r, e3) =>
+                btnEquipment.MouseUpEventHandler += (sender3, e3) =>
                 {
                     Common common = (Common)btnEquipment.Tag;
                     string filePath;
@@ -666,7 +666,7 @@ namespace Shared.SimpleControl.Phone
                     };
                     iconView.AddChidren(line1);
                 }
-                btnIcon.MouseUpEventHandler += (sende2r, e2) =>
+                btnIcon.MouseUpEventHandler += (sender2, e2) =>
                 {
 
                     // The icon buttons and the divider lines sit in the same row, and dividers
@@ -1427,7 +1427,7 @@ namespace Shared.SimpleControl.Phone
                             TextID = MyInternationalizationString.SAVE,
                         };
                         backView.AddChidren(btnYes);
-                        btnYes.MouseUpEventHandler += (send3er, e3) =>
+                        btnYes.MouseUpEventHandler += (sender3, e3) =>
                         {
                             // Delays are written both to the device object and to room.DelayTime
                             // under CommonLoopID + "Open"/"Close". The scene replay reads only the
@@ -2098,7 +2098,7 @@ namespace Shared.SimpleControl.Phone
                                          TextID = MyInternationalizationString.SAVE,
                                      };
                                      backView.AddChidren(btnYes);
-                                     btnYes.MouseUpEventHandler += (send3er, e3) =>
+                                     btnYes.MouseUpEventHandler += (sender3, e3) =>
                                      {
                                          if (tempLightRGB.CustomDelayTimeOpen != delayTimeOn || tempLightRGB.CustomDelayTimeClose != delayTimeOff)
                                          {

@@ -390,7 +390,7 @@ namespace Shared.SimpleControl.Phone
             };
             powerFrame.AddChidren(btnManual);
             // Auto is sent as mode 3, matching the value UpdateStatus reads back.
-            btnAuto.MouseUpEventHandler += (sdfa, asdfe) =>
+            btnAuto.MouseUpEventHandler += (sender, e) =>
             {
                 btnAuto.IsSelected = true;
                 btnManual.IsSelected = false;
@@ -400,7 +400,7 @@ namespace Shared.SimpleControl.Phone
 
             };
             
-            btnManual.MouseUpEventHandler += (sdfa, asdfe) =>
+            btnManual.MouseUpEventHandler += (sender, e) =>
             {
                 btnAuto.IsSelected = false;
                 btnManual.IsSelected = true;
@@ -427,7 +427,7 @@ namespace Shared.SimpleControl.Phone
                     Y = Application.GetRealHeight(50)
                 };
                 acAction2.AddChidren(btnModeChange);
-                btnModeChange.MouseUpEventHandler += (sdfa, asdfe) =>
+                btnModeChange.MouseUpEventHandler += (sender, e) =>
                 {
                     // Toggles Wave between 0 and 1. The label shows the new value, not the old
                     // one.
@@ -511,7 +511,7 @@ namespace Shared.SimpleControl.Phone
             acAction3.AddChidren(btnHighWind);
 
 
-            btnLowWind.MouseUpEventHandler += (sdfa, asdfe) =>
+            btnLowWind.MouseUpEventHandler += (sender, e) =>
            {
                 btnLowWind.IsSelected = true;
                 btnMiddleWind.IsSelected = false;
@@ -523,7 +523,7 @@ namespace Shared.SimpleControl.Phone
            };
             
 
-            btnMiddleWind.MouseUpEventHandler += (sdfa, asdfe) =>
+            btnMiddleWind.MouseUpEventHandler += (sender, e) =>
            {
                 btnLowWind.IsSelected = false;
                 btnMiddleWind.IsSelected = true;
@@ -533,7 +533,7 @@ namespace Shared.SimpleControl.Phone
            };
             
 
-            btnHighWind.MouseUpEventHandler += (sdfa, asdfe) =>
+            btnHighWind.MouseUpEventHandler += (sender, e) =>
             {
                 btnLowWind.IsSelected = false;
                 btnMiddleWind.IsSelected = false;
@@ -567,7 +567,7 @@ namespace Shared.SimpleControl.Phone
                 
                 acAction3.AddChidren(btnElectricHeating);
 
-                btnElectricHeating.MouseUpEventHandler += (sdfa, asdfe) =>
+                btnElectricHeating.MouseUpEventHandler += (sender, e) =>
                 {
                     btnElectricHeating.IsSelected = !btnElectricHeating.IsSelected;
                     if (btnElectricHeating.IsSelected)

@@ -34,7 +34,7 @@ namespace Shared.SimpleControl.Phone
                 UnSelectedImagePath = MainPage.LogoString
             };
             userCenter.AddChidren(userLogo);
-            userLogo.MouseUpEventHandler += (object sender, MouseEventArgs s) =>
+            userLogo.MouseUpEventHandler += (object sender, MouseEventArgs e) =>
             {
                 // The second argument is passed as true on every logo tap.
                 EquipmentPublicClass.CheckLinkRemote(UserConfig.Instance.internetStatus, true);

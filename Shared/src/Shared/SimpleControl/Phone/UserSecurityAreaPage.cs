@@ -730,7 +730,7 @@ namespace Shared.SimpleControl.Phone
                     };
                     numberButton.Tag = tempI;
                     topView.AddChidren(numberButton);
-                    numberButton.MouseDownEventHandler += (sende2r, e2) =>
+                    numberButton.MouseDownEventHandler += (sender2, e2) =>
                     {
                         numberButton.IsSelected = true;
                     };

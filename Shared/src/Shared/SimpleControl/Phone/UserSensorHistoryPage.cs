@@ -194,7 +194,7 @@ namespace Shared.SimpleControl.Phone
             btnDay.IsSelected = btnTime.IsSelected = false;
             // This year's history: one point per returned record, labelled with its local month
             // number.
-            btnYear.MouseUpEventHandler += (df, fd) =>
+            btnYear.MouseUpEventHandler += (sender, e) =>
             {
                 xstrings.Clear();
                 ystrings.Clear();
@@ -296,7 +296,7 @@ namespace Shared.SimpleControl.Phone
             // Month range. Highlighting changes at once, but nothing is fetched until a month is
             // chosen from the dialog. Closing the dialog by tapping the dimmed background leaves
             // the chart and its lists cleared, with no new request.
-            btnMonth.MouseUpEventHandler += (df, fd) =>
+            btnMonth.MouseUpEventHandler += (sender, e) =>
             {
                 xstrings.Clear();
                 ystrings.Clear();
@@ -314,7 +314,7 @@ namespace Shared.SimpleControl.Phone
                     BackgroundColor = SkinStyle.Current.Black50Transparent
                 };
                 dialogChooseMonth.AddChidren(bodyOne);
-                bodyOne.MouseUpEventHandler += (ddfd, fdfd) =>
+                bodyOne.MouseUpEventHandler += (sender1, e1) =>
                 {
                     dialogChooseMonth.Close();
                 };
@@ -333,14 +333,14 @@ namespace Shared.SimpleControl.Phone
                     var btnMouth = new Button() { Height = Application.GetRealHeight(100), TextAlignment = TextAlignment.Center, TextColor = SkinStyle.Current.TextColor, Tag = nyue }; ;
                     btnMouth.Text = GetMonthText(nyue);
                     chooseMothView.AddChidren(btnMouth);
-                    btnMouth.MouseUpEventHandler += (dff, ffd) =>
+                    btnMouth.MouseUpEventHandler += (sender1, e1) =>
                     {
                         // Tears the list down before closing the dialog. The button's own text and
-                        // Tag are read afterwards from dff, the sender, which remains valid.
+                        // Tag are read afterwards from sender1, the tapped button, which remains valid.
                         chooseMothView.RemoveAll();
                         chooseMothView.RemoveFromParent();
                         dialogChooseMonth.Close();
-                        btnMonth.Text = (dff as Button).Text;
+                        btnMonth.Text = (sender1 as Button).Text;
                         MainPage.Loading.Start(Language.StringByID(MyInternationalizationString.load));
                         Task.Run(() =>
                         {
@@ -356,7 +356,7 @@ namespace Shared.SimpleControl.Phone
                                     SmallType = sensor.MinClass,
                                     QueryType = QueryType.NowMonth,
                                     LoopID = 1,
-                                    NowMonth = Convert.ToInt32((dff as Button).Tag),
+                                    NowMonth = Convert.ToInt32((sender1 as Button).Tag),
                                     MAC = UserConfig.Instance.GatewayMAC
                                 });
                                 ResponsePack revertObj = MainPage.RequestHttps("GetSensorPushHistory", replyData, true, true);
@@ -424,7 +424,7 @@ namespace Shared.SimpleControl.Phone
                 dialogChooseMonth.Show();
             };
 
-            btnDay.MouseUpEventHandler += (df, fd) =>
+            btnDay.MouseUpEventHandler += (sender, e) =>
             {
                 xstrings.Clear();
                 ystrings.Clear();
@@ -599,7 +599,7 @@ namespace Shared.SimpleControl.Phone
             });
 
 
-            btnTime.MouseUpEventHandler += (df, fd) =>
+            btnTime.MouseUpEventHandler += (sender, e) =>
             {
                 timeAction();
             };

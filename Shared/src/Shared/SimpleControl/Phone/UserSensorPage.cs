@@ -323,7 +323,7 @@ namespace Shared.SimpleControl.Phone
 			thread.Start();
 			// One shared handler is used so that a tap on the title, value or unit all open the
 			// same sensor's history.
-			EventHandler<MouseEventArgs> eventHandler = (dd, ff) =>
+			EventHandler<MouseEventArgs> eventHandler = (sender, e) =>
 			{
 				UserSensorHistoryPage userSensorHistoryPage = new UserSensorHistoryPage();
 				// The history page is added as a new child of the device page view, and the index
@@ -411,7 +411,7 @@ namespace Shared.SimpleControl.Phone
             sensorList.AddRange(room.DeviceList.FindAll((obj) => { return obj.Type == DeviceType.SensorTemperature; }));
             sensorList.AddRange(room.DeviceList.FindAll((obj) => { return obj.Type == DeviceType.SensorHumidity; }));
 
-            RightupBt.MouseUpEventHandler +=  delegate (object ad, MouseEventArgs cg) {};
+            RightupBt.MouseUpEventHandler +=  delegate (object sender, MouseEventArgs e) {};
 
             // Page dots are shown only when more than five sensors need more than one page.
             if (sensorList.Count > 5 )

@@ -28,11 +28,11 @@ namespace Shared.SimpleControl.Phone
                 UnSelectedImagePath = MainPage.LogoString
             };
             vTopBackground.AddChidren(btnIcon);
-            btnIcon.MouseUpEventHandler += (sender, s) =>
+            btnIcon.MouseUpEventHandler += (sender, e) =>
             {
                 EquipmentPublicClass.CheckLinkRemote(UserConfig.Instance.internetStatus, true);
             };
-            btnIcon.MouseLongEventHandler += (object e, MouseEventArgs arg) =>
+            btnIcon.MouseLongEventHandler += (object sender, MouseEventArgs e) =>
             {
                 TemporaryHomeFileUtils.Current.CheckUploadRegionData();
             };
@@ -219,12 +219,12 @@ namespace Shared.SimpleControl.Phone
             UserMiddle.SettingView.AddChidren(vSettingBackground);
             //------清除缓存-----
 
-            btnBackupIcon.MouseLongEventHandler += (object sdd, MouseEventArgs ffd) =>
+            btnBackupIcon.MouseLongEventHandler += (object sender, MouseEventArgs e) =>
             {
                 Dialog alertDialog = new Dialog();
                 FrameLayout vAllSettingBackground = new FrameLayout();
                 alertDialog.AddChidren(vAllSettingBackground);
-                vAllSettingBackground.MouseUpEventHandler += (object d, MouseEventArgs f) =>
+                vAllSettingBackground.MouseUpEventHandler += (object sender1, MouseEventArgs e1) =>
                 {
                     alertDialog.Close();
                 };
@@ -274,7 +274,7 @@ namespace Shared.SimpleControl.Phone
                     BorderWidth = 1
                 };
                 vBottomBackground.AddChidren(btnHouseOkRegion);
-                btnHouseOkRegion.MouseUpEventHandler += (object s2dd, MouseEventArgs ff) =>
+                btnHouseOkRegion.MouseUpEventHandler += (object sender1, MouseEventArgs e1) =>
                 {
                     alertDialog.Close();
                     FileUtils.DeleteAllFile();
@@ -300,7 +300,7 @@ namespace Shared.SimpleControl.Phone
                     BorderWidth = 1
                 };
                 vBottomBackground.AddChidren(btnHouseCancelRegion);
-                btnHouseCancelRegion.MouseUpEventHandler += (object sd2d, MouseEventArgs ff) =>
+                btnHouseCancelRegion.MouseUpEventHandler += (object sender1, MouseEventArgs e1) =>
                 {
                     alertDialog.Close();
                 };
@@ -552,7 +552,7 @@ namespace Shared.SimpleControl.Phone
                     TextAlignment = TextAlignment.Center,
                 };
                 vCancelBack.AddChidren(btnSkinCancelBackup);
-                btnSkinCancelBackup.MouseUpEventHandler += (object ssd, MouseEventArgs de) =>
+                btnSkinCancelBackup.MouseUpEventHandler += (object sender1, MouseEventArgs e1) =>
                 {
                     vSkins.Close();
                 };
@@ -565,7 +565,7 @@ namespace Shared.SimpleControl.Phone
                     TextAlignment = TextAlignment.Center
                 };
                 vCancelBack.AddChidren(btnSkinOkBackup);
-                btnSkinOkBackup.MouseUpEventHandler += (object ssd, MouseEventArgs de) =>
+                btnSkinOkBackup.MouseUpEventHandler += (object sender1, MouseEventArgs e1) =>
                 {
                     if (UserConfig.Instance.SkinCode != useSkineCode)
                     {

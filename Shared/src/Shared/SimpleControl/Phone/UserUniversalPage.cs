@@ -206,7 +206,7 @@ namespace Shared.SimpleControl.Phone
                     };
                     // Pressing a button highlights both it and its row, and releasing clears both.
                     // A press that never gets a release leaves the highlight on.
-                    tempON.MouseDownEventHandler += (sende3r, e3) =>
+                    tempON.MouseDownEventHandler += (sender3, e3) =>
                     {
                         tempON.BorderColor = SkinStyle.Current.SelectedColor;
                         lightView.BorderColor = SkinStyle.Current.SelectedColor;
@@ -238,7 +238,7 @@ namespace Shared.SimpleControl.Phone
                     tempSiwtch.BorderColor = SkinStyle.Current.Transparent;
                     lightView.BorderColor = SkinStyle.Current.Transparent;
                 };
-                tempSiwtch.MouseDownEventHandler += (sende3r, e3) =>
+                tempSiwtch.MouseDownEventHandler += (sender3, e3) =>
                 {
                     tempSiwtch.BorderColor = SkinStyle.Current.SelectedColor;
                     lightView.BorderColor = SkinStyle.Current.SelectedColor;
