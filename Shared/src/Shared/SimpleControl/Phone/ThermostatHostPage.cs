@@ -902,7 +902,7 @@ namespace Shared.SimpleControl.Phone
                     {
                         X = ThermometerBtn.Right,
                         Width = Shared.Application.GetRealWidth(80),
-                        Text = Math.Round(((Thermostat)handleCapillaryAC).Indoor_Temperature_Values, 1) + "°C",
+                        Text = Math.Round(handleCapillaryAC.Indoor_Temperature_Values, 1) + "°C",
                         TextColor = SkinStyle.Current.TextColor1,
                         TextAlignment = TextAlignment.Center,
                         Tag = "ThermometerValues"
@@ -925,7 +925,7 @@ namespace Shared.SimpleControl.Phone
                     {
                         X = humidityBtn.Right,
                         Width = Shared.Application.GetRealWidth(80),
-                        Text = Math.Round(((Thermostat)handleCapillaryAC).Indoor_Humidity_Values, 0) + "%",
+                        Text = Math.Round(handleCapillaryAC.Indoor_Humidity_Values, 0) + "%",
                         TextColor = SkinStyle.Current.TextColor1,
                         TextAlignment = TextAlignment.Center,
                         Tag = "RoomHumidityValues"

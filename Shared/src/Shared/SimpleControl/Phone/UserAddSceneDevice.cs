@@ -2823,7 +2823,7 @@ namespace Shared.SimpleControl.Phone
                             {
 
                                 fanModule.WindSpeed = ++fanModule.WindSpeed;
-                                Control.ControlBytesSend(Command.SetSingleLight, fanModule.SubnetID, fanModule.DeviceID, new byte[] { fanModule.LoopID, (byte)(fanModule.WindSpeed) }, SendCount.Three);
+                                Control.ControlBytesSend(Command.SetSingleLight, fanModule.SubnetID, fanModule.DeviceID, new byte[] { fanModule.LoopID, fanModule.WindSpeed }, SendCount.Three);
                                 btnWindSpeedText.Text = fanModule.WindSpeed + "";
                                 Shared.IO.FileUtils.SaveEquipmentMessage(fanModule, fanModule.LoopID.ToString());
                             }
@@ -2838,7 +2838,7 @@ namespace Shared.SimpleControl.Phone
                             if (fanModule.WindSpeed > 0)
                             {
                                 fanModule.WindSpeed = --fanModule.WindSpeed;
-                                Control.ControlBytesSend(Command.SetSingleLight, fanModule.SubnetID, fanModule.DeviceID, new byte[] { fanModule.LoopID, (byte)(fanModule.WindSpeed) }, SendCount.Three);
+                                Control.ControlBytesSend(Command.SetSingleLight, fanModule.SubnetID, fanModule.DeviceID, new byte[] { fanModule.LoopID, fanModule.WindSpeed }, SendCount.Three);
                                 btnWindSpeedText.Text = fanModule.WindSpeed + "";
                                 Shared.IO.FileUtils.SaveEquipmentMessage(fanModule, fanModule.LoopID.ToString());
                             }

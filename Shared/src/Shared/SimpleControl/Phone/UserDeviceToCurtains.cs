@@ -125,7 +125,7 @@ namespace Shared.SimpleControl.Phone
                             if (common.Type == DeviceType.CurtainModel)
                             {
                                 Control.ControlBytesSend(Command.ReadCurtainStatus, common.SubnetID, common.DeviceID,
-                                    new byte[] {(byte) common.LoopID}, SendCount.Three, null);
+                                    new byte[] {common.LoopID}, SendCount.Three, null);
                             }
                             else
                             {
