@@ -838,14 +838,14 @@ namespace Shared.SimpleControl.Phone
                     continue;
                 }
                 List<Common> CapillaryACDeviceList = room.DeviceList.FindAll(obj => obj.Type == DeviceType.Thermostat);
-                foreach (var kv in CapillaryACDeviceList)
+                foreach (var common in CapillaryACDeviceList)
                 {
-                    if (kv == null)
+                    if (common == null)
                     {
                         continue;
                     }
                     Thermostat handleCapillaryAC;
-                    handleCapillaryAC = kv as Thermostat;
+                    handleCapillaryAC = common as Thermostat;
 
                     // Opens the detail page for this row's unit and makes it the visible page, as
                     // the last child of DevicePageView.
@@ -859,7 +859,7 @@ namespace Shared.SimpleControl.Phone
                     FrameLayout extensionFrameLayout = new FrameLayout()
                     {
                         Height = Shared.Application.GetRealHeight(120),
-                        Tag = kv.Type + "_" + handleCapillaryAC.CommonLoopID
+                        Tag = common.Type + "_" + handleCapillaryAC.CommonLoopID
                     };
                     extensionListView.AddChidren(extensionFrameLayout);
                     extensionFrameLayout.MouseUpEventHandler += deviceFrameLayoutOnMouseUpEventHandler;

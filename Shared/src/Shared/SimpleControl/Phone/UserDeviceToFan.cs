@@ -133,14 +133,14 @@ namespace Shared.SimpleControl.Phone
 
 
 			int count = 0;
-			foreach (var sys in Room.Lists)
+			foreach (var room in Room.Lists)
 			{
 				// Rooms with an empty name are skipped here, in UpdataStatus and in ControlAllFan
 				// alike.
-				if (!String.IsNullOrEmpty(sys.Name))
+				if (!String.IsNullOrEmpty(room.Name))
 				{
 
-					foreach (var device in sys.DeviceList)
+					foreach (var device in room.DeviceList)
 					{
 						if (device.Type == DeviceType.FanModule)
 						{
@@ -188,7 +188,7 @@ namespace Shared.SimpleControl.Phone
 							Button button_name = new Button();
 							button_name.X = Application.GetRealWidth(30);
 							button_name.TextAlignment = TextAlignment.Left;
-							button_name.Text = sys.Name + "-" + fanModule.Name;
+							button_name.Text = room.Name + "-" + fanModule.Name;
 							button_name.TextColor = SkinStyle.Current.TextColor1;
 							container.AddChidren(button_name);
 							button_name.MouseUpEventHandler += jumpPage;
@@ -253,12 +253,12 @@ namespace Shared.SimpleControl.Phone
 			Application.RunOnMainThread(delegate
 			{
 				int count = 0;
-				foreach (var sys in Room.Lists)
+				foreach (var room in Room.Lists)
 				{
-					if (!String.IsNullOrEmpty(sys.Name))
+					if (!String.IsNullOrEmpty(room.Name))
 					{
 						
-						foreach (var device in sys.DeviceList)
+						foreach (var device in room.DeviceList)
 						{
 							if(device.Type == DeviceType.FanModule)
 							{
@@ -321,11 +321,11 @@ namespace Shared.SimpleControl.Phone
 		/// </summary>
 		void ControlAllFan(bool open)
 		{
-			foreach (var sys in Room.Lists)
+			foreach (var room in Room.Lists)
 			{
-				if (sys != null && !String.IsNullOrEmpty(sys.Name))
+				if (room != null && !String.IsNullOrEmpty(room.Name))
 				{
-					foreach (var device in sys.DeviceList)
+					foreach (var device in room.DeviceList)
 					{
 						if (device.Type == DeviceType.FanModule)
 						{

@@ -300,13 +300,13 @@ namespace Shared.SimpleControl.Phone
                 lightSceneView.AddChidren(line);
                 if(room.LightScenePathList.IndexOf(lightSceneFilePath) % 2 == 0)
                 {
-                    Button ssss = new Button()
+                    Button splitLine = new Button()
                     {
                         Width = Application.GetRealWidth(4),
                         Height = Application.GetRealHeight(110),
                         BackgroundColor = SkinStyle.Current.MainColor,
                     };
-                    lightSceneItemView.AddChidren(ssss);
+                    lightSceneItemView.AddChidren(splitLine);
                 }
                 Button btnDel = new Button()
                 {

@@ -139,9 +139,9 @@ namespace Shared.SimpleControl.Phone
                         }
                     }
                 }
-                catch (Exception exx)
+                catch (Exception ex)
                 {
-                    Utlis.WriteLine(exx.ToString());
+                    Utlis.WriteLine(ex.ToString());
                 }
             });
 

@@ -203,7 +203,7 @@ namespace Shared.SimpleControl.Phone
             };
             evenFrameLayout.AddChidren(textViewTimeName);
 
-            var btnLocationLongitudeActionDescriptor = new Button
+            var btnRoomName = new Button
             {
                 Gravity = Gravity.CenterVertical,
                 Y = Application.GetMinRealAverage(85),
@@ -213,12 +213,12 @@ namespace Shared.SimpleControl.Phone
                 TextAlignment = TextAlignment.BaseLine,
                 TextColor = SkinStyle.Current.TextColor,
             };
-            evenFrameLayout.AddChidren(btnLocationLongitudeActionDescriptor);
+            evenFrameLayout.AddChidren(btnRoomName);
 
             var etNameBox = new EditText
             {
                 Gravity = Gravity.CenterVertical,
-                Y = btnLocationLongitudeActionDescriptor.Bottom + Application.GetMinRealAverage(10),
+                Y = btnRoomName.Bottom + Application.GetMinRealAverage(10),
                 Width = Application.GetMinRealAverage(450),
                 Height = Application.GetMinRealAverage(60),
                 TextAlignment = TextAlignment.BaseLine,

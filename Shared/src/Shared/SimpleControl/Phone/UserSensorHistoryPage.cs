@@ -328,10 +328,10 @@ namespace Shared.SimpleControl.Phone
                 // Offers only January up to the current month, as a one-based month number. In
                 // April the choices are 1 to 4, and each button's Tag holds its number for the
                 // request.
-                for (int nyue = 1; nyue < DateTime.Now.Month + 1; nyue++)
+                for (int month = 1; month < DateTime.Now.Month + 1; month++)
                 {
-                    var btnMouth = new Button() { Height = Application.GetRealHeight(100), TextAlignment = TextAlignment.Center, TextColor = SkinStyle.Current.TextColor, Tag = nyue }; ;
-                    btnMouth.Text = GetMonthText(nyue);
+                    var btnMouth = new Button() { Height = Application.GetRealHeight(100), TextAlignment = TextAlignment.Center, TextColor = SkinStyle.Current.TextColor, Tag = month }; ;
+                    btnMouth.Text = GetMonthText(month);
                     chooseMothView.AddChidren(btnMouth);
                     btnMouth.MouseUpEventHandler += (sender1, e1) =>
                     {

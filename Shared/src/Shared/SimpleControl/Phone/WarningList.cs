@@ -198,12 +198,12 @@ namespace Shared.SimpleControl.Phone
                         // immediately.
                         System.Threading.Tasks.Task.Factory.StartNew(() =>
                         {
-                            var signEamilActionObj = new RegIDObj
+                            var regIDObj = new RegIDObj
                             {
                                 RegID = UserConfig.Instance.tokenID,
                             };
-                            var sendationJson = JsonConvert.SerializeObject(signEamilActionObj);
-                            MainPage.RequestHttps("ClearMessage", sendationJson, true, false);
+                            var clearMessageJson = JsonConvert.SerializeObject(regIDObj);
+                            MainPage.RequestHttps("ClearMessage", clearMessageJson, true, false);
                         }
                         );
                         RemoteInfo.Current.CleanAll();
