@@ -712,19 +712,18 @@ namespace Shared.SimpleControl.Phone
                         // The room name in Tag is the key updateLigthOnCount uses to find this row
                         // again.
                         frameLayout1.Tag = room.Name;
-                        FrameLayout frameLayout2 = frameLayout1;
-                        bodyScrolView.AddChidren(frameLayout2);
+                        bodyScrolView.AddChidren(frameLayout1);
                         Button button = new Button() { Height = 1, SelectedBackgroundColor = SkinStyle.Current.MainColor, BackgroundColor = SkinStyle.Current.MainColor };
                         bodyScrolView.AddChidren(button);
                         Button buttonPoint = new Button() { Width = Application.GetRealWidth(10), Height = Application.GetRealHeight(10), X = Application.GetRealWidth(30), Gravity = Gravity.CenterVertical, UnSelectedImagePath = "Item/Point.png", SelectedImagePath = "Item/Point.png" };
-                        frameLayout2.AddChidren(buttonPoint);
+                        frameLayout1.AddChidren(buttonPoint);
                         Button roomNameButton = new Button() { Text = room.Name, X = buttonPoint.Right + Application.GetRealWidth(20), TextAlignment = TextAlignment.CenterRight, TextColor = SkinStyle.Current.TextColor1, SelectedTextColor = SkinStyle.Current.TextColor1 };
-                        frameLayout2.AddChidren(roomNameButton);
+                        frameLayout1.AddChidren(roomNameButton);
                         EditText btnNumber = new EditText() { Width = Application.GetMinRealAverage(50), Height = Application.GetMinRealAverage(35), X = Application.GetRealWidth(470), Gravity = Gravity.CenterVertical, UnSelectedImagePath = "Item/LightingCount.png", SelectedImagePath = "Item/LightingCount.png", Enable = false, Text = lightList.Count.ToString(), TextColor = SkinStyle.Current.TextColor1, TextAlignment = TextAlignment.Center };
                         btnNumber.Tag = room.Name;
-                        frameLayout2.AddChidren(btnNumber);
+                        frameLayout1.AddChidren(btnNumber);
                         Button btnLightIcon = new Button() { Width = Application.GetMinRealAverage(100), Height = Application.GetMinRealAverage(80), Gravity = Gravity.CenterVertical, UnSelectedImagePath = "Item/RH_Lights.png", SelectedImagePath = "Item/RH_LightsSelected.png", X = btnNumber.Right };
-                        frameLayout2.AddChidren(btnLightIcon);
+                        frameLayout1.AddChidren(btnLightIcon);
                         // Tapping the room name opens that room's own light page as page 2 of the
                         // device pager.
                         roomNameButton.MouseUpEventHandler += ((sender, e) =>
