@@ -1832,7 +1832,7 @@ namespace Shared.SimpleControl.Phone
                             curtainmodel.Status = CurtainStatus.Stop;
                         };
                         // A status of 0 selects Stop. Only Open and Close select other buttons.
-                        if (curtainmodel.Status == 0)
+                        if (curtainmodel.Status == CurtainStatus.Stop)
                         {
                             btnStopCurtain.IsSelected = true;
                         }
