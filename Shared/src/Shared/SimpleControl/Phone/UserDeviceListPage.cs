@@ -766,9 +766,9 @@ namespace Shared.SimpleControl.Phone
                              this.deviceScrolView.AddChidren(btnLine);
                          });
                      }
-                     catch (Exception ee)
+                     catch (Exception ex)
                      {
-                         Utlis.WriteLine(ee.Message);
+                         Utlis.WriteLine(ex.Message);
                      }
                  }
 

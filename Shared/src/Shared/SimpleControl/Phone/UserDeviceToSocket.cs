@@ -58,20 +58,20 @@ namespace Shared.SimpleControl.Phone
                 {
                     if (curView.bodyScrolView.GetChildren(i).GetType() == typeof(FrameLayout))
                     {
-                        FrameLayout fist = (FrameLayout)curView.bodyScrolView.GetChildren(i);
-                        var tag = fist.Tag;
+                        FrameLayout row = (FrameLayout)curView.bodyScrolView.GetChildren(i);
+                        var tag = row.Tag;
                         // Rows carry the device's CommonLoopID as their tag, so updataFlag has to
                         // be in that same form to reach a row.
                         if (tag != null && tag.ToString() == updataFlag)
                         {
 
-                            for (int j = 0; j < fist.ChildrenCount; j++)
+                            for (int j = 0; j < row.ChildrenCount; j++)
                             {
 
 
-                                if (fist.GetChildren(j).GetType() == typeof(Button))
+                                if (row.GetChildren(j).GetType() == typeof(Button))
                                 {
-                                    Button btn = (Button)fist.GetChildren(j);
+                                    Button btn = (Button)row.GetChildren(j);
                                     if (btn.Tag != null)
                                     {
                                         // Only the wattage label carries this tag; the switch
@@ -141,17 +141,17 @@ namespace Shared.SimpleControl.Phone
                     {
                         if (curView.bodyScrolView.GetChildren(i).GetType() == typeof(FrameLayout))
                         {
-                            FrameLayout fist = (FrameLayout)curView.bodyScrolView.GetChildren(i);
-                            var tag = fist.Tag;
+                            FrameLayout row = (FrameLayout)curView.bodyScrolView.GetChildren(i);
+                            var tag = row.Tag;
                             if (tag != null && tag.ToString() == updataFlag)
                             {
 
-                                for (int j = 0; j < fist.ChildrenCount; j++)
+                                for (int j = 0; j < row.ChildrenCount; j++)
                                 {
 
-                                    if (fist.GetChildren(j).GetType() == typeof(Button))
+                                    if (row.GetChildren(j).GetType() == typeof(Button))
                                     {
-                                        Button btn = (Button)fist.GetChildren(j);
+                                        Button btn = (Button)row.GetChildren(j);
                                         // Any nonzero brightness shows the switch as on, while the
                                         // counts above treat only 100 as on.
                                         if (brightness == 0)
