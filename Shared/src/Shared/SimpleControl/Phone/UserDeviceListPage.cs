@@ -513,9 +513,9 @@ namespace Shared.SimpleControl.Phone
                                  // The three result callbacks start null and are created on first
                                  // use through ??. This lets a repeated save reuse the same
                                  // delegate instance.
-                                 Action action1 = null;
-                                 Action action2 = null;
-                                 Action action3 = null;
+                                 Action notOnlineAction = null;
+                                 Action savedAction = null;
+                                 Action failedAction = null;
 
                                  var dialog = new Dialog();
 
@@ -629,7 +629,7 @@ namespace Shared.SimpleControl.Phone
                                                      // commonDevice, then persisted by type. Each branch
                                                      // saves a full model so that type-specific fields
                                                      // are not lost.
-                                                     Application.RunOnMainThread(action2 ?? (action2 = () =>
+                                                     Application.RunOnMainThread(savedAction ?? (savedAction = () =>
                                                          {
                                                              btnEquipment.Text = commonDevice.Name = etDeviceName.Text.Trim();
 
@@ -681,7 +681,7 @@ namespace Shared.SimpleControl.Phone
                                                  }
                                                  else
                                                  {
-                                                     Application.RunOnMainThread(action3 ?? (action3 = () =>
+                                                     Application.RunOnMainThread(failedAction ?? (failedAction = () =>
                                                          {
                                                              new Alert(Language.StringByID(MyInternationalizationString.Tip), Language.StringByID(MyInternationalizationString.FailureToModify), Language.StringByID(MyInternationalizationString.Close)).Show();
                                                              MainPage.Loading.Hide();
@@ -692,7 +692,7 @@ namespace Shared.SimpleControl.Phone
                                              }
                                              else
                                              {
-                                                 Application.RunOnMainThread(action1 ?? (action1 = () =>
+                                                 Application.RunOnMainThread(notOnlineAction ?? (notOnlineAction = () =>
                                                      {
                                                          new Alert(Language.StringByID(MyInternationalizationString.Tip), Language.StringByID(MyInternationalizationString.TipEquipmentNotOnline), Language.StringByID(MyInternationalizationString.Close)).Show();
                                                          MainPage.Loading.Hide();
