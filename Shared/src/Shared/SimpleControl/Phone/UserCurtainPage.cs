@@ -119,7 +119,7 @@ namespace Shared.SimpleControl.Phone
             // Starts with the same default of 50 (5 s) in case the curtain type matches none of
             // the branches below.
             double runTime = 50;
-            double tempator = 0;
+            double enteredSeconds = 0;
 
 
             if (curtain.Type == DeviceType.CurtainModel)
@@ -277,12 +277,12 @@ namespace Shared.SimpleControl.Phone
                 {
                     try
                     {
-                        if (Double.TryParse(etMaxout.Text, out tempator))
+                        if (Double.TryParse(etMaxout.Text, out enteredSeconds))
                         {
                             // The dialog shows seconds while RunTime is stored in tenths of a
                             // second. Example: entering 5.5 stores 55. Accepted stored range is 0
                             // to 3600, so 0 to 360 s in the box.
-                            runTime = (int)(tempator * 10);
+                            runTime = (int)(enteredSeconds * 10);
                             if (runTime < 0 || runTime > 3600)
                             {
                                 // Out-of-range values go to the same catch as unparsable text, so
