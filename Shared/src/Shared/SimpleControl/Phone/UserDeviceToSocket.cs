@@ -672,13 +672,13 @@ namespace Shared.SimpleControl.Phone
                                 // A module can carry several socket loops, so the key is built
                                 // from type, subnet and device only; the bulk brightness read then
                                 // goes out once per module, not once per loop.
-                                string ss = item.Type.ToString() + "_" + item.SubnetID.ToString() + "_" + item.DeviceID.ToString();
-                                if (!list.Contains(ss))
+                                string moduleKey = item.Type.ToString() + "_" + item.SubnetID.ToString() + "_" + item.DeviceID.ToString();
+                                if (!list.Contains(moduleKey))
                                 {
                                     // Each module read is spaced 500 ms apart, so 6 distinct
                                     // modules take at least 3 s before the last request is sent.
                                     System.Threading.Thread.Sleep(500);
-                                    list.Add(ss);
+                                    list.Add(moduleKey);
                                     Control.ControlBytesSendHasReturn(Command.ReadLightEquipmentAllLoopBrightness, item.SubnetID, item.DeviceID, new byte[0]);
                                 }
                             }

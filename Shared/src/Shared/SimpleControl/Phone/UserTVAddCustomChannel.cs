@@ -303,11 +303,11 @@ namespace Shared.SimpleControl.Phone
                     };
                 }
 
-                Button ss = new Button()
+                Button rowSpace = new Button()
                 {
                     Height = Application.GetRealHeight(20),
                 };
-                bodyBottom.AddChidren(ss);
+                bodyBottom.AddChidren(rowSpace);
             }
             while (index < 44);
 
