@@ -13,14 +13,14 @@ using SmartHome.UI.SimpleControl;
 namespace SmartHome.UI.SimpleControl.Phone.Music
 {
 	/// <summary>
-	/// Browses the local library. A value of 1 lists songs, 2 lists artists and 3 lists albums, and
+	/// Browses the local library. A listType of 1 lists songs, 2 lists artists and 3 lists albums, and
 	/// any other value shows only the header and an empty list.
 	/// </summary>
 	internal class A31SoAaAl : FrameLayout
 	{
 		private Button listName;
 
-		public void Show(A31MusicModel a31, int a, string Listname)
+		public void Show(A31MusicModel a31, int listType, string Listname)
 		{
 			AddChidren(new Button
 			{
@@ -32,12 +32,11 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
 			frameLayout.Y = Application.GetRealHeight(30);
 			frameLayout.BackgroundColor = SkinStyle.Current.MainColor;
 			AddChidren(frameLayout);
-			Button button = new Button();
-			button.TextID = Shared.SimpleControl.R.MyInternationalizationString.LocalMusic;
-			button.TextSize = 18f;
-			listName = button;
+			listName = new Button();
+			listName.TextID = Shared.SimpleControl.R.MyInternationalizationString.LocalMusic;
+			listName.TextSize = 18f;
 			frameLayout.AddChidren(listName);
-			Button button2 = new Button
+			Button backButton = new Button
 			{
 				Width = Application.GetRealWidth(82),
 				Height = Application.GetRealHeight(89),
@@ -45,8 +44,8 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
 				Gravity = Gravity.CenterLeft,
 				UnSelectedImagePath = "MusicIcon/HomepageBack.png"
 			};
-			frameLayout.AddChidren(button2);
-			button2.MouseDownEventHandler += delegate
+			frameLayout.AddChidren(backButton);
+			backButton.MouseDownEventHandler += delegate
 			{
 				RemoveFromParent();
 			};
@@ -55,19 +54,19 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
 			scroll.Height = Application.GetRealHeight(Application.DesignHeight - 130);
 			scroll.BackgroundColor = 4281282351u;
 			AddChidren(scroll);
-			if (a == 1)
+			if (listType == 1)
 			{
 				listName.Text = Language.StringByID(Shared.SimpleControl.R.MyInternationalizationString.LocalMusic);
-				int num = 0;
+				int position = 0;
 				foreach (MusicInfo item in MusicInfo.MusicInfoList)
 				{
-					num++;
+					position++;
 					RowLayout rowsong = new RowLayout
 					{
 						Height = Application.GetRealHeight(100)
 					};
 					scroll.AddChidren(rowsong);
-					Button button3 = new Button
+					Button playIcon = new Button
 					{
 						Width = Application.GetRealWidth(80),
 						Height = Application.GetRealHeight(70),
@@ -75,17 +74,16 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
 						Gravity = Gravity.CenterLeft,
 						UnSelectedImagePath = "MusicIcon/PlayMusic.png"
 					};
-					rowsong.AddChidren(button3);
-					Button button4 = new Button();
-					button4.Height = Application.GetRealHeight(100);
-					button4.TextAlignment = TextAlignment.CenterLeft;
-					button4.X = Application.GetRealWidth(120);
-					button4.Gravity = Gravity.CenterLeft;
-					button4.Text = item.Title;
+					rowsong.AddChidren(playIcon);
+					Button btnplayMusic = new Button();
+					btnplayMusic.Height = Application.GetRealHeight(100);
+					btnplayMusic.TextAlignment = TextAlignment.CenterLeft;
+					btnplayMusic.X = Application.GetRealWidth(120);
+					btnplayMusic.Gravity = Gravity.CenterLeft;
+					btnplayMusic.Text = item.Title;
 					// The tag is the song's 1-based position, for example the third song gets 3.
 					// It is later sent as the play index.
-					button4.Tag = num;
-					Button btnplayMusic = button4;
+					btnplayMusic.Tag = position;
 					rowsong.AddChidren(btnplayMusic);
 					btnplayMusic.MouseUpEventHandler += delegate
 					{
@@ -126,47 +124,46 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
 					};
 				}
 			}
-			if (a == 2)
+			if (listType == 2)
 			{
 				listName.Text = Language.StringByID(Shared.SimpleControl.R.MyInternationalizationString.Musicartist);
-				List<string> list = new List<string>();
+				List<string> artists = new List<string>();
 				// Collects each distinct artist once, in order of first appearance. Contains makes
 				// this quadratic in the library size.
-				foreach (MusicInfo item2 in MusicInfo.MusicInfoList)
+				foreach (MusicInfo music in MusicInfo.MusicInfoList)
 				{
-					if (!list.Contains(item2.Artist))
+					if (!artists.Contains(music.Artist))
 					{
-						list.Add(item2.Artist);
+						artists.Add(music.Artist);
 					}
 				}
-				foreach (string item3 in list)
+				foreach (string currenAritst in artists)
 				{
-					string currenAritst = item3;
 					RowLayout rowlist = new RowLayout
 					{
 						Height = Application.GetRealHeight(100)
 					};
 					scroll.AddChidren(rowlist);
-					Button button5 = new Button
+					Button artistButton = new Button
 					{
 						Height = Application.GetRealHeight(100),
 						X = Application.GetRealWidth(20),
 						TextAlignment = TextAlignment.CenterLeft,
 						Text = currenAritst
 					};
-					rowlist.AddChidren(button5);
+					rowlist.AddChidren(artistButton);
 					// The matching songs are gathered when the list is built, not when it is
 					// tapped, so later library changes are not reflected in this list.
 					List<MusicInfo> currentMusicinfo = new List<MusicInfo>();
 					int i;
 					for (i = 0; i < MusicInfo.MusicInfoList.Count; i++)
 					{
-						if (MusicInfo.MusicInfoList[i].Artist == button5.Text.ToString())
+						if (MusicInfo.MusicInfoList[i].Artist == artistButton.Text.ToString())
 						{
 							currentMusicinfo.Add(MusicInfo.MusicInfoList[i]);
 						}
 					}
-					button5.MouseUpEventHandler += delegate
+					artistButton.MouseUpEventHandler += delegate
 					{
 						A31MusicSoAaAl a31MusicSoAaAl = new A31MusicSoAaAl();
 						MainPage.MainFrameLayout.AddChidren(a31MusicSoAaAl);
@@ -174,49 +171,48 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
 					};
 				}
 			}
-			if (a != 3)
+			if (listType != 3)
 			{
 				return;
 			}
 			listName.Text = Language.StringByID(Shared.SimpleControl.R.MyInternationalizationString.Musicalbum);
-			List<string> list2 = new List<string>();
-			foreach (MusicInfo item4 in MusicInfo.MusicInfoList)
+			List<string> albums = new List<string>();
+			foreach (MusicInfo music in MusicInfo.MusicInfoList)
 			{
-				if (!list2.Contains(item4.Album))
+				if (!albums.Contains(music.Album))
 				{
-					list2.Add(item4.Album);
+					albums.Add(music.Album);
 				}
 			}
-			foreach (string item5 in list2)
+			foreach (string currenAlbum in albums)
 			{
-				string currenAlbum = item5;
-				RowLayout rowlist2 = new RowLayout
+				RowLayout albumRow = new RowLayout
 				{
 					Height = Application.GetRealHeight(100)
 				};
-				scroll.AddChidren(rowlist2);
-				Button button6 = new Button
+				scroll.AddChidren(albumRow);
+				Button albumButton = new Button
 				{
 					Height = Application.GetRealHeight(100),
 					Text = currenAlbum,
 					X = Application.GetRealWidth(20),
 					TextAlignment = TextAlignment.CenterLeft
 				};
-				rowlist2.AddChidren(button6);
-				List<MusicInfo> currentMusicinfo2 = new List<MusicInfo>();
+				albumRow.AddChidren(albumButton);
+				List<MusicInfo> albumMusicinfo = new List<MusicInfo>();
 				int j;
 				for (j = 0; j < MusicInfo.MusicInfoList.Count; j++)
 				{
-					if (MusicInfo.MusicInfoList[j].Album == button6.Text.ToString())
+					if (MusicInfo.MusicInfoList[j].Album == albumButton.Text.ToString())
 					{
-						currentMusicinfo2.Add(MusicInfo.MusicInfoList[j]);
+						albumMusicinfo.Add(MusicInfo.MusicInfoList[j]);
 					}
 				}
-				button6.MouseUpEventHandler += delegate
+				albumButton.MouseUpEventHandler += delegate
 				{
 					A31MusicSoAaAl a31MusicSoAaAl = new A31MusicSoAaAl();
 					MainPage.MainFrameLayout.AddChidren(a31MusicSoAaAl);
-					a31MusicSoAaAl.Show(a31, currenAlbum, currentMusicinfo2);
+					a31MusicSoAaAl.Show(a31, currenAlbum, albumMusicinfo);
 				};
 			}
 		}
@@ -251,12 +247,12 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
 			stringBuilder.AppendLine("&lt;TotalPages&gt;0&lt;/TotalPages&gt;");
 			stringBuilder.AppendLine("&lt;/ListInfo&gt;");
 			stringBuilder.AppendLine("&lt;Tracks&gt;");
-			int num = 0;
+			int trackNumber = 0;
 			foreach (MusicInfo item in a31.CurrentPlayMusicInfoList)
 			{
-				num++;
+				trackNumber++;
 				// Track elements are numbered from 1 and follow the same order as the queue.
-				stringBuilder.AppendLine("&lt;Track" + num + "&gt;");
+				stringBuilder.AppendLine("&lt;Track" + trackNumber + "&gt;");
 				stringBuilder.AppendLine("&lt;URL&gt;" + item.URL + "&lt;/URL&gt;");
 				stringBuilder.AppendLine("&lt;Metadata&gt;&amp;lt;?xml version=&amp;quot;1.0&amp;quot; encoding=&amp;quot;UTF-8&amp;quot;?&amp;gt;");
 				stringBuilder.AppendLine("&amp;lt;DIDL-Lite xmlns:dc=&amp;quot;http://purl.org/dc/elements/1.1/&amp;quot; xmlns:upnp=&amp;quot;urn:schemas-upnp-org:metadata-1-0/upnp/&amp;quot; xmlns:song=&amp;quot;www.wiimu.com/song/&amp;quot; xmlns=&amp;quot;urn:schemas-upnp-org:metadata-1-0/DIDL-Lite/&amp;quot;&amp;gt;");
@@ -281,7 +277,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
 				stringBuilder.AppendLine("&lt;Id&gt;" + item.ID + "&lt;/Id&gt;");
 				stringBuilder.AppendLine("&lt;Source&gt;iPhone5s_ttpod_search&lt;/Source&gt;");
 				stringBuilder.AppendLine("&lt;Key&gt;" + item.URL + "&lt;/Key&gt;");
-				stringBuilder.AppendLine("&lt;/Track" + num + "&gt;");
+				stringBuilder.AppendLine("&lt;/Track" + trackNumber + "&gt;");
 			}
 			stringBuilder.AppendLine("&lt;/Tracks&gt;");
 			stringBuilder.AppendLine("&lt;/PlayList&gt;");
