@@ -30,7 +30,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
 			frameLayout.Y = Application.GetRealHeight(300);
 			frameLayout.BackgroundColor = uint.MaxValue;
 			window.AddChidren(frameLayout);
-			Button child = new Button
+			Button keywordLabel = new Button
 			{
 				Text = "输入关键字：",
 				TextColor = 4278190080u,
@@ -41,16 +41,15 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
 				Width = Application.GetRealWidth(200),
 				TextAlignment = TextAlignment.CenterLeft
 			};
-			frameLayout.AddChidren(child);
-			EditText editText = new EditText();
-			editText.Width = Application.GetRealWidth(620);
-			editText.Height = Application.GetRealHeight(80);
-			editText.Y = Application.GetRealHeight(80);
-			editText.X = Application.GetRealWidth(10);
-			editText.Gravity = Gravity.CenterLeft;
-			editText.BackgroundColor = 4291611852u;
-			editText.TextColor = 4278190080u;
-			devicename = editText;
+			frameLayout.AddChidren(keywordLabel);
+			devicename = new EditText();
+			devicename.Width = Application.GetRealWidth(620);
+			devicename.Height = Application.GetRealHeight(80);
+			devicename.Y = Application.GetRealHeight(80);
+			devicename.X = Application.GetRealWidth(10);
+			devicename.Gravity = Gravity.CenterLeft;
+			devicename.BackgroundColor = 4291611852u;
+			devicename.TextColor = 4278190080u;
 			frameLayout.AddChidren(devicename);
 			Button searchname = new Button
 			{
@@ -97,7 +96,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
 			{
 				searchname.TextColor = 4294860288u;
 			};
-			Button child2 = new Button
+			Button cancelButton = new Button
 			{
 				Text = "取消",
 				TextColor = 4281545523u,
@@ -107,8 +106,8 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
 				X = Application.GetRealWidth(500),
 				Y = Application.GetRealHeight(170)
 			};
-			frameLayout.AddChidren(child2);
-			child2.MouseUpEventHandler += delegate
+			frameLayout.AddChidren(cancelButton);
+			cancelButton.MouseUpEventHandler += delegate
 			{
 				window.Close();
 				RemoveFromParent();

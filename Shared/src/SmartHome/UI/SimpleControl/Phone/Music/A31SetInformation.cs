@@ -26,11 +26,11 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
 			frameLayout.Y = Application.GetRealHeight(30);
 			frameLayout.BackgroundColor = 4279769112u;
 			AddChidren(frameLayout);
-			FrameLayout frameLayout2 = new FrameLayout();
-			frameLayout2.Height = Application.GetRealHeight(100);
-			frameLayout2.Y = Application.GetRealHeight(500);
-			frameLayout.AddChidren(frameLayout2);
-			Button child = new Button
+			FrameLayout renameRow = new FrameLayout();
+			renameRow.Height = Application.GetRealHeight(100);
+			renameRow.Y = Application.GetRealHeight(500);
+			frameLayout.AddChidren(renameRow);
+			Button renameIcon = new Button
 			{
 				Width = Application.GetRealWidth(61),
 				Height = Application.GetRealHeight(81),
@@ -39,37 +39,37 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
 				TextAlignment = TextAlignment.CenterLeft,
 				X = Application.GetRealWidth(30)
 			};
-			frameLayout2.AddChidren(child);
-			Button button = new Button();
-			button.Height = Application.GetRealHeight(100);
-			button.TextAlignment = TextAlignment.CenterLeft;
-			button.X = Application.GetRealWidth(130);
-			button.TextID = Shared.SimpleControl.R.MyInternationalizationString.rename;
-			button.TextSize = 18f;
-			frameLayout2.AddChidren(button);
+			renameRow.AddChidren(renameIcon);
+			Button renameButton = new Button();
+			renameButton.Height = Application.GetRealHeight(100);
+			renameButton.TextAlignment = TextAlignment.CenterLeft;
+			renameButton.X = Application.GetRealWidth(130);
+			renameButton.TextID = Shared.SimpleControl.R.MyInternationalizationString.rename;
+			renameButton.TextSize = 18f;
+			renameRow.AddChidren(renameButton);
 			// One handler is shared by the icon and the label, so tapping either one opens the
 			// same rename page.
-			EventHandler<MouseEventArgs> value = delegate
+			EventHandler<MouseEventArgs> openRename = delegate
 			{
 				A31Rename a31Rename = new A31Rename();
 				MainPage.MainFrameLayout.AddChidren(a31Rename);
 				a31Rename.show(a31);
 			};
-			button.MouseUpEventHandler += value;
-			child.MouseUpEventHandler += value;
-			FrameLayout frameLayout3 = new FrameLayout();
-			frameLayout3.Height = Application.GetRealHeight(100);
+			renameButton.MouseUpEventHandler += openRename;
+			renameIcon.MouseUpEventHandler += openRename;
+			FrameLayout backRow = new FrameLayout();
+			backRow.Height = Application.GetRealHeight(100);
 			// This height is converted with GetRealWidth rather than GetRealHeight, so its screen
 			// position follows the width scaling.
-			frameLayout3.Y = Application.GetRealWidth(1000);
-			frameLayout.AddChidren(frameLayout3);
-			Button button2 = new Button();
-			button2.Height = Application.GetRealHeight(100);
-			button2.TextID = Shared.SimpleControl.R.MyInternationalizationString.back;
-			button2.Gravity = Gravity.CenterHorizontal;
-			button2.TextSize = 18f;
-			frameLayout3.AddChidren(button2);
-			button2.MouseUpEventHandler += delegate
+			backRow.Y = Application.GetRealWidth(1000);
+			frameLayout.AddChidren(backRow);
+			Button backButton = new Button();
+			backButton.Height = Application.GetRealHeight(100);
+			backButton.TextID = Shared.SimpleControl.R.MyInternationalizationString.back;
+			backButton.Gravity = Gravity.CenterHorizontal;
+			backButton.TextSize = 18f;
+			backRow.AddChidren(backButton);
+			backButton.MouseUpEventHandler += delegate
 			{
 				RemoveFromParent();
 			};
