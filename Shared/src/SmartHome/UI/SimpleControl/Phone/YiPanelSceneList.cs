@@ -431,17 +431,17 @@ namespace SmartHome.UI.SimpleControl.Phone
                         // Name record: byte 3 = 0 selects the name field, and bytes 4..23 carry
                         // the UTF-8 name, cut to 20 bytes. A cut can split a multi-byte character,
                         // and shorter names are padded with zeros.
-                        byte[] array = new byte[24];
-                        array[0] = yiPanelScene.LargeClass;
-                        array[1] = 1;
-                        array[2] = yiPanelScene.Channelnumber;
-                        array[3] = 0;
+                        byte[] frame = new byte[24];
+                        frame[0] = yiPanelScene.LargeClass;
+                        frame[1] = 1;
+                        frame[2] = yiPanelScene.Channelnumber;
+                        frame[3] = 0;
                         byte[] bytes = Encoding.UTF8.GetBytes(yiPanelScene.Name);
-                        Array.Copy(bytes, 0, array, 4, (bytes.Length > 20) ? 20 : bytes.Length);
+                        Array.Copy(bytes, 0, frame, 4, (bytes.Length > 20) ? 20 : bytes.Length);
                         // If the name write gets no reply, the whole sync stops here and the user
                         // is told the panel is not online. Scenes that were already sent stay
                         // written and the remaining scenes are skipped.
-                        if (ControlBytesSendHasReturn(Command.YIPanelDeviceModify, yipanel.SubnetID, yipanel.DeviceID,array)==null)
+                        if (ControlBytesSendHasReturn(Command.YIPanelDeviceModify, yipanel.SubnetID, yipanel.DeviceID,frame)==null)
                         {
                             Application.RunOnMainThread(() =>
                             {
@@ -452,101 +452,101 @@ namespace SmartHome.UI.SimpleControl.Phone
 
                         // Subfield 1 is written with value 1 to the same channel. Delete writes
                         // subfield 1 with value 0 to the same channel.
-                        array = new byte[5];
-                        array[0] = yiPanelScene.LargeClass;
-                        array[1] = 1;
-                        array[2] = yiPanelScene.Channelnumber;
-                        array[3] = 1;
-                        array[4] = 1;
-                        ControlBytesSendHasReturn(Command.YIPanelDeviceModify, yipanel.SubnetID, yipanel.DeviceID, array);
-                        array = new byte[5];
-                        array[0] = yiPanelScene.LargeClass;
-                        array[1] = 1;
-                        array[2] = yiPanelScene.Channelnumber;
-                        array[3] = 8;
-                        array[4] = yiPanelScene.IconIndex;
-                        ControlBytesSendHasReturn(Command.YIPanelDeviceModify, yipanel.SubnetID, yipanel.DeviceID, array);
+                        frame = new byte[5];
+                        frame[0] = yiPanelScene.LargeClass;
+                        frame[1] = 1;
+                        frame[2] = yiPanelScene.Channelnumber;
+                        frame[3] = 1;
+                        frame[4] = 1;
+                        ControlBytesSendHasReturn(Command.YIPanelDeviceModify, yipanel.SubnetID, yipanel.DeviceID, frame);
+                        frame = new byte[5];
+                        frame[0] = yiPanelScene.LargeClass;
+                        frame[1] = 1;
+                        frame[2] = yiPanelScene.Channelnumber;
+                        frame[3] = 8;
+                        frame[4] = yiPanelScene.IconIndex;
+                        ControlBytesSendHasReturn(Command.YIPanelDeviceModify, yipanel.SubnetID, yipanel.DeviceID, frame);
                         // configCount numbers each target entry within one scene, starting at 1.
                         // HVAC and floor heat use four entries each and music uses three, so the
                         // running count is what places each device's entries after the previous
                         // ones.
                         int configCount = 0;
-                        for (int i2 = 0; i2 < yiPanelScene.scenedevicelist.Count; i2++)
+                        for (int j = 0; j < yiPanelScene.scenedevicelist.Count; j++)
                         {
-                            YiPanelCommon yiPanelCommon = yiPanelScene.scenedevicelist[i2];
+                            YiPanelCommon yiPanelCommon = yiPanelScene.scenedevicelist[j];
                             // Target entry layout: [0] scene channel, [1] entry index, [2] kind,
                             // [3..4] device address, and then either [5] loop and [6] value, or
                             // [5] field, [6] value and [7] loop.
-                            byte[] array2 = new byte[9];
-                            array2[0] = yiPanelScene.Channelnumber;
-                            array2[3] = yiPanelCommon.SubnetID;
-                            array2[4] = yiPanelCommon.DeviceID;
+                            byte[] entry = new byte[9];
+                            entry[0] = yiPanelScene.Channelnumber;
+                            entry[3] = yiPanelCommon.SubnetID;
+                            entry[4] = yiPanelCommon.DeviceID;
                             switch (yiPanelCommon.Type)
                             {
                                 case DeviceType.CurtainModel:
                                     {
                                         YiPanelCurtainModel yiPanelCurtainModel = yiPanelCommon as YiPanelCurtainModel;
                                         ++configCount;
-                                        array2[1] = (byte)configCount;
-                                        array2[2] = 92;
-                                        array2[5] = yiPanelCommon.LoopID;
-                                        array2[6] = (byte)yiPanelCurtainModel.Status;
-                                        ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, array2);
+                                        entry[1] = (byte)configCount;
+                                        entry[2] = 92;
+                                        entry[5] = yiPanelCommon.LoopID;
+                                        entry[6] = (byte)yiPanelCurtainModel.Status;
+                                        ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, entry);
                                         break;
                                     }
                                 case DeviceType.CurtainRoller:
                                     {
                                         YiPanelCurtainRoller yIPanelCurtainRoller = yiPanelCommon as YiPanelCurtainRoller;
                                         ++configCount;
-                                        array2[1] = (byte)configCount;
-                                        array2[2] = 92;
-                                        array2[5] = yiPanelCommon.LoopID;
-                                        array2[6] = yIPanelCurtainRoller.CurtainProress;
-                                        ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, array2);
+                                        entry[1] = (byte)configCount;
+                                        entry[2] = 92;
+                                        entry[5] = yiPanelCommon.LoopID;
+                                        entry[6] = yIPanelCurtainRoller.CurtainProress;
+                                        ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, entry);
                                         break;
                                     }
                                 case DeviceType.LightSwitch:
                                     {
                                         YiPanelLightSwitch yiPanelLightSwitch = yiPanelCommon as YiPanelLightSwitch;
                                         ++configCount;
-                                        array2[1] = (byte)configCount;
-                                        array2[2] = 89;
-                                        array2[5] = yiPanelCommon.LoopID;
-                                        array2[6] = yiPanelLightSwitch.CurrentBrightness;
-                                        ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, array2);
+                                        entry[1] = (byte)configCount;
+                                        entry[2] = 89;
+                                        entry[5] = yiPanelCommon.LoopID;
+                                        entry[6] = yiPanelLightSwitch.CurrentBrightness;
+                                        ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, entry);
                                         break;
                                     }
                                 case DeviceType.LightDimming:
                                     {
                                         YiPanelLightDimming yiPanelLightDimming = yiPanelCommon as YiPanelLightDimming;
                                         ++configCount;
-                                        array2[1] = (byte)configCount;
-                                        array2[2] = 89;
-                                        array2[5] = yiPanelCommon.LoopID;
-                                        array2[6] = yiPanelLightDimming.CurrentBrightness;
-                                        ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, array2);
+                                        entry[1] = (byte)configCount;
+                                        entry[2] = 89;
+                                        entry[5] = yiPanelCommon.LoopID;
+                                        entry[6] = yiPanelLightDimming.CurrentBrightness;
+                                        ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, entry);
                                         break;
                                     }
                                 case DeviceType.HVAC:
                                     {
                                         YiPanelHVAC yiPanelHVAC = yiPanelCommon as YiPanelHVAC;
                                         ++configCount;
-                                        array2[1] = (byte)configCount;
-                                        array2[2] = 95;
-                                        array2[7] = yiPanelCommon.LoopID;
-                                        array2[5] = 3;
-                                        array2[6] = yiPanelHVAC.Power;
-                                        ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, array2);
+                                        entry[1] = (byte)configCount;
+                                        entry[2] = 95;
+                                        entry[7] = yiPanelCommon.LoopID;
+                                        entry[5] = 3;
+                                        entry[6] = yiPanelHVAC.Power;
+                                        ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, entry);
                                         ++configCount;
-                                        array2[1] = (byte)configCount;
-                                        array2[5] = 5;
-                                        array2[6] = yiPanelHVAC.SetFanSpeed;
-                                        ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, array2);
+                                        entry[1] = (byte)configCount;
+                                        entry[5] = 5;
+                                        entry[6] = yiPanelHVAC.SetFanSpeed;
+                                        ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, entry);
                                         ++configCount;
-                                        array2[1] = (byte)configCount;
-                                        array2[5] = 6;
-                                        array2[6] = yiPanelHVAC.SetMode;
-                                        ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, array2);
+                                        entry[1] = (byte)configCount;
+                                        entry[5] = 6;
+                                        entry[6] = yiPanelHVAC.SetMode;
+                                        ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, entry);
                                         // The temperature field depends on the mode: 0→4, 1→7,
                                         // 3→8, 4→19. Mode 2 and any other mode leave byte 5 at 6,
                                         // the mode field, and then no temperature entry is
@@ -554,25 +554,25 @@ namespace SmartHome.UI.SimpleControl.Phone
                                         switch (yiPanelHVAC.SetMode)
                                         {
                                             case 0:
-                                                array2[5] = 4;
+                                                entry[5] = 4;
                                                 break;
                                             case 1:
-                                                array2[5] = 7;
+                                                entry[5] = 7;
                                                 break;
                                           
                                             case 3:
-                                                array2[5] = 8;
+                                                entry[5] = 8;
                                                 break;
                                             case 4:
-                                                array2[5] = 19;
+                                                entry[5] = 19;
                                                 break;
                                         }
-                                        if (array2[5] != 6)
+                                        if (entry[5] != 6)
                                         {
                                             ++configCount;
-                                            array2[1] = (byte)configCount;
-                                            array2[6] = yiPanelHVAC.SetTemperature;
-                                            ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, array2);
+                                            entry[1] = (byte)configCount;
+                                            entry[6] = yiPanelHVAC.SetTemperature;
+                                            ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, entry);
                                         }
                                         break;
                                     }
@@ -580,41 +580,41 @@ namespace SmartHome.UI.SimpleControl.Phone
                                     {
                                         YiPanelFoolHeat yiPanelFoolHeat = yiPanelCommon as YiPanelFoolHeat;
                                         ++configCount;
-                                        array2[1] = (byte)configCount;
-                                        array2[2] = 95;
-                                        array2[7] = yiPanelCommon.LoopID;
-                                        array2[5] = 20;
-                                        array2[6] = yiPanelFoolHeat.PWDStatus;
-                                        ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, array2);
+                                        entry[1] = (byte)configCount;
+                                        entry[2] = 95;
+                                        entry[7] = yiPanelCommon.LoopID;
+                                        entry[5] = 20;
+                                        entry[6] = yiPanelFoolHeat.PWDStatus;
+                                        ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, entry);
                                         ++configCount;
-                                        array2[1] = (byte)configCount;
-                                        array2[5] = 21;
-                                        array2[6] = yiPanelFoolHeat.TemperatureType;
-                                        ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, array2);
+                                        entry[1] = (byte)configCount;
+                                        entry[5] = 21;
+                                        entry[6] = yiPanelFoolHeat.TemperatureType;
+                                        ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, entry);
                                         // The field for the set value depends on TemperatureType,
                                         // 1..4 mapping to 25..28. Any other type leaves byte 5 at
                                         // 21, the type field, and then no set value is sent.
                                         switch (yiPanelFoolHeat.TemperatureType)
                                         {
                                             case 1:
-                                                array2[5] = 25;
+                                                entry[5] = 25;
                                                 break;
                                             case 2:
-                                                array2[5] = 26;
+                                                entry[5] = 26;
                                                 break;
                                             case 3:
-                                                array2[5] = 27;
+                                                entry[5] = 27;
                                                 break;
                                             case 4:
-                                                array2[5] = 28;
+                                                entry[5] = 28;
                                                 break;
                                         }
-                                        if (array2[5] != 21)
+                                        if (entry[5] != 21)
                                         {
                                             ++configCount;
-                                            array2[1] = (byte)configCount;
-                                            array2[6] = yiPanelFoolHeat.TemperatureTypeValue;
-                                            ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, array2);
+                                            entry[1] = (byte)configCount;
+                                            entry[6] = yiPanelFoolHeat.TemperatureTypeValue;
+                                            ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, entry);
                                         }
 
 
@@ -624,25 +624,25 @@ namespace SmartHome.UI.SimpleControl.Phone
                                     {
                                         YiPanelMusicModel yiPanelMusicModel = yiPanelCommon as YiPanelMusicModel;
                                         ++configCount;
-                                        array2[1] = (byte)configCount;
-                                        array2[2] = 103;
-                                        array2[7] = yiPanelCommon.LoopID;
-                                        array2[5] = 2;
-                                        array2[6] = (byte)yiPanelMusicModel.playMode;
-                                        ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, array2);
+                                        entry[1] = (byte)configCount;
+                                        entry[2] = 103;
+                                        entry[7] = yiPanelCommon.LoopID;
+                                        entry[5] = 2;
+                                        entry[6] = (byte)yiPanelMusicModel.playMode;
+                                        ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, entry);
                                         ++configCount;
-                                        array2[1] = (byte)configCount;
-                                        array2[5] = 4;
-                                        array2[6] = (byte)yiPanelMusicModel.PlayStatus;
-                                        ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, array2);
+                                        entry[1] = (byte)configCount;
+                                        entry[5] = 4;
+                                        entry[6] = (byte)yiPanelMusicModel.PlayStatus;
+                                        ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, entry);
                                         ++configCount;
-                                        array2[1] = (byte)configCount;
-                                        array2[5] = 5;
+                                        entry[1] = (byte)configCount;
+                                        entry[5] = 5;
                                         // CurVol is kept as a string. Convert.ToByte throws if it
                                         // is not a number from 0 to 255, and the catch below then
                                         // ends the whole sync and shows the error.
-                                        array2[6] = Convert.ToByte(yiPanelMusicModel.CurVol);
-                                        ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, array2);
+                                        entry[6] = Convert.ToByte(yiPanelMusicModel.CurVol);
+                                        ControlBytesSendHasReturn(Command.WriteWirelessPanelButtonKey, yipanel.SubnetID, yipanel.DeviceID, entry);
                                         break;
                                     }
                             }
@@ -698,36 +698,36 @@ namespace SmartHome.UI.SimpleControl.Phone
                        type.largeclass,
                        type.subclass,
                     };
-                    byte[] array = ControlBytesSendHasReturn(Command.YIPanelDevice, yipanel.SubnetID, yipanel.DeviceID, buffers);
-                    if (array!=null)
+                    byte[] reply = ControlBytesSendHasReturn(Command.YIPanelDevice, yipanel.SubnetID, yipanel.DeviceID, buffers);
+                    if (reply!=null)
                     {
-                        string str1 = "";
+                        string bits = "";
                         // Only decodes the bitmap when byte 1 of the reply is 1; for any other
                         // value intlist stays empty and the scene list ends up empty.
-                        if (array[1] == 1)
+                        if (reply[1] == 1)
                         {
                             // Reads bytes 3..6 as a 32-bit channel bitmap, least significant bit
                             // first, so channel numbers run 1..32. Example: byte 3 = 0x05 gives
                             // channels 1 and 3; byte 4 = 0x01 gives channel 9.
                             for (int i = 3; i <= 6; i = checked(i + 1))
                             {
-                                string str2 = Convert.ToString((int)array[i], 2);
+                                string binary = Convert.ToString((int)reply[i], 2);
                                 // Left-pads the binary string to 8 digits so that every byte adds
-                                // exactly 8 positions to str1; without this, bit positions would
+                                // exactly 8 positions to bits; without this, bit positions would
                                 // shift for small values.
-                                string str3 = str2.Insert(0, new string('0', 8 - str2.Length));
-                                if (str3.Length == 8)
+                                string padded = binary.Insert(0, new string('0', 8 - binary.Length));
+                                if (padded.Length == 8)
                                 {
-                                    // Walks the padded string from right to left so that str1
+                                    // Walks the padded string from right to left so that bits
                                     // holds bit 0 first, which makes the string index plus one
                                     // equal the channel number.
                                     for (int index = 7; index >= 0; index = checked(index - 1))
-                                        str1 += str3.Substring(index, 1);
+                                        bits += padded.Substring(index, 1);
                                 }
                             }
-                            for (int index = 0; index < str1.Length; index = checked(index + 1))
+                            for (int index = 0; index < bits.Length; index = checked(index + 1))
                             {
-                                if (str1.Substring(index, 1) == "1")
+                                if (bits.Substring(index, 1) == "1")
                                     intlist.Add(checked(index + 1));
                             }
                         }
@@ -739,36 +739,36 @@ namespace SmartHome.UI.SimpleControl.Phone
                         yiPanelScene.LargeClass = type.largeclass;
                         yiPanelScene.sub = type.subclass;
                         yiPanelScene.Channelnumber = channel;
-                        byte[] array3 = ControlBytesSendHasReturn(Command.YIPanelDeviceInof, yipanel.SubnetID, yipanel.DeviceID, new byte[]
+                        byte[] nameReply = ControlBytesSendHasReturn(Command.YIPanelDeviceInof, yipanel.SubnetID, yipanel.DeviceID, new byte[]
                             {
                               type.largeclass,
                               type.subclass,
                               channel,0
                             });
-                        if (array3 != null)
+                        if (nameReply != null)
                         {
                             // The scene name is the 20 bytes that follow a 4-byte header in the
                             // reply, read as UTF-8 with NUL padding removed. The reply must be at
                             // least 24 bytes long.
-                            byte[] array4 = new byte[20];
-                            for (int i2 = 0; i2 < 20; i2 = checked(i2 + 1))
+                            byte[] nameBytes = new byte[20];
+                            for (int j = 0; j < 20; j = checked(j + 1))
                             {
-                                array4[i2] = array3[i2 + 4];
+                                nameBytes[j] = nameReply[j + 4];
                             }
-                            yiPanelScene.Name = Encoding.UTF8.GetString(array4).Replace("\0", "");
+                            yiPanelScene.Name = Encoding.UTF8.GetString(nameBytes).Replace("\0", "");
                         }
                         // Subfield 8 of the same channel query returns the icon index in byte 4.
                         // This is the same field that syncscenedata writes with subfield 8.
-                        byte[] array5 = ControlBytesSendHasReturn(Command.YIPanelDeviceInof, yipanel.SubnetID, yipanel.DeviceID, new byte[]
+                        byte[] iconReply = ControlBytesSendHasReturn(Command.YIPanelDeviceInof, yipanel.SubnetID, yipanel.DeviceID, new byte[]
                           {
                              type.largeclass,
                                type.subclass,
                               channel,
                               8
                           });
-                        if (array5 != null)
+                        if (iconReply != null)
                         {
-                            yiPanelScene.IconIndex = array5[4];
+                            yiPanelScene.IconIndex = iconReply[4];
                         }
                         yipanel.yIPanelSceneList.Add(yiPanelScene);
                     }
@@ -846,13 +846,13 @@ namespace SmartHome.UI.SimpleControl.Phone
                     Task.Run(() => {
                         try
                         {
-                            byte[] array = new byte[10];
-                            array[0] = scene.LargeClass;
-                            array[1] = 1;
-                            array[2] = scene.Channelnumber;
-                            array[3] = 1;
-                            array[4] = 0;
-                            Control.ControlBytesSend(Command.YIPanelDeviceModify, yipanel.SubnetID, yipanel.DeviceID, array, SendCount.Three, null);
+                            byte[] frame = new byte[10];
+                            frame[0] = scene.LargeClass;
+                            frame[1] = 1;
+                            frame[2] = scene.Channelnumber;
+                            frame[3] = 1;
+                            frame[4] = 0;
+                            Control.ControlBytesSend(Command.YIPanelDeviceModify, yipanel.SubnetID, yipanel.DeviceID, frame, SendCount.Three, null);
                         }
                         catch
                         {
