@@ -336,14 +336,14 @@ namespace Shared.SimpleControl.Phone.Music
 			//更新
 			int PushCounts = 50;
 			int count = A31MusicModel.Current.CurrentPlayMusicInfoList.Count;
-			int num = A31MusicModel.Current.CurrentPlayMusicInfoList.FindIndex ((MusicInfo obj) => {
+			int musicIndex = A31MusicModel.Current.CurrentPlayMusicInfoList.FindIndex ((MusicInfo obj) => {
 				return obj == musicInfo;
 			});
-			int num2 = count - num;
+			int tailCount = count - musicIndex;
 			int start,end=0;
-			if (PushCounts < num2)
+			if (PushCounts < tailCount)
 			{
-				start = num;
+				start = musicIndex;
 				end = start + PushCounts-1;
 			}
 			else
@@ -427,17 +427,17 @@ namespace Shared.SimpleControl.Phone.Music
 			this.sendMusicLists (A31MusicModel.Current.IPAddress, A31MusicModel.Current.Port, "CreateQueue", createQueue.ToString ());
 		
 			//播放
-			StringBuilder playIndex1 = new StringBuilder();
-			playIndex1.AppendLine ("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
-			playIndex1.AppendLine ("<s:Envelope s:encodingStyle=\"http://schemas.xmlsoap.org/soap/encoding/\" xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\">");
-			playIndex1.AppendLine ("<s:Body>");
-			playIndex1.AppendLine ("<u:PlayQueueWithIndex xmlns:u=\"urn:schemas-wiimu-com:service:PlayQueue:1\">");
-			playIndex1.AppendLine ("<QueueName>DLNA" + listname + "</QueueName>");
-			playIndex1.AppendLine ("<Index>" + playIndex.ToString () + "</Index>");
-			playIndex1.AppendLine ("</u:PlayQueueWithIndex>");
-			playIndex1.AppendLine ("</s:Body>");
-			playIndex1.AppendLine ("</s:Envelope>");
-			this.play (A31MusicModel.Current.IPAddress, A31MusicModel.Current.Port, playIndex1.ToString ());
+			StringBuilder playQueue = new StringBuilder();
+			playQueue.AppendLine ("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
+			playQueue.AppendLine ("<s:Envelope s:encodingStyle=\"http://schemas.xmlsoap.org/soap/encoding/\" xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\">");
+			playQueue.AppendLine ("<s:Body>");
+			playQueue.AppendLine ("<u:PlayQueueWithIndex xmlns:u=\"urn:schemas-wiimu-com:service:PlayQueue:1\">");
+			playQueue.AppendLine ("<QueueName>DLNA" + listname + "</QueueName>");
+			playQueue.AppendLine ("<Index>" + playIndex.ToString () + "</Index>");
+			playQueue.AppendLine ("</u:PlayQueueWithIndex>");
+			playQueue.AppendLine ("</s:Body>");
+			playQueue.AppendLine ("</s:Envelope>");
+			this.play (A31MusicModel.Current.IPAddress, A31MusicModel.Current.Port, playQueue.ToString ());
 		}
 		/// <summary>
 		/// Posts a PlayQueue SOAP action to the player's control URL. The reply and any errors are
