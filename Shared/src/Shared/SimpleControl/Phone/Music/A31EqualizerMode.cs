@@ -19,25 +19,25 @@ namespace Shared.SimpleControl.Phone.Music
             currentMusiceA31 = a31;
             this.AddChidren(new Button() { Height = Application.GetRealHeight(30), BackgroundColor = SkinStyle.Current.MainColor });
 
-            FrameLayout mErrorCard = new FrameLayout() { Height = Application.GetRealHeight(100), Y = Application.GetRealHeight(30), BackgroundColor = SkinStyle.Current.MainColor };
-            this.AddChidren(mErrorCard);
+            FrameLayout titleFrameLayout = new FrameLayout() { Height = Application.GetRealHeight(100), Y = Application.GetRealHeight(30), BackgroundColor = SkinStyle.Current.MainColor };
+            this.AddChidren(titleFrameLayout);
             Button t = new Button() { Text = "均衡器模式" };
-            mErrorCard.AddChidren(t);
+            titleFrameLayout.AddChidren(t);
             Button closeButton = new Button() { Width = Application.GetRealWidth(82), Height = Application.GetRealHeight(89), X = Application.GetRealWidth(10), Gravity = Gravity.Left | Gravity.VCenter, UnSelectedImagePath = "MusicIcon/HomepageBack.png" };
-            mErrorCard.AddChidren(closeButton);
+            titleFrameLayout.AddChidren(closeButton);
             closeButton.MouseDownEventHandler += (sender, e) =>
               {
                   this.RemoveFromParent();
               };
             Button renvetoB = new Button() { Width = Application.GetRealWidth(104), Height = Application.GetRealHeight(32), X = Application.GetRealWidth(530), Gravity = Gravity.Left | Gravity.VCenter, UnSelectedImagePath = "MusicIcon/RENVETO.png" };
-            mErrorCard.AddChidren(renvetoB);
+            titleFrameLayout.AddChidren(renvetoB);
             
 
-            FrameLayout mErrorCard1 = new FrameLayout() { Height = Application.GetRealHeight(Application.DesignHeight-130), BackgroundColor = 0xFF2F2F2F, Y = Application.GetRealHeight(130) };
+            FrameLayout modeFrameLayout = new FrameLayout() { Height = Application.GetRealHeight(Application.DesignHeight-130), BackgroundColor = 0xFF2F2F2F, Y = Application.GetRealHeight(130) };
 
-            this.AddChidren(mErrorCard1);
+            this.AddChidren(modeFrameLayout);
             classicalmodel = new Button() { Width = Application.GetRealWidth(160), Height = Application.GetRealHeight(100), Text = "古典模式",Y=Application.GetRealHeight(80),X= Application.GetRealWidth(30) }; 
-            mErrorCard1.AddChidren(classicalmodel);
+            modeFrameLayout.AddChidren(classicalmodel);
             classicalmodel.MouseUpEventHandler += (sender, e) =>
               {
                   classicalmodel.TextColor = 0xFFFE5E00;
@@ -48,7 +48,7 @@ namespace Shared.SimpleControl.Phone.Music
                   sendCommand(1);
               };
             popularmodel = new Button() { Width = Application.GetRealWidth(160), Height = Application.GetRealHeight(100), Text = "流行模式", Y = Application.GetRealHeight(220), X = Application.GetRealWidth(30) };
-            mErrorCard1.AddChidren(popularmodel);
+            modeFrameLayout.AddChidren(popularmodel);
             popularmodel.MouseUpEventHandler += (sender, e) =>
               {
                  
@@ -60,7 +60,7 @@ namespace Shared.SimpleControl.Phone.Music
                   sendCommand(2);
               };
             jazzymodel = new Button() { Width = Application.GetRealWidth(160), Height = Application.GetRealHeight(100), Text = "爵士模式", Y = Application.GetRealHeight(360), X = Application.GetRealWidth(30) };
-            mErrorCard1.AddChidren(jazzymodel);
+            modeFrameLayout.AddChidren(jazzymodel);
             jazzymodel.MouseUpEventHandler += (sender, e) =>
               {
 
@@ -72,7 +72,7 @@ namespace Shared.SimpleControl.Phone.Music
                   sendCommand(3);
               };
             vocalmodel = new Button() { Width = Application.GetRealWidth(160), Height = Application.GetRealHeight(100), Text = "歌唱模式", Y = Application.GetRealHeight(500), X = Application.GetRealWidth(30) };
-            mErrorCard1.AddChidren(vocalmodel);
+            modeFrameLayout.AddChidren(vocalmodel);
             vocalmodel.MouseUpEventHandler += (sender, e) =>
               {
 
@@ -84,7 +84,7 @@ namespace Shared.SimpleControl.Phone.Music
                   sendCommand(4);
               };
             closemodel = new Button() { Width = Application.GetRealWidth(160), Height = Application.GetRealHeight(100), Text = "关闭均衡", Y = Application.GetRealHeight(640), X = Application.GetRealWidth(30) };
-            mErrorCard1.AddChidren(closemodel);
+            modeFrameLayout.AddChidren(closemodel);
             closemodel.MouseUpEventHandler += (sender, e) =>
               {
 

@@ -427,16 +427,16 @@ namespace Shared.SimpleControl.Phone.Music
 
                         Button button = buttonList[i];
 
-                        object obj1 = button.GetTagByKey("Album");
-                        object obj2 = button.GetTagByKey("Artist");
+                        object album = button.GetTagByKey("Album");
+                        object artist = button.GetTagByKey("Artist");
                         // Only buttons tagged while the rows were built are looked up. Without
                         // both tags there is nothing to search for.
-                        if (obj1 == null || obj2 == null)
+                        if (album == null || artist == null)
                         {
                             continue;
                         }
 
-                        string image = FileUtils.DownLoadImageFormBaidu(obj1.ToString(), obj2.ToString());
+                        string image = FileUtils.DownLoadImageFormBaidu(album.ToString(), artist.ToString());
                         if (image != null)
                         {
                             // Image paths are applied on the main thread, because the button

@@ -138,14 +138,14 @@ namespace Shared.SimpleControl.Phone.Music
         /// The caller does not wait for the request, and errors are dropped, so the UI carries on
         /// whether or not the player switched.
         /// </summary>
-        private void sendCommand(string coutn)
+        private void sendCommand(string mode)
         {
             Task.Run(() =>
             {
                 MyWebClient mc = new MyWebClient();
                 try
                 {
-                    mc.DownloadData(new Uri("http://" + a31MusicModel.IPAddress + "/httpapi.asp?command=setPlayerCmd:switchmode:" + coutn));
+                    mc.DownloadData(new Uri("http://" + a31MusicModel.IPAddress + "/httpapi.asp?command=setPlayerCmd:switchmode:" + mode));
                 }
                 catch (Exception)
                 {
