@@ -258,8 +258,7 @@ namespace Shared.SimpleControl.Phone.Music
             List<MusicInfo> listinfos = new List<MusicInfo>();
             try
             {
-                var xxxxxx = CurrentPlayList();
-                var _resultplaylist = Shared.SecurityElementParser.FromString(xxxxxx);
+                var _resultplaylist = Shared.SecurityElementParser.FromString(CurrentPlayList());
                 // The reply is descended through the first child at each level until a leaf is
                 // reached. That leaf's text is itself an XML document holding the queue, so it is
                 // parsed a second time on the next line.
