@@ -185,9 +185,9 @@ namespace SmartHome
 							return;
 						}
 
-						Button previewTitle1SectionButton = buttonList[i];
-						var album = previewTitle1SectionButton.GetTagByKey("Album");
-						var artist = previewTitle1SectionButton.GetTagByKey("Artist");
+						Button coverButton = buttonList[i];
+						var album = coverButton.GetTagByKey("Album");
+						var artist = coverButton.GetTagByKey("Artist");
 
 						// Rows without album or artist tags are skipped.
 						if (album == null || artist == null)
@@ -199,7 +199,7 @@ namespace SmartHome
 						if (path1 != null)
 						{
 							Application.RunOnMainThread(() => {
-								previewTitle1SectionButton.UnSelectedImagePath = path1;
+								coverButton.UnSelectedImagePath = path1;
 							});
 						}
 					}

@@ -367,12 +367,12 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
 
 
 
-            RowLayout quiz = new RowLayout
+            RowLayout mymusicrow = new RowLayout
             {
                 Height = Application.GetRealHeight(100),
                 LineColor = SkinStyle.Current.MusicRowLayoutLineColor
             };
-            myScrolViewLayout.AddChidren(quiz);
+            myScrolViewLayout.AddChidren(mymusicrow);
 
             Button jt4 = new Button
             {
@@ -383,7 +383,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                 UnSelectedImagePath = "MusicIcon/radius.png",
                 Gravity = Gravity.Right | Gravity.CenterY
             };
-            quiz.AddChidren(jt4);
+            mymusicrow.AddChidren(jt4);
 
             Button Mymuisc= new Button
             {
@@ -393,7 +393,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                 X = Application.GetRealWidth(130),
                 TextColor = SkinStyle.Current.MusicTextColor
             };
-            quiz.AddChidren(Mymuisc);
+            mymusicrow.AddChidren(Mymuisc);
 
             Button JT9 = new Button
             {
@@ -404,7 +404,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                 X = Application.GetRealWidth(550),
                 Gravity = Gravity.Right | Gravity.CenterY
             };
-            quiz.AddChidren(JT9);
+            mymusicrow.AddChidren(JT9);
             EventHandler<MouseEventArgs> click5 = (s, e) =>
             {
                 MainPage.Loading.Start(Language.StringByID(R.MyInternationalizationString.load));

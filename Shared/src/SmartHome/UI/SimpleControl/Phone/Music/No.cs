@@ -30,14 +30,14 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                 BackgroundColor = SkinStyle.Current.MainColor
             };
             this.AddChidren(TopFrameLayout);
-            Button btn4 = new Button()
+            Button btnTitle = new Button()
             {
                 Text = "TIDAL LOGIN",
 
             };
            
-            TopFrameLayout.AddChidren(btn4);
-            Button btnLogOut2 = new Button()
+            TopFrameLayout.AddChidren(btnTitle);
+            Button btnLogo = new Button()
             {
                 Width = Application.GetRealWidth(154),
                 Height = Application.GetRealHeight(90),
@@ -46,7 +46,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                 UnSelectedImagePath = Shared.SimpleControl.MainPage.LogoString,
 
             };
-            TopFrameLayout.AddChidren(btnLogOut2);
+            TopFrameLayout.AddChidren(btnLogo);
 
 
             Button Btnback = new Button()
@@ -155,13 +155,13 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                 BackgroundColor = SkinStyle.Current.MusicTopFrameLayout
             };
             this.AddChidren(TopFrameLayout);
-            Button btn4 = new Button()
+            Button btnTitle = new Button()
             {
                 TextID = Shared.SimpleControl.R.MyInternationalizationString.PANDORA,
                 TextColor = SkinStyle.Current.MusicTextColor
             };
-            TopFrameLayout.AddChidren(btn4);
-            Button btnLogOut2 = new Button()
+            TopFrameLayout.AddChidren(btnTitle);
+            Button btnLogo = new Button()
             {
                 Width = Application.GetRealWidth(154),
                 Height = Application.GetRealHeight(90),
@@ -170,7 +170,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                 UnSelectedImagePath = Shared.SimpleControl.MainPage.LogoString,
 
             };
-            TopFrameLayout.AddChidren(btnLogOut2);
+            TopFrameLayout.AddChidren(btnLogo);
 
 
             Button Btnback = new Button()

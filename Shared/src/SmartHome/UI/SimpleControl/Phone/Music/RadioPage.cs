@@ -300,14 +300,14 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
             };
             voice.AddChidren(btnvop2);
 
-            var ada = new FrameLayout()
+            var seekBarFrameLayout = new FrameLayout()
             {
                 Width = Application.GetRealWidth(490),
                 Height = Application.GetRealHeight(50),
                 Gravity = Gravity.CenterY | Gravity.Left,
                 X = Application.GetRealWidth(100),
             };
-            voice.AddChidren(ada);
+            voice.AddChidren(seekBarFrameLayout);
 
 
             horizontalSeekBarVol = new HorizontalSeekBar()
@@ -322,7 +322,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                 ProgressColor = 0xFFFE5E00,
 
             };
-            ada.AddChidren(horizontalSeekBarVol);
+            seekBarFrameLayout.AddChidren(horizontalSeekBarVol);
 
             horizontalSeekBarVol.ProgressChanged += HorizontalSeekBarVol_ProgressChanged;
 
