@@ -101,13 +101,13 @@ namespace SmartHome.UI.SimpleControl.Phone
                 Y = Application.GetRealHeight(45),
             };
             middleFrameLayout.AddChidren(FM);
-            var ll = new Button()
+            var audioImage = new Button()
             {
                 Height = Application.GetRealHeight(248),
                 Y = Application.GetRealHeight(250),
                 UnSelectedImagePath= "MusicIcon/Radioaudio.png"
             };
-            middleFrameLayout.AddChidren(ll);
+            middleFrameLayout.AddChidren(audioImage);
             var radio = new Button()
             {
                 Width = Application.GetRealWidth(319),

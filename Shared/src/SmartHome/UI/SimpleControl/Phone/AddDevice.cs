@@ -14,7 +14,7 @@ namespace SmartHome.UI.SimpleControl.Phone
     {
         private YIPanel yipanel;
         public static List<YiPanelCommon> displaydevicelist = new List<YiPanelCommon>();
-        public static bool Isbool;
+        public static bool LocalListChosen;
         public void Show(YIPanel yipanel, string name, List<string> devicelist, byte byteIs)
         {
             this.yipanel = yipanel;
@@ -112,9 +112,9 @@ namespace SmartHome.UI.SimpleControl.Phone
                 });
             };
 
-            if (!Isbool)
+            if (!LocalListChosen)
             {
-                bool isbo = false;
+                bool hasDevice = false;
                 yipanel.yIPaneDeviceList.Clear();
                 foreach (YiPanelCommon local in yipanel.yIPaneDeviceList)
                 {
@@ -124,13 +124,13 @@ namespace SmartHome.UI.SimpleControl.Phone
                     }
                     if (devicelist.Count == 0 || devicelist.Contains(local.Type.ToString()))
                     {
-                        isbo = true;
+                        hasDevice = true;
                         break;
                     }
                 }
 
 
-                if (!isbo)
+                if (!hasDevice)
                 {
                     refreshdevicelist(() =>
                     {
@@ -180,7 +180,7 @@ namespace SmartHome.UI.SimpleControl.Phone
         private void devicetypeview(VerticalScrolViewLayout middle, List<string> devicelist)
         {
             middle.RemoveAll();
-            if (!Isbool)
+            if (!LocalListChosen)
             {
                 displaydevicelist.Clear();
                 foreach (YiPanelCommon local1 in yipanel.yIPaneDeviceList)

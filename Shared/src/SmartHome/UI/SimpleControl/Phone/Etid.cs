@@ -141,7 +141,7 @@ namespace SmartHome.UI.SimpleControl.Phone
                 BackgroundColor = SkinStyle.Current.MusicVerticalScrolViewLayout,
             };
             AddChidren(midFrameLayout);
-            var ett = new Button()
+            var sceneInfoLabel = new Button()
             {
                 Width = Application.GetRealWidth(200),
                 Height = Application.GetRealHeight(60),
@@ -150,10 +150,10 @@ namespace SmartHome.UI.SimpleControl.Phone
                 TextAlignment = TextAlignment.Center,
                 TextID = R.MyInternationalizationString.sceneinformation,
             };
-            midFrameLayout.AddChidren(ett);
+            midFrameLayout.AddChidren(sceneInfoLabel);
             var sceneicon = new Button()
             {
-                Y = ett.Y + ett.Height + Application.GetRealHeight(40),
+                Y = sceneInfoLabel.Y + sceneInfoLabel.Height + Application.GetRealHeight(40),
                 Height = Application.GetRealHeight(80),
                 Width = Application.GetRealWidth(83),
                 UnSelectedImagePath = string.Format("Yipanel/{0}.png", scene.IconIndex),
@@ -164,7 +164,7 @@ namespace SmartHome.UI.SimpleControl.Phone
 
             sceneTextBox = new EditText()
             {
-                Y = ett.Y + ett.Height + Application.GetRealHeight(40),
+                Y = sceneInfoLabel.Y + sceneInfoLabel.Height + Application.GetRealHeight(40),
                 Width = Application.GetRealWidth(440),
                 Height = Application.GetRealHeight(80),
                 X = sceneicon.X + sceneicon.Width + Application.GetRealWidth(30),
@@ -174,7 +174,7 @@ namespace SmartHome.UI.SimpleControl.Phone
             };
             midFrameLayout.AddChidren(sceneTextBox);
 
-            var gset = new Button()
+            var nameLine = new Button()
             {
                 Y = sceneTextBox.Bottom,
                 Width = Application.GetRealWidth(440),
@@ -183,9 +183,9 @@ namespace SmartHome.UI.SimpleControl.Phone
 
                 BackgroundColor = SkinStyle.Current.MusicTopFrameLayout,
             };
-            midFrameLayout.AddChidren(gset);
+            midFrameLayout.AddChidren(nameLine);
 
-            var ettss = new Button()
+            var iconLabel = new Button()
             {
                 Width = Application.GetRealWidth(200),
                 Height = Application.GetRealHeight(60),
@@ -194,12 +194,12 @@ namespace SmartHome.UI.SimpleControl.Phone
                 TextAlignment = TextAlignment.Center,
                 TextID = R.MyInternationalizationString.selectedicon,
             };
-            midFrameLayout.AddChidren(ettss);
+            midFrameLayout.AddChidren(iconLabel);
 
 
             var scroolbkg = new FrameLayout()
             {
-                Y = ettss.Y + ettss.Height + Application.GetRealHeight(30),
+                Y = iconLabel.Y + iconLabel.Height + Application.GetRealHeight(30),
                 Height = Application.GetRealHeight(320),
                 Width = Application.GetRealWidth(520),
                 X = Application.GetRealWidth(60),

@@ -53,13 +53,13 @@ namespace SmartHome.UI.SimpleControl.Phone
             };
             topFrameLayout.AddChidren(btnBack);
             // On back the page closes, free channels are handed out to the newly ticked devices,
-            // Isbool is set and the caller's callback runs, in that order, so the callback sees
+            // LocalListChosen is set and the caller's callback runs, in that order, so the callback sees
             // the numbered list.
             btnBack.MouseDownEventHandler += (sender, e) =>
             {
                 RemoveFromParent();
                 devicechannelnumber(name);
-                AddDevice.Isbool = true;
+                AddDevice.LocalListChosen = true;
                 action();
             };
             var VerticalScrolViewLayout = new Shared.VerticalScrolViewLayout

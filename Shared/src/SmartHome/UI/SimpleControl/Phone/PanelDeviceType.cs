@@ -147,9 +147,9 @@ namespace SmartHome.UI.SimpleControl.Phone
                                MainPage.Loading.Hide();
                                var adev = new AddDevice();
                                ((ViewGroup)MainFrameLayout).AddChidren(adev);
-                               // Isbool is reset to false before the page opens;
+                               // LocalListChosen is reset to false before the page opens;
                                // LocalDeviceListPage sets it back to true when it closes.
-                               AddDevice.Isbool = false;
+                               AddDevice.LocalListChosen = false;
                                adev.Show(yipanel, name, typeList, bytevalue);
                            });
                            });
