@@ -269,7 +269,7 @@ namespace SmartHome
             int index = 1;
 			for (int i = FindIndex,j=1 ;i<=End ;i++,j++)
 			{
-				MusicInfo item = musiclist[i] as MusicInfo;
+				MusicInfo item = musiclist[i];
 				
 				if(musicInfo == item)
 				{

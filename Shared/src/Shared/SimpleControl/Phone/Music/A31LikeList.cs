@@ -177,7 +177,7 @@ namespace Shared.SimpleControl.Phone.Music
                     // The entry is removed from the model by reference through the button's Tag,
                     // then the row is removed and the whole model is saved so the deletion
                     // persists.
-                    a31.LoveMusicInfoList.Remove((MusicInfo)(del.Tag as MusicInfo));
+                    a31.LoveMusicInfoList.Remove(del.Tag as MusicInfo);
                     likemusic.RemoveFromParent();
                     A31MusicModel.Save();
                 };
@@ -299,7 +299,7 @@ namespace Shared.SimpleControl.Phone.Music
                     del.Tag = musicInfo;
                     del.MouseUpEventHandler += (sender1, e1) =>
                     {
-                        a31.LoveMusicInfoList.Remove((MusicInfo)(del.Tag as MusicInfo));
+                        a31.LoveMusicInfoList.Remove(del.Tag as MusicInfo);
                         likemusic.RemoveFromParent();
                         A31MusicModel.Save();
                     };
@@ -377,7 +377,7 @@ namespace Shared.SimpleControl.Phone.Music
                     del.MouseUpEventHandler += (sender1, e1) =>
                     {
                         // Deleting a station changes only the radio list and saves the model.
-                        a31.CnLoveRadioInfoList.Remove((MusicInfo)(del.Tag as MusicInfo));
+                        a31.CnLoveRadioInfoList.Remove(del.Tag as MusicInfo);
                         cnrow.RemoveFromParent();
                         A31MusicModel.Save();
                     };

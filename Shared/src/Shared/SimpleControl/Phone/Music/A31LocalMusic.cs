@@ -294,7 +294,7 @@ namespace Shared.SimpleControl.Phone.Music
                         for (int i = 0; i < MusicInfo.MusicInfoList.Count; i++)
                         {
                             //在音乐信息中找到同名的艺术家
-                            if (MusicInfo.MusicInfoList[i].Artist == ((string)musicartistsList.Text).ToString())
+                            if (MusicInfo.MusicInfoList[i].Artist == musicartistsList.Text.ToString())
                             {
                                 //将找到的同名艺术家音乐信息保存到MusicInfoList
                                 musicInfoList.Add(MusicInfo.MusicInfoList[i]);

@@ -295,13 +295,13 @@ namespace Shared.SimpleControl.Phone.Music
                             scrollview.Show(musicModel.SDCardSongList.FindAll(song => song.number.StartsWith(typeAndListNumber)), musicModel, 1);
                         };
                     }
-                    ((View)sdContentSD).Height = Application.GetRealHeight(musicModel.SDCardListList.Count * 100);
+                    sdContentSD.Height = Application.GetRealHeight(musicModel.SDCardListList.Count * 100);
                 }
                 else
                 {
                     // Clears the highlight on the read button when the list is collapsed.
                     readSDList.IsSelected = false;
-                    ((View)sdContentSD).Height = 0;
+                    sdContentSD.Height = 0;
                 }
             }    ;
             scrolViewLayout.AddChidren(sdContentSD);
@@ -432,7 +432,7 @@ namespace Shared.SimpleControl.Phone.Music
                                  scrollview.Show(musicModel.NasSongList.FindAll(song => song.number.StartsWith(ListNumberNas)), musicModel, 2);
                              };
                          }
-                         ((View)sdContentNAS).Height = Application.GetRealHeight(musicModel.NASListList.Count * 100);
+                         sdContentNAS.Height = Application.GetRealHeight(musicModel.NASListList.Count * 100);
                      }));
                  }));
              };
@@ -495,13 +495,13 @@ namespace Shared.SimpleControl.Phone.Music
                         };
                     }
 
-                    ((View)sdContentNAS).Height = Application.GetRealHeight(musicModel.NASListList.Count * 100);
+                    sdContentNAS.Height = Application.GetRealHeight(musicModel.NASListList.Count * 100);
 
                 }
                 else
                 {
                     readListNAS.UnSelectedImagePath = "MusicIcon/Listreading.png";
-                    ((View)sdContentNAS).Height = 0;
+                    sdContentNAS.Height = 0;
                 }
             };
             scrolViewLayout.AddChidren(sdContentNAS);

@@ -129,7 +129,7 @@ namespace SmartHome.UI.SimpleControl.Phone
                         Application.RunOnMainThread(() => {
                             MainPage.Loading.Hide();
                             var dvt = new PanelDeviceType();
-                            ((ViewGroup)MainFrameLayout).AddChidren(dvt);
+                            MainFrameLayout.AddChidren(dvt);
                             dvt.Show(yipanel);
                         });
                     });
@@ -182,7 +182,7 @@ namespace SmartHome.UI.SimpleControl.Phone
                             // visits.
                             yipanel.yIPanelSceneList.Clear();
                             YiPanelSceneList cysl = new YiPanelSceneList();
-                            ((ViewGroup)MainFrameLayout).AddChidren(cysl);
+                            MainFrameLayout.AddChidren(cysl);
                             cysl.Show(yipanel, btnscene.Text);
                         });
                     });

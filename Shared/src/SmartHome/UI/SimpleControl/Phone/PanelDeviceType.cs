@@ -146,7 +146,7 @@ namespace SmartHome.UI.SimpleControl.Phone
                            {
                                MainPage.Loading.Hide();
                                var adev = new AddDevice();
-                               ((ViewGroup)MainFrameLayout).AddChidren(adev);
+                               MainFrameLayout.AddChidren(adev);
                                // LocalListChosen is reset to false before the page opens;
                                // LocalDeviceListPage sets it back to true when it closes.
                                AddDevice.LocalListChosen = false;

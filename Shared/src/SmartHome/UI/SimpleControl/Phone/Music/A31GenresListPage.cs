@@ -269,7 +269,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                             {
                                 // The whole visible track list is passed so the speaker gets it as
                                 // its queue, not just the tapped track.
-                                A31NewPage.tidalpushList(((View)listmusic).Tag as MusicInfo, trackList);
+                                A31NewPage.tidalpushList(listmusic.Tag as MusicInfo, trackList);
                             });
                         });
                     });

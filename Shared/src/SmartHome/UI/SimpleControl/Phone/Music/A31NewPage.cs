@@ -226,7 +226,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                             {
                                 // Passes the full list so tidalpushList can queue the tracks
                                 // around the tapped one.
-                                tidalpushList(((View)listmusic).Tag as MusicInfo, list);
+                                tidalpushList(listmusic.Tag as MusicInfo, list);
                             });
                         });
                     });

@@ -424,7 +424,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                                 this.RemoveFromParent();
                                 //开启列表页面
                                 A31PandoraList PandoraListpage = new A31PandoraList();
-                                (Shared.SimpleControl.MainPage.MainFrameLayout as ViewGroup).AddChidren(PandoraListpage);
+                                Shared.SimpleControl.MainPage.MainFrameLayout.AddChidren(PandoraListpage);
                                 PandoraListpage.show(a31, username.Text, password.Text);
                             });
 

@@ -33,7 +33,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
         {
             if (currentPage != null)
             {
-                ((View)currentPage).RemoveFromParent();
+                currentPage.RemoveFromParent();
             }
             currentPage = this;
             this.currentMusiceModel = musiceModel;
