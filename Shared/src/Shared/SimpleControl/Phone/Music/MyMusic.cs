@@ -735,9 +735,9 @@ namespace Shared.SimpleControl.Phone.Music
                                 {
                                     try
                                     {
-                                        // PlayStatus 0 is shown as the selected (playing) state of
+                                        // PlayStatus Play is shown as the selected (playing) state of
                                         // the button.
-                                        if (music.PlayStatus == 0)
+                                        if (music.PlayStatus == MusicModel.Status.Play)
                                         {
                                             btnPlayMusic.IsSelected = true;
                                         }

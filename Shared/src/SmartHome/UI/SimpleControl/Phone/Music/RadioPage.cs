@@ -495,9 +495,9 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                             // updates.
                             horizontalSeekBarVol.Progress = 79-int.Parse(currentMusiceModel.CurVol);
                             btnMute.IsSelected = currentMusiceModel.CurVol == "79";
-                            // A PlayStatus of 0 shows the play button as selected. Any other value
+                            // A PlayStatus of Play shows the play button as selected. Any other value
                             // shows it unselected.
-                            if (currentMusiceModel.PlayStatus == 0)
+                            if (currentMusiceModel.PlayStatus == MusicModel.Status.Play)
                                 btnPlay.IsSelected = true;
                             else
                                 btnPlay.IsSelected = false;
