@@ -222,7 +222,7 @@ namespace SmartHome
             middle.AddChidren(back);
             // Opens the platform Wi-Fi settings, using the Android intent action or the iOS
             // preferences URL.
-            back.MouseUpEventHandler += (sen, e) =>
+            back.MouseUpEventHandler += (sender, e) =>
             {
                 if (Application.DeviceType == Device.Android)
                 {

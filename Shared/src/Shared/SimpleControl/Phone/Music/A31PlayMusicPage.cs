@@ -804,7 +804,7 @@ namespace Shared.SimpleControl.Phone.Music
                 A31MusicModel.Current.ControlVolume(horizontalSeekBarVol.Progress);
                 A31MusicModel.Current.A31PlayStatus.vol = horizontalSeekBarVol.Progress.ToString();
             };
-            addbtnMusicvo.MouseUpEventHandler += (sen, e) =>
+            addbtnMusicvo.MouseUpEventHandler += (sender, e) =>
             {
                 addbtnMusicvo.IsSelected = false;
                 // Each step changes the volume by one, held within 0 to 100 to match the slider's
@@ -819,11 +819,11 @@ namespace Shared.SimpleControl.Phone.Music
                 horizontalSeekBarVol.Progress = i;
 
             };
-            addbtnMusicvo.MouseDownEventHandler += (sen, e) =>
+            addbtnMusicvo.MouseDownEventHandler += (sender, e) =>
             {
                 addbtnMusicvo.IsSelected = true;
             };
-            redbtnMusicvol.MouseUpEventHandler += (sen, e) =>
+            redbtnMusicvol.MouseUpEventHandler += (sender, e) =>
             {
                 redbtnMusicvol.IsSelected = false;
                 // A step down stops at 0.
@@ -836,7 +836,7 @@ namespace Shared.SimpleControl.Phone.Music
                 A31MusicModel.Current.A31PlayStatus.vol = i.ToString();
                 horizontalSeekBarVol.Progress = i;
             };
-            redbtnMusicvol.MouseDownEventHandler += (sen, e) =>
+            redbtnMusicvol.MouseDownEventHandler += (sender, e) =>
             {
                 redbtnMusicvol.IsSelected = true;
             };

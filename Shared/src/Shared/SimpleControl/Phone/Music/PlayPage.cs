@@ -342,7 +342,7 @@ namespace Shared.SimpleControl.Phone.Music
             middleFrameLayout.AddChidren(btnLeft);
 
             like.Tag = musicModel;
-            like.MouseDownEventHandler += delegate (object sener, MouseEventArgs o)
+            like.MouseDownEventHandler += delegate (object sender, MouseEventArgs e)
               {
                   like.IsSelected = !(like.IsSelected);
                   // A song is keyed by concatenating the type, list and song numbers as strings.
@@ -443,20 +443,20 @@ namespace Shared.SimpleControl.Phone.Music
             };
             middleFrameLayout.AddChidren(btnLayout);
             btnLayout.AddChidren(prve);
-            prve.MouseDownEventHandler += delegate (object sender, MouseEventArgs o)
+            prve.MouseDownEventHandler += delegate (object sender, MouseEventArgs e)
               {
                   prve.IsSelected = true;
                   send("*S" + currentMusicModel.SourceID + "PREV");
 
 
               };
-            prve.MouseUpEventHandler += delegate (object sender, MouseEventArgs o)
+            prve.MouseUpEventHandler += delegate (object sender, MouseEventArgs e)
             {
                 prve.IsSelected = false;
             };
 
             btnLayout.AddChidren(btnPlay);
-            btnPlay.MouseDownEventHandler += delegate (object sender, MouseEventArgs o)
+            btnPlay.MouseDownEventHandler += delegate (object sender, MouseEventArgs e)
               {
                   btnPlay.IsSelected = !btnPlay.IsSelected;
                   if (btnPlay.IsSelected)
@@ -489,7 +489,7 @@ namespace Shared.SimpleControl.Phone.Music
                 
 
               };
-            next.MouseDownEventHandler += delegate (object sender, MouseEventArgs o)
+            next.MouseDownEventHandler += delegate (object sender, MouseEventArgs e)
               {
                   next.IsSelected = true;
                   send("*S" + currentMusicModel.SourceID + "NEXT");
@@ -497,7 +497,7 @@ namespace Shared.SimpleControl.Phone.Music
 
 
               };
-            next.MouseUpEventHandler += delegate (object sender, MouseEventArgs o)
+            next.MouseUpEventHandler += delegate (object sender, MouseEventArgs e)
               {
                   next.IsSelected = false;
               };
@@ -541,7 +541,7 @@ namespace Shared.SimpleControl.Phone.Music
                 SelectedImagePath = "MusicIcon/PlayVoiceSelected.png"
             };
             btnLayout.AddChidren(btnMusicvol);
-            btnMusicvol.MouseDownEventHandler += delegate (object sender, MouseEventArgs o)
+            btnMusicvol.MouseDownEventHandler += delegate (object sender, MouseEventArgs e)
               {
                   btnMusicvol.IsSelected = !btnMusicvol.IsSelected;
                   if (btnMusicvol.IsSelected)

@@ -43,7 +43,7 @@ namespace Shared.SimpleControl.Phone.Music
                 UnSelectedImagePath = "MusicIcon/PlayBack.png"
             };
             topFrameLayout.AddChidren(backButton);
-            backButton.MouseDownEventHandler += (sender, o) =>
+            backButton.MouseDownEventHandler += (sender, e) =>
             {
                 RemoveFromParent();
             };
@@ -712,7 +712,7 @@ namespace Shared.SimpleControl.Phone.Music
 
             // The CD entry opens PlayPage with SourceId 6. Both the arrow and the text lead to the
             // same result.
-            CDnext1.MouseUpEventHandler += (object sedner, MouseEventArgs e) =>
+            CDnext1.MouseUpEventHandler += (object sender, MouseEventArgs e) =>
              {
                  Parent.RemoveAt(Parent.ChildrenCount - 2);
                  RemoveFromParent();
@@ -721,7 +721,7 @@ namespace Shared.SimpleControl.Phone.Music
                  playPage.Show(musicModel, new List<KeyAndValue>());
                  playPage.SourceId = 6;
              };
-            CDTextButton.MouseUpEventHandler += (object semder, MouseEventArgs e) =>
+            CDTextButton.MouseUpEventHandler += (object sender, MouseEventArgs e) =>
              {
                  Parent.RemoveAt(Parent.ChildrenCount - 2);
                  RemoveFromParent();

@@ -561,7 +561,7 @@ namespace Shared.SimpleControl.Phone.Music
                 UnSelectedImagePath = "MusicIcon/PlayBack.png",
             };
             topframeLayout.AddChidren(btnBack);
-            btnBack.MouseDownEventHandler += (sender, o) =>
+            btnBack.MouseDownEventHandler += (sender, e) =>
             {
                 this.RemoveFromParent();
             };

@@ -274,7 +274,7 @@ namespace SmartHome.UI.SimpleControl.Phone
                     };
                     dialoglayout.AddChidren(cancelButton);
 
-                    cancelButton.MouseUpEventHandler += (sender11, e11) =>
+                    cancelButton.MouseUpEventHandler += (sender1, e1) =>
                     {
                         dialog.Close();
                     };
