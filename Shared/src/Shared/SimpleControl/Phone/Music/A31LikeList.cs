@@ -198,7 +198,7 @@ namespace Shared.SimpleControl.Phone.Music
                             // This page is expected to be the last child of its parent. Removing
                             // index count-3 and then count-2 drops the two pages directly beneath
                             // it: with 5 children, index 2 goes first, then the old index 3, which
-                            // is now at 3 as well. After that the page removes itself, and the
+                            // is now at 2. After that the page removes itself, and the
                             // player page takes the place of all three.
                             this.Parent.RemoveAt(this.Parent.ChildrenCount - 3);
                             this.Parent.RemoveAt(this.Parent.ChildrenCount - 2);
