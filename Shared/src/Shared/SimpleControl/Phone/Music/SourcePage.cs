@@ -994,9 +994,8 @@ namespace Shared.SimpleControl.Phone.Music
 
             // The whole current room, music data included, is serialized to JSON and written as
             // UTF-8 to "Room_" plus the room name, so the read lists survive a restart.
-            var t = Room.CurrentRoom;
-            var j1 = JsonConvert.SerializeObject(t);
-            FileUtils.WriteFileByBytes("Room_" + Room.CurrentRoom.Name, CommonPage.MyEncodingUTF8.GetBytes(j1));
+            var json = JsonConvert.SerializeObject(Room.CurrentRoom);
+            FileUtils.WriteFileByBytes("Room_" + Room.CurrentRoom.Name, CommonPage.MyEncodingUTF8.GetBytes(json));
         }
     }
 }

@@ -259,8 +259,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
             try
             {
                 Byte[] pageData = webClient.DownloadData(downUri);
-                string currentStringData = Encoding.UTF8.GetString(pageData, 0, pageData.Length);
-                return currentStringData;
+                return Encoding.UTF8.GetString(pageData, 0, pageData.Length);
             }
             catch (Exception)
             {

@@ -206,8 +206,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                         {
                             sb.AppendLine("}");
 
-                          var  obj = JsonConvert.DeserializeObject<Airable>(sb.ToString().Replace(",}", "}").Replace("\"content\": []", "\"content\": \"\""));
-                            return obj;
+                            return JsonConvert.DeserializeObject<Airable>(sb.ToString().Replace(",}", "}").Replace("\"content\": []", "\"content\": \"\""));
                         }
                         else
                         {

@@ -401,8 +401,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
                                                .Replace('<', '_')
                                                .Replace('>', '_')
                                                .Replace('|', '_');
-                                                string str = System.IO.Path.Combine(FileUtils.RootPath, musicPagePath + imagePicUrl);
-                                                MyPandoraInfo.Image = str;
+                                                MyPandoraInfo.Image = System.IO.Path.Combine(FileUtils.RootPath, musicPagePath + imagePicUrl);
                                                 FileUtils.DownLoadImage(MyPandoraInfo.Image, childNode.InnerText);
                                             }
                                             break;
