@@ -329,7 +329,7 @@ namespace Shared.SimpleControl.Phone.Music
                     };
                     btnMusicName.TextColor = SkinStyle.Current.MusicTextColor;
                     usbrowL.AddChidren(btnMusicName);
-                    Button bt = new Button()
+                    Button btn = new Button()
                     {
                         Width = Application.GetRealWidth(400),
                         Height = Application.GetRealHeight(50),
@@ -339,8 +339,7 @@ namespace Shared.SimpleControl.Phone.Music
                         Text = musicInfo.Artist + "-" + musicInfo.Album,
                         Tag = count,
                     };
-                    bt.TextColor = SkinStyle.Current.MusicArtistTextColor;
-                    var btn = bt;
+                    btn.TextColor = SkinStyle.Current.MusicArtistTextColor;
                     usbrowL.AddChidren(btn);
                     // Shared by the title and artist rows so that a tap on either line of a row
                     // plays the same song.
