@@ -47,15 +47,15 @@ namespace SmartHome
             {
                 RemoveFromParent();
             };
-            var rcp = new FrameLayout()
+            var scrollFrame = new FrameLayout()
             {
                 Y = topFrame.Bottom,
                 Height = Application.GetRealHeight(Application.DesignHeight - 136),
                 BackgroundColor = SkinStyle.Current.MusicVerticalScrolViewLayout
             };
-            this.AddChidren(rcp);
+            this.AddChidren(scrollFrame);
             verticaScrolViewLayout = new VerticalScrolViewLayout();
-            rcp.AddChidren(verticaScrolViewLayout);
+            scrollFrame.AddChidren(verticaScrolViewLayout);
 
             AddRow(Language.StringByID(SimpleControl.R.MyInternationalizationString.Playername), a31.Name);
             AddRow("IP", a31.IPAddress);

@@ -78,15 +78,15 @@ namespace SmartHome
 
             // Height is the design height less 136, which is the 36 strip plus the 100 title bar,
             // so the scroll area fills the rest of the screen.
-            var rcp=new FrameLayout()
+            var scrollFrame=new FrameLayout()
             {
                 Y=topFrame.Bottom,
                 Height=Application.GetRealHeight(Application.DesignHeight-136),
                 BackgroundColor=SkinStyle.Current.MusicVerticalScrolViewLayout
             };
-            this.AddChidren(rcp);
+            this.AddChidren(scrollFrame);
             var verticaScrolViewLayout=new VerticalScrolViewLayout();
-            rcp.AddChidren(verticaScrolViewLayout);
+            scrollFrame.AddChidren(verticaScrolViewLayout);
 
             var playerRowLayout= new RowLayout()
             {
