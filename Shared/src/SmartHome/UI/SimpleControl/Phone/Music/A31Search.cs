@@ -66,7 +66,7 @@ namespace SmartHome.UI.SimpleControl.Phone.Music
 			{
 				searchname.TextColor = 4278190080u;
 				MainPage.Loading.Start(Language.StringByID(Shared.SimpleControl.R.MyInternationalizationString.load) + "...");
-				global::System.Threading.Tasks.Task.Run((Action)delegate
+				global::System.Threading.Tasks.Task.Run(delegate
 				{
 					Airable airable = serarchSong(devicename.Text);
 					// When the search yields null, the loading indicator is hidden and the
