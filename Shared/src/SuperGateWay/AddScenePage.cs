@@ -148,7 +148,7 @@ namespace SuperGateWay
             var dicton = new Dictionary<string, object>();
             outputifon.objects.Add(dicton);
             dicton.Add("value", 1);
-            bottomButton.MouseUpEventHandler += delegate (object sedder, MouseEventArgs e)
+            bottomButton.MouseUpEventHandler += delegate (object sender, MouseEventArgs e)
              {
                 // Complete needs both a loaded scene list and a current selection, otherwise it
                 // only shows a prompt.

@@ -224,7 +224,7 @@ namespace SuperGateWay
             // sizing the list.
             var next = new Button() { Y = verticalScrolViewLayout.Bottom, Height = Application.GetRealHeight(80), TextID = R.MyInternationalizationString.complete, BackgroundColor = 0xFF1F1F1F, TextSize = 16 };
             AddChidren(next);
-            next.MouseUpEventHandler += (object sedder, MouseEventArgs e) =>
+            next.MouseUpEventHandler += (object sender, MouseEventArgs e) =>
             {
                 RemoveFromParent();
                 action?.Invoke();

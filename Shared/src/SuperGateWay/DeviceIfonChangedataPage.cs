@@ -2492,7 +2492,7 @@ namespace SuperGateWay
 
                         };
 
-                        addbtnMusicvo.MouseUpEventHandler += delegate (object sen, MouseEventArgs e)
+                        addbtnMusicvo.MouseUpEventHandler += delegate (object sender, MouseEventArgs e)
                         {
                             addbtnMusicvo.IsSelected = false;
                             if (DeviceIfonChangedataPage.Isdevicd(common, 1))
@@ -2513,12 +2513,12 @@ namespace SuperGateWay
 
                         };
 
-                        addbtnMusicvo.MouseDownEventHandler += delegate (object sen, MouseEventArgs e)
+                        addbtnMusicvo.MouseDownEventHandler += delegate (object sender, MouseEventArgs e)
                         {
                             addbtnMusicvo.IsSelected = true;
                         };
 
-                        redbtnMusicvol.MouseUpEventHandler += delegate (object sen, MouseEventArgs e)
+                        redbtnMusicvol.MouseUpEventHandler += delegate (object sender, MouseEventArgs e)
                         {
 
 
@@ -2540,7 +2540,7 @@ namespace SuperGateWay
 
                         };
 
-                        redbtnMusicvol.MouseDownEventHandler += delegate (object sen, MouseEventArgs e)
+                        redbtnMusicvol.MouseDownEventHandler += delegate (object sender, MouseEventArgs e)
                         {
                             redbtnMusicvol.IsSelected = true;
                         };

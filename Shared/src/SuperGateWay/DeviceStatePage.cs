@@ -3213,7 +3213,7 @@ namespace SuperGateWay
                 TextSize = 16
             };
             AddChidren(btncomplete);
-            btncomplete.MouseUpEventHandler += (sedder, e) =>
+            btncomplete.MouseUpEventHandler += (sender, e) =>
             {
                 // Only a recorded choice adds the output. Adding happens on top of whatever the
                 // rule already holds, so the caller is responsible for any earlier entry of the

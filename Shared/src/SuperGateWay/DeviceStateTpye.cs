@@ -117,7 +117,7 @@ namespace SuperGateWay
                     // One handler is shared by the row, the name and the arrow, so a tap anywhere
                     // on the row opens the same page. It captures this loop's common, so each row
                     // opens its own device.
-                    EventHandler<MouseEventArgs> btnMouseUpEventHandler = (sen, e) =>
+                    EventHandler<MouseEventArgs> btnMouseUpEventHandler = (sender, e) =>
                       {
                           var selectedDeviceState = new SelectedDeviceState();
                           // The state page is added to MainPage.MainFrameLayout, not to this page,

@@ -113,7 +113,7 @@ namespace SuperGateWay
                     rowLayout.AddChidren(btnNext);
                     // The row, its label and its arrow share one handler. Each handler captures
                     // its own loop variable common, so rows do not open each other's device.
-                    EventHandler<MouseEventArgs> btnMouseUpEventHandler = (sen, e) =>
+                    EventHandler<MouseEventArgs> btnMouseUpEventHandler = (sender, e) =>
                       {
                           var deviceStatePage=new DeviceStatePage();
                           MainPage.MainFrameLayout.AddChidren(deviceStatePage);

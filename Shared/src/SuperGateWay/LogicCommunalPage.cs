@@ -2031,7 +2031,7 @@ namespace SuperGateWay
             };
             bottomView.AddChidren(TVline1);
 
-            btnSure.MouseUpEventHandler += (object sedder, MouseEventArgs e) =>
+            btnSure.MouseUpEventHandler += (object sender, MouseEventArgs e) =>
             {
                 Dialog dialog = new Dialog();
                 dialog.Height = Application.GetRealHeight(300);

@@ -163,7 +163,7 @@ namespace SuperGateWay
             };
             AddChidren(save);
 
-            save.MouseUpEventHandler += (sedder, e) =>
+            save.MouseUpEventHandler += (sender, e) =>
             {
                 // Confirming without a selection, or with no rules loaded, only shows a prompt and
                 // opens nothing.

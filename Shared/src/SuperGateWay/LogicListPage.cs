@@ -135,7 +135,7 @@ namespace SuperGateWay
                 });
             };
 
-            save.MouseUpEventHandler += (sedder, e) =>
+            save.MouseUpEventHandler += (sender, e) =>
             {
                 if (gateWay.Logics.Count == 0 || logicIfon == null)
                 {

@@ -3158,7 +3158,7 @@ namespace SuperGateWay
 
             AddChidren(btnComplete);
 
-            btnComplete.MouseUpEventHandler += (sedder, e) =>
+            btnComplete.MouseUpEventHandler += (sender, e) =>
             {
 
                 // A rule holds at most 8 conditions. This check runs before anything else, so

@@ -107,7 +107,7 @@ namespace SuperGateWay
             Button disableButton = new Button() { Width = Application.GetRealWidth(200), TextID = R.MyInternationalizationString.disable, TextAlignment = TextAlignment.BottomLeft, X = Application.GetRealWidth(40) };
             disableRowLayout.AddChidren(disableButton);
 
-            EventHandler<MouseEventArgs> openEvent = (seder, e) =>
+            EventHandler<MouseEventArgs> openEvent = (sender, e) =>
             {
                 openRowLayout.BackgroundColor = 0xfffe5e00;
                 disableRowLayout.BackgroundColor = 0x00000000;
@@ -122,7 +122,7 @@ namespace SuperGateWay
             openRowLayout.MouseUpEventHandler += openEvent;
             openButton.MouseUpEventHandler += openEvent;
 
-            EventHandler<MouseEventArgs> disableEvent = (seder, e) =>
+            EventHandler<MouseEventArgs> disableEvent = (sender, e) =>
             {
                 openRowLayout.BackgroundColor = 0x00000000;
                 disableRowLayout.BackgroundColor = 0xfffe5e00;
@@ -187,7 +187,7 @@ namespace SuperGateWay
             };
             AddChidren(completeButton);
 
-            completeButton.MouseUpEventHandler += (sedder, e) =>
+            completeButton.MouseUpEventHandler += (sender, e) =>
             {
                 // The output is added only after a row has been tapped in this visit.
                 if (IsselectedLogic != null)

@@ -102,7 +102,7 @@ namespace SuperGateWay
             Button disableButton = new Button() { Width = Application.GetRealWidth(200), TextID = R.MyInternationalizationString.disable, TextAlignment = TextAlignment.BottomLeft, X = Application.GetRealWidth(40) };
             disableRowLayout.AddChidren(disableButton);
 
-            EventHandler<MouseEventArgs> openEvent = (seder, e) =>
+            EventHandler<MouseEventArgs> openEvent = (sender, e) =>
             {
                 openRowLayout.BackgroundColor = 0xfffe5e00;
                 disableRowLayout.BackgroundColor = 0x00000000;
@@ -116,7 +116,7 @@ namespace SuperGateWay
             openRowLayout.MouseUpEventHandler += openEvent;
             openButton.MouseUpEventHandler += openEvent;
 
-            EventHandler<MouseEventArgs> disableEvent = (seder, e) =>
+            EventHandler<MouseEventArgs> disableEvent = (sender, e) =>
             {
                 openRowLayout.BackgroundColor = 0x00000000;
                 disableRowLayout.BackgroundColor = 0xfffe5e00;
@@ -169,7 +169,7 @@ namespace SuperGateWay
             };
             AddChidren(completeButton);
 
-            completeButton.MouseUpEventHandler += (sedder, e) =>
+            completeButton.MouseUpEventHandler += (sender, e) =>
             {
                 // A new condition is refused once the list holds eight entries. An edit replaces
                 // the entry with the same sid, so it is allowed.

@@ -444,7 +444,7 @@ namespace SuperGateWay
             {
                 // A tap on the transparent backdrop closes the dialog and reports -1 as the cancel
                 // value.
-                flMain.MouseUpEventHandler += (sender, es) =>
+                flMain.MouseUpEventHandler += (sender, e) =>
                 {
                     flMain.RemoveFromParent();
                     Close();

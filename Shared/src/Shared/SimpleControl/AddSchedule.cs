@@ -231,7 +231,7 @@ namespace Shared.SimpleControl
 									SelectedImagePath = "Item/SwitchOpen.png",
 								};
 								row.AddChidren(onButton);
-								onButton.MouseUpEventHandler += (s, ee) =>
+								onButton.MouseUpEventHandler += (sender, e) =>
 								{
 									onButton.IsSelected = !onButton.IsSelected;
 								};
@@ -248,7 +248,7 @@ namespace Shared.SimpleControl
 								SelectedImagePath = "SyterioAdd/ChooseOn.png",
 							};
 							row.AddChidren(chooseButton);
-							chooseButton.MouseUpEventHandler += (s, ee) =>
+							chooseButton.MouseUpEventHandler += (sender, e) =>
 							{
 								chooseButton.IsSelected = !chooseButton.IsSelected;
 								if (chooseButton.IsSelected)

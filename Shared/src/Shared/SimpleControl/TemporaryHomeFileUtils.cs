@@ -802,7 +802,7 @@ namespace Shared.SimpleControl
             mButtonClose.TextID = MyInternationalizationString.Close;
             mButtonClose.TextAlignment = TextAlignment.Center;
             mFrameLayoutBtn.AddChidren(mButtonClose);
-            mButtonClose.MouseUpEventHandler += (send2er, e2) =>
+            mButtonClose.MouseUpEventHandler += (sender, e) =>
             {
                 mDialog.Close();
             };
@@ -1006,7 +1006,7 @@ namespace Shared.SimpleControl
             mButtonClose.TextID = MyInternationalizationString.Close;
             mButtonClose.TextAlignment = TextAlignment.Center;
             mFrameLayoutBtn.AddChidren(mButtonClose);
-            mButtonClose.MouseUpEventHandler += (send2er, e2) =>
+            mButtonClose.MouseUpEventHandler += (sender, e) =>
             {
                 mDialog.Close();
             };

@@ -265,7 +265,7 @@ namespace Shared.SimpleControl
 					// its own reference instead of relying on the sender.
 					var temp = qwee;
 					rowView.AddChidren(temp);
-					temp.MouseUpEventHandler +=(sdd, ffd) =>
+					temp.MouseUpEventHandler +=(sender, e) =>
 					{
 						// The switch flips before the server answers; a non-SUCCESS reply flips it
 						// back. An exception leaves it flipped, and the local state may then
@@ -278,7 +278,7 @@ namespace Shared.SimpleControl
 							{
 								string dataIn = JsonConvert.SerializeObject(new Timer
 								{
-									Guid = (sdd as Button).Tag.ToString(),
+									Guid = (sender as Button).Tag.ToString(),
 								});
 								var backPack = MainPage.RequestHttps("IsEnableTimer", dataIn, true, true);
 								if (backPack.StateCode != "SUCCESS")
@@ -311,7 +311,7 @@ namespace Shared.SimpleControl
 					// The delete button goes in the row's right-side view rather than among the
 					// row's visible controls.
 					rowView.AddRightView(delButton);
-					delButton.MouseUpEventHandler += (sender, er) =>
+					delButton.MouseUpEventHandler += (sender, e) =>
 					{
 						// This request runs on a worker thread with no loading indicator; the
 						// row is removed on the main thread once the reply arrives.
