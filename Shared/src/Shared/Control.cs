@@ -388,7 +388,7 @@ namespace Shared {
                         }
                     }
                 }
-                // The new entry is appended inside the same lock.
+                // Added under the lock that ManagerReceive also holds while it walks the list.
                 controlList.Add(this);
             }
         }
