@@ -250,7 +250,7 @@ namespace Shared.SimpleControl
 					{
 						periodicityLable.Text += "Sat.";
 					}
-					var qwee = new Button()
+					var switchButton = new Button()
 					{
 						Width = Application.GetMinRealAverage(90),
 						Height = Application.GetMinRealAverage(53),
@@ -261,16 +261,15 @@ namespace Shared.SimpleControl
 						IsSelected = schedule.IsStart,
 						Tag = schedule.Guid,
 					};
-					// The handler switches this exact button and later restores it, so it keeps
-					// its own reference instead of relying on the sender.
-					var temp = qwee;
-					rowView.AddChidren(temp);
-					temp.MouseUpEventHandler +=(sender, e) =>
+					// The handler switches this exact button and later restores it through its
+					// own reference; the sender only gives the timer's Guid.
+					rowView.AddChidren(switchButton);
+					switchButton.MouseUpEventHandler +=(sender, e) =>
 					{
 						// The switch flips before the server answers; a non-SUCCESS reply flips it
 						// back. An exception leaves it flipped, and the local state may then
 						// differ from the server.
-						temp.IsSelected = !temp.IsSelected;
+						switchButton.IsSelected = !switchButton.IsSelected;
 						MainPage.Loading.Start("Loading");
 						System.Threading.Tasks.Task.Run(() =>
 						{
@@ -285,7 +284,7 @@ namespace Shared.SimpleControl
 								{
 									Application.RunOnMainThread(() =>
 									{
-										temp.IsSelected = !temp.IsSelected;
+										switchButton.IsSelected = !switchButton.IsSelected;
 									});
 								}
 							}
