@@ -145,9 +145,9 @@ namespace SuperGateWay
             // One Output and one dictionary are built per Show. Each Complete overwrites "sid" and
             // adds the same Output object again. "value" is always 1.
             var outputifon = new Output();
-            var dicton = new Dictionary<string, object>();
-            outputifon.objects.Add(dicton);
-            dicton.Add("value", 1);
+            var outputObject = new Dictionary<string, object>();
+            outputifon.objects.Add(outputObject);
+            outputObject.Add("value", 1);
             bottomButton.MouseUpEventHandler += delegate (object sender, MouseEventArgs e)
              {
                 // Complete needs both a loaded scene list and a current selection, otherwise it
@@ -158,7 +158,7 @@ namespace SuperGateWay
                     alert.Show();
                 }
                  else{
-                    dicton["sid"] = scene.sid;
+                    outputObject["sid"] = scene.sid;
 
                     Logic.CurrentLogic.AddOutput(outputifon);
                     LogicCommunalPage logicCommunal = new LogicCommunalPage();

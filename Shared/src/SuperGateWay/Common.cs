@@ -131,14 +131,14 @@ namespace SuperGateWay
                 // scenes created before either is added to GateWay.Instance.Scenes get the same
                 // sid.
                 uint uid = 0;
-                bool hasK = false;
+                bool anyScene = false;
                 foreach (var scene in GateWay.Instance.Scenes)
                 {
                     // Only the low 16 bits of each scene's upper 32 bits count toward the maximum;
                     // the 0x2001 prefix is ignored.
                     uint i = scene.uid & 0xFFFF;
                     if (uid < i) { uid = i; }
-                    hasK = true;
+                    anyScene = true;
                 }
                 uint hi = (uid & 0xFF00) >> 8;
                 // A high byte of 0 is lifted to 1, so generated ids never use 0x00 in the high
@@ -148,7 +148,7 @@ namespace SuperGateWay
                 // The low byte runs 0–31 within each high byte; after 31 the high byte advances
                 // and the low byte restarts at 0. With no scenes at all the first id stays at
                 // hi=1, lw=0 instead of being incremented.
-                if (lw >= 31) { hi++; lw = 0; } else if (hasK) { lw++; }
+                if (lw >= 31) { hi++; lw = 0; } else if (anyScene) { lw++; }
                 uid = hi * 256 + lw;
                 // The scene id puts 0x2001 in bits 48–63 and hi*256+lw in bits 32–47, leaving the
                 // low 32 bits zero; for example hi=1, lw=5 gives 0x2001010500000000, printed as

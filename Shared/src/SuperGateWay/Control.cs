@@ -737,11 +737,11 @@ namespace SuperGateWay
                 // The sid is read as hex, and only bits 40 to 47 and 32 to 39 are sent. For
                 // example, "0102030405060708" sends 0x03 and 0x04.
                 ulong sid = Convert.ToUInt64(scene.sid, 16);
-                var oidss = (byte)((sid >> 40) & 0xff);
-                var idss = (byte)((sid >> 32) & 0xff);
+                var sid1 = (byte)((sid >> 40) & 0xff);
+                var sid2 = (byte)((sid >> 32) & 0xff);
                 Shared.Control.ControlBytesSend(Command.SetScene, GateWay.Instance.SubnetID, GateWay.Instance.DeviceID, new byte[]
                 {
-                    oidss,idss
+                    sid1,sid2
                 }, SendCount.Zero);
             }
             catch { }

@@ -73,9 +73,9 @@ namespace SuperGateWay
                     Application.RunOnMainThread(() =>
                     {
                         RemoveFromParent();
-                        var kk = new DeviceStateCondition();
-                        MainPage.MainFrameLayout.AddChidren(kk);
-                        kk.Show(superGateWay);
+                        var conditionPage = new DeviceStateCondition();
+                        MainPage.MainFrameLayout.AddChidren(conditionPage);
+                        conditionPage.Show(superGateWay);
                     });
                 });
             };

@@ -160,7 +160,7 @@ namespace SuperGateWay
                           Height = Application.GetRealHeight(100),
                       };
                       dateVerticalScrolViewLayout.AddChidren(rowLayout1);
-                      var btnddd = new Button
+                      var startDateLabel = new Button
                       {
                           X = Application.GetRealWidth(40),
                           TextAlignment = TextAlignment.CenterVertical,
@@ -168,7 +168,7 @@ namespace SuperGateWay
                           Width = Application.GetRealWidth(210),
                           TextID=R.MyInternationalizationString.startdate,
                       };
-                      rowLayout1.AddChidren(btnddd);
+                      rowLayout1.AddChidren(startDateLabel);
                       this.btnStartdate = new Button
                       {
                           Width = Application.GetRealWidth(200),
@@ -196,7 +196,7 @@ namespace SuperGateWay
                           Height = Application.GetRealHeight(100),
                       };
                       dateVerticalScrolViewLayout.AddChidren(rowLayout2);
-                      var btnsss = new Button
+                      var endDateLabel = new Button
                       {
                           X = Application.GetRealWidth(40),
                           TextAlignment = TextAlignment.CenterVertical,
@@ -204,7 +204,7 @@ namespace SuperGateWay
                           TextID=R.MyInternationalizationString.enddate,
                           Width = Application.GetRealWidth(210),
                       };
-                      rowLayout2.AddChidren(btnsss);
+                      rowLayout2.AddChidren(endDateLabel);
                       this.btndateEnddate = new Button
                       {
                           Width = Application.GetRealWidth(200),
@@ -245,7 +245,7 @@ namespace SuperGateWay
 
                       rowLayout1.MouseUpEventHandler += eventHandler1;
                       btnStartdate.MouseUpEventHandler += eventHandler1;
-                      btnddd.MouseUpEventHandler += eventHandler1;
+                      startDateLabel.MouseUpEventHandler += eventHandler1;
                       btnEnd.MouseUpEventHandler += eventHandler1;
 
                       EventHandler<MouseEventArgs> eventHandler =
@@ -254,7 +254,7 @@ namespace SuperGateWay
                           };
 
                       rowLayout2.MouseUpEventHandler += eventHandler;
-                      btnsss.MouseUpEventHandler += eventHandler;
+                      endDateLabel.MouseUpEventHandler += eventHandler;
                       btndateEnddate.MouseUpEventHandler += eventHandler;
                       startBtnEnd.MouseUpEventHandler += eventHandler;
 

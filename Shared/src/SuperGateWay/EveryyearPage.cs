@@ -115,12 +115,12 @@ namespace SuperGateWay
             for (int i = 1; i <= 12; i++)
             {
                 int days = DateTime.DaysInMonth(DateTime.Now.Year, i);
-                var daath = new List<string>();
+                var dayNames = new List<string>();
                 for (int j = 1; j <= days; j++)
                 {
-                    daath.Add(j + " " + Language.StringByID(MyInternationalizationString.day));
+                    dayNames.Add(j + " " + Language.StringByID(MyInternationalizationString.day));
                 }
-                dayString.Add(new KeyValuePair<string, string[]>(i + " " + Language.StringByID(MyInternationalizationString.month), daath.ToArray()));
+                dayString.Add(new KeyValuePair<string, string[]>(i + " " + Language.StringByID(MyInternationalizationString.month), dayNames.ToArray()));
             }
 
             // Each tap toggles the panel. Opening gives it two rows' height and, the first time,
@@ -265,39 +265,39 @@ namespace SuperGateWay
                             // The whole string is split on '-' once more, so the two halves can be
                             // compared below to tell a single day from a range.
                             var enddatestr = str.Split('-');
-                            var ss = str.Split('-')[0].Split('/')[1];
-                            var dd = str.Split('-')[0].Split('/')[2];
+                            var startMonth = str.Split('-')[0].Split('/')[1];
+                            var startDay = str.Split('-')[0].Split('/')[2];
                             // Single-digit parts get a leading zero, so every displayed part and
                             // Tag value has two digits.
-                            if (ss.Length < 2)
+                            if (startMonth.Length < 2)
                             {
-                                ss = "0" + ss;
+                                startMonth = "0" + startMonth;
                             }
-                            if (dd.Length < 2)
+                            if (startDay.Length < 2)
                             {
-                                dd = "0" + dd;
+                                startDay = "0" + startDay;
                             }
-                            var ss1 = str.Split('-')[1].Split('/')[1];
-                            var dd1 = str.Split('-')[1].Split('/')[2];
-                            if (ss1.Length < 2)
+                            var endMonth = str.Split('-')[1].Split('/')[1];
+                            var endDay = str.Split('-')[1].Split('/')[2];
+                            if (endMonth.Length < 2)
                             {
-                                ss1 = "0" + ss1;
+                                endMonth = "0" + endMonth;
                             }
-                            if (dd1.Length < 2)
+                            if (endDay.Length < 2)
                             {
-                                dd1 = "0" + dd1;
+                                endDay = "0" + endDay;
                             }
-                            startvalue = ss + "/" + dd;
-                            endvalue = ss1 + "/" + dd1;
+                            startvalue = startMonth + "/" + startDay;
+                            endvalue = endMonth + "/" + endDay;
                             // When both halves are identical, only one date is shown. Otherwise
                             // the label reads "MM/DD-MM/DD".
                             if (enddatestr[0] == enddatestr[1])
                             {
-                                btndisplaydate.Text = ss + "/" + dd;
+                                btndisplaydate.Text = startMonth + "/" + startDay;
                             }
                             else
                             {
-                                btndisplaydate.Text = ss + "/" + dd + "-" + ss1 + "/" + dd1;
+                                btndisplaydate.Text = startMonth + "/" + startDay + "-" + endMonth + "/" + endDay;
                             }
                         }
                         break;

@@ -450,8 +450,8 @@ namespace SuperGateWay
                 // For example, "0:30" shows the label followed by "30" and the minute unit.
                 if (Logic.CurrentLogic.sunrise.time != "")
                 {
-                    string[] nn = Logic.CurrentLogic.sunrise.time.Split(':');
-                    tvt.Text = sunriseText + nn[1] + Language.StringByID(R.MyInternationalizationString.minute1);
+                    string[] parts = Logic.CurrentLogic.sunrise.time.Split(':');
+                    tvt.Text = sunriseText + parts[1] + Language.StringByID(R.MyInternationalizationString.minute1);
                 }
                 else
                 {
@@ -519,41 +519,41 @@ namespace SuperGateWay
                 // Each time range is stored as "H:M-H:M". Every part is padded to two digits for
                 // display only. For example, "7:5-18:30" shows as "07:05-18:30", and the stored
                 // string is unchanged.
-                string[] nn=times.Split('-')[0].Split(':');
-                string[] mm = times.Split('-')[1].Split(':');
-                if(nn[0].Length<2)
+                string[] startParts=times.Split('-')[0].Split(':');
+                string[] endParts = times.Split('-')[1].Split(':');
+                if(startParts[0].Length<2)
                 {
-                    hour = "0"+ nn[0];
+                    hour = "0"+ startParts[0];
                 }
                 else
                 {
-                    hour = nn[0];
+                    hour = startParts[0];
                     
                 }
-                if (nn[1].Length < 2)
+                if (startParts[1].Length < 2)
                 {
-                    min = "0" + nn[1];
+                    min = "0" + startParts[1];
                 }
                 else
                 {
-                    min = nn[1];
+                    min = startParts[1];
                     
                 }
-                if(mm[0].Length< 2)
+                if(endParts[0].Length< 2)
                 {
-                    hour1 = "0" + mm[0];
+                    hour1 = "0" + endParts[0];
                 }
                 else
                 {
-                    hour1 = mm[0];
+                    hour1 = endParts[0];
                 }
-                if(mm[1].Length<2)
+                if(endParts[1].Length<2)
                 {
-                    min1 = "0" + mm[1];
+                    min1 = "0" + endParts[1];
                 }
                 else
                 {
-                    min1 = mm[1];
+                    min1 = endParts[1];
                 }
                string  r = hour + ":" + min + "-" + hour1 + ":" + min1;
                 RowLayout row = new RowLayout()
@@ -1372,7 +1372,7 @@ namespace SuperGateWay
                                 };
                                 window.AddChidren(bg);
 
-                                Button tv11 = new Button()
+                                Button tipLabel = new Button()
                                 {
                                     Width = Application.GetRealWidth(580),
                                     Height = Application.GetRealHeight(80),
@@ -1381,7 +1381,7 @@ namespace SuperGateWay
                                     TextSize = 16f,
                                     TextColor = SkinStyle.Current.MusicTipTextColor,
                                 };
-                                bg.AddChidren(tv11);
+                                bg.AddChidren(tipLabel);
 
                                 
                                 EditText delaytext = new EditText()

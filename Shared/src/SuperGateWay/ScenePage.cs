@@ -520,7 +520,7 @@ namespace SuperGateWay
                     var window = new Dialog();  
                     window.Show();
                     //外框式白色box
-                    var cheungfung = new FrameLayout()
+                    var dialogBox = new FrameLayout()
                     {
                         Width = Application.GetRealWidth(580),
                         Height = Application.GetRealHeight(300),
@@ -528,7 +528,7 @@ namespace SuperGateWay
                         Y = Application.GetRealHeight(330),
                         BackgroundColor = 0xFFFFFFFF,
                     };
-                    window.AddChidren(cheungfung);
+                    window.AddChidren(dialogBox);
 
                     //标题
                     var tipLabel = new Button
@@ -540,7 +540,7 @@ namespace SuperGateWay
                         TextSize = 16,
                         TextColor = SkinStyle.Current.MusicTipTextColor,
                     };
-                    cheungfung.AddChidren(tipLabel);
+                    dialogBox.AddChidren(tipLabel);
 
                     //输入
                     var delaytext = new EditText
@@ -556,15 +556,15 @@ namespace SuperGateWay
                         BorderColor = SkinStyle.Current.MusicEditBorderColor,
                         TextColor = SkinStyle.Current.MusicTextColor,
                     };
-                    cheungfung.AddChidren(delaytext);
+                    dialogBox.AddChidren(delaytext);
                     //分割线1
-                    var cheung1 = new Button()
+                    var horizontalDivider = new Button()
                     {
                         Height = Application.GetRealHeight(2),
                         Y = Application.GetRealHeight(218),
                         BackgroundColor = 0xFF666666
                     };
-                    cheungfung.AddChidren(cheung1);
+                    dialogBox.AddChidren(horizontalDivider);
                     //左 取消
                     var lefthanbox = new RowLayout()
                     {
@@ -573,7 +573,7 @@ namespace SuperGateWay
                         Width = Application.GetRealWidth(289),
                         BackgroundColor = 0xFFCCCCCC,
                     };
-                    cheungfung.AddChidren(lefthanbox);
+                    dialogBox.AddChidren(lefthanbox);
                     var canclebutton = new Button { TextID = R.MyInternationalizationString.cancel, TextSize = 18, TextColor = SkinStyle.Current.MusicTextColor };
                     lefthanbox.AddChidren(canclebutton);
                     canclebutton.MouseUpEventHandler += (sender1, e1) =>
@@ -581,7 +581,7 @@ namespace SuperGateWay
                         window.Close();
                     };
                     //分割线2
-                    var cheung2 = new Button()
+                    var verticalDivider = new Button()
                     {
                         Y = Application.GetRealHeight(220),
                         Height = Application.GetRealHeight(80),
@@ -589,7 +589,7 @@ namespace SuperGateWay
                         X = Application.GetRealHeight(289),
                         BackgroundColor = 0xFF666666
                     };
-                    cheungfung.AddChidren(cheung2);
+                    dialogBox.AddChidren(verticalDivider);
                     //右 确定
                     var rightbox = new RowLayout()
                     {
@@ -599,7 +599,7 @@ namespace SuperGateWay
                         Width = Application.GetRealWidth(289),
                         BackgroundColor = 0xFFCCCCCC,
                     };
-                    cheungfung.AddChidren(rightbox);
+                    dialogBox.AddChidren(rightbox);
                     var confirbutton = new Button { TextID = R.MyInternationalizationString.confirm, TextSize = 18, TextColor = SkinStyle.Current.MusicTextColor };
                     rightbox.AddChidren(confirbutton);
                     confirbutton.MouseUpEventHandler += (sender1, e1) =>
@@ -647,9 +647,9 @@ namespace SuperGateWay
                     };
                 };
 
-                var btufixa = new Button { BackgroundColor = 0xFF253451, Text = Language.StringByID(R.MyInternationalizationString.edit) };
-                headView.AddRightView(btufixa);//编辑操作
-                btufixa.MouseUpEventHandler += (sender, e) =>
+                var editButton = new Button { BackgroundColor = 0xFF253451, Text = Language.StringByID(R.MyInternationalizationString.edit) };
+                headView.AddRightView(editButton);//编辑操作
+                editButton.MouseUpEventHandler += (sender, e) =>
                 {
                     Logic.CurrentLogic = logic;
                     Logic.CurrentLogic.Tag = "true";
@@ -657,8 +657,8 @@ namespace SuperGateWay
                     // fetched from the gateway only when there is no cache.
                     if (gateWay.Commons.Count == 0)
                     {
-                        var dversL = JsonConvert.DeserializeObject<List<SuperGateWayCommon>>(Encoding.UTF8.GetString(FileUtils.ReadFile("DeviceListFilePath")));
-                        if (dversL == null)
+                        var cachedDevices = JsonConvert.DeserializeObject<List<SuperGateWayCommon>>(Encoding.UTF8.GetString(FileUtils.ReadFile("DeviceListFilePath")));
+                        if (cachedDevices == null)
                         {
                             this.refreshDeviceList(() =>
                             {
@@ -677,7 +677,7 @@ namespace SuperGateWay
 
                             return;
                         }
-                        gateWay.Commons = dversL;
+                        gateWay.Commons = cachedDevices;
                         LogicCommunalPage addLogic = new LogicCommunalPage();
                         SimpleControl.MainPage.MainFrameLayout.AddChidren(addLogic);
                         addLogic.Show(this.gateWay, () =>
@@ -769,10 +769,10 @@ namespace SuperGateWay
                 {
                     try
                     {
-                        var iden = Control.GetDevicesUidList();
-                        if (iden == null)
+                        var uids = Control.GetDevicesUidList();
+                        if (uids == null)
                             return;
-                        foreach (var id in iden)
+                        foreach (var id in uids)
                         {
                             var parsestring = Control.GetDeviceByUID(id.Replace(".json", ""));
                             if (parsestring != null)
@@ -847,9 +847,9 @@ namespace SuperGateWay
                 // two bytes that address the rule on the gateway. For sid "0000AB1200000000" the
                 // bytes are 0xAB and 0x12. A sid that is not valid hex, or too long for 64 bits,
                 // throws, and the catch below drops it.
-                UInt64 ll = Convert.ToUInt64(logic.sid, 16);
-                byte sid1 = (byte)((ll >> 40) & 0xFF);
-                byte sid2 = (byte)((ll >> 32) & 0xFF);
+                UInt64 sidValue = Convert.ToUInt64(logic.sid, 16);
+                byte sid1 = (byte)((sidValue >> 40) & 0xFF);
+                byte sid2 = (byte)((sidValue >> 32) & 0xFF);
                 // Values 0x00 and 0x01 switch the rule off or on with a send that does not wait
                 // for a reply. Any other value, 0x03 in the refresh, asks the gateway for the
                 // rule's state instead.

@@ -374,34 +374,34 @@ namespace SuperGateWay
                                             // band and leaves the text empty. For example, 59
                                             // shows as difference, 60 as middle and 75 as
                                             // excellent.
-                                            int rj = 90;
-                                            rj = int.Parse(InputValue);
-                                            if (0 <= rj && rj < 60)
+                                            int quality = 90;
+                                            quality = int.Parse(InputValue);
+                                            if (0 <= quality && quality < 60)
                                             {
                                                 v1.Text = Language.StringByID(R.MyInternationalizationString.difference);
                                             }
-                                            else if (60 <= rj && rj < 75)
+                                            else if (60 <= quality && quality < 75)
                                             {
                                                 v1.Text = Language.StringByID(R.MyInternationalizationString.middle);
                                             }
-                                            else if (75 <= rj && rj <= 100)
+                                            else if (75 <= quality && quality <= 100)
                                             {
                                                 v1.Text = Language.StringByID(R.MyInternationalizationString.excellent);
                                             }
                                         }
                                         else if (loopID == 10)
                                         {
-                                            int rj = 90;
-                                            rj = int.Parse(InputValue);
-                                            if (0 <= rj && rj < 60)
+                                            int quality = 90;
+                                            quality = int.Parse(InputValue);
+                                            if (0 <= quality && quality < 60)
                                             {
                                                 v1.Text = Language.StringByID(R.MyInternationalizationString.difference);
                                             }
-                                            else if (60 <= rj && rj < 75)
+                                            else if (60 <= quality && quality < 75)
                                             {
                                                 v1.Text = Language.StringByID(R.MyInternationalizationString.middle);
                                             }
-                                            else if (75 <= rj && rj <= 100)
+                                            else if (75 <= quality && quality <= 100)
                                             {
                                                 v1.Text = Language.StringByID(R.MyInternationalizationString.excellent);
                                             }
@@ -764,34 +764,34 @@ namespace SuperGateWay
                                                 }
                                                 else if (loopID == 5)
                                                 {
-                                                    int rj = 90;
-                                                    rj = int.Parse(obj_value);
-                                                    if (0 <= rj && rj < 60)
+                                                    int quality = 90;
+                                                    quality = int.Parse(obj_value);
+                                                    if (0 <= quality && quality < 60)
                                                     {
                                                         typename.Text = Language.StringByID(R.MyInternationalizationString.difference);
                                                     }
-                                                    else if (60 <= rj && rj < 75)
+                                                    else if (60 <= quality && quality < 75)
                                                     {
                                                         typename.Text = Language.StringByID(R.MyInternationalizationString.middle);
                                                     }
-                                                    else if (75 <= rj && rj <= 100)
+                                                    else if (75 <= quality && quality <= 100)
                                                     {
                                                         typename.Text = Language.StringByID(R.MyInternationalizationString.excellent);
                                                     }
                                                 }
                                                 else if (loopID == 10)
                                                 {
-                                                    int rj = 90;
-                                                    rj = int.Parse(obj_value);
-                                                    if (0 <= rj && rj < 60)
+                                                    int quality = 90;
+                                                    quality = int.Parse(obj_value);
+                                                    if (0 <= quality && quality < 60)
                                                     {
                                                         typename.Text = Language.StringByID(R.MyInternationalizationString.difference);
                                                     }
-                                                    else if (60 <= rj && rj < 75)
+                                                    else if (60 <= quality && quality < 75)
                                                     {
                                                         typename.Text = Language.StringByID(R.MyInternationalizationString.middle);
                                                     }
-                                                    else if (75 <= rj && rj <= 100)
+                                                    else if (75 <= quality && quality <= 100)
                                                     {
                                                         typename.Text = Language.StringByID(R.MyInternationalizationString.excellent);
                                                     }
