@@ -836,8 +836,8 @@ namespace Shared.SimpleControl {
                             if (device != null) {
                                 MusicModel musicModel = device as MusicModel;
                                 string[] strArray = MyEncodingGB2312.GetString(usefullBytes).Split(',');
-                                string str2 = strArray[0];
-                                if (str2.StartsWith("#Z")) {
+                                string header = strArray[0];
+                                if (header.StartsWith("#Z")) {
                                     if (strArray.Length > 3) {
                                         if (strArray[0].StartsWith("#Z") && strArray[1] == "ON" && strArray[2].StartsWith("SRC") && strArray[3].StartsWith("VOL")) {
                                             musicModel.ZoneID = strArray[0].Replace("#Z", "");
@@ -846,10 +846,10 @@ namespace Shared.SimpleControl {
                                         }
                                     }
                                 }
-                                if (str2.Length > 3) {
-                                    str2 = str2.Substring(3, str2.Length - 3);
+                                if (header.Length > 3) {
+                                    header = header.Substring(3, header.Length - 3);
                                     byte[] destinationArray = null;
-                                    switch (str2) {
+                                    switch (header) {
                                         case "DISPLINE4": {
                                                 int length = 0;
                                                 int index2 = 14;
@@ -869,55 +869,55 @@ namespace Shared.SimpleControl {
                                             }
                                         case "DISPLINE1": {
                                                 destinationArray = new byte[usefullBytes.Length - 4 - 14];
-                                                int num = 14;
+                                                int byteIndex = 14;
                                                 for (int j = 0; j < destinationArray.Length; j += 2) {
-                                                    destinationArray[j + 1] = usefullBytes[num++];
-                                                    destinationArray[j] = usefullBytes[num++];
+                                                    destinationArray[j + 1] = usefullBytes[byteIndex++];
+                                                    destinationArray[j] = usefullBytes[byteIndex++];
                                                 }
                                                 string song = Encoding.Unicode.GetString(destinationArray);
-                                                int num5 = 0;
+                                                int listNumber = 0;
                                                 if (song.StartsWith("L:")) {
                                                     song = song.Replace("L:", "");
                                                     if (song.Contains("/")) {
-                                                        num5 = int.Parse(song.Split(new char[] { '/' })[0]);
-                                                        musicModel.curListNumber = (num5 < 10) ? ("00" + num5) : ((num5 < 100) ? ("0" + num5) : ("" + num5));
+                                                        listNumber = int.Parse(song.Split(new char[] { '/' })[0]);
+                                                        musicModel.curListNumber = (listNumber < 10) ? ("00" + listNumber) : ((listNumber < 100) ? ("0" + listNumber) : ("" + listNumber));
                                                     }
                                                 }
                                                 break;
                                             }
                                         case "DISPLINE2": {
                                                 destinationArray = new byte[usefullBytes.Length - 4 - 14];
-                                                int num7 = 14;
+                                                int byteIndex = 14;
                                                 for (int j = 0; j < destinationArray.Length; j += 2) {
-                                                    destinationArray[j + 1] = usefullBytes[num7++];
-                                                    destinationArray[j] = usefullBytes[num7++];
+                                                    destinationArray[j + 1] = usefullBytes[byteIndex++];
+                                                    destinationArray[j] = usefullBytes[byteIndex++];
                                                 }
-                                                string text1 = Encoding.Unicode.GetString(destinationArray);
-                                                string text2 = text1;
-                                                if (text1.Contains(".PLS")) {
-                                                    text2 = text1.Split('.')[0];
+                                                string line = Encoding.Unicode.GetString(destinationArray);
+                                                string listName = line;
+                                                if (line.Contains(".PLS")) {
+                                                    listName = line.Split('.')[0];
                                                 }
 
-                                                musicModel.curMusicListName = text2;
+                                                musicModel.curMusicListName = listName;
                                                 break;
                                             }
                                         case "DISPLINE3": {
                                                 destinationArray = new byte[usefullBytes.Length - 4 - 14];
-                                                int num9 = 14;
+                                                int byteIndex = 14;
                                                 for (int j = 0; j < destinationArray.Length; j += 2) {
-                                                    destinationArray[j + 1] = usefullBytes[num9++];
-                                                    destinationArray[j] = usefullBytes[num9++];
+                                                    destinationArray[j + 1] = usefullBytes[byteIndex++];
+                                                    destinationArray[j] = usefullBytes[byteIndex++];
                                                 }
-                                                string text3 = Encoding.Unicode.GetString(destinationArray);
-                                                int num10 = 0;
-                                                if (text3.StartsWith("S:")) {
-                                                    text3 = text3.Replace("S:", "");
-                                                    if (text3.Contains("/")) {
-                                                        num10 = int.Parse(text3.Split(new char[] { '/' })[0]);
+                                                string line = Encoding.Unicode.GetString(destinationArray);
+                                                int songNumber = 0;
+                                                if (line.StartsWith("S:")) {
+                                                    line = line.Replace("S:", "");
+                                                    if (line.Contains("/")) {
+                                                        songNumber = int.Parse(line.Split(new char[] { '/' })[0]);
                                                     }
                                                 }
 
-                                                musicModel.curSongNumber = ((num10 < 10) ? ("00" + num10) : ((num10 < 100) ? ("0" + num10) : ("" + num10)));
+                                                musicModel.curSongNumber = ((songNumber < 10) ? ("00" + songNumber) : ((songNumber < 100) ? ("0" + songNumber) : ("" + songNumber)));
                                                 break;
                                             }
                                         case "DISPINFO":

@@ -69,30 +69,30 @@ namespace Shared.SimpleControl
                     BackgroundColor = SkinStyle.Current.ViewColor,
                 };
                 this.AddChidren(initConten);
-              var gold = new Button{X=Application.GetRealWidth(30),Y=Application.GetRealHeight(0),Width=Application.GetRealWidth(500),Height=Application.GetRealHeight(60),TextColor=SkinStyle.Current.TextColor1,Text= "Contact Details",
+              var contactTitle = new Button{X=Application.GetRealWidth(30),Y=Application.GetRealHeight(0),Width=Application.GetRealWidth(500),Height=Application.GetRealHeight(60),TextColor=SkinStyle.Current.TextColor1,Text= "Contact Details",
             TextSize=18,
 			TextAlignment=TextAlignment.MiddleLeft		
             };
-            initConten.AddChidren(gold);
-            var gold3 = new Button{X=Application.GetRealWidth(30),Y=Application.GetRealHeight(50),Width=Application.GetRealWidth(500),Height=Application.GetRealHeight(60),TextColor=SkinStyle.Current.TextColor1,Text="Phone Number:5550100100",
+            initConten.AddChidren(contactTitle);
+            var phoneLabel = new Button{X=Application.GetRealWidth(30),Y=Application.GetRealHeight(50),Width=Application.GetRealWidth(500),Height=Application.GetRealHeight(60),TextColor=SkinStyle.Current.TextColor1,Text="Phone Number:5550100100",
 			TextAlignment=TextAlignment.MiddleLeft
             };
-			    initConten.AddChidren(gold3);
-            var gold2 = new Button{X=Application.GetRealWidth(30),Y=Application.GetRealHeight(110),Width=Application.GetRealWidth(500),Height=Application.GetRealHeight(50),TextColor=SkinStyle.Current.TextColor1,Text="E-mail ID: support@example.com",
+			    initConten.AddChidren(phoneLabel);
+            var emailLabel = new Button{X=Application.GetRealWidth(30),Y=Application.GetRealHeight(110),Width=Application.GetRealWidth(500),Height=Application.GetRealHeight(50),TextColor=SkinStyle.Current.TextColor1,Text="E-mail ID: support@example.com",
 			TextAlignment=TextAlignment.MiddleLeft
             };
-			    initConten.AddChidren(gold2);
+			    initConten.AddChidren(emailLabel);
               // Placed 20 below the contact block, so it has to be created after initConten has
               // its final position and size.
-              var s=new Button{Height=Application.GetRealHeight(100),Text="FAQ",
+              var faqTitle=new Button{Height=Application.GetRealHeight(100),Text="FAQ",
                 TextSize=18,
                 TextColor=SkinStyle.Current.TextColor1,
                 BackgroundColor=SkinStyle.Current.ViewColor,
                 Y=initConten.Bottom+Application.GetRealHeight(20)};
-                this.AddChidren(s);
+                this.AddChidren(faqTitle);
                   // One pixel high, drawn right under the FAQ header as a divider line.
-                  var s1=new Button{BackgroundColor=SkinStyle.Current.Black50Transparent,Height=1,Y=s.Bottom};
-                this.AddChidren(s1);
+                  var faqLine=new Button{BackgroundColor=SkinStyle.Current.Black50Transparent,Height=1,Y=faqTitle.Bottom};
+                this.AddChidren(faqLine);
                
             }
         }
