@@ -16,27 +16,27 @@ namespace SharedMethod
         }
         public static void DownloadFile(Action<string> action)
         {
-            float aa = 0;
+            float percent = 0;
             try
             {
                 System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)System.Net.WebRequest.Create(Shared.AppSettings.Get("SharedMethod.DownloadUrl", "http://downloads.example/AppDownload/apk/app.apk")).GetResponse();
                 long len = response.ContentLength;
                 System.IO.Stream stream = response.GetResponseStream();
-                System.IO.Stream stream1 = new System.IO.FileStream(new Java.IO.File(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads), "on.apk").Path, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite);
-                long a = 0;
-                byte[] b = new byte[1024];
-                var c = stream.Read(b, 0, b.Length);
-                while (c > 0)
+                System.IO.Stream apkStream = new System.IO.FileStream(new Java.IO.File(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads), "on.apk").Path, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite);
+                long received = 0;
+                byte[] buffer = new byte[1024];
+                var count = stream.Read(buffer, 0, buffer.Length);
+                while (count > 0)
                 {
-                    a = checked(c + a);
+                    received = checked(count + received);
 
-                    stream1.Write(b, 0, c);
-                    c = stream.Read(b, 0, b.Length);
-                    aa = ((float)a / (float)len) * 100;
-                    Utlis.WriteLine(aa);
-                    action(checked((int)aa) + "");
+                    apkStream.Write(buffer, 0, count);
+                    count = stream.Read(buffer, 0, buffer.Length);
+                    percent = ((float)received / (float)len) * 100;
+                    Utlis.WriteLine(percent);
+                    action(checked((int)percent) + "");
                 }
-                stream1.Close();
+                apkStream.Close();
                 stream.Close();
                 install(Shared.Application.Activity);
             }
