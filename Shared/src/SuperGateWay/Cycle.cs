@@ -183,7 +183,7 @@ namespace SuperGateWay
 
                 // One handler is shared by the row, its background, its label and its arrow, so a
                 // tap anywhere on the row behaves the same.
-                EventHandler<MouseEventArgs> ee = (object sender, MouseEventArgs e) =>
+                EventHandler<MouseEventArgs> rowMouseUpEventHandler = (object sender, MouseEventArgs e) =>
                 {
                     // Custom, monthly and yearly open their own pickers and leave the highlight
                     // and the stored value unchanged here; those pages are responsible for writing
@@ -214,10 +214,10 @@ namespace SuperGateWay
 
                     }
                 };
-                row.MouseUpEventHandler += ee;
-                btn.MouseUpEventHandler += ee;
-                btnName.MouseUpEventHandler += ee;
-                btnnext.MouseUpEventHandler += ee;
+                row.MouseUpEventHandler += rowMouseUpEventHandler;
+                btn.MouseUpEventHandler += rowMouseUpEventHandler;
+                btnName.MouseUpEventHandler += rowMouseUpEventHandler;
+                btnnext.MouseUpEventHandler += rowMouseUpEventHandler;
             }
 
             // Sits right below the scroll view. Its height of 80 is the same 80 subtracted when

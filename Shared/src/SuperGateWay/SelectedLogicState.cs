@@ -139,16 +139,16 @@ namespace SuperGateWay
             // recorded, so IsselectedLogic stays null.
             if (IsDeviceEditor)
             {
-                foreach (var dt in Logic.CurrentLogic.output)
+                foreach (var output in Logic.CurrentLogic.output)
                 {
-                    foreach (var acdt in dt.objects)
+                    foreach (var target in output.objects)
                     {
-                        if(acdt.ContainsKey("sid"))
+                        if(target.ContainsKey("sid"))
                         {
-                            if(acdt["sid"]?.ToString() != null)
+                            if(target["sid"]?.ToString() != null)
                             {
-                                var sid = acdt["sid"]?.ToString();
-                                var val = acdt["value"]?.ToString();
+                                var sid = target["sid"]?.ToString();
+                                var val = target["value"]?.ToString();
                                 // The sid is a hex string; Convert.ToUInt64 throws if it is not
                                 // valid hex.
                                 UInt64 serialID = Convert.ToUInt64(sid, 16);

@@ -132,18 +132,18 @@ namespace SuperGateWay
             // stays null.
             if (IsDeviceEditor)
             {
-                foreach (var dt in Logic.CurrentLogic.input)
+                foreach (var input in Logic.CurrentLogic.input)
                 {
-                    if (dt.sid != null)
+                    if (input.sid != null)
                     {
-                        var sid = dt.sid;
+                        var sid = input.sid;
                         // Throws if the sid is not valid hex.
                         UInt64 serialID = Convert.ToUInt64(sid, 16);
                         // Type 3 is taken from the top 4 bits of the sid.
                         byte type = (byte)((serialID >> 60) & 15);
                         if (type == 3&& logic.sid ==sid)
                         {
-                            if (dt.value.ToString() == "1")
+                            if (input.value.ToString() == "1")
                             {
                                 openRowLayout.BackgroundColor = 0xfffe5e00;
                                 disableRowLayout.BackgroundColor = 0x00000000;
