@@ -1803,14 +1803,14 @@ namespace Shared.SimpleControl {
                                     IO.FileUtils.SaveEquipmentMessage(cr, cr.LoopID.ToString());
                                     break;
                                 case DeviceType.FanModule:
-                                    var ss = "Equipment" + "_" + typeof(FanModule).Name + "_" + subnetID.ToString() + "_" + deviceID.ToString();
-                                    string sss = usefullBytes[2].ToString();
-                                    if (sss != "") {
-                                        ss += "_" + (sss.Length < 2 ? "0" + sss : sss);
+                                    var fanFilePath = "Equipment" + "_" + typeof(FanModule).Name + "_" + subnetID.ToString() + "_" + deviceID.ToString();
+                                    string loopText = usefullBytes[2].ToString();
+                                    if (loopText != "") {
+                                        fanFilePath += "_" + (loopText.Length < 2 ? "0" + loopText : loopText);
                                     }
-                                    var ls1 = Encoding.UTF8.GetString(IO.FileUtils.ReadFile(ss));
-                                    if (ls1 == null) break;
-                                    var fm = JsonConvert.DeserializeObject<FanModule>(ls1);
+                                    var fanJson = Encoding.UTF8.GetString(IO.FileUtils.ReadFile(fanFilePath));
+                                    if (fanJson == null) break;
+                                    var fm = JsonConvert.DeserializeObject<FanModule>(fanJson);
                                     if (fm == null || fm.SubnetID != subnetID || fm.DeviceID != deviceID || fm.LoopID != usefullBytes[2]) break;
                                     fm.Name = MyEncodingGB2312.GetString(usefullBytes, 3, 20).Trim('\0');
                                     IO.FileUtils.SaveEquipmentMessage(fm, fm.LoopID.ToString());
@@ -1946,8 +1946,8 @@ namespace Shared.SimpleControl {
                                         LoopID = usefullBytes[2],
                                         Name = MyEncodingGB2312.GetString(usefullBytes, 3, 20).Trim('\0'),
                                     };
-                                    var bis = new byte[] { usefullBytes[24], usefullBytes[25], usefullBytes[26], usefullBytes[27] };
-                                    sensor1.CurrentTemperature = Math.Round(BitConverter.ToSingle(bis, 0), 1);
+                                    var temperatureBytes = new byte[] { usefullBytes[24], usefullBytes[25], usefullBytes[26], usefullBytes[27] };
+                                    sensor1.CurrentTemperature = Math.Round(BitConverter.ToSingle(temperatureBytes, 0), 1);
                                     foreach (var rm in Room.Lists) {
                                         var d = rm.DeviceList.Find(obj => obj.MinClass == sensor1.MinClass && obj.SubnetID == sensor1.SubnetID && obj.DeviceID == sensor1.DeviceID && obj.LoopID == sensor1.LoopID);
                                         if (d != null) {
@@ -2212,10 +2212,10 @@ namespace Shared.SimpleControl {
                         }
                     }
                     if (fileName.Split('_').Length == 2 && fileName.StartsWith("GlobalScene")) {
-                        var kv = JsonConvert.DeserializeObject<List<string>>(Encoding.UTF8.GetString(IO.FileUtils.ReadFile(Scene.GlobalSceneFilePath)));
-                        if (!kv.Contains(fileName)) {
-                            kv.Add(fileName);
-                            IO.FileUtils.WriteFileByBytes(Scene.GlobalSceneFilePath, MyEncodingUTF8.GetBytes(JsonConvert.SerializeObject(kv)));
+                        var globalScenes = JsonConvert.DeserializeObject<List<string>>(Encoding.UTF8.GetString(IO.FileUtils.ReadFile(Scene.GlobalSceneFilePath)));
+                        if (!globalScenes.Contains(fileName)) {
+                            globalScenes.Add(fileName);
+                            IO.FileUtils.WriteFileByBytes(Scene.GlobalSceneFilePath, MyEncodingUTF8.GetBytes(JsonConvert.SerializeObject(globalScenes)));
                         }
                     }
                     IO.FileUtils.WriteFileByInputStream(filePath, inputStream);
@@ -2329,16 +2329,16 @@ namespace Shared.SimpleControl {
                                 }
                             }
                             if (fileName.Split('_').Length == 2 && fileName.StartsWith("GlobalScene")) {
-                                var kv = JsonConvert.DeserializeObject<List<string>>(Encoding.UTF8.GetString(IO.FileUtils.ReadFile(Scene.GlobalSceneFilePath)));
-                                if (!kv.Contains(fileName)) {
-                                    kv.Add(fileName);
-                                    IO.FileUtils.WriteFileByBytes(Scene.GlobalSceneFilePath, MyEncodingUTF8.GetBytes(JsonConvert.SerializeObject(kv)));
+                                var globalScenes = JsonConvert.DeserializeObject<List<string>>(Encoding.UTF8.GetString(IO.FileUtils.ReadFile(Scene.GlobalSceneFilePath)));
+                                if (!globalScenes.Contains(fileName)) {
+                                    globalScenes.Add(fileName);
+                                    IO.FileUtils.WriteFileByBytes(Scene.GlobalSceneFilePath, MyEncodingUTF8.GetBytes(JsonConvert.SerializeObject(globalScenes)));
                                 }
                             }
                             IO.FileUtils.WriteFileByInputStream(filePath, inputStream);
-                            var str = JsonConvert.DeserializeObject<Common>(MyEncodingUTF8.GetString(IO.FileUtils.ReadFile(filePath)));
-                            if (str.DeviceTextID == R.MyInternationalizationString.ElectricalControl) {
-                                UserConfig.Instance.SocketList.Add(str.CommonLoopID);
+                            var device = JsonConvert.DeserializeObject<Common>(MyEncodingUTF8.GetString(IO.FileUtils.ReadFile(filePath)));
+                            if (device.DeviceTextID == R.MyInternationalizationString.ElectricalControl) {
+                                UserConfig.Instance.SocketList.Add(device.CommonLoopID);
                             }
                         }
                     } else if (command.StartsWith("NewUpload")) {
@@ -2360,8 +2360,8 @@ namespace Shared.SimpleControl {
                         IO.FileUtils.DeleteRegionFiles(IO.FileUtils.CreateRegionBackupTemporaryHome());
                         TemporaryHomeFileUtils.Current.GlobalSceneList.Clear();
                         TemporaryHomeFileUtils.Current.SocketList.Clear();
-                        var files = Encoding.UTF8.GetBytes("Success");
-                        outputStream.Write(files, 0, files.Length);
+                        var reply = Encoding.UTF8.GetBytes("Success");
+                        outputStream.Write(reply, 0, reply.Length);
                         outputStream.Flush();
                         Utlis.WriteLine("StartUpload");
                     } else if (command.StartsWith("FinishUpload")) {
