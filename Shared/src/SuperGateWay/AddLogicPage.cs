@@ -237,20 +237,20 @@ namespace SuperGateWay
                     var UIDs = Control.GetDevicesUidList();
                     // This return only leaves the lambda; finally still posts the callback.
                     if (UIDs == null) return;
-                    foreach (var time in UIDs)
+                    foreach (var uid in UIDs)
                     {
                         // UIDs come back as file names, so ".json" is stripped before lookup.
-                        var info = Control.GetDeviceByUID(time.Replace(".json", ""));
+                        var info = Control.GetDeviceByUID(uid.Replace(".json", ""));
                         if (info != null)
                         {
                             var result = JsonConvert.DeserializeObject<SuperCommon>(info);
                             if (result != null)
                             {
-                                foreach (var t2 in result.objects)
+                                foreach (var obj in result.objects)
                                 {
                                     // "function" holds a JSON string that is deserialized again
                                     // into a list of functions.
-                                    var value = t2.ContainsKey("function") ? t2["function"]?.ToString() : null;
+                                    var value = obj.ContainsKey("function") ? obj["function"]?.ToString() : null;
                                     if (value != null)
                                     {
                                         var functions = JsonConvert.DeserializeObject<List<Function>>(value);
@@ -266,11 +266,11 @@ namespace SuperGateWay
                                                     if (!(superGateWay.Commons.Find(c => c.Type == Device.Type && c.CommonLoopID == Device.CommonLoopID) != null))
                                                     {
                                                         superGateWay.Commons.Add(Device);
-                                                        if (t2.ContainsKey("name") && t2["name"] != null)
+                                                        if (obj.ContainsKey("name") && obj["name"] != null)
                                                         {
                                                             // A missing "name" becomes an empty string, never
                                                             // null.
-                                                            Device.Name = t2["name"]?.ToString();
+                                                            Device.Name = obj["name"]?.ToString();
                                                         }
                                                         else
                                                         {

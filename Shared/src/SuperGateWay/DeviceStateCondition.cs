@@ -234,11 +234,11 @@ namespace SuperGateWay
             {
                 try
                 {
-                    foreach (var UIdList in Control.GetDevicesUidList())
+                    foreach (var uid in Control.GetDevicesUidList())
                     {
                         // Entries in the UID list carry a ".json" suffix that is stripped to get
                         // the UID that GetDeviceByUID expects.
-                        var deviceData = Control.GetDeviceByUID(UIdList.Replace(".json", ""));
+                        var deviceData = Control.GetDeviceByUID(uid.Replace(".json", ""));
                         if (deviceData != null)
                         {
                             var superObj = Newtonsoft.Json.JsonConvert.DeserializeObject<SuperCommon>(deviceData);

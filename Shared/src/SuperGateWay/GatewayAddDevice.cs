@@ -747,7 +747,7 @@ namespace SuperGateWay
             row.AddChidren(iconbtn);
             // The gateway's copy of the device supplies the current name and functions for this
             // scene entry.
-            SuperGateWayCommon Sobj = this.gateWay.Commons.Find((obj) => { return obj.Type == common.Type && obj.CommonLoopID == common.CommonLoopID; });
+            SuperGateWayCommon gatewayCommon = this.gateWay.Commons.Find((obj) => { return obj.Type == common.Type && obj.CommonLoopID == common.CommonLoopID; });
             Button btnName = new Button()
             {
                 Width = Application.GetRealWidth(342),
@@ -757,12 +757,12 @@ namespace SuperGateWay
                 X = iconbtn.X + iconbtn.Width + Application.GetRealWidth(10)
             };
             row.AddChidren(btnName);
-            if (Sobj != null && Sobj.Name != null)
+            if (gatewayCommon != null && gatewayCommon.Name != null)
             {
-                btnName.Text = Sobj.Name;
+                btnName.Text = gatewayCommon.Name;
                 // The scene entry now shares the gateway entry's functions list object, so a later
                 // change to one list is seen through the other.
-                common.functions = Sobj.functions;
+                common.functions = gatewayCommon.functions;
             }
             Button btnchev = new Button()
             {
