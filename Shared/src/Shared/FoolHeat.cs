@@ -96,7 +96,7 @@ namespace Shared
                     // equal to 17 gives WorkingMode 1 and Status 1.
                     WorkingMode = (byte)(FH_Bytes[1] > 10 ? 1 : 0);
                     Status = (byte)(FH_Bytes[1] % 2);
-                    TemperatureType = (byte)FH_Bytes[3];
+                    TemperatureType = FH_Bytes[3];
                     switch (FH_Bytes[3])
                     {
                         case 1:
@@ -127,10 +127,10 @@ namespace Shared
                     // Example: 133 becomes -5, which is kept in the byte as 251 in an unchecked
                     // context. A value of exactly 128 stays 128.
                     IndoorTemperature = (byte)(FH_Bytes[9] > 128 ? 0 - (FH_Bytes[9] - 128) : FH_Bytes[9]);
-                    PWDStatus = (byte)FH_Bytes[10];
-                    PWDValue = (byte)FH_Bytes[11];
-                    WateringFlag = (byte)FH_Bytes[12];
-                    WateringTime = (byte)FH_Bytes[13];
+                    PWDStatus = FH_Bytes[10];
+                    PWDValue = FH_Bytes[11];
+                    WateringFlag = FH_Bytes[12];
+                    WateringTime = FH_Bytes[13];
 
                     // UI pages are refreshed only for a pushed status (updataBytes with
                     // CommandType.Null) and never on the pad build.

@@ -87,7 +87,7 @@ namespace SuperGateWay
             var centerView = new VerticalScrolViewLayout()
             {
                 Width = LayoutParams.MatchParent,
-                Height = (int)Application.GetRealHeight(Application.DesignHeight - 80) - (int)navigationView.Bottom,
+                Height = Application.GetRealHeight(Application.DesignHeight - 80) - navigationView.Bottom,
                 Y = navigationView.Bottom,
                 BackgroundColor = 0xFF2F2F2F
             };
@@ -622,11 +622,11 @@ namespace SuperGateWay
                             // throws when the key already exists. The value is saved in tenths of
                             // a second, so 5 typed becomes 50.
                             logic.param.Remove("delay");
-                            logic.param.Add("delay", (int)delay * 10);
+                            logic.param.Add("delay", delay * 10);
                         }
                         else
                         {
-                            logic.param.Add("delay", (int)delay * 10);
+                            logic.param.Add("delay", delay * 10);
 
                         }
                         // The label shows the typed text right away, while the list is redrawn

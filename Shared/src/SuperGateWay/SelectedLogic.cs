@@ -17,7 +17,7 @@ namespace SuperGateWay
         /// </summary>
         public void Show(GateWay superGateWay, Logic logicedit)
         {
-            ((Shared.ViewGroup)Shared.SimpleControl.MainPage.MainFrameLayout).RemoveViewByTag((object)"Logic");
+            Shared.SimpleControl.MainPage.MainFrameLayout.RemoveViewByTag("Logic");
             Tag = "Logic";
             AddChidren(new Shared.Button() { Height = Shared.Application.GetRealHeight(30), BackgroundColor = 4280229663 });
             Shared.FrameLayout f1 = new Shared.FrameLayout() { Height = Shared.Application.GetRealHeight(100), Y = Shared.Application.GetRealHeight(30), BackgroundColor = 4280229663 };
@@ -856,7 +856,7 @@ namespace SuperGateWay
             actionButton.MouseUpEventHandler += (sender, e) =>
             {
                 LogicCommunalPage logicCommunalPage = new LogicCommunalPage();
-                ((Shared.ViewGroup)Shared.SimpleControl.MainPage.MainFrameLayout).AddChidren(logicCommunalPage);
+                Shared.SimpleControl.MainPage.MainFrameLayout.AddChidren(logicCommunalPage);
                 logicCommunalPage.Show(superGateWay, () => { });
             };
         }
