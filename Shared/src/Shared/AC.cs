@@ -75,7 +75,7 @@ namespace Shared
         public ACInfrared()
         {
             Type = DeviceType.ACInfrared;
-            DeviceTextID = 42;
+            DeviceTextID = Shared.SimpleControl.R.MyInternationalizationString.AC;
         }
     }
 
@@ -85,7 +85,7 @@ namespace Shared
         public ACPanel()
         {
             Type = DeviceType.ACPanel;
-            DeviceTextID = 42;
+            DeviceTextID = Shared.SimpleControl.R.MyInternationalizationString.AC;
         }
     }
 
@@ -95,7 +95,7 @@ namespace Shared
         public HVAC()
         {
             Type = DeviceType.HVAC;
-            DeviceTextID = 42;
+            DeviceTextID = Shared.SimpleControl.R.MyInternationalizationString.AC;
         }
     }
 }

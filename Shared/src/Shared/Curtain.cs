@@ -12,7 +12,7 @@ namespace Shared
         public CurtainModel()
         {
             Type = DeviceType.CurtainModel;
-            DeviceTextID = 43;
+            DeviceTextID = Shared.SimpleControl.R.MyInternationalizationString.Curtain;
         }
 
         public CurtainStatus Status;
@@ -26,7 +26,7 @@ namespace Shared
         public CurtainRoller()
         {
             Type = DeviceType.CurtainRoller;
-            DeviceTextID = 43;
+            DeviceTextID = Shared.SimpleControl.R.MyInternationalizationString.Curtain;
         }
 
         public CurtainStatus Status;
@@ -69,7 +69,7 @@ namespace Shared
         public CurtainTrietex()
         {
             Type = DeviceType.CurtainTrietex;
-            DeviceTextID = 43;
+            DeviceTextID = Shared.SimpleControl.R.MyInternationalizationString.Curtain;
         }
 
         public CurtainStatus Status;

@@ -12,7 +12,7 @@ namespace Shared
         public CustomAC()
         {
             Type = DeviceType.CustomAC;
-            DeviceTextID = 42;
+            DeviceTextID = Shared.SimpleControl.R.MyInternationalizationString.AC;
         }
         public List<CustomACControlList> customACControlLists = new List<CustomACControlList>();
     }

@@ -12,7 +12,7 @@ namespace Shared
         public YaleDoorLock()
         {
             Type = DeviceType.DoorLockYale;
-            DeviceTextID = 10104;
+            DeviceTextID = Shared.SimpleControl.R.MyInternationalizationString.DoorLock;
         }
     }
 
@@ -34,7 +34,7 @@ namespace Shared
         public FreshAirThirdParty()
         {
             Type = DeviceType.FreshAirThirdParty;
-            DeviceTextID = 458;
+            DeviceTextID = Shared.SimpleControl.R.MyInternationalizationString.FreshAir;
         }
 
         [JsonIgnore]
@@ -55,7 +55,7 @@ namespace Shared
         public JMFoolHeat()
         {
             Type = DeviceType.JMFoolHeat;
-            DeviceTextID = 104;
+            DeviceTextID = Shared.SimpleControl.R.MyInternationalizationString.FoolHeat;
         }
     }
 }

@@ -78,7 +78,7 @@ namespace Shared
         public DoorLock()
         {
             Type = DeviceType.DoorLock;
-            DeviceTextID = 10104;
+            DeviceTextID = Shared.SimpleControl.R.MyInternationalizationString.DoorLock;
         }
 
         /// <summary>

@@ -14,7 +14,7 @@ namespace Shared
         public FanModule()
         {
             Type = DeviceType.FanModule;
-            DeviceTextID = 266;
+            DeviceTextID = Shared.SimpleControl.R.MyInternationalizationString.Fan;
         }
         //风速
         public byte WindSpeed = 1;

@@ -12,7 +12,7 @@ namespace Shared
         public FoolHeat()
         {
             Type = DeviceType.FoolHeat;
-            DeviceTextID = 104;
+            DeviceTextID = Shared.SimpleControl.R.MyInternationalizationString.FoolHeat;
         }
 
         /// <summary>
@@ -251,7 +251,7 @@ namespace Shared
         public FoolHeatPanel()
         {
             Type = DeviceType.FoolHeatPanel;
-            DeviceTextID = 104;
+            DeviceTextID = Shared.SimpleControl.R.MyInternationalizationString.FoolHeat;
         }
     }
 }

@@ -56,7 +56,7 @@ namespace Shared
         public FreshAir()
         {
             Type = DeviceType.FreshAir;
-            DeviceTextID = 458;
+            DeviceTextID = Shared.SimpleControl.R.MyInternationalizationString.FreshAir;
         }
 
         /// <summary>

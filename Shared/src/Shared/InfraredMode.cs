@@ -17,7 +17,7 @@ namespace Shared
         public InfraredMode()
         {
             Type = DeviceType.InfraredMode;
-            DeviceTextID = 41;
+            DeviceTextID = Shared.SimpleControl.R.MyInternationalizationString.TV;
         }
 
         /// <summary>

@@ -26,7 +26,7 @@ namespace Shared
         public LightDALI()
         {
             Type = DeviceType.LightDALI;
-            DeviceTextID = 3;
+            DeviceTextID = Shared.SimpleControl.R.MyInternationalizationString.Lights;
         }
         /// <summary>
         /// For example, High 0x0B and Low 0xB8 give 11 * 256 + 184 = 3000.

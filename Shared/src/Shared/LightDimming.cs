@@ -22,7 +22,7 @@ namespace Shared
         public LightDimming()
         {
             Type = DeviceType.LightDimming;
-            DeviceTextID = 3;
+            DeviceTextID = Shared.SimpleControl.R.MyInternationalizationString.Lights;
         }
         /// <summary>
         /// Dimming counts as enabled unless this loop's CommonLoopID is listed in

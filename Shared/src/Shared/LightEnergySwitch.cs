@@ -19,7 +19,7 @@ namespace Shared
 		public LightEnergySwitch()
             {
                 Type = DeviceType.LightEnergySwitch;
-                DeviceTextID = 265;
+                DeviceTextID = Shared.SimpleControl.R.MyInternationalizationString.ElectricalControl;
             }
 	}
 }

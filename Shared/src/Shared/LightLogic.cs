@@ -12,7 +12,7 @@ namespace Shared
         public LightLogic() 
         {
             Type = DeviceType.LightLogic;
-            DeviceTextID = 3;
+            DeviceTextID = Shared.SimpleControl.R.MyInternationalizationString.Lights;
         }
         /// <summary>
         /// 开启场景前亮度

@@ -26,7 +26,7 @@ namespace Shared
         public LightMixDimming()
         {
             Type = DeviceType.LightMixDimming;
-            DeviceTextID = 3;
+            DeviceTextID = Shared.SimpleControl.R.MyInternationalizationString.Lights;
         }
     }
 }

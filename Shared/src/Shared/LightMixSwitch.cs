@@ -16,7 +16,7 @@ namespace Shared
         public LightMixSwitch()
         {
             Type = DeviceType.LightMixSwitch;
-            DeviceTextID = 3;
+            DeviceTextID = Shared.SimpleControl.R.MyInternationalizationString.Lights;
         }
         /// <summary>
         /// The key has the form SubnetID_DeviceID_PhysicsLoopID.

@@ -24,12 +24,12 @@ namespace Shared
             if (UserConfig.Instance.SocketList.Contains(CommonLoopID) || IsSwitch)
             {
                 Type = DeviceType.LightSwitchSocket;    
-                DeviceTextID = 265;
+                DeviceTextID = Shared.SimpleControl.R.MyInternationalizationString.ElectricalControl;
             }
             else
             {
                 Type = DeviceType.LightSwitch;
-                DeviceTextID = 3;
+                DeviceTextID = Shared.SimpleControl.R.MyInternationalizationString.Lights;
             }
         }
         /// <summary>

@@ -20,7 +20,7 @@ namespace Shared
         public Sensor()
         {
             Type = DeviceType.Sensor;
-            DeviceTextID = 314;
+            DeviceTextID = R.MyInternationalizationString.Sensor;
         }
     }
 

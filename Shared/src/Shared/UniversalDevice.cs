@@ -38,7 +38,7 @@ namespace Shared
         public UniversalDevice()
         {
             Type = DeviceType.UniversalDevice;
-            DeviceTextID = 358;
+            DeviceTextID = R.MyInternationalizationString.UniversalDevice;
         }
     }
 }
