@@ -19,8 +19,8 @@ namespace SuperGateWay
         {
             Shared.SimpleControl.MainPage.MainFrameLayout.RemoveViewByTag("Logic");
             Tag = "Logic";
-            AddChidren(new Shared.Button() { Height = Shared.Application.GetRealHeight(30), BackgroundColor = 4280229663 });
-            Shared.FrameLayout f1 = new Shared.FrameLayout() { Height = Shared.Application.GetRealHeight(100), Y = Shared.Application.GetRealHeight(30), BackgroundColor = 4280229663 };
+            AddChidren(new Shared.Button() { Height = Shared.Application.GetRealHeight(30), BackgroundColor = Theme.ColorHeadBG });
+            Shared.FrameLayout f1 = new Shared.FrameLayout() { Height = Shared.Application.GetRealHeight(100), Y = Shared.Application.GetRealHeight(30), BackgroundColor = Theme.ColorHeadBG };
             AddChidren(f1);
             Shared.Button LogoImagebutton = new Shared.Button() { Width = Shared.Application.GetRealWidth(104), Height = Shared.Application.GetRealHeight(32), X = Shared.Application.GetRealWidth(530), Gravity = Shared.Gravity.CenterVertical };
             LogoImagebutton.UnSelectedImagePath = "Logo/Logo.png";
@@ -35,7 +35,7 @@ namespace SuperGateWay
             HomeButton.MouseDownEventHandler += (sender, e) => { RemoveFromParent(); };
             // The scroll area fills the design height minus the 130-unit header and the 80-unit
             // Complete button placed under it.
-            Shared.VerticalScrolViewLayout f2 = new Shared.VerticalScrolViewLayout() { Y = f1.Bottom, Height = Shared.Application.GetRealHeight(Shared.Application.DesignHeight - 130 - 80), BackgroundColor = 4281282351 };
+            Shared.VerticalScrolViewLayout f2 = new Shared.VerticalScrolViewLayout() { Y = f1.Bottom, Height = Shared.Application.GetRealHeight(Shared.Application.DesignHeight - 130 - 80), BackgroundColor = Theme.ColorHomepageBG };
             AddChidren(f2);
             Shared.RowLayout f4 = new Shared.RowLayout() { Height = Shared.Application.GetRealHeight(100), BackgroundColor = 4281479730 };
             f2.AddChidren(f4);
@@ -849,7 +849,7 @@ namespace SuperGateWay
             updateweek(btndisplaycycle,logicedit);
             Shared.Button v11 = new Shared.Button() { Width = Shared.Application.GetRealWidth(87), Height = Shared.Application.GetRealHeight(100), UnSelectedImagePath = "MusicIcon/Next.png", SelectedImagePath = "MusicIcon/NextSelecte.png", X = Shared.Application.GetRealWidth(525)};
             X3.AddChidren(v11);
-            Shared.Button actionButton = new Shared.Button() { Height = Shared.Application.GetRealHeight(80), Y = f2.Bottom, TextID = R.MyInternationalizationString.complete, TextSize = 16F, BackgroundColor = 4280229663 };
+            Shared.Button actionButton = new Shared.Button() { Height = Shared.Application.GetRealHeight(80), Y = f2.Bottom, TextID = R.MyInternationalizationString.complete, TextSize = 16F, BackgroundColor = Theme.ColorHeadBG };
             AddChidren(actionButton);
             // Complete opens the rule list on top of the main frame. This page is left in place
             // and is only removed by tag on the next Show.
