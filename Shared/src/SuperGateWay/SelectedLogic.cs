@@ -20,38 +20,38 @@ namespace SuperGateWay
             Shared.SimpleControl.MainPage.MainFrameLayout.RemoveViewByTag("Logic");
             Tag = "Logic";
             AddChidren(new Shared.Button() { Height = Shared.Application.GetRealHeight(30), BackgroundColor = Theme.ColorHeadBG });
-            Shared.FrameLayout f1 = new Shared.FrameLayout() { Height = Shared.Application.GetRealHeight(100), Y = Shared.Application.GetRealHeight(30), BackgroundColor = Theme.ColorHeadBG };
-            AddChidren(f1);
+            Shared.FrameLayout titleBar = new Shared.FrameLayout() { Height = Shared.Application.GetRealHeight(100), Y = Shared.Application.GetRealHeight(30), BackgroundColor = Theme.ColorHeadBG };
+            AddChidren(titleBar);
             Shared.Button LogoImagebutton = new Shared.Button() { Width = Shared.Application.GetRealWidth(104), Height = Shared.Application.GetRealHeight(32), X = Shared.Application.GetRealWidth(530), Gravity = Shared.Gravity.CenterVertical };
             LogoImagebutton.UnSelectedImagePath = "Logo/Logo.png";
             Shared.Button FunctionName = new Shared.Button() { TextID = R.MyInternationalizationString.Timecondition, TextSize = 17F };
-            f1.AddChidren(FunctionName);
+            titleBar.AddChidren(FunctionName);
             Shared.Button HomeButton = new Shared.Button() { Width = Shared.Application.GetRealWidth(82), Height = Shared.Application.GetRealHeight(89), X = Shared.Application.GetRealWidth(10), Gravity = Shared.Gravity.CenterVertical };
             HomeButton.UnSelectedImagePath = "MusicIcon/HomepageBack.png";
             if (logicedit.Tag == "true")
             {
-                f1.AddChidren(HomeButton);
+                titleBar.AddChidren(HomeButton);
             }
             HomeButton.MouseDownEventHandler += (sender, e) => { RemoveFromParent(); };
             // The scroll area fills the design height minus the 130-unit header and the 80-unit
             // Complete button placed under it.
-            Shared.VerticalScrolViewLayout f2 = new Shared.VerticalScrolViewLayout() { Y = f1.Bottom, Height = Shared.Application.GetRealHeight(Shared.Application.DesignHeight - 130 - 80), BackgroundColor = Theme.ColorHomepageBG };
-            AddChidren(f2);
-            Shared.RowLayout f4 = new Shared.RowLayout() { Height = Shared.Application.GetRealHeight(100), BackgroundColor = 4281479730 };
-            f2.AddChidren(f4);
-            Shared.VerticalScrolViewLayout ScrollView2 = new Shared.VerticalScrolViewLayout() { Height=0,BackgroundColor= uint.MaxValue };
-            f2.AddChidren(ScrollView2);
-            f4.AddChidren(new Shared.Button() { Width = Shared.Application.GetRealWidth(200), TextID = R.MyInternationalizationString.condition, TextSize = 16F, TextAlignment = Shared.TextAlignment.CenterVertical, X = Shared.Application.GetRealWidth(40), Gravity = Shared.Gravity.CenterVertical });
+            Shared.VerticalScrolViewLayout bodyView = new Shared.VerticalScrolViewLayout() { Y = titleBar.Bottom, Height = Shared.Application.GetRealHeight(Shared.Application.DesignHeight - 130 - 80), BackgroundColor = Theme.ColorHomepageBG };
+            AddChidren(bodyView);
+            Shared.RowLayout conditionRow = new Shared.RowLayout() { Height = Shared.Application.GetRealHeight(100), BackgroundColor = 4281479730 };
+            bodyView.AddChidren(conditionRow);
+            Shared.VerticalScrolViewLayout conditionList = new Shared.VerticalScrolViewLayout() { Height=0,BackgroundColor= uint.MaxValue };
+            bodyView.AddChidren(conditionList);
+            conditionRow.AddChidren(new Shared.Button() { Width = Shared.Application.GetRealWidth(200), TextID = R.MyInternationalizationString.condition, TextSize = 16F, TextAlignment = Shared.TextAlignment.CenterVertical, X = Shared.Application.GetRealWidth(40), Gravity = Shared.Gravity.CenterVertical });
 
             Shared.Button AddOutputButton = new Shared.Button() { Width = Shared.Application.GetRealWidth(72), Height = Shared.Application.GetRealHeight(58), UnSelectedImagePath = "MusicIcon/add.png", X = Shared.Application.GetRealWidth(525), Gravity = Shared.Gravity.CenterVertical };
-            f4.AddChidren(AddOutputButton);//加号
+            conditionRow.AddChidren(AddOutputButton);//加号
             // The height is fixed up front at one 100-unit row per time condition and per input.
             // Rows that are skipped or left blank still take up their slot.
-            ScrollView2.Height = Shared.Application.GetRealHeight(100 * (logicedit.input.Count + logicedit.time.Count));
+            conditionList.Height = Shared.Application.GetRealHeight(100 * (logicedit.input.Count + logicedit.time.Count));
             foreach (string m in logicedit.time)
             {
                 Shared.RowLayout f3 = new Shared.RowLayout() { Height = Shared.Application.GetRealHeight(100), BackgroundColor = 4283453520 };
-                ScrollView2.AddChidren(f3);
+                conditionList.AddChidren(f3);
                 Shared.Button v = new Shared.Button() { X = Shared.Application.GetRealWidth(40), Width = Shared.Application.GetRealWidth(300), TextAlignment = Shared.TextAlignment.CenterVertical, Gravity = Shared.Gravity.CenterVertical , Text= m };
                 f3.AddChidren(v);
             }
@@ -72,7 +72,7 @@ namespace SuperGateWay
                     byte barrier = Convert.ToByte((sid >> 60) & 0xF);
                     string InputValue = input.value.ToString();
                     Shared.RowLayout f3 = new Shared.RowLayout() { Height = Shared.Application.GetRealHeight(100), BackgroundColor = 4283453520 };
-                    ScrollView2.AddChidren(f3);
+                    conditionList.AddChidren(f3);
                     Shared.Button v = new Shared.Button() {  X = Shared.Application.GetRealWidth(40), Width = Shared.Application.GetRealWidth(300), TextAlignment = Shared.TextAlignment.CenterVertical, Gravity = Shared.Gravity.CenterVertical };
                     f3.AddChidren(v);
                     Shared.Button v1 = new Shared.Button() { Width = Shared.Application.GetRealWidth(130), Height = Shared.Application.GetRealHeight(100), Gravity = Shared.Gravity.CenterVertical, X = Shared.Application.GetRealWidth(500) };
@@ -101,7 +101,7 @@ namespace SuperGateWay
                             SuperGateWayCommon common = superGateWay.Commons.Find(obj => obj.Type.ToString() == Type && obj.CommonLoopID == commonLoopID);
                             if (common == null)
                             {
-                                // The row has already been added to ScrollView2, so skipping here
+                                // The row has already been added to conditionList, so skipping here
                                 // leaves a blank row behind. The scroll height is still counted
                                 // per input.
                                 continue;
@@ -437,20 +437,20 @@ namespace SuperGateWay
                     }
                 }
             }
-            Shared.RowLayout X2 = new Shared.RowLayout() { Height = Shared.Application.GetRealHeight(100), BackgroundColor = 4281479730 };
-            f2.AddChidren(X2);
+            Shared.RowLayout targetRow = new Shared.RowLayout() { Height = Shared.Application.GetRealHeight(100), BackgroundColor = 4281479730 };
+            bodyView.AddChidren(targetRow);
 
-            Shared.VerticalScrolViewLayout ScrollView3 = new Shared.VerticalScrolViewLayout() { Height = 0, BackgroundColor = uint.MaxValue };
-            f2.AddChidren(ScrollView3);
+            Shared.VerticalScrolViewLayout targetList = new Shared.VerticalScrolViewLayout() { Height = 0, BackgroundColor = uint.MaxValue };
+            bodyView.AddChidren(targetList);
 
-            Shared.Button v8 = new Shared.Button() { TextSize = 16F, TextAlignment = Shared.TextAlignment.CenterVertical, X = Shared.Application.GetRealWidth(40), Gravity = Shared.Gravity.CenterVertical , TextID=R.MyInternationalizationString.Implementationgoals };
-            X2.AddChidren(v8);
+            Shared.Button targetTitle = new Shared.Button() { TextSize = 16F, TextAlignment = Shared.TextAlignment.CenterVertical, X = Shared.Application.GetRealWidth(40), Gravity = Shared.Gravity.CenterVertical , TextID=R.MyInternationalizationString.Implementationgoals };
+            targetRow.AddChidren(targetTitle);
             Shared.Button AddOutputButton1 = new Shared.Button() { Width = Shared.Application.GetRealWidth(72), Height = Shared.Application.GetRealHeight(58), UnSelectedImagePath = "MusicIcon/add.png", X = Shared.Application.GetRealWidth(525), Gravity = Shared.Gravity.CenterVertical };
-            X2.AddChidren(AddOutputButton1);//加号
+            targetRow.AddChidren(AddOutputButton1);//加号
             foreach (Output output in logicedit.output)
             {
                 // This height is added up over every Output, one 100-unit row per object.
-                ScrollView3.Height += Shared.Application.GetRealHeight((100 * (output.objects.Count)));
+                targetList.Height += Shared.Application.GetRealHeight((100 * (output.objects.Count)));
 
                 foreach (Dictionary<string, object> objects in output.objects)
                 {
@@ -477,7 +477,7 @@ namespace SuperGateWay
                                 obj_delay = objects["delay"]?.ToString();
                             }
                             Shared.RowLayout f3 = new Shared.RowLayout() { Height = Shared.Application.GetRealHeight(100), BackgroundColor = 4283453520 };
-                            ScrollView3.AddChidren(f3);
+                            targetList.AddChidren(f3);
                             Shared.Button name = new Shared.Button() { X = Shared.Application.GetRealWidth(40), Width = Shared.Application.GetRealWidth(300), TextAlignment = Shared.TextAlignment.CenterVertical, Gravity = Shared.Gravity.CenterVertical };
 
                             f3.AddChidren(name);
@@ -839,17 +839,17 @@ namespace SuperGateWay
                     }
                 }
             }
-            Shared.RowLayout X3 = new Shared.RowLayout() { Height = Shared.Application.GetRealHeight(100), BackgroundColor = 4281479730 };
-            f2.AddChidren(X3);
-            Shared.Button v13 = new Shared.Button() {TextSize = 16F, TextAlignment = Shared.TextAlignment.CenterVertical, X = Shared.Application.GetRealWidth(40),Width= Shared.Application.GetRealWidth(210), Gravity = Shared.Gravity.CenterVertical , TextID=R.MyInternationalizationString.cycle};
-            X3.AddChidren(v13);
+            Shared.RowLayout repeatRow = new Shared.RowLayout() { Height = Shared.Application.GetRealHeight(100), BackgroundColor = 4281479730 };
+            bodyView.AddChidren(repeatRow);
+            Shared.Button repeatTitle = new Shared.Button() {TextSize = 16F, TextAlignment = Shared.TextAlignment.CenterVertical, X = Shared.Application.GetRealWidth(40),Width= Shared.Application.GetRealWidth(210), Gravity = Shared.Gravity.CenterVertical , TextID=R.MyInternationalizationString.cycle};
+            repeatRow.AddChidren(repeatTitle);
             Shared.Button btndisplaycycle= new Shared.Button() {TextAlignment = Shared.TextAlignment.CenterVertical, X = Shared.Application.GetRealWidth(250), Width = Shared.Application.GetRealWidth(300), Gravity = Shared.Gravity.CenterVertical };
-            X3.AddChidren(btndisplaycycle);
+            repeatRow.AddChidren(btndisplaycycle);
             // The repeat text is filled once when the page is built. Nothing here refreshes it.
             updateweek(btndisplaycycle,logicedit);
-            Shared.Button v11 = new Shared.Button() { Width = Shared.Application.GetRealWidth(87), Height = Shared.Application.GetRealHeight(100), UnSelectedImagePath = "MusicIcon/Next.png", SelectedImagePath = "MusicIcon/NextSelecte.png", X = Shared.Application.GetRealWidth(525)};
-            X3.AddChidren(v11);
-            Shared.Button actionButton = new Shared.Button() { Height = Shared.Application.GetRealHeight(80), Y = f2.Bottom, TextID = R.MyInternationalizationString.complete, TextSize = 16F, BackgroundColor = Theme.ColorHeadBG };
+            Shared.Button repeatNext = new Shared.Button() { Width = Shared.Application.GetRealWidth(87), Height = Shared.Application.GetRealHeight(100), UnSelectedImagePath = "MusicIcon/Next.png", SelectedImagePath = "MusicIcon/NextSelecte.png", X = Shared.Application.GetRealWidth(525)};
+            repeatRow.AddChidren(repeatNext);
+            Shared.Button actionButton = new Shared.Button() { Height = Shared.Application.GetRealHeight(80), Y = bodyView.Bottom, TextID = R.MyInternationalizationString.complete, TextSize = 16F, BackgroundColor = Theme.ColorHeadBG };
             AddChidren(actionButton);
             // Complete opens the rule list on top of the main frame. This page is left in place
             // and is only removed by tag on the next Show.
