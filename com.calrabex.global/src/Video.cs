@@ -18,12 +18,12 @@ namespace com.calrabex.global
         public static void Start()
         {
             BaseActivity.OnCreateActoin +=
-                (arg1, arg2) =>
+                (activity, savedInstanceState) =>
                 {
                     // Holds the most recently created BaseActivity, so ShowVideo and Init act on
                     // the newest screen and need Start to have run and one activity to be created
                     // first.
-                    mContext = arg1;
+                    mContext = activity;
                     foreach (var item in typeof(video.Resource.Layout).GetFields())
                     {
                         // The fields are static, so the GetValue argument is ignored. Keys take
