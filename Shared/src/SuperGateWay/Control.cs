@@ -261,9 +261,9 @@ namespace SuperGateWay
             return GetFileNameList("/sonos/favorite");
         }
 
-        public static string getsonosLikeSongs(string patm)
+        public static string getsonosLikeSongs(string listName)
         {
-            return GetFile("/sonos/favorite/" + patm+ ".json");
+            return GetFile("/sonos/favorite/" + listName+ ".json");
         }
 
         public static List<string> getsonosMyList()
@@ -271,9 +271,9 @@ namespace SuperGateWay
             return GetFileNameList("/sonos/playLists");
         }
 
-        public static string getsonosMySongs(string patm)
+        public static string getsonosMySongs(string listName)
         {
-            return GetFile("/sonos/playLists/" + patm + ".json");
+            return GetFile("/sonos/playLists/" + listName + ".json");
         }
 
         public static List<string> getsonosLocalList()
@@ -281,9 +281,9 @@ namespace SuperGateWay
             return GetFileNameList("/sonos/warningTone");
         }
 
-        public static string getsonosLocalSongs(string patm)
+        public static string getsonosLocalSongs(string listName)
         {
-            return GetFile("/sonos/warningTone/" + patm + ".json");
+            return GetFile("/sonos/warningTone/" + listName + ".json");
         }
         #endregion
         #region 情景相关-----------------

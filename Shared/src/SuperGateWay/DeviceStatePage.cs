@@ -125,14 +125,14 @@ namespace SuperGateWay
                 BackgroundColor = 0xff0f0f0f,
             };
             AddChidren(flSelectCompleteType);
-            Button ructure = new Button
+            Button stateTitle = new Button
             {
                 Text = Language.StringByID(R.MyInternationalizationString.setup) + common.Name + Language.StringByID(R.MyInternationalizationString.state),
                 TextSize = 16,
                 TextAlignment = TextAlignment.LeftCenter,
                 X = Application.GetRealWidth(40)
             };
-            flSelectCompleteType.AddChidren(ructure);
+            flSelectCompleteType.AddChidren(stateTitle);
             var VerticalScrolViewLayout = new Shared.VerticalScrolViewLayout()
             {
                 Y = flSelectCompleteType.Bottom,

@@ -105,19 +105,19 @@ namespace SuperGateWay
                 // The cached scene list is read on every open, even when the gateway already holds
                 // scenes in memory, and its devices are resolved right away. A null result means
                 // no cache, so the scenes are then fetched from the gateway.
-                List<Scene> scneniden = JsonConvert.DeserializeObject<List<Scene>>(Encoding.UTF8.GetString(FileUtils.ReadFile("SceneListFilePath")));
-                if (scneniden != null)
+                List<Scene> cachedScenes = JsonConvert.DeserializeObject<List<Scene>>(Encoding.UTF8.GetString(FileUtils.ReadFile("SceneListFilePath")));
+                if (cachedScenes != null)
                 {
-                    for (int i = 0; i < scneniden.Count; i++)
+                    for (int i = 0; i < cachedScenes.Count; i++)
                     {
-                        scneniden[i].SidToDevice();
+                        cachedScenes[i].SidToDevice();
                     }
                 }
                 // An empty in-memory list is filled from the cache when there is one, and from the
                 // gateway only when there is not. A non-empty list is shown as it is.
                 if (gateWay.Scenes.Count == 0)
                 {
-                    if (scneniden == null)
+                    if (cachedScenes == null)
                     {
                         addscenelView.RemoveAll();
                        
@@ -129,7 +129,7 @@ namespace SuperGateWay
                     else
                     {
                         gateWay.Scenes.Clear();
-                        gateWay.Scenes = scneniden;
+                        gateWay.Scenes = cachedScenes;
                         SimpleControl.MainPage.Loading.Start(Language.StringByID(R.MyInternationalizationString.load));
                         // The task only posts back to the main thread, so the loading indicator
                         // shows briefly before the list is drawn.
@@ -186,7 +186,7 @@ namespace SuperGateWay
             {
                 // The logic cache is read on every tab switch, but it is used only when the
                 // in-memory list is empty.
-                List<Logic> logicden = JsonConvert.DeserializeObject<List<Logic>>(Encoding.UTF8.GetString(FileUtils.ReadFile("LogicListFilePath")));
+                List<Logic> cachedLogics = JsonConvert.DeserializeObject<List<Logic>>(Encoding.UTF8.GetString(FileUtils.ReadFile("LogicListFilePath")));
                 isScene = true;
                 addscenelView.RemoveAll();
                 btnlogiclist.TextColor = 0xFFEB642C;
@@ -194,7 +194,7 @@ namespace SuperGateWay
                 btnrefresscene.Text = Language.StringByID(R.MyInternationalizationString.Updatelogic);
                 if (gateWay.Logics.Count == 0)
                 {
-                    if (logicden == null)
+                    if (cachedLogics == null)
                     {
                         refreshlogiclist(() =>
                         {
@@ -204,7 +204,7 @@ namespace SuperGateWay
                     else
                     {
                         gateWay.Logics.Clear();
-                        gateWay.Logics = logicden;
+                        gateWay.Logics = cachedLogics;
                         SimpleControl.MainPage.Loading.Start(Language.StringByID(R.MyInternationalizationString.load));
                         Task.Run(() =>
                         {
