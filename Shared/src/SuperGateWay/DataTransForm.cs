@@ -467,8 +467,7 @@ namespace SuperGateWay
                 }
                 // The id is not wrapped, so a result above 0xFFFF runs into the 0x3001 prefix.
                 id = id + 1;
-                string str = ((ulong)(0x30010000 | id) << 32).ToString("X");
-                return str;
+                return ((ulong)(0x30010000 | id) << 32).ToString("X");
             }
         }
 

@@ -100,8 +100,7 @@ namespace Shared.SimpleControl {
             b[1] = b3;
             b[2] = b2;
             b[3] = b1;
-            float a = BitConverter.ToSingle(b, 0);
-            return a;
+            return BitConverter.ToSingle(b, 0);
         }
         private static void SenRemark(string sendStr) {
             byte[] data = new byte[20];

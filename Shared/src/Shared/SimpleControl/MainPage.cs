@@ -803,8 +803,7 @@ namespace Shared.SimpleControl
 				System.IO.StreamReader reader2 = new System.IO.StreamReader(stream2);
 				// A reply without a state makes ToUpper throw, and that is returned as false.
 				string mes = Newtonsoft.Json.JsonConvert.DeserializeObject<ResponsePackNew>(reader2.ReadToEnd()).StateCode;
-				bool retResult = mes.ToUpper() == "SUCCESS";
-				return retResult;
+				return mes.ToUpper() == "SUCCESS";
 			}
 			catch (Exception)
 			{
