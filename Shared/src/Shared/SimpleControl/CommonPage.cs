@@ -71,7 +71,7 @@ namespace Shared.SimpleControl {
 
         public static void InitHttpListener() {
             if (!isHttpListenerStart) {
-                if (HttpListener.Start(new NetWiFi().IpAddress, 6001)) {
+                if (HttpListener.Start(new NetWiFi().IpAddress, com.renveto.on.Server.Port)) {
                     HttpListener.EventHandler -= httpListener_EventHandler;
                     HttpListener.EventHandler += httpListener_EventHandler;
                     HttpListener.RawUrlEventHandler -= httpListener_EventHandler;
