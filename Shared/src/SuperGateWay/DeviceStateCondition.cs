@@ -147,7 +147,7 @@ namespace SuperGateWay
                 // The category is recognised by comparing its localized label again, so each label
                 // here must match the one added to devicetypelist above, or the list of device
                 // types stays empty.
-                EventHandler<MouseEventArgs> ha = (sender, e) =>
+                EventHandler<MouseEventArgs> rowMouseUpEventHandler = (sender, e) =>
                {
                    var list = new List<DeviceType>();
 
@@ -213,9 +213,9 @@ namespace SuperGateWay
 
                 // The same handler is attached to the row, its label and its arrow, so a tap on
                 // any of them opens the category.
-                DeviceName.MouseUpEventHandler += ha;
-                devicetypename.MouseUpEventHandler += ha;
-                dataSource.MouseUpEventHandler += ha;
+                DeviceName.MouseUpEventHandler += rowMouseUpEventHandler;
+                devicetypename.MouseUpEventHandler += rowMouseUpEventHandler;
+                dataSource.MouseUpEventHandler += rowMouseUpEventHandler;
             }
         }
 
