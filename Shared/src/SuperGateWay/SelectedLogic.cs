@@ -490,8 +490,8 @@ namespace SuperGateWay
                             // not caught.
                             if (obj_delay != "" && obj_delay != "0")
                             {
-                                int a =int.Parse(obj_delay) / 10;
-                                btnsec.Text = a.ToString() + "s";
+                                int seconds =int.Parse(obj_delay) / 10;
+                                btnsec.Text = seconds.ToString() + "s";
                             }
                             Shared.Button typename = new Shared.Button() { Width = Shared.Application.GetRealWidth(130), Height = Shared.Application.GetRealHeight(100), Gravity = Shared.Gravity.CenterVertical, X = Shared.Application.GetRealWidth(500) };
                             f3.AddChidren(typename);
@@ -879,22 +879,22 @@ namespace SuperGateWay
                         int[] Weekday = JsonConvert.DeserializeObject<int[]>(JsonConvert.SerializeObject(logicedit.date["week"]));
                         if (Weekday != null)
                         {
-                            int tt =Array.IndexOf(Weekday, 0);
-                            int tt1 = Array.IndexOf(Weekday, 1);
-                            int tt2 = Array.IndexOf(Weekday, 2);
-                            int tt3 = Array.IndexOf(Weekday, 3);
-                            int tt4 = Array.IndexOf(Weekday, 4);
-                            int tt5 = Array.IndexOf(Weekday, 5);
-                            int tt6 = Array.IndexOf(Weekday, 6);
+                            int sundayIndex =Array.IndexOf(Weekday, 0);
+                            int mondayIndex = Array.IndexOf(Weekday, 1);
+                            int tuesdayIndex = Array.IndexOf(Weekday, 2);
+                            int wednesdayIndex = Array.IndexOf(Weekday, 3);
+                            int thursdayIndex = Array.IndexOf(Weekday, 4);
+                            int fridayIndex = Array.IndexOf(Weekday, 5);
+                            int saturdayIndex = Array.IndexOf(Weekday, 6);
                             // Exactly {0,6} reads as weekend, and exactly the five days 1-5 reads
                             // as working days. Any other set, including duplicates, is listed day
                             // by day.
-                            if (Weekday.Length == 2 && tt != -1 && tt6 != -1)
+                            if (Weekday.Length == 2 && sundayIndex != -1 && saturdayIndex != -1)
                             {
                                 btndisplaycycle.Text = Language.StringByID(R.MyInternationalizationString.weekend);
                                 break;
                             }
-                            if (Weekday.Length == 5 && tt1 != -1 && tt2 != -1 && tt3 != -1 && tt4 != -1 && tt5 != -1)
+                            if (Weekday.Length == 5 && mondayIndex != -1 && tuesdayIndex != -1 && wednesdayIndex != -1 && thursdayIndex != -1 && fridayIndex != -1)
                             {
                                 btndisplaycycle.Text = Language.StringByID(R.MyInternationalizationString.workingday);
                                 break;
@@ -952,17 +952,17 @@ namespace SuperGateWay
                         // The date is expected as "y/m/d-y/m/d". Only the day parts are shown, so
                         // "2020/1/5-2020/1/9" shows days 5 to 9 of each month. A missing '-' or
                         // '/' throws.
-                        string a1 = month_day1.Split('-')[0].Split('/')[2];
-                        string a2 = month_day1.Split('-')[1].Split('/')[2];
-                        btndisplaycycle.Text = Language.StringByID(R.MyInternationalizationString.monthly) + a1 + Language.StringByID(R.MyInternationalizationString.Number) + "-" + Language.StringByID(R.MyInternationalizationString.monthly) + a2 + Language.StringByID(R.MyInternationalizationString.Number);
+                        string startDay = month_day1.Split('-')[0].Split('/')[2];
+                        string endDay = month_day1.Split('-')[1].Split('/')[2];
+                        btndisplaycycle.Text = Language.StringByID(R.MyInternationalizationString.monthly) + startDay + Language.StringByID(R.MyInternationalizationString.Number) + "-" + Language.StringByID(R.MyInternationalizationString.monthly) + endDay + Language.StringByID(R.MyInternationalizationString.Number);
                         break;
                     case "every_year":
                         string month_day3 = logicedit.date["date"]?.ToString();
                         // For yearly rules the "m/d" of each end is kept and the year is dropped.
                         // For example, "2020/3/1-2020/3/9" shows as "3/1-3/9".
-                        string a3 = month_day3.Split('-')[0].Split('/')[1] + "/" + month_day3.Split('-')[0].Split('/')[2];
-                        string a4 = month_day3.Split('-')[1].Split('/')[1] + "/" + month_day3.Split('-')[1].Split('/')[2];
-                        btndisplaycycle.Text = a3 + "-" + a4;
+                        string startDate = month_day3.Split('-')[0].Split('/')[1] + "/" + month_day3.Split('-')[0].Split('/')[2];
+                        string endDate = month_day3.Split('-')[1].Split('/')[1] + "/" + month_day3.Split('-')[1].Split('/')[2];
+                        btndisplaycycle.Text = startDate + "-" + endDate;
                         break;
 
                 }
