@@ -1354,8 +1354,8 @@ namespace SuperGateWay
                             // of 0 or none shows nothing.
                             if (delay != "" && delay != "0")
                             {
-                               int h = int.Parse(delay) / 10;
-                                btndelay.Text = h.ToString() + "s";
+                               int seconds = int.Parse(delay) / 10;
+                                btndelay.Text = seconds.ToString() + "s";
                             }
                             Tvdelayeds.MouseUpEventHandler += (object sender, MouseEventArgs e) =>
 
