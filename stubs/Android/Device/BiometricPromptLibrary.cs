@@ -1,7 +1,8 @@
-// Stand-in for the Java side of the biometric-prompt library that 002 binds: its Builder, BiometricPromptCompat
-// (authenticate, isHardwareDetected, hasEnrolledFingerprints), DefaultCryptoObject, the authentication result and
-// the dialog fragment. It answers the method names and signatures the binding calls (which name the Java
-// package moe/drabetor/...), reads the stand-in FingerprintReader and answers through the callback interface.
+// Stand-in for the Java side of the biometric-prompt library that Ellatec.Drabetor.Support.Biometricprompt binds:
+// its Builder, BiometricPromptCompat (authenticate, isHardwareDetected, hasEnrolledFingerprints), DefaultCryptoObject,
+// the authentication result and the dialog fragment. It answers the method names and signatures the binding calls
+// (which name the Java package moe/drabetor/...), reads the stand-in FingerprintReader and answers through the
+// callback interface.
 using System;
 using System.Collections.Generic;
 using System.Linq;

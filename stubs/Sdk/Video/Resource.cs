@@ -1,6 +1,6 @@
 // Stand-in for the video-intercom SDK's Android resource ids (video.Resource), which the bridge
-// (003 Video.cs) copies into MyR.HashMap by reflection: the few resources of the stand-in's call
-// screen (its layout). Ids follow Android's 0x7fTTEEEE form (TT: resource type, EEEE: entry).
+// (com.calrabex.global's Video.cs) copies into MyR.HashMap by reflection: the few resources of the
+// stand-in's call screen (its layout). Ids follow Android's 0x7fTTEEEE form (TT: resource type, EEEE: entry).
 namespace video
 {
 	public partial class Resource
