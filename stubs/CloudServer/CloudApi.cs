@@ -1,6 +1,6 @@
-// Stand-in for the cloud HTTP API the app calls: the account API (CLOUD-A, <host>/api/<Method>, reply
-// ResponsePack {StateCode "SUCCESS"|code, ErrorInfo, ResponseData}), the home/gateway API (CLOUD-Z,
-// <host>/ProposedProductionApi/App|ZigbeeUsers/<Method>, reply ResponsePackNew {StateCode "Success"|code,
+// Stand-in for the cloud HTTP API the app calls: the account API (<host>/api/<Method>, reply
+// ResponsePack {StateCode "SUCCESS"|code, ErrorInfo, ResponseData}), the home/gateway API
+// (<host>/ProposedProductionApi/App|ZigbeeUsers/<Method>, reply ResponsePackNew {StateCode "Success"|code,
 // ResponseData}), the door-lock push API (<host>/api/AddPushMessage, GetOnePushMsg) and the app-update
 // files (<host>/AppDownload/apk/app.json, app.apk), and the push service the phones' push SDK asks for the
 // notifications sent to them (GET <host>/push/<registration id>, a JSON list of texts). Served with System.Net.HttpListener on 127.0.0.1.
@@ -230,7 +230,7 @@ namespace CloudServer
 		}
 		#endregion
 
-		#region account API (CLOUD-A)
+		#region account API
 		Reply Account(string method, HttpListenerRequest req, byte[] body)
 		{
 			var o = Parse(body);
@@ -535,7 +535,7 @@ namespace CloudServer
 		}
 		#endregion
 
-		#region home/gateway API (CLOUD-Z)
+		#region home/gateway API
 		/// <summary>Who is calling: an account, or a shared-home token acting for the owner of one home.</summary>
 		class Caller
 		{
