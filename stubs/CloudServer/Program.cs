@@ -60,8 +60,8 @@ namespace CloudServer
 			var host = CloudHost.StartAsync(port, mqttPort, data, regionPort).GetAwaiter().GetResult();
 			Console.WriteLine("[cloud] data in " + host.Store.Dir + "; Ctrl+C stops");
 			var stop = new ManualResetEventSlim();
-			Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
-			AppDomain.CurrentDomain.ProcessExit += (s, e) => stop.Set();
+			Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
+			AppDomain.CurrentDomain.ProcessExit += (sender, e) => stop.Set();
 			stop.Wait();
 			host.StopAsync().GetAwaiter().GetResult();
 			return 0;

@@ -83,7 +83,7 @@ namespace MusicPlayer
 				Console.WriteLine ("Music player \"" + host.Player.State.Name + "\" uuid " + host.Player.State.Uuid + " on " + address
 					+ " (SSDP 1900, httpapi 80, UPnP 49153, media server 8200, services 8080, commands 8899); data in " + dataDir);
 				var done = new ManualResetEvent (false);
-				Console.CancelKeyPress += (s, e) => { e.Cancel = true; done.Set (); };
+				Console.CancelKeyPress += (sender, e) => { e.Cancel = true; done.Set (); };
 				done.WaitOne ();
 			}
 		}
