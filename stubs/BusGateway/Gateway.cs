@@ -434,8 +434,7 @@ namespace BusGateway
 
 		byte[] HvacState(Loop l)
 		{
-			var s = Ensure(l, 13);
-			return Bytes(s);
+			return Bytes(Ensure(l, 13));
 		}
 
 		byte[] FreshAirState(Loop l)

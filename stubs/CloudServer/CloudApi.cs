@@ -863,8 +863,7 @@ namespace CloudServer
 					if ((err = FindHome(c, S(o, "HomeId"), out home)) != null) return err;
 					var name = (S(o, "BackupName") ?? "").Trim();
 					if (name == "") return Fail("ParameterOrEmpty");
-					var hid = home.Id;
-					if (store.D.Backups.Exists(b => b.HomeId == hid && b.Name == name)) return Fail("Exist");
+					if (store.D.Backups.Exists(b => b.HomeId == home.Id && b.Name == name)) return Fail("Exist");
 					var b = new BackupRec { Id = Store.NewId(), HomeId = home.Id, Name = name, CreatedUtc = DateTime.UtcNow };
 					store.D.Backups.Add(b);
 					return Ok(new { BackupClassId = b.Id });
