@@ -48,7 +48,7 @@ namespace MusicPlayer
 		{
 			this.address = address;
 			this.catalogue = catalogue;
-			DmsBase = "http://" + address + ":8200";
+			DmsBase = "http://" + address + ":" + MusicHost.MediaServerPort;
 		}
 
 		public static string MediaUrl (string id)
