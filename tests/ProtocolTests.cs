@@ -86,15 +86,15 @@ public class ProtocolTests
 			await Task.Delay(300);
 
 			// Not the reply: the request's own command, another device, another loop.
-			Control.ManagerReceive(1, 5, Command.ReadLightSingleLoopBrightness, 0xFC, 0xFC, new byte[] { 3, 10 }, Loopback);
-			Control.ManagerReceive(1, 6, Command.ReadLightSingleLoopBrightnessACK, 0xFC, 0xFC, new byte[] { 3, 20 }, Loopback);
-			Control.ManagerReceive(1, 5, Command.ReadLightSingleLoopBrightnessACK, 0xFC, 0xFC, new byte[] { 4, 30 }, Loopback);
+			Control.ManagerReceive(1, 5, Command.ReadLightSingleLoopBrightness, Global.LocalSubnetID, Global.LocalDeviceID, new byte[] { 3, 10 }, Loopback);
+			Control.ManagerReceive(1, 6, Command.ReadLightSingleLoopBrightnessACK, Global.LocalSubnetID, Global.LocalDeviceID, new byte[] { 3, 20 }, Loopback);
+			Control.ManagerReceive(1, 5, Command.ReadLightSingleLoopBrightnessACK, Global.LocalSubnetID, Global.LocalDeviceID, new byte[] { 4, 30 }, Loopback);
 			await Task.Delay(100);
 			Assert.False(sending.IsCompleted);
 			Assert.Null(control.UsefulBytes);
 
 			var reply = new byte[] { 3, 77 };
-			Control.ManagerReceive(1, 5, Command.ReadLightSingleLoopBrightnessACK, 0xFC, 0xFC, reply, Loopback);
+			Control.ManagerReceive(1, 5, Command.ReadLightSingleLoopBrightnessACK, Global.LocalSubnetID, Global.LocalDeviceID, reply, Loopback);
 			Assert.Same(sending, await Task.WhenAny(sending, Task.Delay(2000)));
 			Assert.Equal(reply, control.UsefulBytes);
 		}
