@@ -119,15 +119,15 @@ namespace Tests
 			p.Tap("SAVE");
 			p.Tap("Close");
 			p.Tap("Close"); // the name's alert and the gateway's
-			Assert.True(Phone.WaitFor(() => p.Cloud.Store.D.Homes.Any(h => h.Name == "Cottage" && h.Mac == "8877665544332211")));
+			Assert.True(Phone.WaitFor(() => p.Cloud.Store.Data.Homes.Any(h => h.Name == "Cottage" && h.Mac == "8877665544332211")));
 			Assert.Equal("1122334455667788", (string)Saved()["GatewayMAC"]); // the current home keeps its own gateway
-			Assert.Contains(p.Cloud.Store.D.Homes, h => h.Name == "Cottage");
+			Assert.Contains(p.Cloud.Store.Data.Homes, h => h.Name == "Cottage");
 			p.SwipeRow("Cottage");
 			p.Tap("Delete"); // only the home not in use has it
 			p.Type("Delete the area", "first1");
 			p.Tap("Confirm");
 			Assert.True(p.Sees("Villa"));
-			Assert.Equal("Villa", p.Cloud.Store.D.Homes.Single().Name);
+			Assert.Equal("Villa", p.Cloud.Store.Data.Homes.Single().Name);
 		});
 
 		[Fact] // the account's server region, picked from the list
@@ -176,11 +176,11 @@ namespace Tests
 			p.Tap("Close");
 			Assert.True(p.Sees("Account:   gus@example.com"));
 			var gus = p.Cloud.Store.AccountByName("gus@example.com").Id;
-			Assert.Equal(new[] { gus }, p.Cloud.Store.D.Homes.Single().SubAccountIds);
+			Assert.Equal(new[] { gus }, p.Cloud.Store.Data.Homes.Single().SubAccountIds);
 			p.SwipeRow("Account:   gus@example.com");
 			p.Tap("Delete");
 			p.Tap("Confirm");
-			Assert.True(Phone.WaitFor(() => p.Cloud.Store.D.Homes.Single().SubAccountIds.Count == 0));
+			Assert.True(Phone.WaitFor(() => p.Cloud.Store.Data.Homes.Single().SubAccountIds.Count == 0));
 			Assert.True(p.Sees("Item/+.png"));
 			Assert.False(p.Sees("Account:   gus@example.com", 1));
 		});

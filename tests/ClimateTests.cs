@@ -86,7 +86,7 @@ namespace Tests
 			p.Gateway.SetLevel(p.Gateway.Table.Find(1, 40), 1, 26);
 			p.Gateway.SetLevel(p.Gateway.Table.Find(1, 40), 1, 30);
 			Assert.True(p.Sees("30"));
-			Assert.True(Phone.WaitFor(() => { lock (p.Cloud.Store.Lock) return p.Cloud.Store.D.Sensors.Count(s => s.DeviceID == 40) == 2; }));
+			Assert.True(Phone.WaitFor(() => { lock (p.Cloud.Store.Lock) return p.Cloud.Store.Data.Sensors.Count(s => s.DeviceID == 40) == 2; }));
 			p.Tap("Temp");
 			View chart = null;
 			Assert.True(Phone.WaitFor(() => (chart = p.Reachable().OfType<MyEchartsView>().FirstOrDefault()) != null

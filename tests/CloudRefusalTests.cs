@@ -52,7 +52,7 @@ namespace Tests
 			p.Type("Account", "nobody@example.com");
 			p.Tap("SAVE");
 			Assert.True(p.Sees("The invited account does not exist"));
-			Assert.Empty(p.Cloud.Store.D.Homes.Single(h => h.Name == "Mine").SubAccountIds);
+			Assert.Empty(p.Cloud.Store.Data.Homes.Single(h => h.Name == "Mine").SubAccountIds);
 		});
 	}
 }

@@ -82,7 +82,7 @@ namespace Tests
 			p.TapBeside("Door not closed alarm", "Item/SwitchClose.png");
 			p.Tap("Confirm");
 			Assert.True(p.Sees("No gateway"));
-			Assert.Empty(p.Cloud.Store.D.PushRules);
+			Assert.Empty(p.Cloud.Store.Data.PushRules);
 
 			p.Tap("Item/Back.png");
 			p.Tap("Item/Back.png");
@@ -101,8 +101,8 @@ namespace Tests
 			p.Tap("Scene alarm setting");
 			p.TapBeside("Low voltage alarm", "Item/SwitchClose.png");
 			p.Tap("Confirm");
-			Assert.True(Phone.WaitFor(() => p.Cloud.Store.D.PushRules.Count == 1));
-			var rule = p.Cloud.Store.D.PushRules.Single();
+			Assert.True(Phone.WaitFor(() => p.Cloud.Store.Data.PushRules.Count == 1));
+			var rule = p.Cloud.Store.Data.PushRules.Single();
 			Assert.Equal(("0A1B2C3D4E5F6071", 1, 51, 211, "Low voltage alarm"), (rule.Mac, rule.SubnetID, rule.DeviceID, rule.SwitchNum, rule.DetailMessage));
 			Assert.True(p.Sees("Notifications synchronised"));
 		});
@@ -152,7 +152,7 @@ namespace Tests
 			// starts: a second listener of the cloud stand-in on the same store serves it.
 			new CloudServer.CloudApi(p.Cloud.Store, p.Cloud.Broker, new Uri(AppSettings.Get("MainPage.RequestHttpsHost", "")).Port + 1) { RegionPort = 80 }.Start();
 			PcToolUpload("GlobalScene_Movie", "{\"Name\":\"Movie\",\"SceneID\":\"movie-1\"}");
-			var d = p.Cloud.Store.D;
+			var d = p.Cloud.Store.Data;
 			p.Tap("Settings");
 			p.Tap("Account");
 			p.Tap("Voice device");
@@ -180,7 +180,7 @@ namespace Tests
 		[Fact] // a timer saved (not before a day and a device are chosen) with the room's devices it sets and the bytes the app sends them, switched on and off, deleted
 		public void Schedules() => RunInstalled(p =>
 		{
-			var timers = p.Cloud.Store.D.Timers;
+			var timers = p.Cloud.Store.Data.Timers;
 			p.Tap("Settings");
 			p.Tap("Schedule");
 			p.Tap("Item/+.png");
@@ -231,15 +231,15 @@ namespace Tests
 			p.Tap("OK");
 			p.Tap("Close");
 			var store = p.Cloud.Store;
-			var home = store.D.Homes.Single();
+			var home = store.Data.Homes.Single();
 			var member = store.AccountByName("kin@example.com").Id;
 			lock (store.Lock)
 				home.SubAccountIds.Add(member); // the owner's invitation (AccountTests.SubAccounts)
 			p.Gateway.Stop(); // the bus is out of reach; the gateway stays on the broker
 			p.Tap("Log in");
 			Assert.True(p.Sees("Category"));
-			Assert.True(Phone.WaitFor(() => store.D.SharedTokens.Any(t => t.MemberId == member && t.HomeId == home.Id)));
-			var token = store.D.SharedTokens.Single().Token;
+			Assert.True(Phone.WaitFor(() => store.Data.SharedTokens.Any(t => t.MemberId == member && t.HomeId == home.Id)));
+			var token = store.Data.SharedTokens.Single().Token;
 			Assert.True(Phone.WaitFor(() => File.ReadAllText(Documents("UserConfig")).Contains("\"MasterAccountToken\":\"" + token + "\"")));
 			p.Tap("Settings");
 			p.LogOutAndIn("first1");
@@ -287,7 +287,7 @@ namespace Tests
 				Assert.True(p.Sees("0A1B2C3D4E5F6071"));
 				p.Tap("SAVE");
 				p.Tap("Close");
-				Assert.Equal(("Flat", "0A1B2C3D4E5F6071"), (p.Cloud.Store.D.Homes.Single().Name, p.Cloud.Store.D.Homes.Single().Mac));
+				Assert.Equal(("Flat", "0A1B2C3D4E5F6071"), (p.Cloud.Store.Data.Homes.Single().Name, p.Cloud.Store.Data.Homes.Single().Mac));
 			}
 			finally { File.WriteAllText(SettingsFile, shipped); } // the other tests see the shipped file
 		});

@@ -76,7 +76,7 @@ namespace Tests
 			p.Tap("SAVE");
 			Assert.True(p.Sees("File backed up successfully"));
 			p.Tap("Close");
-			var backup = p.Cloud.Store.D.Backups.Single();
+			var backup = p.Cloud.Store.Data.Backups.Single();
 			Assert.Equal("Monday", backup.Name);
 			Assert.Contains("Room_Kitchen", backup.Files);
 			p.Tap("Item/Back.png");
@@ -94,7 +94,7 @@ namespace Tests
 			p.Tap("Settings"); // a backup deleted from another phone, restored from the list shown before: refused, the home kept
 			p.Tap("Backup manage");
 			Assert.True(p.Sees("Monday"));
-			lock (p.Cloud.Store.Lock) p.Cloud.Store.D.Backups.Clear();
+			lock (p.Cloud.Store.Lock) p.Cloud.Store.Data.Backups.Clear();
 			p.Tap("Register/Backup_ restores.png");
 			p.Tap("Confirm");
 			Assert.True(p.Sees("No record found"));
@@ -115,7 +115,7 @@ namespace Tests
 			Assert.True(p.Sees("Low voltage alarm"));
 			p.Tap("Clear information");
 			p.Tap("Confirm");
-			Assert.True(Phone.WaitFor(() => p.Cloud.Store.D.Messages.Count == 0));
+			Assert.True(Phone.WaitFor(() => p.Cloud.Store.Data.Messages.Count == 0));
 			Assert.False(p.Sees("Low voltage alarm", 1));
 		});
 

@@ -132,7 +132,7 @@ namespace Tests
 			var admin = Kept(p, "GateWayAdminInfo");
 			Assert.Equal("jay@example.com", Text(admin, 0, 36));
 			Assert.Equal(1, admin[36]);
-			Assert.Equal(p.Cloud.Store.D.Homes.Single().Id, Text(admin, 37, 36));
+			Assert.Equal(p.Cloud.Store.Data.Homes.Single().Id, Text(admin, 37, 36));
 		});
 
 		/// <summary>Account → "Local connection settings" → "Change password": the key of the local bus.</summary>

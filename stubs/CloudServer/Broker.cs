@@ -92,7 +92,7 @@ namespace CloudServer
 					string state;
 					lock (store.Lock)
 					{
-						state = store.D.Gateways.Exists(g => g.MacMark == parts[2]) ? (IsOnline(parts[2]) ? "Success" : "NoOnline") : "NoRecord";
+						state = store.Data.Gateways.Exists(g => g.MacMark == parts[2]) ? (IsOnline(parts[2]) ? "Success" : "NoOnline") : "NoRecord";
 					}
 					await Publish("/BusGateWayToClient/" + parts[2] + "/Common/CheckGateway",
 						Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new { StateCode = state })));
@@ -125,7 +125,7 @@ namespace CloudServer
 			{
 				var a = store.AccountById(user);
 				if (a == null) return false;
-				return store.D.Homes.Exists(h => h.Mac != "" && (h.OwnerId == a.Id || h.SubAccountIds.Contains(a.Id)) && store.Gateway(h.Mac, false)?.MacMark == key);
+				return store.Data.Homes.Exists(h => h.Mac != "" && (h.OwnerId == a.Id || h.SubAccountIds.Contains(a.Id)) && store.Gateway(h.Mac, false)?.MacMark == key);
 			}
 		}
 
@@ -133,7 +133,7 @@ namespace CloudServer
 		{
 			lock (store.Lock)
 			{
-				return store.D.Gateways.Exists(g => g.MacMark == user);
+				return store.Data.Gateways.Exists(g => g.MacMark == user);
 			}
 		}
 
@@ -144,7 +144,7 @@ namespace CloudServer
 			{
 				var a = store.AccountById(user);
 				if (a != null) return a.MqttPwd == pwd;
-				var g = store.D.Gateways.Find(x => x.MacMark == user);
+				var g = store.Data.Gateways.Find(x => x.MacMark == user);
 				return g != null && g.MqttPwd == pwd;
 			}
 		}

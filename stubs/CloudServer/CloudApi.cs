@@ -59,7 +59,7 @@ namespace CloudServer
 			{
 				// The regions of GetAllRegionEmqServerList are this process: the app asks http://<EmqDomainOrIp>/App/<M> there.
 				regionListener = new HttpListener();
-				foreach (var s in store.D.EmqServers) regionListener.Prefixes.Add("http://" + s.EmqDomainOrIp + ":" + RegionPort + "/");
+				foreach (var s in store.Data.EmqServers) regionListener.Prefixes.Add("http://" + s.EmqDomainOrIp + ":" + RegionPort + "/");
 				regionListener.Start();
 				Task.Run(async () =>
 				{
@@ -147,7 +147,7 @@ namespace CloudServer
 					// The push service: a phone's push SDK fetches (and so receives) the notifications sent to its registration id.
 					lock (store.Lock)
 					{
-						store.D.PushQueue.Remove(segs[1], out var queue);
+						store.Data.PushQueue.Remove(segs[1], out var queue);
 						store.Save();
 						outBytes = Json(queue ?? new List<string>());
 					}
@@ -259,7 +259,7 @@ namespace CloudServer
 					var phone = (S(o, "Phone") ?? "").Trim();
 					if (phone == "") return Fail("ParameterOrEmpty", "Please enter the phone number.");
 					var code = Store.Random(6, "0123456789");
-					store.D.Sms[phone] = new SmsRec { Code = code, ExpiresUtc = now.AddMinutes(10) };
+					store.Data.Sms[phone] = new SmsRec { Code = code, ExpiresUtc = now.AddMinutes(10) };
 					Console.WriteLine("[sms] to " + phone + ": your verification code is " + code);
 					return Ok();
 				}
@@ -267,7 +267,7 @@ namespace CloudServer
 				case "ValidateSmsCode":
 				{
 					var phone = (S(o, "Phone") ?? "").Trim();
-					if (!store.D.Sms.TryGetValue(phone, out var sms) || sms.ExpiresUtc < now || sms.Code != (S(o, "Code") ?? "").Trim())
+					if (!store.Data.Sms.TryGetValue(phone, out var sms) || sms.ExpiresUtc < now || sms.Code != (S(o, "Code") ?? "").Trim())
 					{
 						return Fail("CodeError", "The verification code is wrong or has expired.");
 					}
@@ -290,12 +290,12 @@ namespace CloudServer
 						PasswordMd5 = Store.Md5(password),
 						Language = S(o, "Language"),
 						Company = I(o, "Company"),
-						EmqServerId = store.D.EmqServers[0].Id,
+						EmqServerId = store.Data.EmqServers[0].Id,
 						MqttPwd = Store.Random(20),
 						CreatedUtc = now
 					};
-					store.D.Accounts.Add(a);
-					store.D.Sms.Remove(account);
+					store.Data.Accounts.Add(a);
+					store.Data.Sms.Remove(account);
 					if (!isPhone) Console.WriteLine("[mail] to " + account + ": your account is registered.");
 					return Ok();
 				}
@@ -318,7 +318,7 @@ namespace CloudServer
 					if (!PhoneValidated(account, now)) return Fail("CodeError", "Please verify the phone number first.");
 					if (string.IsNullOrEmpty(S(o, "Password"))) return Fail("ParameterOrEmpty", "The password is empty.");
 					a.PasswordMd5 = Store.Md5(S(o, "Password"));
-					store.D.Sms.Remove(account);
+					store.Data.Sms.Remove(account);
 					return Ok();
 				}
 
@@ -334,8 +334,8 @@ namespace CloudServer
 				{
 					var rule = o.ToObject<PushRuleRec>();
 					rule.Mac = Store.NormMac(rule.Mac);
-					store.D.PushRules.RemoveAll(p => p.Mac == rule.Mac && p.SubnetID == rule.SubnetID && p.DeviceID == rule.DeviceID && p.SwitchNum == rule.SwitchNum);
-					store.D.PushRules.Add(rule);
+					store.Data.PushRules.RemoveAll(p => p.Mac == rule.Mac && p.SubnetID == rule.SubnetID && p.DeviceID == rule.DeviceID && p.SwitchNum == rule.SwitchNum);
+					store.Data.PushRules.Add(rule);
 					return Ok();
 				}
 
@@ -343,7 +343,7 @@ namespace CloudServer
 				{
 					var mac = Store.NormMac(S(o, "Mac"));
 					int sub = I(o, "SubnetID"), dev = I(o, "DeviceID"), sw = I(o, "SwitchNum");
-					var list = store.D.PushRules.FindAll(p => p.Mac == mac && p.SubnetID == sub && p.DeviceID == dev && p.SwitchNum == sw);
+					var list = store.Data.PushRules.FindAll(p => p.Mac == mac && p.SubnetID == sub && p.DeviceID == dev && p.SwitchNum == sw);
 					if (list.Count == 0) return Fail("NoRecord", "No message is set.");
 					return Ok(list.Select(p => new { p.DetailMessage }).ToList());
 				}
@@ -365,7 +365,7 @@ namespace CloudServer
 					s.MAC = Store.NormMac(s.MAC);
 					if (s.TimeUtc == default) s.TimeUtc = now;
 					if (s.LoopID == 0) s.LoopID = 1;
-					store.D.Sensors.Add(s);
+					store.Data.Sensors.Add(s);
 					return Ok();
 				}
 
@@ -373,7 +373,7 @@ namespace CloudServer
 				{
 					var mac = Store.NormMac(S(o, "Mac"));
 					int sub = I(o, "SubnetID"), dev = I(o, "DeviceID"), sw = I(o, "SwitchNum");
-					var rule = store.D.PushRules.Find(p => p.Mac == mac && p.SubnetID == sub && p.DeviceID == dev && p.SwitchNum == sw);
+					var rule = store.Data.PushRules.Find(p => p.Mac == mac && p.SubnetID == sub && p.DeviceID == dev && p.SwitchNum == sw);
 					if (rule == null) return Fail("NoRecord", "No message is set.");
 					int n = AddMessage(mac, rule.DetailMessage, "DoorLock", now);
 					return Ok(new { Count = n });
@@ -426,7 +426,7 @@ namespace CloudServer
 				{
 					var reg = S(o, "tokenID");
 					if (!me.RegIds.Exists(r => r.RegID == reg)) return Fail("NoRecord", "This phone is not registered for messages.");
-					return Ok(store.D.Messages.Where(m => m.RegID == reg).OrderBy(m => m.MsgTime)
+					return Ok(store.Data.Messages.Where(m => m.RegID == reg).OrderBy(m => m.MsgTime)
 						.Select(m => new { m.MsgID, m.Msg, m.MsgType, m.MsgTime }).ToList());
 				}
 
@@ -434,7 +434,7 @@ namespace CloudServer
 				{
 					var reg = S(o, "RegID");
 					if (!me.RegIds.Exists(r => r.RegID == reg)) return Fail("NoRecord", "This phone is not registered for messages.");
-					store.D.Messages.RemoveAll(m => m.RegID == reg);
+					store.Data.Messages.RemoveAll(m => m.RegID == reg);
 					return Ok();
 				}
 
@@ -443,30 +443,30 @@ namespace CloudServer
 
 				case "GetTimerList":
 				{
-					var home = store.D.Homes.Find(h => h.Id == S(o, "RegionID"));
+					var home = store.Data.Homes.Find(h => h.Id == S(o, "RegionID"));
 					if (home == null || !CanSee(me, home)) return Fail("NoRecord", "The home does not exist.");
-					return Ok(store.D.Timers.Where(t => (string)t["RegionID"] == home.Id).ToList());
+					return Ok(store.Data.Timers.Where(t => (string)t["RegionID"] == home.Id).ToList());
 				}
 
 				case "AddTimer":
 				{
-					var home = store.D.Homes.Find(h => h.Id == S(o, "RegionID"));
+					var home = store.Data.Homes.Find(h => h.Id == S(o, "RegionID"));
 					if (home == null || !CanSee(me, home)) return Fail("NoRecord", "The home does not exist.");
 					if (string.IsNullOrEmpty(S(o, "Guid"))) o["Guid"] = Store.NewId();
-					store.D.Timers.RemoveAll(t => (string)t["Guid"] == (string)o["Guid"]);
-					store.D.Timers.Add(o);
+					store.Data.Timers.RemoveAll(t => (string)t["Guid"] == (string)o["Guid"]);
+					store.Data.Timers.Add(o);
 					return Ok(o);
 				}
 
 				case "IsEnableTimer":
 				case "DeleteTimer":
 				{
-					var t = store.D.Timers.Find(x => (string)x["Guid"] == S(o, "Guid"));
-					var home = t == null ? null : store.D.Homes.Find(h => h.Id == (string)t["RegionID"]);
+					var t = store.Data.Timers.Find(x => (string)x["Guid"] == S(o, "Guid"));
+					var home = t == null ? null : store.Data.Homes.Find(h => h.Id == (string)t["RegionID"]);
 					if (home == null || !CanSee(me, home)) return Fail("NoRecord", "The timer does not exist.");
 					if (method == "DeleteTimer")
 					{
-						store.D.Timers.Remove(t);
+						store.Data.Timers.Remove(t);
 						return Ok();
 					}
 					t["IsStart"] = !(t["IsStart"]?.Type == JTokenType.Boolean && (bool)t["IsStart"]);
@@ -478,20 +478,20 @@ namespace CloudServer
 
 		bool PhoneValidated(string phone, DateTime now)
 		{
-			return store.D.Sms.TryGetValue(phone, out var sms) && sms.ValidatedUtc > now.AddMinutes(-30);
+			return store.Data.Sms.TryGetValue(phone, out var sms) && sms.ValidatedUtc > now.AddMinutes(-30);
 		}
 
 		void RemoveRegId(string reg)
 		{
 			if (string.IsNullOrEmpty(reg)) return;
-			foreach (var a in store.D.Accounts) a.RegIds.RemoveAll(r => r.RegID == reg);
+			foreach (var a in store.Data.Accounts) a.RegIds.RemoveAll(r => r.RegID == reg);
 		}
 
 		/// <summary>Stores a message for every phone (push id) of every account that has the gateway's home.</summary>
 		int AddMessage(string mac, string text, string type, DateTime now)
 		{
 			int n = 0;
-			foreach (var h in store.D.Homes.Where(h => h.Mac == mac))
+			foreach (var h in store.Data.Homes.Where(h => h.Mac == mac))
 			{
 				foreach (var id in new[] { h.OwnerId }.Concat(h.SubAccountIds))
 				{
@@ -499,8 +499,8 @@ namespace CloudServer
 					if (a == null) continue;
 					foreach (var r in a.RegIds)
 					{
-						store.D.Messages.Add(new MessageRec { MsgID = store.D.NextMsgId++, RegID = r.RegID, Msg = text, MsgType = type, MsgTime = now });
-						if (!store.D.PushQueue.TryGetValue(r.RegID, out var queue)) store.D.PushQueue[r.RegID] = queue = new List<string>();
+						store.Data.Messages.Add(new MessageRec { MsgID = store.Data.NextMsgId++, RegID = r.RegID, Msg = text, MsgType = type, MsgTime = now });
+						if (!store.Data.PushQueue.TryGetValue(r.RegID, out var queue)) store.Data.PushQueue[r.RegID] = queue = new List<string>();
 						queue.Add(text);
 						n++;
 					}
@@ -514,12 +514,12 @@ namespace CloudServer
 		Reply SensorHistory(AccountRec me, JObject o, DateTime nowUtc)
 		{
 			var mac = Store.NormMac(S(o, "MAC"));
-			if (!store.D.Homes.Exists(h => h.Mac == mac && CanSee(me, h))) return Fail("NoRecord", "The gateway is not in your homes.");
+			if (!store.Data.Homes.Exists(h => h.Mac == mac && CanSee(me, h))) return Fail("NoRecord", "The gateway is not in your homes.");
 			int sub = I(o, "SubnetID"), dev = I(o, "DeviceID"), loop = I(o, "LoopID"), large = I(o, "LargeType"), small = I(o, "SmallType");
 			int query = I(o, "QueryType"), month = I(o, "NowMonth");
 			var zone = TimeSpan.FromHours(I(o, "LocalTimeZone"));
 			var now = nowUtc + zone;
-			var recs = store.D.Sensors.Where(s => s.MAC == mac && s.SubnetID == sub && s.DeviceID == dev && s.LoopID == loop && s.LargeType == large && s.SmallType == small)
+			var recs = store.Data.Sensors.Where(s => s.MAC == mac && s.SubnetID == sub && s.DeviceID == dev && s.LoopID == loop && s.LargeType == large && s.SmallType == small)
 				.Select(s => new { Local = s.TimeUtc + zone, s.Value });
 			Func<DateTime, DateTime> bucket;
 			switch (query)
@@ -546,11 +546,11 @@ namespace CloudServer
 		Caller Who(HttpListenerRequest req, JObject o)
 		{
 			var token = S(o, "LoginAccessToken") ?? S(o["ReqDto"] as JObject, "LoginAccessToken") ?? req.Headers["LoginAccessToken"] ?? req.Headers["Authorization"];
-			var shared = store.D.SharedTokens.Find(t => t.Token == token);
+			var shared = store.Data.SharedTokens.Find(t => t.Token == token);
 			if (shared != null)
 			{
 				var member = store.AccountById(shared.MemberId);
-				var home = store.D.Homes.Find(h => h.Id == shared.HomeId);
+				var home = store.Data.Homes.Find(h => h.Id == shared.HomeId);
 				if (member != null && home != null && home.SubAccountIds.Contains(member.Id))
 				{
 					return new Caller { Account = member, SharedHomeId = home.Id };
@@ -569,13 +569,13 @@ namespace CloudServer
 		/// <summary>Whether macMark is the gateway of a home the account has (the Alexa lists are kept by it).</summary>
 		bool AlexaMac(AccountRec a, string macMark)
 		{
-			return !string.IsNullOrEmpty(macMark) && store.D.Gateways.Exists(g => g.MacMark == macMark && store.D.Homes.Exists(h => h.Mac == g.Mac && CanSee(a, h)));
+			return !string.IsNullOrEmpty(macMark) && store.Data.Gateways.Exists(g => g.MacMark == macMark && store.Data.Homes.Exists(h => h.Mac == g.Mac && CanSee(a, h)));
 		}
 
 		/// <summary>Finds a home the caller may work on: its own, or the shared one its token is for.</summary>
 		Reply FindHome(Caller c, string homeId, out HomeRec home)
 		{
-			home = store.D.Homes.Find(h => h.Id == homeId);
+			home = store.Data.Homes.Find(h => h.Id == homeId);
 			if (string.IsNullOrEmpty(homeId)) return Fail("ParameterOrEmpty");
 			if (home == null) return Fail("NoRecord");
 			if (c.SharedHomeId != null) return c.SharedHomeId == home.Id ? null : Fail("HomeIdAndTokenNoConsistent");
@@ -623,7 +623,7 @@ namespace CloudServer
 			{
 				case "GetHomePager":
 				{
-					var homes = store.D.Homes.Where(h => CanSee(me, h)).Select(h => new
+					var homes = store.Data.Homes.Where(h => CanSee(me, h)).Select(h => new
 					{
 						h.Id,
 						h.Name,
@@ -641,11 +641,11 @@ namespace CloudServer
 					if (c.SharedHomeId != null) return Fail("SubAccountNoOperator");
 					var name = (S(o, "HomeName") ?? S(o, "Name") ?? "").Trim();
 					if (name == "") return Fail("ParameterOrEmpty");
-					if (store.D.Homes.Exists(h => h.OwnerId == me.Id && h.Name == name)) return Fail("Exist");
+					if (store.Data.Homes.Exists(h => h.OwnerId == me.Id && h.Name == name)) return Fail("Exist");
 					var mac = Store.NormMac(S(o, "Mac"));
 					if ((err = MacFree(mac, null)) != null) return err;
 					home = new HomeRec { Id = Store.NewId(), Name = name, OwnerId = me.Id, Mac = mac };
-					store.D.Homes.Add(home);
+					store.Data.Homes.Add(home);
 					store.Gateway(mac, true);
 					return Ok(new { HomeId = home.Id });
 				}
@@ -655,7 +655,7 @@ namespace CloudServer
 					if ((err = FindHome(c, S(o, "HomeId"), out home)) != null) return err;
 					var name = (S(o, "Name") ?? "").Trim();
 					if (name == "") return Fail("ParameterOrEmpty");
-					if (store.D.Homes.Exists(h => h.OwnerId == home.OwnerId && h.Name == name && h.Id != home.Id)) return Fail("Exist");
+					if (store.Data.Homes.Exists(h => h.OwnerId == home.OwnerId && h.Name == name && h.Id != home.Id)) return Fail("Exist");
 					home.Name = name;
 					return Ok();
 				}
@@ -674,10 +674,10 @@ namespace CloudServer
 				{
 					if ((err = FindHome(c, S(o, "HomeId"), out home)) != null) return err;
 					if (c.SharedHomeId != null) return Fail("SubAccountNoOperator");
-					store.D.Homes.Remove(home);
-					store.D.SharedTokens.RemoveAll(t => t.HomeId == home.Id);
-					store.D.Timers.RemoveAll(t => (string)t["RegionID"] == home.Id);
-					foreach (var b in store.D.Backups.Where(b => b.HomeId == home.Id).ToList()) DeleteBackup(b);
+					store.Data.Homes.Remove(home);
+					store.Data.SharedTokens.RemoveAll(t => t.HomeId == home.Id);
+					store.Data.Timers.RemoveAll(t => (string)t["RegionID"] == home.Id);
+					foreach (var b in store.Data.Backups.Where(b => b.HomeId == home.Id).ToList()) DeleteBackup(b);
 					return Ok();
 				}
 
@@ -707,20 +707,20 @@ namespace CloudServer
 					var subId = S(o, "SubAccount");
 					var sub = store.AccountById(subId) ?? store.AccountByName(subId);
 					if (sub == null || !home.SubAccountIds.Remove(sub.Id)) return Fail("NoExist");
-					store.D.SharedTokens.RemoveAll(t => t.HomeId == home.Id && t.MemberId == sub.Id);
+					store.Data.SharedTokens.RemoveAll(t => t.HomeId == home.Id && t.MemberId == sub.Id);
 					return Ok();
 				}
 
 				case "GetSharedHomeApiControl":
 				{
-					home = store.D.Homes.Find(h => h.Id == S(o, "SharedHid"));
+					home = store.Data.Homes.Find(h => h.Id == S(o, "SharedHid"));
 					if (home == null) return Fail("NoRecord");
 					if (home.OwnerId != S(o, "MainAccountId") || !home.SubAccountIds.Contains(me.Id)) return Fail("NoPermission");
-					var t = store.D.SharedTokens.Find(x => x.HomeId == home.Id && x.MemberId == me.Id);
+					var t = store.Data.SharedTokens.Find(x => x.HomeId == home.Id && x.MemberId == me.Id);
 					if (t == null)
 					{
 						t = new SharedTokenRec { Token = Store.NewId(), MemberId = me.Id, HomeId = home.Id };
-						store.D.SharedTokens.Add(t);
+						store.Data.SharedTokens.Add(t);
 					}
 					return Ok(new { RequestToken = t.Token, RequestBaseUrl = Host + ZigbeeBase });
 				}
@@ -747,14 +747,14 @@ namespace CloudServer
 					IEnumerable<HomeRec> homes;
 					if (method == "ShareMemberConnMqttInfo")
 					{
-						home = store.D.Homes.Find(h => h.Id == S(o, "HomeId"));
+						home = store.Data.Homes.Find(h => h.Id == S(o, "HomeId"));
 						if (home == null) return Fail("NoRecord");
 						if (!CanSee(me, home) || home.OwnerId != (S(o, "MainUserDistributedMark") ?? home.OwnerId)) return Fail("HomeIdAndTokenNoConsistent");
 						homes = new[] { home };
 					}
 					else
 					{
-						homes = store.D.Homes.Where(h => CanSee(me, h));
+						homes = store.Data.Homes.Where(h => CanSee(me, h));
 					}
 					var gws = homes.Where(h => h.Mac != "").Select(h => new { h, g = store.Gateway(h.Mac, true) }).GroupBy(x => x.g.Mac).Select(x => x.First())
 						.Select(x => new
@@ -784,7 +784,7 @@ namespace CloudServer
 				case "GetSceneList":
 				{
 					if (!AlexaMac(me, S(o, "MAC"))) return Fail("NoRecord");
-					var list = method == "GetDeviceList" ? store.D.AlexaDevices : store.D.AlexaScenes;
+					var list = method == "GetDeviceList" ? store.Data.AlexaDevices : store.Data.AlexaScenes;
 					return Ok(list.Where(x => (string)x["MAC"] == S(o, "MAC") && (string)x["UserID"] == me.Id).ToList());
 				}
 
@@ -794,7 +794,7 @@ namespace CloudServer
 					// Devices come as a list, a scene alone; each gets an Id (a scene keeps the app's scene id when it has one).
 					var added = method == "AddDevice" ? JToken.Parse(Encoding.UTF8.GetString(body)) as JArray : new JArray(o);
 					if (added == null || added.Count == 0 || added.Any(x => !AlexaMac(me, S(x as JObject, "MAC")))) return Fail("NoRecord");
-					var list = method == "AddDevice" ? store.D.AlexaDevices : store.D.AlexaScenes;
+					var list = method == "AddDevice" ? store.Data.AlexaDevices : store.Data.AlexaScenes;
 					foreach (JObject x in added)
 					{
 						if (string.IsNullOrEmpty(S(x, "Id")) || list.Exists(y => (string)y["Id"] == S(x, "Id"))) x["Id"] = Store.NewId();
@@ -808,7 +808,7 @@ namespace CloudServer
 				case "EditDevice":
 				case "EditScene":
 				{
-					var list = method == "EditDevice" ? store.D.AlexaDevices : store.D.AlexaScenes;
+					var list = method == "EditDevice" ? store.Data.AlexaDevices : store.Data.AlexaScenes;
 					var x = list.Find(y => (string)y["Id"] == S(o, "Id") && (string)y["UserID"] == me.Id);
 					if (x == null) return Fail("NoRecord");
 					foreach (var p in o.Properties())
@@ -820,16 +820,16 @@ namespace CloudServer
 				case "DeleteScene":
 				{
 					var ids = method == "DeleteDevice" ? (o["Ids"] as JArray ?? new JArray()).Select(t => t.ToString()).ToList() : new List<string> { S(o, "Id") };
-					var list = method == "DeleteDevice" ? store.D.AlexaDevices : store.D.AlexaScenes;
+					var list = method == "DeleteDevice" ? store.Data.AlexaDevices : store.Data.AlexaScenes;
 					return list.RemoveAll(y => ids.Contains((string)y["Id"]) && (string)y["UserID"] == me.Id) > 0 ? Ok() : Fail("NoRecord");
 				}
 
 				case "GetAllRegionEmqServerList":
-					return Ok(store.D.EmqServers.Select(s => new { s.Id, s.Name, s.EmqDomainOrIp, IsCurrentSelect = s.Id == me.EmqServerId }).ToList());
+					return Ok(store.Data.EmqServers.Select(s => new { s.Id, s.Name, s.EmqDomainOrIp, IsCurrentSelect = s.Id == me.EmqServerId }).ToList());
 
 				case "ConfirmSelectEmqRegion":
 				{
-					var s = store.D.EmqServers.Find(x => x.Id == S(o, "EmqServerId"));
+					var s = store.Data.EmqServers.Find(x => x.Id == S(o, "EmqServerId"));
 					if (s == null) return Fail("NoRecord");
 					me.EmqServerId = s.Id;
 					return Ok();
@@ -854,7 +854,7 @@ namespace CloudServer
 				case "GetHomeDataBackupPagger":
 				{
 					if ((err = FindHome(c, S(o, "HomeId"), out home)) != null) return err;
-					var list = store.D.Backups.Where(b => b.HomeId == home.Id).OrderBy(b => b.CreatedUtc).Select(b => new { b.Id, BackupName = b.Name, CreatedOnUtc = b.CreatedUtc }).ToList();
+					var list = store.Data.Backups.Where(b => b.HomeId == home.Id).OrderBy(b => b.CreatedUtc).Select(b => new { b.Id, BackupName = b.Name, CreatedOnUtc = b.CreatedUtc }).ToList();
 					return Ok(new { PageData = list, TotalCount = list.Count });
 				}
 
@@ -863,9 +863,9 @@ namespace CloudServer
 					if ((err = FindHome(c, S(o, "HomeId"), out home)) != null) return err;
 					var name = (S(o, "BackupName") ?? "").Trim();
 					if (name == "") return Fail("ParameterOrEmpty");
-					if (store.D.Backups.Exists(b => b.HomeId == home.Id && b.Name == name)) return Fail("Exist");
+					if (store.Data.Backups.Exists(b => b.HomeId == home.Id && b.Name == name)) return Fail("Exist");
 					var b = new BackupRec { Id = Store.NewId(), HomeId = home.Id, Name = name, CreatedUtc = DateTime.UtcNow };
-					store.D.Backups.Add(b);
+					store.Data.Backups.Add(b);
 					return Ok(new { BackupClassId = b.Id });
 				}
 
@@ -877,7 +877,7 @@ namespace CloudServer
 				{
 					bool raw = method == "DownloadSomeDataBackup";
 					if ((err = FindHome(c, S(o, "HomeId"), out home)) != null) return raw ? new Reply { RawType = "application/octet-stream" } : err;
-					var b = store.D.Backups.Find(x => x.Id == S(o, "BackupClassId"));
+					var b = store.Data.Backups.Find(x => x.Id == S(o, "BackupClassId"));
 					if (b == null || b.HomeId != home.Id)
 					{
 						return raw ? new Reply { RawType = "application/octet-stream" } : Fail(b == null ? "NoRecord" : "BackupClassIdNoIsYou");
@@ -927,7 +927,7 @@ namespace CloudServer
 		Reply MacFree(string mac, HomeRec self)
 		{
 			if (mac == "") return null;
-			var other = store.D.Homes.Find(h => h.Mac == mac && h != self && (self == null || h.OwnerId != self.OwnerId));
+			var other = store.Data.Homes.Find(h => h.Mac == mac && h != self && (self == null || h.OwnerId != self.OwnerId));
 			if (other == null) return null;
 			return new Reply { State = "GatewayYesBind", Data = new { Account = store.AccountById(other.OwnerId)?.Account, HomeId = other.Id } };
 		}
@@ -953,7 +953,7 @@ namespace CloudServer
 
 		void DeleteBackup(BackupRec b)
 		{
-			store.D.Backups.Remove(b);
+			store.Data.Backups.Remove(b);
 			var dir = Path.Combine(store.Dir, "backups", b.Id);
 			if (Directory.Exists(dir)) Directory.Delete(dir, true);
 		}

@@ -139,7 +139,7 @@ namespace CloudServer
 	{
 		public readonly object Lock = new object();
 		public readonly string Dir;
-		public StoreData D;
+		public StoreData Data;
 		string file;
 
 		public Store(string dir)
@@ -147,13 +147,13 @@ namespace CloudServer
 			Dir = Path.GetFullPath(dir);
 			Directory.CreateDirectory(Dir);
 			file = Path.Combine(Dir, "cloud.json");
-			D = File.Exists(file) ? JsonConvert.DeserializeObject<StoreData>(File.ReadAllText(file)) : new StoreData();
-			if (D.EmqServers.Count == 0)
+			Data = File.Exists(file) ? JsonConvert.DeserializeObject<StoreData>(File.ReadAllText(file)) : new StoreData();
+			if (Data.EmqServers.Count == 0)
 			{
 				// The regions this machine has: both are the broker of this process (by address and by name),
 				// so an account can move between them (ConfirmSelectEmqRegion).
-				D.EmqServers.Add(new EmqServerRec { Id = "1", Name = "Local", EmqDomainOrIp = "127.0.0.1" });
-				D.EmqServers.Add(new EmqServerRec { Id = "2", Name = "Localhost", EmqDomainOrIp = "localhost" });
+				Data.EmqServers.Add(new EmqServerRec { Id = "1", Name = "Local", EmqDomainOrIp = "127.0.0.1" });
+				Data.EmqServers.Add(new EmqServerRec { Id = "2", Name = "Localhost", EmqDomainOrIp = "localhost" });
 			}
 			Save();
 		}
@@ -161,7 +161,7 @@ namespace CloudServer
 		public void Save()
 		{
 			var tmp = file + ".tmp";
-			File.WriteAllText(tmp, JsonConvert.SerializeObject(D, Formatting.Indented));
+			File.WriteAllText(tmp, JsonConvert.SerializeObject(Data, Formatting.Indented));
 			File.Move(tmp, file, true);
 		}
 
@@ -198,12 +198,12 @@ namespace CloudServer
 
 		public AccountRec AccountByName(string name)
 		{
-			return D.Accounts.Find(a => string.Equals(a.Account, (name ?? "").Trim(), StringComparison.OrdinalIgnoreCase));
+			return Data.Accounts.Find(a => string.Equals(a.Account, (name ?? "").Trim(), StringComparison.OrdinalIgnoreCase));
 		}
 
 		public AccountRec AccountById(string id)
 		{
-			return D.Accounts.Find(a => a.Id == id);
+			return Data.Accounts.Find(a => a.Id == id);
 		}
 
 		/// <summary>The gateway record of a MAC, made on first mention (macMark and AES key are the cloud's).</summary>
@@ -211,11 +211,11 @@ namespace CloudServer
 		{
 			mac = NormMac(mac);
 			if (mac == "") return null;
-			var g = D.Gateways.Find(x => x.Mac == mac);
+			var g = Data.Gateways.Find(x => x.Mac == mac);
 			if (g == null && create)
 			{
 				g = new GatewayRec { Mac = mac, MacMark = Random(16, "abcdefghijklmnopqrstuvwxyz0123456789"), AesKey = Random(16), MqttPwd = Random(20) };
-				D.Gateways.Add(g);
+				Data.Gateways.Add(g);
 			}
 			return g;
 		}
