@@ -6,7 +6,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>The account and the homes, from the login screen on.</summary>
-	public class AccountTests : JobTest
+	public class AccountTests : PhoneTest
 	{
 		/// <summary>What the app saved in its settings file (UserConfig).</summary>
 		static JObject Saved() => JObject.Parse(File.ReadAllText(Path.Combine(System.Environment.GetEnvironmentVariable("HOME"), "Documents", "UserConfig")));

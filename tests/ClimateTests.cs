@@ -4,9 +4,9 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Favorites, climate and sensor jobs on the installed phone (RunInstalled); the devices the room "Living"
+	/// <summary>Favorites, climate and sensor tests on the installed phone (RunInstalled); the devices the room "Living"
 	/// lacks (fresh air, motion sensor) are added to it through the room's device picker first.</summary>
-	public class ClimateTests : JobTest
+	public class ClimateTests : PhoneTest
 	{
 		/// <summary>Rooms, "Living", its edit: the devices ticked in the picker and confirmed.</summary>
 		static void AddToLiving(Phone p, params string[] devices)

@@ -3,9 +3,9 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The cloud's refusals the jobs rest on, as the screens show them: a wrong SMS code, an unknown
+	/// <summary>The cloud's refusals, as the screens show them: a wrong SMS code, an unknown
 	/// sub-account, a gateway bound to another account's home.</summary>
-	public class CloudRefusalTests : JobTest
+	public class CloudRefusalTests : PhoneTest
 	{
 		[Fact]
 		public void CloudRefusals() => Run(p =>

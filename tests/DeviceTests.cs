@@ -4,10 +4,10 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Device jobs, on the installed phone (RunInstalled): the room "Living" holds a light, a curtain, an AC,
+	/// <summary>Device tests, on the installed phone (RunInstalled): the room "Living" holds a light, a curtain, an AC,
 	/// a floor heating and a temperature sensor of the gateway stand-in; the security module and the
 	/// door lock have categories of their own.</summary>
-	public class DeviceTests : JobTest
+	public class DeviceTests : PhoneTest
 	{
 		static int Level(Phone p, byte subnet, byte device, int loop) => p.Gateway.Table.Find(subnet, device).FindLoop(loop).Level;
 

@@ -6,9 +6,9 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Jobs of a home: rooms, the gateway found from the cloud, the local or remote
+	/// <summary>Tests of a home: rooms, the gateway found from the cloud, the local or remote
 	/// link, backups, messages, the app update.</summary>
-	public class HomeTests : JobTest
+	public class HomeTests : PhoneTest
 	{
 		static string Documents(string file) => Path.Combine(System.Environment.GetEnvironmentVariable("HOME"), "Documents", file);
 

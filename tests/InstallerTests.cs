@@ -7,9 +7,9 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The installer's jobs: a module's page and the wired gateway's own settings, the one-key MQTT setup, the
+	/// <summary>The installer's work: a module's page and the wired gateway's own settings, the one-key MQTT setup, the
 	/// local connection key, the infrared TV and the sockets.</summary>
-	public class InstallerTests : JobTest
+	public class InstallerTests : PhoneTest
 	{
 		/// <summary>Settings → House list → the home's arrow: the installer's pages of the home in use.</summary>
 		static void OpenInstaller(Phone p)

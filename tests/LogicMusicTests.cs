@@ -8,7 +8,7 @@ namespace Tests
 {
 	/// <summary>On the installed phone: the super gateway's logic list, the bus music module and the network
 	/// player's Pandora login, the Sonos players behind the super gateway.</summary>
-	public class LogicMusicTests : JobTest
+	public class LogicMusicTests : PhoneTest
 	{
 		/// <summary>Taps the last reachable view showing the text: the one on the page shown last (the pages below stay reachable).</summary>
 		static void TapTop(Phone p, string text)

@@ -7,7 +7,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>The network music player, cameras, the video intercom, the biometric prompt.</summary>
-	public class MediaTests : JobTest
+	public class MediaTests : PhoneTest
 	{
 		[Fact] // a URL camera added on the monitor page
 		public void Cameras() => Run(p =>
@@ -51,7 +51,7 @@ namespace Tests
 		[Fact] // the biometric-prompt example, as it is run: the enrolled finger passes, another fails
 		public void BiometricPrompt()
 		{
-			// Not a phone job: the binding is not joined to the app; the example is how it runs.
+			// Not a phone test: the binding is not joined to the app; the example is how it runs.
 			foreach (var (finger, callback) in new[] { ("right thumb", "OnAuthenticationSucceeded"), ("left thumb", "OnAuthenticationFailed") })
 			{
 				var start = new ProcessStartInfo("dotnet", new[] { Path.Combine(AppContext.BaseDirectory, "BiometricPrompt.dll"), finger }) { RedirectStandardOutput = true };

@@ -17,9 +17,9 @@ using GW = BusGatewayStandIn::BusGateway;
 
 namespace Tests
 {
-	/// <summary>A job test: its body runs in a process of its own (a fresh phone, fresh stand-ins: the cloud, the bus
+	/// <summary>A phone test: its body runs in a process of its own (a fresh phone, fresh stand-ins: the cloud, the bus
 	/// gateway, the music player on the settings' addresses), with MainActivity started there as the host starts it.</summary>
-	public abstract class JobTest
+	public abstract class PhoneTest
 	{
 		/// <summary>A phone (home/) and cloud (cloud/) the installer set up through the screens (Installation), once a run.</summary>
 		static string installed;
@@ -49,7 +49,7 @@ namespace Tests
 				catch (Exception e) { installFailed = e; throw; }
 				installed = dir;
 			}
-			Child(GetType().FullName, test, Path.Combine(Path.GetTempPath(), "t21-" + Guid.NewGuid().ToString("N")), onInstalled ? installed : null);
+			Child(GetType().FullName, test, Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N")), onInstalled ? installed : null);
 		}
 
 		/// <summary>Runs type.method in a child process with its phone and cloud in dir (copied from the folder from).</summary>
@@ -80,7 +80,7 @@ namespace Tests
 	/// <summary>The installer's work on a new phone, through the screens: an account with the gateway's home, a login
 	/// (the gateway comes from the cloud, answers locally), the search on the super gateway's device list, the room
 	/// "Living" with one device of each kind. The phone's and the cloud's files are then kept for RunInstalled.</summary>
-	public class Installation : JobTest
+	public class Installation : PhoneTest
 	{
 		public void Install() => Run(p =>
 		{
@@ -112,7 +112,7 @@ namespace Tests
 		});
 	}
 
-	/// <summary>The phone of a job test: finds the views a finger could reach by their text, taps and types, and
+	/// <summary>The phone a test runs on: finds the views a finger could reach by their text, taps and types, and
 	/// holds the stand-ins the app talks to.</summary>
 	public class Phone
 	{
@@ -143,7 +143,7 @@ namespace Tests
 			return m.Groups[1].Value;
 		}
 
-		/// <summary>The child process: runs one job test (type, method) and exits 0 when it passes.</summary>
+		/// <summary>The child process: runs one phone test (type, method) and exits 0 when it passes.</summary>
 		public static int Main(string[] args)
 		{
 			var home = Environment.GetEnvironmentVariable("HOME");
