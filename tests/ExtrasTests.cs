@@ -9,9 +9,8 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The shared home's control
-	/// token, the door lock's extras, a zone bypassed, a smart panel's button, the voice-assistant lists, timers, the
-	/// gateway MAC scanned from its QR code.</summary>
+	/// <summary>The shared home's control token, the door lock's extras, a zone bypassed, a smart panel's button, the
+	/// voice-assistant lists, timers, the gateway MAC scanned from its QR code.</summary>
 	public class ExtrasTests : PhoneTest
 	{
 		static string Documents(string file) => Path.Combine(Phone.Documents, file);
