@@ -127,10 +127,10 @@ namespace Tests
 		/// <summary>Copies the console (where the stand-ins print their mail and SMS) into printed.</summary>
 		class Tee : TextWriter
 		{
-			public TextWriter A, B;
-			public override System.Text.Encoding Encoding => A.Encoding;
-			public override void Write(char c) { lock (B) { A.Write(c); B.Write(c); } }
-			public override void Write(string s) { lock (B) { A.Write(s); B.Write(s); } }
+			public TextWriter Out, Copy;
+			public override System.Text.Encoding Encoding => Out.Encoding;
+			public override void Write(char c) { lock (Copy) { Out.Write(c); Copy.Write(c); } }
+			public override void Write(string s) { lock (Copy) { Out.Write(s); Copy.Write(s); } }
 		}
 
 		string Log() { lock (printed) return printed.ToString(); }
@@ -148,7 +148,7 @@ namespace Tests
 		{
 			var home = Environment.GetEnvironmentVariable("HOME");
 			var p = Current = new Phone();
-			Console.SetOut(new Tee { A = Console.Out, B = p.printed });
+			Console.SetOut(new Tee { Out = Console.Out, Copy = p.printed });
 			try
 			{
 				p.Cloud = CloudServer.CloudHost.StartAsync(new Uri(AppSettings.Get("MainPage.RequestHttpsHost", "")).Port, 1883, Path.Combine(home, "..", "cloud")).Result;
