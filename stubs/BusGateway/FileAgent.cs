@@ -126,8 +126,7 @@ namespace BusGateway
 					}
 				case 0x08:
 					{
-						string path = ReadPath(p, 5);
-						bool removed = d.Files.Remove(path);
+						bool removed = d.Files.Remove(ReadPath(p, 5));
 						Send(Command.SuperGatewayAgentACK, new byte[] { 0x08, removed ? (byte)0xF8 : (byte)0xF5 });
 						break;
 					}

@@ -375,8 +375,7 @@ namespace CloudServer
 					int sub = I(o, "SubnetID"), dev = I(o, "DeviceID"), sw = I(o, "SwitchNum");
 					var rule = store.Data.PushRules.Find(p => p.Mac == mac && p.SubnetID == sub && p.DeviceID == dev && p.SwitchNum == sw);
 					if (rule == null) return Fail("NoRecord", "No message is set.");
-					int n = AddMessage(mac, rule.DetailMessage, "DoorLock", now);
-					return Ok(new { Count = n });
+					return Ok(new { Count = AddMessage(mac, rule.DetailMessage, "DoorLock", now) });
 				}
 			}
 

@@ -25,8 +25,7 @@ public static class Program
 			return true;
 		};
 		Application.RunOnMainThread(() => StandIn.ActivityManager.Create(new MainActivity()));
-		var input = new Thread(ReadCommands) { IsBackground = true };
-		input.Start();
+		new Thread(ReadCommands) { IsBackground = true }.Start();
 		Application.RunMainLoop();
 	}
 
