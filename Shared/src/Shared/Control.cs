@@ -64,6 +64,28 @@ namespace Shared {
         #endregion
 
         #region 并发
+        static readonly HashSet<byte[]> laterSends = new HashSet<byte[]>();
+        /// <summary>
+        /// Sends the bytes on the UI thread once delay ms have passed, with what they hold then.
+        /// While a send of the same array waits, a further call adds nothing, so a throttled
+        /// slider or colour wheel still sends the last value of a drag, once.
+        /// </summary>
+        public static void ControlBytesSendLater(Command command, byte subnetID, byte deviceID, byte[] bytes, int delay) {
+            lock (laterSends) {
+                if (!laterSends.Add(bytes)) {
+                    return;
+                }
+            }
+            System.Threading.Tasks.Task.Run(async () => {
+                await System.Threading.Tasks.Task.Delay(delay);
+                Application.RunOnMainThread(() => {
+                    lock (laterSends) {
+                        laterSends.Remove(bytes);
+                    }
+                    ControlBytesSend(command, subnetID, deviceID, bytes);
+                });
+            });
+        }
         /// <summary>
         /// 控制(无返回)
         /// </summary>

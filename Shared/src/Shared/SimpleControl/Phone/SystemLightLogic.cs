@@ -159,24 +159,6 @@ namespace Shared.SimpleControl.Phone
                     middle.AddChidren(colorPicker);
                     // MinValue lets the first change always pass the time check.
                     DateTime colorChangeTime = DateTime.MinValue;
-                    // A change that arrives inside the 50 ms window is kept in the buffer and sent
-                    // once the window has passed, so the last position of a drag reaches the device.
-                    bool trailingSendPending = false;
-                    Action scheduleTrailingSend = () =>
-                    {
-                        if (trailingSendPending)
-                            return;
-                        trailingSendPending = true;
-                        Task.Run(async () =>
-                        {
-                            await Task.Delay(50);
-                            Application.RunOnMainThread(() =>
-                            {
-                                trailingSendPending = false;
-                                Control.ControlBytesSend(Command.SetLogicLoopColor, lightLogic.SubnetID, lightLogic.DeviceID, lightLigicBytes);
-                            });
-                        });
-                    };
 
                     // Bytes 6, 7 and 8 of the reply are red, green and blue, with alpha forced to
                     // opaque; 0x12, 0x34, 0x56 give 0xFF123456.
@@ -230,7 +212,7 @@ namespace Shared.SimpleControl.Phone
                             lightLogic.RStatus = e[0];
                             lightLogic.GStatus = e[1];
                             lightLogic.BStatus = e[2];
-                            scheduleTrailingSend();
+                            Control.ControlBytesSendLater(Command.SetLogicLoopColor, lightLogic.SubnetID, lightLogic.DeviceID, lightLigicBytes, 50);
                         }
                         else
                         {
@@ -258,7 +240,7 @@ namespace Shared.SimpleControl.Phone
                                 lightLigicBytes[1] = (byte)percent;
                                 btnLightingText.Text = percent.ToString() + "%";
                                 lightLogic.LastOpenBrightness = (byte)percent;
-                                scheduleTrailingSend();
+                                Control.ControlBytesSendLater(Command.SetLogicLoopColor, lightLogic.SubnetID, lightLogic.DeviceID, lightLigicBytes, 50);
                             }
                         }
                         else

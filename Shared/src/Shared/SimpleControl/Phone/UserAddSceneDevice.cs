@@ -1469,7 +1469,6 @@ namespace Shared.SimpleControl.Phone
                         // window is kept and sent once the window has passed, so the last position
                         // of a drag reaches the light and the scene.
                         DateTime colorChangeTime = DateTime.MinValue;
-                        bool trailingSendPending = false;
                         Action sendColor = () =>
                         {
                             if ((DateTime.Now - colorChangeTime).TotalMilliseconds > 50)
@@ -1477,19 +1476,9 @@ namespace Shared.SimpleControl.Phone
                                 Control.ControlBytesSend(Command.SetLogicLoopColor, lightRGB.SubnetID, lightRGB.DeviceID, lightLigicBytes);
                                 colorChangeTime = DateTime.Now;
                             }
-                            else if (!trailingSendPending)
+                            else
                             {
-                                trailingSendPending = true;
-                                System.Threading.Tasks.Task.Run(async () =>
-                                {
-                                    await System.Threading.Tasks.Task.Delay(50);
-                                    Application.RunOnMainThread(() =>
-                                    {
-                                        trailingSendPending = false;
-                                        Control.ControlBytesSend(Command.SetLogicLoopColor, lightRGB.SubnetID, lightRGB.DeviceID, lightLigicBytes);
-                                        colorChangeTime = DateTime.Now;
-                                    });
-                                });
+                                Control.ControlBytesSendLater(Command.SetLogicLoopColor, lightRGB.SubnetID, lightRGB.DeviceID, lightLigicBytes, 50);
                             }
                         };
                         colorPicker.ColorChaged += delegate (View sender, byte[] e)

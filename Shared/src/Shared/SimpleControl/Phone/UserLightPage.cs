@@ -1760,25 +1760,6 @@ namespace Shared.SimpleControl.Phone
                                      };
                                      dialog.AddChidren(colorPicker);
                                      DateTime colorChangeTime = DateTime.MinValue;
-                                     // A change that arrives inside the window is kept in the
-                                     // buffer and sent once the window has passed, so the last
-                                     // position of a drag reaches the device.
-                                     bool trailingSendPending = false;
-                                     Action<int> scheduleTrailingSend = (window) =>
-                                     {
-                                         if (trailingSendPending)
-                                             return;
-                                         trailingSendPending = true;
-                                         Task.Run(async () =>
-                                         {
-                                             await Task.Delay(window);
-                                             Application.RunOnMainThread(() =>
-                                             {
-                                                 trailingSendPending = false;
-                                                 Control.ControlBytesSend(Command.SetLogicLoopColor, tempLightRGB.SubnetID, tempLightRGB.DeviceID, lightLigicBytes);
-                                             });
-                                         });
-                                     };
                                      colorPicker.ColorChaged += (sender2, e2) =>
                                      {
                                          // Colour changes are sent at most once every 500 ms; a
@@ -1797,7 +1778,7 @@ namespace Shared.SimpleControl.Phone
                                          }
                                          else
                                          {
-                                             scheduleTrailingSend(500);
+                                             Control.ControlBytesSendLater(Command.SetLogicLoopColor, tempLightRGB.SubnetID, tempLightRGB.DeviceID, lightLigicBytes, 500);
                                          }
                                      };
                                      Button btnDelayTimeON = new Button()
@@ -2062,7 +2043,7 @@ namespace Shared.SimpleControl.Phone
                                          }
                                          else
                                          {
-                                             scheduleTrailingSend(50);
+                                             Control.ControlBytesSendLater(Command.SetLogicLoopColor, tempLightRGB.SubnetID, tempLightRGB.DeviceID, lightLigicBytes, 50);
                                          }
                                      };
                                      FrameLayout backView = new FrameLayout()

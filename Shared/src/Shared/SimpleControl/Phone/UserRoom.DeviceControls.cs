@@ -106,25 +106,6 @@ namespace Shared.SimpleControl.Phone
                         // brightness handler also resets this stamp, so the two controls share one
                         // throttle.
                         DateTime colorChangeTime = DateTime.MinValue;
-                        // A change that arrives inside the window is kept in the buffer and sent
-                        // once the window has passed, so the last position of a drag reaches the
-                        // device.
-                        bool trailingSendPending = false;
-                        Action<int> scheduleTrailingSend = (window) =>
-                        {
-                            if (trailingSendPending)
-                                return;
-                            trailingSendPending = true;
-                            Task.Run(async () =>
-                            {
-                                await Task.Delay(window);
-                                Application.RunOnMainThread(() =>
-                                {
-                                    trailingSendPending = false;
-                                    Control.ControlBytesSend(Command.SetLogicLoopColor, rgbLight.SubnetID, rgbLight.DeviceID, lightLigicBytes);
-                                });
-                            });
-                        };
                         colorPicker.ColorChaged += (sender1, e1) =>
                         {
                             // Sends at most one colour frame every 300 ms while the wheel is
@@ -143,7 +124,7 @@ namespace Shared.SimpleControl.Phone
                             }
                             else
                             {
-                                scheduleTrailingSend(300);
+                                Control.ControlBytesSendLater(Command.SetLogicLoopColor, rgbLight.SubnetID, rgbLight.DeviceID, lightLigicBytes, 300);
                             }
                         };
                         //Delay Time on
@@ -482,7 +463,7 @@ namespace Shared.SimpleControl.Phone
                                 lightLigicBytes[1] = (byte)e2;
                                 btnLightingText.Text = e2 + "%";
                                 rgbLight.LastOpenBrightness = (byte)e2;
-                                scheduleTrailingSend(500);
+                                Control.ControlBytesSendLater(Command.SetLogicLoopColor, rgbLight.SubnetID, rgbLight.DeviceID, lightLigicBytes, 500);
                             }
                         };
                         //close ,save button panel
