@@ -306,8 +306,8 @@ namespace Tests
 		public void TapBeside(string text, string image)
 		{
 			var row = Find(text).Parent;
-			var v = Reachable().FirstOrDefault(x => Shows(x, image) && x.Parent == row);
-			Assert.True(v != null && Ui(() => v.Tap()), "not taken: " + image + " beside " + text);
+			// As a finger does, it waits while the image is not there yet or covered (a loading screen).
+			Assert.True(WaitFor(() => Reachable().FirstOrDefault(x => Shows(x, image) && x.Parent == row) is View v && Ui(() => v.Tap())), "not taken: " + image + " beside " + text);
 			Application.WaitIdle();
 		}
 
