@@ -118,4 +118,13 @@ public class ProtocolTests
 			Assert.Equal(frame, EncryptionService.AesDecryptPayload(sealedFrame, key));
 		}
 	}
+
+	[Fact] // the stored account password's cipher: a fresh IV each time, not the key
+	public void TopicCipherTakesAFreshIv()
+	{
+		const string key = "A1B2C3D4E5F60718";
+		var first = EncryptionService.AesEncryptTopic("0BD0FE6372C64E09C4AE81E056A9DBDA", key);
+		Assert.NotEqual(first, EncryptionService.AesEncryptTopic("0BD0FE6372C64E09C4AE81E056A9DBDA", key));
+		Assert.Equal("0BD0FE6372C64E09C4AE81E056A9DBDA", EncryptionService.AesDecryptTopic(first, key));
+	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text;
 using System.Security.Cryptography;
 
@@ -11,7 +12,7 @@ namespace Shared.Securitys
         /// </summary>
         /// <param name="pToEncrypt"></param>
         /// <param name="key">16位</param>
-        /// <returns></returns>
+        /// <returns>the random IV, then the ciphertext, in base64</returns>
         public static string AesEncryptTopic(string pToEncrypt, string key)
         {
             if (string.IsNullOrEmpty(pToEncrypt))
@@ -25,11 +26,11 @@ namespace Shared.Securitys
             byte[] toEncryptArray = Encoding.UTF8.GetBytes(pToEncrypt);
             RijndaelManaged rDel = new RijndaelManaged();
             rDel.Key = Encoding.UTF8.GetBytes(key);
-            rDel.IV = Encoding.UTF8.GetBytes(key);
+            rDel.GenerateIV();
             rDel.Mode = CipherMode.CBC;
             rDel.Padding = PaddingMode.PKCS7;
             ICryptoTransform cTransform = rDel.CreateEncryptor();
-            byte[] resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
+            byte[] resultArray = rDel.IV.Concat(cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length)).ToArray();
             return Convert.ToBase64String(resultArray, 0, resultArray.Length);
         }
 
@@ -54,11 +55,11 @@ namespace Shared.Securitys
             byte[] toEncryptArray = Convert.FromBase64String(pToDecrypt);
             RijndaelManaged rDel = new RijndaelManaged();
             rDel.Key = Encoding.UTF8.GetBytes(key);
-            rDel.IV = Encoding.UTF8.GetBytes(key);
+            rDel.IV = toEncryptArray.Take(16).ToArray();
             rDel.Mode = CipherMode.CBC;
             rDel.Padding = PaddingMode.PKCS7;
             ICryptoTransform cTransform = rDel.CreateDecryptor();
-            byte[] resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
+            byte[] resultArray = cTransform.TransformFinalBlock(toEncryptArray, 16, toEncryptArray.Length - 16);
             return Encoding.UTF8.GetString(resultArray);
         }
 
