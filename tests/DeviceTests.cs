@@ -153,7 +153,7 @@ namespace Tests
 			Assert.Equal(6, p.Gateway.Table.Find(1, 60).FindLoop(1).Level);
 		});
 
-		[Fact] // the lock's records listed, the lock unlocked remotely after setting the unlock password
+		[Fact] // the lock's records listed, the lock unlocked remotely after setting the unlock password; a user's scene without targets refused
 		public void DoorLock() => RunInstalled(p =>
 		{
 			p.Tap("Category");
@@ -170,6 +170,16 @@ namespace Tests
 			p.Type("Enter a 6-digit password", "135790");
 			p.Tap("DoorLockPic/door_lock_close.png");
 			Assert.True(Phone.WaitFor(() => Level(p, 1, 51, 1) == 1)); // unlocked through the lock's session key
+			// Scenes for the lock's user: one without targets is refused and the lock gets nothing.
+			var lockLoop = p.Gateway.Table.Find(1, 51).FindLoop(1);
+			ExtrasTests.PcToolUpload("GlobalScene_Empty", "{\"Name\":\"Empty\"}");
+			p.Tap("Item/Back.png");
+			p.Tap("User management");
+			p.Tap("Unedited fingerprint");
+			p.TapBeside("Mom", "DoorLockPic/door_lock_unedit_scene.png");
+			p.Tap("Empty");
+			Assert.True(p.Sees("No targets set, so control failed"));
+			Assert.Empty(lockLoop.Slots); // not even the clear
 		});
 	}
 }

@@ -334,19 +334,10 @@ namespace Shared.SimpleControl.Phone
                             {
                                 return;
                             }
-                            // The lock's current targets are cleared before any new ones are
-                            // written. If the clear fails, nothing else is sent and the stored
-                            // assignment stays as it was.
-                            if (!ClearSceneControl())
-                            {
-                                new Tip() { MaxWidth = 300, Text = Language.StringByID(10246), Direction = AMPopTipDirection.Up, CloseTime = 2 }.Show((View)sender);
-                                return;
-                            }
                             var haveDevice = false;
-                            // A scene with no targets is refused, because the lock would otherwise
-                            // end up cleared and configured with nothing. Which list is checked
-                            // depends on busScene. The clear above has already been sent by this
-                            // point.
+                            // A scene with no targets is refused before the clear, because the lock
+                            // would otherwise end up cleared and configured with nothing. Which list
+                            // is checked depends on busScene.
                             if (!scenefile.busScene)
                             {
                                 if (scenefile.DeviceFilePathList.Count == 0)
@@ -364,6 +355,14 @@ namespace Shared.SimpleControl.Phone
                             if (haveDevice)
                             {
                                 new Tip() { MaxWidth = 300, Text = Language.StringByID(MyInternationalizationString.EmptyTargetsLeadToControlFailure), Direction = AMPopTipDirection.Up, CloseTime = 2 }.Show((View)sender);
+                                return;
+                            }
+                            // The lock's current targets are cleared before any new ones are
+                            // written. If the clear fails, nothing else is sent and the stored
+                            // assignment stays as it was.
+                            if (!ClearSceneControl())
+                            {
+                                new Tip() { MaxWidth = 300, Text = Language.StringByID(10246), Direction = AMPopTipDirection.Up, CloseTime = 2 }.Show((View)sender);
                                 return;
                             }
 
