@@ -153,7 +153,7 @@ namespace Tests
 			Assert.Equal(6, p.Gateway.Table.Find(1, 60).FindLoop(1).Level);
 		});
 
-		[Fact] // the lock's records listed, the lock unlocked remotely after setting the unlock password; a user's scene without targets refused
+		[Fact] // the lock's records listed, the lock unlocked remotely after setting the unlock password; a user's scene without targets refused, one the lock took only in part kept
 		public void DoorLock() => RunInstalled(p =>
 		{
 			p.Tap("Category");
@@ -170,9 +170,11 @@ namespace Tests
 			p.Type("Enter a 6-digit password", "135790");
 			p.Tap("DoorLockPic/door_lock_close.png");
 			Assert.True(Phone.WaitFor(() => Level(p, 1, 51, 1) == 1)); // unlocked through the lock's session key
-			// Scenes for the lock's user: one without targets is refused and the lock gets nothing.
+			// Scenes for the lock's user: one without targets is refused and the lock gets nothing; one whose last
+			// target the lock no longer answers is kept as the user's scene, with a tip that some targets failed.
 			var lockLoop = p.Gateway.Table.Find(1, 51).FindLoop(1);
 			ExtrasTests.PcToolUpload("GlobalScene_Empty", "{\"Name\":\"Empty\"}");
+			ExtrasTests.PcToolUpload("GlobalScene_Movie", "{\"Name\":\"Movie\",\"DeviceFilePathList\":[\"Equipment_LightDimming_1_10_01\",\"Equipment_CurtainModel_1_20_01\"]}");
 			p.Tap("Item/Back.png");
 			p.Tap("User management");
 			p.Tap("Unedited fingerprint");
@@ -180,6 +182,16 @@ namespace Tests
 			p.Tap("Empty");
 			Assert.True(p.Sees("No targets set, so control failed"));
 			Assert.Empty(lockLoop.Slots); // not even the clear
+			var silent = new System.Threading.Thread(() =>
+			{
+				while (lockLoop.Slots.Count < 2) // the clear and the light
+					System.Threading.Thread.SpinWait(20);
+				lockLoop.LoopID = 0; // the lock stops answering before the curtain
+			});
+			silent.Start();
+			p.Tap("Movie");
+			Assert.True(p.Sees("Some targets failed to set"));
+			Assert.True(Phone.WaitFor(() => File.ReadAllText(Path.Combine(Phone.Documents, "Equipment_DoorLock_1_51_01")).Contains("GlobalScene_Movie")));
 		});
 	}
 }

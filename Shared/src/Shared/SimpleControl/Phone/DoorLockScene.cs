@@ -404,6 +404,7 @@ namespace Shared.SimpleControl.Phone
                                     var index2 = 1;
                                     bool failed = false;
                                     bool result = false;
+                                    bool acked = false;
                                     bool isFull = false;
                                     if (!scenefile.busScene)
                                     {
@@ -481,12 +482,13 @@ namespace Shared.SimpleControl.Phone
                                                             }
                                                             sendBytes = DoorLockCommonInfo.LocalSceneData(doorLock, common,
                                                                  scenefile, index2, devicePath, 0, pacData);
-                                                            // Every packet sets result, so after the loops
-                                                            // result only reflects the last packet sent. The
-                                                            // success branch below runs whenever that last write
-                                                            // was acknowledged, and earlier failures only change
-                                                            // the tip through failed.
+                                                            // Every packet sets result for its own failure tip,
+                                                            // and acked keeps whether any packet was acknowledged.
+                                                            // The success branch below runs whenever the lock took
+                                                            // part of the scene after the clear, and the failures
+                                                            // only change the tip through failed.
                                                             result = SceneControl(doorLock, sendBytes);
+                                                            acked |= result;
                                                             if (!result)
                                                             {
                                                                 // failed is also set inside these main-thread
@@ -549,6 +551,7 @@ namespace Shared.SimpleControl.Phone
                                                         sendBytes = DoorLockCommonInfo.LocalSceneData(doorLock, common,
                                                             scenefile, index2, devicePath, index3);
                                                         result = SceneControl(doorLock, sendBytes);
+                                                        acked |= result;
                                                         if (!result)
                                                         {
                                                             Application.RunOnMainThread(new Action(() =>
@@ -596,6 +599,7 @@ namespace Shared.SimpleControl.Phone
                                                         sendBytes = DoorLockCommonInfo.LocalSceneData(doorLock, common,
                                                             scenefile, index2, devicePath, index3);
                                                         result = SceneControl(doorLock, sendBytes);
+                                                        acked |= result;
                                                         if (!result)
                                                         {
                                                             Application.RunOnMainThread(new Action(() =>
@@ -624,6 +628,7 @@ namespace Shared.SimpleControl.Phone
                                                     // with sub-index 0.
                                                     sendBytes = DoorLockCommonInfo.LocalSceneData(doorLock, common, scenefile, index2, devicePath, 0);
                                                     result = SceneControl(doorLock, sendBytes);
+                                                    acked |= result;
                                                     if (!result)
                                                     {
                                                         Application.RunOnMainThread(new Action(() =>
@@ -669,6 +674,7 @@ namespace Shared.SimpleControl.Phone
                                                 byte[] sendBytes =
                                                     DoorLockCommonInfo.BusSceneData(doorLock, scenefile, index2, common);
                                                 result = SceneControl(doorLock, sendBytes);
+                                                acked |= result;
                                                 if (!result)
                                                 {
                                                     Application.RunOnMainThread(new Action(() =>
@@ -694,12 +700,11 @@ namespace Shared.SimpleControl.Phone
                                         }
                                     }
 
-                                    // The local records are updated only when the last write was
+                                    // The local records are updated when any write was
                                     // acknowledged. In that case the dictionaries, the old-scene
                                     // snapshot and the saved device file all move to the new
-                                    // scene, even if some earlier targets failed or the slots ran
-                                    // out.
-                                    if (result)
+                                    // scene, even if some targets failed or the slots ran out.
+                                    if (acked)
                                     {
                                         //成功
                                         Application.RunOnMainThread(new Action(() =>
