@@ -58,6 +58,9 @@ namespace Tests
 				var label = Array.FindIndex(views, v => Phone.Ui(() => (v as TextView)?.Text == "Dynamic temp password"));
 				return label >= 0 && string.Concat(views.Skip(label + 1).Take(6).Select(v => Phone.Ui(() => ((TextView)v).Text))) == digits;
 			}));
+			var refresh = (System.Threading.Thread)typeof(Shared.SimpleControl.Phone.TemporaryPassword).GetField("th", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+			p.Tap("Item/Back.png");
+			Assert.True(Phone.WaitFor(() => !refresh.IsAlive)); // the screen's once-a-minute reading of the lock ends with it
 		});
 
 		[Fact] // an alarm switched on tells "No gateway" until the installer ticks the gateway's remote access; then the push service keeps the alarm's rule

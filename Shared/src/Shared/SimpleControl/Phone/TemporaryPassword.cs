@@ -20,9 +20,16 @@ namespace Shared.SimpleControl.Phone
             // redraws it when the lock answers.
             showSetTempPassword();
             readStatus(door_lock);
-            // This thread rereads the lock once a minute for as long as the loop runs.
+            // This thread rereads the lock once a minute until the screen closes.
             th = new System.Threading.Thread(ThFun);
             th.Start();
+        }
+
+        public override void Close()
+        {
+            // The interrupt ends the refresh thread's sleep, and with it the loop.
+            th.Interrupt();
+            base.Close();
         }
 
         void readStatus(DoorLock door_lock)
