@@ -61,6 +61,12 @@ namespace Tests
 			foreach (var found in new[] { "Home Gateway", "Music module", "Super gateway" })
 				Assert.True(p.Sees(found));
 			Assert.True(p.Sees("Gateway found")); // the link check after the search: the found gateway answers
+			p.Tap("Music module"); // its page: the network parameters saved reach the module and its file
+			p.Type("Subnet mask", "255.255.0.0");
+			p.Tap("SAVE");
+			Assert.True(Phone.WaitFor(() => p.Gateway.Table.Find(1, 70).SubnetMask == "255.255.0.0"));
+			Assert.Contains("\"SubnetMask\":\"255.255.0.0\"", File.ReadAllText(Path.Combine(Phone.Documents, "Equipment_MusicModel_1_70")));
+			TapBesideLabel(p, "Music module", "Item/Back.png");
 			OpenModule(p, "Home Gateway", "Dimmer 4CH");
 			p.Tap("Living ceiling");
 			p.Type("100", "300"); // the field of "Maximum output" (a label no finger takes); above 100: refused

@@ -20,7 +20,8 @@ namespace Shared.SimpleControl.Phone
 
         /// <summary>
         /// Packs the module's class, MAC, name and network settings into a fixed 51-byte record,
-        /// with each field at a fixed offset.
+        /// with each field at a fixed offset, sends it to the module and, once the module answers,
+        /// saves the module's file.
         /// </summary>
         void UpdateOnePorWirelessFR(MusicModel musciModel)
         {
@@ -74,6 +75,10 @@ namespace Shared.SimpleControl.Phone
             for (int i = 0; i < str4.Length; i++)
             {
                 recordBytes[45 + i] = Byte.Parse(str4[i]);
+            }
+            if (Control.ControlBytesSendHasReturn(Command.SetGateway, musciModel.SubnetID, musciModel.DeviceID, recordBytes) != null)
+            {
+                FileUtils.SaveEquipmentMessage(musciModel, string.Empty);
             }
         }
 
