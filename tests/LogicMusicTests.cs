@@ -197,6 +197,24 @@ namespace Tests
 			TapTop(p, "Log in");
 			Assert.True(p.Sees("Account or password error", 30));
 			Assert.Contains("<MarkSearch>3</MarkSearch>", p.Music.Player.State.Queues["Pandora"].ListInfo);
+
+			p.Tap("Close");
+			TapTop(p, "MusicIcon/HomepageBack.png");
+			p.Tap("TIDAL");
+			p.Type("Your email", "listener@home.test");
+			p.Type("Your password", "tidal-pass");
+			TapTop(p, "Login");
+			Assert.True(p.Sees("TIDAL Rising", 30));
+			// The service forgets the session and the password is changed elsewhere: the saved one no longer logs in.
+			var catalogue = MusicPlayer.Catalogue.Load(System.IO.Path.Combine(System.Environment.GetEnvironmentVariable("HOME"), "..", "music", "catalogue.json"));
+			catalogue.users.Find(u => u.service == "tidal").password = "changed-pass";
+			p.Music.Services = new MusicPlayer.Services(p.Music.Address, catalogue);
+			p.Tap("TIDAL Rising");
+			Assert.True(p.Sees("TIDAL LOGIN", 30)); // the login again, not an empty list
+			p.Type("Your password", "changed-pass");
+			TapTop(p, "Login");
+			p.Tap("TIDAL Rising");
+			Assert.True(p.Sees("Paper Boats", 30));
 		});
 	}
 }

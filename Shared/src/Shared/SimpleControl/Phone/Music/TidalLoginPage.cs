@@ -200,6 +200,9 @@ namespace Shared.SimpleControl.Phone.Music
                     {
                         if(!Login())
                         {
+                            gotoPageAction = null;
+                            Application.RunOnMainThread(() => MainPage.Loading.Hide());
+                            gotoLoginActon();
                             return;
                         }
                         airable = JsonConvert.DeserializeObject<Airable>(GetResult(Shared.AppSettings.Get("AirableUrl", "https://meta.airable.io") + "/" + path));
