@@ -1,9 +1,11 @@
+extern alias BusGatewayStandIn;
 using System;
 using System.IO;
 using System.Linq;
 using System.Text;
 using Shared;
 using Xunit;
+using GW = BusGatewayStandIn::BusGateway;
 
 namespace Tests
 {
@@ -51,7 +53,7 @@ namespace Tests
 
 		static string Text(byte[] b, int start, int length) => Encoding.ASCII.GetString(b, start, length).TrimEnd('\0');
 
-		[Fact] // a fresh home's search; the dimmer's highest output set on its page; the wired gateway renamed, a wrong IP refused, its mask set
+		[Fact] // a fresh home's search; the dimmer's highest output set on its page; the wired gateway renamed, a wrong IP refused, its mask set; a room control unit's subnet ID changed while it does not answer
 		public void ModulePageAndGatewaySettings() => Run(p =>
 		{
 			var gateway = p.Gateway.Table.Find(1, 1);
@@ -110,6 +112,34 @@ namespace Tests
 			p.TapBeside("Server IP", "SAVE");
 			p.Tap("Confirm"); // "Operation successful"
 			Assert.Equal(new byte[] { 0x23, 0x28 }, Kept(p, "GatewayServerIP").Skip(4).Take(2).ToArray()); // the typed port, not the one read
+
+			var rcu = new GW.Device { SubnetID = 2, DeviceID = 5, Type = BusGatewayStandIn::Shared.DeviceType.RCU, Name = "Hall RCU", MAC = "0A.1B.2C.3D.4E.5F.60.74" };
+			p.Gateway.Table.Devices.Add(rcu); // a room control unit put on the bus, found by a new search
+			p.TapBeside("Flat", "Item/Back.png");
+			p.Tap("Item/Back.png");
+			p.Tap("House list");
+			p.Tap("Item/Right.png");
+			p.Tap("Add system equipment");
+			Assert.True(Phone.WaitFor(() => File.Exists(Path.Combine(Phone.Documents, "Equipment_RCU_2_5"))));
+			p.TapBeside("Flat", "Item/Back.png");
+			p.Tap("Item/Back.png");
+			p.Tap("House list");
+			p.Tap("Item/Right.png");
+			TapBesideLabel(p, "Gateway", "Item/Back.png");
+			p.Tap("MAC:0A.1B.2C.3D.4E.5F.60.74");
+			Assert.True(p.Sees("Gateway ID"));
+			p.Gateway.Table.Devices.Remove(rcu); // it stops answering
+			p.TapBeside("Gateway ID", "Item/Editor.png");
+			p.Type("Gateway ID", "3");
+			p.TapBeside("Gateway ID", "Item/EditorSelected.png");
+			p.Tap("Close"); // "The device is offline"
+			TapBesideLabel(p, "Hall RCU", "Item/Back.png");
+			p.TapBeside("Flat", "Item/Back.png");
+			p.Tap("Item/Back.png");
+			p.Tap("House list");
+			p.Tap("Item/Right.png");
+			TapBesideLabel(p, "Gateway", "Item/Back.png");
+			Assert.True(p.Sees("MAC:0A.1B.2C.3D.4E.5F.60.74")); // the unit is still listed, under the subnet ID it was given
 		});
 
 		[Fact] // a gateway added by its MAC (a short MAC refused) set up for the cloud with one key

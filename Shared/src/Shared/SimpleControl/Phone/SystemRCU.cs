@@ -366,8 +366,10 @@ namespace Shared.SimpleControl.Phone
                               }
 
                               // Updated only after the send and the file cleanup, both of which
-                              // needed the old ID. UpdateBaseInfo then saves under the new ID.
+                              // needed the old ID. It is saved under the new ID at once: its old file
+                              // is gone, and UpdateBaseInfo saves only when the gateway answers.
                               gatewayDevice.SubnetID = ids[8];
+                              FileUtils.SaveEquipmentMessage(gatewayDevice);
                               UpdateBaseInfo(gatewayDevice);
 
                           }
