@@ -54,7 +54,7 @@ namespace Tests
 			Assert.True(Phone.WaitFor(() => p.Gateway.Table.Find(1, 35).FindLoop(1).State[2] == 4)); // mode 4 dehumidification
 		});
 
-		[Fact] // the fresh air unit's switch shows it on; one tap switches it off
+		[Fact] // the fresh air unit's switch shows it on; one tap switches it off; the installer renames it and its module's page lists the new name
 		public void FreshAir() => RunInstalled(p =>
 		{
 			AddToLiving(p, "Fresh air"); // its category shows with it
@@ -64,6 +64,26 @@ namespace Tests
 			p.Tap("Item/SwitchOpen.png");
 			Assert.True(Phone.WaitFor(() => p.Gateway.Table.Find(1, 34).FindLoop(1).State[1] == 0));
 			Assert.True(p.Sees("Item/SwitchClose.png"));
+
+			p.Tap("Item/Back.png");
+			p.Tap("Settings");
+			p.Tap("House list");
+			p.Tap("Item/Right.png");
+			p.Tap("Super gateway");
+			p.Tap("Gateway list");
+			p.Tap("Fresh air"); // the module
+			p.Tap("Item/Right.png"); // its channel's page
+			p.Tap("Item/Editor.png");
+			p.Type("Fresh air", "Hall fresh air");
+			p.Tap("Item/EditorSelected.png");
+			Assert.True(Phone.WaitFor(() => p.Gateway.Table.Find(1, 34).FindLoop(1).Name == "Hall fresh air"));
+			p.Tap("Item/Back.png"); // the channel list, as it was drawn
+			p.Tap("Item/Back.png");
+			p.Tap("Gateway");
+			p.Tap("MAC:0A.1B.2C.3D.4E.5F.60.73"); // the super gateway again
+			p.Tap("Gateway list");
+			p.Tap("Fresh air"); // the module: its channels read from what was saved
+			Assert.True(p.Sees("Hall fresh air"));
 		});
 
 		[Fact] // the AC page asks the panel its temperature unit and shows the indoor temperature in it

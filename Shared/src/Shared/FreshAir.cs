@@ -85,8 +85,8 @@ namespace Shared
                 Array.Copy(temp, 0, readInfoReturn, 3, 20 < temp.Length ? 20 : temp.Length);
                 if (Control.ControlBytesSendHasReturn(Command.SetDeviceLoopInfo, SubnetID, DeviceID, readInfoReturn) != null)
                 {
-                    FileUtils.SaveEquipmentMessage(this, LoopID.ToString());
                     Name = remake;
+                    FileUtils.SaveEquipmentMessage(this, LoopID.ToString());
                     MissionComplete = true;
                 }
             }
