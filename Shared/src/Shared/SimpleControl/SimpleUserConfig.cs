@@ -46,15 +46,21 @@ namespace Shared.SimpleControl
                    
                     byte[] fileBytes = FileUtils.ReadFile(configFile);
                     
-                    // Only a null text counts as a missing file here; unlike MqttInfoConfig there
-                    // is no try/catch, so a read or JSON error escapes from this getter.
+                    // A missing or unreadable file reads as no bytes, and text that is not valid
+                    // JSON (an interrupted write) is dropped, so both fall back to defaults below.
                     String text = CommonPage.MyEncodingUTF8.GetString(fileBytes);
                     //文件不存在或者没有.
 
                     UploadConfig config = null;
                     if (text != null)
                     {
-                        config = Newtonsoft.Json.JsonConvert.DeserializeObject<UploadConfig>(text);
+                        try
+                        {
+                            config = Newtonsoft.Json.JsonConvert.DeserializeObject<UploadConfig>(text);
+                        }
+                        catch
+                        {
+                        }
                     }
                     //没有用户配置初始化一个.
 
