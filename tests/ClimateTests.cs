@@ -44,14 +44,19 @@ namespace Tests
 			Assert.True(p.Sees("27") && p.Sees("35"));
 		});
 
-		[Fact] // the thermostat host's readings shown, a mode change sent to it
+		[Fact] // the thermostat host's readings shown, a mode change sent to it; on its extension's page a tap shows the other face at once
 		public void Thermostat() => RunInstalled(p =>
 		{
+			AddToLiving(p, "Thermostat"); // its extension's row on the host page
 			p.ShowCategory("Thermostat");
 			p.Tap("CapillaryAC/CapillaryACIcon.png");
 			Assert.True(p.Sees("650") && p.Sees("23.5")); // CO2, indoor temperature
 			p.Tap("CapillaryAC/Dehumidification.png");
 			Assert.True(Phone.WaitFor(() => p.Gateway.Table.Find(1, 35).FindLoop(1).State[2] == 4)); // mode 4 dehumidification
+			p.Tap("CapillaryAC/ThermometerIcon.png");
+			Assert.True(p.Sees("Real-time humidity")); // the face turns by itself every five seconds
+			p.Tap("Real-time humidity");
+			Assert.True(p.Sees("Real-time temp.", 1));
 		});
 
 		[Fact] // the fresh air unit's switch shows it on; one tap switches it off; the installer renames it and its module's page lists the new name

@@ -353,11 +353,11 @@ namespace Shared.SimpleControl.Phone
 				thermostat.SubnetID, thermostat.DeviceID,new byte[]{ thermostat.ExtensionID }, 
 				SendCount.Three, null);
 
-			// Tapping shows the value of the current face, then flips the flag, so the next
-			// automatic toggle shows the other value.
+			// Tapping flips the flag, then shows the value of the new face.
 			EventHandler<MouseEventArgs> onclick = (object button, MouseEventArgs mouseEventArgs) => {
 
 				//文字转动
+				Display_Temp = !Display_Temp;
 				if(!Display_Temp)
 				{
 					btnValues.Text = Math.Round(thermostat.Indoor_Humidity_Values,1).ToString()+"%";
@@ -376,7 +376,6 @@ namespace Shared.SimpleControl.Phone
 						btnText.Text = "Real-time temp.";
 					}
 				}
-				Display_Temp = !Display_Temp;
 			};
 			btnText.MouseUpEventHandler += onclick;
 			btnValues.MouseUpEventHandler += onclick;
