@@ -126,13 +126,24 @@ namespace Tests
 			Assert.True(p.Sees("Bypass"));
 		});
 
-		[Fact] // the PC tool's smart panel listed under Granite; a light put on one of its buttons
+		[Fact] // the PC tool's smart panel listed under Granite; a scene put on it shows with its icon, then with the one picked for it; a light put on one of its buttons
 		public void SmartPanel() => RunInstalled(p =>
 		{
 			PcToolUpload("Equipment_YIPanel_1_100", "{\"Name\":\"Hall panel\",\"SubnetID\":1,\"DeviceID\":100}");
+			PcToolUpload("GlobalScene_Movie", "{\"Name\":\"Movie\",\"DeviceFilePathList\":[]}");
 			p.ShowCategory("Granite");
 			p.Tap("Item/PanelIcon.png");
 			p.Tap("Hall panel");
+			p.Tap("Scene");
+			p.Tap("MusicIcon/add.png");
+			p.TapBeside("Movie", "Light/Check.png");
+			TapTop(p, "MusicIcon/HomepageBack.png");
+			Assert.True(p.Sees("Yipanel/0.png"));
+			TapTop(p, "Item/Editor.png");
+			p.Tap("Yipanel/3.png");
+			TapTop(p, "MusicIcon/HomepageBack.png");
+			Assert.True(p.Sees("Yipanel/3.png")); // the icon picked on the scene's edit page
+			TapTop(p, "MusicIcon/HomepageBack.png");
 			p.Tap("Device");
 			p.Tap("Lights");
 			p.Tap("MusicIcon/add.png");

@@ -809,7 +809,8 @@ namespace SmartHome.UI.SimpleControl.Phone
                 Yipanelicon.UnSelectedImagePath = string.Format("Yipanel/{0}.png", scene.IconIndex);
                 Yipanelicon.Gravity = Gravity.Left | Gravity.CenterVertical;
                 Yipanelicon.X = Application.GetRealWidth(10);
-                var scenetypename = new Button() { Width = Application.GetRealWidth(350), Text = scene.Name, TextAlignment = TextAlignment.Left | TextAlignment.CenterVertical, X = Application.GetRealWidth(30) };
+                row.AddChidren(Yipanelicon);
+                var scenetypename = new Button() { Width = Application.GetRealWidth(350), Text = scene.Name, TextAlignment = TextAlignment.Left | TextAlignment.CenterVertical, X = Yipanelicon.X + Yipanelicon.Width + Application.GetRealWidth(30) };
                 row.AddChidren(scenetypename);
                 var Edit = new Button() { Height = Application.GetRealHeight(90), Width = Application.GetRealWidth(70), UnSelectedImagePath = "Item/Editor.png", SelectedImagePath = "Item/EditorSelected.png", Gravity = Gravity.Left | Gravity.CenterVertical, X = Application.GetRealWidth(525) };
                 row.AddChidren(Edit);
@@ -827,11 +828,11 @@ namespace SmartHome.UI.SimpleControl.Phone
                                MainPage.Loading.Hide();
                                Etid editpage = new Etid();
                                MainPage.MainFrameLayout.AddChidren(editpage);
-                               // After editing, only the name label is refreshed. The icon image
-                               // stays as it was until the list is redrawn.
+                               // After editing, the name label and the icon are refreshed.
                                editpage.Show(yipanel, scene, () =>
                                {
                                    scenetypename.Text = scene.Name;
+                                   Yipanelicon.UnSelectedImagePath = string.Format("Yipanel/{0}.png", scene.IconIndex);
                                });
                            });
                        });
