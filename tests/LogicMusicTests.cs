@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Shared;
@@ -99,6 +100,7 @@ namespace Tests
 			var target = logic["output"].Single()["objects"].Single();
 			Assert.Equal(("1008015208010001", 40), ((string)target["sid"], (int)target["value"])); // Kitchen Sonos volume
 			Assert.True(p.Sees("Morning"));
+			Assert.Contains("Morning", JArray.Parse(File.ReadAllText(Path.Combine(Phone.Documents, "LogicListFilePath"))).Select(l => (string)l["name"])); // the saved list, shown at the next start
 
 			p.SwipeRow("Morning");
 			p.Tap("Edit");

@@ -2175,9 +2175,6 @@ namespace SuperGateWay
                     {
                         Logic.CurrentLogic.date.Add("chinese_calendar", "false");
                     }
-                    // The list is saved before the gateway call. A new rule is added to the local
-                    // list only after being sent with AppendLogic.
-                    superGateWay.save("LogicListFilePath");
                     // Tag "true" marks a rule that already exists, so it is modified rather than
                     // appended.
                     if (Logic.CurrentLogic.Tag == "true")
@@ -2191,6 +2188,8 @@ namespace SuperGateWay
                         superGateWay.Logics.Add(Logic.CurrentLogic);
 
                     }
+                    // The list is saved after a new rule is added to it.
+                    superGateWay.save("LogicListFilePath");
                     dialog.Close();
                     MainPage.MainFrameLayout.RemoveViewByTag("Logic");
                     MainPage.MainFrameLayout.RemoveAt(MainPage.MainFrameLayout.ChildrenCount - 1);
