@@ -9,8 +9,8 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The shared home's control token, the door lock's extras, a zone bypassed, a smart panel's button, a home
-	/// from the PC tool, the voice-assistant lists, timers, the gateway MAC scanned from its QR code.</summary>
+	/// <summary>The shared home's control token, the door lock's extras, a zone bypassed, a smart panel's button, the
+	/// voice-assistant lists, timers, the gateway MAC scanned from its QR code.</summary>
 	public class ExtrasTests : PhoneTest
 	{
 		static string Documents(string file) => Path.Combine(Phone.Documents, file);
@@ -156,16 +156,6 @@ namespace Tests
 			Assert.True(Phone.WaitFor(() => panel.Channels.TryGetValue("1,12,1", out button) && button.ContainsKey(0))); // lights, button 1
 			Assert.Equal("01010A010001", button[8]); // a light: 1/10 loop 1
 			Assert.StartsWith(BitConverter.ToString(Encoding.UTF8.GetBytes("Living ceiling")).Replace("-", ""), button[0]);
-		});
-
-		[Fact] // a home sent from the PC tool while the saved upload state is cut short: it is taken and a backup offered
-		public void PcToolHome() => RunInstalled(p =>
-		{
-			File.WriteAllText(Documents("UploadConfig"), "{\"IfNeedUploadDataToCloud\":fal"); // an interrupted write
-			using (var http = new HttpClient())
-				foreach (var (command, body) in new[] { ("StartUpload", ""), ("NewUploadHomeInfo", "{\"MAC\":\"\"}"), ("FinishUpload", "") })
-					http.PostAsync("http://" + AppSettings.Get("NetWiFi.IpAddress", "") + ":6001/?Command=" + command, new StringContent(body, Encoding.UTF8)).Result.EnsureSuccessStatusCode();
-			Assert.True(p.Sees("Upload the backup?"));
 		});
 
 		[Fact] // devices and a scene given to the voice assistant, one device taken back

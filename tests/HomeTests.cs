@@ -61,7 +61,7 @@ namespace Tests
 			Assert.True(Phone.WaitFor(() => p.Gateway.Table.Find(1, 10).FindLoop(1).Level == 100));
 		});
 
-		[Fact] // a backup of the home goes up to the cloud and brings a deleted room back
+		[Fact] // a backup of the home goes up to the cloud and brings a deleted room back; a home from the PC tool offers a backup
 		public void BackupUpAndDown() => Run(p =>
 		{
 			p.SignUpWithHome("eve@example.com", "first1");
@@ -102,6 +102,11 @@ namespace Tests
 			p.Tap("Item/Back.png");
 			p.Tap("Rooms");
 			Assert.True(p.Sees("Kitchen"));
+			File.WriteAllText(Documents("UploadConfig"), "{\"IfNeedUploadDataToCloud\":fal"); // the upload state cut short by an interrupted write
+			using (var http = new HttpClient()) // a home sent from the PC tool: it is taken and a backup offered
+				foreach (var (command, body) in new[] { ("StartUpload", ""), ("NewUploadHomeInfo", "{\"MAC\":\"\"}"), ("FinishUpload", "") })
+					http.PostAsync("http://" + Shared.AppSettings.Get("NetWiFi.IpAddress", "") + ":6001/?Command=" + command, new StringContent(body, Encoding.UTF8)).Result.EnsureSuccessStatusCode();
+			Assert.True(p.Sees("Upload the backup?"));
 		});
 
 		[Fact] // an alarm pushed to the phone is listed under Message alert and cleared
