@@ -374,8 +374,11 @@ namespace Shared.SimpleControl.Phone
                                     }
                                 }
                                 // The new ID is stored before UpdateBaseInfo runs, so that the
-                                // read/write goes to the gateway at its new address.
+                                // read/write goes to the gateway at its new address. It is saved
+                                // under the new ID at once: its old file is gone, and
+                                // UpdateBaseInfo saves only when the gateway answers.
                                 gatewayDevice.SubnetID = sendData[8];
+                                FileUtils.SaveEquipmentMessage(gatewayDevice);
                                 UpdateBaseInfo(gatewayDevice);
                             }
                             else

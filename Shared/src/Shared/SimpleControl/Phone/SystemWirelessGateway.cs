@@ -393,8 +393,10 @@ namespace Shared.SimpleControl.Phone
               }
 
               // The new subnet ID is stored before the full 78-byte write. That write is addressed
-              // to the new subnet and carries the new ID in byte 50.
+              // to the new subnet and carries the new ID in byte 50. It is saved under the new ID at
+              // once: its old file is gone, and the write saves only when the gateway answers.
               gatewayDevice.SubnetID = bytes[8];
+              FileUtils.SaveEquipmentMessage(gatewayDevice);
               UpdateOnePorWirelessFR(gatewayDevice);
 
             }
