@@ -120,8 +120,8 @@ namespace Shared.SimpleControl.Phone
 			btnModeIcon.IsSelected = !btnModeIcon.IsSelected;
 		}
 		/// <summary>
-		/// Clearing curView stops further updates, and aborting the toggle thread stops it touching
-		/// widgets of a page that is gone.
+		/// Clearing curView stops further updates and ends the toggle thread's loop, so it stops
+		/// touching widgets of a page that is gone.
 		/// </summary>
 		public override void RemoveFromParent()
 		{
@@ -300,10 +300,10 @@ namespace Shared.SimpleControl.Phone
 			//在这儿开线程,5s切换一次(没5秒，切换一次显示湿度显示温度)
 			DateTime changeTime = DateTime.Now;
 			// Every five seconds switches the centre value between temperature and humidity; it
-			// loops until aborted in RemoveFromParent.
+			// loops while this page is the one shown (RemoveFromParent clears curView).
 			updateThread = new Thread(() =>
                 {
-                    while (true)
+                    while (curView == this)
 					{
 						
 
