@@ -187,7 +187,7 @@ namespace Tests
 				while (lockLoop.Slots.Count < 2) // the clear and the light
 					System.Threading.Thread.SpinWait(20);
 				lockLoop.LoopID = 0; // the lock stops answering before the curtain
-			});
+			}) { IsBackground = true };
 			silent.Start();
 			p.Tap("Movie");
 			Assert.True(p.Sees("Some targets failed to set"));
