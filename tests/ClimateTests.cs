@@ -1,6 +1,9 @@
+extern alias BusGatewayStandIn;
+using System.IO;
 using System.Linq;
 using Shared;
 using Xunit;
+using GW = BusGatewayStandIn::BusGateway;
 
 namespace Tests
 {
@@ -44,10 +47,23 @@ namespace Tests
 			Assert.True(p.Sees("27") && p.Sees("35"));
 		});
 
-		[Fact] // the thermostat host's readings shown, a mode change sent to it; on its extension's page a tap shows the other face at once
+		[Fact] // two thermostats in the room show each its own readings; the thermostat host's readings shown, a mode change sent to it; on its extension's page a tap shows the other face at once
 		public void Thermostat() => RunInstalled(p =>
 		{
-			AddToLiving(p, "Thermostat"); // its extension's row on the host page
+			var thermostat = p.Gateway.Table.Find(1, 35); // a second extension on it
+			thermostat.Loops.Add(new GW.Loop { LoopID = 2, Name = "Bedroom thermostat", ExtensionID = 2, Level = 1, RealType = thermostat.Type, Values = new float[] { 0, 0, 0, 0, 0, 0, 0, 0, 27, 24, 60, 50 } });
+			p.Tap("Settings");
+			p.Tap("House list");
+			p.Tap("Item/Right.png");
+			p.Tap("Super gateway");
+			p.Tap("Gateway list");
+			Assert.True(Phone.WaitFor(() => File.Exists(Path.Combine(Phone.Documents, "Equipment_Thermostat_1_35_02")), 60));
+			p.TapBeside("Flat", "Item/Back.png");
+			p.Tap("Item/Back.png");
+			AddToLiving(p, "Thermostat", "Bedroom thermostat"); // its extension's row on the host page
+			p.Tap("Living");
+			Assert.True(p.Sees("22°C") && p.Sees("27°C")); // extensions 1 and 2
+			p.Tap("Item/Back.png");
 			p.ShowCategory("Thermostat");
 			p.Tap("CapillaryAC/CapillaryACIcon.png");
 			Assert.True(p.Sees("650") && p.Sees("23.5")); // CO2, indoor temperature

@@ -26,7 +26,7 @@ namespace Shared.SimpleControl.Phone
         /// <summary>
         /// Builds the screen of the room saved at roomFilePath (Room.FavoriteRoom for the Favorite tab):
         /// a top bar, then one card per device of the room. Cards are tagged "Type_CommonLoopID"
-        /// (a thermostat: its type name) and their buttons "Switch", "Temperature", "Mode", "Wind",
+        /// and their buttons "Switch", "Temperature", "Mode", "Wind",
         /// "Sen", so the static Update* methods below find them when a status packet arrives.
         /// </summary>
         public void InitRoomView(string roomFilePath)
@@ -117,7 +117,7 @@ namespace Shared.SimpleControl.Phone
                 AddRow(pm25);
                 return;
             }
-            var card = new FrameLayout { Height = Application.GetRealHeight(130), Tag = common.Type == DeviceType.Thermostat ? common.Type.ToString() : common.Type + "_" + common.CommonLoopID, BackgroundColor = SkinStyle.Current.ViewColor };
+            var card = new FrameLayout { Height = Application.GetRealHeight(130), Tag = common.Type + "_" + common.CommonLoopID, BackgroundColor = SkinStyle.Current.ViewColor };
             RoomView.AddChidren(card);
             var btnName = new Button { X = Application.GetRealWidth(30), Width = Application.GetRealWidth(380), Text = common.Name, TextAlignment = TextAlignment.CenterLeft, TextColor = SkinStyle.Current.TextColor1 };
             card.AddChidren(btnName);
@@ -279,9 +279,9 @@ namespace Shared.SimpleControl.Phone
                             var viewItem = (FrameLayout)curView.RoomView.GetChildren(i);
                             if (viewItem.Tag != null)
                             {
-                                // Tiles are matched by the device type name alone, so every
-                                // thermostat tile in the room receives these values.
-                                if (viewItem.Tag != null && viewItem.Tag.ToString() == cac.Type.ToString())
+                                // Tiles are matched by the type name and the loop, so only this
+                                // thermostat's tile receives these values.
+                                if (viewItem.Tag != null && viewItem.Tag.ToString() == cac.Type + "_" + cac.CommonLoopID)
                                 {
                                     for (var j = 0; j < viewItem.ChildrenCount; j++)
                                     {
@@ -342,7 +342,7 @@ namespace Shared.SimpleControl.Phone
                         var viewItem = (FrameLayout)curView.RoomView.GetChildren(i);
                         if (viewItem.Tag != null)
                         {
-                            if (viewItem.Tag != null && viewItem.Tag.ToString() == cac.Type.ToString())
+                            if (viewItem.Tag != null && viewItem.Tag.ToString() == cac.Type + "_" + cac.CommonLoopID)
                             {
                                 for (var j = 0; j < viewItem.ChildrenCount; j++)
                                 {
