@@ -46,11 +46,10 @@ namespace Shared.SimpleControl.Phone
                                 {
                                     Button btn = (Button)f2.GetChildren(k);
                                     object obj = btn.GetTagByKey("UpdataKey");
-                                    // The key is the three numbers run together in decimal with no
-                                    // separator, so different triples can give the same text:
-                                    // subnet 1, device 12, loop 3 and subnet 11, device 2, loop 3
-                                    // both give "1123".
-                                    if (obj != null && obj.ToString() == subnetID.ToString() + deviceID.ToString() + loopID.ToString())
+                                    // The key is the three numbers in decimal joined by "_" (as
+                                    // CommonLoopID), so subnet 1, device 12, loop 3 ("1_12_3") and
+                                    // subnet 11, device 2, loop 3 ("11_2_3") stay apart.
+                                    if (obj != null && obj.ToString() == subnetID + "_" + deviceID + "_" + loopID)
                                     {
                                         // The status may arrive on a worker thread, so the
                                         // selection change is posted to the UI thread.
