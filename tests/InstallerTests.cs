@@ -222,7 +222,15 @@ namespace Tests
 			p.Tap("TV");
 			Assert.True(p.Sees("Acme"));
 			Assert.True(p.Sees("Initech"));
+			// a code of 80 bytes ("Globex  1", from the phone's own code file) goes in 64-byte frames
+			var longCode = string.Join(",", Enumerable.Range(0, 80).Select(i => ((0x26 + i * 13) % 256).ToString("X2")));
+			Directory.CreateDirectory(Path.Combine(Phone.Documents, "InfraredCode"));
+			File.WriteAllText(Path.Combine(Phone.Documents, "InfraredCode", "5.txt"), System.Text.RegularExpressions.Regex.Replace(File.ReadAllText("InfraredCode/5.txt"), "5_5011_\\{[^}]*", "5_5011_{" + longCode));
 			p.Tap("Globex");
+			p.Tap("Test", 0);
+			Assert.True(Phone.WaitFor(() => emitter.Settings.ContainsKey("InfraredFrame2")));
+			Assert.StartsWith(longCode.Replace(",", ""), emitter.Settings["InfraredFrame1"] + emitter.Settings["InfraredFrame2"]);
+			p.Tap("Close");
 			p.Tap("Test", 1); // "Globex  2": code 5012 to the module's test slot
 			p.Tap("SAVE"); // and to the channel's slot
 			Assert.True(Phone.WaitFor(() => emitter.Settings.ContainsKey("InfraredCode1")));

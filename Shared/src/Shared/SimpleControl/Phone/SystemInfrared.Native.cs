@@ -2516,16 +2516,17 @@ namespace Shared.SimpleControl.Phone {
                     isSucceed = false;
                 }
                 // Bodies longer than 64 entries go out in 0x42-byte frames: 0x19, then the frame
-                // number, then code bytes. A frame is sent when k reaches 0x40 or when the offset
-                // test matches.
+                // number from 1, then the next 64 entries parsed as hex (the last frame padded
+                // with zeros). A frame is sent when k reaches its last byte, 0x41.
                 if (byteICode.Length > 0x40) {
                     byte[] sendICodeBytes_Longer = new byte[0x42];
                     sendICodeBytes_Longer[0] = 0x19;
-                    for (int i = 1; i <= byteICode.Length / 0x40; i++) {
+                    for (int i = 1; i <= (byteICode.Length + 0x3F) / 0x40; i++) {
                         sendICodeBytes_Longer[1] = (byte)i;
-                        for (int k = 2; k < byteICode.Length - 1; k++) {
-                            sendICodeBytes_Longer[k] = Convert.ToByte(byteICode[k - 2]);
-                            if ((k * i) + 0x40 == byteICode.Length - 2 || k == 0x40) {
+                        for (int k = 2; k < 0x42; k++) {
+                            int n = (i - 1) * 0x40 + k - 2;
+                            sendICodeBytes_Longer[k] = n < byteICode.Length ? Convert.ToByte(byteICode[n], 16) : (byte)0;
+                            if (k == 0x41) {
                                 Control.ControlBytesSendHasReturn(Command.UpLoadInfrared, infraredBase.SubnetID, infraredBase.DeviceID, sendICodeBytes_Longer);
                             }
                         }
