@@ -2,6 +2,11 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Tests
@@ -33,6 +38,29 @@ namespace Tests
 			Assert.True(p.Sees("Player 3", 20));
 			p.Seek(0, 37);
 			Assert.True(Phone.WaitFor(() => p.Music.Player.State.Volume == 37));
+
+			// the equalizer of a slow player: its levels come once the tap is over
+			p.Tap("Player 3");
+			p.Tap("MusicIcon/PlayMusicset.png");
+			p.Tap("MusicIcon/set.png");
+			p.Music.Dispose();
+			var slow = new TcpListener(IPAddress.Parse(p.Music.Address), 8899);
+			slow.Start();
+			var tapped = new ManualResetEventSlim();
+			Task.Run(() =>
+			{
+				using var player = slow.AcceptTcpClient();
+				tapped.Wait(5000);
+				var levels = Encoding.UTF8.GetBytes("MCU+PAS+EQ:treble:7&MCU+PAS+EQ:bass:5");
+				var frame = new byte[20 + levels.Length];
+				frame[4] = (byte)levels.Length;
+				levels.CopyTo(frame, 20);
+				player.GetStream().Write(frame);
+			});
+			p.Tap("Equalizer");
+			tapped.Set();
+			Assert.True(p.Sees("+2db"));
+			slow.Stop();
 		});
 
 		[Fact] // an account with an intercom user starts the intercom at login and opens it from its category

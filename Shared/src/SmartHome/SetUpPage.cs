@@ -568,10 +568,12 @@ btnCurrentbass.Text="+"+bassdb.ToString()+"db";
                  
                  };
 
-// This runs synchronously on the thread that raised the click. Each read can wait up to the 1000
-// ms receive timeout before the dialog is filled in. A null result leaves both labels at "0db" and
-// the sliders at their defaults.
+// The read runs on a worker thread, so the dialog stays usable while the player is slow; each
+// read can wait up to the 1000 ms receive timeout before the dialog is filled in on the main
+// thread. A null result leaves both labels at "0db" and the sliders at their defaults.
+Task.Run(()=>{
 string result=EqGetSend(a31.IPAddress,"MCU+PAS+EQGet&");
+Application.RunOnMainThread(()=>{
 if(result!=null){
     try
     {
@@ -624,6 +626,8 @@ btnCurrentbass.Text="+"+dbbass.ToString()+"db";
 }
 }catch{}
 }
+});
+});
             });
             equalRowLayout.MouseUpEventHandler+=equalClickListener;
             equalTitle.MouseUpEventHandler+=equalClickListener;
