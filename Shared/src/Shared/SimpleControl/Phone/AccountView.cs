@@ -1058,9 +1058,6 @@ namespace Shared.SimpleControl.Phone
                                 if (!string.IsNullOrEmpty(MainPage.LoginUser.AllVisionRegisterDevUserNameGuid))
                                     com.calrabex.global.Video.Logout();
 
-                                accountListDB.account.Add(account);
-                                accountListDB.AccountInfo.TryAdd(account.ToLower(), new AccountInfo { Password = password, UserInfo = MainPage.LoginUser, RegionList = UserConfig.Instance.HomeLists });
-                                accountListDB.SaveAccountListDB();
                                 Application.RunOnMainThread(() =>
                                 {
                                     MainPage.Loading.Start("");
@@ -1172,6 +1169,9 @@ namespace Shared.SimpleControl.Phone
                                         }
                                     }
                                     MainPage.LoginUser.LastTime = DateTime.Now;
+                                    accountListDB.account.Add(account);
+                                    accountListDB.AccountInfo.TryAdd(account.ToLower(), new AccountInfo { Password = password, UserInfo = MainPage.LoginUser, RegionList = UserConfig.Instance.HomeLists });
+                                    accountListDB.SaveAccountListDB();
                                     UserConfig.Instance.SaveUserConfig();
                                     MainPage.LoginUser.SaveUserInfo();
                                     Room.InitAllRoom();
