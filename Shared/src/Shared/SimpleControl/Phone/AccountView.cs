@@ -991,7 +991,7 @@ namespace Shared.SimpleControl.Phone
             {
                 btnLogin.IsSelected = false;
                 account = etAccount.Text.Trim().ToLower();
-                string password = etPasswrod.Text.Trim();
+                string password = Utlis.MD5Encrypt(etPasswrod.Text.Trim());
 
                 //先判断本地是否已经添加过账户，如果有，则提示不允许重复添加
                 if (accountListDB.AccountInfo.ContainsKey(account))
@@ -1151,7 +1151,7 @@ namespace Shared.SimpleControl.Phone
 
                                 if (rp2.StateCode.ToUpper() == "SUCCESS")
                                 {
-                                    UserConfig.Instance.HomeLists = Newtonsoft.Json.JsonConvert.DeserializeObject<List<RegionInfoRes>>(rp2.ResponseData.ToString());
+                                    UserConfig.Instance.HomeLists = Newtonsoft.Json.JsonConvert.DeserializeObject<ResidenceRes>(rp2.ResponseData.ToString()).PageData;
                                     if (UserConfig.Instance.HomeLists.Count > 0)
                                     {
                                         UserConfig.Instance.CurrentRegion = UserConfig.Instance.HomeLists[0];
