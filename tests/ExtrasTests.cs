@@ -31,7 +31,7 @@ namespace Tests
 			Application.WaitIdle();
 		}
 
-		[Fact] // a temporary password set on the lock; a use count over 15 is refused and nothing is sent
+		[Fact] // a temporary password set on the lock; a use count over 15, or a valid time that is no number or too long, is refused and nothing is sent
 		public void TemporaryPassword() => RunInstalled(p =>
 		{
 			var lockLoop = p.Gateway.Table.Find(1, 51).FindLoop(1);
@@ -44,13 +44,22 @@ namespace Tests
 			p.Tap("Confirm");
 			Assert.True(p.Sees("Close") && p.Sees("Maximum valid count")); // the refusal's alert (the page's own hint is under it)
 			p.Tap("Close");
+			p.Type("Valid count", "3");
+			foreach (var time in new[] { "3O", "70000" }) // a letter O for a zero; more minutes than the frame's two bytes hold
+			{
+				p.Type("Valid time", time);
+				p.Tap("Generate temporary password");
+				p.Tap("Confirm");
+				Assert.True(p.Sees("Close") && p.Sees("Maximum valid time"));
+				p.Tap("Close");
+			}
 			p.Type("Valid time", "30");
 			p.Type("Valid count", "3");
 			p.Tap("Generate temporary password");
 			p.Tap("Confirm");
 			Assert.True(Phone.WaitFor(() => lockLoop.TempPassword != null, 20)); // sent 6 s after the tap
 			Assert.Equal(new[] { 1, 3, 30, 0 }, lockLoop.TempPassword.Take(4)); // on, 3 uses, 30 minutes (low, high)
-			Assert.Single(lockLoop.Records, r => r[0] == 6); // the refused one never reached the lock
+			Assert.Single(lockLoop.Records, r => r[0] == 6); // the refused ones never reached the lock
 			var digits = string.Concat(lockLoop.TempPassword.Skip(4));
 			Assert.True(Phone.WaitFor(() => // the page shows what it read back from the lock
 			{

@@ -208,8 +208,8 @@ namespace Shared.SimpleControl.Phone
                          int passwordValidCount;
                          int passwrodValidTime;
                          // New digits are drawn and shown before the limits are checked. A
-                         // rejected count still leaves the new digits on screen, but they are not
-                         // sent.
+                         // rejected count or time still leaves the new digits on screen, but they
+                         // are not sent.
                          button1_Click(sender, e);
                          // An empty box falls back to its placeholder, which holds the value last
                          // read from the lock.
@@ -217,9 +217,11 @@ namespace Shared.SimpleControl.Phone
                          {
                              passwrodValidTime = Convert.ToInt32(inputMinText.PlaceholderText);
                          }
-                         else
+                         else if (!int.TryParse(inputMinText.Text, out passwrodValidTime))
                          {
-                             passwrodValidTime = Convert.ToInt32(inputMinText.Text);
+                             // Text that is not a whole number is refused below as out of range,
+                             // as is the count's, which TryParse leaves at 0.
+                             passwrodValidTime = -1;
                          }
                          if (string.IsNullOrEmpty(inputCountText.Text))
                          {
@@ -227,7 +229,7 @@ namespace Shared.SimpleControl.Phone
                          }
                          else
                          {
-                             passwordValidCount = Convert.ToInt32(inputCountText.Text);
+                             int.TryParse(inputCountText.Text, out passwordValidCount);
                          }
 
                          // The lock accepts 1 to 15 uses. Values outside that range stop here and
@@ -235,6 +237,13 @@ namespace Shared.SimpleControl.Phone
                          if (passwordValidCount > 15 || passwordValidCount < 1)
                          {
                              new Alert(Language.StringByID(R.MyInternationalizationString.Tip), Language.StringByID(R.MyInternationalizationString.MaxValicCount), Language.StringByID(R.MyInternationalizationString.Close)).Show();
+                             return;
+                         }
+                         // The frame carries the valid time in two bytes, so it must be 0 to 65535
+                         // minutes. Values outside that range stop here too.
+                         if (passwrodValidTime > 65535 || passwrodValidTime < 0)
+                         {
+                             new Alert(Language.StringByID(R.MyInternationalizationString.Tip), Language.StringByID(R.MyInternationalizationString.MaxValidTime), Language.StringByID(R.MyInternationalizationString.Close)).Show();
                              return;
                          }
                      
@@ -251,8 +260,8 @@ namespace Shared.SimpleControl.Phone
                                  Array.Copy(returnBytes, 1, keys, 0, 8);
                                  // The frame carries the use count, the valid time as low then
                                  // high byte, and the six digits. For example, 300 minutes gives
-                                 // 300 % 256 = 44 and 300 / 256 = 1. Convert.ToByte throws if the
-                                 // time is 65536 or more, or if any value is negative.
+                                 // 300 % 256 = 44 and 300 / 256 = 1. The checks above keep the
+                                 // count and the time within a byte and two bytes.
                                  var bytes = new byte[] { 0x1F, 0x54, doorLock.PhysicsLoopID, 0x01, Convert.ToByte(passwordValidCount), Convert.ToByte(passwrodValidTime % 256), Convert.ToByte(passwrodValidTime / 256), Convert.ToByte(passwordText1.Text), Convert.ToByte(passwordText2.Text), Convert.ToByte(passwordText3.Text), Convert.ToByte(passwordText4.Text), Convert.ToByte(passwordText5.Text), Convert.ToByte(passwordText6.Text) };
                                  var encryptedBytes = Security.Encryption(keys, bytes);
                                  var received = Control.ControlBytesSendHasReturn(Command.SendEncryptionAfterConnected, doorLock.SubnetID, doorLock.DeviceID, encryptedBytes);
