@@ -812,16 +812,18 @@ namespace Shared.SimpleControl.Phone
                                             });
                                         if (readBytes == null)
                                         {
-                                            // The reset loop runs on a worker thread, and this tip
-                                            // is shown from that thread directly rather than
-                                            // through RunOnMainThread.
-                                            new Tip()
+                                            // The reset loop runs on a worker thread, so this tip
+                                            // is shown through RunOnMainThread.
+                                            Application.RunOnMainThread(new Action(() =>
                                             {
-                                                MaxWidth = 300,
-                                                Text = Language.StringByID(MyInternationalizationString.TipEquipmentNotOnline),
-                                                Direction = AMPopTipDirection.Up,
-                                                CloseTime = 2
-                                            }.Show((View)sender);
+                                                new Tip()
+                                                {
+                                                    MaxWidth = 300,
+                                                    Text = Language.StringByID(MyInternationalizationString.TipEquipmentNotOnline),
+                                                    Direction = AMPopTipDirection.Up,
+                                                    CloseTime = 2
+                                                }.Show((View)sender);
+                                            }));
                                             break;
                                         }
                                         // Reply byte 5 holds the control type of the slot that was
@@ -852,13 +854,16 @@ namespace Shared.SimpleControl.Phone
 
                                         if (reply == null)
                                         {
-                                            new Tip()
+                                            Application.RunOnMainThread(new Action(() =>
                                             {
-                                                MaxWidth = 300,
-                                                Text = Language.StringByID(MyInternationalizationString.TipEquipmentNotOnline),
-                                                Direction = AMPopTipDirection.Up,
-                                                CloseTime = 2
-                                            }.Show((View)sender);
+                                                new Tip()
+                                                {
+                                                    MaxWidth = 300,
+                                                    Text = Language.StringByID(MyInternationalizationString.TipEquipmentNotOnline),
+                                                    Direction = AMPopTipDirection.Up,
+                                                    CloseTime = 2
+                                                }.Show((View)sender);
+                                            }));
                                         }
                                     }
                                 }
