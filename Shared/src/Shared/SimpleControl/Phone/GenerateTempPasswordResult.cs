@@ -15,6 +15,7 @@ namespace Shared.SimpleControl.Phone
         public static GenerateTempPasswordResult curView;
         private FrameLayout middleLayout;
         private DoorLock doorLock;
+        private Button btnPass;
 
         public GenerateTempPasswordResult(DoorLock door_lock)
         {
@@ -22,15 +23,15 @@ namespace Shared.SimpleControl.Phone
             curView = this;
             BackgroundColor = 0xFF3B3D3C;
             showUserTempPassword();
-            // The status read starts after the UI is built; its results go only into the lock
-            // fields and do not update the labels on screen.
+            // The status read starts after the UI is built; its results go into the lock fields,
+            // and the remaining uses into the label that shows them.
             readStatus(door_lock);
         }
         /// <summary>
         /// Two-step exchange: the connect reply carries 8 bytes used as the key, then the encrypted
         /// request is sent, and the reply is decrypted with the same 8 bytes.
         /// </summary>
-        private static void readStatus(DoorLock door_lock)
+        private void readStatus(DoorLock door_lock)
         {
             Task.Run(() =>
             {
@@ -58,6 +59,10 @@ namespace Shared.SimpleControl.Phone
                     door_lock.Times = result[4].ToString();
                     door_lock.VailidTimeH = result[5].ToString();
                     door_lock.VailidTimeL = result[6].ToString();
+                    Application.RunOnMainThread(new Action(() =>
+                    {
+                        btnPass.Text = "您有" + door_lock.Times + "次机会";
+                    }));
                 }
             });
         }
@@ -146,7 +151,7 @@ namespace Shared.SimpleControl.Phone
                 SelectedImagePath = "Item/EditorSelected.png"
             };
             middleLayout.AddChidren(btnEditPassWord);
-            Button btnPass = new Button()
+            btnPass = new Button()
             {
                 Width = Application.GetRealWidth(542),
                 Height = LayoutParams.MatchParent,
