@@ -21,6 +21,27 @@ namespace Tests
 			Assert.True(p.Sees("Item/SwitchOpen.png"));
 			p.Seek(0, 40);
 			Assert.True(Phone.WaitFor(() => Level(p, 1, 10, 1) == 40));
+			// A light scene of the room's light page replays a mixed switch (from the PC tool) on its physical loop.
+			ExtrasTests.PcToolUpload("Equipment_LightMixSwitch_1_11_03", "{\"Name\":\"Garden lamp\",\"Type\":\"LightMixSwitch\",\"SubnetID\":1,\"DeviceID\":11,\"LoopID\":3,\"PhysicsLoopID\":2}");
+			p.Tap("Item/Back.png");
+			p.Tap("Rooms");
+			p.Tap("Living");
+			p.Tap("Item/Editor.png");
+			p.TapBeside("Garden lamp", "SyterioAdd/Choose.png");
+			p.Tap("Confirm");
+			p.Tap("Item/Back.png");
+			p.Tap("Category");
+			p.Tap("Item/Light.png");
+			p.Tap("Living");
+			p.Tap("Item/SwitchClose.png"); // the switches' rows come first
+			Assert.True(Phone.WaitFor(() => Level(p, 1, 11, 2) == 100));
+			p.Tap("Light/UserLightAddScene.png");
+			p.Tap("Garden lamp");
+			p.Type("Remark", "Garden");
+			p.Tap("SAVE");
+			p.Gateway.Table.Find(1, 11).FindLoop(2).Level = 0;
+			p.Tap("Garden");
+			Assert.True(Phone.WaitFor(() => Level(p, 1, 11, 2) == 100));
 		});
 
 		[Fact] // the curtain opened, then closed

@@ -378,7 +378,9 @@ namespace Shared.SimpleControl.Phone
                                     case nameof(DeviceType.LightDimming):
                                     case nameof(DeviceType.LightDALI):
                                     case nameof(DeviceType.LightMixDimming):
-                                        LightDimming tempLightDimming = JsonConvert.DeserializeObject<LightDimming>(UTF8Encoding.UTF8.GetString(FileUtils.ReadFile(path)));
+                                        // A mixed dimmer is read as its own class so its PhysicsLoopID, the loop
+                                        // that live control drives, is kept for the send below.
+                                        LightDimming tempLightDimming = (LightDimming)JsonConvert.DeserializeObject(UTF8Encoding.UTF8.GetString(FileUtils.ReadFile(path)), strs[1] == nameof(DeviceType.LightMixDimming) ? typeof(LightMixDimming) : typeof(LightDimming));
                                         if (tempLightDimming == null)
                                             continue;
                                         byte delayTime = 0;
@@ -411,14 +413,14 @@ namespace Shared.SimpleControl.Phone
                                                 }
                                             }
                                         }
-                                        Control.ControlBytesSendHasReturn(Command.SetSingleLight, tempLightDimming.SubnetID, tempLightDimming.DeviceID, new byte[] { tempLightDimming.LoopID, tempLightDimming.CurrentBrightness, 0, delayTime });
+                                        Control.ControlBytesSendHasReturn(Command.SetSingleLight, tempLightDimming.SubnetID, tempLightDimming.DeviceID, new byte[] { tempLightDimming is LightMixDimming ? ((LightMixDimming)tempLightDimming).PhysicsLoopID : tempLightDimming.LoopID, tempLightDimming.CurrentBrightness, 0, delayTime });
                                         break;
                                     case nameof(DeviceType.LightSwitch):
                                     case nameof(DeviceType.LightMixSwitch):
-                                        LightSwitch tempLightSwitch = JsonConvert.DeserializeObject<LightSwitch>(UTF8Encoding.UTF8.GetString(FileUtils.ReadFile(path)));
+                                        LightSwitch tempLightSwitch = (LightSwitch)JsonConvert.DeserializeObject(UTF8Encoding.UTF8.GetString(FileUtils.ReadFile(path)), strs[1] == nameof(DeviceType.LightMixSwitch) ? typeof(LightMixSwitch) : typeof(LightSwitch));
                                         if (tempLightSwitch == null)
                                             continue;
-                                        Control.ControlBytesSendHasReturn(Command.SetSingleLight, tempLightSwitch.SubnetID, tempLightSwitch.DeviceID, new byte[] { tempLightSwitch.LoopID, tempLightSwitch.CurrentBrightness, 0, 0 });
+                                        Control.ControlBytesSendHasReturn(Command.SetSingleLight, tempLightSwitch.SubnetID, tempLightSwitch.DeviceID, new byte[] { tempLightSwitch is LightMixSwitch ? ((LightMixSwitch)tempLightSwitch).PhysicsLoopID : tempLightSwitch.LoopID, tempLightSwitch.CurrentBrightness, 0, 0 });
                                         break;
                                     case nameof(DeviceType.LightLogic):
                                         LightLogic tempLightRGB = JsonConvert.DeserializeObject<LightLogic>(UTF8Encoding.UTF8.GetString(FileUtils.ReadFile(path)));
