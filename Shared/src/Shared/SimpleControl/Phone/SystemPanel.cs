@@ -692,7 +692,8 @@ namespace Shared.SimpleControl.Phone
 										{
 											// Modes 0..3 on a non-dry-contact key, and mode 6
 											// further below, hold a single target. The list is
-											// emptied and the new target always takes slot 1,
+											// emptied and the new target always takes slot 1
+											// (51 in mode 6, where the targets are read from),
 											// replacing the previous one.
 											if (deviceLoop.Mode <= 3)
 											{
@@ -702,7 +703,7 @@ namespace Shared.SimpleControl.Phone
 											else if (deviceLoop.Mode == 6)
 											{
 												targetList.Clear();
-												sendBytes[1] = 1;
+												sendBytes[1] = 51;
 											}
 											else
 											{
@@ -1804,15 +1805,20 @@ namespace Shared.SimpleControl.Phone
 					if (targetList.Find((byte[] obj) => obj[3] + "_" + obj[4] + "_" + obj[5] == usefullBytes[3] + "_" + usefullBytes[4] + "_" + usefullBytes[5]) == null)
 					{
 						// Base slot for the contiguity check: 1 for the normal set and 101 for the
-						// second set. For example, with two targets already listed in the second
-						// set, the next one must be in slot 103.
+						// second set, 50 higher for a button panel in mode 6 as the slot read above.
+						// For example, with two targets already listed in the second set, the next
+						// one must be in slot 103.
 						int firstSlot = 1;
 						if (loopID > 100)
 						{
 							firstSlot = 101;
 						}
+						if (deviceLoop.Type == DeviceType.ButtonPanel && deviceLoop.Mode == 6)
+						{
+							firstSlot += 50;
+						}
 						// Keeps slot numbers contiguous: the n-th unique target must sit in slot
-						// n, starting at 1 or at 101. A target found in a different slot is moved
+						// n, starting at firstSlot. A target found in a different slot is moved
 						// there.
 						if (usefullBytes[1] != targetList.Count + firstSlot)
 						{
