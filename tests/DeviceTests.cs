@@ -21,13 +21,16 @@ namespace Tests
 			Assert.True(p.Sees("Item/SwitchOpen.png"));
 			p.Seek(0, 40);
 			Assert.True(Phone.WaitFor(() => Level(p, 1, 10, 1) == 40));
-			// A light scene of the room's light page replays a mixed switch (from the PC tool) on its physical loop.
+			// A light scene of the room's light page replays a mixed switch (from the PC tool) on its physical loop; an
+			// edit keeps its RGB light.
 			ExtrasTests.PcToolUpload("Equipment_LightMixSwitch_1_11_03", "{\"Name\":\"Garden lamp\",\"Type\":\"LightMixSwitch\",\"SubnetID\":1,\"DeviceID\":11,\"LoopID\":3,\"PhysicsLoopID\":2}");
+			ExtrasTests.PcToolUpload("Equipment_LightRGB_1_10_03", "{\"Name\":\"Strip\",\"Type\":\"LightRGB\",\"SubnetID\":1,\"DeviceID\":10,\"LoopID\":3}");
 			p.Tap("Item/Back.png");
 			p.Tap("Rooms");
 			p.Tap("Living");
 			p.Tap("Item/Editor.png");
 			p.TapBeside("Garden lamp", "SyterioAdd/Choose.png");
+			p.TapBeside("Strip", "SyterioAdd/Choose.png");
 			p.Tap("Confirm");
 			p.Tap("Item/Back.png");
 			p.Tap("Category");
@@ -37,11 +40,15 @@ namespace Tests
 			Assert.True(Phone.WaitFor(() => Level(p, 1, 11, 2) == 100));
 			p.Tap("Light/UserLightAddScene.png");
 			p.Tap("Garden lamp");
+			p.Tap("Strip");
 			p.Type("Remark", "Garden");
 			p.Tap("SAVE");
 			p.Gateway.Table.Find(1, 11).FindLoop(2).Level = 0;
 			p.Tap("Garden");
 			Assert.True(Phone.WaitFor(() => Level(p, 1, 11, 2) == 100));
+			p.LongPress("Garden");
+			p.Tap("SAVE");
+			Assert.Contains("_LightLogic_1_10_03", File.ReadAllText(Path.Combine(Phone.Documents, "Living_LightScene_Garden")));
 		});
 
 		[Fact] // the curtain opened, then closed

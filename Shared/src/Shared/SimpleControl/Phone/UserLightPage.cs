@@ -589,14 +589,14 @@ namespace Shared.SimpleControl.Phone
 
                 foreach (string path in scene.DeviceFilePathList)
                 {
-                    // A device is pre-selected when a stored path contains its class name
-                    // (LightLogic counted as LightRGB), subnet, device and two-digit loop. The
-                    // matching path is then found by Type name, so the two name forms must agree.
-                    if (path.Contains(tempCurtain.GetType().Name.Replace(nameof(LightLogic), nameof(DeviceType.LightRGB)) + "_" + tempCurtain.SubnetID.ToString() + "_" + tempCurtain.DeviceID.ToString() + "_" + (tempCurtain.LoopID < 10 ? "0" + tempCurtain.LoopID.ToString() : tempCurtain.LoopID.ToString())))
+                    // A device is pre-selected when a stored path contains its class name (as
+                    // the path was made, so LightLogic for an RGB light), subnet, device and
+                    // two-digit loop. The matching path is then found by the same class name.
+                    if (path.Contains(tempCurtain.GetType().Name + "_" + tempCurtain.SubnetID.ToString() + "_" + tempCurtain.DeviceID.ToString() + "_" + (tempCurtain.LoopID < 10 ? "0" + tempCurtain.LoopID.ToString() : tempCurtain.LoopID.ToString())))
                     {
                         btnEquipment.IsSelected = true;
                         Common common = (Common)btnEquipment.Tag;
-                        string str = scene.DeviceFilePathList.Find(obj => obj.EndsWith(common.Type.ToString() + "_" + common.SubnetID.ToString() + "_" + common.DeviceID.ToString() + "_" + (common.LoopID < 10 ? "0" + common.LoopID.ToString() : common.LoopID.ToString())));
+                        string str = scene.DeviceFilePathList.Find(obj => obj.EndsWith(common.GetType().Name + "_" + common.SubnetID.ToString() + "_" + common.DeviceID.ToString() + "_" + (common.LoopID < 10 ? "0" + common.LoopID.ToString() : common.LoopID.ToString())));
                         lightScenePathList.Add(str);
                         lightSceneList.Add(common);
                     }
