@@ -50,6 +50,8 @@ namespace Tests
 		[Fact] // a logic added on the super gateway (time, weekdays, a player's state, another's volume), edited, deleted
 		public void SuperWirelessLogic() => RunInstalled(p =>
 		{
+			var superGateway = p.Gateway.Table.Find(1, 80); // a device file cut short, listed first: skipped, the players after it still found
+			superGateway.Files = new Dictionary<string, string> { ["/device/10080153.json"] = "{\"module\":\"device\",\"name\":\"Hall Sonos\",\"objects\":[" }.Concat(superGateway.Files).ToDictionary(f => f.Key, f => f.Value);
 			p.ShowCategory("Super wireless");
 			p.Tap("Item/Security.png"); // the Super wireless tile
 			p.Tap("Logic list");

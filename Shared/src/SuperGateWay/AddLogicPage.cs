@@ -239,50 +239,55 @@ namespace SuperGateWay
                     if (UIDs == null) return;
                     foreach (var uid in UIDs)
                     {
-                        // UIDs come back as file names, so ".json" is stripped before lookup.
-                        var info = Control.GetDeviceByUID(uid.Replace(".json", ""));
-                        if (info != null)
+                        // A device file that fails to load or parse is skipped, and the rest
+                        // still load.
+                        try
                         {
-                            var result = JsonConvert.DeserializeObject<SuperCommon>(info);
-                            if (result != null)
+                            // UIDs come back as file names, so ".json" is stripped before lookup.
+                            var info = Control.GetDeviceByUID(uid.Replace(".json", ""));
+                            if (info != null)
                             {
-                                foreach (var obj in result.objects)
+                                var result = JsonConvert.DeserializeObject<SuperCommon>(info);
+                                if (result != null)
                                 {
-                                    // "function" holds a JSON string that is deserialized again
-                                    // into a list of functions.
-                                    var value = obj.ContainsKey("function") ? obj["function"]?.ToString() : null;
-                                    if (value != null)
+                                    foreach (var obj in result.objects)
                                     {
-                                        var functions = JsonConvert.DeserializeObject<List<Function>>(value);
-                                        if (functions != null)
+                                        // "function" holds a JSON string that is deserialized again
+                                        // into a list of functions.
+                                        var value = obj.ContainsKey("function") ? obj["function"]?.ToString() : null;
+                                        if (value != null)
                                         {
-                                            foreach (var function in functions)
+                                            var functions = JsonConvert.DeserializeObject<List<Function>>(value);
+                                            if (functions != null)
                                             {
-                                                var Device = SuperCommon.GetCommon(function.sid, superGateWay);
-                                                if (Device != null)
+                                                foreach (var function in functions)
                                                 {
-                                                    // Devices are unique by Type plus CommonLoopID. Only
-                                                    // the first match is added, named and saved.
-                                                    if (!(superGateWay.Commons.Find(c => c.Type == Device.Type && c.CommonLoopID == Device.CommonLoopID) != null))
+                                                    var Device = SuperCommon.GetCommon(function.sid, superGateWay);
+                                                    if (Device != null)
                                                     {
-                                                        superGateWay.Commons.Add(Device);
-                                                        if (obj.ContainsKey("name") && obj["name"] != null)
+                                                        // Devices are unique by Type plus CommonLoopID. Only
+                                                        // the first match is added, named and saved.
+                                                        if (!(superGateWay.Commons.Find(c => c.Type == Device.Type && c.CommonLoopID == Device.CommonLoopID) != null))
                                                         {
-                                                            // A missing "name" becomes an empty string, never
-                                                            // null.
-                                                            Device.Name = obj["name"]?.ToString();
+                                                            superGateWay.Commons.Add(Device);
+                                                            if (obj.ContainsKey("name") && obj["name"] != null)
+                                                            {
+                                                                // A missing "name" becomes an empty string, never
+                                                                // null.
+                                                                Device.Name = obj["name"]?.ToString();
+                                                            }
+                                                            else
+                                                            {
+                                                                Device.Name = "";
+                                                            }
+                                                            // The whole list is saved once for each newly added
+                                                            // device, and once more at the end.
+                                                            superGateWay.save("DeviceListFilePath");
                                                         }
-                                                        else
+                                                        if (function.sid != null)
                                                         {
-                                                            Device.Name = "";
+                                                            Device.functions.Add(function);
                                                         }
-                                                        // The whole list is saved once for each newly added
-                                                        // device, and once more at the end.
-                                                        superGateWay.save("DeviceListFilePath");
-                                                    }
-                                                    if (function.sid != null)
-                                                    {
-                                                        Device.functions.Add(function);
                                                     }
                                                 }
                                             }
@@ -291,6 +296,7 @@ namespace SuperGateWay
                                 }
                             }
                         }
+                        catch { }
                     }
                     superGateWay.save("DeviceListFilePath");
                 }

@@ -271,55 +271,60 @@ namespace SuperGateWay
                     {
                         foreach (var uid in uidlist)
                         {
-                            // The ".json" suffix is stripped from each entry before it is looked
-                            // up by UID.
-                            var strDevice = Control.GetDeviceByUID(uid.Replace(".json", ""));
-                            if (strDevice != null)
+                            // A device file that fails to load or parse is skipped, and the rest
+                            // still load.
+                            try
                             {
-                                var classDevice = JsonConvert.DeserializeObject<SuperCommon>(strDevice);
-                                if (classDevice != null)
+                                // The ".json" suffix is stripped from each entry before it is looked
+                                // up by UID.
+                                var strDevice = Control.GetDeviceByUID(uid.Replace(".json", ""));
+                                if (strDevice != null)
                                 {
-
-                                    foreach (Dictionary<string, object> obj in classDevice.objects)
+                                    var classDevice = JsonConvert.DeserializeObject<SuperCommon>(strDevice);
+                                    if (classDevice != null)
                                     {
-                                        // An object without a "function" key is skipped.
-                                        var functionSting = obj.ContainsKey("function") ? obj["function"]?.ToString() : null;
-                                        if (functionSting != null)
+
+                                        foreach (Dictionary<string, object> obj in classDevice.objects)
                                         {
-                                            List<Function> functionlist = JsonConvert.DeserializeObject<List<Function>>(functionSting);
-                                            if (functionlist != null)
+                                            // An object without a "function" key is skipped.
+                                            var functionSting = obj.ContainsKey("function") ? obj["function"]?.ToString() : null;
+                                            if (functionSting != null)
                                             {
-                                                foreach (Function function in functionlist)
+                                                List<Function> functionlist = JsonConvert.DeserializeObject<List<Function>>(functionSting);
+                                                if (functionlist != null)
                                                 {
-                                                    SuperGateWayCommon device = SuperCommon.GetCommon(function.sid, superGateWay);
-                                                    if (device != null)
+                                                    foreach (Function function in functionlist)
                                                     {
-                                                        // A device counts as a duplicate when it has the
-                                                        // same Type and CommonLoopID. Only the first one
-                                                        // found is added and named; later matches only add
-                                                        // their functions.
-                                                        if (superGateWay.Commons.Find(c => c.Type == device.Type && c.CommonLoopID == device.CommonLoopID) == null)//设备加入列表
+                                                        SuperGateWayCommon device = SuperCommon.GetCommon(function.sid, superGateWay);
+                                                        if (device != null)
                                                         {
-                                                               superGateWay.Commons.Add(device);
-                                                            if (obj.ContainsKey("name") && obj["name"] != null)
+                                                            // A device counts as a duplicate when it has the
+                                                            // same Type and CommonLoopID. Only the first one
+                                                            // found is added and named; later matches only add
+                                                            // their functions.
+                                                            if (superGateWay.Commons.Find(c => c.Type == device.Type && c.CommonLoopID == device.CommonLoopID) == null)//设备加入列表
                                                             {
-                                                                device.Name = obj["name"]?.ToString();
+                                                                   superGateWay.Commons.Add(device);
+                                                                if (obj.ContainsKey("name") && obj["name"] != null)
+                                                                {
+                                                                    device.Name = obj["name"]?.ToString();
+                                                                }
+                                                                else
+                                                                {
+                                                                    device.Name = "";
+                                                                }
+                                                                   // The list is saved to "DeviceListFilePath" each
+                                                                   // time a new device is added, so the file always
+                                                                   // holds the devices found so far.
+                                                                   superGateWay.save("DeviceListFilePath");
                                                             }
-                                                            else
+                                                            // function is still appended to device when device
+                                                            // was already in the list, so a device seen under
+                                                            // several objects gathers all their functions.
+                                                            if (function.sid != null)
                                                             {
-                                                                device.Name = "";
+                                                                device.functions.Add(function);
                                                             }
-                                                               // The list is saved to "DeviceListFilePath" each
-                                                               // time a new device is added, so the file always
-                                                               // holds the devices found so far.
-                                                               superGateWay.save("DeviceListFilePath");
-                                                        }
-                                                        // function is still appended to device when device
-                                                        // was already in the list, so a device seen under
-                                                        // several objects gathers all their functions.
-                                                        if (function.sid != null)
-                                                        {
-                                                            device.functions.Add(function);
                                                         }
                                                     }
                                                 }
@@ -328,6 +333,7 @@ namespace SuperGateWay
                                     }
                                 }
                             }
+                            catch { }
                         }
                         superGateWay.save("DeviceListFilePath");
                     }
