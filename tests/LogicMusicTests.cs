@@ -71,6 +71,7 @@ namespace Tests
 			p.TapBeside("Condition", "MusicIcon/add.png");
 			p.Tap("All conditions");
 			p.Tap("Device state");
+			TapTop(p, "MusicIcon/seekdevice.png"); // read again from the gateway, past the cut-short file
 			p.Tap("Music model");
 			p.Tap("Living Sonos");
 			p.Tap("Play");
@@ -81,6 +82,7 @@ namespace Tests
 			Assert.Equal(2, p.Reachable().Count(v => v is TextView t && t.Text == "Night mode")); // listed over the logic list's own
 			TapTop(p, "MusicIcon/HomepageBack.png");
 			p.Tap("Device");
+			TapTop(p, "MusicIcon/seekdevice.png");
 			p.Tap("Music model");
 			p.Tap("Kitchen Sonos");
 			p.Tap("Volume");
@@ -139,6 +141,8 @@ namespace Tests
 		{
 			var living = p.Gateway.Table.Find(1, 81);
 			var kitchen = p.Gateway.Table.Find(1, 82);
+			var superGateway = p.Gateway.Table.Find(1, 80); // a device file cut short, listed first: skipped, the players after it still found
+			superGateway.Files = new Dictionary<string, string> { ["/device/10080153.json"] = "{\"module\":\"device\",\"name\":\"Hall Sonos\",\"objects\":[" }.Concat(superGateway.Files).ToDictionary(f => f.Key, f => f.Value);
 			p.ShowCategory("Sonos");
 			p.Tap("Item/Music.png"); // the Sonos tile (the Music tile comes after it)
 			Assert.True(p.Sees("Kitchen Sonos"));

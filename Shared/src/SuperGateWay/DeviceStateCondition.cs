@@ -225,9 +225,8 @@ namespace SuperGateWay
         /// </summary>
         private async void refreshDeviceList(GateWay superGateWay, Action action)
         {
-            // The gateway's device list is emptied before the rebuild starts; if reading or
-            // parsing throws partway, the catch returns and the list keeps only the devices added
-            // so far, with no rollback.
+            // The gateway's device list is emptied before the rebuild starts; if reading the
+            // device list throws, the catch returns and the list stays empty, with no rollback.
             superGateWay.Commons.Clear();
             MainPage.Loading.Start();
             await System.Threading.Tasks.Task.Run(() =>
@@ -236,63 +235,69 @@ namespace SuperGateWay
                 {
                     foreach (var uid in Control.GetDevicesUidList())
                     {
-                        // Entries in the UID list carry a ".json" suffix that is stripped to get
-                        // the UID that GetDeviceByUID expects.
-                        var deviceData = Control.GetDeviceByUID(uid.Replace(".json", ""));
-                        if (deviceData != null)
+                        // A device file that fails to load or parse is skipped, and the rest
+                        // still load.
+                        try
                         {
-                            var superObj = Newtonsoft.Json.JsonConvert.DeserializeObject<SuperCommon>(deviceData);
-                            if (superObj != null)
+                            // Entries in the UID list carry a ".json" suffix that is stripped to get
+                            // the UID that GetDeviceByUID expects.
+                            var deviceData = Control.GetDeviceByUID(uid.Replace(".json", ""));
+                            if (deviceData != null)
                             {
-                                foreach (var objects in superObj.objects)
+                                var superObj = Newtonsoft.Json.JsonConvert.DeserializeObject<SuperCommon>(deviceData);
+                                if (superObj != null)
                                 {
-                                    // Objects without a "function" entry are skipped.
-                                    var functionlist = objects.ContainsKey("function") ? objects["function"]?.ToString() : null;
-                                    if (functionlist != null)
+                                    foreach (var objects in superObj.objects)
                                     {
-                                        var actionlist = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Function>>(functionlist);
-                                        if (actionlist == null) continue;
-                                        foreach (var action1 in actionlist)
+                                        // Objects without a "function" entry are skipped.
+                                        var functionlist = objects.ContainsKey("function") ? objects["function"]?.ToString() : null;
+                                        if (functionlist != null)
                                         {
-                                            // Each function's sid is resolved to a device on this
-                                            // gateway; functions that resolve to nothing are
-                                            // ignored.
-                                            var _device = SuperCommon.GetCommon(action1.sid, superGateWay);
-                                            if (_device != null)
+                                            var actionlist = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Function>>(functionlist);
+                                            if (actionlist == null) continue;
+                                            foreach (var action1 in actionlist)
                                             {
-                                                // A device is added only once per Type and
-                                                // CommonLoopID pair; later functions that resolve to
-                                                // the same device are still appended to that
-                                                // device's functions.
-                                                if (superGateWay.Commons.Find(c => c.Type == _device.Type && c.CommonLoopID == _device.CommonLoopID) == null)
+                                                // Each function's sid is resolved to a device on this
+                                                // gateway; functions that resolve to nothing are
+                                                // ignored.
+                                                var _device = SuperCommon.GetCommon(action1.sid, superGateWay);
+                                                if (_device != null)
                                                 {
-                                                    superGateWay.Commons.Add(_device);
-                                                    if (objects.ContainsKey("name") && objects["name"] != null)
+                                                    // A device is added only once per Type and
+                                                    // CommonLoopID pair; later functions that resolve to
+                                                    // the same device are still appended to that
+                                                    // device's functions.
+                                                    if (superGateWay.Commons.Find(c => c.Type == _device.Type && c.CommonLoopID == _device.CommonLoopID) == null)
                                                     {
-                                                        // A device gets the object's "name" value, or an
-                                                        // empty name when the object has none.
-                                                        _device.Name = objects["name"]?.ToString();
+                                                        superGateWay.Commons.Add(_device);
+                                                        if (objects.ContainsKey("name") && objects["name"] != null)
+                                                        {
+                                                            // A device gets the object's "name" value, or an
+                                                            // empty name when the object has none.
+                                                            _device.Name = objects["name"]?.ToString();
+                                                        }
+                                                        else
+                                                        {
+                                                            _device.Name = "";
+                                                        }
+                                                        // The list is saved after each newly added device
+                                                        // and once more at the end, so a failure later in
+                                                        // the loop still leaves the devices found so far on
+                                                        // disk.
+                                                        superGateWay.save("DeviceListFilePath");
                                                     }
-                                                    else
-                                                    {
-                                                        _device.Name = "";
-                                                    }
-                                                    // The list is saved after each newly added device
-                                                    // and once more at the end, so a failure later in
-                                                    // the loop still leaves the devices found so far on
-                                                    // disk.
-                                                    superGateWay.save("DeviceListFilePath");
+                                                    // Functions without a sid are not attached to any
+                                                    // device.
+                                                    if (action1.sid != null)
+                                                        _device.functions.Add(action1);
                                                 }
-                                                // Functions without a sid are not attached to any
-                                                // device.
-                                                if (action1.sid != null)
-                                                    _device.functions.Add(action1);
                                             }
                                         }
                                     }
                                 }
                             }
                         }
+                        catch { }
                     }
                     superGateWay.save("DeviceListFilePath");
                 }

@@ -551,54 +551,59 @@ namespace SuperGateWay
                     }
                     foreach (string fileuid in DeviceUidList)
                     {
-                        // The UID list holds file names, so the ".json" suffix is stripped before
-                        // the device is requested.
-                        string jsonString = Control.GetDeviceByUID(fileuid.Replace(".json", ""));
-                        if (jsonString != null)
+                        // A device file that fails to load or parse is skipped, and the rest
+                        // still load.
+                        try
                         {
-                            SuperCommon superCommon = JsonConvert.DeserializeObject<SuperCommon>(jsonString);
-                            if (superCommon != null)
+                            // The UID list holds file names, so the ".json" suffix is stripped before
+                            // the device is requested.
+                            string jsonString = Control.GetDeviceByUID(fileuid.Replace(".json", ""));
+                            if (jsonString != null)
                             {
-                                foreach (Dictionary<string, object> item in superCommon.objects)
+                                SuperCommon superCommon = JsonConvert.DeserializeObject<SuperCommon>(jsonString);
+                                if (superCommon != null)
                                 {
-                                    // The function list is stored as a JSON string under
-                                    // "function" inside each object and is deserialized a second
-                                    // time below.
-                                    string superFunctionList = item.ContainsKey("function") ? item["function"]?.ToString() : null;
-                                    if (superFunctionList != null)
+                                    foreach (Dictionary<string, object> item in superCommon.objects)
                                     {
-                                        List<Function> functionList = JsonConvert.DeserializeObject<List<Function>>(superFunctionList);
-                                        if (functionList != null)
+                                        // The function list is stored as a JSON string under
+                                        // "function" inside each object and is deserialized a second
+                                        // time below.
+                                        string superFunctionList = item.ContainsKey("function") ? item["function"]?.ToString() : null;
+                                        if (superFunctionList != null)
                                         {
-                                            foreach (Function function in functionList)
+                                            List<Function> functionList = JsonConvert.DeserializeObject<List<Function>>(superFunctionList);
+                                            if (functionList != null)
                                             {
-                                                SuperGateWayCommon device = SuperCommon.GetCommon(function.sid, this.gateWay);
-                                                if (device != null)
+                                                foreach (Function function in functionList)
                                                 {
-                                                    // A device is identified by Type plus CommonLoopID,
-                                                    // the same key the scene list uses. The first match
-                                                    // wins, and later duplicates are not added.
-                                                    if (gateWay.Commons.Find((c) => { return c.Type == device.Type && c.CommonLoopID == device.CommonLoopID; }) == null)
+                                                    SuperGateWayCommon device = SuperCommon.GetCommon(function.sid, this.gateWay);
+                                                    if (device != null)
                                                     {
-                                                        gateWay.Commons.Add(device);
-                                                        // A missing name becomes an empty string, so rows
-                                                        // never display null.
-                                                        if (item.ContainsKey("name") && item["name"] != null)
+                                                        // A device is identified by Type plus CommonLoopID,
+                                                        // the same key the scene list uses. The first match
+                                                        // wins, and later duplicates are not added.
+                                                        if (gateWay.Commons.Find((c) => { return c.Type == device.Type && c.CommonLoopID == device.CommonLoopID; }) == null)
                                                         {
-                                                            device.Name = item["name"]?.ToString();
+                                                            gateWay.Commons.Add(device);
+                                                            // A missing name becomes an empty string, so rows
+                                                            // never display null.
+                                                            if (item.ContainsKey("name") && item["name"] != null)
+                                                            {
+                                                                device.Name = item["name"]?.ToString();
+                                                            }
+                                                            else
+                                                            {
+                                                                device.Name = "";
+                                                            }
+                                                            // The device file is rewritten after every new
+                                                            // device, so a partial list is on disk if the loop
+                                                            // stops early.
+                                                            gateWay.save("DeviceListFilePath");
                                                         }
-                                                        else
+                                                        if (function.sid != null)
                                                         {
-                                                            device.Name = "";
+                                                            device.functions.Add(function);
                                                         }
-                                                        // The device file is rewritten after every new
-                                                        // device, so a partial list is on disk if the loop
-                                                        // stops early.
-                                                        gateWay.save("DeviceListFilePath");
-                                                    }
-                                                    if (function.sid != null)
-                                                    {
-                                                        device.functions.Add(function);
                                                     }
                                                 }
                                             }
@@ -607,6 +612,7 @@ namespace SuperGateWay
                                 }
                             }
                         }
+                        catch { }
                     }
                     gateWay.save("DeviceListFilePath");
                 }

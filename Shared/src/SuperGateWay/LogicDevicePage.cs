@@ -274,65 +274,71 @@ namespace SuperGateWay
 
                     foreach (var item in jsonFilePath)
                     {
-                        // Entries come back as file names; the ".json" suffix is removed to get
-                        // the UID the lookup expects.
-                        string json = Control.GetDeviceByUID(item.Replace(".json", ""));
-                        if (json == null)
-                            continue ;
-
-                        SuperCommon superCommon = Newtonsoft.Json.JsonConvert.DeserializeObject<SuperCommon>(json);
-                        if (superCommon == null)
-                            continue ;
-
-                        foreach (var common in superCommon.objects)
+                        // A device file that fails to load or parse is skipped, and the rest
+                        // still load.
+                        try
                         {
-                            // The "function" field holds a JSON array encoded as a string, so it
-                            // is deserialized a second time into the function list.
-                            string function = common.ContainsKey("function") ? common["function"]?.ToString() : null;
-                            if (function == null)
+                            // Entries come back as file names; the ".json" suffix is removed to get
+                            // the UID the lookup expects.
+                            string json = Control.GetDeviceByUID(item.Replace(".json", ""));
+                            if (json == null)
                                 continue ;
 
-                            List<Function> functons
-                                = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Function>>(function);
-
-                            if (functons == null)
+                            SuperCommon superCommon = Newtonsoft.Json.JsonConvert.DeserializeObject<SuperCommon>(json);
+                            if (superCommon == null)
                                 continue ;
 
-                            foreach (var funct in functons)
+                            foreach (var common in superCommon.objects)
                             {
-                                SuperGateWayCommon device = SuperCommon.GetCommon(funct.sid, superGateWay);
+                                // The "function" field holds a JSON array encoded as a string, so it
+                                // is deserialized a second time into the function list.
+                                string function = common.ContainsKey("function") ? common["function"]?.ToString() : null;
+                                if (function == null)
+                                    continue ;
 
-                                if (device ==  null)
-                                    continue;
+                                List<Function> functons
+                                    = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Function>>(function);
 
-                                // A device is identified by its type plus loop ID; only the first
-                                // function with a given pair adds the device, names it and saves
-                                // the list.
-                                if(superGateWay.Commons.Find(c=>c.Type == device.Type &&
-                                c.CommonLoopID == device.CommonLoopID) == null)
+                                if (functons == null)
+                                    continue ;
+
+                                foreach (var funct in functons)
                                 {
-                                    superGateWay.Commons.Add(device);
+                                    SuperGateWayCommon device = SuperCommon.GetCommon(funct.sid, superGateWay);
 
-                                    if(common.ContainsKey("name") && common["name"] != null)
+                                    if (device ==  null)
+                                        continue;
+
+                                    // A device is identified by its type plus loop ID; only the first
+                                    // function with a given pair adds the device, names it and saves
+                                    // the list.
+                                    if(superGateWay.Commons.Find(c=>c.Type == device.Type &&
+                                    c.CommonLoopID == device.CommonLoopID) == null)
                                     {
-                                        device.Name = common["name"]?.ToString();
+                                        superGateWay.Commons.Add(device);
+
+                                        if(common.ContainsKey("name") && common["name"] != null)
+                                        {
+                                            device.Name = common["name"]?.ToString();
+                                        }
+                                        else
+                                        {
+                                            // A missing name is stored as an empty string so Name is
+                                            // never left null for newly added devices.
+                                            device.Name = "";
+                                        }
+                                        superGateWay.save("DeviceListFilePath");
                                     }
-                                    else
-                                    {
-                                        // A missing name is stored as an empty string so Name is
-                                        // never left null for newly added devices.
-                                        device.Name = "";
-                                    }
-                                    superGateWay.save("DeviceListFilePath");
+
+                                    // Functions are attached to whichever device GetCommon returned
+                                    // for that sid, even if an equal device already existed in the
+                                    // list.
+                                    if (funct.sid != null)
+                                        device.functions.Add(funct);
                                 }
-
-                                // Functions are attached to whichever device GetCommon returned
-                                // for that sid, even if an equal device already existed in the
-                                // list.
-                                if (funct.sid != null)
-                                    device.functions.Add(funct);
                             }
                         }
+                        catch { }
                     }
                     superGateWay.save("DeviceListFilePath");
                 }

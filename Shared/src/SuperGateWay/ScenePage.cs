@@ -774,51 +774,57 @@ namespace SuperGateWay
                             return;
                         foreach (var id in uids)
                         {
-                            var parsestring = Control.GetDeviceByUID(id.Replace(".json", ""));
-                            if (parsestring != null)
+                            // A device file that fails to load or parse is skipped, and the rest
+                            // still load.
+                            try
                             {
-                                SuperCommon common = JsonConvert.DeserializeObject<SuperCommon>(parsestring);
-                                if (common != null)
+                                var parsestring = Control.GetDeviceByUID(id.Replace(".json", ""));
+                                if (parsestring != null)
                                 {
-                                    foreach (Dictionary<string, object> obj in common.objects)
+                                    SuperCommon common = JsonConvert.DeserializeObject<SuperCommon>(parsestring);
+                                    if (common != null)
                                     {
-                                        string function = obj.ContainsKey("function") ? obj["function"]?.ToString() : null;
-                                        if (function != null)
+                                        foreach (Dictionary<string, object> obj in common.objects)
                                         {
-                                            List<Function> fun = JsonConvert.DeserializeObject<List<Function>>(function);
-                                            if (fun != null)
+                                            string function = obj.ContainsKey("function") ? obj["function"]?.ToString() : null;
+                                            if (function != null)
                                             {
-                                                foreach (var f in fun)
+                                                List<Function> fun = JsonConvert.DeserializeObject<List<Function>>(function);
+                                                if (fun != null)
                                                 {
-                                                    SuperGateWayCommon device = SuperCommon.GetCommon(f.sid, this.gateWay);
-                                                    if (device != null)
+                                                    foreach (var f in fun)
                                                     {
-                                                        if (this.gateWay.Commons.Find((c) => { return (c.Type == device.Type && c.CommonLoopID == device.CommonLoopID); }) == null)
+                                                        SuperGateWayCommon device = SuperCommon.GetCommon(f.sid, this.gateWay);
+                                                        if (device != null)
                                                         {
-                                                            this.gateWay.Commons.Add(device);
-                                                            if (obj.ContainsKey("name") && obj["name"] != null)
+                                                            if (this.gateWay.Commons.Find((c) => { return (c.Type == device.Type && c.CommonLoopID == device.CommonLoopID); }) == null)
                                                             {
-                                                                device.Name = obj["name"]?.ToString();
-                                                            }
-                                                            else
-                                                            {
-                                                                device.Name = "";
-                                                            }
-                                                            this.gateWay.save("DeviceListFilePath");
+                                                                this.gateWay.Commons.Add(device);
+                                                                if (obj.ContainsKey("name") && obj["name"] != null)
+                                                                {
+                                                                    device.Name = obj["name"]?.ToString();
+                                                                }
+                                                                else
+                                                                {
+                                                                    device.Name = "";
+                                                                }
+                                                                this.gateWay.save("DeviceListFilePath");
 
-                                                        }
-                                                        if (f.sid != null)
-                                                        {
-                                                            device.functions.Add(f);
+                                                            }
+                                                            if (f.sid != null)
+                                                            {
+                                                                device.functions.Add(f);
+                                                            }
                                                         }
                                                     }
                                                 }
                                             }
-                                        }
 
+                                        }
                                     }
                                 }
                             }
+                            catch { }
                         }
                         this.gateWay.save("DeviceListFilePath");
                     }

@@ -837,97 +837,102 @@ namespace Shared.SimpleControl.Phone
                         return;
                     foreach (var device in devices)
                     {
-                        // Only UIDs whose fourth character is "8" are opened. A UID shorter than
-                        // four characters makes Substring throw; the catch ends the whole scan,
-                        // but the finally block still hides the loader and runs the callback.
-                        if (device.Substring(3, 1) == "8")
+                        // A device file that fails to load or parse is skipped, and the rest
+                        // still load.
+                        try
                         {
-                            var devicejson = SuperGateWay.Control.GetDeviceByUID(device.Replace(".json", ""));
-                            if (devicejson != null)
+                            // Only UIDs whose fourth character is "8" are opened. A UID shorter than
+                            // four characters makes Substring throw, and that entry is skipped too.
+                            if (device.Substring(3, 1) == "8")
                             {
-
-                                var data = Newtonsoft.Json.JsonConvert.DeserializeObject<SuperGateWay.SuperCommon>(devicejson);
-                                if (data != null)
+                                var devicejson = SuperGateWay.Control.GetDeviceByUID(device.Replace(".json", ""));
+                                if (devicejson != null)
                                 {
-                                    foreach (var obj in data.objects)
+
+                                    var data = Newtonsoft.Json.JsonConvert.DeserializeObject<SuperGateWay.SuperCommon>(devicejson);
+                                    if (data != null)
                                     {
-                                        // Objects without a "function" field are skipped.
-                                        var function = obj.ContainsKey("function") ? obj["function"]?.ToString() : null;
-                                        if (function != null)
+                                        foreach (var obj in data.objects)
                                         {
-                                            List<Function> functionList = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Function>>(function);
-                                            if (functionList != null)
+                                            // Objects without a "function" field are skipped.
+                                            var function = obj.ContainsKey("function") ? obj["function"]?.ToString() : null;
+                                            if (function != null)
                                             {
-
-                                                // One SonosMusic is built per gateway object, and
-                                                // every function of that object appends its sid to
-                                                // the current instance. A function on a new channel
-                                                // starts a new entry.
-                                                SonosMusic tempsonosMusic = new SonosMusic();
-                                                foreach (var fun in functionList)
+                                                List<Function> functionList = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Function>>(function);
+                                                if (functionList != null)
                                                 {
-                                                    if (fun.sid != null)
+
+                                                    // One SonosMusic is built per gateway object, and
+                                                    // every function of that object appends its sid to
+                                                    // the current instance. A function on a new channel
+                                                    // starts a new entry.
+                                                    SonosMusic tempsonosMusic = new SonosMusic();
+                                                    foreach (var fun in functionList)
                                                     {
-
-                                                        // Sid layout, read as a hex number. Bits 40–47 are
-                                                        // the subnet, 32–39 the device, 24–31 the type,
-                                                        // 16–23 the "ser" byte and the low 16 bits the
-                                                        // channel. For example, "010203040006" gives subnet
-                                                        // 1, device 2, type 3, ser 4 and channel 6.
-                                                        var o = Convert.ToUInt64(fun.sid, 16);
-                                                        byte subnetId = (byte)((o >> 40) & 0xFF);
-                                                        byte deviceId = (byte)((o >> 32) & 0xFF);
-                                                        byte type = (byte)((o >> 24) & 0xFF);
-                                                        byte ser = (byte)((o >> 16) & 0xFF);
-                                                        UInt16 chn = (UInt16)((o) & 0xFFFF);
-
-                                                        // The key is subnet_device_channel, so sid
-                                                        // "010203040006" becomes "1_2_6". A speaker whose
-                                                        // key is already in the list is not added a second
-                                                        // time.
-                                                        var CommonLoopID = subnetId.ToString() + "_" + deviceId.ToString() + "_" + chn.ToString();
-                                                        if (SonosMusic.SonosMusicList.Find(c => c.CommonLoopID == CommonLoopID) == null)
-                                                        {
-                                                            if (SonosMusic.SonosMusicList.Contains(tempsonosMusic))
-                                                                tempsonosMusic = new SonosMusic();
-                                                            tempsonosMusic.SubnetID = subnetId;
-                                                            tempsonosMusic.DeviceID = deviceId;
-                                                            // Only the low byte of the 16-bit channel is kept,
-                                                            // so channel 0x0106 becomes LoopID 6, while the key
-                                                            // above still uses 262.
-                                                            tempsonosMusic.LoopID = (byte)chn;
-                                                            tempsonosMusic.Type = DeviceType.SonosMusic;
-                                                            tempsonosMusic.IsCanShow = true;
-                                                            if (obj.ContainsKey("name") && obj["name"] != null)
-                                                            {
-                                                                tempsonosMusic.name = obj["name"]?.ToString();
-                                                            }
-                                                            SonosMusic.SonosMusicList.Add(tempsonosMusic);
-                                                        }
                                                         if (fun.sid != null)
                                                         {
-                                                            tempsonosMusic.sidlist.Add(fun.sid);
-                                                            // The first sid seen becomes the speaker's main sid,
-                                                            // and only while sid is still the empty string.
-                                                            if (tempsonosMusic.sid == "")
+
+                                                            // Sid layout, read as a hex number. Bits 40–47 are
+                                                            // the subnet, 32–39 the device, 24–31 the type,
+                                                            // 16–23 the "ser" byte and the low 16 bits the
+                                                            // channel. For example, "010203040006" gives subnet
+                                                            // 1, device 2, type 3, ser 4 and channel 6.
+                                                            var o = Convert.ToUInt64(fun.sid, 16);
+                                                            byte subnetId = (byte)((o >> 40) & 0xFF);
+                                                            byte deviceId = (byte)((o >> 32) & 0xFF);
+                                                            byte type = (byte)((o >> 24) & 0xFF);
+                                                            byte ser = (byte)((o >> 16) & 0xFF);
+                                                            UInt16 chn = (UInt16)((o) & 0xFFFF);
+
+                                                            // The key is subnet_device_channel, so sid
+                                                            // "010203040006" becomes "1_2_6". A speaker whose
+                                                            // key is already in the list is not added a second
+                                                            // time.
+                                                            var CommonLoopID = subnetId.ToString() + "_" + deviceId.ToString() + "_" + chn.ToString();
+                                                            if (SonosMusic.SonosMusicList.Find(c => c.CommonLoopID == CommonLoopID) == null)
                                                             {
-                                                                tempsonosMusic.sid = fun.sid;
+                                                                if (SonosMusic.SonosMusicList.Contains(tempsonosMusic))
+                                                                    tempsonosMusic = new SonosMusic();
+                                                                tempsonosMusic.SubnetID = subnetId;
+                                                                tempsonosMusic.DeviceID = deviceId;
+                                                                // Only the low byte of the 16-bit channel is kept,
+                                                                // so channel 0x0106 becomes LoopID 6, while the key
+                                                                // above still uses 262.
+                                                                tempsonosMusic.LoopID = (byte)chn;
+                                                                tempsonosMusic.Type = DeviceType.SonosMusic;
+                                                                tempsonosMusic.IsCanShow = true;
+                                                                if (obj.ContainsKey("name") && obj["name"] != null)
+                                                                {
+                                                                    tempsonosMusic.name = obj["name"]?.ToString();
+                                                                }
+                                                                SonosMusic.SonosMusicList.Add(tempsonosMusic);
                                                             }
+                                                            if (fun.sid != null)
+                                                            {
+                                                                tempsonosMusic.sidlist.Add(fun.sid);
+                                                                // The first sid seen becomes the speaker's main sid,
+                                                                // and only while sid is still the empty string.
+                                                                if (tempsonosMusic.sid == "")
+                                                                {
+                                                                    tempsonosMusic.sid = fun.sid;
+                                                                }
+                                                            }
+
+
+
+
                                                         }
 
-
-
-
                                                     }
-
                                                 }
                                             }
                                         }
                                     }
                                 }
                             }
-                        }
 
+                        }
+                        catch { }
                     }
                 }
                 catch
