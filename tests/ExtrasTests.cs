@@ -262,7 +262,7 @@ namespace Tests
 			Assert.True(p.Sees("Category"));
 			Assert.True(Phone.WaitFor(() => store.Data.SharedTokens.Any(t => t.MemberId == member && t.HomeId == home.Id)));
 			var token = store.Data.SharedTokens.Single().Token;
-			Assert.True(Phone.WaitFor(() => File.ReadAllText(Documents("UserConfig")).Contains("\"MasterAccountToken\":\"" + token + "\"")));
+			Assert.True(Phone.WaitFor(() => UserConfig.Instance.MasterAccountToken == token));
 			p.Tap("Settings");
 			p.LogOutAndIn("first1");
 			Assert.True(Phone.WaitFor(() => File.Exists(Documents("Equipment_OnePortBus_1_1")))); // GetBusRemoteSwitchInfo, with the master's token
