@@ -36,6 +36,13 @@ namespace Tests
 			p.Tap("Complete");
 		}
 
+		/// <summary>Lists a device file cut short first among the super gateway's device files.</summary>
+		static void CutShortDeviceFileFirst(Phone p)
+		{
+			var superGateway = p.Gateway.Table.Find(1, 80);
+			superGateway.Files = new Dictionary<string, string> { ["/device/10080153.json"] = "{\"module\":\"device\",\"name\":\"Hall Sonos\",\"objects\":[" }.Concat(superGateway.Files).ToDictionary(f => f.Key, f => f.Value);
+		}
+
 		/// <summary>The super gateway's logic file named so, null while there is none.</summary>
 		static JObject LogicFile(Phone p, string name)
 		{
@@ -50,8 +57,7 @@ namespace Tests
 		[Fact] // a logic added on the super gateway (time, weekdays, a player's state, another's volume), edited, deleted
 		public void SuperWirelessLogic() => RunInstalled(p =>
 		{
-			var superGateway = p.Gateway.Table.Find(1, 80); // a device file cut short, listed first: skipped, the players after it still found
-			superGateway.Files = new Dictionary<string, string> { ["/device/10080153.json"] = "{\"module\":\"device\",\"name\":\"Hall Sonos\",\"objects\":[" }.Concat(superGateway.Files).ToDictionary(f => f.Key, f => f.Value);
+			CutShortDeviceFileFirst(p); // skipped, the players after it still found
 			p.ShowCategory("Super wireless");
 			p.Tap("Item/Security.png"); // the Super wireless tile
 			p.Tap("Logic list");
@@ -141,8 +147,7 @@ namespace Tests
 		{
 			var living = p.Gateway.Table.Find(1, 81);
 			var kitchen = p.Gateway.Table.Find(1, 82);
-			var superGateway = p.Gateway.Table.Find(1, 80); // a device file cut short, listed first: skipped, the players after it still found
-			superGateway.Files = new Dictionary<string, string> { ["/device/10080153.json"] = "{\"module\":\"device\",\"name\":\"Hall Sonos\",\"objects\":[" }.Concat(superGateway.Files).ToDictionary(f => f.Key, f => f.Value);
+			CutShortDeviceFileFirst(p); // skipped, the players after it still found
 			p.ShowCategory("Sonos");
 			p.Tap("Item/Music.png"); // the Sonos tile (the Music tile comes after it)
 			Assert.True(p.Sees("Kitchen Sonos"));
